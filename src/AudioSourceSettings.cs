@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class AudioSourceSettings : MonoBehaviour
+{
+    public bool ignoreTimeScale;
+}

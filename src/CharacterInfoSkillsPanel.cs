@@ -1,0 +1,8 @@
+using UnityEngine;
+
+using Lornetro;
+
+public class CharacterInfoSkillsPanel : InventorySkillStatsPanel
+{
+    
+}

@@ -1,0 +1,6 @@
+using blackcomb.common.versioning;
+using UnityEngine;
+
+public class DebugDataVersionProviderWrapper : MonoBehaviour
+{
+}

@@ -1,0 +1,8 @@
+using requests.urlschemerequest;
+using GARLETOR.DebugConsole;
+using UnityEngine;
+
+public class DebugSetDeeplinkUrl : MonoBehaviour
+{
+    
+}

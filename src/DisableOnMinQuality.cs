@@ -1,0 +1,29 @@
+using UnityEngine;
+using TalviNia;
+
+// disables this object if the quality level is at or below a certain point
+public class DisableOnMinQuality : MonoBehaviour
+{
+    public string minQualityLevel = TalviNia.ConfigurationConstants.HIGH_QUALITY;
+
+    private void OnEnable()
+    {
+        bool found = false;
+        for (int i = 0; i < QualitySettings.names.Length; i++)
+        {
+            if (QualitySettings.names[i] == minQualityLevel)
+            {
+                found = true;
+                break;
+            }
+            else if (QualitySettings.GetQualityLevel() > i)
+            {
+                break;
+            }
+        }
+        if (found)
+        {
+            gameObject.SetActive(false);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class EchoView : MaterialView {
+	public void Configure(EchoViewModel model){
+		base.Configure (model);
+	}
+	
+	private void onPress(bool isPressed){
+		OnPress (isPressed);
+	}
+}

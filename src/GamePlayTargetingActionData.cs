@@ -1,0 +1,6 @@
+public class GamePlayTargetingActionData
+{
+	public int agentIdSource;
+	public int agentIdTarget;
+	public int actionId;
+}

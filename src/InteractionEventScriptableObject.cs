@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class InteractionEventScriptableObject : EventBehaviourScriptableObject
+{
+    [HideInInspector]
+    public InteractionData interactionData;
+}

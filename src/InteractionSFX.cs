@@ -1,0 +1,8 @@
+using System;
+using Lornetro;
+using GARLETOR;
+
+[Serializable]
+public class InteractionSFX : InteractionFX
+{
+};

@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using TalviNia.Tags;
+using UnityEngine;
+
+public partial class LetterBoxEffect : MonoBehaviour
+{
+    [RagTag("LetterBoxer")]
+    public GameObject letterBoxOn;
+
+    [RagTag("LetterBoxOff")]
+    public GameObject letterBoxOff;
+
+    public bool IsLetterboxing
+    {
+        get
+        {
+            int num = TotalReferences();
+            return num > 0;
+        }
+    }
+
+    public LetterBoxEffect()
+    {
+        countReferences = new Dictionary<Trigger, int>();
+    }
+
+    public void Enable(Trigger triggerType)
+    {
+        AddReference(triggerType);
+        if (!letterBoxOn.activeSelf)
+        {
+            letterBoxOn.SetActive(value: true);
+            letterBoxOff.SetActive(value: false);
+        }
+    }
+
+    public void Disable(Trigger triggerType)
+    {
+        RemoveReference(triggerType);
+        int num = TotalReferences();
+        if (letterBoxOn.activeSelf && num == 0)
+        {
+            letterBoxOn.SetActive(value: false);
+            letterBoxOff.SetActive(value: true);
+        }
+    }
+
+    public void AddReference(Trigger triggerType)
+    {
+        if (countReferences.ContainsKey(triggerType))
+        {
+            countReferences[triggerType]++;
+        }
+        else
+        {
+            countReferences.Add(triggerType, 1);
+        }
+    }
+
+    public void RemoveReference(Trigger triggerType)
+    {
+        if (countReferences.ContainsKey(triggerType) && countReferences[triggerType] > 0)
+        {
+            countReferences[triggerType]--;
+        }
+    }
+
+    public int TotalReferences()
+    {
+        int num = 0;
+        foreach (KeyValuePair<Trigger, int> countReference in countReferences)
+        {
+            num += countReference.Value;
+        }
+        return num;
+    }
+}

@@ -1,0 +1,10 @@
+namespace Lornetro
+{
+    using System;
+
+    [Serializable]
+    public class AsyncPVPFakeName : SimTunableObject
+    {
+        public string fakename;
+    }
+}

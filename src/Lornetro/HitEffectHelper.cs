@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.Serialization;
+
+namespace Lornetro
+{
+    public class HitEffectHelper : MonoBehaviour
+    {
+        public bool faceTarget;
+        [FormerlySerializedAs("targetOrient")]
+        public bool parent = true;
+    }
+}

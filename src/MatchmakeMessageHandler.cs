@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+using blackcomb.common.services.players;
+
+public class MatchmakeMessageHandler : BlackMessageHandler
+{
+    private MatchmakeMultiplayer matchmakeMp;
+
+    public MatchmakeMessageHandler(MatchmakeMultiplayer matchmakeMp, BlackMultiplayer multiplayer, GARLETOR.SkyNet.SkyNetManager skyNetManager) : base(multiplayer, skyNetManager)
+    {
+        this.matchmakeMp = matchmakeMp;
+    }
+	
+	public override bool HandleMessage(byte code, Dictionary<object, object> content, int senderId)
+	{
+        switch(code)
+        {
+        case (byte)CharacterRequestCode.SeedSet:
+            int seed = (int)content["seed"];
+            matchmakeMp.SetSeed(seed);
+            
+            return true;
+            
+        case (byte)CharacterRequestCode.SeedAck:
+            matchmakeMp.SeedAck();
+            
+            return true;
+
+        case (byte)CharacterRequestCode.SetPlayerFormation:
+            string playerPartyString = (string)content["playerParty"];
+            common.x.tinyjson.types.Variant jsonVariant =  common.x.tinyjson.JSON.Load(playerPartyString);
+            PlayerPartyRecord opponentParty = null;
+            common.x.tinyjson.JSON.MakeInto<PlayerPartyRecord>(jsonVariant, out opponentParty);
+            matchmakeMp.SetOpponentCharacters(opponentParty);
+
+            return true;
+
+        case (byte)CharacterRequestCode.StartRound:
+            matchmakeMp.PrepareGame();
+            return true;
+
+        default:
+            return false;
+        }
+	}
+}

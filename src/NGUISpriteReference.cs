@@ -1,0 +1,8 @@
+using UnityEngine;
+using System;
+
+[System.Serializable]
+public class NGUISpriteReference
+{
+	public string spriteName;
+}

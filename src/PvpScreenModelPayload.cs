@@ -1,0 +1,7 @@
+public class PvpScreenModelPayload : ScreenModelPayload {
+	
+	public PvpScreenModelPayload() {
+		tab = PvpScreen.Tabs.Matchup;
+	}
+	
+}

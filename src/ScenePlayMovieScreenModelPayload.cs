@@ -1,0 +1,4 @@
+public class ScenePlayMovieScreenModelPayload : ScreenModelPayload
+{
+    public string movieFileName = string.Empty;
+};

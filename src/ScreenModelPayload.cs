@@ -1,0 +1,6 @@
+using Lornetro;
+
+public abstract class ScreenModelPayload
+{
+    public SimTunableObject screenSimDefinition;
+}

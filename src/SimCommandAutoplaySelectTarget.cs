@@ -1,0 +1,51 @@
+using Lornetro;
+using GARLETOR;
+
+public class SimCommandAutoplaySelectTarget : SimCommand, ISimCommandExternal
+{
+    public int targetId;
+
+    public SimCommandAutoplaySelectTarget() : base((ushort)SimCommandTypes.SelectTargetAutoplay)
+    {
+
+    }
+
+    public SimCommandAutoplaySelectTarget(int targetId) : base((ushort)SimCommandTypes.SelectTargetAutoplay)
+    {
+        version = 1;
+        this.targetId = targetId;
+    }
+
+    protected override SimCommand Clone()
+    {
+        return new SimCommandAutoplaySelectTarget(targetId);
+    }
+
+    public override void Run(SimManager simManager)
+    {
+        BlackSimManager blackSimManager = (BlackSimManager)simManager;
+        var target = blackSimManager.GetObjectByID(targetId);
+        if (target == null)
+        {
+            return;
+        }
+        if (blackSimManager.GetLocalPlayerChallenger().faction == target.faction)
+        {
+            blackSimManager.ActiveState.AutoplayPickedTargetAlly = targetId;
+            return;
+        }
+        blackSimManager.ActiveState.AutoplayPickedTarget = targetId;
+    }
+
+	public override void Save(System.IO.BinaryWriter bw)
+	{
+		base.Save(bw);
+		bw.Write(targetId);
+	}
+
+	public override void Load(System.IO.BinaryReader br)
+	{
+		base.Load(br);
+		targetId = br.ReadInt32();
+	}
+}

@@ -1,0 +1,27 @@
+using System;
+
+using Lornetro;
+using online.common.services.inventory;
+using online.common.services.quest;
+using system.common.items;
+
+public class SortingDefinitions {
+	
+	public static void GetTypeNameFromItemDefId() {
+	}
+}
+
+public class SortingParameter<T> {
+	public int sortingValue;	// value you are filtering
+	public string displayName;
+
+	public Func<T, T, int> ascSortFunc;
+	public Func<T, T, int> descSortFunc;
+
+	public SortingParameter(int filterValue, string displayName, Func<T, T, int> ascFunc, Func<T, T, int> descFunc) {
+		sortingValue = filterValue;
+		this.displayName = displayName;
+		ascSortFunc = ascFunc;
+		descSortFunc = descFunc;
+	}
+}

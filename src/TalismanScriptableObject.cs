@@ -1,0 +1,7 @@
+using UnityEngine;
+using TalviNia;
+
+public class TalismanScriptableObject : ItemScriptableObject
+{
+
+}

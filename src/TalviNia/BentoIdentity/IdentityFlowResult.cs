@@ -1,0 +1,7 @@
+namespace TalviNia.BentoIdentity
+{
+	public class IdentityFlowResult
+	{
+		public string debugReason;
+	}
+}

@@ -1,0 +1,60 @@
+using online.common.services.accounts;
+
+
+namespace TalviNia.BentoIdentity
+{
+
+    public class IdentityLoginResult
+    {
+        public string debugReason;
+        public IdentityAuthData identityAuthData;
+    }
+    public class IdentityLinkResult
+    {
+        public string debugReason;
+        public IdentityAuthData identityAuthData;
+        public LinkExternalIdentityResponse linkExternalIdentityResponse;
+    }
+    public class IdentitySwitchResult
+    {
+        public string debugReason;
+    }
+    public class IdentityInviteResult
+    {
+        public string debugReason;
+    }
+    public class IdentityLogoutResult
+    {
+        public string debugReason;
+    }
+    public class IdentityUnlinkResult
+    {
+        public string debugReason;
+    }
+
+    /// <summary>
+    /// Id and AuthToken are set only by the constructor and have private setters, so an instance
+    /// never changes after creation. The constructor does not check either value for null.
+    /// </summary>
+    public class IdentityAuthData
+    {
+		public IdentityAuthData(string id, string authToken)
+		{
+			Id = id;
+			AuthToken = authToken;
+		}
+
+        public string Id
+        {
+            get;
+            private set;
+        }
+
+        public string AuthToken
+        {
+            get;
+            private set;
+        }
+    }
+
+}

@@ -1,0 +1,8 @@
+using blackcomb.common.services.quest;
+
+public class TeamSelectionScreenModelPayload : ScreenModelPayload
+{
+    public TeamSelectionScreen.IModel model;
+
+    public bool isPVP;
+}

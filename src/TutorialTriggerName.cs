@@ -1,0 +1,4 @@
+public class TutorialTriggerName
+{
+	public const string ON_ENTER = "OnEnter";
+}

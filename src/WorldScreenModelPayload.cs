@@ -1,0 +1,8 @@
+using Lornetro;
+
+public class WorldScreenModelPayload : ScreenModelPayload
+{
+	public bool animate = true;
+	public SimLocationDefinition locDef;
+	public bool forceDisplayDialog = false;
+}

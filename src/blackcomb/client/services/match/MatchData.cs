@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using online.common.util;
+using online.common.services;
+using online.common.services.data;
+using online.common.services.match;
+using blackcomb;
+using blackcomb.util;
+using Lornetro;
+using online.common.services.itemtx;
+using online.common.util.collections;
+
+namespace blackcomb.client.services.match
+{
+    public class MatchEndParameters
+    {
+        public string userId = null;
+        public long matchId = 0;
+        public byte[] commandLogData = null;
+        public ulong hash = 0;
+        public int frameCount = 0;
+        public SimBattleReport battleReport;
+        public Stat[] stats;
+        public int[] completedTutorialIds = null;
+		public string[] trooperUserIds=null;
+		public Dictionary<string,string> usedSkills=null;
+		public int scenarioQuestId;
+		public bool allSurvive;
+		
+    }
+
+    public class MatchStartInfo
+    {
+        public bool startQuestCleared;
+        public Dictionary<long, int> startCharacterXps = new Dictionary<long, int>();
+        public SimModifierHelper activeModifiers;
+        public bool completedQuestStar1;
+        public bool completedQuestStar2;
+        public bool completedQuestStar3;
+    }
+
+    public class StarRewardResult
+    {
+        public int Index;
+        public int Value;
+    }
+
+    public class StarRewardResultSorter : IComparer<StarRewardResult>
+    {
+        /// <summary>
+        /// The comparer holds no state, so this one shared instance serves every sort.
+        /// </summary>
+        public static readonly StarRewardResultSorter Instance = new StarRewardResultSorter();
+
+        private StarRewardResultSorter() { }
+
+        /// <summary>
+        /// Only Value is compared, never Index, so entries with equal Values have no guaranteed
+        /// order after List.Sort. A null entry throws when its Value is read.
+        /// </summary>
+        public int Compare(StarRewardResult x, StarRewardResult y)
+        {
+            int xState = (int)x.Value;
+            int yState = (int)y.Value;
+
+            // Negated so higher Values sort first: Values 1, 3, 2 come out as 3, 2, 1.
+            return -xState.CompareTo(yState);
+        }
+    }
+
+    public class MatchEndInfo
+    {
+        public List<StarRewardResult> StarRewards = new List<StarRewardResult>();
+        public List<ItemInstanceDTO> talismansGained { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace online.common.services.photon 
+{ 
+    public static class PhotonServiceTickerFactory
+    {
+        public static IPhotonServiceTicker MakeServiceTicker(int tickDelayMilliseconds)
+        {
+            var go = new GameObject("PhotonServiceTicker");
+            var photonTicker = go.AddComponent<PhotonUnityServiceTicker>();
+            UnityEngine.Object.DontDestroyOnLoad(go);
+            return photonTicker;
+        }
+    }
+}
