@@ -1,0 +1,158 @@
+// Stand-in for Unity's UnityEngine.Animator: keeps the parameters and state set on it; nothing animates.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Animator : Behaviour
+	{
+		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+		readonly Dictionary<string, int> ints = new Dictionary<string, int>();
+		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+		string stateName = "";
+
+		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
+		public float speed { get; set; } = 1f;
+
+		public bool applyRootMotion { get; set; }
+
+		public AnimatorCullingMode cullingMode { get; set; }
+
+		public AnimatorUpdateMode updateMode { get; set; }
+
+		public bool isInitialized
+		{
+			get { return runtimeAnimatorController != null; }
+		}
+
+		public void SetFloat(string name, float value) { floats[name] = value; }
+		public void SetFloat(int id, float value) { SetFloat(StringToHashName(id), value); }
+		public float GetFloat(string name) { float v; return floats.TryGetValue(name, out v) ? v : 0f; }
+		public float GetFloat(int id) { return GetFloat(StringToHashName(id)); }
+		public void SetInteger(string name, int value) { ints[name] = value; }
+		public void SetInteger(int id, int value) { SetInteger(StringToHashName(id), value); }
+		public int GetInteger(string name) { int v; return ints.TryGetValue(name, out v) ? v : 0; }
+		public int GetInteger(int id) { return GetInteger(StringToHashName(id)); }
+		public void SetBool(string name, bool value) { bools[name] = value; }
+		public void SetBool(int id, bool value) { SetBool(StringToHashName(id), value); }
+		public bool GetBool(string name) { bool v; return bools.TryGetValue(name, out v) && v; }
+		public bool GetBool(int id) { return GetBool(StringToHashName(id)); }
+		public void SetTrigger(string name) { bools[name] = true; }
+		public void SetTrigger(int id) { SetTrigger(StringToHashName(id)); }
+		public void ResetTrigger(string name) { bools[name] = false; }
+		public void ResetTrigger(int id) { ResetTrigger(StringToHashName(id)); }
+
+		static readonly Dictionary<int, string> hashNames = new Dictionary<int, string>();
+
+		public static int StringToHash(string name)
+		{
+			int h = AnimatorStateInfo.Hash(name);
+			hashNames[h] = name;
+			return h;
+		}
+
+		static string StringToHashName(int id)
+		{
+			string n;
+			return hashNames.TryGetValue(id, out n) ? n : "#" + id;
+		}
+
+		public void Play(string stateName)
+		{
+			Play(stateName, -1, 0f);
+		}
+
+		public void Play(string stateName, int layer)
+		{
+			Play(stateName, layer, 0f);
+		}
+
+		public void Play(string stateName, int layer, float normalizedTime)
+		{
+			this.stateName = StripLayer(stateName);
+		}
+
+		public void Play(int stateNameHash)
+		{
+			stateName = StringToHashName(stateNameHash);
+		}
+
+		public void Play(int stateNameHash, int layer, float normalizedTime)
+		{
+			stateName = StringToHashName(stateNameHash);
+		}
+
+		public void CrossFade(string stateName, float transitionDuration)
+		{
+			Play(stateName);
+		}
+
+		public void CrossFade(string stateName, float transitionDuration, int layer)
+		{
+			Play(stateName);
+		}
+
+		public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime)
+		{
+			Play(stateName);
+		}
+
+		public void CrossFadeInFixedTime(string stateName, float transitionDuration)
+		{
+			Play(stateName);
+		}
+
+		static string StripLayer(string name)
+		{
+			int dot = name.LastIndexOf('.');
+			return dot < 0 ? name : name.Substring(dot + 1);
+		}
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			return new AnimatorStateInfo(stateName, speed);
+		}
+
+		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
+		{
+			return new AnimatorStateInfo("", speed);
+		}
+
+		public bool IsInTransition(int layerIndex)
+		{
+			return false;
+		}
+
+		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
+		{
+			return new AnimatorClipInfo[0];
+		}
+
+		public bool HasState(int layerIndex, int stateID)
+		{
+			return true;
+		}
+
+		public void Rebind()
+		{
+		}
+
+		public void Update(float deltaTime)
+		{
+		}
+
+		public int layerCount
+		{
+			get { return 1; }
+		}
+
+		public void SetLayerWeight(int layerIndex, float weight)
+		{
+		}
+
+		public float GetLayerWeight(int layerIndex)
+		{
+			return 1f;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+// Stand-in for Unity's UnityEngine.AnimatorClipInfo.
+namespace UnityEngine
+{
+	public struct AnimatorClipInfo
+	{
+		public AnimationClip clip { get; set; }
+
+		public float weight { get; set; }
+	}
+}

@@ -1,0 +1,10 @@
+// Stand-in for Unity's UnityEngine.AnimatorCullingMode.
+namespace UnityEngine
+{
+	public enum AnimatorCullingMode
+	{
+		AlwaysAnimate = 0,
+		CullUpdateTransforms = 1,
+		CullCompletely = 2
+	}
+}

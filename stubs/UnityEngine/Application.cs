@@ -1,0 +1,130 @@
+// Stand-in for Unity's UnityEngine.Application: plain values, and folders of this machine (under $UNITY_STANDIN_DATA, else the system temp folder).
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+	public class Application
+	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+		static string root;
+
+		public static event LogCallback logMessageReceived;
+
+		public static event LogCallback logMessageReceivedThreaded;
+
+		internal static void RaiseLog(string condition, string stackTrace, LogType type)
+		{
+			LogCallback main = logMessageReceived;
+			if (main != null)
+				main(condition, stackTrace, type);
+			LogCallback threaded = logMessageReceivedThreaded;
+			if (threaded != null)
+				threaded(condition, stackTrace, type);
+		}
+
+		internal static string Root
+		{
+			get
+			{
+				if (root == null)
+				{
+					string env = Environment.GetEnvironmentVariable("UNITY_STANDIN_DATA");
+					root = string.IsNullOrEmpty(env) ? Path.Combine(Path.GetTempPath(), "unity-standin") : env;
+				}
+				return root;
+			}
+		}
+
+		static string Folder(string name)
+		{
+			string path = Path.Combine(Root, name);
+			Directory.CreateDirectory(path);
+			return path;
+		}
+
+		public static string persistentDataPath
+		{
+			get { return Folder("persistent"); }
+		}
+
+		public static string temporaryCachePath
+		{
+			get { return Folder("cache"); }
+		}
+
+		public static string dataPath
+		{
+			get { return Folder("data"); }
+		}
+
+		public static string streamingAssetsPath
+		{
+			get { return Folder(Path.Combine("data", "StreamingAssets")); }
+		}
+
+		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+
+		public static string version { get; set; } = "1.0.0";
+
+		public static string unityVersion
+		{
+			get { return "5.6.0f3"; }
+		}
+
+		public static string identifier { get; set; } = "com.standin.game";
+
+		public static string bundleIdentifier
+		{
+			get { return identifier; }
+		}
+
+		public static string productName { get; set; } = "Game";
+
+		public static string companyName { get; set; } = "Company";
+
+		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+
+		public static bool isEditor
+		{
+			get { return false; }
+		}
+
+		public static bool isMobilePlatform
+		{
+			get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; }
+		}
+
+		public static bool isPlaying
+		{
+			get { return true; }
+		}
+
+		public static bool isFocused
+		{
+			get { return true; }
+		}
+
+		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+
+		public static int targetFrameRate { get; set; } = -1;
+
+		public static bool runInBackground { get; set; }
+
+		public static bool isShowingSplashScreen
+		{
+			get { return false; }
+		}
+
+		public static void Quit()
+		{
+			StandIn.FrameLoop.Quit();
+		}
+
+		public static void OpenURL(string url)
+		{
+			Debug.Log("Application.OpenURL: " + url);
+		}
+	}
+}

@@ -1,0 +1,124 @@
+// Stand-in for Unity's UnityEngine.Camera: holds the values set on it; nothing is drawn.
+namespace UnityEngine
+{
+	public class Camera : Behaviour
+	{
+		public static Camera main
+		{
+			get
+			{
+				foreach (Camera c in allCameras)
+				{
+					if (c.CompareTag("MainCamera"))
+						return c;
+				}
+				return null;
+			}
+		}
+
+		public static Camera current
+		{
+			get { return main; }
+		}
+
+		public static Camera[] allCameras
+		{
+			get { return FindObjectsOfType<Camera>(); }
+		}
+
+		public static int allCamerasCount
+		{
+			get { return allCameras.Length; }
+		}
+
+		public float fieldOfView { get; set; } = 60f;
+
+		public float orthographicSize { get; set; } = 5f;
+
+		public bool orthographic { get; set; }
+
+		public float nearClipPlane { get; set; } = 0.3f;
+
+		public float farClipPlane { get; set; } = 1000f;
+
+		public float depth { get; set; }
+
+		public int cullingMask { get; set; } = -1;
+
+		public Color backgroundColor { get; set; }
+
+		public CameraClearFlags clearFlags { get; set; }
+
+		public RenderTexture targetTexture { get; set; }
+
+		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+
+		public float aspect
+		{
+			get { return (float)Screen.width / Screen.height; }
+		}
+
+		public int pixelWidth
+		{
+			get { return Screen.width; }
+		}
+
+		public int pixelHeight
+		{
+			get { return Screen.height; }
+		}
+
+		public Vector3 WorldToScreenPoint(Vector3 position)
+		{
+			Vector3 v = WorldToViewportPoint(position);
+			return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
+		}
+
+		public Vector3 WorldToViewportPoint(Vector3 position)
+		{
+			Vector3 local = transform.InverseTransformPoint(position);
+			if (orthographic)
+				return new Vector3(local.x / (2f * orthographicSize * aspect) + 0.5f, local.y / (2f * orthographicSize) + 0.5f, local.z);
+			float h = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * (local.z == 0f ? 1E-05f : local.z);
+			return new Vector3(local.x / (2f * h * aspect) + 0.5f, local.y / (2f * h) + 0.5f, local.z);
+		}
+
+		public Vector3 ScreenToWorldPoint(Vector3 position)
+		{
+			return ViewportToWorldPoint(new Vector3(position.x / Screen.width, position.y / Screen.height, position.z));
+		}
+
+		public Vector3 ViewportToWorldPoint(Vector3 position)
+		{
+			float h = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * position.z;
+			Vector3 local = new Vector3((position.x - 0.5f) * 2f * h * aspect, (position.y - 0.5f) * 2f * h, position.z);
+			return transform.TransformPoint(local);
+		}
+
+		public Vector3 ScreenToViewportPoint(Vector3 position)
+		{
+			return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z);
+		}
+
+		public Vector3 ViewportToScreenPoint(Vector3 position)
+		{
+			return new Vector3(position.x * Screen.width, position.y * Screen.height, position.z);
+		}
+
+		public Ray ScreenPointToRay(Vector3 position)
+		{
+			Vector3 origin = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
+			Vector3 far = ScreenToWorldPoint(new Vector3(position.x, position.y, farClipPlane));
+			return new Ray(origin, far - origin);
+		}
+
+		public Ray ViewportPointToRay(Vector3 position)
+		{
+			return ScreenPointToRay(ViewportToScreenPoint(position));
+		}
+
+		public void Render()
+		{
+		}
+	}
+}

@@ -1,0 +1,116 @@
+// Stand-in for Unity's UnityEngine.Color: RGBA in floats.
+using System;
+
+namespace UnityEngine
+{
+	public struct Color : IEquatable<Color>
+	{
+		public float r;
+		public float g;
+		public float b;
+		public float a;
+
+		public Color(float r, float g, float b, float a)
+		{
+			this.r = r;
+			this.g = g;
+			this.b = b;
+			this.a = a;
+		}
+
+		public Color(float r, float g, float b) : this(r, g, b, 1f)
+		{
+		}
+
+		public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
+		public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
+		public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
+		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
+		public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
+		public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
+		public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
+		public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
+		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
+		public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
+		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
+
+		public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
+
+		public float maxColorComponent { get { return Math.Max(r, Math.Max(g, b)); } }
+
+		public float this[int index]
+		{
+			get { return index == 0 ? r : index == 1 ? g : index == 2 ? b : index == 3 ? a : throw new IndexOutOfRangeException(); }
+			set
+			{
+				if (index == 0) r = value;
+				else if (index == 1) g = value;
+				else if (index == 2) b = value;
+				else if (index == 3) a = value;
+				else throw new IndexOutOfRangeException();
+			}
+		}
+
+		public static Color Lerp(Color a, Color b, float t)
+		{
+			return LerpUnclamped(a, b, Mathf.Clamp01(t));
+		}
+
+		public static Color LerpUnclamped(Color a, Color b, float t)
+		{
+			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+		}
+
+		public static void RGBToHSV(Color rgbColor, out float H, out float S, out float V)
+		{
+			float max = Math.Max(rgbColor.r, Math.Max(rgbColor.g, rgbColor.b));
+			float min = Math.Min(rgbColor.r, Math.Min(rgbColor.g, rgbColor.b));
+			float d = max - min;
+			V = max;
+			S = max <= 0f ? 0f : d / max;
+			if (d <= 0f)
+				H = 0f;
+			else if (max == rgbColor.r)
+				H = ((rgbColor.g - rgbColor.b) / d + 6f) % 6f / 6f;
+			else if (max == rgbColor.g)
+				H = ((rgbColor.b - rgbColor.r) / d + 2f) / 6f;
+			else
+				H = ((rgbColor.r - rgbColor.g) / d + 4f) / 6f;
+		}
+
+		public static Color HSVToRGB(float H, float S, float V)
+		{
+			float h = (H - (float)Math.Floor(H)) * 6f;
+			int i = (int)Math.Floor(h);
+			float f = h - i;
+			float p = V * (1f - S);
+			float q = V * (1f - S * f);
+			float t = V * (1f - S * (1f - f));
+			switch (i % 6)
+			{
+				case 0: return new Color(V, t, p);
+				case 1: return new Color(q, V, p);
+				case 2: return new Color(p, V, t);
+				case 3: return new Color(p, q, V);
+				case 4: return new Color(t, p, V);
+				default: return new Color(V, p, q);
+			}
+		}
+
+		public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
+		public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
+		public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
+		public static Color operator *(Color a, float f) { return new Color(a.r * f, a.g * f, a.b * f, a.a * f); }
+		public static Color operator *(float f, Color a) { return a * f; }
+		public static Color operator /(Color a, float f) { return new Color(a.r / f, a.g / f, a.b / f, a.a / f); }
+		public static bool operator ==(Color a, Color b) { return (Vector4)a == (Vector4)b; }
+		public static bool operator !=(Color a, Color b) { return !(a == b); }
+		public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
+		public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
+
+		public bool Equals(Color other) { return r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a); }
+		public override bool Equals(object other) { return other is Color && Equals((Color)other); }
+		public override int GetHashCode() { return ((Vector4)this).GetHashCode(); }
+		public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
+	}
+}

@@ -1,0 +1,55 @@
+// Stand-in for Unity's UnityEngine.LayerMask: a bit mask of layers, with Unity's built-in layer names.
+namespace UnityEngine
+{
+	public struct LayerMask
+	{
+		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+
+		int mask;
+
+		public int value
+		{
+			get { return mask; }
+			set { mask = value; }
+		}
+
+		public static implicit operator int(LayerMask m)
+		{
+			return m.mask;
+		}
+
+		public static implicit operator LayerMask(int intVal)
+		{
+			LayerMask m;
+			m.mask = intVal;
+			return m;
+		}
+
+		public static string LayerToName(int layer)
+		{
+			return layer >= 0 && layer < names.Length ? names[layer] : "";
+		}
+
+		public static int NameToLayer(string layerName)
+		{
+			for (int i = 0; i < names.Length; i++)
+			{
+				if (names[i] == layerName && layerName.Length > 0)
+					return i;
+			}
+			return -1;
+		}
+
+		public static int GetMask(params string[] layerNames)
+		{
+			int m = 0;
+			foreach (string n in layerNames)
+			{
+				int layer = NameToLayer(n);
+				if (layer >= 0)
+					m |= 1 << layer;
+			}
+			return m;
+		}
+	}
+}

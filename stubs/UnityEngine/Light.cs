@@ -1,0 +1,22 @@
+// Stand-in for Unity's UnityEngine.Light: holds the values set on it; nothing is lit.
+namespace UnityEngine
+{
+	public sealed class Light : Behaviour
+	{
+		public Color color { get; set; } = Color.white;
+
+		public float intensity { get; set; } = 1f;
+
+		public float range { get; set; } = 10f;
+
+		public float spotAngle { get; set; } = 30f;
+
+		public LightType type { get; set; } = LightType.Point;
+
+		public LightShadows shadows { get; set; }
+
+		public float shadowStrength { get; set; } = 1f;
+
+		public int cullingMask { get; set; } = -1;
+	}
+}

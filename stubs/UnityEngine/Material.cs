@@ -1,0 +1,123 @@
+// Stand-in for Unity's UnityEngine.Material: a shader and the property values set on it; nothing is drawn.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Material : Object
+	{
+		readonly Dictionary<string, object> properties = new Dictionary<string, object>();
+		readonly HashSet<string> keywords = new HashSet<string>();
+
+		public Material(Shader shader)
+		{
+			this.shader = shader;
+			name = shader == null ? "" : shader.name;
+		}
+
+		public Material(Material source)
+		{
+			shader = source.shader;
+			name = source.name;
+			renderQueue = source.renderQueue;
+			foreach (KeyValuePair<string, object> kv in source.properties)
+				properties[kv.Key] = kv.Value;
+			keywords.UnionWith(source.keywords);
+		}
+
+		public Shader shader { get; set; }
+
+		public int renderQueue { get; set; } = 2000;
+
+		public Color color
+		{
+			get { return GetColor("_Color"); }
+			set { SetColor("_Color", value); }
+		}
+
+		public Texture mainTexture
+		{
+			get { return GetTexture("_MainTex"); }
+			set { SetTexture("_MainTex", value); }
+		}
+
+		public Vector2 mainTextureOffset
+		{
+			get { return Get("_MainTex_ST_offset", Vector2.zero); }
+			set { properties["_MainTex_ST_offset"] = value; }
+		}
+
+		public Vector2 mainTextureScale
+		{
+			get { return Get("_MainTex_ST_scale", Vector2.one); }
+			set { properties["_MainTex_ST_scale"] = value; }
+		}
+
+		public string[] shaderKeywords
+		{
+			get { return new List<string>(keywords).ToArray(); }
+			set
+			{
+				keywords.Clear();
+				keywords.UnionWith(value);
+			}
+		}
+
+		T Get<T>(string key, T fallback)
+		{
+			object v;
+			return properties.TryGetValue(key, out v) && v is T ? (T)v : fallback;
+		}
+
+		static string Key(int nameID)
+		{
+			return Shader.IDToName(nameID);
+		}
+
+		public bool HasProperty(string propertyName)
+		{
+			return properties.ContainsKey(propertyName);
+		}
+
+		public bool HasProperty(int nameID)
+		{
+			return HasProperty(Key(nameID));
+		}
+
+		public void SetFloat(string propertyName, float value) { properties[propertyName] = value; }
+		public void SetFloat(int nameID, float value) { SetFloat(Key(nameID), value); }
+		public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
+		public float GetFloat(int nameID) { return GetFloat(Key(nameID)); }
+		public void SetInt(string propertyName, int value) { SetFloat(propertyName, value); }
+		public void SetInt(int nameID, int value) { SetFloat(Key(nameID), value); }
+		public int GetInt(string propertyName) { return (int)GetFloat(propertyName); }
+		public void SetColor(string propertyName, Color value) { properties[propertyName] = value; }
+		public void SetColor(int nameID, Color value) { SetColor(Key(nameID), value); }
+		public Color GetColor(string propertyName) { return Get(propertyName, Color.white); }
+		public Color GetColor(int nameID) { return GetColor(Key(nameID)); }
+		public void SetVector(string propertyName, Vector4 value) { properties[propertyName] = value; }
+		public void SetVector(int nameID, Vector4 value) { SetVector(Key(nameID), value); }
+		public Vector4 GetVector(string propertyName) { return Get(propertyName, Vector4.zero); }
+		public Vector4 GetVector(int nameID) { return GetVector(Key(nameID)); }
+		public void SetTexture(string propertyName, Texture value) { properties[propertyName] = value; }
+		public void SetTexture(int nameID, Texture value) { SetTexture(Key(nameID), value); }
+		public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }
+		public Texture GetTexture(int nameID) { return GetTexture(Key(nameID)); }
+		public void SetMatrix(string propertyName, Matrix4x4 value) { properties[propertyName] = value; }
+		public void SetMatrix(int nameID, Matrix4x4 value) { SetMatrix(Key(nameID), value); }
+
+		public void SetTextureOffset(string propertyName, Vector2 offset) { properties[propertyName + "_ST_offset"] = offset; }
+		public Vector2 GetTextureOffset(string propertyName) { return Get(propertyName + "_ST_offset", Vector2.zero); }
+		public void SetTextureScale(string propertyName, Vector2 scale) { properties[propertyName + "_ST_scale"] = scale; }
+		public Vector2 GetTextureScale(string propertyName) { return Get(propertyName + "_ST_scale", Vector2.one); }
+
+		public void EnableKeyword(string keyword) { keywords.Add(keyword); }
+		public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
+		public bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
+
+		public void CopyPropertiesFromMaterial(Material mat)
+		{
+			foreach (KeyValuePair<string, object> kv in mat.properties)
+				properties[kv.Key] = kv.Value;
+		}
+	}
+}

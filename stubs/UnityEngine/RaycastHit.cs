@@ -1,0 +1,24 @@
+// Stand-in for Unity's UnityEngine.RaycastHit: what a ray hit (nothing is ever hit here).
+namespace UnityEngine
+{
+	public struct RaycastHit
+	{
+		public Vector3 point { get; set; }
+
+		public Vector3 normal { get; set; }
+
+		public float distance { get; set; }
+
+		public Collider collider { get; set; }
+
+		public Transform transform
+		{
+			get { return collider == null ? null : collider.transform; }
+		}
+
+		public Rigidbody rigidbody
+		{
+			get { return collider == null ? null : collider.GetComponent<Rigidbody>(); }
+		}
+	}
+}

@@ -1,0 +1,45 @@
+// Stand-in for Unity's UnityEngine.RenderTexture: a render target's size; nothing is drawn.
+namespace UnityEngine
+{
+	public class RenderTexture : Texture
+	{
+		public RenderTexture(int width, int height, int depth)
+		{
+			this.width = width;
+			this.height = height;
+			this.depth = depth;
+		}
+
+		public int depth { get; set; }
+
+		public static RenderTexture active { get; set; }
+
+		public bool IsCreated()
+		{
+			return true;
+		}
+
+		public bool Create()
+		{
+			return true;
+		}
+
+		public void Release()
+		{
+		}
+
+		public static RenderTexture GetTemporary(int width, int height)
+		{
+			return new RenderTexture(width, height, 0);
+		}
+
+		public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
+		{
+			return new RenderTexture(width, height, depthBuffer);
+		}
+
+		public static void ReleaseTemporary(RenderTexture temp)
+		{
+		}
+	}
+}

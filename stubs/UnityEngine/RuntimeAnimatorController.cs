@@ -1,0 +1,8 @@
+// Stand-in for Unity's UnityEngine.RuntimeAnimatorController: a named controller with its clips.
+namespace UnityEngine
+{
+	public class RuntimeAnimatorController : Object
+	{
+		public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+	}
+}

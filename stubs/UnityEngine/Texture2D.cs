@@ -1,0 +1,86 @@
+// Stand-in for Unity's UnityEngine.Texture2D: a pixel buffer in memory.
+using System;
+
+namespace UnityEngine
+{
+	public class Texture2D : Texture
+	{
+		Color[] pixels;
+
+		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
+		{
+		}
+
+		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+		{
+			Resize(width, height);
+			format = textureFormat;
+		}
+
+		public TextureFormat format { get; private set; }
+
+		public bool Resize(int width, int height)
+		{
+			base.width = width;
+			base.height = height;
+			pixels = new Color[Math.Max(0, width * height)];
+			return true;
+		}
+
+		public Color GetPixel(int x, int y)
+		{
+			x = Mathf.Clamp(x, 0, width - 1);
+			y = Mathf.Clamp(y, 0, height - 1);
+			return pixels.Length == 0 ? Color.clear : pixels[y * width + x];
+		}
+
+		public void SetPixel(int x, int y, Color color)
+		{
+			if (x >= 0 && y >= 0 && x < width && y < height)
+				pixels[y * width + x] = color;
+		}
+
+		public Color[] GetPixels()
+		{
+			return (Color[])pixels.Clone();
+		}
+
+		public void SetPixels(Color[] colors)
+		{
+			Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
+		}
+
+		public Color32[] GetPixels32()
+		{
+			return Array.ConvertAll(pixels, c => (Color32)c);
+		}
+
+		public void SetPixels32(Color32[] colors)
+		{
+			for (int i = 0; i < colors.Length && i < pixels.Length; i++)
+				pixels[i] = colors[i];
+		}
+
+		public void Apply()
+		{
+		}
+
+		public void Apply(bool updateMipmaps)
+		{
+		}
+
+		public bool LoadImage(byte[] data)
+		{
+			return data != null && data.Length > 0;
+		}
+
+		public byte[] EncodeToPNG()
+		{
+			return new byte[0];
+		}
+
+		public void ReadPixels(Rect source, int destX, int destY)
+		{
+		}
+	}
+}
