@@ -1,10 +1,7 @@
 using Lornetro;
 using DordaLia;
 using UnityEngine;
-using UnityEngine.Apple.ReplayKit;
 using UnityEngine.SocialPlatforms;
-using UnityEngine.SocialPlatforms.GameCenter;
-using UnityEngine.SocialPlatforms.Impl;
 
 public class AchievementsHandler : MonoBehaviour
 {

@@ -11,7 +11,6 @@ using Game.Ui.RewardItem;
 using TalviNia;
 using TalviNia.Tags;
 using UnityEngine;
-using Image = UnityEngine.UI.Image;
 using PathologicalGames;
 using online.common.communication;
 using online.reference;

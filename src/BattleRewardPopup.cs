@@ -9,7 +9,6 @@ using TalviNia.Tags;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Image = UnityEngine.UI.Image;
 using PathologicalGames;
 using System.Collections;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using Lornetro;
 using TalviNia.Tags;
 using UnityEngine;
-using UnityEngine.UI;
 
 public class RewardsPanel : UILoadingPanel
 {

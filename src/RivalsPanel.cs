@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using TalviNia.Tags;
 using UnityEngine;
-using UnityEngine.UI;
 
 public class RivalsPanel : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using TalviNia;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using static JalleMex.ResourceLoader;
 using DeviceQualityManager = TalviNia.DeviceQualityManager;
 using LocManager = TalviNia.LocManager;

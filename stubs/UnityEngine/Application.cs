@@ -101,6 +101,11 @@ namespace UnityEngine
 			get { return true; }
 		}
 
+		public static bool isLoadingLevel
+		{
+			get { return SceneManagement.SceneManager.Loading; }
+		}
+
 		public static bool isFocused
 		{
 			get { return true; }

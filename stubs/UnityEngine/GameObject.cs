@@ -355,6 +355,14 @@ namespace UnityEngine
 			return StandIn.FrameLoop.SceneObjects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 		}
 
+		public static GameObject CreatePrimitive(PrimitiveType type)
+		{
+			GameObject go = new GameObject(type.ToString());
+			go.AddComponent<MeshFilter>().mesh = new Mesh { name = type.ToString() };
+			go.AddComponent<MeshRenderer>();
+			return go;
+		}
+
 		internal override void DestroyNow()
 		{
 			if (destroyed)

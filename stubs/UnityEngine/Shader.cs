@@ -15,6 +15,8 @@ namespace UnityEngine
 			this.name = name;
 		}
 
+		public static int globalMaximumLOD { get; set; } = int.MaxValue;
+
 		public int renderQueue { get; set; } = 2000;
 
 		public bool isSupported

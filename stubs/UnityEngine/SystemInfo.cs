@@ -44,6 +44,8 @@ namespace UnityEngine
 
 		public static string graphicsDeviceVersion { get; set; } = "OpenGL ES 3.0";
 
+		public static Rendering.GraphicsDeviceType graphicsDeviceType { get; set; } = Rendering.GraphicsDeviceType.OpenGLES3;
+
 		public static int graphicsShaderLevel { get; set; } = 35;
 
 		public static bool supportsImageEffects

@@ -10,11 +10,18 @@ namespace UnityEngine.SceneManagement
 		static readonly List<Scene> loaded = new List<Scene> { new Scene("Boot", 0) };
 		static readonly List<string> buildScenes = new List<string>();
 
+		static int pendingLoads;
+
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
 		public static event UnityAction<Scene> sceneUnloaded;
 
 		public static event UnityAction<Scene, Scene> activeSceneChanged;
+
+		internal static bool Loading
+		{
+			get { return pendingLoads > 0; }
+		}
 
 		public static int sceneCount
 		{
@@ -72,6 +79,7 @@ namespace UnityEngine.SceneManagement
 
 		public static void LoadScene(string sceneName, LoadSceneMode mode)
 		{
+			pendingLoads++;
 			StandIn.FrameLoop.NextFrame(() => Load(sceneName, mode, null));
 		}
 
@@ -88,6 +96,7 @@ namespace UnityEngine.SceneManagement
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
 			AsyncOperation op = new AsyncOperation();
+			pendingLoads++;
 			StandIn.FrameLoop.NextFrame(() => WaitForActivation(sceneName, mode, op));
 			return op;
 		}
@@ -125,6 +134,7 @@ namespace UnityEngine.SceneManagement
 
 		static void Load(string sceneName, LoadSceneMode mode, AsyncOperation op)
 		{
+			pendingLoads--;
 			Scene scene = new Scene(sceneName, buildScenes.IndexOf(sceneName));
 			if (mode == LoadSceneMode.Single)
 			{

@@ -1,0 +1,11 @@
+// Stand-in for Unity's UnityEngine.FullScreenMovieControlMode.
+namespace UnityEngine
+{
+	public enum FullScreenMovieControlMode
+	{
+		Full = 0,
+		Minimal = 1,
+		CancelOnInput = 2,
+		Hidden = 3
+	}
+}
