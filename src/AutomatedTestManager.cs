@@ -1,8 +1,6 @@
 using UnityEngine;
-using Boomlagoon.JSON;
 using BTree;
 using LeanplumSDK.Models;
-using RelativeJsonFx;
 using TalviNia.Analytics;
 using TalviNia;
 using TalviNia.Tags;

@@ -1,4 +1,5 @@
 using common.x.tinyjson;
+using Newtonsoft.Json;
 using GARLETOR;
 
 [JsonObject]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using GARLETOR;
 using Lornetro;
 using common.x.tinyjson;
+using Newtonsoft.Json;
 using Modules.Analytics;
 
 [JsonObject(MemberSerialization.OptIn)]

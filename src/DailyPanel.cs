@@ -6,7 +6,6 @@ using blackcomb.common.services.dailyChallenges;
 using UnityEngine;
 using DG.Tweening;
 using online.common.services.photon;
-using ParadoxNotion.Serialization;
 using PathologicalGames;
 using TalviNia.Analytics;
 using TalviNia.Store;

@@ -12,7 +12,6 @@ using TalviNia.Analytics;
 
 using Utility;
 
-using UniRx;
 using common.x.tinyjson;
 
 using online;

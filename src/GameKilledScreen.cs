@@ -10,7 +10,6 @@ using online.client.bootstrap;
 using Lornetro;
 using Blackcomb.UI;
 using online.common.services.quest;
-using Applifier;
 using com.ralvovik.rush.common.services;
 
 

@@ -7,8 +7,6 @@ using TalviNia;
 using UnityEngine;
 using blackcomb.common.services.inventory;
 using Camelot.Schemas;
-using online::online.common.services.online.common.definitions.schemas;
-using online::online.gameservices.core.test.playerdata;
 
 public partial class InfoDisplayLootRewards : MonoBehaviour
 {

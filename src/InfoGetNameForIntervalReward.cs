@@ -4,7 +4,6 @@ using TalviNia;
 using UnityEngine;
 using blackcomb.common.services.inventory;
 using Camelot.Schemas;
-using online::online.common.services.online.common.definitions.schemas;
 
 [RequireComponent(typeof(UILabel))]
 public partial class InfoGetNameForIntervalReward : MonoBehaviour

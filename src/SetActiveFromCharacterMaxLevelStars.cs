@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Lornetro;
-using com.ootii.Messages;
 using online.common.services.itemtx;
 using TalviNia;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System;
-using SimpleJson;
 using Lornetro;
 
 [Serializable]

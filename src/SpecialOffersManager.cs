@@ -10,7 +10,6 @@ using TalviNia.Analytics;
 using TalviNia.Store;
 using Lornetro.Store;
 using BlackcombEntityDefinition;
-using GameAnalyticsSDK;
 
 public class SpecialOffersManager : Singleton<SpecialOffersManager>
 {

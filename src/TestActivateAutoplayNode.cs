@@ -1,4 +1,3 @@
-using Boomlagoon.JSON;
 using TalviNia.Analytics;
 using TalviNia;
 using TalviNia.Tags;

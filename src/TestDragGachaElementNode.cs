@@ -1,5 +1,4 @@
 using UnityEngine;
-using Boomlagoon.JSON;
 using BTree;
 using TalviNia.Analytics;
 using TalviNia;

@@ -7,7 +7,6 @@ using GARLETORLua;                               // Lua Scripting
 using SimUtil;
 using online.common.services.battle;
 using online.common.services.item;
-using LuaInterface;
 using common.x.tinyjson;
 
 namespace Lornetro
