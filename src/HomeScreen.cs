@@ -20,7 +20,6 @@ using blackcomb.common.services.players;
 using blackcomb.common.services.dailyChallenges;
 using PathologicalGames;
 #if !SPLIT_ASSEMBLIES
-using Photon;
 #endif
 using blackcomb.client.services.sacrificeService;
 using TalviNia.Tags;

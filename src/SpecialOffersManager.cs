@@ -4,7 +4,6 @@ using blackcomb.common;
 using blackcomb.common.services.inventory;
 using blackcomb.common.services.photon;
 using common.x.persistence;
-using Photon;
 using TalviNia;
 using TalviNia.Analytics;
 using TalviNia.Store;
