@@ -1,0 +1,48 @@
+// Stand-in for Prime31 Etcetera's Prime31.EtceteraAndroid: notifications and the e-mail composer are accepted and logged.
+using System;
+using System.Collections.Generic;
+
+namespace Prime31
+{
+	public static class EtceteraAndroid
+	{
+		private static readonly Dictionary<int, AndroidNotificationConfiguration> scheduled = new Dictionary<int, AndroidNotificationConfiguration>();
+		private static int lastNotificationId;
+
+		public static IDictionary<int, AndroidNotificationConfiguration> ScheduledNotifications
+		{
+			get { return scheduled; }
+		}
+
+		public static int scheduleNotification(AndroidNotificationConfiguration config)
+		{
+			int id = ++lastNotificationId;
+			scheduled[id] = config;
+			Console.WriteLine("[EtceteraAndroid] scheduleNotification {0} in {1} s: {2}", id, config.secondsFromNow, config.title);
+			return id;
+		}
+
+		public static void cancelNotification(int notificationId)
+		{
+			scheduled.Remove(notificationId);
+			Console.WriteLine("[EtceteraAndroid] cancelNotification {0}", notificationId);
+		}
+
+		public static void cancelAllNotifications()
+		{
+			scheduled.Clear();
+			Console.WriteLine("[EtceteraAndroid] cancelAllNotifications");
+		}
+
+		public static void showEmailComposer(string toAddress, string subject, string text, bool isHTML, string attachmentFilePath)
+		{
+			Console.WriteLine("[EtceteraAndroid] showEmailComposer to {0}: {1}", toAddress, subject);
+		}
+
+		public static void ResetStaticVariables()
+		{
+			scheduled.Clear();
+			lastNotificationId = 0;
+		}
+	}
+}

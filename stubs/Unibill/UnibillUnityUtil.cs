@@ -1,0 +1,7 @@
+// Stand-in for Unibill's UnibillUnityUtil; it holds no state.
+public static class UnibillUnityUtil
+{
+	public static void ResetStaticVariables()
+	{
+	}
+}
