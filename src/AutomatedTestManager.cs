@@ -1,6 +1,5 @@
 using UnityEngine;
 using BTree;
-using LeanplumSDK.Models;
 using TalviNia.Analytics;
 using TalviNia;
 using TalviNia.Tags;

@@ -7,7 +7,6 @@ using Lornetro;
 using Blackcomb.GameDialog;
 using Lornetro.Events;
 using Unibill.Impl;
-using Leanplum;
 using AssemblyCSharp;
 using blackcomb.common.services.photon;
 using ICSharpCode.SharpZipLib.GZip;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using blackcomb.player;
 using globalcards;
 using online.common.models;
-using Leanplum;
 using TalviNia.Analytics;
 using AssemblyCSharp;
 using online.common.services.ping;

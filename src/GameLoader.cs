@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using Leanplum;
 
 using online.common;
 using online.common.services.assetbundle;

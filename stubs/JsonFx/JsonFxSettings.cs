@@ -16,6 +16,7 @@ namespace JsonFx.Json
 			ContractResolver = new IgnoringResolver(),
 			Converters = { new StringEnumConverter(), new PlainObjectConverter() },
 			NullValueHandling = NullValueHandling.Include,
+			DateParseHandling = DateParseHandling.None,
 			ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
 		};
 

@@ -9,11 +9,6 @@ namespace Prime31
 		private static readonly Dictionary<int, AndroidNotificationConfiguration> scheduled = new Dictionary<int, AndroidNotificationConfiguration>();
 		private static int lastNotificationId;
 
-		public static IDictionary<int, AndroidNotificationConfiguration> ScheduledNotifications
-		{
-			get { return scheduled; }
-		}
-
 		public static int scheduleNotification(AndroidNotificationConfiguration config)
 		{
 			int id = ++lastNotificationId;

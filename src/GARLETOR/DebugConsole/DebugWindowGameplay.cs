@@ -9,7 +9,6 @@ using blackcomb.common.services.match;
 using blackcomb.common.services.content;
 using online.common.services.content;
 using GARLETOR.Framework.Analytics;
-using Leanplum;
 
 namespace GARLETOR.DebugConsole
 {
