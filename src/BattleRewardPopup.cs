@@ -1,7 +1,6 @@
 using blackcomb.common.services.loot;
 using Lornetro;
 using DG.Tweening;
-using Facebook.MiniJSON;
 using Game.Ui.RewardItem;
 using online.reference;
 using Reference;

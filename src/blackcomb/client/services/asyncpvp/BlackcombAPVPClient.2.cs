@@ -35,7 +35,6 @@ using online.common.services.matches;
 using online.common.services.photon;
 using online.client.services.itemtx;
 using online.common.services.replay;
-using Facebook.MiniJSON;
 using Ionic.Zlib;
 using common;
 using common.clientg.coreg.promotions;

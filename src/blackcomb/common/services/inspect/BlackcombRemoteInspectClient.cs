@@ -6,7 +6,6 @@ using System.Linq;
 using online.client.bootstrap;
 using System.Collections.Generic;
 using blackcomb.common.services.inventory;
-using Facebook.Unity.MiniJSON;
 using online.common.services.photon;
 using online.client.services.healthcheck;
 
