@@ -1,0 +1,7 @@
+// Stand-in for EasyTouch's EasyJoystick; it holds no state.
+public static class EasyJoystick
+{
+	public static void ResetStaticVariables()
+	{
+	}
+}
