@@ -11,9 +11,6 @@ namespace DG.Tweening
 
 		private static readonly List<Tween> activeTweens = new List<Tween>();
 
-		// Set by the frame-loop driver so that a new tween makes sure it is running.
-		internal static Action EnsureDriver;
-
 		public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
 		{
 			return Add(new TweenerCore<float>(getter, setter, endValue, duration, (a, b, t) => a + (b - a) * t));
@@ -62,10 +59,7 @@ namespace DG.Tweening
 		internal static T Add<T>(T tween) where T : Tween
 		{
 			activeTweens.Add(tween);
-			if (EnsureDriver != null)
-			{
-				EnsureDriver();
-			}
+			DOTweenComponent.Ensure();
 			return tween;
 		}
 
@@ -74,7 +68,7 @@ namespace DG.Tweening
 			activeTweens.Remove(tween);
 		}
 
-		// Steps every active tween by one frame's time.
+		// Steps every active tween by one frame's time (Time.deltaTime, already scaled by Unity's time scale).
 		internal static void Update(float deltaTime)
 		{
 			float step = deltaTime * timeScale;
