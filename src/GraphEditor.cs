@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using BTree;
 
 public partial class GraphEditor : IGraphEditor
 {

@@ -9,7 +9,7 @@ namespace online.common.services.photon
         public string authToken { get; set; }
     }
 
-    public class AuthenticatePhotonClientResponse
+    public partial class AuthenticatePhotonClientResponse
     {
         public class AuthenticationData
         {

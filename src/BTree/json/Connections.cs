@@ -1,0 +1,8 @@
+namespace BTree.json
+{
+    public class Connections
+    {
+        public int[] Parents;
+        public int[] Children;
+    }
+}

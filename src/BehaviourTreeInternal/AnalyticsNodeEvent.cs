@@ -1,0 +1,9 @@
+namespace BehaviourTreeInternal
+{
+    public enum AnalyticsNodeEvent
+    {
+        OnEnter,
+        OnComplete,
+        OnFail
+    }
+}

@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// A node with any number of children, ticked in the order they were added.
+/// </summary>
+public abstract class CompositeNode : BehaviourTreeNode
+{
+    protected STATUS m_ReturnStatus = STATUS.STATE_COMPLETE;
+
+    public CompositeNode()
+    {
+    }
+
+    public CompositeNode(CompositeNode node)
+        : base(node)
+    {
+    }
+
+    public override int GetChildLimit()
+    {
+        return int.MaxValue;
+    }
+}

@@ -1,0 +1,8 @@
+public interface IUniqueIdSet
+{
+    void Reset();
+
+    int Next();
+
+    void Notify(int uniqueId);
+}

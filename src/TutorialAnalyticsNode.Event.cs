@@ -1,0 +1,6 @@
+using BehaviourTreeInternal;
+
+public partial class TutorialAnalyticsNode
+{
+    public AnalyticsNodeEvent sendOnEvent = AnalyticsNodeEvent.OnEnter;
+}
