@@ -1,5 +1,6 @@
 using System.Collections;
-using lornetro.client.services.inventory;
+using LornetroItemTxClient = blackcomb.client.services.inventory.BlackcombItemTxClient;
+using LornetroOnlineManager = BlackcombOnlineManager;
 using online.common.services.itemtx;
 using UnityEngine;
 

@@ -4,8 +4,8 @@ using TalviNia;
 using Lornetro.Webservices;
 using Lornetro;
 
-using lornetro.common.services.challenges;
-using lornetro.common.services.dailyChallenges;
+using blackcomb.common.services.challenges;
+using blackcomb.common.services.dailyChallenges;
 
 using online.common.x.tinyjson;
 using online.common.services.player;
@@ -60,7 +60,7 @@ public class DailyChallengeViewModel : IChallengeViewModel
         rewards = ChallengeHelpers.DeserializeRewards(SimDefinition.reward);
         challengeType = ChallengeHelpers.DeserializeChallengeType(SimDefinition.challengeType);
         isAvailable = DailyChallenges.IsGotoAvailable(challengeType);
-        dto = LornetroOnlineManager.Instance.Client.ChallengesClient.DailyChallengesClient.GetChallengeById(simdef.id);
+        dto = BlackcombOnlineManager.Instance.Client.ChallengesClient.DailyChallengesClient.GetChallengeById(simdef.id);
         int.TryParse(SimDefinition.challengeGoal, out goalValue);
         int.TryParse(dto.Progress, out progressValue);
         goalViewValue = goalValue;

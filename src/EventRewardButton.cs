@@ -1,6 +1,6 @@
 using Lornetro;
-using lornetro.common.services.eventRewards;
-using lornetro.common.services.inventory;
+using blackcomb.common.services.eventRewards;
+using blackcomb.common.services.inventory;
 using online.common.services.photon;
 using TalviNia;
 using System;
@@ -58,7 +58,7 @@ public partial class EventRewardButton : MonoBehaviour
 
 		texture = GetComponentInChildren<UITexture>(true);
 
-		LornetroEventRewardDto eventReward = Singleton<SpecialOffersManager>.Instance.EventRewardManager.GetEventFinalSelectedRewardDto(type);
+		BlackcombEventRewardDto eventReward = Singleton<SpecialOffersManager>.Instance.EventRewardManager.GetEventFinalSelectedRewardDto(type);
 
 		Dictionary<string, string> meta = MetaHelper.GetMetaMap(eventReward.meta);
 		string texturePath = string.Empty;

@@ -12,10 +12,10 @@ public class EventRewardCalendarItem : MonoBehaviour
     [SerializeField] GameObject collectedContainer;
     [SerializeField] GameObject idleFx;
 
-    private lornetro.common.services.eventRewards.LornetroEventRewardDto rewardData;
+    private blackcomb.common.services.eventRewards.BlackcombEventRewardDto rewardData;
     private Action onTimeUp;
 
-    public void Configure(EventRewardType type, lornetro.common.services.eventRewards.LornetroEventRewardDto rewardData, bool isCollected, bool isCurrentReward, bool useTimer, Action onTimeUp, bool isImportant = false)
+    public void Configure(EventRewardType type, blackcomb.common.services.eventRewards.BlackcombEventRewardDto rewardData, bool isCollected, bool isCurrentReward, bool useTimer, Action onTimeUp, bool isImportant = false)
     {
         this.rewardData = rewardData;
         this.onTimeUp = onTimeUp;

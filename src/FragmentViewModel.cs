@@ -4,7 +4,7 @@ using Lornetro;
 
 using online.common.services.itemDefs;
 using online.common.services.itemtx;
-using lornetro.common.services.inventory;
+using blackcomb.common.services.inventory;
 using TalviNia;
 
 public class FragmentViewModel : ItemViewModel 
@@ -52,7 +52,7 @@ public class FragmentViewModel : ItemViewModel
 	
 	public long ClaimCost
 	{
-		get { return LornetroInventoryLootHelpers.CalculateGoldCost(GameLoader.DataManager, SimDefinition.id, 1, (int)SimDataQueryParam.SimFragmentDefinition__quantityRequired); }
+		get { return BlackcombInventoryLootHelpers.CalculateGoldCost(GameLoader.DataManager, SimDefinition.id, 1, (int)SimDataQueryParam.SimFragmentDefinition__quantityRequired); }
 	}
 	
 	#region Refresh

@@ -1,5 +1,7 @@
-using lornetro.common.services.inventory;
-using lornetro.common.services.loot;
+using blackcomb.common.services.inventory;
+using blackcomb.common.services.loot;
+using LornetroLoginFlow = BlackcombLoginFlow;
+using LornetroOnlineManager = BlackcombOnlineManager;
 using Lornetro.Events;
 using online.common.services.photon;
 using TalviNia;
@@ -163,7 +165,7 @@ public partial class IntervalRewardButton : MonoBehaviour
 		Singleton<EventBus>.Instance.Send<IntervalRewardFirstInteractionEvent>(new IntervalRewardFirstInteractionEvent(rewardType));
 	}
 
-	private void OnClaimSuccess(lornetro.common.services.loot.LootTableEvaluatorOutput rewardLoot)
+	private void OnClaimSuccess(blackcomb.common.services.loot.LootTableEvaluatorOutput rewardLoot)
 	{
 		if (waitForServerSwitch != null)
 		{

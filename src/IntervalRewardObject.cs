@@ -1,4 +1,7 @@
-using lornetro.common.services.inventory;
+using blackcomb.common.services.inventory;
+using LornetroOnlineManager = BlackcombOnlineManager;
+using LornetroServiceLocator = BlackcombServiceLocator;
+using LornetroTutorialManager = BlackcombTutorialManager;
 using online.common.services.photon;
 using UnityEngine;
 

@@ -118,7 +118,7 @@ public class ItemListElement : SelectableItemsScrollableList.SelectableListEleme
         }
         else
         {
-            var item  = new PlayerCharacterViewModel(new lornetro.common.ItemInstanceWrapper(this.ItemListModel.itemModel.ItemDTO));
+            var item  = new PlayerCharacterViewModel(new blackcomb.common.ItemInstanceWrapper(this.ItemListModel.itemModel.ItemDTO));
             this.elementBorderCollection.SetState(item.StarLevel >= 5 && item.IsMaxLevel ? "MaxedMLB" : "FourStar", false);
         }
     }

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using Lornetro.Events;
 using PathologicalGames;
 using UnityEngine;
+using LornetroServiceLocator = BlackcombServiceLocator;
+using LornetroTutorialManager = BlackcombTutorialManager;
 
 [RequireComponent(typeof(UILabel))]
 public partial class BlackCountingLabel : MonoBehaviour

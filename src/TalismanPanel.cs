@@ -2,7 +2,10 @@ using UnityEngine;
 using System.Collections.Generic;
 using Lornetro.Events;
 using Lornetro;
-using lornetro.common;
+using blackcomb.common;
+using LornetroOnlineManager = BlackcombOnlineManager;
+using LornetroServiceLocator = BlackcombServiceLocator;
+using LornetroTutorialManager = BlackcombTutorialManager;
 using TalviNia;
 using TalviNia.Tags;
 

@@ -6,6 +6,7 @@ namespace Lornetro
     using System;
     using System.Reflection;
     using UnityEngine;
+    using lornetro = blackcomb;
 
     [Serializable]
     public class APVPVars

@@ -1,5 +1,5 @@
 using Lornetro;
-using lornetro.common.services.quest;
+using ILornetroQuestDef = blackcomb.common.services.quest.IBlackcombQuestDef;
 using common.x.tinyjson;
 using GARLETOR;
 using System;

@@ -1,4 +1,4 @@
-using lornetro.common.services.quest;
+using ILornetroQuestDef = blackcomb.common.services.quest.IBlackcombQuestDef;
 using common.x.tinyjson;
 using TalviNia;
 using System;

@@ -1,6 +1,5 @@
 using blackcomb.common.services.asyncpvp;
 using blackcomb.common.services.match;
-using blackcomb.common.services.PVPOptIn;
 using blackcomb.common.services.loot;
 using System;
 using System.Collections.Generic;

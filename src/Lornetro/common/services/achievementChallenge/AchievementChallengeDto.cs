@@ -1,4 +1,4 @@
-namespace lornetro.common.services.achievementChallenge
+namespace blackcomb.common.services.achievementChallenge
 {
     public class AchievementChallengeDto
     {

@@ -4,7 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-namespace lornetro.common.services.inventory
+namespace blackcomb.common.services.inventory
 {
     public sealed partial class CharacterAbilityHelper
     {

@@ -1,0 +1,4 @@
+public enum EventRewardType
+{
+	NEW_PLAYER,
+}

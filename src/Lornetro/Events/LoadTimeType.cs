@@ -1,0 +1,9 @@
+namespace Lornetro.Events
+{
+	public enum LoadTimeType
+	{
+		GameLoad,
+		Loading,
+		LocationMapLoad,
+	}
+}

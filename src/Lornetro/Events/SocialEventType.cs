@@ -1,0 +1,11 @@
+namespace Lornetro.Events
+{
+	public enum SocialEventType
+	{
+		SearchForFriends,
+		RequestToAdd,
+		AcceptRequest,
+		RejectRequest,
+		RemoveFriend,
+	}
+}

@@ -1,0 +1,11 @@
+using online.common;
+
+namespace blackcomb.common.services.inventory
+{
+	[RhAuthenticated]
+	[RhRoute("/blackcombSacrificeLoot", "POST")]
+	public class BlackcombSacrificeLootRequest
+	{
+		public ulong requestHash { get; set; }
+	}
+}

@@ -1,0 +1,11 @@
+using blackcomb.common.services.loot;
+
+namespace blackcomb.common.services.inventory
+{
+	public class BlackcombSacrificeLootResponse
+	{
+		public LootTableEvaluatorOutput sacrificeLoot { get; set; }
+
+		public LootTableEvaluatorOutput vortexLoot { get; set; }
+	}
+}

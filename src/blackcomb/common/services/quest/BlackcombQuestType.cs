@@ -1,0 +1,14 @@
+namespace blackcomb.common.services.quest
+{
+	public enum BlackcombQuestType
+	{
+		Regular,
+		Story,
+		RegularDungeon,
+		KeyDungeon,
+		SecretLocation,
+		EventWorld,
+		EventSpecialGacha,
+		Expired,
+	}
+}

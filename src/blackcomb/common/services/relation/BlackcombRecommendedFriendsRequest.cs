@@ -1,0 +1,10 @@
+using online.common;
+
+namespace blackcomb.common.services.relation
+{
+	[RhAuthenticated]
+	[RhRoute("/blackcombRecommendedFriends", "POST")]
+	public class BlackcombRecommendedFriendsRequest
+	{
+	}
+}
