@@ -6,7 +6,6 @@ using blackcomb.client.services.match;
 using Lornetro;
 using GARLETOR;
 using GARLETOR.SkyNet.MessageHandler;
-using SharedGame;
 using common.x.tinyjson;
 using common.x.tinyjson.Serialization;
 

@@ -15,7 +15,6 @@ using Image = UnityEngine.UI.Image;
 using PathologicalGames;
 using online.common.communication;
 using online.reference;
-using Reference.Json;
 
 public class BattleRetryScreen : BlackcombScreen {
 

@@ -4,7 +4,6 @@ using DG.Tweening;
 using Facebook.MiniJSON;
 using Game.Ui.RewardItem;
 using online.reference;
-using Reference;
 using TalviNia.Tags;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using GARLETOR;
 using Lornetro;
 using common.x.tinyjson;
 using Newtonsoft.Json;
-using Modules.Analytics;
 
 [JsonObject(MemberSerialization.OptIn)]
 public class BlackSimState : SimState

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Lornetro;
 using Lornetro.Events;
-using Fiber;
 using blackcomb.common.datatypes;
 using blackcomb.common.logging;
 using blackcomb.common.random;

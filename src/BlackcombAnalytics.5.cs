@@ -8,7 +8,6 @@ using Blackcomb.GameDialog;
 using Lornetro.Events;
 using Unibill.Impl;
 using Leanplum;
-using AssemblyCSharp;
 using blackcomb.common.services.photon;
 using ICSharpCode.SharpZipLib.GZip;
 using common.x.tinyjson;

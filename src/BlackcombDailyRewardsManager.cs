@@ -1,4 +1,3 @@
-using Bento;
 using Blackcomb.Analytics;
 using Lornetro.Events;
 using blackcomb.client.services.dailyRewards;

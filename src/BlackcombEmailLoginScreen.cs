@@ -3,7 +3,6 @@ using online.client.bootstrap;
 using online.common;
 using online.common.services.accounts;
 using online.sdk.unity.bentogame;
-using public_scripts.moo;
 using TalviNia.Tags;
 using UnityEngine;
 

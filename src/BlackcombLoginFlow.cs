@@ -26,7 +26,6 @@ using Lornetro.Events;
 using blackcomb.common.services.match;
 using blackcomb.common.services.quest;
 using GARLETOR;
-using MatrixRain.MatrixNotify;
 using blackcomb.client.items;
 using blackcomb.common.defs;
 using online.common.services.photon;

@@ -1,4 +1,3 @@
-using BlackCombServices;
 using online.client.webrequest;
 
 public static class BlackcombServiceLocator

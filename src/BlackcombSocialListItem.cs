@@ -26,7 +26,6 @@ using Blackcomb.GameData.Shop.Service;
 using Blackcomb.Shop;
 
 
-using LPSDK;
 using RemoteCharacter = online.common.services.photon.AuthenticatePhotonClientResponse;
 
 public class BlackcombSocialListItem : MonoBehaviour

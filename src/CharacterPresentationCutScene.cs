@@ -4,7 +4,6 @@ using Blackcomb.Cmd;
 using Blackcomb.Defs;
 using Blackcomb.Model;
 using Blackcomb.SimHelper;
-using GameAssets;
 using TalviNia;
 using UnityEngine;
 

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Data;
 using TalviNia;
-using Engines;
-using EngineUI;
 using PathologicalGames;
 using TalviNia.Tags;
 using UnityEngine.Audio;

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Lornetro;
 using PathologicalGames;
-using GARLETOR.Maths;
-using GARLETOR.StandardService.Common;
-using Services.ServiceLocatorService;
 
 using TalviNia;
 using TalviNia.Tags;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Lornetro;
 using ExitGames.Client.Photon;
-using GameScreens;
 using online.common.services.photon;
 using PathologicalGames;
 using TalviNia;

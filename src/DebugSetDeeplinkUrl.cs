@@ -1,4 +1,3 @@
-using requests.urlschemerequest;
 using GARLETOR.DebugConsole;
 using UnityEngine;
 

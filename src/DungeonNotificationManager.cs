@@ -1,7 +1,6 @@
 using Lornetro;
 using Lornetro.Events;
 using blackcomb.common.services.quest;
-using Energon.Input;
 using online.common.services.photon;
 using online.protocol;
 using TalviNia;

@@ -10,7 +10,6 @@ using online.client.bootstrap;
 using Lornetro;
 using Blackcomb.UI;
 using online.common.services.quest;
-using com.ralvovik.rush.common.services;
 
 
 public class GameKilledScreen : BlackcombScreen

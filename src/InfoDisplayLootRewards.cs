@@ -6,7 +6,6 @@ using PathologicalGames;
 using TalviNia;
 using UnityEngine;
 using blackcomb.common.services.inventory;
-using Camelot.Schemas;
 
 public partial class InfoDisplayLootRewards : MonoBehaviour
 {

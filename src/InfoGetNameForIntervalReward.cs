@@ -3,7 +3,6 @@ using Lornetro;
 using TalviNia;
 using UnityEngine;
 using blackcomb.common.services.inventory;
-using Camelot.Schemas;
 
 [RequireComponent(typeof(UILabel))]
 public partial class InfoGetNameForIntervalReward : MonoBehaviour

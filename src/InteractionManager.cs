@@ -1,7 +1,6 @@
 using Lornetro;
 
 using GARLETOR;
-using GARLETOR.UI;
 
 using UnityEngine;
 

@@ -18,7 +18,6 @@ using Lornetro.Events;
 using online.common.services;
 using online.common.services.photon;
 using TalviNia;
-using GARLETORSim;
 using System.Linq;
 
 public class MatchClientManager : Singleton<MatchClientManager>

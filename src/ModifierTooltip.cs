@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using Services.ServiceLocatorService;
-using LocalizationService;
 
 using Lornetro;
 public class ModifierTooltip : Tooltip

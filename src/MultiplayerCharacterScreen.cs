@@ -2,7 +2,6 @@ using UnityEngine.Serialization;
 
 using TalviNia.Tags;
 
-using GlobalGameState;
 using online.common.services.photon;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using TalviNia.Tags;
 
-using GlobalGameState;
 using online.common.services.photon;
 using GARLETOR.SkyNet;
 using UnityEngine;

@@ -3,7 +3,6 @@ using UnityEngine;
 using TalviNia.Tags;
 using GARLETOR.SkyNet;
 
-using GlobalGameState;
 using online.common.services.photon;
 
 public class MultiplayerScreen : UIScreen

@@ -8,7 +8,6 @@ using TalviNia;
 using TalviNia.DataLogging;
 using TalviNia.Tags;
 using TalviNia.Tutorial;
-using GARLETORLocalization;
 using UnityEngine;
 
 public class PlayerSwapper : MonoBehaviour

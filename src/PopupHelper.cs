@@ -1,5 +1,4 @@
 using System;
-using AssetMaster;
 using TalviNia;
 using online.common.services.itemtx;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Allies.UX;
 using blackcomb.common;
 using blackcomb.common.lodestone;
 using online.common.services;

@@ -1,4 +1,3 @@
-using Allies.UX;
 using TalviNia.Tags;
 using UnityEngine;
 

@@ -8,8 +8,6 @@ using Blackcomb.implementation;
 using blackcomb.common.services.inventory;
 using blackcomb.common.services.loot;
 using blackcomb.common.versioning;
-using BlackCore;
-using BlackCore.Services.Data;
 using online.common.services.itemtx;
 using TalviNia;
 using UnityEngine;

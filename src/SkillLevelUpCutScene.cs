@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Lornetro;
-using GameAssets;
 using TalviNia;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GARLETORAudio;
 
 public class SpawnParticlesWithAudio : PlayParticlesFromAnimationState {
   [SerializeField]

@@ -6,7 +6,6 @@ using blackcomb.common.services.vendor;
 using blackcomb.common.services.generic;
 using blackcomb.common.services.inventory;
 using blackcomb.common;
-using BlackcombEntityDefinition;
 using TalviNia;
 
 public class SpecialOffersHelper

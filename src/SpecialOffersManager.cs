@@ -8,7 +8,6 @@ using TalviNia;
 using TalviNia.Analytics;
 using TalviNia.Store;
 using Lornetro.Store;
-using BlackcombEntityDefinition;
 
 public class SpecialOffersManager : Singleton<SpecialOffersManager>
 {

@@ -1,18 +1,14 @@
-using BlackcombOnlineServices;
 using blackcomb.common.services.quest;
 using blackcomb.common;
 using Lornetro;
 using TalviNia;
 using TalviNia.Analytics;
 using TalviNia.Store;
-using SimEntityDefinition.Tunable.PlayerProgression;
-using BlackcombEntityDefinition;
 using System.Collections.Generic;
 using System;
 using System.Linq;
 using blackcomb.common.utilities;
 using JsonFx.Json;
-using BlackcombPlayerInventoryServices;
 using common.x.systemex;
 using common.x.tinyjson;
 

@@ -7,7 +7,6 @@ using UnityEngine;
 
 using TalviNia.Store;
 using JsonFx.Json;
-using AssetMaster;
 using online.common.services.itemtx;
 
 public static class StoreHelper {

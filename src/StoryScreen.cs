@@ -15,7 +15,6 @@ using TalviNia.Tags;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GARLETOREventBus;
 using UnityEngine;
 
 public partial class StoryScreen : BlackcombScreen

@@ -17,7 +17,6 @@ using blackcomb.common.services.quest;
 using online.realm.services.areaevent;
 using blackcomb.common.services.leaderboard;
 using blackcomb.common.services.world;
-using vexmandria.common.quartermaster;
 using online.common;
 
 public class TeamSelectionScreen : BlackcombScreen

@@ -3,7 +3,6 @@ using UnityEngine;
 using TalviNia;
 using TalviNia.Tags;
 using Lornetro;
-using FingerDWL;
 
 public class TimedRefreshPopup : BlackcombScreen
 {

@@ -1,4 +1,3 @@
-using GARLETOR.Maths;
 using TalviNia.Tags;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using GameAssets;
 using TalviNia;
 
 public class TitleSubtitleCutScene : CutScene

@@ -10,7 +10,6 @@ using TalviNia.Tags;
 using blackcomb.common.services;
 using blackcomb.common.services.quest;
 using blackcomb.client.services;
-using BentoSocialTypes;
 using Object = UnityEngine.Object;
 using PathologicalGames;
 using blackcomb.common.services.factions;

@@ -1,10 +1,8 @@
 using UnityEngine;
-using GARLETOR.Business.RESTful.Core;
 using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.IO;
-using GARLETORClient;
 using blackcomb.common.services.assetInfo;
 using blackcomb.common.services.hash;
 using System.Text;

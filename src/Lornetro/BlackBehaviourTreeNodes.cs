@@ -3,7 +3,6 @@ using JsonFx.Json;
 using BTree;
 using online.common.services.user;
 using UnityEngine;
-using GARLETORLua;                               // Lua Scripting
 using SimUtil;
 using online.common.services.battle;
 using online.common.services.item;

@@ -5,8 +5,6 @@ namespace Lornetro {
 	using System.Linq;
 
 	using GARLETOR;
-	using GARLETOR.Services;
-	using GARLETOR.SimData.Enums;
 	using TalviNia;
 	using TalviNia.Services.Enums;
 

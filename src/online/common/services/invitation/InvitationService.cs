@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using DordaLia;
 using online.db;
-using Hive.InvitationServices;
 
 namespace online.common.services.invitation
 {

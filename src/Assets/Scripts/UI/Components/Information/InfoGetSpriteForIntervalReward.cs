@@ -2,7 +2,6 @@ extern alias online;
 using Lornetro;
 using TalviNia;
 using blackcomb.common.services.inventory;
-using Camelot.Schemas;
 
 namespace Assets.Scripts.UI.Components.Information
 {
