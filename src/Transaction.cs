@@ -1,0 +1,12 @@
+using online.common.services.iap;
+
+/// <summary>
+/// A store purchase as the billing flow reports it: the product, its price and the result.
+/// </summary>
+public class Transaction
+{
+    public string sku;
+    public float price;
+    public string result;
+    public PurchaseResult purchaseResult;
+}

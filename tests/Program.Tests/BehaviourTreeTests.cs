@@ -1,0 +1,72 @@
+using System.IO;
+using System.Text;
+using BTree;
+using Xunit;
+
+namespace Program.Tests
+{
+	public class BehaviourTreeTests
+	{
+		// Sequence( lives == 3, Not(lives == 0), Count(3, set done) ) with lives = 3 on the blackboard.
+		const string TreeXml =
+			"<Graph>" +
+			"<Parameters Key=\"lives\" TypeName=\"System.Int32\" Value=\"3\" />" +
+			"<Data RootId=\"0\">" +
+			"<Node Id=\"0\" Type=\"SequenceNode\" />" +
+			"<Node Id=\"1\" Type=\"WorldStateTestIntNode\"><Field Name=\"m_TestValue\" Value=\"lives\" /><Field Name=\"testAgainst\" Value=\"3\" /></Node>" +
+			"<Node Id=\"2\" Type=\"NegationDecorator\" />" +
+			"<Node Id=\"3\" Type=\"WorldStateTestIntNode\"><Field Name=\"m_TestValue\" Value=\"lives\" /><Field Name=\"testAgainst\" Value=\"0\" /></Node>" +
+			"<Node Id=\"4\" Type=\"CountDecoratorNode\"><Field Name=\"m_Threshold\" Value=\"3\" /></Node>" +
+			"<Node Id=\"5\" Type=\"SetWorldStateBoolNode\"><Field Name=\"m_EntryKey\" Value=\"done\" /><Field Name=\"m_IsTrue\" Value=\"true\" /></Node>" +
+			"<Connection ParentId=\"0\" ChildId=\"1\" />" +
+			"<Connection ParentId=\"0\" ChildId=\"2\" />" +
+			"<Connection ParentId=\"2\" ChildId=\"3\" />" +
+			"<Connection ParentId=\"0\" ChildId=\"4\" />" +
+			"<Connection ParentId=\"4\" ChildId=\"5\" />" +
+			"</Data>" +
+			"</Graph>";
+
+		static BehaviourTree Decode(string xml)
+		{
+			GraphEditor graphEditor = new GraphEditor();
+			BehaviourTreeGraph graph = new BehaviourTreeGraph();
+			graphEditor.Graph = graph;
+			using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(xml)))
+			{
+				new BehaviourTreeCodecXml().Decode(graphEditor, stream);
+			}
+			return graph.BehaviourTree;
+		}
+
+		[Fact]
+		public void DecodedTreeTicksItsNodesInOrderOverTheBlackboard()
+		{
+			BehaviourTree tree = Decode(TreeXml);
+			BlackboardKey lives = new BlackboardKey("lives");
+			BlackboardKey done = new BlackboardKey("done");
+
+			Assert.IsType<SequenceNode>(tree.Root);
+			Assert.Equal(3, tree.GetBlackboardValue<int>(lives));
+
+			// The count decorator runs until its child has completed three times.
+			Assert.Equal(BehaviourTree.STATUS.STATE_RUNNING, tree.Tick());
+			Assert.True(tree.GetBlackboardValue<bool>(done));
+			tree.SetBlackboardEntry(done, false);
+			Assert.Equal(BehaviourTree.STATUS.STATE_RUNNING, tree.Tick());
+			Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, tree.Tick());
+			Assert.True(tree.GetBlackboardValue<bool>(done));
+
+			// A copy has its own blackboard.
+			BehaviourTree copy = tree.Clone();
+			copy.SetBlackboardEntryByType(lives, 0);
+			Assert.Equal(BehaviourTree.STATUS.STATE_FAILED, copy.Tick());
+			Assert.Equal(3, tree.GetBlackboardValue<int>(lives));
+
+			// lives == 3 fails the first child; the sequence stops there.
+			tree.SetBlackboardEntryByType(lives, 2);
+			tree.SetBlackboardEntry(done, false);
+			Assert.Equal(BehaviourTree.STATUS.STATE_FAILED, tree.Tick());
+			Assert.False(tree.GetBlackboardValue<bool>(done));
+		}
+	}
+}
