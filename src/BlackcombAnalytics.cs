@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using blackcomb.player;
 using online.common.models;
-using Leanplum;
 using TalviNia.Analytics;
 using online.common.services.ping;
 using blackcomb.common.services.progression;

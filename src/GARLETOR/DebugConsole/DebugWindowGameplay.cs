@@ -7,7 +7,6 @@ using online.client.bootstrap;
 using blackcomb.common.services.match;
 using blackcomb.common.services.content;
 using online.common.services.content;
-using Leanplum;
 
 namespace GARLETOR.DebugConsole
 {
