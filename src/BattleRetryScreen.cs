@@ -14,7 +14,6 @@ using UnityEngine;
 using PathologicalGames;
 using online.common.communication;
 using online.reference;
-using Reference.Json;
 
 public class BattleRetryScreen : BlackcombScreen {
 
