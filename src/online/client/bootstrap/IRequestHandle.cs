@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using online.common;
 
 namespace online.client.bootstrap
 {
@@ -27,5 +28,10 @@ namespace online.client.bootstrap
 		/// A description of the request.
 		/// </summary>
 		string Description { get; }
+
+		/// <summary>
+		/// The HTTP status, or the application code of a failure.
+		/// </summary>
+		ApplicationCode ApplicationCode { get; }
 	}
 }

@@ -1,0 +1,14 @@
+using System;
+
+namespace common.x.tinyjson
+{
+	[Flags]
+	public enum EncodeOptions
+	{
+		None = 0,
+		PrettyPrint = 1,
+		NoTypeHints = 2,
+		IncludePublicProperties = 4,
+		EnforceHierarchyOrder = 8
+	}
+}

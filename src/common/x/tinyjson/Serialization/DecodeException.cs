@@ -1,0 +1,15 @@
+using System;
+
+namespace common.x.tinyjson.Serialization
+{
+	public sealed class DecodeException : Exception
+	{
+		public DecodeException(string message) : base(message)
+		{
+		}
+
+		public DecodeException(string message, Exception innerException) : base(message, innerException)
+		{
+		}
+	}
+}

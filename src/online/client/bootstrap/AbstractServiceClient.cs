@@ -1,0 +1,45 @@
+namespace online.client.bootstrap
+{
+	/// <summary>
+	/// Base of the service clients: makes requests whose route comes from the request DTO's RhRoute.
+	/// </summary>
+	public abstract class AbstractServiceClient
+	{
+		protected readonly RequestFactory requestFactory;
+
+		protected AbstractServiceClient(RequestFactory requestFactory)
+		{
+			this.requestFactory = requestFactory;
+		}
+
+		protected IServiceLogger Logger
+		{
+			get { return requestFactory != null && requestFactory.Logger != null ? requestFactory.Logger : NullServiceLogger.Instance; }
+		}
+
+		protected IServiceRequest<TResp> CreatePostServiceRequest<TReq, TResp>()
+		{
+			return new PostServiceRequest<TReq, TResp>(requestFactory, null);
+		}
+
+		protected IServiceRequest<TResp> CreateGetServiceRequest<TReq, TResp>()
+		{
+			return new GetServiceRequest<TReq, TResp>(requestFactory, null);
+		}
+
+		protected IServiceRequest<TResp> CreateDeleteServiceRequest<TReq, TResp>()
+		{
+			return new DeleteServiceRequest<TReq, TResp>(requestFactory, null);
+		}
+
+		protected IServiceRequest CreatePostServiceRequest<TReq>()
+		{
+			return new ServiceRequestWithoutResponse<object>(CreatePostServiceRequest<TReq, object>());
+		}
+
+		protected IServiceRequest CreateGetServiceRequest<TReq>()
+		{
+			return new ServiceRequestWithoutResponse<object>(CreateGetServiceRequest<TReq, object>());
+		}
+	}
+}
