@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using PathologicalGames;
 using TalviNia.Tags;
 using Lornetro;
-using Lornetro.StringServices;
 
 public class AgentInfoPanelWorld : MonoBehaviour, IAgentInfoPanel {
    

@@ -1,13 +1,11 @@
 using UnityEngine;
 using System.Collections.Generic;
-using blackcomb.player;
 using globalcards;
 using online.common.models;
 using Leanplum;
 using TalviNia.Analytics;
 using AssemblyCSharp;
 using online.common.services.ping;
-using blackcomb.common.services.progression;
 using online.common.services.item;
 using online.common.services.itemtx;
 using online.game.model;

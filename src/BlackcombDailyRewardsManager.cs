@@ -1,5 +1,4 @@
 using Bento;
-using Blackcomb.Analytics;
 using Lornetro.Events;
 using blackcomb.client.services.dailyRewards;
 using blackcomb.common.services.dailyRewards;

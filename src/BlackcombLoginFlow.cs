@@ -15,9 +15,7 @@ using online.common.services.accounts;
 using online.common.services.iap;
 using online.common.services.itemtx;
 using blackcomb.client;
-using blackcomb.client._services.iap;
 using blackcomb.client.services;
-using blackcomb.client.services.items;
 using blackcomb.common.services;
 using TalviNia;
 using TalviNia.Analytics;
@@ -27,8 +25,6 @@ using blackcomb.common.services.match;
 using blackcomb.common.services.quest;
 using GARLETOR;
 using MatrixRain.MatrixNotify;
-using blackcomb.client.items;
-using blackcomb.common.defs;
 using online.common.services.photon;
 
 public partial class BlackcombLoginFlow : Singleton<BlackcombLoginFlow> 

@@ -20,10 +20,6 @@ using com.brivebex.bento;
 using com.brivebex.bento.client;
 using com.brivebex.bento.requests;
 using com.brivebex.bento.responses;
-using Blackcomb.UI;
-using Blackcomb.Analytics;
-using Blackcomb.GameData.Shop.Service;
-using Blackcomb.Shop;
 
 
 using LPSDK;

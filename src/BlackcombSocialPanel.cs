@@ -11,7 +11,6 @@ using com.brivebex.bento;
 using com.brivebex.bento.responses;
 using com.brivebex.bento.client;
 
-using Blackcomb.UI;
 
 using RemoteCharacter = online.common.services.photon.AuthenticatePhotonClientResponse;
 

@@ -1,9 +1,7 @@
-using blackcomb.common.config;
 using blackcomb.common.services.challenges;
 using System;
 using UnityEngine;
 using online.client.bootstrap;
-using blackcomb.common.context;
 using TalviNia;
 
 public class ChallengesManager : Singleton<ChallengesManager>

@@ -5,8 +5,6 @@ using JsonFx.Json;
 using Lornetro;
 using blackcomb.common.services.inspect;
 using blackcomb.common.services;
-using blackcomb.common.services.character;
-using blackcomb.common.services.item;
 using blackcomb.common.services.quest;
 using blackcomb.common;
 using online.common.services;

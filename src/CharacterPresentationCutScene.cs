@@ -1,9 +1,5 @@
 using System.Collections;
 using Lornetro;
-using Blackcomb.Cmd;
-using Blackcomb.Defs;
-using Blackcomb.Model;
-using Blackcomb.SimHelper;
 using GameAssets;
 using TalviNia;
 using UnityEngine;

@@ -2,7 +2,6 @@ using online.common.services.itemDefs;
 using System;
 using UnityEngine;
 using TalviNia;
-using Lornetro.Webservices;
 using Lornetro;
 
     public class CharacterViewModel : ItemViewModel

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using TalviNia.Tags;
 using Lornetro;
-using Blackcomb.InputGlyphs;
 using UnityEngine;
 using blackcomb.common.services.inventory;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using TalviNia;
-using Lornetro.Webservices;
 using Lornetro;
 
 using blackcomb.common.services.challenges;

@@ -1,10 +1,8 @@
 using UnityEngine;
 using Lornetro;
-using Blackcomb.Tutorials;
 using PathologicalGames;
 using TalviNia;
 using TalviNia.Tags;
-using Blackcomb.Replay;
 
 public class DebugCharacterScreen : UIScreen 
 {

@@ -6,7 +6,6 @@ using online.common.services.photon;
 using online.protocol;
 using TalviNia;
 using System.Collections.Generic;
-using Blackcomb.Analytics;
 using TalviNia.Analytics;
 using UnityEngine;
 

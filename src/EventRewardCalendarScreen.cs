@@ -1,7 +1,4 @@
 using Lornetro;
-using Blackcomb.Database;
-using Blackcomb.Network;
-using Blackcomb.StartUp;
 using online.common.services.photon;
 using TalviNia;
 using TalviNia.Tags;

@@ -6,9 +6,7 @@ using online.common.services.itemtx;
 using blackcomb.client;
 using blackcomb.common.services.eventRewards;
 using blackcomb.client.services.eventRewards;
-using Blackcomb.UI;
 using Lornetro;
-using Blackcomb.Messaging;
 using Lornetro.Events;
 using TalviNia.Analytics;
 

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Collections.Generic;
 using PathologicalGames;
 using Lornetro;
-using Blackcomb.UI;
-using Blackcomb.Catalog;
 using TalviNia.Tags;
 using TalviNia;
 using online.common.services.itemtx;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using TalviNia.Tags;
-using Blackcomb.StartUp;
 using Lornetro.Events;
 using Lornetro;
 using online.common.services.photon;

@@ -1,5 +1,4 @@
 using System;
-using Blackcomb.UIModels;
 using DG.Tweening;
 using UnityEngine;
 using Lornetro.UpgradableModel;

@@ -1,6 +1,4 @@
 using Lornetro.Events;
-using Blackcomb.GUI.Bases;
-using Blackcomb.Tools;
 using online;
 using online.client.services.itemtx;
 using online.common.services.itemtx;

@@ -5,7 +5,6 @@ using System.Text;
 using Lornetro;
 using blackcomb.common.services.inventory;
 using blackcomb.common.services.loot;
-using blackcomb.common.services.progression;
 using blackcomb.common.versioning;
 using online.common.services;
 using online.common.services.itemtx;
@@ -13,9 +12,6 @@ using PathologicalGames;
 using TalviNia;
 using TalviNia.Tags;
 using UnityEngine;
-using Blackcomb.UI;
-using Blackcomb.UI.Statistics;
-using blackcomb.common.services.statistics;
 using JalleMex;
 
 public class FragmentInventoryScreen : BlackcombScreen

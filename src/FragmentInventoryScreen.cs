@@ -1,5 +1,4 @@
 using Lornetro.Events;
-using Blackcomb.GUI.Bases;
 using online.client.services.itemtx;
 using online.common.services.itemtx;
 using online.common.services.photon;

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using Blackcomb.UI;
 using System;
 using Lornetro;
 

@@ -19,12 +19,6 @@ using TalviNia.Analytics;
 using TalviNia;
 
 using Lornetro;
-using Blackcomb.Analytics.Json;
-using Blackcomb.Analytics.VanillaModels;
-using Blackcomb.Fti;
-using Blackcomb.Model;
-using Blackcomb.Model.CardDatabase;
-using Blackcomb.Messages;
 
 using JalleMex;
 

@@ -10,9 +10,6 @@ using TalviNia.Collections;
 using TalviNia.GameManagementSystem;
 using online.client.services.itemtx;
 using blackcomb.client.services;
-using blackcomb.client.services.characters;
-using blackcomb.client.services.managers.services;
-using blackcomb.common.services.characters;
 using blackcomb.common.services.quest;
 using blackcomb.common.services.inventory;
 using blackcomb.client.services.dailyChallenges;
@@ -22,7 +19,6 @@ using PathologicalGames;
 #if !SPLIT_ASSEMBLIES
 using Photon;
 #endif
-using blackcomb.client.services.sacrificeService;
 using TalviNia.Tags;
 using TalviNia.Analytics;
 

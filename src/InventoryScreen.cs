@@ -8,17 +8,10 @@ using online.common;
 using TalviNia.Services;
 using TalviNia.Tags;
 using blackcomb.common;
-using blackcomb.common.services.social;
-using blackcomb.client.services.character;
 using blackcomb.client.services.inventory;
-using blackcomb.client.services.inspect;
-using blackcomb.common.services.player;
 using blackcomb.common.services.inspect;
 using blackcomb.common.services.inventory;
-using blackcomb.common.services.talisman;
 using blackcomb.common.services.hash;
-using Blackcomb.Compression;
-using Blackcomb.Localization;
 using online.common.services;
 
 public class InventoryScreen : BlackcombScreen, IServerRequestable, ISellScreen

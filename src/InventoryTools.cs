@@ -16,9 +16,7 @@ using blackcomb.common.services.players;
 using blackcomb.client.services.inventory;
 using blackcomb.common.services.inventory;
 using online.common.services.physical;
-using Blackcomb.Network;
 using blackcomb.common.services.inspect;
-using Blackcomb.Sim;
 
 public static class InventoryTools
 {

@@ -1,5 +1,4 @@
 using blackcomb.common.services.loot;
-using blackcomb.common.services.logreward;
 using Lornetro;
 using online.common.services.itemtx;
 using System.Collections.Generic;

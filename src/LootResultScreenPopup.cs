@@ -9,10 +9,8 @@ using TalviNia;
 
 using PathologicalGames;
 
-using Blackcomb.ItemTx;
 
 using blackcomb.common;
-using blackcomb.common.level;
 using blackcomb.common.services.loot;
 using blackcomb.common.services.inventory;
 

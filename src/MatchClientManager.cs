@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using blackcomb.client.services.match;
 using blackcomb.common.services;
-using blackcomb.common.services.achievements;
-using blackcomb.common.services.friends;
 using blackcomb.common.services.hash;
 using blackcomb.common.services.match;
 using blackcomb.common.services.players;

@@ -1,4 +1,3 @@
-using Blackcomb.Menu;
 using online.common.services.matches;
 using TalviNia;
 using TalviNia.Tags;

@@ -4,11 +4,7 @@ using blackcomb.client.services.challenges;
 
 using blackcomb.common.services.asyncpvp;
 using blackcomb.common.services.inventory;
-using blackcomb.common.services.items;
-using blackcomb.common.services.itemtx;
-using blackcomb.common.services.player;
 using Lornetro;
-using Blackcomb.Infra;
 using common.x.persistence;
 using common.x.systemex;
 using DordaLia;

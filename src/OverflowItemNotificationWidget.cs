@@ -1,5 +1,4 @@
 using TalviNia.Tags;
-using Blackcomb.Inventory;
 using Lornetro.Store;
 using UnityEngine;
 

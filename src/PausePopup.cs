@@ -1,8 +1,5 @@
 using TalviNia.Tags;
 using Lornetro;
-using Blackcomb.InputGlyphs;
-using Blackcomb.Quests.Database;
-using Blackcomb.SP.UI;
 using blackcomb.common.services.quest;
 using online.common.services.photon;
 using UnityEngine;

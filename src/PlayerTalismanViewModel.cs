@@ -1,5 +1,4 @@
 using Lornetro;
-using Blackcomb.Combat;
 using Lornetro.UpgradableModel;
 using blackcomb.common;
 using blackcomb.common.services.inventory;

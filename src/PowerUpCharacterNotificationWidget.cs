@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Lornetro;
 using blackcomb.client.services;
-using blackcomb.common.services.data;
 using online.common.services.itemtx;
 using UnityEngine;
 

@@ -4,11 +4,8 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Lornetro.Events;
-using blackcomb.common.gamedata;
 using blackcomb.common.random;
 using blackcomb.common.services.inventory;
-using blackcomb.common.services.online;
-using blackcomb.common.services.profiles;
 using blackcomb.common.versioning;
 using Lornetro;
 using online.common.services.itemtx;

@@ -9,12 +9,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using blackcomb.common.versioning;
 using blackcomb.common.services.inventory;
-using blackcomb.common.loot;
-using Blackcomb.Rewards;
 using Lornetro.Events;
-using Blackcomb.CutScenes;
 using System;
-using Blackcomb.Achievements;
 using blackcomb.common.random;
 using online.common.services.itemtx;
 

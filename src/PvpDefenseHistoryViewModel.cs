@@ -1,6 +1,5 @@
 using System;
 using blackcomb.common.services.players;
-using blackcomb.common.services.powers;
 using online.common.services.matches;
 
 /// <summary>

@@ -1,7 +1,5 @@
 using System.Linq;
-using Blackcomb.Menu;
 using blackcomb.common.services.players;
-using blackcomb.common.services.powers;
 using online.common.services.matches;
 using TalviNia;
 using TalviNia.Tags;

@@ -4,7 +4,6 @@ using UnityEngine;
 using TalviNia;
 using TalviNia.Tags;
 using Lornetro;
-using Blackcomb.PlayerLevel;
 using blackcomb.common.services.players;
 
 public class PvpDefenseTeamSelectionScreen : UIScreen 

@@ -1,6 +1,5 @@
 using Allies.UX;
 using blackcomb.common;
-using blackcomb.common.lodestone;
 using online.common.services;
 using online.common.services.itemtx;
 using TalviNia.Tags;

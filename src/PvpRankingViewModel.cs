@@ -1,4 +1,3 @@
-using Blackcomb.Menu;
 
 /// <summary>
 /// View model class for pvp ranking list.

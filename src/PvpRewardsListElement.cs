@@ -1,4 +1,3 @@
-using blackcomb.common.lodestone;
 using online.common.services.itemtx;
 using PathologicalGames;
 using TalviNia.Tags;

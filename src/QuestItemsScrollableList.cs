@@ -1,4 +1,3 @@
-using blackcomb.tutorial;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

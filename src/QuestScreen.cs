@@ -4,13 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Lornetro;
-using Blackcomb.Content;
-using Blackcomb.Controllers.Quest;
-using Blackcomb.Controllers.Story;
-using Blackcomb.Containers;
-using Blackcomb.Content;
-using Blackcomb.DLC;
-using Blackcomb.World;
 using blackcomb.common.services.quest;
 using online.common.services.eventschedule;
 using online.common.services.quest;
@@ -23,7 +16,6 @@ using TalviNia.Tags;
 
 using UnityEngine;
 using TalviNia.Json.ConcreteTypes;
-using blackcomb.client.services.player;
 
 public class QuestScreen : BlackcombScreen
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using TalviNia.Tags;
 using GARLETOR = TalviNia.MathUtils.GARLETOR;
 using Lornetro;
-using blackcomb.common.services.map;
 using TalviNia;
 
 public class QuestScreenModelPayload : ScreenModelPayload

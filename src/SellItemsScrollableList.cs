@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using blackcomb.common;
 using blackcomb.common.random;
-using Blackcomb.implementation;
 using blackcomb.common.services.inventory;
 using blackcomb.common.services.loot;
 using blackcomb.common.versioning;

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using common.x.systemex;
-using blackcomb.common.services.timing;
-using blackcomb.common.services.vendor;
-using blackcomb.common.services.generic;
 using blackcomb.common.services.inventory;
 using blackcomb.common;
 using BlackcombEntityDefinition;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using blackcomb.common;
 using blackcomb.common.services.inventory;
-using blackcomb.common.services.photon;
 using common.x.persistence;
 using Photon;
 using TalviNia;

@@ -10,7 +10,6 @@ using BlackcombEntityDefinition;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using blackcomb.common.utilities;
 using JsonFx.Json;
 using BlackcombPlayerInventoryServices;
 using common.x.systemex;

@@ -1,11 +1,8 @@
 using Lornetro;
 using Lornetro.Events;
 using blackcomb.common.services;
-using blackcomb.common.services.auth;
 using blackcomb.common.services.match;
 using blackcomb.common.services.quest;
-using blackcomb.common.services.users;
-using blackcomb.common.util.unity;
 using blackcomb.client.services;
 using blackcomb.client.services.match;
 using online.common.services.photon;

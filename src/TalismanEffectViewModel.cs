@@ -1,5 +1,4 @@
 using Lornetro;
-using Blackcomb.Combat;
 using System.Collections.Generic;
 public class TalismanEffectViewModel
 {

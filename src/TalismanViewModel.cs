@@ -1,5 +1,4 @@
 using Lornetro;
-using Blackcomb.Combat;
 using blackcomb.common;
 using System;
 public class TalismanViewModel: ItemViewModel

@@ -15,8 +15,6 @@ using TalviNia;
 using online.common.services.timedreward;
 using blackcomb.common.services.quest;
 using online.realm.services.areaevent;
-using blackcomb.common.services.leaderboard;
-using blackcomb.common.services.world;
 using vexmandria.common.quartermaster;
 using online.common;
 

@@ -1,6 +1,5 @@
 using BehaviourTreeInternal;
 using BTree;
-using blackcomb.common.services.payments.PaymentsFulfillment;
 
 
     public partial class TutorialCheckIntervalRewardStateNode : BehaviourTreeNode

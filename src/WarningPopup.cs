@@ -1,6 +1,5 @@
 using System;
 using Lornetro;
-using Blackcomb.TagExtensions;
 using TalviNia;
 using TalviNia.Tags;
 using UnityEngine;

@@ -13,7 +13,6 @@ using blackcomb.client.services;
 using BentoSocialTypes;
 using Object = UnityEngine.Object;
 using PathologicalGames;
-using blackcomb.common.services.factions;
 
 public class WorldScreen : BlackcombScreen
 {

@@ -5,7 +5,6 @@ using GARLETOR;
 using GARLETOR.DebugConsole;
 using GARLETOR.SkyNet;
 using Lornetro;
-using Blackcomb.SimScenarioData;
 using Lornetro.Store;
 using TalviNia.Store;
 using TalviNia.Tags;

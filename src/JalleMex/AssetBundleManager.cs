@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Threading;
 using System.IO;
 using GARLETORClient;
-using blackcomb.common.services.assetInfo;
 using blackcomb.common.services.hash;
 using System.Text;
 using System.Net;

@@ -1,12 +1,9 @@
 using UnityEngine;
 using System;
 using Lornetro;
-using Blackcomb.Abilities;
 using GARLETOR.Framework;
-using Blackcomb.Gestures;
 using online.client.bootstrap;
 using blackcomb.common.services.match;
-using blackcomb.common.services.content;
 using online.common.services.content;
 using GARLETOR.Framework.Analytics;
 using Leanplum;

@@ -21,7 +21,6 @@ using blackcomb.client.services;
 using blackcomb.client.services.asyncpvp;
 using blackcomb.client.services.match;
 using blackcomb.client.services.inventory;
-using blackcomb.client.services.tutorial;
 using blackcomb.client.services.eventRewards;
 using blackcomb.common.services.inspect;
 using blackcomb.common.services.relation;

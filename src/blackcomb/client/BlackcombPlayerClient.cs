@@ -1,7 +1,6 @@
 using common.services;
 using blackcomb.common.services.players;
 using blackcomb.common.services.teamdecks;
-using blackcomb.common.constants;
 using online.client.bootstrap;
 using online.client.device.logging;
 using online.common.services.json;

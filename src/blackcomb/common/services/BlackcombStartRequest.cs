@@ -1,10 +1,7 @@
 namespace blackcomb.common.services {
-    using blackcomb.common.services.boss;
     using blackcomb.common.services.challenges;
     using blackcomb.common.services.match;
     using blackcomb.common.services.players;
-    using blackcomb.common.services.situationalRewards;
-    using blackcomb.common.services.team;
     using blackcomb.common.services.teamdecks;
     using offerPacks;
     using online.common;

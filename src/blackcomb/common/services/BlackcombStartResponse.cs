@@ -1,15 +1,8 @@
 namespace blackcomb.common.services {
-    using blackcomb.common.services.boss;
-    using blackcomb.common.services.dailyTasks;
     using blackcomb.common.services.eventRewards;
     using blackcomb.common.services.inventory;
-    using blackcomb.common.services.marketplace;
     using blackcomb.common.services.match;
     using blackcomb.common.services.players;
-    using blackcomb.common.services.relic;
-    using blackcomb.common.services.situationalRewards;
-    using blackcomb.common.services.socialQuest;
-    using blackcomb.common.services.team;
     using blackcomb.common.services.teamdecks;
     using global::common.blackcomb_common_services.src.BlackcombEventChallenge;
     using offerPacks;

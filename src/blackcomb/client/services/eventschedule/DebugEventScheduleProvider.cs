@@ -1,5 +1,4 @@
 using System;
-using Blackcomb.Bootstrap;
 using System.Collections.Generic;
 using System.Linq;
 using online.common.services.eventschedule;

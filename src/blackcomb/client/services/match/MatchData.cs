@@ -5,7 +5,6 @@ using online.common.services;
 using online.common.services.data;
 using online.common.services.match;
 using blackcomb;
-using blackcomb.util;
 using Lornetro;
 using online.common.services.itemtx;
 using online.common.util.collections;

@@ -4,7 +4,6 @@ using online.common.services.itemtx;
 using blackcomb.common.services.match;
 using blackcomb.common.services.players;
 using common.x.systemex;
-using blackcomb.common.services.missions;
 using blackcomb.common.services.loot;
 using blackcomb.common.services.challenges;
 using blackcomb.common.services.teamdecks;

@@ -6,7 +6,6 @@ using online.common.services.itemtx;
 using online.common.services.matches;
 using blackcomb.common.services.match;
 using blackcomb.common.services.players;
-using blackcomb.common.services.storage;
 using blackcomb.common.services.loot;
 using blackcomb.common.services.challenges;
 

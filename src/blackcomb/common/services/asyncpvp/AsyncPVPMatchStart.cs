@@ -4,10 +4,8 @@ using online.common.services.itemtx;
 using online.common.services.itemsim;
 using blackcomb.common.services.match;
 using blackcomb.common.services.players;
-using blackcomb.common.services.storage;
 using blackcomb.common.services.teamdecks;
 using blackcomb.common.services.challenges;
-using blackcomb.common.services.modifiers;
 
 namespace blackcomb.common.services.asyncpvp
 {

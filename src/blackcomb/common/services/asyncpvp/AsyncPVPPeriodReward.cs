@@ -4,7 +4,6 @@ using online.common.services.itemtx;
 using online.common.services.tables;
 using online.common.services.dailyrewards;
 using blackcomb.common.services.players;
-using blackcomb.common.services.storage;
 using blackcomb.common.services.challenges;
 
 namespace blackcomb.common.services.asyncpvp

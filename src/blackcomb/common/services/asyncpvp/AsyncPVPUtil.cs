@@ -5,9 +5,7 @@ using online.common.services;
 using online.common.services.itemtx;
 using blackcomb.common.services.players;
 using blackcomb.common.services.match;
-using blackcomb.common.services.storage;
 using blackcomb.common.services.challenges;
-using blackcomb.common.services.missions;
 using common.math;
 using common.x.systemex;
 

@@ -3,7 +3,6 @@ namespace blackcomb.common.services.eventRewards {
     using common;
     using global::common.x.tinyjson;
     using online.common.services.itemtx;
-    using blackcomb.common.services.users;
     using online.common.services.users;
     using online.common;
 
