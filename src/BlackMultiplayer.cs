@@ -4,7 +4,6 @@ using GARLETOR.SkyNet;
 using blackcomb.common.services.players;
 using common.x.tinyjson;
 
-using BlackcombPlayerType = blackcomb.common.services.players.PlayerType;
 using common.x.tinyjson.types;
 
 public class BlackMultiplayer : MonoBehaviour

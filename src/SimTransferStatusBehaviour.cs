@@ -149,7 +149,7 @@ public class SimTransferStatusBehaviour : SimEffectBehaviour {
     }
 
     void ShuffleSEBList(List<SimEffectBehaviour> originalList) {
-        IRandomProvider rnd = new HashExRandomProvider(instanceId, 1);
+        IRandomNumberProvider rnd = new HashExRandomProvider(instanceId, 1);
         int n = originalList.Count;
         while(n > 1) {
             n--;

@@ -48,6 +48,7 @@ using blackcomb.client;
 using blackcomb.client.services;
 using blackcomb.client.services.asyncpvp;
 using blackcomb.client.services.inventory;
+using blackcomb.client.services.match;
 
 
 namespace blackcomb.client.services.asyncpvp {

@@ -57,6 +57,7 @@ namespace blackcomb.client.services.asyncpvp {
 	}
 
 	public class StarRewardResult {
+		public match.StarRewardState State;
 		public int Value;
 	}
 

@@ -5,6 +5,7 @@ using blackcomb.client.services.dailyChallenges;
 using blackcomb.client.services.inventory;
 using blackcomb.client.services.missionChallenge;
 using blackcomb.common.services.challenges;
+using BasicResponse = blackcomb.common.services.challenges.CollectChallengeRewardsResponse.Result;
 using online.client.bootstrap;
 using online.client.services.itemtx;
 using online.common.services.itemtx;

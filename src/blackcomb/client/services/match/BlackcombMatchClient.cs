@@ -175,7 +175,7 @@ namespace blackcomb.client.services.match
 
         private void OnMatchStartSuccess(BlackcombMatchStartResponse resp)
         {
-            if (resp.result != ResultType.SUCCESS)
+            if (resp.result != BlackcombMatchStartResponse.Result.SUCCESS)
                 return;
 
             if (resp.itemTxOutput != null)

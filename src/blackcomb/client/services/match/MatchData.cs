@@ -30,6 +30,7 @@ namespace blackcomb.client.services.match
 
     public class MatchStartInfo
     {
+        public SimQuestDefinition quest;
         public bool startQuestCleared;
         public Dictionary<long, int> startCharacterXps = new Dictionary<long, int>();
         public SimModifierHelper activeModifiers;
@@ -41,6 +42,7 @@ namespace blackcomb.client.services.match
     public class StarRewardResult
     {
         public int Index;
+        public StarRewardState State;
         public int Value;
     }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using blackcomb.client.services.challenges;
 using blackcomb.common.services.missionChallenge;
 using blackcomb.common.services.challenges;
+using MissionChallengeStatusType = blackcomb.common.services.missionChallenge.MissionStatus;
 
 namespace blackcomb.client.services.missionChallenge
 {

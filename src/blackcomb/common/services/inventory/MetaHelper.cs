@@ -6,6 +6,8 @@ namespace blackcomb.common.services.inventory {
     using System.Collections.Generic;
 
     public static class MetaHelper {
+        public const string IntTryParse = "0";
+
         #region Methods
 
         public static Dictionary<string, string> GetMetaMap( ItemInstanceDTO itemInstanceDTO ) {

@@ -354,6 +354,12 @@ namespace blackcomb.common.services.quest
             set;
         }
 
+        public string status
+        {
+            get;
+            set;
+        }
+
         public bool didGrantReward
         {
             get;

@@ -1,0 +1,9 @@
+/// <summary>
+/// Whose inventory or profile a screen shows.
+/// </summary>
+public enum PlayerType
+{
+	LocalPlayer,
+	RemotePlayer,
+	LOCAL = LocalPlayer,
+}

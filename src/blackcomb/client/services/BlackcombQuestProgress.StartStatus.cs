@@ -1,0 +1,9 @@
+using blackcomb.common.services.quest;
+
+namespace blackcomb.client.services
+{
+	public partial class BlackcombQuestProgress
+	{
+		public BlackcombQuestStartOutput.QuestStartStatus StartStatus { get; private set; }
+	}
+}

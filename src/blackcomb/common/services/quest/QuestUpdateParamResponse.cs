@@ -1,0 +1,11 @@
+namespace blackcomb.common.services.quest
+{
+	/// <summary>
+	/// Values of BlackcombQuestUpdateOutputParam.status.
+	/// </summary>
+	public static class QuestUpdateParamResponse
+	{
+		public const string SUCCESS = "SUCCESS";
+		public const string FAILURE = "FAILURE";
+	}
+}
