@@ -1,0 +1,9 @@
+public enum EffectTriggerTime
+{
+    NotSet,
+    OnInvoke,
+    OnTrigger,
+    TurnStart,
+    TurnEnd,
+    OnExpire,
+}

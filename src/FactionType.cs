@@ -1,0 +1,5 @@
+public enum FactionType
+{
+    Team1,
+    Team2,
+}

@@ -1,0 +1,7 @@
+namespace GARLETOR
+{
+    public interface IFirstTurnDecider
+    {
+        bool LocalPlayerHasFirstTurn(SimManager simManager);
+    }
+}

@@ -1,0 +1,12 @@
+public enum InteractionType
+{
+    TAP_SINGLE,
+    TAP_SUCCESSIVE_FIXED,
+    RAPID_TAP_POWERUP,
+    lgcy_RAPID_TAP_SUCCESSIVE,
+    lgcy_ROULETTE,
+    lgcy_ROULETTE_BAR,
+    lgcy_SWIPE_DIRECTIONAL_INTERVAL,
+    lgcy_SWIPE_RAPID_DIRECTIONAL,
+    lgcy_SWIPE_RAPID_SUCCESSIVE,
+}

@@ -1,0 +1,9 @@
+namespace Lornetro
+{
+    public enum ControlType
+    {
+        Player,
+        AI,
+        RemotePlayer,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Lornetro
+{
+    public enum SimActionCategory
+    {
+        Primary,
+        Secondary,
+        Special,
+        Skill,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Lornetro
+{
+    public enum SimActionType
+    {
+        Basic,
+        Energy,
+        Special1,
+        Special2,
+        Extra1,
+        Extra2,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Lornetro
+{
+    public enum SimAffinityStrength
+    {
+        Positive,
+        Neutral,
+        Negative,
+        Weakness,
+    }
+}

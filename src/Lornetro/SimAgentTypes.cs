@@ -1,0 +1,16 @@
+namespace Lornetro
+{
+    public enum SimAgentTypes
+    {
+        Regular,
+        Primary,
+        Boss,
+        Ally,
+        Enemy,
+        Hero,
+        Fighter,
+        Challenger,
+        PlayerChallenger,
+        Eddie,
+    }
+}

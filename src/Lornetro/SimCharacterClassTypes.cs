@@ -1,0 +1,12 @@
+namespace Lornetro
+{
+    public enum SimCharacterClassTypes
+    {
+        Fighter,
+        Tank,
+        Assassin,
+        Gunner,
+        Mage,
+        Special,
+    }
+}

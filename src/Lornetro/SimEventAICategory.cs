@@ -1,0 +1,12 @@
+namespace Lornetro
+{
+    public enum SimEventAICategory
+    {
+        None,
+        Damage,
+        Heal,
+        Buff,
+        Debuff,
+        Special,
+    }
+}

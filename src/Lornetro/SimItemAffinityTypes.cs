@@ -1,0 +1,13 @@
+namespace Lornetro
+{
+    public enum SimItemAffinityTypes
+    {
+        None,
+        Past,
+        Present,
+        Future,
+        Space,
+        Void,
+        FreeSlot,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Lornetro
+{
+    public enum SimModifierTarget
+    {
+        Player1,
+        Player2,
+        Agent1,
+        Agent2,
+    }
+}

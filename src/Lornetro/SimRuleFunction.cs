@@ -1,0 +1,11 @@
+namespace Lornetro
+{
+    public enum SimRuleFunction
+    {
+        Equal,
+        GreaterThan,
+        GreaterThanEqual,
+        LessThan,
+        LessThanEqual,
+    }
+}

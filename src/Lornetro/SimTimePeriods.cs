@@ -1,0 +1,9 @@
+namespace Lornetro
+{
+    public enum SimTimePeriods
+    {
+        Past,
+        Present,
+        Future,
+    }
+}

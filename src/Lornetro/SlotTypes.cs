@@ -1,0 +1,10 @@
+namespace Lornetro
+{
+    public enum SlotTypes
+    {
+        Any,
+        Eddie,
+        Ally,
+        Summon,
+    }
+}

@@ -1,0 +1,15 @@
+namespace Lornetro
+{
+    public enum UpdateStates
+    {
+        StartGame,
+        StartNextWaveState,
+        StartTurn,
+        PrepareActions,
+        InvokeActions,
+        UpdateActions,
+        EndAgentTurn,
+        EndTurn,
+        GameOver,
+    }
+}
