@@ -1,0 +1,14 @@
+namespace TalviNia
+{
+	public enum LanguageCode
+	{
+		EN,
+		FR,
+		IT,
+		DE,
+		SP,
+		PT,
+		JA,
+		RU,
+	}
+}
