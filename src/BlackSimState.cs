@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using GARLETOR;
 using Lornetro;
 using common.x.tinyjson;
-using Modules.Analytics;
+using Newtonsoft.Json;
 
 [JsonObject(MemberSerialization.OptIn)]
 public class BlackSimState : SimState

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Lornetro;
 using Lornetro.Events;
-using Fiber;
 using blackcomb.common.random;
 using blackcomb.common.versioning;
 using blackcomb.common.services.inventory;

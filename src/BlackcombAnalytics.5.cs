@@ -7,7 +7,6 @@ using Lornetro;
 using Lornetro.Events;
 using Unibill.Impl;
 using Leanplum;
-using AssemblyCSharp;
 using ICSharpCode.SharpZipLib.GZip;
 using common.x.tinyjson;
 using online.common.services.itemtx;

@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
-using globalcards;
 using online.common.models;
 using Leanplum;
 using TalviNia.Analytics;
-using AssemblyCSharp;
 using online.common.services.ping;
 using online.common.services.item;
 using online.common.services.itemtx;

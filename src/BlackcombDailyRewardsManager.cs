@@ -1,4 +1,3 @@
-using Bento;
 using Lornetro.Events;
 using blackcomb.client.services.dailyRewards;
 using blackcomb.common.services.dailyRewards;

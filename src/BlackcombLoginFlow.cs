@@ -24,7 +24,6 @@ using Lornetro.Events;
 using blackcomb.common.services.match;
 using blackcomb.common.services.quest;
 using GARLETOR;
-using MatrixRain.MatrixNotify;
 using online.common.services.photon;
 
 public partial class BlackcombLoginFlow : Singleton<BlackcombLoginFlow> 

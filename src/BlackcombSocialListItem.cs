@@ -22,7 +22,6 @@ using com.brivebex.bento.requests;
 using com.brivebex.bento.responses;
 
 
-using LPSDK;
 using RemoteCharacter = online.common.services.photon.AuthenticatePhotonClientResponse;
 
 public class BlackcombSocialListItem : MonoBehaviour

@@ -1,6 +1,5 @@
 using System.Collections;
 using Lornetro;
-using GameAssets;
 using TalviNia;
 using UnityEngine;
 

@@ -8,8 +8,6 @@ using UnityEngine;
 using online.client.bootstrap;
 using Lornetro;
 using online.common.services.quest;
-using Applifier;
-using com.ralvovik.rush.common.services;
 
 
 public class GameKilledScreen : BlackcombScreen

@@ -17,7 +17,6 @@ using blackcomb.common.services.players;
 using blackcomb.common.services.dailyChallenges;
 using PathologicalGames;
 #if !SPLIT_ASSEMBLIES
-using Photon;
 #endif
 using TalviNia.Tags;
 using TalviNia.Analytics;

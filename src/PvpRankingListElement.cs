@@ -1,4 +1,3 @@
-using Allies.UX;
 using blackcomb.common;
 using online.common.services;
 using online.common.services.itemtx;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using common.x.systemex;
 using blackcomb.common.services.inventory;
 using blackcomb.common;
-using BlackcombEntityDefinition;
 using TalviNia;
 
 public class SpecialOffersHelper

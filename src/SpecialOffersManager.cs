@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using blackcomb.common;
 using blackcomb.common.services.inventory;
 using common.x.persistence;
-using Photon;
 using TalviNia;
 using TalviNia.Analytics;
 using TalviNia.Store;
 using Lornetro.Store;
-using BlackcombEntityDefinition;
-using GameAnalyticsSDK;
 
 public class SpecialOffersManager : Singleton<SpecialOffersManager>
 {

@@ -15,7 +15,6 @@ using TalviNia;
 using online.common.services.timedreward;
 using blackcomb.common.services.quest;
 using online.realm.services.areaevent;
-using vexmandria.common.quartermaster;
 using online.common;
 
 public class TeamSelectionScreen : BlackcombScreen

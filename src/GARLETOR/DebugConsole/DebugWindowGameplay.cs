@@ -1,11 +1,9 @@
 using UnityEngine;
 using System;
 using Lornetro;
-using GARLETOR.Framework;
 using online.client.bootstrap;
 using blackcomb.common.services.match;
 using online.common.services.content;
-using GARLETOR.Framework.Analytics;
 using Leanplum;
 
 namespace GARLETOR.DebugConsole
