@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using Lornetro;
 using Lornetro.Events;
 using Unibill.Impl;
-using Leanplum;
 using ICSharpCode.SharpZipLib.GZip;
 using common.x.tinyjson;
 using online.common.services.itemtx;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using online.common.models;
-using Leanplum;
 using TalviNia.Analytics;
 using online.common.services.ping;
 using online.common.services.item;

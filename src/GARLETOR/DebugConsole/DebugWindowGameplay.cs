@@ -4,7 +4,6 @@ using Lornetro;
 using online.client.bootstrap;
 using blackcomb.common.services.match;
 using online.common.services.content;
-using Leanplum;
 
 namespace GARLETOR.DebugConsole
 {
