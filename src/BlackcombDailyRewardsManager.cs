@@ -1,4 +1,3 @@
-using Blackcomb.Analytics;
 using Lornetro.Events;
 using blackcomb.client.services.dailyRewards;
 using blackcomb.common.services.dailyRewards;

@@ -1,11 +1,8 @@
 using UnityEngine;
 using System;
 using Lornetro;
-using Blackcomb.Abilities;
-using Blackcomb.Gestures;
 using online.client.bootstrap;
 using blackcomb.common.services.match;
-using blackcomb.common.services.content;
 using online.common.services.content;
 
 namespace GARLETOR.DebugConsole

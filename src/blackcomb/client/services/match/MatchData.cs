@@ -5,7 +5,6 @@ using online.common.services;
 using online.common.services.data;
 using online.common.services.match;
 using blackcomb;
-using blackcomb.util;
 using Lornetro;
 using online.common.services.itemtx;
 using online.common.util.collections;
@@ -31,6 +30,7 @@ namespace blackcomb.client.services.match
 
     public class MatchStartInfo
     {
+        public SimQuestDefinition quest;
         public bool startQuestCleared;
         public Dictionary<long, int> startCharacterXps = new Dictionary<long, int>();
         public SimModifierHelper activeModifiers;
@@ -42,6 +42,7 @@ namespace blackcomb.client.services.match
     public class StarRewardResult
     {
         public int Index;
+        public StarRewardState State;
         public int Value;
     }
 
