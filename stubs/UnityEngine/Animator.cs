@@ -146,6 +146,26 @@ namespace UnityEngine
 			get { return 1; }
 		}
 
+		public string GetLayerName(int layerIndex)
+		{
+			return layerIndex == 0 ? "Base Layer" : "Layer " + layerIndex;
+		}
+
+		public AnimatorControllerParameter[] parameters
+		{
+			get
+			{
+				System.Collections.Generic.List<AnimatorControllerParameter> list = new System.Collections.Generic.List<AnimatorControllerParameter>();
+				foreach (string n in floats.Keys)
+					list.Add(new AnimatorControllerParameter { name = n, type = AnimatorControllerParameterType.Float });
+				foreach (string n in ints.Keys)
+					list.Add(new AnimatorControllerParameter { name = n, type = AnimatorControllerParameterType.Int });
+				foreach (string n in bools.Keys)
+					list.Add(new AnimatorControllerParameter { name = n, type = AnimatorControllerParameterType.Bool });
+				return list.ToArray();
+			}
+		}
+
 		public void SetLayerWeight(int layerIndex, float weight)
 		{
 		}

@@ -53,9 +53,35 @@ namespace UnityEngine
 
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
+		float? aspectValue;
+
 		public float aspect
 		{
-			get { return (float)Screen.width / Screen.height; }
+			get { return aspectValue ?? (float)Screen.width / Screen.height; }
+			set { aspectValue = value; }
+		}
+
+		public void CopyFrom(Camera other)
+		{
+			fieldOfView = other.fieldOfView;
+			orthographicSize = other.orthographicSize;
+			orthographic = other.orthographic;
+			nearClipPlane = other.nearClipPlane;
+			farClipPlane = other.farClipPlane;
+			depth = other.depth;
+			cullingMask = other.cullingMask;
+			backgroundColor = other.backgroundColor;
+			clearFlags = other.clearFlags;
+			targetTexture = other.targetTexture;
+			rect = other.rect;
+			aspectValue = other.aspectValue;
+			transform.position = other.transform.position;
+			transform.rotation = other.transform.rotation;
+		}
+
+		public void SetTargetBuffers(RenderBuffer colorBuffer, RenderBuffer depthBuffer)
+		{
+			targetTexture = colorBuffer.owner;
 		}
 
 		public int pixelWidth

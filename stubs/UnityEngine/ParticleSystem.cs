@@ -14,6 +14,7 @@ namespace UnityEngine
 		internal MinMaxCurve startSpeedValue = new MinMaxCurve(5f);
 		internal MinMaxGradient startColorValue = new MinMaxGradient(Color.white);
 		internal float simulationSpeedValue = 1f;
+		internal MinMaxCurve startDelayValue = new MinMaxCurve(0f);
 		internal ParticleSystemSimulationSpace simulationSpaceValue;
 		internal bool playOnAwakeValue = true;
 		internal bool emissionEnabled = true;
@@ -188,6 +189,12 @@ namespace UnityEngine
 			{
 				get { return system.startColorValue; }
 				set { system.startColorValue = value; }
+			}
+
+			public MinMaxCurve startDelay
+			{
+				get { return system.startDelayValue; }
+				set { system.startDelayValue = value; }
 			}
 
 			public float simulationSpeed

@@ -4,5 +4,7 @@ namespace UnityEngine
 	public class SkinnedMeshRenderer : Renderer
 	{
 		public Mesh sharedMesh { get; set; }
+
+		public Bounds localBounds { get; set; }
 	}
 }

@@ -40,6 +40,26 @@ namespace UnityEngine
 				pixels[y * width + x] = color;
 		}
 
+		public Color GetPixelBilinear(float u, float v)
+		{
+			if (pixels.Length == 0)
+				return Color.clear;
+			float x = u * width - 0.5f;
+			float y = v * height - 0.5f;
+			int x0 = Mathf.FloorToInt(x);
+			int y0 = Mathf.FloorToInt(y);
+			float fx = x - x0;
+			float fy = y - y0;
+			Color a = Color.LerpUnclamped(GetPixel(x0, y0), GetPixel(x0 + 1, y0), fx);
+			Color b = Color.LerpUnclamped(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), fx);
+			return Color.LerpUnclamped(a, b, fy);
+		}
+
+		public IntPtr GetNativeTexturePtr()
+		{
+			return new IntPtr(GetInstanceID());
+		}
+
 		public Color[] GetPixels()
 		{
 			return (Color[])pixels.Clone();
