@@ -14,12 +14,15 @@ namespace UnityEngine
 
 		public static event LogCallback logMessageReceivedThreaded;
 
-		internal static void RaiseLog(string condition, string stackTrace, LogType type)
+		internal static void RaiseLog(string condition, LogType type)
 		{
 			LogCallback main = logMessageReceived;
+			LogCallback threaded = logMessageReceivedThreaded;
+			if (main == null && threaded == null)
+				return;
+			string stackTrace = type == LogType.Exception ? condition : Environment.StackTrace;
 			if (main != null)
 				main(condition, stackTrace, type);
-			LogCallback threaded = logMessageReceivedThreaded;
 			if (threaded != null)
 				threaded(condition, stackTrace, type);
 		}

@@ -195,7 +195,7 @@ namespace UnityEngine
 			if (b != null)
 				b.TearDown();
 			if (owner != null)
-				owner.components.Remove(this);
+				owner.components.RemoveAll(c => ReferenceEquals(c, this));
 			base.DestroyNow();
 		}
 	}

@@ -18,7 +18,7 @@ namespace UnityEngine
 				Console.Out.WriteLine(prefix + text);
 			else
 				Console.Error.WriteLine(prefix + text);
-			Application.RaiseLog(text, type == LogType.Exception ? text : Environment.StackTrace, type);
+			Application.RaiseLog(text, type);
 		}
 
 		public static void Log(object message)

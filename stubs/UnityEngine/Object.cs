@@ -10,7 +10,7 @@ namespace UnityEngine
 	public class Object
 	{
 		static int nextInstanceId = 1;
-		internal static readonly List<Object> Live = new List<Object>();
+		internal static readonly StandIn.Registry<Object> Live = new StandIn.Registry<Object>();
 
 		string objectName;
 		readonly int instanceId;

@@ -137,7 +137,7 @@ namespace UnityEngine
 		internal void SetParentRaw(Transform p)
 		{
 			if (parentTransform != null)
-				parentTransform.children.Remove(this);
+				parentTransform.children.RemoveAll(t => ReferenceEquals(t, this));
 			parentTransform = p;
 			if (p != null)
 				p.children.Add(this);
@@ -199,7 +199,7 @@ namespace UnityEngine
 
 		public int GetSiblingIndex()
 		{
-			return parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
+			return parentTransform == null ? 0 : parentTransform.children.FindIndex(t => ReferenceEquals(t, this));
 		}
 
 		public void SetSiblingIndex(int index)
@@ -207,7 +207,7 @@ namespace UnityEngine
 			if (parentTransform == null)
 				return;
 			List<Transform> list = parentTransform.children;
-			list.Remove(this);
+			list.RemoveAll(t => ReferenceEquals(t, this));
 			list.Insert(Mathf.Clamp(index, 0, list.Count), this);
 		}
 

@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.SceneManagement.SceneManager: records the loaded scene and raises its events; scenes have no content here.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement

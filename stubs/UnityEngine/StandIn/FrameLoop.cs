@@ -7,8 +7,8 @@ namespace UnityEngine.StandIn
 {
 	public static class FrameLoop
 	{
-		internal static readonly List<GameObject> SceneObjects = new List<GameObject>();
-		internal static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
+		internal static readonly Registry<GameObject> SceneObjects = new Registry<GameObject>();
+		internal static readonly Registry<MonoBehaviour> Behaviours = new Registry<MonoBehaviour>();
 		internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
 		internal static readonly List<Timer> Timers = new List<Timer>();
 		internal static readonly List<Object> PendingDestroy = new List<Object>();
