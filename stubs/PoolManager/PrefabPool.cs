@@ -8,7 +8,7 @@ namespace PathologicalGames
 	{
 		public Transform prefab;
 		public readonly List<Transform> spawned = new List<Transform>();
-		public readonly List<Transform> despawned = new List<Transform>();
+		internal readonly List<Transform> despawned = new List<Transform>();
 
 		public PrefabPool(Transform prefab)
 		{
