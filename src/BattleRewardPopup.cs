@@ -3,12 +3,10 @@ using Lornetro;
 using DG.Tweening;
 using Game.Ui.RewardItem;
 using online.reference;
-using Reference;
 using TalviNia.Tags;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Image = UnityEngine.UI.Image;
 using PathologicalGames;
 using System.Collections;
 

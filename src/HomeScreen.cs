@@ -10,9 +10,6 @@ using TalviNia.Collections;
 using TalviNia.GameManagementSystem;
 using online.client.services.itemtx;
 using blackcomb.client.services;
-using blackcomb.client.services.characters;
-using blackcomb.client.services.managers.services;
-using blackcomb.common.services.characters;
 using blackcomb.common.services.quest;
 using blackcomb.common.services.inventory;
 using blackcomb.client.services.dailyChallenges;
@@ -21,7 +18,6 @@ using blackcomb.common.services.dailyChallenges;
 using PathologicalGames;
 #if !SPLIT_ASSEMBLIES
 #endif
-using blackcomb.client.services.sacrificeService;
 using TalviNia.Tags;
 using TalviNia.Analytics;
 

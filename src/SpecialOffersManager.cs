@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using blackcomb.common;
 using blackcomb.common.services.inventory;
-using blackcomb.common.services.photon;
 using common.x.persistence;
 using TalviNia;
 using TalviNia.Analytics;
 using TalviNia.Store;
 using Lornetro.Store;
-using BlackcombEntityDefinition;
 
 public class SpecialOffersManager : Singleton<SpecialOffersManager>
 {
