@@ -9,7 +9,6 @@ using Unibill.Impl;
 using ICSharpCode.SharpZipLib.GZip;
 using common.x.tinyjson;
 using online.common.services.itemtx;
-using ItemDefinition = blackcomb.common.services.catalog.FakeItemDefinition;
 using TalviNia.Store;
 using online.common.services;
 using blackcomb.common.services.dailyChallenges;
@@ -101,7 +100,7 @@ public partial class BlackcombAnalytics : MonoBehaviour
 
     private void OnPlayerLevelUp(object sender, OnPlayerLevelUp args)
     {
-        BlackcombPlayerDTO player = BlackcombOnlineManager.Instance.Client.PlayerClient.Player;
+        blackcomb.common.services.players.BlackcombPlayerDTO player = BlackcombOnlineManager.Instance.Client.PlayerClient.Player;
         var eventParams = new Dictionary<string, object>
         {
             {"gameData_previousPlayerLevel_ecosSaved", player.level - 1},

@@ -7,6 +7,7 @@ using online.common.services.item;
 using online.common.services.itemtx;
 using online.game.model;
 using blackcomb.common.services.challenges;
+using BlackcombAnalyticsData = LornetroAnalyticsData;
 
 public partial class BlackcombAnalytics : MonoBehaviour
 {
