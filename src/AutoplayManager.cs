@@ -2,6 +2,7 @@ using TalviNia;
 using TalviNia.Services;
 using System;
 using UnityEngine;
+using LornetroServiceLocator = BlackcombServiceLocator;
 
 /// <summary>
 /// This class will be in charge of keeping track of the autoplay state and provide a way to change it.

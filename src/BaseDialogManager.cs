@@ -9,7 +9,7 @@ public class BaseDialogManager
     public BaseDialogManager(CutSceneManager cutSceneManager)
     {
         csManager = cutSceneManager;
-        LornetroServiceLocator.Register(this);
+        BlackcombServiceLocator.Register(this);
     }
 
     void PushSequence(Lornetro.SimBattleDialogueSequenceDefinition dialogueSequence)

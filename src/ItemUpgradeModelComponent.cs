@@ -115,7 +115,7 @@ internal partial class ItemUpgradeModelComponent
 		int evolutionPrice = cachedEvolutionPrice;
 		cachedEvolutionPrice = -1;
 		ItemInstanceDTO evolvedItem;
-		bool evolved = LornetroOnlineManager.Instance.Client.InventoryClient.EvolveItem(model.ItemInstanceId, out evolvedItem);
+		bool evolved = BlackcombOnlineManager.Instance.Client.InventoryClient.EvolveItem(model.ItemInstanceId, out evolvedItem);
 		if (evolved)
 		{
 			model.ItemDTO = evolvedItem;

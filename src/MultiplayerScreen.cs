@@ -1,4 +1,5 @@
 using UnityEngine;
+using LornetroServiceLocator = BlackcombServiceLocator;
 
 using TalviNia.Tags;
 using GARLETOR.SkyNet;

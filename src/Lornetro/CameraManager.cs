@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Lornetro.Story;
 using UnityEngine;
+using LornetroServiceLocator = BlackcombServiceLocator;
 
 namespace Lornetro
 {
