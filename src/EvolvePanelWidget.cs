@@ -373,10 +373,10 @@ public class EvolvePanelWidget : UpgradePanelWidget {
     {
         if (available >= required)
         {
-            return string.Format(Lornetro.UI.UIConstants.COST_TEXT_SATISFIED, available, required);            
+            return string.Format(UIConstants.COST_TEXT_SATISFIED, available, required);            
         }
 
-        return string.Format(Lornetro.UI.UIConstants.COST_TEXT_UNSATISFIED, available, required);            
+        return string.Format(UIConstants.COST_TEXT_UNSATISFIED, available, required);            
     }
 
     [RagTagButton("Evolve_Btn")]
