@@ -1,10 +1,8 @@
 using blackcomb.common.services.loot;
 using Lornetro;
 using DG.Tweening;
-using Facebook.MiniJSON;
 using Game.Ui.RewardItem;
 using online.reference;
-using Reference;
 using TalviNia.Tags;
 using System;
 using System.Collections.Generic;

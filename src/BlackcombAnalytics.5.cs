@@ -7,8 +7,6 @@ using Lornetro;
 using Blackcomb.GameDialog;
 using Lornetro.Events;
 using Unibill.Impl;
-using Leanplum;
-using AssemblyCSharp;
 using blackcomb.common.services.photon;
 using ICSharpCode.SharpZipLib.GZip;
 using common.x.tinyjson;

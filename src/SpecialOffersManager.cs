@@ -4,13 +4,10 @@ using blackcomb.common;
 using blackcomb.common.services.inventory;
 using blackcomb.common.services.photon;
 using common.x.persistence;
-using Photon;
 using TalviNia;
 using TalviNia.Analytics;
 using TalviNia.Store;
 using Lornetro.Store;
-using BlackcombEntityDefinition;
-using GameAnalyticsSDK;
 
 public class SpecialOffersManager : Singleton<SpecialOffersManager>
 {
