@@ -2,13 +2,11 @@ using System.Collections;
 using System.Collections.Generic;
 using Lornetro.Events;
 using blackcomb.common.services.match;
-using Blackcomb.Quest.UI;
 using online.common.services.iap;
 using online.common.services.itemtx;
 using UnityEngine;
 using online.client.bootstrap;
 using Lornetro;
-using Blackcomb.UI;
 using online.common.services.quest;
 
 

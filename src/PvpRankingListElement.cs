@@ -1,5 +1,4 @@
 using blackcomb.common;
-using blackcomb.common.lodestone;
 using online.common.services;
 using online.common.services.itemtx;
 using TalviNia.Tags;

@@ -7,7 +7,6 @@ using TalviNia.Store;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using blackcomb.common.utilities;
 using JsonFx.Json;
 using common.x.systemex;
 using common.x.tinyjson;

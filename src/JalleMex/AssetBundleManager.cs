@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.IO;
-using blackcomb.common.services.assetInfo;
 using blackcomb.common.services.hash;
 using System.Text;
 using System.Net;

@@ -3,15 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using blackcomb;
 using blackcomb.common.services.asyncpvp;
-using blackcomb.common.services.character;
-using blackcomb.common.services.game;
-using blackcomb.common.services.leaderboards;
 using blackcomb.common.services.players;
-using blackcomb.common.services.provision;
-using blackcomb.common.services.punishments;
-using blackcomb.common.services.socialgame;
 using blackcomb.common.services.teamdecks;
-using blackcomb.common.x.dordalia;
 using common.x.systemex;
 using log = online.common.services.log;
 using DordaLia;
@@ -64,6 +57,7 @@ namespace blackcomb.client.services.asyncpvp {
 	}
 
 	public class StarRewardResult {
+		public match.StarRewardState State;
 		public int Value;
 	}
 
