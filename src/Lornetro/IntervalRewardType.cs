@@ -6,6 +6,6 @@ namespace Lornetro
 	/// </summary>
 	public enum IntervalRewardType
 	{
-		reward_A = 1,
+		reward_A,
 	}
 }
