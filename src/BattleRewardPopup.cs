@@ -7,7 +7,6 @@ using TalviNia.Tags;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Image = UnityEngine.UI.Image;
 using PathologicalGames;
 using System.Collections;
 

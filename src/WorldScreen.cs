@@ -12,7 +12,6 @@ using blackcomb.common.services.quest;
 using blackcomb.client.services;
 using Object = UnityEngine.Object;
 using PathologicalGames;
-using blackcomb.common.services.factions;
 
 public class WorldScreen : BlackcombScreen
 {
