@@ -1,0 +1,10 @@
+namespace GARLETOR
+{
+	public partial class OnScreenDebugLog
+	{
+		public enum Channel
+		{
+			Default
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace GARLETOR
+{
+    public partial class TimeKeeper
+    {
+        public partial class TimeTypeHelper
+        {
+            private readonly TimeTypes tt;
+        }
+    }
+}
