@@ -7,7 +7,7 @@ public class EventDelegate
 
 	private Callback mCallback;
 
-	public bool oneShot;
+	private bool oneShot;
 
 	public EventDelegate(Callback call)
 	{

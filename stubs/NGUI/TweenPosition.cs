@@ -7,7 +7,7 @@ public class TweenPosition : UITweener
 	public Vector3 to;
 	public bool worldSpace = false;
 
-	public Vector3 value
+	private Vector3 value
 	{
 		get { return worldSpace ? transform.position : transform.localPosition; }
 		set
