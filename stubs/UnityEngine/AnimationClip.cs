@@ -9,8 +9,6 @@ namespace UnityEngine
 
 		public float length { get; set; }
 
-		public float frameRate { get; set; } = 60f;
-
 		public AnimationEvent[] events
 		{
 			get { return clipEvents.ToArray(); }

@@ -40,35 +40,6 @@ namespace UnityEngine
 			get { return keyList[index]; }
 		}
 
-		public WrapMode preWrapMode { get; set; }
-
-		public WrapMode postWrapMode { get; set; }
-
-		public int AddKey(float time, float value)
-		{
-			return AddKey(new Keyframe(time, value));
-		}
-
-		public int AddKey(Keyframe key)
-		{
-			int i = keyList.FindIndex(k => k.time > key.time);
-			if (i < 0)
-				i = keyList.Count;
-			keyList.Insert(i, key);
-			return i;
-		}
-
-		public void RemoveKey(int index)
-		{
-			keyList.RemoveAt(index);
-		}
-
-		public int MoveKey(int index, Keyframe key)
-		{
-			keyList.RemoveAt(index);
-			return AddKey(key);
-		}
-
 		public float Evaluate(float time)
 		{
 			if (keyList.Count == 0)
@@ -103,11 +74,6 @@ namespace UnityEngine
 		{
 			float tangent = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
 	}
 }

@@ -9,10 +9,6 @@ namespace UnityEngine
 
 		public string stringParameter { get; set; }
 
-		public float floatParameter { get; set; }
-
 		public int intParameter { get; set; }
-
-		public Object objectReferenceParameter { get; set; }
 	}
 }

@@ -14,11 +14,7 @@ namespace UnityEngine
 
 		public float speed { get; set; } = 1f;
 
-		public bool applyRootMotion { get; set; }
-
 		public AnimatorCullingMode cullingMode { get; set; }
-
-		public AnimatorUpdateMode updateMode { get; set; }
 
 		public bool isInitialized
 		{
@@ -31,30 +27,16 @@ namespace UnityEngine
 		public float GetFloat(int id) { return GetFloat(StringToHashName(id)); }
 		public void SetInteger(string name, int value) { ints[name] = value; }
 		public void SetInteger(int id, int value) { SetInteger(StringToHashName(id), value); }
-		public int GetInteger(string name) { int v; return ints.TryGetValue(name, out v) ? v : 0; }
-		public int GetInteger(int id) { return GetInteger(StringToHashName(id)); }
 		public void SetBool(string name, bool value) { bools[name] = value; }
 		public void SetBool(int id, bool value) { SetBool(StringToHashName(id), value); }
-		public bool GetBool(string name) { bool v; return bools.TryGetValue(name, out v) && v; }
-		public bool GetBool(int id) { return GetBool(StringToHashName(id)); }
 		public void SetTrigger(string name) { bools[name] = true; }
 		public void SetTrigger(int id) { SetTrigger(StringToHashName(id)); }
 		public void ResetTrigger(string name) { bools[name] = false; }
 		public void ResetTrigger(int id) { ResetTrigger(StringToHashName(id)); }
 
-		static readonly Dictionary<int, string> hashNames = new Dictionary<int, string>();
-
-		public static int StringToHash(string name)
-		{
-			int h = AnimatorStateInfo.Hash(name);
-			hashNames[h] = name;
-			return h;
-		}
-
 		static string StringToHashName(int id)
 		{
-			string n;
-			return hashNames.TryGetValue(id, out n) ? n : "#" + id;
+			return "#" + id;
 		}
 
 		public void Play(string stateName)
@@ -82,26 +64,6 @@ namespace UnityEngine
 			stateName = StringToHashName(stateNameHash);
 		}
 
-		public void CrossFade(string stateName, float transitionDuration)
-		{
-			Play(stateName);
-		}
-
-		public void CrossFade(string stateName, float transitionDuration, int layer)
-		{
-			Play(stateName);
-		}
-
-		public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime)
-		{
-			Play(stateName);
-		}
-
-		public void CrossFadeInFixedTime(string stateName, float transitionDuration)
-		{
-			Play(stateName);
-		}
-
 		static string StripLayer(string name)
 		{
 			int dot = name.LastIndexOf('.');
@@ -126,15 +88,6 @@ namespace UnityEngine
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
 		{
 			return new AnimatorClipInfo[0];
-		}
-
-		public bool HasState(int layerIndex, int stateID)
-		{
-			return true;
-		}
-
-		public void Rebind()
-		{
 		}
 
 		public void Update(float deltaTime)
@@ -168,11 +121,6 @@ namespace UnityEngine
 
 		public void SetLayerWeight(int layerIndex, float weight)
 		{
-		}
-
-		public float GetLayerWeight(int layerIndex)
-		{
-			return 1f;
 		}
 	}
 }

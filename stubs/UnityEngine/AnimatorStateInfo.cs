@@ -34,17 +34,7 @@ namespace UnityEngine
 			return false;
 		}
 
-		public int shortNameHash
-		{
-			get { return Hash(stateName); }
-		}
-
 		public int fullPathHash
-		{
-			get { return Hash(stateName); }
-		}
-
-		public int nameHash
 		{
 			get { return Hash(stateName); }
 		}

@@ -52,29 +52,14 @@ namespace UnityEngine
 			get { return Folder("persistent"); }
 		}
 
-		public static string temporaryCachePath
-		{
-			get { return Folder("cache"); }
-		}
-
 		public static string dataPath
 		{
 			get { return Folder("data"); }
 		}
 
-		public static string streamingAssetsPath
-		{
-			get { return Folder(Path.Combine("data", "StreamingAssets")); }
-		}
-
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 
 		public static string version { get; set; } = "1.0.0";
-
-		public static string unityVersion
-		{
-			get { return "5.6.0f3"; }
-		}
 
 		public static string identifier { get; set; } = "com.standin.game";
 
@@ -85,28 +70,11 @@ namespace UnityEngine
 
 		public static string productName { get; set; } = "Game";
 
-		public static string companyName { get; set; } = "Company";
-
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-
-		public static bool isEditor
-		{
-			get { return false; }
-		}
-
-		public static bool isMobilePlatform
-		{
-			get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; }
-		}
 
 		public static bool isPlaying
 		{
 			get { return true; }
-		}
-
-		public static bool isLoadingLevel
-		{
-			get { return SceneManagement.SceneManager.Loading; }
 		}
 
 		public static bool isFocused
@@ -115,15 +83,6 @@ namespace UnityEngine
 		}
 
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-
-		public static int targetFrameRate { get; set; } = -1;
-
-		public static bool runInBackground { get; set; }
-
-		public static bool isShowingSplashScreen
-		{
-			get { return false; }
-		}
 
 		public static void Quit()
 		{

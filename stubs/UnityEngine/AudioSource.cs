@@ -14,17 +14,9 @@ namespace UnityEngine
 
 		public bool loop { get; set; }
 
-		public bool mute { get; set; }
-
 		public bool playOnAwake { get; set; } = true;
 
-		public float spatialBlend { get; set; }
-
 		public int priority { get; set; } = 128;
-
-		public bool ignoreListenerPause { get; set; }
-
-		public bool ignoreListenerVolume { get; set; }
 
 		public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 
@@ -57,20 +49,6 @@ namespace UnityEngine
 			Play();
 		}
 
-		public void PlayDelayed(float delay)
-		{
-			startedAt = Time.time + delay;
-			paused = false;
-		}
-
-		public void PlayOneShot(AudioClip clip)
-		{
-		}
-
-		public void PlayOneShot(AudioClip clip, float volumeScale)
-		{
-		}
-
 		public void Stop()
 		{
 			startedAt = -1f;
@@ -80,19 +58,6 @@ namespace UnityEngine
 		public void Pause()
 		{
 			paused = true;
-		}
-
-		public void UnPause()
-		{
-			paused = false;
-		}
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
-		{
-		}
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
-		{
 		}
 	}
 }

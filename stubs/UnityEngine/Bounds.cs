@@ -24,12 +24,6 @@ namespace UnityEngine
 			set { boxExtents = value * 0.5f; }
 		}
 
-		public Vector3 extents
-		{
-			get { return boxExtents; }
-			set { boxExtents = value; }
-		}
-
 		public Vector3 min
 		{
 			get { return boxCenter - boxExtents; }
@@ -48,17 +42,6 @@ namespace UnityEngine
 			boxCenter = min + boxExtents;
 		}
 
-		public void Encapsulate(Vector3 point)
-		{
-			SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-		}
-
-		public void Encapsulate(Bounds bounds)
-		{
-			Encapsulate(bounds.min);
-			Encapsulate(bounds.max);
-		}
-
 		public void Expand(float amount)
 		{
 			boxExtents += new Vector3(amount, amount, amount) * 0.5f;
@@ -69,11 +52,6 @@ namespace UnityEngine
 			Vector3 lo = min;
 			Vector3 hi = max;
 			return point.x >= lo.x && point.y >= lo.y && point.z >= lo.z && point.x <= hi.x && point.y <= hi.y && point.z <= hi.z;
-		}
-
-		public bool Intersects(Bounds bounds)
-		{
-			return min.x <= bounds.max.x && max.x >= bounds.min.x && min.y <= bounds.max.y && max.y >= bounds.min.y && min.z <= bounds.max.z && max.z >= bounds.min.z;
 		}
 
 		public override string ToString()

@@ -26,11 +26,6 @@ namespace UnityEngine
 			get { return FindObjectsOfType<Camera>(); }
 		}
 
-		public static int allCamerasCount
-		{
-			get { return allCameras.Length; }
-		}
-
 		public float fieldOfView { get; set; } = 60f;
 
 		public float orthographicSize { get; set; } = 5f;
@@ -84,16 +79,6 @@ namespace UnityEngine
 			targetTexture = colorBuffer.owner;
 		}
 
-		public int pixelWidth
-		{
-			get { return Screen.width; }
-		}
-
-		public int pixelHeight
-		{
-			get { return Screen.height; }
-		}
-
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
 			Vector3 v = WorldToViewportPoint(position);
@@ -109,38 +94,11 @@ namespace UnityEngine
 			return new Vector3(local.x / (2f * h * aspect) + 0.5f, local.y / (2f * h) + 0.5f, local.z);
 		}
 
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			return ViewportToWorldPoint(new Vector3(position.x / Screen.width, position.y / Screen.height, position.z));
-		}
-
 		public Vector3 ViewportToWorldPoint(Vector3 position)
 		{
 			float h = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * position.z;
 			Vector3 local = new Vector3((position.x - 0.5f) * 2f * h * aspect, (position.y - 0.5f) * 2f * h, position.z);
 			return transform.TransformPoint(local);
-		}
-
-		public Vector3 ScreenToViewportPoint(Vector3 position)
-		{
-			return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z);
-		}
-
-		public Vector3 ViewportToScreenPoint(Vector3 position)
-		{
-			return new Vector3(position.x * Screen.width, position.y * Screen.height, position.z);
-		}
-
-		public Ray ScreenPointToRay(Vector3 position)
-		{
-			Vector3 origin = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-			Vector3 far = ScreenToWorldPoint(new Vector3(position.x, position.y, farClipPlane));
-			return new Ray(origin, far - origin);
-		}
-
-		public Ray ViewportPointToRay(Vector3 position)
-		{
-			return ScreenPointToRay(ViewportToScreenPoint(position));
 		}
 
 		public void Render()

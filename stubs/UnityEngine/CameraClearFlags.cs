@@ -3,10 +3,7 @@ namespace UnityEngine
 {
 	public enum CameraClearFlags
 	{
-		Skybox = 1,
 		Color = 2,
-		SolidColor = 2,
-		Depth = 3,
 		Nothing = 4
 	}
 }

@@ -5,11 +5,6 @@ namespace UnityEngine
 {
 	public class Debug
 	{
-		public static bool isDebugBuild
-		{
-			get { return true; }
-		}
-
 		static void Write(LogType type, object message, Object context)
 		{
 			string text = message == null ? "Null" : message.ToString();
@@ -31,16 +26,6 @@ namespace UnityEngine
 			Write(LogType.Log, message, context);
 		}
 
-		public static void LogFormat(string format, params object[] args)
-		{
-			Write(LogType.Log, string.Format(format, args), null);
-		}
-
-		public static void LogFormat(Object context, string format, params object[] args)
-		{
-			Write(LogType.Log, string.Format(format, args), context);
-		}
-
 		public static void LogWarning(object message)
 		{
 			Write(LogType.Warning, message, null);
@@ -51,11 +36,6 @@ namespace UnityEngine
 			Write(LogType.Warning, message, context);
 		}
 
-		public static void LogWarningFormat(string format, params object[] args)
-		{
-			Write(LogType.Warning, string.Format(format, args), null);
-		}
-
 		public static void LogError(object message)
 		{
 			Write(LogType.Error, message, null);
@@ -64,11 +44,6 @@ namespace UnityEngine
 		public static void LogError(object message, Object context)
 		{
 			Write(LogType.Error, message, context);
-		}
-
-		public static void LogErrorFormat(string format, params object[] args)
-		{
-			Write(LogType.Error, string.Format(format, args), null);
 		}
 
 		public static void LogException(Exception exception)
@@ -91,34 +66,6 @@ namespace UnityEngine
 		{
 			if (!condition)
 				Write(LogType.Assert, message, null);
-		}
-
-		public static void Break()
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end)
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color)
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration)
-		{
 		}
 	}
 }

@@ -4,7 +4,5 @@ namespace UnityEngine
 	public enum FilterMode
 	{
 		Point = 0,
-		Bilinear = 1,
-		Trilinear = 2
-	}
+		Bilinear = 1	}
 }

@@ -68,8 +68,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isStatic { get; set; }
-
 		public Scene scene
 		{
 			get { return SceneManager.GetActiveScene(); }
@@ -112,12 +110,9 @@ namespace UnityEngine
 				return ownTransform;
 			foreach (object a in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				RequireComponent r = (RequireComponent)a;
-				foreach (Type needed in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-				{
-					if (needed != null && GetComponent(needed) == null)
-						AddComponent(needed);
-				}
+				Type needed = ((RequireComponent)a).required;
+				if (needed != null && GetComponent(needed) == null)
+					AddComponent(needed);
 			}
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			c.gameObject = this;
@@ -285,36 +280,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			for (Transform t = ownTransform; t != null; t = t.parent)
-				t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			BroadcastMessage(methodName, null, options);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			if (!activeInHierarchy)
-				return;
-			SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-			foreach (Transform child in ownTransform.children.ToArray())
-				child.gameObject.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-		}
-
 		public static GameObject Find(string name)
 		{
 			foreach (GameObject go in StandIn.FrameLoop.SceneObjects.ToArray())
@@ -338,16 +303,6 @@ namespace UnityEngine
 				}
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			return FindGameObjectsWithTag(tag).FirstOrDefault();
 		}
 
 		public static GameObject[] FindGameObjectsWithTag(string tag)

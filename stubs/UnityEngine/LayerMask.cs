@@ -25,11 +25,6 @@ namespace UnityEngine
 			return m;
 		}
 
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < names.Length ? names[layer] : "";
-		}
-
 		public static int NameToLayer(string layerName)
 		{
 			for (int i = 0; i < names.Length; i++)
@@ -38,18 +33,6 @@ namespace UnityEngine
 					return i;
 			}
 			return -1;
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int m = 0;
-			foreach (string n in layerNames)
-			{
-				int layer = NameToLayer(n);
-				if (layer >= 0)
-					m |= 1 << layer;
-			}
-			return m;
 		}
 	}
 }

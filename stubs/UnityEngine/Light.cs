@@ -9,13 +9,9 @@ namespace UnityEngine
 
 		public float range { get; set; } = 10f;
 
-		public float spotAngle { get; set; } = 30f;
-
 		public LightType type { get; set; } = LightType.Point;
 
 		public LightShadows shadows { get; set; }
-
-		public float shadowStrength { get; set; } = 1f;
 
 		public int cullingMask { get; set; } = -1;
 	}

@@ -4,7 +4,5 @@ namespace UnityEngine
 	public enum LightShadows
 	{
 		None = 0,
-		Hard = 1,
-		Soft = 2
-	}
+		Hard = 1	}
 }

@@ -40,28 +40,6 @@ namespace UnityEngine
 			set { SetTexture("_MainTex", value); }
 		}
 
-		public Vector2 mainTextureOffset
-		{
-			get { return Get("_MainTex_ST_offset", Vector2.zero); }
-			set { properties["_MainTex_ST_offset"] = value; }
-		}
-
-		public Vector2 mainTextureScale
-		{
-			get { return Get("_MainTex_ST_scale", Vector2.one); }
-			set { properties["_MainTex_ST_scale"] = value; }
-		}
-
-		public string[] shaderKeywords
-		{
-			get { return new List<string>(keywords).ToArray(); }
-			set
-			{
-				keywords.Clear();
-				keywords.UnionWith(value);
-			}
-		}
-
 		T Get<T>(string key, T fallback)
 		{
 			object v;
@@ -102,22 +80,6 @@ namespace UnityEngine
 		public void SetTexture(int nameID, Texture value) { SetTexture(Key(nameID), value); }
 		public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }
 		public Texture GetTexture(int nameID) { return GetTexture(Key(nameID)); }
-		public void SetMatrix(string propertyName, Matrix4x4 value) { properties[propertyName] = value; }
-		public void SetMatrix(int nameID, Matrix4x4 value) { SetMatrix(Key(nameID), value); }
-
-		public void SetTextureOffset(string propertyName, Vector2 offset) { properties[propertyName + "_ST_offset"] = offset; }
-		public Vector2 GetTextureOffset(string propertyName) { return Get(propertyName + "_ST_offset", Vector2.zero); }
 		public void SetTextureScale(string propertyName, Vector2 scale) { properties[propertyName + "_ST_scale"] = scale; }
-		public Vector2 GetTextureScale(string propertyName) { return Get(propertyName + "_ST_scale", Vector2.one); }
-
-		public void EnableKeyword(string keyword) { keywords.Add(keyword); }
-		public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
-		public bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
-
-		public void CopyPropertiesFromMaterial(Material mat)
-		{
-			foreach (KeyValuePair<string, object> kv in mat.properties)
-				properties[kv.Key] = kv.Value;
-		}
 	}
 }

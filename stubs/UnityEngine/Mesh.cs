@@ -27,23 +27,6 @@ namespace UnityEngine
 			triangles = tris;
 		}
 
-		public void RecalculateNormals()
-		{
-		}
-
-		public void RecalculateBounds()
-		{
-			if (vertices.Length == 0)
-			{
-				bounds = new Bounds(Vector3.zero, Vector3.zero);
-				return;
-			}
-			Bounds b = new Bounds(vertices[0], Vector3.zero);
-			foreach (Vector3 v in vertices)
-				b.Encapsulate(v);
-			bounds = b;
-		}
-
 		public void Clear()
 		{
 			vertices = new Vector3[0];

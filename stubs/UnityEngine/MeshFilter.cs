@@ -4,11 +4,5 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh mesh { get; set; }
-
-		public Mesh sharedMesh
-		{
-			get { return mesh; }
-			set { mesh = value; }
-		}
 	}
 }

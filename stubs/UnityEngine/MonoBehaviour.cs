@@ -14,8 +14,6 @@ namespace UnityEngine
 			StandIn.FrameLoop.Behaviours.Add(this);
 		}
 
-		public bool useGUILayout { get; set; }
-
 		internal override void OnAwake()
 		{
 			StandIn.Messages.Call(this, "Awake");
@@ -128,11 +126,6 @@ namespace UnityEngine
 		public void Invoke(string methodName, float time)
 		{
 			StandIn.FrameLoop.AddTimer(this, methodName, time, -1f);
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			StandIn.FrameLoop.AddTimer(this, methodName, time, repeatRate);
 		}
 
 		public void CancelInvoke()

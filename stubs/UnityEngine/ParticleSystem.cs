@@ -11,9 +11,6 @@ namespace UnityEngine
 		internal float durationValue = 5f;
 		internal MinMaxCurve startLifetimeValue = new MinMaxCurve(5f);
 		internal MinMaxCurve startSizeValue = new MinMaxCurve(1f);
-		internal MinMaxCurve startSpeedValue = new MinMaxCurve(5f);
-		internal MinMaxGradient startColorValue = new MinMaxGradient(Color.white);
-		internal float simulationSpeedValue = 1f;
 		internal MinMaxCurve startDelayValue = new MinMaxCurve(0f);
 		internal ParticleSystemSimulationSpace simulationSpaceValue;
 		internal bool playOnAwakeValue = true;
@@ -38,11 +35,6 @@ namespace UnityEngine
 		public bool isPaused
 		{
 			get { return paused; }
-		}
-
-		public bool isStopped
-		{
-			get { return !isPlaying && !paused; }
 		}
 
 		public bool isEmitting
@@ -103,10 +95,6 @@ namespace UnityEngine
 		}
 
 		public void Simulate(float t)
-		{
-		}
-
-		public void Emit(int count)
 		{
 		}
 
@@ -179,28 +167,10 @@ namespace UnityEngine
 				set { system.startSizeValue = value; }
 			}
 
-			public MinMaxCurve startSpeed
-			{
-				get { return system.startSpeedValue; }
-				set { system.startSpeedValue = value; }
-			}
-
-			public MinMaxGradient startColor
-			{
-				get { return system.startColorValue; }
-				set { system.startColorValue = value; }
-			}
-
 			public MinMaxCurve startDelay
 			{
 				get { return system.startDelayValue; }
 				set { system.startDelayValue = value; }
-			}
-
-			public float simulationSpeed
-			{
-				get { return system.simulationSpeedValue; }
-				set { system.simulationSpeedValue = value; }
 			}
 
 			public ParticleSystemSimulationSpace simulationSpace
@@ -271,21 +241,6 @@ namespace UnityEngine
 			}
 		}
 
-		public struct MinMaxGradient
-		{
-			public MinMaxGradient(Color color)
-			{
-				this.color = color;
-			}
-
-			public Color color { get; set; }
-
-			public static implicit operator MinMaxGradient(Color color)
-			{
-				return new MinMaxGradient(color);
-			}
-		}
-
 		public struct Particle
 		{
 			public Vector3 position { get; set; }
@@ -297,8 +252,6 @@ namespace UnityEngine
 			public float startLifetime { get; set; }
 
 			public float startSize { get; set; }
-
-			public Color32 startColor { get; set; }
 
 			public float rotation { get; set; }
 		}

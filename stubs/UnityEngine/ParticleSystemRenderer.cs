@@ -4,7 +4,5 @@ namespace UnityEngine
 	public sealed class ParticleSystemRenderer : Renderer
 	{
 		public float maxParticleSize { get; set; } = 0.5f;
-
-		public float minParticleSize { get; set; }
 	}
 }

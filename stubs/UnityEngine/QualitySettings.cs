@@ -15,11 +15,6 @@ namespace UnityEngine
 			return level;
 		}
 
-		public static void SetQualityLevel(int index)
-		{
-			level = Mathf.Clamp(index, 0, names.Length - 1);
-		}
-
 		public static int masterTextureLimit { get; set; }
 
 		public static int antiAliasing { get; set; }

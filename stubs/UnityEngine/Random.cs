@@ -62,10 +62,5 @@ namespace UnityEngine
 		{
 			get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); }
 		}
-
-		public static Color ColorHSV()
-		{
-			return Color.HSVToRGB(value, value, value);
-		}
 	}
 }

@@ -33,32 +33,9 @@ namespace UnityEngine
 
 		public static RenderTexture active { get; set; }
 
-		public bool IsCreated()
-		{
-			return true;
-		}
-
 		public bool Create()
 		{
 			return true;
-		}
-
-		public void Release()
-		{
-		}
-
-		public static RenderTexture GetTemporary(int width, int height)
-		{
-			return new RenderTexture(width, height, 0);
-		}
-
-		public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
-		{
-			return new RenderTexture(width, height, depthBuffer);
-		}
-
-		public static void ReleaseTemporary(RenderTexture temp)
-		{
 		}
 	}
 }

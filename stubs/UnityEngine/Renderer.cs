@@ -36,16 +36,8 @@ namespace UnityEngine
 			set { materialList = value ?? new Material[0]; }
 		}
 
-		public int sortingOrder { get; set; }
-
-		public string sortingLayerName { get; set; } = "Default";
-
-		public int sortingLayerID { get; set; }
-
 		public Bounds bounds { get; set; }
 
 		public Rendering.ShadowCastingMode shadowCastingMode { get; set; }
-
-		public bool receiveShadows { get; set; }
 	}
 }

@@ -3,6 +3,5 @@ namespace UnityEngine
 {
 	public class RuntimeAnimatorController : Object
 	{
-		public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
 	}
 }

@@ -3,8 +3,6 @@ namespace UnityEngine
 {
 	public class SkinnedMeshRenderer : Renderer
 	{
-		public Mesh sharedMesh { get; set; }
-
 		public Bounds localBounds { get; set; }
 	}
 }

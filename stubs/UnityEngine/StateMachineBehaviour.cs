@@ -14,13 +14,5 @@ namespace UnityEngine
 		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 		{
 		}
-
-		public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-		{
-		}
-
-		public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-		{
-		}
 	}
 }

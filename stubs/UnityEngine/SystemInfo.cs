@@ -14,8 +14,6 @@ namespace UnityEngine
 			get { return Environment.MachineName; }
 		}
 
-		public static DeviceType deviceType { get; set; } = DeviceType.Handheld;
-
 		public static string operatingSystem
 		{
 			get { return Environment.OSVersion.ToString(); }
@@ -45,18 +43,6 @@ namespace UnityEngine
 		public static string graphicsDeviceVersion { get; set; } = "OpenGL ES 3.0";
 
 		public static Rendering.GraphicsDeviceType graphicsDeviceType { get; set; } = Rendering.GraphicsDeviceType.OpenGLES3;
-
-		public static int graphicsShaderLevel { get; set; } = 35;
-
-		public static bool supportsImageEffects
-		{
-			get { return true; }
-		}
-
-		public static bool supportsRenderTextures
-		{
-			get { return true; }
-		}
 
 		public static int maxTextureSize
 		{

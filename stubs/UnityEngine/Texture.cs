@@ -8,9 +8,5 @@ namespace UnityEngine
 		public virtual int height { get; set; }
 
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-
-		public TextureWrapMode wrapMode { get; set; }
-
-		public int anisoLevel { get; set; } = 1;
 	}
 }

@@ -60,16 +60,6 @@ namespace UnityEngine
 			return new IntPtr(GetInstanceID());
 		}
 
-		public Color[] GetPixels()
-		{
-			return (Color[])pixels.Clone();
-		}
-
-		public void SetPixels(Color[] colors)
-		{
-			Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
-		}
-
 		public Color32[] GetPixels32()
 		{
 			return Array.ConvertAll(pixels, c => (Color32)c);
@@ -92,15 +82,6 @@ namespace UnityEngine
 		public bool LoadImage(byte[] data)
 		{
 			return data != null && data.Length > 0;
-		}
-
-		public byte[] EncodeToPNG()
-		{
-			return new byte[0];
-		}
-
-		public void ReadPixels(Rect source, int destX, int destY)
-		{
 		}
 	}
 }

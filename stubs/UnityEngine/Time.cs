@@ -21,8 +21,6 @@ namespace UnityEngine
 			get { return deltaTime; }
 		}
 
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-
 		public static float fixedTime
 		{
 			get { return time; }
@@ -36,13 +34,6 @@ namespace UnityEngine
 		{
 			get { return (float)clock.Elapsed.TotalSeconds; }
 		}
-
-		public static float timeSinceLevelLoad
-		{
-			get { return time - levelLoadTime; }
-		}
-
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 
 		internal static void Advance(float step)
 		{

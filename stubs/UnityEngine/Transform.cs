@@ -103,8 +103,6 @@ namespace UnityEngine
 			get { return children.Count; }
 		}
 
-		public bool hasChanged { get; set; }
-
 		public void SetParent(Transform p)
 		{
 			SetParent(p, true);
@@ -182,26 +180,6 @@ namespace UnityEngine
 			return t;
 		}
 
-		public Transform FindChild(string n)
-		{
-			return Find(n);
-		}
-
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; t != null; t = t.parentTransform)
-			{
-				if (t == p)
-					return true;
-			}
-			return false;
-		}
-
-		public int GetSiblingIndex()
-		{
-			return parentTransform == null ? 0 : parentTransform.children.FindIndex(t => ReferenceEquals(t, this));
-		}
-
 		public void SetSiblingIndex(int index)
 		{
 			if (parentTransform == null)
@@ -209,11 +187,6 @@ namespace UnityEngine
 			List<Transform> list = parentTransform.children;
 			list.RemoveAll(t => ReferenceEquals(t, this));
 			list.Insert(Mathf.Clamp(index, 0, list.Count), this);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
 		}
 
 		public void SetAsLastSibling()
@@ -258,11 +231,6 @@ namespace UnityEngine
 		public Vector3 TransformVector(Vector3 v)
 		{
 			return TransformPoint(v) - TransformPoint(Vector3.zero);
-		}
-
-		public Vector3 InverseTransformVector(Vector3 v)
-		{
-			return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero);
 		}
 
 		public void Translate(Vector3 translation)

@@ -58,11 +58,6 @@ namespace UnityEngine
 			get { return isDone ? 1f : 0f; }
 		}
 
-		public float uploadProgress
-		{
-			get { return isDone ? 1f : 0f; }
-		}
-
 		public string error
 		{
 			get
@@ -103,16 +98,6 @@ namespace UnityEngine
 				t.LoadImage(bytes);
 				return t;
 			}
-		}
-
-		public static string EscapeURL(string s)
-		{
-			return Uri.EscapeDataString(s);
-		}
-
-		public static string UnEscapeURL(string s)
-		{
-			return Uri.UnescapeDataString(s);
 		}
 
 		static bool Loopback(Uri uri)

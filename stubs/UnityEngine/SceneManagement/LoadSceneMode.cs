@@ -3,7 +3,5 @@ namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode
 	{
-		Single = 0,
-		Additive = 1
-	}
+		Single = 0	}
 }

@@ -13,16 +13,6 @@ namespace UnityEngine.SceneManagement
 
 		public int buildIndex { get; private set; }
 
-		public bool isLoaded
-		{
-			get { return name != null; }
-		}
-
-		public bool IsValid()
-		{
-			return name != null;
-		}
-
 		public static bool operator ==(Scene a, Scene b) { return a.name == b.name && a.buildIndex == b.buildIndex; }
 		public static bool operator !=(Scene a, Scene b) { return !(a == b); }
 		public override bool Equals(object other) { return other is Scene && (Scene)other == this; }

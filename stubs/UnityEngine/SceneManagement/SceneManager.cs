@@ -24,48 +24,9 @@ namespace UnityEngine.SceneManagement
 			get { return pendingLoads > 0; }
 		}
 
-		public static int sceneCount
-		{
-			get { return loaded.Count; }
-		}
-
-		public static int sceneCountInBuildSettings
-		{
-			get { return buildScenes.Count; }
-		}
-
-		/// <summary>Stand-in only: names of the scenes in build order (build index = position).</summary>
-		public static List<string> BuildScenes
-		{
-			get { return buildScenes; }
-		}
-
 		public static Scene GetActiveScene()
 		{
 			return loaded[loaded.Count - 1];
-		}
-
-		public static Scene GetSceneAt(int index)
-		{
-			return loaded[index];
-		}
-
-		public static Scene GetSceneByName(string name)
-		{
-			return loaded.Find(s => s.name == name);
-		}
-
-		public static bool SetActiveScene(Scene scene)
-		{
-			int i = loaded.IndexOf(scene);
-			if (i < 0)
-				return false;
-			Scene old = GetActiveScene();
-			loaded.RemoveAt(i);
-			loaded.Add(scene);
-			if (activeSceneChanged != null)
-				activeSceneChanged(old, scene);
-			return true;
 		}
 
 		public static void LoadScene(string sceneName)
@@ -111,21 +72,6 @@ namespace UnityEngine.SceneManagement
 				return;
 			}
 			Load(sceneName, mode, op);
-		}
-
-		public static AsyncOperation UnloadSceneAsync(string sceneName)
-		{
-			Scene scene = GetSceneByName(sceneName);
-			AsyncOperation op = new AsyncOperation();
-			StandIn.FrameLoop.NextFrame(() =>
-			{
-				if (loaded.Remove(scene) && sceneUnloaded != null)
-					sceneUnloaded(scene);
-				if (loaded.Count == 0)
-					loaded.Add(new Scene("", -1));
-				op.Finish();
-			});
-			return op;
 		}
 
 		static string NameOf(int buildIndex)
