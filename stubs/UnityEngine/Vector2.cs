@@ -69,7 +69,7 @@ namespace UnityEngine
 		public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
 		public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
 		public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
-		public static float SqrMagnitude(Vector2 a) { return a.sqrMagnitude; }
+		public float SqrMagnitude() { return sqrMagnitude; }
 
 		public static float Angle(Vector2 from, Vector2 to)
 		{
