@@ -86,7 +86,7 @@ namespace UnityEngine
 
 		public static void Quit()
 		{
-			StandIn.FrameLoop.Quit();
+			StandIn.FrameLoop.QuitRequested = true;
 		}
 
 		public static void OpenURL(string url)

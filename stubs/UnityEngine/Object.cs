@@ -43,7 +43,7 @@ namespace UnityEngine
 		public override bool Equals(object other)
 		{
 			Object o = other as Object;
-			if (o == null && other != null)
+			if (ReferenceEquals(o, null) && other != null)
 				return false;
 			return Same(this, o);
 		}
@@ -243,6 +243,14 @@ namespace UnityEngine
 				for (int i = 0; i < list.Count; i++)
 					list[i] = RemapValue(list[i], map, null);
 				return list;
+			}
+			if (vt.IsGenericType && vt.GetGenericTypeDefinition() == typeof(Dictionary<,>))
+			{
+				IDictionary source = (IDictionary)v;
+				IDictionary dict = (IDictionary)Activator.CreateInstance(vt);
+				foreach (DictionaryEntry e in source)
+					dict[RemapValue(e.Key, map, null)] = RemapValue(e.Value, map, null);
+				return dict;
 			}
 			return v;
 		}

@@ -4,6 +4,7 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		Material[] materialList = new Material[0];
+		bool instanced;
 
 		public bool enabled { get; set; } = true;
 
@@ -12,28 +13,52 @@ namespace UnityEngine
 			get { return enabled && gameObject != null && gameObject.activeInHierarchy; }
 		}
 
+		// As in Unity, material/materials give this renderer its own copies of the shared materials on first use.
 		public Material material
 		{
-			get { return materialList.Length > 0 ? materialList[0] : null; }
-			set { materialList = new[] { value }; }
+			get { return materials.Length > 0 ? materialList[0] : null; }
+			set { materials = new[] { value }; }
 		}
 
 		public Material sharedMaterial
 		{
-			get { return material; }
-			set { material = value; }
+			get { return materialList.Length > 0 ? materialList[0] : null; }
+			set { sharedMaterials = new[] { value }; }
 		}
 
 		public Material[] materials
 		{
-			get { return materialList; }
-			set { materialList = value ?? new Material[0]; }
+			get
+			{
+				if (!instanced)
+				{
+					instanced = true;
+					materialList = System.Array.ConvertAll(materialList, m => m == null ? null : new Material(m) { name = m.name + " (Instance)" });
+				}
+				return materialList;
+			}
+			set
+			{
+				materialList = value ?? new Material[0];
+				instanced = true;
+			}
 		}
 
 		public Material[] sharedMaterials
 		{
 			get { return materialList; }
-			set { materialList = value ?? new Material[0]; }
+			set
+			{
+				materialList = value ?? new Material[0];
+				instanced = false;
+			}
+		}
+
+		internal override void AfterClone(Object source)
+		{
+			base.AfterClone(source);
+			materialList = (Material[])materialList.Clone();
+			instanced = false;
 		}
 
 		public Bounds bounds { get; set; }

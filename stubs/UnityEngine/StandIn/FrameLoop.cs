@@ -95,6 +95,9 @@ namespace UnityEngine.StandIn
 			}
 
 			DestroyPending();
+
+			if (QuitRequested)
+				Quit();
 		}
 
 		static void Each(MonoBehaviour[] list, string message)
@@ -146,14 +149,14 @@ namespace UnityEngine.StandIn
 		/// <summary>Runs n frames.</summary>
 		public static void RunFrames(int n)
 		{
-			for (int i = 0; i < n; i++)
+			for (int i = 0; i < n && !QuitRequested; i++)
 				Step();
 		}
 
 		/// <summary>Runs frames until the condition holds (checked before each frame); false if maxFrames ran out first.</summary>
 		public static bool RunUntil(Func<bool> condition, int maxFrames)
 		{
-			for (int i = 0; i < maxFrames; i++)
+			for (int i = 0; i < maxFrames && !QuitRequested; i++)
 			{
 				if (condition())
 					return true;
@@ -172,19 +175,27 @@ namespace UnityEngine.StandIn
 			}
 		}
 
-		/// <summary>Sends OnApplicationQuit to every live script and destroys every object.</summary>
+		/// <summary>True once Application.Quit was called (the frame in progress ends, then Quit() runs) or Quit() ran.</summary>
+		public static bool QuitRequested { get; internal set; }
+
+		static bool quitDone;
+
+		/// <summary>Sends OnApplicationQuit to every live script and destroys every object; the loop runs no more frames.</summary>
 		public static void Quit()
 		{
+			QuitRequested = true;
+			if (quitDone)
+				return;
+			quitDone = true;
 			foreach (MonoBehaviour b in Behaviours.ToArray())
 			{
 				if (b.isActiveAndEnabled)
 					Messages.Call(b, "OnApplicationQuit");
 			}
-			Reset();
+			DestroyAll();
 		}
 
-		/// <summary>Destroys every object and puts time and the loop back to their start (for tests).</summary>
-		public static void Reset()
+		static void DestroyAll()
 		{
 			foreach (GameObject go in SceneObjects.ToArray())
 			{
@@ -193,6 +204,12 @@ namespace UnityEngine.StandIn
 			}
 			foreach (Object o in Object.Live.ToArray())
 				o.DestroyNow();
+		}
+
+		/// <summary>Destroys every object and puts time and the loop back to their start (for tests).</summary>
+		public static void Reset()
+		{
+			DestroyAll();
 			SceneObjects.Clear();
 			Behaviours.Clear();
 			Coroutines.Clear();
@@ -200,6 +217,8 @@ namespace UnityEngine.StandIn
 			PendingDestroy.Clear();
 			pendingActions.Clear();
 			Exceptions.Clear();
+			QuitRequested = false;
+			quitDone = false;
 			Time.Restart();
 		}
 	}
