@@ -100,6 +100,22 @@ public class EventDelegate
 		return ed;
 	}
 
+	public static void Add(List<EventDelegate> list, EventDelegate ev)
+	{
+		if (list == null || ev == null)
+		{
+			return;
+		}
+		for (int i = 0; i < list.Count; ++i)
+		{
+			if (ev.Equals(list[i]))
+			{
+				return;
+			}
+		}
+		list.Add(ev);
+	}
+
 	public static bool Remove(List<EventDelegate> list, Callback callback)
 	{
 		if (list == null)
