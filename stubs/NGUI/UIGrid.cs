@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UIGrid: lays its children out in cells of cellWidth x cellHeight, maxPerLine a row.
+// Stand-in for NGUI's UIGrid: lays its children out in cells of cellWidth x cellHeight, maxPerLine a row, on start and on the frame after it is enabled again.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -18,24 +18,29 @@ public class UIGrid : UIWidgetContainer
 	public int maxPerLine = 0;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
-	public bool repositionNow = false;
 	public Comparison<Transform> onCustomSort;
 
-	private bool mReposition = false;
+	public bool repositionNow
+	{
+		set
+		{
+			if (value)
+			{
+				enabled = true;
+			}
+		}
+	}
 
 	protected virtual void Start()
 	{
 		Reposition();
+		enabled = false;
 	}
 
 	protected virtual void Update()
 	{
-		if (repositionNow || mReposition)
-		{
-			repositionNow = false;
-			mReposition = false;
-			Reposition();
-		}
+		Reposition();
+		enabled = false;
 	}
 
 	public List<Transform> GetChildList()
@@ -76,7 +81,7 @@ public class UIGrid : UIWidgetContainer
 		if (trans != null)
 		{
 			trans.parent = transform;
-			mReposition = true;
+			Reposition();
 		}
 	}
 

@@ -3,24 +3,38 @@ using UnityEngine;
 
 public class UITable : UIWidgetContainer
 {
-	public bool repositionNow = false;
+	private bool mReposition = false;
+
+	public bool repositionNow
+	{
+		set
+		{
+			if (value)
+			{
+				mReposition = true;
+				enabled = true;
+			}
+		}
+	}
 
 	protected virtual void Start()
 	{
 		Reposition();
+		enabled = false;
 	}
 
 	protected virtual void LateUpdate()
 	{
-		if (repositionNow)
+		if (mReposition)
 		{
-			repositionNow = false;
 			Reposition();
 		}
+		enabled = false;
 	}
 
 	public void Reposition()
 	{
+		mReposition = false;
 		Transform myTrans = transform;
 		float y = 0f;
 		for (int i = 0; i < myTrans.childCount; ++i)
