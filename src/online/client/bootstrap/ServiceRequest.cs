@@ -244,7 +244,7 @@ namespace online.client.bootstrap
 				http.Delete(url, headers, "application/json", OnHttpCallSuccess, OnHttpCallFailure);
 				break;
 			default:
-				string body = postBody == null ? "{}" : postBody as string ?? JSON.Dump(postBody, EncodeOptions.NoTypeHints);
+				string body = postBody == null ? "{}" : postBody as string ?? JSON.Dump(postBody, EncodeOptions.NoTypeHints | EncodeOptions.IncludePublicProperties);
 				http.Post(url, headers, "application/json", body, OnHttpCallSuccess, OnHttpCallFailure, timeout);
 				break;
 			}

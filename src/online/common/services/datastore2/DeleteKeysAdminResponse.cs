@@ -1,0 +1,7 @@
+namespace online.common.services.datastore2
+{
+	public class DeleteKeysAdminResponse
+	{
+		public string[] deletedKeys;
+	}
+}

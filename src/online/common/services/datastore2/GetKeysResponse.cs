@@ -1,0 +1,7 @@
+namespace online.common.services.datastore2
+{
+	public class GetKeysResponse
+	{
+		public GetKeyValueDTO[] kvps;
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace online.common.services.itemtx
+{
+	public class ItemDefTagDTO
+	{
+		public long id;
+		public string name;
+	}
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Collections.Generic;
+
+namespace online.common.services.itemtx
+{
+	public class ItemInstanceDTO
+	{
+		public long id;
+		public long itemDef_id;
+		public long? itemSlot_id;
+		public long itemSlotSequence;
+		public int quantity;
+		public int level;
+		public string meta;
+		public long? user_id;
+		public DateTime? createdOn;
+		public DateTime? modifiedOn;
+		
+		public ItemInstanceDTO Clone()
+		{
+		return (ItemInstanceDTO)MemberwiseClone();
+		}
+	}
+}

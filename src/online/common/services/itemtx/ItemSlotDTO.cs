@@ -1,0 +1,13 @@
+using System;
+
+namespace online.common.services.itemtx
+{
+	public class ItemSlotDTO
+	{
+		public long id;
+		public string name;
+		public long slotType;
+		public int sequenceLimit;
+		public int? expansionLimit;
+	}
+}
