@@ -9,5 +9,6 @@ namespace online.common.services.itemtx
 		public long slotType;
 		public int sequenceLimit;
 		public int? expansionLimit;
+		public long? expansionItemDef_id;
 	}
 }

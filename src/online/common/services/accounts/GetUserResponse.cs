@@ -1,0 +1,9 @@
+namespace online.common.services.accounts
+{
+	public class GetUserResponse
+	{
+		public string userId;
+		public UserDTO user;
+		public ExternalIdentityDTO[] externalIdentities;
+	}
+}

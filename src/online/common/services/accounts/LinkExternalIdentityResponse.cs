@@ -1,0 +1,10 @@
+namespace online.common.services.accounts
+{
+	public class LinkExternalIdentityResponse
+	{
+		public string userId;
+		public UserDTO user;
+		public ExternalIdentityDTO[] externalIdentities;
+		public string movedFromUserId;
+	}
+}

@@ -1,0 +1,7 @@
+namespace online.common.services.accounts
+{
+	public class UnlinkExternalIdentityResponse
+	{
+		public ExternalIdentityDTO[] externalIdentities;
+	}
+}

@@ -1,0 +1,16 @@
+namespace online.common.services.itemtx.client
+{
+	public class ItemTxCommandSellItem : ItemTxCommand
+	{
+		public override string Type
+		{
+			get { return "SellItem"; }
+		}
+
+		public long ItemInstanceId { get; set; }
+		public long ItemDefId { get; set; }
+		public int Quantity { get; set; }
+		public int Level { get; set; }
+		public int RollSequence { get; set; }
+	}
+}

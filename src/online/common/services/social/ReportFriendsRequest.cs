@@ -1,0 +1,9 @@
+namespace online.common.services.social
+{
+	[RhRoute("/social/reportFriends", "POST")]
+	[RhAuthenticated]
+	public class ReportFriendsRequest
+	{
+		public ExternalIdentityLookup[] friends;
+	}
+}

@@ -1,0 +1,7 @@
+namespace online.common.services.social
+{
+	public class UserInfoByExternalIdentityResponse
+	{
+		public online.common.services.UserInfo[] users;
+	}
+}
