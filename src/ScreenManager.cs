@@ -20,7 +20,7 @@ public class ScreenManager : Singleton<ScreenManager>
     private readonly Dictionary<string, UIScreen> screenInstances = new Dictionary<string, UIScreen>();
 
     private int inputDisableCount;
-    private ScreenModelPayload screenModelPayload;
+    private object screenModelPayload;
 
     public static new void ResetStaticVariables()
     {
@@ -51,12 +51,12 @@ public class ScreenManager : Singleton<ScreenManager>
 
     #region Payload
 
-    public ScreenModelPayload GetScreenModelPayload()
+    public object GetScreenModelPayload()
     {
         return screenModelPayload;
     }
 
-    public void SetScreenModelPayload(ScreenModelPayload payload)
+    public void SetScreenModelPayload(object payload)
     {
         screenModelPayload = payload;
     }
@@ -288,7 +288,7 @@ public class ScreenManager : Singleton<ScreenManager>
         return screen;
     }
 
-    public UIScreen PushScreen(string screenName, ScreenModelPayload payload = null)
+    public UIScreen PushScreen(string screenName, object payload = null)
     {
         UIScreen screen = GetOrCreateUnstackedScreen(screenName);
         if (screen == null)

@@ -26,7 +26,7 @@ public class ScreenTransitioner : Singleton<ScreenTransitioner>
 
     public ScreenModelPayload GetScreenModelPayload()
     {
-        return ScreenManager.Instance.GetScreenModelPayload();
+        return ScreenManager.Instance.GetScreenModelPayload() as ScreenModelPayload;
     }
 
     public void SetLastSelectedLocationDef(SimWorldDefinition worldDef, SimLocationDefinition locationDef = null)
