@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Lornetro.Events;
 using TalviNia;
+using Tags = TalviNia.Tags;
 using TalviNia.Store;
 using TalviNia.Store.VirtualCurrencyPurchaseFlow;
 using UnityEngine;

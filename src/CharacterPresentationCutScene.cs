@@ -1,6 +1,7 @@
 using System.Collections;
 using Lornetro;
 using TalviNia;
+using Tags = TalviNia.Tags;
 using UnityEngine;
 
 public class CharacterPresentationCutScene : CutScene

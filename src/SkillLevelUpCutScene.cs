@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Lornetro;
 using TalviNia;
+using Tags = TalviNia.Tags;
 using UnityEngine;
 
 public class SkillLevelUpCutScene : CutScene

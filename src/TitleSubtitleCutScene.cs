@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using TalviNia;
+using Tags = TalviNia.Tags;
 
 public class TitleSubtitleCutScene : CutScene
 {
