@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using GARLETOR;
 using Lornetro;
 using common.x.tinyjson;
-using Modules.Analytics;
 
 [JsonObject(MemberSerialization.OptIn)]
 public class BlackSimState : SimState

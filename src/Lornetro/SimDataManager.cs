@@ -5,10 +5,8 @@ namespace Lornetro {
 	using System.Linq;
 
 	using GARLETOR;
-	using GARLETOR.Services;
 	using GARLETOR.SimData.Enums;
 	using TalviNia;
-	using TalviNia.Services.Enums;
 
 	using common.x.tinyjson;
 	using common.x.tinyjson.types;

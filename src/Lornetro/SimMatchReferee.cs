@@ -358,11 +358,13 @@ namespace Lornetro
             SimPlayerChallenger opponent = OpponentChallenger;
 
             agentTurnCounter++;
+            // The finished action resolves its effects as it expires; they are applied before deaths are checked.
+            current.RemoveExpiredActions();
+            current.ProcessPendingEffects(opponent);
+            opponent.ProcessPendingEffects(current);
             current.UpdateEffectsOnAgentTurnEnd();
             current.TriggerDeadAgents();
             opponent.TriggerDeadAgents();
-            current.ProcessPendingEffects(opponent);
-            opponent.ProcessPendingEffects(current);
             current.NextAIAgent();
 
             log.roundCounter = roundCounter;

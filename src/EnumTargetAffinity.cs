@@ -1,0 +1,9 @@
+public enum EnumTargetAffinity
+{
+    Any,
+    Physical,
+    Magical,
+    True,
+    Healing,
+    DelayedHealing,
+}

@@ -1,0 +1,8 @@
+namespace GARLETOR.SimData.Enums
+{
+    public enum DataFormatTypes
+    {
+        COLUMNS,
+        JSON,
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace Lornetro
+{
+    // A behaviour that applies its effects through effect bundles.
+    public interface IEffectBundleOwner
+    {
+        IList<SimEffectBundle> EffectBundles { get; }
+    }
+}

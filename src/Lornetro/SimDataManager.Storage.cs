@@ -1,0 +1,37 @@
+namespace Lornetro {
+	using System;
+	using System.Collections.Generic;
+
+	using GARLETOR.SimData.Enums;
+
+	public partial class SimDataManager {
+		private static Dictionary<SimDataTypes, DataFormat> dataFiles;
+
+		private readonly SimDataTypes[] databaseSimDataTypes;
+
+		private Dictionary<SimDataTypes, SimDataWrapper> _simTunableObjectDictionaryBySDTByVersion;
+
+		// Every data type has its place from the start, with an empty first version, so that a type
+		// whose file is empty or not yet loaded reads as having no objects.
+		private Dictionary<SimDataTypes, SimDataWrapper> simTunableObjectDictionaryBySDTByVersion {
+			get {
+				return _simTunableObjectDictionaryBySDTByVersion;
+			}
+			set {
+				_simTunableObjectDictionaryBySDTByVersion = value;
+				foreach (SimDataTypes dataType in Enum.GetValues(typeof(SimDataTypes))) {
+					if (dataType == SimDataTypes.LENGTH || value.ContainsKey(dataType)) {
+						continue;
+					}
+					SimDataWrapper wrapper = new SimDataWrapper();
+					wrapper.SimData[defaultDataVersion] = new Dictionary<int, SimTunableObject>();
+					value[dataType] = wrapper;
+				}
+			}
+		}
+
+		private partial class DataFormat {
+			public DataFormatTypes formatType;
+		}
+	}
+}

@@ -1,0 +1,31 @@
+using System;
+using common.x.tinyjson;
+using GARLETOR;
+
+namespace Lornetro
+{
+	// A battle modifier of a quest or arena: one stat (domain) of one side (target), changed by op with a fixed-point value.
+	[Serializable]
+	public class SimModifierDefinition : SimItemDefinition
+	{
+		public SimModifierTarget target;
+		public SimModifierDomain domain;
+		public SimModifierOp op;
+		public int rawValue;
+
+		public SimModifierDefinition() : base(SimDataTypes.Modifier)
+		{
+		}
+
+		[Exclude]
+		public fpInt32 Value
+		{
+			get
+			{
+				fpInt32 value = new fpInt32();
+				value.Deserialize(rawValue);
+				return value;
+			}
+		}
+	}
+}

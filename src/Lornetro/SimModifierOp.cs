@@ -1,0 +1,9 @@
+namespace Lornetro
+{
+    public enum SimModifierOp
+    {
+        Sum,
+        Multiply,
+        Divide,
+    }
+}
