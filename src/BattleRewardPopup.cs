@@ -1,15 +1,12 @@
 using blackcomb.common.services.loot;
 using Lornetro;
 using DG.Tweening;
-using Facebook.MiniJSON;
 using Game.Ui.RewardItem;
 using online.reference;
-using Reference;
 using TalviNia.Tags;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Image = UnityEngine.UI.Image;
 using PathologicalGames;
 using System.Collections;
 

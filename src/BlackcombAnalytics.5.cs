@@ -4,19 +4,12 @@ using UnityEngine;
 using System.Linq;
 using System.Collections.Generic;
 using Lornetro;
-using Blackcomb.GameDialog;
 using Lornetro.Events;
 using Unibill.Impl;
-using Leanplum;
-using AssemblyCSharp;
-using blackcomb.common.services.photon;
 using ICSharpCode.SharpZipLib.GZip;
 using common.x.tinyjson;
 using online.common.services.itemtx;
-using blackcomb.common.services.social;
-using ItemDefinition = blackcomb.common.services.catalog.FakeItemDefinition;
 using TalviNia.Store;
-using Blackcomb.UIToolkit;
 using online.common.services;
 using blackcomb.common.services.dailyChallenges;
 using blackcomb.common.services.missionChallenge;
@@ -107,7 +100,7 @@ public partial class BlackcombAnalytics : MonoBehaviour
 
     private void OnPlayerLevelUp(object sender, OnPlayerLevelUp args)
     {
-        BlackcombPlayerDTO player = BlackcombOnlineManager.Instance.Client.PlayerClient.Player;
+        blackcomb.common.services.players.BlackcombPlayerDTO player = BlackcombOnlineManager.Instance.Client.PlayerClient.Player;
         var eventParams = new Dictionary<string, object>
         {
             {"gameData_previousPlayerLevel_ecosSaved", player.level - 1},

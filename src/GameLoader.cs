@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using Leanplum;
 
 using online.common;
 using online.common.services.assetbundle;
@@ -19,12 +18,6 @@ using TalviNia.Analytics;
 using TalviNia;
 
 using Lornetro;
-using Blackcomb.Analytics.Json;
-using Blackcomb.Analytics.VanillaModels;
-using Blackcomb.Fti;
-using Blackcomb.Model;
-using Blackcomb.Model.CardDatabase;
-using Blackcomb.Messages;
 
 using JalleMex;
 

@@ -2,81 +2,104 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
-using GARLETOR.SimData.Enums;
+using GARLETOR;
 
 /// <summary>
-/// Caches what reflection finds about a type: its public fields and settable properties, how to
-/// make one, and how to read one from the text of a data file.
+/// Caches what reflection says about types: their public members, how to build them, and types by name.
 /// </summary>
-public class ReflectionCache
+public sealed class ReflectionCache
 {
-    public class MemberEntry
+    public sealed class MemberEntry
     {
         public string name;
         public Type type;
-        public List<Type> attributeTypes = new List<Type>();
+        public ICollection<Type> attributeTypes;
 
-        private readonly FieldInfo field;
-        private readonly PropertyInfo property;
+        readonly FieldInfo _field;
+        readonly PropertyInfo _property;
 
         public MemberEntry(FieldInfo field)
         {
-            this.field = field;
+            _field = field;
             name = field.Name;
             type = field.FieldType;
-            AddAttributes(field.GetCustomAttributes(true));
+            attributeTypes = GetAttributeTypes(field);
         }
 
         public MemberEntry(PropertyInfo property)
         {
-            this.property = property;
+            _property = property;
             name = property.Name;
             type = property.PropertyType;
-            AddAttributes(property.GetCustomAttributes(true));
+            attributeTypes = GetAttributeTypes(property);
         }
 
-        private void AddAttributes(object[] attributes)
+        static ICollection<Type> GetAttributeTypes(MemberInfo member)
         {
-            for (int i = 0; i < attributes.Length; i++)
+            HashSet<Type> types = new HashSet<Type>();
+            foreach (object attribute in member.GetCustomAttributes(true))
             {
-                attributeTypes.Add(attributes[i].GetType());
+                types.Add(attribute.GetType());
             }
+            return types;
         }
 
         public object GetValue(object instance)
         {
-            return field != null ? field.GetValue(instance) : property.GetValue(instance, null);
+            return _field != null ? _field.GetValue(instance) : _property.GetValue(instance, null);
         }
 
         public void SetValue(object instance, object value)
         {
-            if (field != null)
+            if (_field != null)
             {
-                field.SetValue(instance, value);
+                _field.SetValue(instance, value);
             }
             else
             {
-                property.SetValue(instance, value, null);
+                _property.SetValue(instance, value, null);
             }
         }
     }
 
-    public class TypeEntry
+    public sealed class TypeEntry
     {
-        public string name;
-        public Type type;
-        public PrimitiveType primitiveType;
-        public List<MemberEntry> members = new List<MemberEntry>();
-        public Dictionary<string, MemberEntry> membersByName = new Dictionary<string, MemberEntry>();
-        public Func<object> InvokeDefaultConstructor;
+        public readonly string name;
+        public readonly Type type;
+        public readonly PrimitiveType primitiveType;
+        public readonly List<MemberEntry> members = new List<MemberEntry>();
+        public readonly IDictionary<string, MemberEntry> membersByName = new Dictionary<string, MemberEntry>();
+        public readonly Func<object> InvokeDefaultConstructor;
 
         public TypeEntry(Type type)
         {
             this.type = type;
-            name = type.FullName;
+            name = type.FullName ?? type.Name;
             primitiveType = GetPrimitiveType(type);
 
-            if (primitiveType == PrimitiveType.None && !type.IsAbstract && !type.IsInterface)
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (field.IsInitOnly || field.IsLiteral)
+                {
+                    continue;
+                }
+                Add(new MemberEntry(field));
+            }
+
+            foreach (PropertyInfo property in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (!property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0)
+                {
+                    continue;
+                }
+                if (property.GetGetMethod() == null || property.GetSetMethod() == null)
+                {
+                    continue;
+                }
+                Add(new MemberEntry(property));
+            }
+
+            if (!type.IsAbstract && !type.IsInterface && !type.ContainsGenericParameters && primitiveType == PrimitiveType.None)
             {
                 ConstructorInfo constructor = type.GetConstructor(Type.EmptyTypes);
                 if (constructor != null)
@@ -88,24 +111,9 @@ public class ReflectionCache
                     InvokeDefaultConstructor = () => Activator.CreateInstance(type);
                 }
             }
-
-            if (primitiveType == PrimitiveType.None)
-            {
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
-                {
-                    AddMember(new MemberEntry(field));
-                }
-                foreach (PropertyInfo property in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
-                {
-                    if (property.CanWrite && property.GetSetMethod() != null && property.GetIndexParameters().Length == 0)
-                    {
-                        AddMember(new MemberEntry(property));
-                    }
-                }
-            }
         }
 
-        private void AddMember(MemberEntry member)
+        void Add(MemberEntry member)
         {
             if (membersByName.ContainsKey(member.name))
             {
@@ -115,90 +123,135 @@ public class ReflectionCache
             membersByName[member.name] = member;
         }
 
-        private static PrimitiveType GetPrimitiveType(Type type)
+        static PrimitiveType GetPrimitiveType(Type type)
         {
-            if (type == typeof(string)) return PrimitiveType.String;
-            if (type == typeof(bool)) return PrimitiveType.Bool;
-            if (type == typeof(int)) return PrimitiveType.Int;
-            if (type == typeof(long)) return PrimitiveType.Long;
-            if (type == typeof(uint)) return PrimitiveType.UInt;
-            if (type == typeof(ulong)) return PrimitiveType.ULong;
-            if (type == typeof(float)) return PrimitiveType.Float;
-            if (type == typeof(double)) return PrimitiveType.Double;
-            if (type.IsEnum) return PrimitiveType.Enum;
-            if (type.IsArray) return PrimitiveType.Array;
+            if (type.IsEnum)
+            {
+                return PrimitiveType.Enum;
+            }
+
+            switch (Type.GetTypeCode(type))
+            {
+                case TypeCode.Boolean: return PrimitiveType.Bool;
+                case TypeCode.Char: return PrimitiveType.Char;
+                case TypeCode.Byte: return PrimitiveType.Byte;
+                case TypeCode.SByte: return PrimitiveType.SByte;
+                case TypeCode.Int16: return PrimitiveType.Short;
+                case TypeCode.UInt16: return PrimitiveType.UShort;
+                case TypeCode.Int32: return PrimitiveType.Int;
+                case TypeCode.UInt32: return PrimitiveType.UInt;
+                case TypeCode.Int64: return PrimitiveType.Long;
+                case TypeCode.UInt64: return PrimitiveType.ULong;
+                case TypeCode.Single: return PrimitiveType.Float;
+                case TypeCode.Double: return PrimitiveType.Double;
+                case TypeCode.Decimal: return PrimitiveType.Decimal;
+                case TypeCode.String: return PrimitiveType.String;
+            }
             return PrimitiveType.None;
         }
 
         /// <summary>
-        /// Reads a value of this type from a data cell; null when the text does not fit the type.
-        /// Arrays are written as items separated by ';' or ','.
+        /// Builds a value of this type from its text; null when the type is not a primitive, an enum or a string, or the text does not parse.
         /// </summary>
-        public object ConstructPrimitiveType(string text)
+        public object ConstructPrimitiveType(string value)
         {
-            text = text ?? string.Empty;
-            switch (primitiveType)
+            if (primitiveType == PrimitiveType.String)
             {
-                case PrimitiveType.String:
-                    return text;
-                case PrimitiveType.Bool:
-                    if (text.Length == 0) return false;
-                    if (text == "1") return true;
-                    if (text == "0") return false;
-                    return bool.Parse(text);
-                case PrimitiveType.Int:
-                    return text.Length == 0 ? 0 : int.Parse(text, CultureInfo.InvariantCulture);
-                case PrimitiveType.Long:
-                    return text.Length == 0 ? 0L : long.Parse(text, CultureInfo.InvariantCulture);
-                case PrimitiveType.UInt:
-                    return text.Length == 0 ? 0U : uint.Parse(text, CultureInfo.InvariantCulture);
-                case PrimitiveType.ULong:
-                    return text.Length == 0 ? 0UL : ulong.Parse(text, CultureInfo.InvariantCulture);
-                case PrimitiveType.Float:
-                    return text.Length == 0 ? 0f : float.Parse(text, CultureInfo.InvariantCulture);
-                case PrimitiveType.Double:
-                    return text.Length == 0 ? 0d : double.Parse(text, CultureInfo.InvariantCulture);
-                case PrimitiveType.Enum:
-                    if (text.Length == 0) return Activator.CreateInstance(type);
-                    int number;
-                    if (int.TryParse(text, out number)) return Enum.ToObject(type, number);
-                    return Enum.Parse(type, text, true);
-                case PrimitiveType.Array:
-                    Type elementType = type.GetElementType();
-                    TypeEntry elementEntry = Instance.GetTypeEntry(elementType);
-                    string[] parts = text.Length == 0 ? new string[0] : text.Split(new char[] { ';', ',' });
-                    Array array = Array.CreateInstance(elementType, parts.Length);
-                    for (int i = 0; i < parts.Length; i++)
+                return value ?? string.Empty;
+            }
+
+            if (primitiveType == PrimitiveType.None)
+            {
+                return null;
+            }
+
+            if (string.IsNullOrEmpty(value))
+            {
+                return Activator.CreateInstance(type);
+            }
+
+            try
+            {
+                if (primitiveType == PrimitiveType.Enum)
+                {
+                    return Enum.Parse(type, value.Trim(), true);
+                }
+                if (primitiveType == PrimitiveType.Bool)
+                {
+                    string trimmed = value.Trim();
+                    if (trimmed == "1")
                     {
-                        array.SetValue(elementEntry.ConstructPrimitiveType(parts[i].Trim()), i);
+                        return true;
                     }
-                    return array;
-                default:
-                    return null;
+                    if (trimmed == "0")
+                    {
+                        return false;
+                    }
+                    return bool.Parse(trimmed);
+                }
+                return Convert.ChangeType(value.Trim(), type, CultureInfo.InvariantCulture);
+            }
+            catch (Exception)
+            {
+                return null;
             }
         }
     }
 
-    private static ReflectionCache instance;
+    static ReflectionCache _instance;
 
-    private readonly Dictionary<Type, TypeEntry> entriesByType = new Dictionary<Type, TypeEntry>();
-    private readonly Dictionary<string, TypeEntry> entriesByName = new Dictionary<string, TypeEntry>();
+    readonly Dictionary<Type, TypeEntry> _typeEntries = new Dictionary<Type, TypeEntry>();
+    readonly Dictionary<string, Type> _typesByName = new Dictionary<string, Type>();
+    readonly Dictionary<Type, IList<Type>> _derivedTypes = new Dictionary<Type, IList<Type>>();
+    readonly Dictionary<Enum, string> _enumNames = new Dictionary<Enum, string>();
+    List<Type> _allTypes;
 
     public static ReflectionCache Instance
     {
         get
         {
-            if (instance == null)
+            if (_instance == null)
             {
-                instance = new ReflectionCache();
+                _instance = new ReflectionCache();
             }
-            return instance;
+            return _instance;
         }
     }
 
     public static void ResetStaticVariables()
     {
-        instance = null;
+        _instance = null;
+    }
+
+    List<Type> AllTypes
+    {
+        get
+        {
+            if (_allTypes == null)
+            {
+                _allTypes = new List<Type>();
+                foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+                {
+                    Type[] types;
+                    try
+                    {
+                        types = assembly.GetTypes();
+                    }
+                    catch (ReflectionTypeLoadException e)
+                    {
+                        types = e.Types;
+                    }
+                    foreach (Type type in types)
+                    {
+                        if (type != null)
+                        {
+                            _allTypes.Add(type);
+                        }
+                    }
+                }
+            }
+            return _allTypes;
+        }
     }
 
     public TypeEntry GetTypeEntry(Type type)
@@ -207,54 +260,142 @@ public class ReflectionCache
         {
             return null;
         }
+
         TypeEntry entry;
-        if (!entriesByType.TryGetValue(type, out entry))
+        if (!_typeEntries.TryGetValue(type, out entry))
         {
             entry = new TypeEntry(type);
-            entriesByType[type] = entry;
+            _typeEntries[type] = entry;
         }
         return entry;
     }
 
-    // Types are looked up by full name, then by short name, in the game's assembly.
     public TypeEntry GetTypeEntry(string typeName)
+    {
+        return GetTypeEntry(FindType(typeName));
+    }
+
+    /// <summary>
+    /// The type of that name, tried under each namespace in turn (an empty one for the name as given).
+    /// </summary>
+    public Type GetType(string[] namespaces, string typeName)
     {
         if (string.IsNullOrEmpty(typeName))
         {
             return null;
         }
-        TypeEntry entry;
-        if (entriesByName.TryGetValue(typeName, out entry))
+
+        Type type = FindTypeByFullName(typeName);
+        if (type != null || namespaces == null)
         {
-            return entry;
+            return type;
         }
-        Type type = typeof(ReflectionCache).Assembly.GetType(typeName) ?? Type.GetType(typeName);
+
+        foreach (string ns in namespaces)
+        {
+            string fullName = string.IsNullOrEmpty(ns) ? typeName : ns + "." + typeName;
+            type = FindTypeByFullName(fullName);
+            if (type != null)
+            {
+                return type;
+            }
+        }
+        return null;
+    }
+
+    Type FindTypeByFullName(string fullName)
+    {
+        Type type;
+        if (_typesByName.TryGetValue(fullName, out type))
+        {
+            return type;
+        }
+
+        type = Type.GetType(fullName, false);
         if (type == null)
         {
-            foreach (Type candidate in typeof(ReflectionCache).Assembly.GetTypes())
+            foreach (Type candidate in AllTypes)
             {
-                if (candidate.Name == typeName)
+                if (candidate.FullName == fullName)
                 {
                     type = candidate;
                     break;
                 }
             }
         }
-        entry = GetTypeEntry(type);
-        entriesByName[typeName] = entry;
-        return entry;
+
+        if (type != null)
+        {
+            _typesByName[fullName] = type;
+        }
+        return type;
     }
 
-    public IList<Type> FindDerivedTypes<T>()
+    Type FindType(string typeName)
     {
-        List<Type> types = new List<Type>();
-        foreach (Type type in typeof(T).Assembly.GetTypes())
+        if (string.IsNullOrEmpty(typeName))
         {
-            if (!type.IsAbstract && typeof(T).IsAssignableFrom(type))
+            return null;
+        }
+
+        Type type = FindTypeByFullName(typeName);
+        if (type != null)
+        {
+            return type;
+        }
+
+        foreach (Type candidate in AllTypes)
+        {
+            if (candidate.Name == typeName)
             {
-                types.Add(type);
+                _typesByName[typeName] = candidate;
+                return candidate;
             }
         }
-        return types;
+        return null;
+    }
+
+    /// <summary>
+    /// Every concrete type that can be used as a T.
+    /// </summary>
+    public IList<Type> FindDerivedTypes<T>()
+    {
+        Type baseType = typeof(T);
+
+        IList<Type> result;
+        if (!_derivedTypes.TryGetValue(baseType, out result))
+        {
+            result = new List<Type>();
+            foreach (Type type in AllTypes)
+            {
+                if (type.IsAbstract || type.IsInterface || type.ContainsGenericParameters)
+                {
+                    continue;
+                }
+                if (baseType.IsAssignableFrom(type))
+                {
+                    result.Add(type);
+                }
+            }
+            _derivedTypes[baseType] = result;
+        }
+        return new List<Type>(result);
+    }
+
+    public string EnumToString<TEnum>(TEnum value)
+    {
+        Enum key = value as Enum;
+        if (key == null)
+        {
+            return value == null ? null : value.ToString();
+        }
+
+        string name;
+        if (!_enumNames.TryGetValue(key, out name))
+        {
+            name = key.ToString();
+            _enumNames[key] = name;
+        }
+        return name;
     }
 }

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Lornetro;
-using Blackcomb.SharedMonoBehaviours.RuntimeAssets.PrefabTables.Interfaces;
 using blackcomb.client.services.asyncpvp;
 using blackcomb.client.services.challenges;
 using blackcomb.common.services.challenges;
@@ -13,7 +12,6 @@ using blackcomb.common.services.loot;
 using blackcomb.common.services.match;
 using blackcomb.common.services.players;
 using blackcomb.common.services.quest;
-using blackcomb.common.services.stats;
 using blackcomb.common.services.teamdecks;
 using blackcomb.common.services.tutorial;
 using online.client.bootstrap;
@@ -177,7 +175,7 @@ namespace blackcomb.client.services.match
 
         private void OnMatchStartSuccess(BlackcombMatchStartResponse resp)
         {
-            if (resp.result != ResultType.SUCCESS)
+            if (resp.result != BlackcombMatchStartResponse.Result.SUCCESS)
                 return;
 
             if (resp.itemTxOutput != null)
