@@ -17,7 +17,7 @@ public class BlackSimManager : SimManager
     public readonly SimDataManager dataManager;
     public SimScenarioData scenarioData;
     public SimBattleReport battleReport = new SimBattleReport();
-    public BTree.BehaviourTreeCollection BTreeCollection;
+    public BehaviourTreeCollection BTreeCollection;
 
     private readonly int randomSeed;
     private readonly bool isMultiplayer;
