@@ -11,7 +11,7 @@ using blackcomb.common.services.match;
 using blackcomb.common.versioning;
 using common.x.tinyjson;
 using DisplayedErrorCodes;
-using JalleMex.ResourceLoader;
+using static JalleMex.ResourceLoader;
 using DordaLia;
 using online.client.bootstrap;
 using online.client.cache;

@@ -8,7 +8,7 @@ using Lornetro;
 using Lornetro.Events;
 using TalviNia;
 using TalviNia.Tags;
-using JalleMex.ResourceLoader;
+using static JalleMex.ResourceLoader;
 
 public class SceneLoadingScreen : UIScreen
 {

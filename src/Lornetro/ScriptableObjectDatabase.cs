@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System;
 using System.IO;
 using JalleMex;
-using JalleMex.ResourceLoader;
+using static JalleMex.ResourceLoader;
 using TalviNia;
 using Lornetro;
 

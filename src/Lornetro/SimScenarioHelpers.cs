@@ -4,7 +4,7 @@ using System.IO;
 using System;
 using System.Xml.Serialization;
 using JalleMex;
-using JalleMex.ResourceLoader;
+using static JalleMex.ResourceLoader;
 
 namespace Lornetro
 {

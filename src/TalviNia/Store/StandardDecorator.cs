@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using JalleMex.ResourceLoader;
+using static JalleMex.ResourceLoader;
 using Lornetro;
 using online.common.services.itemtx;
 using TalviNia.Tags;
