@@ -5,7 +5,6 @@ using blackcomb.client;
 using blackcomb.client.services.match;
 using Lornetro;
 using GARLETOR;
-using GARLETOR.SkyNet.MessageHandler;
 using common.x.tinyjson;
 using common.x.tinyjson.Serialization;
 

@@ -1,0 +1,10 @@
+namespace GARLETOR.SkyNet
+{
+    public class SkyNetRoom
+    {
+        public string Id;
+        public int PlayerCount;
+        public int MaxPlayers;
+        public bool IsPublic;
+    }
+}
