@@ -18,14 +18,11 @@ namespace UnityEngine.Audio
 			return values.TryGetValue(name, out value);
 		}
 
-		public bool ClearFloat(string name)
-		{
-			return values.Remove(name);
-		}
+		readonly System.Collections.Generic.List<AudioMixerGroup> groups = new System.Collections.Generic.List<AudioMixerGroup>();
 
-		public AudioMixerSnapshot FindSnapshot(string name)
+		public AudioMixerGroup[] FindMatchingGroups(string subPath)
 		{
-			return new AudioMixerSnapshot { name = name, audioMixer = this };
+			return groups.FindAll(g => subPath == null || g.name.Contains(subPath)).ToArray();
 		}
 	}
 }
