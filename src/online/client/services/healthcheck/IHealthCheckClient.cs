@@ -1,3 +1,5 @@
+using online.client.bootstrap;
+using online.common;
 using online.common.services.healthcheck;
 
 namespace online.client.services.healthcheck
@@ -8,5 +10,7 @@ namespace online.client.services.healthcheck
         /// Read-only property; this interface declares no method that runs a check.
         /// </summary>
         HealthCheckResponse HealthCheck { get; }
+
+        IServiceRequest<HealthCheckResponse> CheckServerHealth(ClientType clientType, string clientVersion, string userId);
     }
 }

@@ -8,5 +8,7 @@ namespace online.client.services.healthcheck
         /// Nullable, so callers must handle having no projected server time.
         /// </summary>
         DateTime? ProjectedServerTime { get; }
+
+        DateTime UtcServerNow { get; }
     }
 }

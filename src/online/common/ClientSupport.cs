@@ -1,0 +1,11 @@
+namespace online.common
+{
+	public enum ClientSupport
+	{
+		Invalid,
+		Ok,
+		NeedsUpgrade,
+		ErrorClientTypeNotSupported,
+		ErrorClientTypeUnrecognized
+	}
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace online.common.services.deeplink
+{
+	[RhRoute("/deeplink/{ukey}/click", "GET")]
+	public class ClickRequest
+	{
+		public string ukey { get; set; }
+	}
+}

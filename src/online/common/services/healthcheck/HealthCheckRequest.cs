@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+
+namespace online.common.services.healthcheck
+{
+	[RhRoute("/healthcheck", "POST")]
+	public class HealthCheckRequest
+	{
+		public string clientType;
+		public string clientVersion;
+		public string userId;
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace online.common.services.healthcheck
+{
+	public class StoreUrlData
+	{
+		public string storeUrl;
+		public string minimumVersion;
+	}
+}
