@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using blackcomb.common.services.tutorial;
 using online.common;
 using online.common.services.itemtx;
+using online.common.services.itemtx.client;
 
 namespace blackcomb.common.services.inventory
 {
