@@ -161,6 +161,11 @@ public class PlayerCharacterViewModel : CharacterViewModel, IUpgradableModel, IU
 		return activeEffects;
 	}
 
+	public static int AgentSorterDesc(IPlayerItemViewModel x, IPlayerItemViewModel y)
+	{
+		return CharacterViewModel.AgentSorterDesc(new PlayerCharacterViewModel(new ItemInstanceWrapper(x.ItemDTO)), new PlayerCharacterViewModel(new ItemInstanceWrapper(y.ItemDTO)));
+	}
+
 	public SimItemUpgradeableDefinition CreateUpgradedItemDefinition(SimItemUpgradeableDefinition template, int level)
 	{
 		return new SimCharacterDefinition(template as SimCharacterDefinition, level, CharacterHelper.GetAbilityLevelsFromMeta(this.ItemDTO));
