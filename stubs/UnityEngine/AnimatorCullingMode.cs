@@ -3,5 +3,6 @@ namespace UnityEngine
 {
 	public enum AnimatorCullingMode
 	{
-		AlwaysAnimate = 0	}
+		AlwaysAnimate = 0
+	}
 }

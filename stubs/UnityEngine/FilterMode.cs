@@ -4,5 +4,6 @@ namespace UnityEngine
 	public enum FilterMode
 	{
 		Point = 0,
-		Bilinear = 1	}
+		Bilinear = 1
+	}
 }

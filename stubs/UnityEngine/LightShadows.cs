@@ -4,5 +4,6 @@ namespace UnityEngine
 	public enum LightShadows
 	{
 		None = 0,
-		Hard = 1	}
+		Hard = 1
+	}
 }

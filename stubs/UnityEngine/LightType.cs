@@ -4,5 +4,6 @@ namespace UnityEngine
 	public enum LightType
 	{
 		Directional = 1,
-		Point = 2	}
+		Point = 2
+	}
 }

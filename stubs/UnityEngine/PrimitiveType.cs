@@ -3,5 +3,6 @@ namespace UnityEngine
 {
 	public enum PrimitiveType
 	{
-		Capsule = 1	}
+		Capsule = 1
+	}
 }

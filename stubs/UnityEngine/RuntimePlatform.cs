@@ -4,5 +4,6 @@ namespace UnityEngine
 	public enum RuntimePlatform
 	{
 		IPhonePlayer = 8,
-		Android = 11	}
+		Android = 11
+	}
 }

@@ -10,5 +10,6 @@ namespace UnityEngine
 		Japanese = 22,
 		Portuguese = 28,
 		Spanish = 34,
-		Unknown = 42	}
+		Unknown = 42
+	}
 }

@@ -6,5 +6,6 @@ namespace UnityEngine.Rendering
 		Null = 4,
 		OpenGLES2 = 8,
 		OpenGLES3 = 11,
-		Metal = 16	}
+		Metal = 16
+	}
 }

@@ -4,5 +4,6 @@ namespace UnityEngine.Rendering
 	public enum ShadowCastingMode
 	{
 		Off = 0,
-		On = 1	}
+		On = 1
+	}
 }

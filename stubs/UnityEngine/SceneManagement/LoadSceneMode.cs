@@ -3,5 +3,7 @@ namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode
 	{
-		Single = 0	}
+		Single = 0,
+		Additive = 1
+	}
 }
