@@ -5,7 +5,6 @@ using blackcomb.common.services.match;
 using blackcomb.common.services.players;
 using online.client;
 using online.common.services.itemtx;
-using online.common.services.players;
 using Lornetro;
 using Game.Ui.RewardItem;
 using TalviNia;
@@ -13,8 +12,6 @@ using TalviNia.Tags;
 using UnityEngine;
 using Image = UnityEngine.UI.Image;
 using PathologicalGames;
-using online.common.communication;
-using online.reference;
 using Reference.Json;
 
 public class BattleRetryScreen : BlackcombScreen {

@@ -3,7 +3,6 @@ using Lornetro;
 using DG.Tweening;
 using Facebook.MiniJSON;
 using Game.Ui.RewardItem;
-using online.reference;
 using Reference;
 using TalviNia.Tags;
 using System;

@@ -16,7 +16,6 @@ using blackcomb.common.services.party;
 using blackcomb.common.services.purchase;
 using LeanplumSDK;
 using DordaLia;
-using online.common.models;
 using online.common.services.itemtx;
 using TalviNia.Store;
 using UnityEngine;

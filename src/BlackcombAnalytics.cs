@@ -2,15 +2,11 @@ using UnityEngine;
 using System.Collections.Generic;
 using blackcomb.player;
 using globalcards;
-using online.common.models;
 using Leanplum;
 using TalviNia.Analytics;
 using AssemblyCSharp;
-using online.common.services.ping;
 using blackcomb.common.services.progression;
-using online.common.services.item;
 using online.common.services.itemtx;
-using online.game.model;
 using blackcomb.common.services.challenges;
 
 public partial class BlackcombAnalytics : MonoBehaviour

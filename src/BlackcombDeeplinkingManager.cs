@@ -10,11 +10,8 @@ using blackcomb.common.utils;
 using DordaLia;
 using online.client.bootstrap;
 using online.client.services.productkey;
-using online.common.services.cadence;
 using online.common.services.deeplink;
-using online.common.services.diagnostics;
 using online.common.services.productkey;
-using online.common.services.sales;
 using UnityEngine;
 
 public class BlackcombDeeplinkingManager : Singleton<BlackcombDeeplinkingManager>

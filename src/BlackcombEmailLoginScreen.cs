@@ -2,7 +2,6 @@ using blackcomb.common.services.players;
 using online.client.bootstrap;
 using online.common;
 using online.common.services.accounts;
-using online.sdk.unity.bentogame;
 using public_scripts.moo;
 using TalviNia.Tags;
 using UnityEngine;

@@ -19,7 +19,6 @@ using JalleMex.ResourceLoader;
 using DordaLia;
 using online.client.bootstrap;
 using online.client.cache;
-using online.client.mtx;
 using online.client.services;
 using online.client.services.cms;
 using online.client.services.cms.imagelib;
@@ -31,12 +30,10 @@ using online.common.services.dailyrewards;
 using online.common.services.gifting;
 using online.common.services.healthcheck;
 using online.common.services.itemtx;
-using online.common.services.mtx;
 using TalviNia;
 using TalviNia.Analytics;
 using TalviNia.Gifting;
 using UnityEngine;
-using common.x.collections;
 using online.common.services.photon;
 
 /// <summary>

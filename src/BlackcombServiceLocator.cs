@@ -1,5 +1,4 @@
 using BlackCombServices;
-using online.client.webrequest;
 
 public static class BlackcombServiceLocator
 {

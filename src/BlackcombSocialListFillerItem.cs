@@ -6,7 +6,6 @@ using TalviNia.Rag;
 using TalviNia.Tags;
 
 using online.common.services;
-using online.common.services.authentication;
 using online.common.services.accounts;
 
 using Lornetro;

@@ -10,7 +10,6 @@ using TalviNia.Tags;
 using blackcomb.common;
 
 using online.common.services;
-using online.common.services.authentication;
 using online.common.services.accounts;
 using online.common.services.photon;
 

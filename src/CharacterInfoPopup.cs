@@ -1,6 +1,5 @@
 using UnityEngine;
 using TalviNia.Tags;
-using online.common.scenarios;
 using JsonFx.Json;
 using Lornetro;
 using blackcomb.common.services.inspect;

@@ -1,4 +1,3 @@
-using online.common.services.itemDefs;
 using System;
 using UnityEngine;
 using TalviNia;

@@ -7,8 +7,6 @@ using Lornetro;
 using lornetro.common.services.challenges;
 using lornetro.common.services.dailyChallenges;
 
-using online.common.x.tinyjson;
-using online.common.services.player;
 using online.common.services.itemtx;
 
 public class DailyChallengeViewModel : IChallengeViewModel

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using online.common.x.tinyjson;
+using common.x.tinyjson;
 
 public class DialogService : Singleton<DialogService>
 {

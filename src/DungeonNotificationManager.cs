@@ -3,7 +3,6 @@ using Lornetro.Events;
 using blackcomb.common.services.quest;
 using Energon.Input;
 using online.common.services.photon;
-using online.protocol;
 using TalviNia;
 using System.Collections.Generic;
 using Blackcomb.Analytics;

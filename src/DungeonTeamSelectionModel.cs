@@ -1,6 +1,5 @@
 using Lornetro;
 using blackcomb.common.services.players;
-using online.common.services.dto.Quest;
 using PathologicalGames;
 using TalviNia;
 using UnityEngine;

@@ -5,7 +5,6 @@ using online;
 using online.client.services.itemtx;
 using online.common.services.itemtx;
 using online.common.services.photon;
-using online.common.services.quests;
 using TalviNia;
 using TalviNia.Tags;
 using UnityEngine;

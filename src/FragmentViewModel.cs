@@ -2,7 +2,6 @@ using System;
 
 using Lornetro;
 
-using online.common.services.itemDefs;
 using online.common.services.itemtx;
 using lornetro.common.services.inventory;
 using TalviNia;

@@ -9,7 +9,6 @@ using UnityEngine;
 using online.client.bootstrap;
 using Lornetro;
 using Blackcomb.UI;
-using online.common.services.quest;
 using Applifier;
 using com.ralvovik.rush.common.services;
 

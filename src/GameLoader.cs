@@ -6,13 +6,10 @@ using System.Collections.Generic;
 using Leanplum;
 
 using online.common;
-using online.common.services.assetbundle;
 using online.common.services.healthcheck;
 using online.common.services.photon;
 
-using online.client.services.assetbundle;
 using online.client.services.healthcheck;
-using online.client.services.encryption;
 
 using GARLETOR;
 using TalviNia.Analytics;

@@ -17,8 +17,6 @@ using blackcomb.common.services.loot;
 using blackcomb.common.services.inventory;
 
 using online.common.services.itemtx;
-using online.common.platformMapping;
-using online.platform.unity.notification;
 using online.client.bootstrap;
 
 public partial class LootResultScreenPopup : BlackcombScreen, IPopUpManager

@@ -11,7 +11,6 @@ using blackcomb.common.services.players;
 using blackcomb.common.services.teamdecks;
 using Lornetro;
 using online.client.bootstrap;
-using online.common.services.friends;
 using online.common.services.matches;
 using UnityEngine;
 using Lornetro.Events;

@@ -6,7 +6,6 @@ using TalviNia;
 using blackcomb.common.services.challenges;
 using blackcomb.common.services.inventory;
 using blackcomb.common.services.missionChallenge;
-using online.common.services.achievement;
 
 public class MissionChallengeViewModel : IChallengeViewModel
 {

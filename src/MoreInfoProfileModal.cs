@@ -1,9 +1,6 @@
 using blackcomb.common.services.hash;
-using common.services.inventory;
-using common.services.inventory.stats;
 using online.common.services;
 using online.common.services.photon;
-using online.common.services.products;
 
 using TalviNia;
 using TalviNia.Tags;

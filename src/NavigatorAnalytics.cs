@@ -1,7 +1,6 @@
 using JsonFx.Json;
 using Lornetro;
 using online.common.services.itemtx;
-using online.common.services.exchange;
 using GARLETOR;
 using TalviNia;
 using TalviNia.Analytics;

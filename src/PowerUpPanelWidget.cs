@@ -12,7 +12,6 @@ using blackcomb.common.services.profiles;
 using blackcomb.common.versioning;
 using Lornetro;
 using online.common.services.itemtx;
-using online.common.services.main;
 using TalviNia;
 using TalviNia.Tags;
 

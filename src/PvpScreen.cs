@@ -12,7 +12,6 @@ using blackcomb.common.services.friend;
 using blackcomb.common.services.notification;
 using Lornetro;
 using online.common.services;
-using online.common.services.UserDefinition;
 
 public partial class PvpScreen : BlackcombScreen
 {

@@ -13,10 +13,6 @@ using Blackcomb.DLC;
 using Blackcomb.World;
 using blackcomb.common.services.quest;
 using online.common.services.eventschedule;
-using online.common.services.quest;
-using online.common.services.story;
-using online.common.services.analytics;
-using online.common.services.inventory;
 
 using TalviNia;
 using TalviNia.Tags;

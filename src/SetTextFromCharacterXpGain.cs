@@ -1,7 +1,6 @@
 using Lornetro;
 using blackcomb.common.services.players;
 using online.common.services.itemtx;
-using online.common.services.match;
 using TalviNia;
 using TalviNia.Tags;
 using UnityEngine;

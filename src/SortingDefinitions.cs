@@ -1,8 +1,6 @@
 using System;
 
 using Lornetro;
-using online.common.services.inventory;
-using online.common.services.quest;
 using system.common.items;
 
 public class SortingDefinitions {

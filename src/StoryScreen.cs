@@ -9,7 +9,6 @@ using blackcomb.common.util.unity;
 using blackcomb.client.services;
 using blackcomb.client.services.match;
 using online.common.services.photon;
-using online.common.services.photon.protocol;
 using TalviNia;
 using TalviNia.Tags;
 using System;

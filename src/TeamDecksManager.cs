@@ -5,7 +5,6 @@ using blackcomb.common.services.teamdecks;
 using blackcomb.common.services.quest;
 using online.common.services.itemtx;
 using online.common.services.photon;
-using online.common.statemachines;
 using blackcomb.common.services.hash;
 using blackcomb.common.services.players;
 using blackcomb.common;

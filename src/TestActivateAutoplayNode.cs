@@ -4,7 +4,6 @@ using TalviNia;
 using TalviNia.Tags;
 using BTree;
 using common.x.systemex;
-using online.common.services.photon.messages.dtos;
 using Lornetro;
 using online.common.services.itemtx;
 

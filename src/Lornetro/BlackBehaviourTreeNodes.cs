@@ -1,12 +1,9 @@
 using System.Collections.Generic;
 using JsonFx.Json;
 using BTree;
-using online.common.services.user;
 using UnityEngine;
 using GARLETORLua;                               // Lua Scripting
 using SimUtil;
-using online.common.services.battle;
-using online.common.services.item;
 using LuaInterface;
 using common.x.tinyjson;
 

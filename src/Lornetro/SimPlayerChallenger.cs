@@ -1,7 +1,6 @@
 using common.x.tinyjson;
 using online.common;
 using online.common.services.photon;
-using online.unity;
 using GARLETOR;
 using SimUtil;
 using System;

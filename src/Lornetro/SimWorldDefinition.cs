@@ -1,6 +1,5 @@
 using blackcomb.common;
 using blackcomb.common.services.quest;
-using common.utils.editor;
 using common.x.tinyjson;
 using TalviNia;
 using System.Collections.Generic;

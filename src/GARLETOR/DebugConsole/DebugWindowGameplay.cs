@@ -7,7 +7,6 @@ using Blackcomb.Gestures;
 using online.client.bootstrap;
 using blackcomb.common.services.match;
 using blackcomb.common.services.content;
-using online.common.services.content;
 using GARLETOR.Framework.Analytics;
 using Leanplum;
 

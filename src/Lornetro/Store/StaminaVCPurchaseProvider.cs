@@ -4,10 +4,6 @@ using System.Linq;
 using online.client.bootstrap;
 using online.common.services.itemtx;
 using online.client.services.itemtx;
-using online.client.services.login;
-using online.common.services.login;
-using online.common.services.inventory;
-using online.common.services.notification;
 using TalviNia.Store;
 using blackcomb.common.services.inventory;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using online.common.services.accounts;
-using online.common.project.err;
 using online.common.services.social;
 using online.common;
 using online.common.services.photon;

@@ -8,8 +8,6 @@ namespace TalviNia.Store
 
     using Lornetro;
 
-    using online.common.dto;
-    using online.common.dto.ragnarok;
     using online.common.services.itemtx;
     using online.common.services.photon;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using TalviNia.Tags;
-using online.common.dto;
 using online.common.services.photon;
 using JsonFx;
 using UnityEngine;

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using System.Linq;
-using online.common.services.inventory;
 using online.common.services.itemtx;
 using TalviNia.Tags;
-using online.common.services.notification;
-using online.common.services.internalNotification;
 
 namespace TalviNia.Store
 {

@@ -1,11 +1,7 @@
-using common.services;
 using blackcomb.common.services.players;
 using blackcomb.common.services.teamdecks;
 using blackcomb.common.constants;
 using online.client.bootstrap;
-using online.client.device.logging;
-using online.common.services.json;
-using online.client.services.playerMeta;
 
 namespace blackcomb.client {
 	public class BlackcombPlayerClient : AbstractServiceClient {

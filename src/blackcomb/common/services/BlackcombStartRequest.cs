@@ -10,7 +10,6 @@ namespace blackcomb.common.services {
     using online.common;
     using online.common.services.bulkgift;
     using online.common.services.cms.lobby;
-    using online.common.services.daily;
     using online.common.services.dailyrewards;
     using online.common.services.deeplink;
     using online.common.services.eventschedule;
@@ -18,11 +17,7 @@ namespace blackcomb.common.services {
     using online.common.services.invitation;
     using online.common.services.itemtx;
     using online.common.services.lobby;
-    using online.common.services.matchmaking;
-    using online.common.services.notification;
-    using online.common.services.registration;
     using online.common.services.relation;
-    using online.common.services.removedrive;
     using System;
     using System.Collections.Generic;
 

@@ -14,7 +14,6 @@ namespace blackcomb.common.services {
     using global::common.blackcomb_common_services.src.BlackcombEventChallenge;
     using offerPacks;
     using online.common.services.bulkgift;
-    using online.common.services.daily;
     using online.common.services.dailyrewards;
     using online.common.services.eventschedule;
     using online.common.services.gifting;
@@ -22,14 +21,10 @@ namespace blackcomb.common.services {
     using online.common.services.invitation;
     using online.common.services.itemtx;
     using online.common.services.lobby;
-    using online.common.services.notification;
-    using online.common.services.registration;
     using online.common.services.relation;
-    using online.common.services.removedrive;
     using System.Collections.Generic;
     using blackcomb.common.services.challenges;
     using blackcomb.common.services.asyncpvp;
-    using online.common.services.matchmaking;
     using blackcomb.common.services.quest;
 
     public class BlackcombStartResponse 

@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
-using online.common.util;
 using online.common.services;
-using online.common.services.data;
-using online.common.services.match;
 using blackcomb;
 using blackcomb.util;
 using Lornetro;
 using online.common.services.itemtx;
-using online.common.util.collections;
 
 namespace blackcomb.client.services.match
 {

@@ -1,7 +1,6 @@
 using online.common;
 using online.common.services;
 using online.common.services.itemtx;
-using online.common.services.itemsim;
 using blackcomb.common.services.match;
 using blackcomb.common.services.players;
 using blackcomb.common.services.storage;

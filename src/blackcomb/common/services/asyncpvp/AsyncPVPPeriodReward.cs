@@ -1,7 +1,6 @@
 using online.common;
 using online.common.services;
 using online.common.services.itemtx;
-using online.common.services.tables;
 using online.common.services.dailyrewards;
 using blackcomb.common.services.players;
 using blackcomb.common.services.storage;

@@ -8,7 +8,6 @@ using blackcomb.common.services.match;
 using blackcomb.common.services.storage;
 using blackcomb.common.services.challenges;
 using blackcomb.common.services.missions;
-using common.math;
 using common.x.systemex;
 
 namespace blackcomb.common.services.asyncpvp

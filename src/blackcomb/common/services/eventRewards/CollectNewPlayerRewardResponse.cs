@@ -4,7 +4,6 @@ namespace blackcomb.common.services.eventRewards {
     using global::common.x.tinyjson;
     using online.common.services.itemtx;
     using blackcomb.common.services.users;
-    using online.common.services.users;
     using online.common;
 
 

@@ -561,10 +561,7 @@ namespace blackcomb.common.services.quest
     using global::common.x.systemex;
 
     using online.common.services.itemtx;
-    using online.common.services.dargex;
-    using online.common.services.inventory;
     using online.common.services.eventschedule;
-    using online.common.exceptions;
 
     using blackcomb.common.services.players;
     using blackcomb.common.services.quest;
