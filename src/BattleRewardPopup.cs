@@ -2,7 +2,6 @@ using blackcomb.common.services.loot;
 using Lornetro;
 using DG.Tweening;
 using Game.Ui.RewardItem;
-using online.reference;
 using TalviNia.Tags;
 using System;
 using System.Collections.Generic;

@@ -1,11 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
-using online.common.models;
 using TalviNia.Analytics;
-using online.common.services.ping;
-using online.common.services.item;
 using online.common.services.itemtx;
-using online.game.model;
 using blackcomb.common.services.challenges;
 using BlackcombAnalyticsData = LornetroAnalyticsData;
 
