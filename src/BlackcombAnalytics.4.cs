@@ -11,7 +11,6 @@ using blackcomb.common.services.match;
 using blackcomb.common.services.quest;
 using LeanplumSDK;
 using DordaLia;
-using online.common.models;
 using online.common.services.itemtx;
 using TalviNia.Store;
 using UnityEngine;

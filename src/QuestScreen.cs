@@ -6,10 +6,6 @@ using System.Linq;
 using Lornetro;
 using blackcomb.common.services.quest;
 using online.common.services.eventschedule;
-using online.common.services.quest;
-using online.common.services.story;
-using online.common.services.analytics;
-using online.common.services.inventory;
 
 using TalviNia;
 using TalviNia.Tags;
