@@ -6,7 +6,6 @@ namespace UnityEngine
 	public class Time
 	{
 		static readonly Stopwatch clock = Stopwatch.StartNew();
-		static float levelLoadTime;
 
 		public static float time { get; private set; }
 
@@ -44,11 +43,6 @@ namespace UnityEngine
 			time += deltaTime;
 		}
 
-		internal static void LevelLoaded()
-		{
-			levelLoadTime = time;
-		}
-
 		internal static void Restart()
 		{
 			time = 0f;
@@ -57,7 +51,6 @@ namespace UnityEngine
 			unscaledDeltaTime = 0f;
 			timeScale = 1f;
 			frameCount = 0;
-			levelLoadTime = 0f;
 		}
 	}
 }

@@ -1,5 +1,4 @@
-// Stand-in for Unity's UnityEngine.SceneManagement.SceneManager: records the loaded scene and raises its events; scenes have no content here.
-using System;
+// Stand-in for Unity's UnityEngine.SceneManagement.SceneManager: records the loaded scenes and raises sceneLoaded; scenes have no content here. A Single load (next frame, as in Unity) destroys the root objects not kept by DontDestroyOnLoad.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
@@ -8,16 +7,10 @@ namespace UnityEngine.SceneManagement
 {
 	public class SceneManager
 	{
-		static readonly List<Scene> loaded = new List<Scene> { new Scene("Boot", 0) };
-		static readonly List<string> buildScenes = new List<string>();
-
+		static readonly List<Scene> loaded = new List<Scene> { new Scene("") };
 		static int pendingLoads;
 
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-
-		public static event UnityAction<Scene> sceneUnloaded;
-
-		public static event UnityAction<Scene, Scene> activeSceneChanged;
 
 		internal static bool Loading
 		{
@@ -26,17 +19,13 @@ namespace UnityEngine.SceneManagement
 
 		public static Scene GetActiveScene()
 		{
-			return loaded[loaded.Count - 1];
+			return loaded[0];
 		}
 
-		public static void LoadScene(string sceneName)
-		{
-			LoadScene(sceneName, LoadSceneMode.Single);
-		}
-
+		// Build index 0 is the scene the program started in (named ""); others are named "Scene" + index.
 		public static void LoadScene(int sceneBuildIndex)
 		{
-			LoadScene(NameOf(sceneBuildIndex), LoadSceneMode.Single);
+			LoadScene(sceneBuildIndex == 0 ? "" : "Scene" + sceneBuildIndex, LoadSceneMode.Single);
 		}
 
 		public static void LoadScene(string sceneName, LoadSceneMode mode)
@@ -48,11 +37,6 @@ namespace UnityEngine.SceneManagement
 		public static AsyncOperation LoadSceneAsync(string sceneName)
 		{
 			return LoadSceneAsync(sceneName, LoadSceneMode.Single);
-		}
-
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-		{
-			return LoadSceneAsync(NameOf(sceneBuildIndex), LoadSceneMode.Single);
 		}
 
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
@@ -74,15 +58,10 @@ namespace UnityEngine.SceneManagement
 			Load(sceneName, mode, op);
 		}
 
-		static string NameOf(int buildIndex)
-		{
-			return buildIndex >= 0 && buildIndex < buildScenes.Count ? buildScenes[buildIndex] : "Scene" + buildIndex;
-		}
-
 		static void Load(string sceneName, LoadSceneMode mode, AsyncOperation op)
 		{
 			pendingLoads--;
-			Scene scene = new Scene(sceneName, buildScenes.IndexOf(sceneName));
+			Scene scene = new Scene(sceneName);
 			if (mode == LoadSceneMode.Single)
 			{
 				foreach (GameObject go in StandIn.FrameLoop.SceneObjects.ToArray())
@@ -90,23 +69,13 @@ namespace UnityEngine.SceneManagement
 					if (Object.Alive(go) && go.transform.parent == null && !go.dontDestroyOnLoad)
 						go.DestroyNow();
 				}
-				Scene[] old = loaded.ToArray();
 				loaded.Clear();
-				foreach (Scene s in old)
-				{
-					if (sceneUnloaded != null)
-						sceneUnloaded(s);
-				}
-				Time.LevelLoaded();
 			}
-			Scene previous = loaded.Count > 0 ? GetActiveScene() : default(Scene);
 			loaded.Add(scene);
 			if (op != null)
 				op.Finish();
 			if (sceneLoaded != null)
 				sceneLoaded(scene, mode);
-			if (mode == LoadSceneMode.Single && activeSceneChanged != null)
-				activeSceneChanged(previous, scene);
 		}
 	}
 }
