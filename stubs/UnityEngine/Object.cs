@@ -12,7 +12,7 @@ namespace UnityEngine
 		static int nextInstanceId = 1;
 		internal static readonly StandIn.Registry<Object> Live = new StandIn.Registry<Object>();
 
-		string objectName;
+		string objectName = "";
 		readonly int instanceId;
 		internal bool destroyed;
 		internal bool destroyPending;
