@@ -131,6 +131,13 @@ namespace UnityEngine
 			Values.Clear();
 		}
 
+		// As in Unity, prefs are also written when the application quits.
+		internal static void SaveOnQuit()
+		{
+			if (values != null)
+				Save();
+		}
+
 		public static void Save()
 		{
 			StringBuilder b = new StringBuilder();

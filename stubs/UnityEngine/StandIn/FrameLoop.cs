@@ -192,6 +192,7 @@ namespace UnityEngine.StandIn
 				if (b.isActiveAndEnabled)
 					Messages.Call(b, "OnApplicationQuit");
 			}
+			PlayerPrefs.SaveOnQuit();
 			DestroyAll();
 		}
 
