@@ -5,15 +5,12 @@ using blackcomb.common.services.match;
 using blackcomb.common.services.players;
 using online.client;
 using online.common.services.itemtx;
-using online.common.services.players;
 using Lornetro;
 using Game.Ui.RewardItem;
 using TalviNia;
 using TalviNia.Tags;
 using UnityEngine;
 using PathologicalGames;
-using online.common.communication;
-using online.reference;
 
 public class BattleRetryScreen : BlackcombScreen {
 

@@ -9,7 +9,6 @@ using blackcomb.common.services.asyncpvp;
 using blackcomb.client.services.asyncpvp;
 using Lornetro;
 using online.common.services;
-using online.common.services.UserDefinition;
 
 public partial class PvpScreen : BlackcombScreen
 {

@@ -6,15 +6,12 @@ using System.Linq;
 using UnityEngine;
 using TalviNia.Tags;
 using blackcomb.common.services.inventory;
-using online.realm.services.UpdateFriend;
 using online.common.services;
 using blackcomb.common.services.players;
 using online.common.services.relation;
 using Lornetro;
 using TalviNia;
-using online.common.services.timedreward;
 using blackcomb.common.services.quest;
-using online.realm.services.areaevent;
 using online.common;
 
 public class TeamSelectionScreen : BlackcombScreen

@@ -3,7 +3,6 @@ using System;
 using Lornetro;
 using online.client.bootstrap;
 using blackcomb.common.services.match;
-using online.common.services.content;
 
 namespace GARLETOR.DebugConsole
 {
