@@ -1,0 +1,40 @@
+using System;
+using StandInServer;
+using UnityEngine;
+
+namespace Start
+{
+	/// <summary>
+	/// The start: runs the server stand-in on this machine (unless --no-server) and boots the game from its boot scene.
+	/// </summary>
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			bool withServer = Array.IndexOf(args, "--no-server") < 0;
+			GameServer server = withServer ? new GameServer(8080) : null;
+			try
+			{
+				if (server != null)
+				{
+					server.Start();
+					Debug.Log("[start] server stand-in on " + server.BaseUrl);
+				}
+				if (!BootScene.Load())
+				{
+					return 2;
+				}
+				bool ready = BootScene.Run(30 * 60 * 5);
+				Debug.Log(ready ? "[start] landing screen ready" : "[start] the boot did not reach the landing screen");
+				return ready ? 0 : 1;
+			}
+			finally
+			{
+				if (server != null)
+				{
+					server.Dispose();
+				}
+			}
+		}
+	}
+}
