@@ -18,6 +18,8 @@ public sealed class NavigatorAnalytics : Singleton<NavigatorAnalytics>
 	public bool initialized;
 	const string LocalProdConnectionString = "http://203.0.113.10:80/NavAn/";
 	const string LocalDevConnectionString = "http://203.0.113.10:80/NavAn/";
+	// Where set (the start and the tests: the server stand-in on this machine), the upload address used in place of the constants.
+	public static string ConnectionStringSetting;
 	
 	const float uploadEventTimestep = 5f;
 	List<NavigatorAnalyticsEvent>							_eventList = new List<NavigatorAnalyticsEvent>();
@@ -25,7 +27,7 @@ public sealed class NavigatorAnalytics : Singleton<NavigatorAnalytics>
 
 	public void Initialize(bool debugMode)
 	{
-		connectionString = debugMode == true ? LocalDevConnectionString : LocalProdConnectionString;
+		connectionString = ConnectionStringSetting ?? (debugMode == true ? LocalDevConnectionString : LocalProdConnectionString);
 		
 		initialized = true;
 	}

@@ -20,6 +20,12 @@ namespace Start
 					server.Start();
 					Debug.Log("[start] server stand-in on " + server.BaseUrl);
 				}
+				// The analytics upload goes to the server stand-in on this machine, not to the address the code names.
+				Type analytics = BootScene.GameType("NavigatorAnalytics");
+				if (analytics != null)
+				{
+					analytics.GetField("ConnectionStringSetting").SetValue(null, "http://localhost:8080" + GameServer.ServicePath + "/NavAn/");
+				}
 				if (!BootScene.Load())
 				{
 					return 2;
