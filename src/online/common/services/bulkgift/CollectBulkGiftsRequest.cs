@@ -1,0 +1,8 @@
+namespace online.common.services.bulkgift
+{
+	[RhRoute("/bulkgift/collect", "POST")]
+	[RhAuthenticated]
+	public class CollectBulkGiftsRequest
+	{
+	}
+}

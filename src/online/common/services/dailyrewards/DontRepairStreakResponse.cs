@@ -1,0 +1,6 @@
+namespace online.common.services.dailyrewards
+{
+	public class DontRepairStreakResponse : DailyRewardsBaseResponse
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace online.common.services.gifting
+{
+	public class GiftDefTagDTO
+	{
+		public long id;
+		public long giftDef_id;
+		public string name;
+	}
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+using online.client.bootstrap;
+
+namespace online.common.services.gifting
+{
+	public interface IGiftInputData
+	{
+		IDictionary<long, string> Messages { get; }
+		IDictionary<long, string> Meta { get; }
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+using online.client.bootstrap;
+
+namespace online.common.services.gifting
+{
+	public interface IGiftingCommand
+	{
+		int Id { get; }
+	}
+}

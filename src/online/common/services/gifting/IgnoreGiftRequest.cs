@@ -1,0 +1,9 @@
+namespace online.common.services.gifting
+{
+	[RhRoute("/gifting/ignore", "POST")]
+	[RhAuthenticated]
+	public class IgnoreGiftRequest
+	{
+		public long[] giftInstanceIds;
+	}
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace online.common.services.gifting
+{
+	public class SendGiftDTO
+	{
+		public long giftDef_id;
+		public long to_user_id;
+		public bool isRequest;
+		public string message;
+		public string meta;
+	}
+}
