@@ -5,8 +5,6 @@ using blackcomb.client;
 using blackcomb.client.services.match;
 using Lornetro;
 using GARLETOR;
-using GARLETOR.SkyNet.MessageHandler;
-using SharedGame;
 using common.x.tinyjson;
 using common.x.tinyjson.Serialization;
 

@@ -10,9 +10,7 @@ using Game.Ui.RewardItem;
 using TalviNia;
 using TalviNia.Tags;
 using UnityEngine;
-using Image = UnityEngine.UI.Image;
 using PathologicalGames;
-using Reference.Json;
 
 public class BattleRetryScreen : BlackcombScreen {
 

@@ -1,13 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
-using blackcomb.player;
-using globalcards;
-using Leanplum;
-using TalviNia.Analytics;
-using AssemblyCSharp;
-using blackcomb.common.services.progression;
 using online.common.services.itemtx;
 using blackcomb.common.services.challenges;
+using BlackcombAnalyticsData = LornetroAnalyticsData;
 
 public partial class BlackcombAnalytics : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using BlackCombServices;
 
 public static class BlackcombServiceLocator
 {

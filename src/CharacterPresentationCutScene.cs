@@ -1,11 +1,7 @@
 using System.Collections;
 using Lornetro;
-using Blackcomb.Cmd;
-using Blackcomb.Defs;
-using Blackcomb.Model;
-using Blackcomb.SimHelper;
-using GameAssets;
 using TalviNia;
+using Tags = TalviNia.Tags;
 using UnityEngine;
 
 public class CharacterPresentationCutScene : CutScene

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using TalviNia;
-using Lornetro.Webservices;
 using Lornetro;
 
     public class CharacterViewModel : ItemViewModel

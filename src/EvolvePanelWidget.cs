@@ -4,8 +4,6 @@ using System.Linq;
 using System.Collections.Generic;
 using PathologicalGames;
 using Lornetro;
-using Blackcomb.UI;
-using Blackcomb.Catalog;
 using TalviNia.Tags;
 using TalviNia;
 using online.common.services.itemtx;
@@ -373,10 +371,10 @@ public class EvolvePanelWidget : UpgradePanelWidget {
     {
         if (available >= required)
         {
-            return string.Format(Lornetro.UI.UIConstants.COST_TEXT_SATISFIED, available, required);            
+            return string.Format(UIConstants.COST_TEXT_SATISFIED, available, required);            
         }
 
-        return string.Format(Lornetro.UI.UIConstants.COST_TEXT_UNSATISFIED, available, required);            
+        return string.Format(UIConstants.COST_TEXT_UNSATISFIED, available, required);            
     }
 
     [RagTagButton("Evolve_Btn")]

@@ -3,8 +3,6 @@ using Lornetro;
 using TalviNia;
 using UnityEngine;
 using blackcomb.common.services.inventory;
-using Camelot.Schemas;
-using online::online.common.services.online.common.definitions.schemas;
 
 [RequireComponent(typeof(UILabel))]
 public partial class InfoGetNameForIntervalReward : MonoBehaviour

@@ -11,9 +11,7 @@ using blackcomb.common;
 using blackcomb.common.services.players;
 using blackcomb.client.services.inventory;
 using blackcomb.common.services.inventory;
-using Blackcomb.Network;
 using blackcomb.common.services.inspect;
-using Blackcomb.Sim;
 
 public static class InventoryTools
 {

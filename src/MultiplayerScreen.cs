@@ -1,9 +1,9 @@
 using UnityEngine;
+using LornetroServiceLocator = BlackcombServiceLocator;
 
 using TalviNia.Tags;
 using GARLETOR.SkyNet;
 
-using GlobalGameState;
 using online.common.services.photon;
 
 public class MultiplayerScreen : UIScreen

@@ -5,11 +5,8 @@ using GARLETOR = TalviNia.MathUtils.GARLETOR;
 using TalviNia.Tags;
 using TalviNia;
 using blackcomb.common;
-using blackcomb.common.model;
 using blackcomb.common.services.asyncpvp;
 using blackcomb.client.services.asyncpvp;
-using blackcomb.common.services.friend;
-using blackcomb.common.services.notification;
 using Lornetro;
 using online.common.services;
 

@@ -1,8 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using Lornetro;
-using GameAssets;
 using TalviNia;
+using Tags = TalviNia.Tags;
 using UnityEngine;
 
 public class SkillLevelUpCutScene : CutScene

@@ -1,7 +1,6 @@
 using System;
 
 using Lornetro;
-using system.common.items;
 
 public class SortingDefinitions {
 	

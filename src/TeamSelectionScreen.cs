@@ -12,9 +12,6 @@ using online.common.services.relation;
 using Lornetro;
 using TalviNia;
 using blackcomb.common.services.quest;
-using blackcomb.common.services.leaderboard;
-using blackcomb.common.services.world;
-using vexmandria.common.quartermaster;
 using online.common;
 
 public class TeamSelectionScreen : BlackcombScreen

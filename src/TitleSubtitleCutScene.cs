@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
-using GameAssets;
 using TalviNia;
+using Tags = TalviNia.Tags;
 
 public class TitleSubtitleCutScene : CutScene
 {

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using JsonFx.Json;
 using BTree;
 using UnityEngine;
-using GARLETORLua;                               // Lua Scripting
 using SimUtil;
-using LuaInterface;
 using common.x.tinyjson;
 
 namespace Lornetro

@@ -26,11 +26,6 @@ namespace UnityEngine
 			get { return FindObjectsOfType<Camera>(); }
 		}
 
-		public static int allCamerasCount
-		{
-			get { return allCameras.Length; }
-		}
-
 		public float fieldOfView { get; set; } = 60f;
 
 		public float orthographicSize { get; set; } = 5f;
@@ -53,19 +48,35 @@ namespace UnityEngine
 
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
+		float? aspectValue;
+
 		public float aspect
 		{
-			get { return (float)Screen.width / Screen.height; }
+			get { return aspectValue ?? (float)Screen.width / Screen.height; }
+			set { aspectValue = value; }
 		}
 
-		public int pixelWidth
+		public void CopyFrom(Camera other)
 		{
-			get { return Screen.width; }
+			fieldOfView = other.fieldOfView;
+			orthographicSize = other.orthographicSize;
+			orthographic = other.orthographic;
+			nearClipPlane = other.nearClipPlane;
+			farClipPlane = other.farClipPlane;
+			depth = other.depth;
+			cullingMask = other.cullingMask;
+			backgroundColor = other.backgroundColor;
+			clearFlags = other.clearFlags;
+			targetTexture = other.targetTexture;
+			rect = other.rect;
+			aspectValue = other.aspectValue;
+			transform.position = other.transform.position;
+			transform.rotation = other.transform.rotation;
 		}
 
-		public int pixelHeight
+		public void SetTargetBuffers(RenderBuffer colorBuffer, RenderBuffer depthBuffer)
 		{
-			get { return Screen.height; }
+			targetTexture = colorBuffer.owner;
 		}
 
 		public Vector3 WorldToScreenPoint(Vector3 position)
@@ -83,38 +94,11 @@ namespace UnityEngine
 			return new Vector3(local.x / (2f * h * aspect) + 0.5f, local.y / (2f * h) + 0.5f, local.z);
 		}
 
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			return ViewportToWorldPoint(new Vector3(position.x / Screen.width, position.y / Screen.height, position.z));
-		}
-
 		public Vector3 ViewportToWorldPoint(Vector3 position)
 		{
 			float h = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * position.z;
 			Vector3 local = new Vector3((position.x - 0.5f) * 2f * h * aspect, (position.y - 0.5f) * 2f * h, position.z);
 			return transform.TransformPoint(local);
-		}
-
-		public Vector3 ScreenToViewportPoint(Vector3 position)
-		{
-			return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z);
-		}
-
-		public Vector3 ViewportToScreenPoint(Vector3 position)
-		{
-			return new Vector3(position.x * Screen.width, position.y * Screen.height, position.z);
-		}
-
-		public Ray ScreenPointToRay(Vector3 position)
-		{
-			Vector3 origin = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-			Vector3 far = ScreenToWorldPoint(new Vector3(position.x, position.y, farClipPlane));
-			return new Ray(origin, far - origin);
-		}
-
-		public Ray ViewportPointToRay(Vector3 position)
-		{
-			return ScreenPointToRay(ViewportToScreenPoint(position));
 		}
 
 		public void Render()

@@ -3,8 +3,13 @@ namespace UnityEngine
 {
 	public class RenderTexture : Texture
 	{
-		public RenderTexture(int width, int height, int depth)
+		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default)
 		{
+		}
+
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
+		{
+			this.format = format;
 			this.width = width;
 			this.height = height;
 			this.depth = depth;
@@ -12,34 +17,25 @@ namespace UnityEngine
 
 		public int depth { get; set; }
 
-		public static RenderTexture active { get; set; }
+		public RenderTextureFormat format { get; set; }
 
-		public bool IsCreated()
+		public int antiAliasing { get; set; } = 1;
+
+		public RenderBuffer colorBuffer
 		{
-			return true;
+			get { return new RenderBuffer { owner = this }; }
 		}
+
+		public RenderBuffer depthBuffer
+		{
+			get { return new RenderBuffer { owner = this }; }
+		}
+
+		public static RenderTexture active { get; set; }
 
 		public bool Create()
 		{
 			return true;
-		}
-
-		public void Release()
-		{
-		}
-
-		public static RenderTexture GetTemporary(int width, int height)
-		{
-			return new RenderTexture(width, height, 0);
-		}
-
-		public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
-		{
-			return new RenderTexture(width, height, depthBuffer);
-		}
-
-		public static void ReleaseTemporary(RenderTexture temp)
-		{
 		}
 	}
 }

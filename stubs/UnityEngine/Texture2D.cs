@@ -40,14 +40,24 @@ namespace UnityEngine
 				pixels[y * width + x] = color;
 		}
 
-		public Color[] GetPixels()
+		public Color GetPixelBilinear(float u, float v)
 		{
-			return (Color[])pixels.Clone();
+			if (pixels.Length == 0)
+				return Color.clear;
+			float x = u * width - 0.5f;
+			float y = v * height - 0.5f;
+			int x0 = Mathf.FloorToInt(x);
+			int y0 = Mathf.FloorToInt(y);
+			float fx = x - x0;
+			float fy = y - y0;
+			Color a = Color.LerpUnclamped(GetPixel(x0, y0), GetPixel(x0 + 1, y0), fx);
+			Color b = Color.LerpUnclamped(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), fx);
+			return Color.LerpUnclamped(a, b, fy);
 		}
 
-		public void SetPixels(Color[] colors)
+		public IntPtr GetNativeTexturePtr()
 		{
-			Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
+			return new IntPtr(GetInstanceID());
 		}
 
 		public Color32[] GetPixels32()
@@ -72,15 +82,6 @@ namespace UnityEngine
 		public bool LoadImage(byte[] data)
 		{
 			return data != null && data.Length > 0;
-		}
-
-		public byte[] EncodeToPNG()
-		{
-			return new byte[0];
-		}
-
-		public void ReadPixels(Rect source, int destX, int destY)
-		{
 		}
 	}
 }

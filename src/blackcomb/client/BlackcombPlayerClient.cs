@@ -1,6 +1,5 @@
 using blackcomb.common.services.players;
 using blackcomb.common.services.teamdecks;
-using blackcomb.common.constants;
 using online.client.bootstrap;
 
 namespace blackcomb.client {

@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.SceneManagement.SceneManager: records the loaded scene and raises its events; scenes have no content here.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
@@ -10,54 +11,22 @@ namespace UnityEngine.SceneManagement
 		static readonly List<Scene> loaded = new List<Scene> { new Scene("Boot", 0) };
 		static readonly List<string> buildScenes = new List<string>();
 
+		static int pendingLoads;
+
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
 		public static event UnityAction<Scene> sceneUnloaded;
 
 		public static event UnityAction<Scene, Scene> activeSceneChanged;
 
-		public static int sceneCount
+		internal static bool Loading
 		{
-			get { return loaded.Count; }
-		}
-
-		public static int sceneCountInBuildSettings
-		{
-			get { return buildScenes.Count; }
-		}
-
-		/// <summary>Stand-in only: names of the scenes in build order (build index = position).</summary>
-		public static List<string> BuildScenes
-		{
-			get { return buildScenes; }
+			get { return pendingLoads > 0; }
 		}
 
 		public static Scene GetActiveScene()
 		{
 			return loaded[loaded.Count - 1];
-		}
-
-		public static Scene GetSceneAt(int index)
-		{
-			return loaded[index];
-		}
-
-		public static Scene GetSceneByName(string name)
-		{
-			return loaded.Find(s => s.name == name);
-		}
-
-		public static bool SetActiveScene(Scene scene)
-		{
-			int i = loaded.IndexOf(scene);
-			if (i < 0)
-				return false;
-			Scene old = GetActiveScene();
-			loaded.RemoveAt(i);
-			loaded.Add(scene);
-			if (activeSceneChanged != null)
-				activeSceneChanged(old, scene);
-			return true;
 		}
 
 		public static void LoadScene(string sceneName)
@@ -72,6 +41,7 @@ namespace UnityEngine.SceneManagement
 
 		public static void LoadScene(string sceneName, LoadSceneMode mode)
 		{
+			pendingLoads++;
 			StandIn.FrameLoop.NextFrame(() => Load(sceneName, mode, null));
 		}
 
@@ -88,6 +58,7 @@ namespace UnityEngine.SceneManagement
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
 			AsyncOperation op = new AsyncOperation();
+			pendingLoads++;
 			StandIn.FrameLoop.NextFrame(() => WaitForActivation(sceneName, mode, op));
 			return op;
 		}
@@ -103,21 +74,6 @@ namespace UnityEngine.SceneManagement
 			Load(sceneName, mode, op);
 		}
 
-		public static AsyncOperation UnloadSceneAsync(string sceneName)
-		{
-			Scene scene = GetSceneByName(sceneName);
-			AsyncOperation op = new AsyncOperation();
-			StandIn.FrameLoop.NextFrame(() =>
-			{
-				if (loaded.Remove(scene) && sceneUnloaded != null)
-					sceneUnloaded(scene);
-				if (loaded.Count == 0)
-					loaded.Add(new Scene("", -1));
-				op.Finish();
-			});
-			return op;
-		}
-
 		static string NameOf(int buildIndex)
 		{
 			return buildIndex >= 0 && buildIndex < buildScenes.Count ? buildScenes[buildIndex] : "Scene" + buildIndex;
@@ -125,6 +81,7 @@ namespace UnityEngine.SceneManagement
 
 		static void Load(string sceneName, LoadSceneMode mode, AsyncOperation op)
 		{
+			pendingLoads--;
 			Scene scene = new Scene(sceneName, buildScenes.IndexOf(sceneName));
 			if (mode == LoadSceneMode.Single)
 			{

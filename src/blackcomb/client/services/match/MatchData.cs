@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using online.common.services;
 using blackcomb;
-using blackcomb.util;
 using Lornetro;
 using online.common.services.itemtx;
 
@@ -27,6 +26,7 @@ namespace blackcomb.client.services.match
 
     public class MatchStartInfo
     {
+        public SimQuestDefinition quest;
         public bool startQuestCleared;
         public Dictionary<long, int> startCharacterXps = new Dictionary<long, int>();
         public SimModifierHelper activeModifiers;
@@ -38,6 +38,7 @@ namespace blackcomb.client.services.match
     public class StarRewardResult
     {
         public int Index;
+        public StarRewardState State;
         public int Value;
     }
 

@@ -3,10 +3,8 @@ using online.common.services;
 using online.common.services.itemtx;
 using blackcomb.common.services.match;
 using blackcomb.common.services.players;
-using blackcomb.common.services.storage;
 using blackcomb.common.services.teamdecks;
 using blackcomb.common.services.challenges;
-using blackcomb.common.services.modifiers;
 
 namespace blackcomb.common.services.asyncpvp
 {

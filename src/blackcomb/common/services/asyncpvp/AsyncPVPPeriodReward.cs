@@ -3,7 +3,6 @@ using online.common.services;
 using online.common.services.itemtx;
 using online.common.services.dailyrewards;
 using blackcomb.common.services.players;
-using blackcomb.common.services.storage;
 using blackcomb.common.services.challenges;
 
 namespace blackcomb.common.services.asyncpvp
