@@ -1,5 +1,4 @@
 using Lornetro;
-using blackcomb.common.services.photon;
 using blackcomb.common.services.players;
 using blackcomb.common.services.quest;
 using online.common.services.matches;

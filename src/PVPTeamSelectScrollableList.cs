@@ -1,4 +1,3 @@
-using Blackcomb.Screens;
 using online.common.services;
 using System.Collections.Generic;
 using System.Linq;
