@@ -11,6 +11,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Game.UI;
 
 public partial class BlackUnitySim : MonoBehaviour
 {

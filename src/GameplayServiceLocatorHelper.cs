@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using Lornetro;
+using Game.UI;
 
 public class GameplayServiceLocatorHelper : InitializationController 
 {

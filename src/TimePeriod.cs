@@ -1,0 +1,7 @@
+// The time periods as the arena's time-shift visuals name them.
+public enum TimePeriod
+{
+    Past,
+    Present,
+    Future,
+}
