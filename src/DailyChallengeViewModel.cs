@@ -6,8 +6,6 @@ using Lornetro;
 using blackcomb.common.services.challenges;
 using blackcomb.common.services.dailyChallenges;
 
-using online.common.x.tinyjson;
-using online.common.services.player;
 using online.common.services.itemtx;
 
 public class DailyChallengeViewModel : IChallengeViewModel

@@ -5,17 +5,12 @@ using System.Linq;
 using Lornetro;
 using online.client.services.itemtx;
 using online.common.services.itemtx;
-using online.client.services.generalplayer;
-using online.client.services.physical;
 using blackcomb.client;
-using online.common.services.generalplayer;
-using online.client.services.photon;
 using online.common.services.photon;
 using blackcomb.common;
 using blackcomb.common.services.players;
 using blackcomb.client.services.inventory;
 using blackcomb.common.services.inventory;
-using online.common.services.physical;
 using blackcomb.common.services.inspect;
 
 public static class InventoryTools

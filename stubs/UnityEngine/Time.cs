@@ -6,7 +6,6 @@ namespace UnityEngine
 	public class Time
 	{
 		static readonly Stopwatch clock = Stopwatch.StartNew();
-		static float levelLoadTime;
 
 		public static float time { get; private set; }
 
@@ -20,8 +19,6 @@ namespace UnityEngine
 		{
 			get { return deltaTime; }
 		}
-
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 
 		public static float fixedTime
 		{
@@ -37,13 +34,6 @@ namespace UnityEngine
 			get { return (float)clock.Elapsed.TotalSeconds; }
 		}
 
-		public static float timeSinceLevelLoad
-		{
-			get { return time - levelLoadTime; }
-		}
-
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
-
 		internal static void Advance(float step)
 		{
 			frameCount++;
@@ -51,11 +41,6 @@ namespace UnityEngine
 			unscaledTime += step;
 			deltaTime = step * timeScale;
 			time += deltaTime;
-		}
-
-		internal static void LevelLoaded()
-		{
-			levelLoadTime = time;
 		}
 
 		internal static void Restart()
@@ -66,7 +51,6 @@ namespace UnityEngine
 			unscaledDeltaTime = 0f;
 			timeScale = 1f;
 			frameCount = 0;
-			levelLoadTime = 0f;
 		}
 	}
 }

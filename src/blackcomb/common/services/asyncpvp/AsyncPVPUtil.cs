@@ -6,7 +6,6 @@ using online.common.services.itemtx;
 using blackcomb.common.services.players;
 using blackcomb.common.services.match;
 using blackcomb.common.services.challenges;
-using common.math;
 using common.x.systemex;
 
 namespace blackcomb.common.services.asyncpvp
