@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Bento's social sign-in: one wrapper per network (Facebook, Game Center, Google Play, Steam, Roadhouse).
+/// The networks' SDKs are not in this build, so a login is accepted and logged and stays signed out: Login answers
+/// false and there is no auth data, which the callers treat as a login that did not happen.
+/// </summary>
+public class BentoSocial : MonoBehaviour
+{
+	public enum WrapperType
+	{
+		Facebook,
+		GameCenter,
+		GooglePlay,
+		Steam,
+		RoadhouseSocial
+	}
+
+	public static BentoSocial instance;
+
+	public static event Action<WrapperType> onFriendsInvited;
+
+	public readonly Dictionary<WrapperType, BentoSocialWrapper> activeWrappers = new Dictionary<WrapperType, BentoSocialWrapper>();
+
+	public static void ResetStaticVariables()
+	{
+		instance = null;
+		onFriendsInvited = null;
+	}
+
+	public void Initialize()
+	{
+		instance = this;
+		activeWrappers.Clear();
+		foreach (WrapperType type in Enum.GetValues(typeof(WrapperType)))
+		{
+			activeWrappers[type] = new BentoSocialWrapper(type);
+		}
+	}
+
+	static BentoSocialWrapper GetWrapper(WrapperType type)
+	{
+		BentoSocialWrapper wrapper;
+		if (instance == null || !instance.activeWrappers.TryGetValue(type, out wrapper) || !wrapper.isActive)
+		{
+			return null;
+		}
+		return wrapper;
+	}
+
+	/// <summary>
+	/// Starts signing in with the network; true when it has begun (onLoggedIn then tells the result).
+	/// </summary>
+	public static bool Login(WrapperType type)
+	{
+		BentoSocialWrapper wrapper = GetWrapper(type);
+		if (wrapper == null)
+		{
+			Debug.Log("BentoSocial: no " + type + " sign-in in this build");
+			return false;
+		}
+		return wrapper.Login();
+	}
+
+	public static void Logout()
+	{
+		if (instance == null)
+		{
+			return;
+		}
+		foreach (BentoSocialWrapper wrapper in instance.activeWrappers.Values)
+		{
+			wrapper.Logout();
+		}
+	}
+
+	public static void Disconnect()
+	{
+		Logout();
+		Debug.Log("BentoSocial: disconnected");
+	}
+
+	public static bool IsLoggedIn(WrapperType type)
+	{
+		BentoSocialWrapper wrapper = GetWrapper(type);
+		return wrapper != null && wrapper.connectionState == BentoSocialWrapper.State.LoggedIn;
+	}
+
+	public static AuthData GetAuthData(WrapperType type)
+	{
+		BentoSocialWrapper wrapper = GetWrapper(type);
+		return wrapper == null ? null : wrapper.authData;
+	}
+
+	/// <summary>
+	/// Asks the network to send the invitation to the player's friends; the request is logged and reported done.
+	/// </summary>
+	public static void InviteFriendsToGame(WrapperType type, object invitationData)
+	{
+		Debug.Log("BentoSocial: invitation through " + type + ": " + invitationData);
+		if (onFriendsInvited != null)
+		{
+			onFriendsInvited(type);
+		}
+	}
+}

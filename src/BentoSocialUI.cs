@@ -1,0 +1,66 @@
+using System;
+
+/// <summary>
+/// The screens of Bento's account and social flow: pushes them through the ScreenManager, and keeps whether the
+/// player has completed a social login (and whether one of its screens is open).
+/// </summary>
+public static class BentoSocialUI
+{
+	public static event Action OnSocialLoginComplete;
+
+	public static bool IsLoginComplete { get; private set; }
+
+	public static bool IsOpen
+	{
+		get
+		{
+			UIScreen top = ScreenManager.Instance.GetTopScreen();
+			return top is SocialWrapperLoginScreen || top is BentoLoadingScreen;
+		}
+	}
+
+	public static void ResetStaticVariables()
+	{
+		OnSocialLoginComplete = null;
+		IsLoginComplete = false;
+	}
+
+	public static T PushScreen<T>() where T : UIScreen
+	{
+		return ScreenManager.Instance.PushScreen<T>();
+	}
+
+	public static GenericPopupOne PopupOneButton()
+	{
+		return PushScreen<GenericPopupOne>();
+	}
+
+	public static GenericPopupTwo PopupTwoButton()
+	{
+		return PushScreen<GenericPopupTwo>();
+	}
+
+	public static GenericPopupThree PopupOneButtonWithTitle()
+	{
+		return PushScreen<GenericPopupThree>();
+	}
+
+	public static GenericPopupFour PopupOneButtonWithPicture()
+	{
+		return PushScreen<GenericPopupFour>();
+	}
+
+	public static void SocialLoginComplete(string displayName)
+	{
+		IsLoginComplete = true;
+		if (OnSocialLoginComplete != null)
+		{
+			OnSocialLoginComplete();
+		}
+	}
+
+	public static void SocialLogoutComplete()
+	{
+		IsLoginComplete = false;
+	}
+}
