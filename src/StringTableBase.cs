@@ -19,6 +19,6 @@ public abstract class StringTableBase<T> where T : StringTableBase<T>, new()
 
     public string GetString(string key)
     {
-        return LocManager.Instance.GetLocString(key);
+        return TalviNia.LocManager.Instance.GetLocString(key);
     }
 }

@@ -33,7 +33,7 @@ namespace Utility
         public static void VersionMismatch()
         {
             GenericPopupOne popup = ScreenManager.Instance.PushScreen<GenericPopupOne>();
-            popup.Fill(LocManager.Instance.GetLocString("KEY_VERSION_MISMATCH"), LocManager.Instance.GetLocString("KEY_POPUP_OK"), ResetApp, false, false);
+            popup.Fill(TalviNia.LocManager.Instance.GetLocString("KEY_VERSION_MISMATCH"), TalviNia.LocManager.Instance.GetLocString("KEY_POPUP_OK"), ResetApp, false, false);
         }
     }
 }

@@ -30,7 +30,7 @@ namespace GARLETOR.DebugConsole
 		}
 
 		/// <summary>
-		/// Draws the button at the given place; a touch that begins on it presses it.
+		/// Draws the button at the given place; a touch released on it presses it.
 		/// </summary>
 		public void Draw(Rect area)
 		{
@@ -38,7 +38,7 @@ namespace GARLETOR.DebugConsole
 
 			foreach (Touch touch in Input.touches)
 			{
-				if (touch.phase != TouchPhase.Began)
+				if (touch.phase != TouchPhase.Ended)
 				{
 					continue;
 				}
