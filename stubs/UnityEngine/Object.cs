@@ -20,7 +20,7 @@ namespace UnityEngine
 
 		public Object()
 		{
-			instanceId = nextInstanceId++;
+			instanceId = System.Threading.Interlocked.Increment(ref nextInstanceId);
 			Live.Add(this);
 		}
 
@@ -158,17 +158,26 @@ namespace UnityEngine
 				if (c != null && !(c is Transform))
 					Remap(c, map);
 			}
+			// Placed as Unity places it (the original's world pose, or the one given) before Awake runs.
 			Transform t = copy.transform;
+			Transform st = sourceGo.transform;
+			if (st.parent != null)
+			{
+				t.position = st.position;
+				t.rotation = st.rotation;
+				t.localScale = st.lossyScale;
+			}
 			if (position.HasValue)
 			{
-				if (parent != null)
-					t.SetParent(parent, true);
 				t.position = position.Value;
 				t.rotation = rotation.Value;
 			}
-			else if (parent != null)
+			if (parent != null)
 			{
-				t.SetParent(parent, worldStays);
+				bool keepWorld = position.HasValue || worldStays;
+				t.SetParent(parent, keepWorld, false);
+				if (!keepWorld)
+					t.CopyLocal(st);
 			}
 			copy.Activate();
 			if (sourceComponent != null)
@@ -260,7 +269,7 @@ namespace UnityEngine
 			destroyed = false;
 			destroyPending = false;
 			dontDestroyOnLoad = false;
-			typeof(Object).GetField("instanceId", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(this, nextInstanceId++);
+			typeof(Object).GetField("instanceId", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(this, System.Threading.Interlocked.Increment(ref nextInstanceId));
 			Live.Add(this);
 		}
 

@@ -110,6 +110,11 @@ namespace UnityEngine
 
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
+			SetParent(p, worldPositionStays, true);
+		}
+
+		internal void SetParent(Transform p, bool worldPositionStays, bool activate)
+		{
 			if (p == parentTransform)
 				return;
 			Vector3 pos = position;
@@ -123,7 +128,7 @@ namespace UnityEngine
 				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
 				localScl = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
 			}
-			if (gameObject != null)
+			if (activate && gameObject != null)
 				gameObject.Activate();
 		}
 

@@ -8,31 +8,38 @@ namespace UnityEngine.StandIn
 	{
 		readonly SortedDictionary<int, T> items = new SortedDictionary<int, T>();
 
-		public int Count
-		{
-			get { return items.Count; }
-		}
-
 		public void Add(T item)
 		{
-			items[item.GetInstanceID()] = item;
+			lock (items)
+				items[item.GetInstanceID()] = item;
 		}
 
 		public void Remove(T item)
 		{
-			T found;
-			if (items.TryGetValue(item.GetInstanceID(), out found) && ReferenceEquals(found, item))
-				items.Remove(item.GetInstanceID());
+			lock (items)
+			{
+				T found;
+				if (items.TryGetValue(item.GetInstanceID(), out found) && ReferenceEquals(found, item))
+					items.Remove(item.GetInstanceID());
+			}
 		}
 
 		public void Clear()
 		{
-			items.Clear();
+			lock (items)
+				items.Clear();
 		}
 
+		// Enumerates a snapshot, so objects may be made or destroyed meanwhile.
 		public IEnumerator<T> GetEnumerator()
 		{
-			return items.Values.GetEnumerator();
+			T[] snapshot;
+			lock (items)
+			{
+				snapshot = new T[items.Count];
+				items.Values.CopyTo(snapshot, 0);
+			}
+			return ((IEnumerable<T>)snapshot).GetEnumerator();
 		}
 
 		IEnumerator IEnumerable.GetEnumerator()
