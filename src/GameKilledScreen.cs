@@ -7,7 +7,6 @@ using online.common.services.itemtx;
 using UnityEngine;
 using online.client.bootstrap;
 using Lornetro;
-using online.common.services.quest;
 
 
 public class GameKilledScreen : BlackcombScreen
