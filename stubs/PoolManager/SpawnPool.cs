@@ -1,6 +1,6 @@
 // Stand-in for Path-o-logical Games' PathologicalGames.SpawnPool: registers itself in PoolManager.Pools under its
 // poolName, spawns instances of its prefabs (reusing despawned ones, else instantiating) and despawns them by
-// deactivating them under the pool.
+// deactivating them under the pool. It lists its spawned instances in the order they were spawned.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,6 +12,17 @@ namespace PathologicalGames
 		public string poolName = "";
 		private readonly List<PrefabPool> prefabPools = new List<PrefabPool>();
 		private readonly Dictionary<string, Transform> prefabs = new Dictionary<string, Transform>();
+		private readonly List<Transform> spawned = new List<Transform>();
+
+		public int Count
+		{
+			get { return spawned.Count; }
+		}
+
+		public Transform this[int index]
+		{
+			get { return spawned[index]; }
+		}
 
 		private void Awake()
 		{
@@ -123,6 +134,7 @@ namespace PathologicalGames
 				return;
 			}
 			prefabPool.spawned.Remove(instance);
+			spawned.Remove(instance);
 			prefabPool.despawned.Add(instance);
 			instance.gameObject.SetActive(false);
 			instance.SetParent(parent != null ? parent : group, false);
@@ -146,6 +158,24 @@ namespace PathologicalGames
 				{
 					Despawn(instance);
 				}
+			}
+		}
+
+		// Despawns everything and destroys every instance the pool holds; its prefabs stay registered.
+		public void Cleanup()
+		{
+			StopAllCoroutines();
+			DespawnAll();
+			foreach (PrefabPool prefabPool in prefabPools)
+			{
+				foreach (Transform instance in prefabPool.despawned)
+				{
+					if (instance != null)
+					{
+						Destroy(instance.gameObject);
+					}
+				}
+				prefabPool.despawned.Clear();
 			}
 		}
 
@@ -204,6 +234,7 @@ namespace PathologicalGames
 			}
 			taken.gameObject.SetActive(true);
 			prefabPool.spawned.Add(taken);
+			spawned.Add(taken);
 			return taken;
 		}
 	}
