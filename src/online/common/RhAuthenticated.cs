@@ -8,5 +8,9 @@ namespace online.common
 	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct, Inherited = true)]
 	public sealed class RhAuthenticated : Attribute
 	{
+		/// <summary>
+		/// The route is for administrators only.
+		/// </summary>
+		public bool IsAdminRequired { get; set; }
 	}
 }

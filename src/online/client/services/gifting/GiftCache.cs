@@ -68,9 +68,9 @@ namespace online.client.services.gifting
 			}
 			foreach (UserInfo sender in senders ?? new UserInfo[0])
 			{
-				if (sender != null && sender.userId != null)
+				if (sender != null && sender.id != null)
 				{
-					giftSenders[sender.userId] = sender;
+					giftSenders[sender.id] = sender;
 				}
 			}
 			if (sendAllowed.HasValue)

@@ -1,3 +1,5 @@
+using online.db;
+
 namespace online.common.services.accounts
 {
 	public class UpdateMeResponse

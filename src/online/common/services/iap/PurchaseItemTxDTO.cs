@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using online.common.model.itemconfig;
 using online.common.services.photon;
 using online.db;
 using DordaLia;

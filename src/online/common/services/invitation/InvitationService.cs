@@ -89,6 +89,11 @@ namespace online.common.services.invitation
 
 	public class InvitationResponseBase
 	{
+		public static class ResponseStatus
+		{
+			public const InvitationResponseStatus OK = InvitationResponseStatus.Success;
+		}
+
 		public InvitationResponseBase ()
 		{}
 		public InvitationResponseStatus responseStatus { get; set; }

@@ -18,7 +18,7 @@ namespace online.common.services.itemtx
 		
 		public ItemInstanceDTO Clone()
 		{
-		return (ItemInstanceDTO)MemberwiseClone();
+			return (ItemInstanceDTO)MemberwiseClone();
 		}
 	}
 }

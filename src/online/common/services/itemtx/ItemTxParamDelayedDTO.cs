@@ -13,7 +13,7 @@ namespace online.common.services.itemtx
 		
 		public ItemTxParamDelayedDTO Clone()
 		{
-		return (ItemTxParamDelayedDTO)MemberwiseClone();
+			return (ItemTxParamDelayedDTO)MemberwiseClone();
 		}
 	}
 }

@@ -12,7 +12,7 @@ namespace online.common.services.itemtx
 		
 		public ItemTxScheduleInstanceDTO Clone()
 		{
-		return (ItemTxScheduleInstanceDTO)MemberwiseClone();
+			return (ItemTxScheduleInstanceDTO)MemberwiseClone();
 		}
 	}
 }

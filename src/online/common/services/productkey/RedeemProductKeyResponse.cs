@@ -7,11 +7,11 @@ namespace online.common.services.productkey
 	{
 		public enum Result
 		{
-		Undefined,
-		Success,
-		Failure_KeyUnknown,
-		Failure_KeyInUse,
-		Failure_KeyExpired
+			Undefined,
+			Success,
+			Failure_KeyUnknown,
+			Failure_KeyInUse,
+			Failure_KeyExpired
 		}
 		
 		public Result result;

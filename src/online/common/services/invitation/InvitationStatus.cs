@@ -1,0 +1,11 @@
+namespace online.common.services.invitation
+{
+	public enum InvitationStatus
+	{
+		Pending,
+		Accepted,
+		Rejected,
+		Canceled,
+		Expired
+	}
+}

@@ -1,0 +1,9 @@
+namespace online.common.services.relation
+{
+	[RhRoute("/relationremove", "POST")]
+	[RhAuthenticated]
+	public class RelationRemoveRequest
+	{
+		public long id { get; set; }
+	}
+}
