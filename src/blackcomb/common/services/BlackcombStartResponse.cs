@@ -13,7 +13,6 @@ namespace blackcomb.common.services {
     using online.common.services.iap;
     using online.common.services.invitation;
     using online.common.services.itemtx;
-    using online.common.services.lobby;
     using online.common.services.relation;
     using System.Collections.Generic;
     using blackcomb.common.services.challenges;

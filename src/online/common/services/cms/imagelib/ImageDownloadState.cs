@@ -1,0 +1,15 @@
+namespace online.common.services.cms.imagelib
+{
+	public enum ImageDownloadState
+	{
+		NONE,
+		RESOLVING_NAME,
+		QUEUED_DOWNLOAD,
+		DOWNLOADING,
+		CHECKED_UP_TO_DATE,
+		CHECKED_NAME_NOT_FOUND,
+		CHECKED_URL_FAILED,
+		CHECKED_RESOLVE_FAILED,
+		CHECKED_RESOLVE_SERVER_BROKEN
+	}
+}
