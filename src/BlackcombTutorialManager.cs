@@ -271,7 +271,7 @@ public class TutorialWaitForDailyRewardsNode : TutorialAnalyticsNode
         return BTree.BehaviourTree.STATUS.STATE_COMPLETE;
     }
 }
-public class TutorialWaitForEventNode : TutorialAnalyticsNode
+public partial class TutorialWaitForEventNode : TutorialAnalyticsNode
 {
     public BTree.BlackboardKey m_PushedEventKey
         = new BTree.BlackboardKey(AuthenticatePhotonClientResponse.StopAllConnections("k.ED5E498F689DD83DFC73887740C430EE.375", 6845));
@@ -350,7 +350,7 @@ public class TutorialWaitForEventNode : TutorialAnalyticsNode
         }
     }
 }
-public class TutorialWaitForScreenNode : BehaviourTreeNode
+public partial class TutorialWaitForScreenNode : BehaviourTreeNode
 {
     public string screenName;
     public bool waitForState;

@@ -65,7 +65,7 @@ public partial class TutorialSpawnVFXPrefabNode : BehaviourTreeNode
 		{
 			vpa = sd.activeAgent as VisualPlayerAgent;
 
-			if (spawnAtAgentJoint != Joint.Type.Root && vpa != null && vpa.isVisible)
+			if (spawnAtAgentJoint != AgentJoint.ROOT && vpa != null && vpa.isVisible)
 			{
 				pos = vpa.GetJoint(spawnAtAgentJoint).transform;
 			}
@@ -106,7 +106,7 @@ public partial class TutorialSpawnVFXPrefabNode : BehaviourTreeNode
 			if (vm == null) { vm = GameplayServiceLocatorHelper.Get<VisualManager>(); }
 			if (slotId > -1)
 			{
-				if (spawnAtAgentJoint != Joint.Type.Root)
+				if (spawnAtAgentJoint != AgentJoint.ROOT)
 				{
 					worldPos = GetAgentTransformFromSlot(slotId);
 				}
@@ -130,7 +130,7 @@ public partial class TutorialSpawnVFXPrefabNode : BehaviourTreeNode
 			}
 			else
 			{
-				if (spawnAtAgentJoint != Joint.Type.Root)
+				if (spawnAtAgentJoint != AgentJoint.ROOT)
 				{
 					spawnedVFX = GameplayServiceLocatorHelper.Get<VFXManager>().SpawnVFX(vfx, worldPos.GetComponent<VisualPlayerAgent>(), spawnAtAgentJoint);
 				}

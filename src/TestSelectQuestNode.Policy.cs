@@ -1,0 +1,10 @@
+public partial class TestSelectQuestNode
+{
+    public enum SelectLevelPolicy
+    {
+        FirstNotClear,
+        FirstNotComplete
+    }
+
+    public SelectLevelPolicy selectQuestPolicy = SelectLevelPolicy.FirstNotClear;
+}

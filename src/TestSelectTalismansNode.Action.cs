@@ -1,0 +1,12 @@
+public partial class TestSelectTalismansNode
+{
+    public enum TalismanSelectScreenActions
+    {
+        SelectOpenSlot,
+        SelectLockedSlot,
+        SelectUnavailableSlot,
+        SelectUnequippedTalisman
+    }
+
+    public TalismanSelectScreenActions actionToTake = TalismanSelectScreenActions.SelectOpenSlot;
+}

@@ -1,0 +1,10 @@
+public partial class TestSelectWorldNode
+{
+    public enum SelectLevelPolicy
+    {
+        FirstNotCleared,
+        FirstNotComplete
+    }
+
+    public SelectLevelPolicy selectWorldPolicy = SelectLevelPolicy.FirstNotCleared;
+}

@@ -1,0 +1,14 @@
+public partial class TutorialConvertTapsOnBattleButtonNode
+{
+	public enum BattleButtonTypes
+	{
+		MenuBtns,
+		PrimaryActionBtn,
+		EnergyActionBtn,
+		SpecialActionBtn,
+		PassiveBtn,
+		PlayerSwappers
+	}
+
+	public BattleButtonTypes battleButton;
+}

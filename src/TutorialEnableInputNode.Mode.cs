@@ -1,0 +1,12 @@
+public partial class TutorialEnableInputNode
+{
+	public enum Mode
+	{
+		InputManager,
+		ScreenManager,
+		Colliders,
+		EasyTouch
+	}
+
+	public Mode mode = Mode.InputManager;
+}

@@ -1,0 +1,4 @@
+public partial class TutorialWaitForEventNode
+{
+    public TutorialEvents eventTypeName = TutorialEvents.NONE;
+}

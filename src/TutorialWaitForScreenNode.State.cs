@@ -1,0 +1,4 @@
+public partial class TutorialWaitForScreenNode
+{
+    public BlackcombScreen.State state;
+}
