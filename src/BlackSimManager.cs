@@ -252,7 +252,7 @@ public class BlackSimManager : SimManager
 
         if (agent.faction != GetPlayerFaction() && agent.primaryCharacterDefinition != null)
         {
-            battleReport.AddKilledEnemy(agent.GetObjectId(), agent.primaryCharacterDefinition.killLootTable, 0, agent.primaryCharacterDefinition.id);
+            battleReport.AddKilledEnemy(agent.GetObjectId(), agent.primaryCharacterDefinition.lootTable, agent.primaryCharacterDefinition.killValueOverride, agent.primaryCharacterDefinition.id);
         }
 
         ActiveState.CleanUpAfterObjectDeath(this, agent.GetObjectId());

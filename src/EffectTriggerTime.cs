@@ -1,9 +1,10 @@
-public enum EffectTriggerTime
+// When an effect-triggering behaviour fires.
+public static class EffectTriggerTime
 {
-    NotSet,
-    OnInvoke,
-    OnTrigger,
-    TurnStart,
-    TurnEnd,
-    OnExpire,
+    public const string NotSet = "NotSet";
+    public const string OnInvoke = "OnInvoke";
+    public const string OnTrigger = "OnTrigger";
+    public const string TurnStart = "TurnStart";
+    public const string TurnEnd = "TurnEnd";
+    public const string OnExpire = "OnExpire";
 }

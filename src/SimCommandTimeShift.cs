@@ -3,6 +3,8 @@ using GARLETOR;
 
 public class SimCommandTimeShift : SimCommand, ISimCommandExternal
 {
+    public SimTimePeriods timePeriod;
+
     public SimCommandTimeShift() : base((ushort)SimCommandTypes.TimeShift)
     {
 

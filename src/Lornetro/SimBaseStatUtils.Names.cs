@@ -5,6 +5,9 @@ namespace Lornetro
 	// The names the sim data and the playback use for damage, health changes, conditions, triggers and talisman stats.
 	public partial class SimBaseStatUtils
 	{
+		// Attacker affinity (row) against defender affinity (column).
+		private static SimAffinityStrength[,] affinityMatrix;
+
 		public enum REDUCTION_TYPE
 		{
 			Damage,

@@ -45,6 +45,7 @@ namespace Lornetro
     public int ingredient2;
     public int ingredient3;
     public int playerXp;
+    public SimDataTypes ingredientDataType;
     private Dictionary<SimItemDefinition, int> _cachedIngredients;
 
     public SimRecipeDefinition(SimDataTypes dataType, SimDataTypes ingredientDataType) : base(dataType) {

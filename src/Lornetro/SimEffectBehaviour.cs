@@ -9,6 +9,10 @@ namespace Lornetro
 	{
 				public const int BASIC_EFFECT_PRIORITY = 0;
 				public const int HIGHER_EFFECT_PRIORITY = 1;
+		public const string Category_AllEffects = SimBaseStatUtils.EFFECT_TYPE__ANY;
+		public const string Category_Debuff = SimEffectCategory.DEBUFF;
+		public const string Category_DamageHP = "DamageHP";
+		public const string Category_IncomingDamage = "IncomingDamage";
 
 		[ExcludeIfDefault]
 		public string noTargetKickerText;

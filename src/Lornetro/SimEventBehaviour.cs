@@ -12,6 +12,7 @@ namespace Lornetro
         [Include]
         public string aiType;
         public int aiRating;
+        public SimEventTypes eventType;
 
         [Exclude]
         public EventBehaviourInstance instance;

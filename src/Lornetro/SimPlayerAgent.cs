@@ -25,6 +25,8 @@ namespace Lornetro
         public List<string>                             shieldReductionsTakenSoFar;
 
         public SimTargetManager                         targetManager;
+        public Dictionary<SimTimePeriods, List<SimTalismanDefinition>> talismanAbilitiesByTime;
+        public ControlType controlType;
 
         /// <summary>
         /// Component responsible for executing agent behaviour.

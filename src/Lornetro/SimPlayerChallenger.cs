@@ -5,6 +5,7 @@ using GARLETOR;
 using SimUtil;
 using System;
 using System.Collections.Generic;
+using AgentType = Lornetro.SimAgentTypes;
 
 namespace Lornetro
 {

@@ -80,6 +80,21 @@ namespace Lornetro
 			return resultText;
 		}
 		
+		public System.Collections.IEnumerator CachedFileCoroutine(string filename)
+		{
+			this.PreloadFile(filename);
+			yield return null;
+		}
+		
+		public System.Collections.IEnumerator LoadCSVCoroutine(string filename, Action<string> onLoaded)
+		{
+			if (this.filePathToDataMap == null || !this.filePathToDataMap.ContainsKey(filename))
+			{
+				this.PreloadFile(filename);
+				yield return null;
+			}
+			onLoaded(this.LoadCSV(filename));
+		}
        
         public virtual void SaveCSV(string filename, string data)
         {

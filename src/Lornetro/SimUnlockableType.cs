@@ -8,6 +8,7 @@ namespace Lornetro
   {
     public string encodedRevealScript;
     public string encodedUnlockScript;
+    public SimLockState defaultState;
 
     public SimUnlockableType(SimDataTypes dataType) : base(dataType)
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace SimUtil
+namespace Lornetro
 {
     public static class SimUtils
     {

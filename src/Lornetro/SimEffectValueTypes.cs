@@ -1,0 +1,7 @@
+namespace Lornetro
+{
+    public static class SimEffectValueTypes
+    {
+        public const string AMOUNT = SimEffectValueType.Amount;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lornetro
+{
+    public static class SimUnlockableDefaultState
+    {
+        public const SimLockState Locked = SimLockState.Locked;
+    }
+}
