@@ -103,8 +103,8 @@ public class SimAttackEffectBehaviour : SimInteractionBehaviour
             BlackSimEvent healthEvent = selfAgent.CreateHealthChangedEvent(
                 selfAgent,
                 selfAgent,
-                ActionCategory.Attack,
-                InteractionResultType.MISS,
+                SimEventDamageTypes.Physical,
+                InteractionResultType.MISS.ToString(),
                 0,
                 selfAgent.healthPoints,
                 selfAgent.healthPoints,

@@ -93,7 +93,7 @@ public class SimTalismanPassive : SimPassiveBehaviour, IEffectBundleOwner
             {
                 int targetId = targets[j];
                 SimPlayerAgent targetAgent = simManager.GetAgentByID(targetId);
-                SimEffectVariables finVar = SimBaseStatUtils.PassParamInfo(bundle, this, adjustedValue: 0);
+                SimEffectVariables finVar = SimBaseStatUtils.PassParamInfo(bundle, this, inheritAmount: 0);
 
                 finVar.isTalismanPassiveSpawn = true;
                 targetAgent.AddEffect(simManager, bundle.statusEffectId, agentId, targetId, finVar, instance.sourceTargetId);

@@ -44,6 +44,13 @@ namespace Lornetro
             GameEnded,
         }
 
+        // Whether what raised the event was triggered by a passive.
+        public enum TriggerType
+        {
+            Normal,
+            Passive,
+        }
+
         public EventPayload payload;
 
         public Type EventType

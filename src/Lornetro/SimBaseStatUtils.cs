@@ -128,7 +128,7 @@ namespace Lornetro
 			}
 		}
 
-		public static void GiveSpecialByAction(BlackSimManager simManager, int targetId, int extraFuryPoints)
+		public static void GiveSpecialByAction(BlackSimManager simManager, int targetId, int extraFuryPoints = 0)
 		{
 			var agent = simManager.GetAgentByID(targetId);
 			var addValue = agent.CurrentSP / SP_DIVISOR_AMOUNT + extraFuryPoints;
@@ -640,7 +640,7 @@ namespace Lornetro
             }
 		}
 
-		public static void ProvokeAllEffects(BlackSimManager bSimManager, List<SimEffectBundle> effectList, SimEffectBehaviour ebInstance, int inheritAmount)
+		public static void ProvokeAllEffects(BlackSimManager bSimManager, List<SimEffectBundle> effectList, SimEffectBehaviour ebInstance, int inheritAmount = 0)
 		{
 			//Do not apply if there are no effectBundles
 			if (effectList != null)
@@ -949,7 +949,7 @@ namespace Lornetro
 			return false;
 		}
 
-		public static string GetRandomDamageType(BlackSimManager simManager, bool includeHeal)
+		public static string GetRandomDamageType(BlackSimManager simManager, bool includeHeal = false)
 		{
 		    List<string> validDamageTypes = new List<string>();
 		    validDamageTypes.Add("Physical");

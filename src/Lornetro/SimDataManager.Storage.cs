@@ -30,6 +30,14 @@ namespace Lornetro {
 			}
 		}
 
+		public bool ReadData<T>(ref SimTunableObject sto, int dataVersion = defaultDataVersion) where T : SimTunableObject {
+			return ReadData(ref sto, dataVersion);
+		}
+
+		public bool WriteData<T>(SimTunableObject sto) where T : SimTunableObject {
+			return WriteData(sto);
+		}
+
 		private partial class DataFormat {
 			public DataFormatTypes formatType;
 		}

@@ -15,6 +15,19 @@ namespace Lornetro
 		{
 		}
 
+		// The difficulty of the location this event is at.
+		[Exclude]
+		public SimWorldDifficultyDefinition Difficulty
+		{
+			get
+			{
+				SimTunableObject location = null;
+				DataManager.GetAllTunableObjectsOfType(SimDataTypes.Location).TryGetValue(locationId, out location);
+				SimLocationDefinition locationDefinition = location as SimLocationDefinition;
+				return locationDefinition != null ? locationDefinition.Difficulty : null;
+			}
+		}
+
 		[Exclude]
 		public SimTunableObject Quest
 		{

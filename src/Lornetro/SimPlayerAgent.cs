@@ -505,7 +505,7 @@ namespace Lornetro
                 sourceAgent.TriggerEffectEvents(simManager, SimBaseStatUtils.TRIGGER_ON_DEATH_KILL, this, vars, adjustedAmount, ref adjustedAmount, ref dmgMagnitude, string.Empty);
             }
         }
-        public BlackSimEvent CreateHealthChangedEvent(SimObject sourceAgent, SimObject targetAgent, string dmgType, string dmgMagnitude, int rawDamage, int newHealthPoint, int prevHealthPoint, bool isCrit, int effectBehaviourId, int parentBehaviourId, int rootBehaviourId, int animTriggerId, int teamTurnCounter, int[] agentEffects)
+        public BlackSimEvent CreateHealthChangedEvent(SimObject sourceAgent, SimObject targetAgent, string dmgType, string dmgMagnitude, int rawDamage, int newHealthPoint, int prevHealthPoint, bool isCrit, int effectBehaviourId, int parentBehaviourId, int rootBehaviourId, int animTriggerId, int teamTurnCounter, int[] agentEffects = null)
         {
             BlackSimEvent simEvent          = new BlackSimEvent(BlackSimEvent.Type.HealthChangedActions, sourceAgent, targetAgent);
             int effectsCount                = 0;
@@ -2013,7 +2013,7 @@ namespace Lornetro
 
         }
 
-        public void RemoveConditionEffect(BlackSimManager simManager, string status, bool checkNewEffects)
+        public void RemoveConditionEffect(BlackSimManager simManager, string status, bool checkNewEffects = false)
         {
             if(HasCondition(status))
             {

@@ -10,6 +10,26 @@ namespace Lornetro
 	[Serializable]
     public class SimQuestDefinition : SimEventBaseDefinition, ILornetroQuestDef
     {
+        public SimObjectiveType star1Type;
+        public int star1Value;
+        public int star1Reward;
+        public SimObjectiveType star2Type;
+        public int star2Value;
+        public int star2Reward;
+        public SimObjectiveType star3Type;
+        public int star3Value;
+        public int star3Reward;
+        public int numberofplays;
+        public int eventType;
+        public string KeyRecipe;
+        public long duration;
+        public long cooldownTime;
+        public int unlockOffset;
+        public string dropInfo;
+        private static Dictionary<SimObjectiveType, string> objectiveTypeToComparisonFunction;
+        [Exclude]
+        private List<SimBattleLineDefinition> _battleLines;
+
         public SimQuestDefinition()
             : base(SimDataTypes.Quest)
         {

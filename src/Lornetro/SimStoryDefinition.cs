@@ -8,6 +8,9 @@ namespace Lornetro
 	[Serializable]
 	public class SimStoryDefinition : SimEventBaseDefinition, ILornetroQuestDef
 	{
+		public string storyScenario;
+		private SimDialogueDefinition[] dialogue;
+
 		public SimStoryDefinition()
 			: base(SimDataTypes.StoryQuest)
 		{ }

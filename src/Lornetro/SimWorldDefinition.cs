@@ -70,7 +70,7 @@ namespace Lornetro
             get
             {
                 List <SimWorldDifficultyDefinition> difficulties = new List<SimWorldDifficultyDefinition>();
-                var iter = DataManager.GetAllTunableObjectsOfType( SimDataTypes.WorldDifficulty );
+                var iter = DataManager.GetAllTunableObjectsOfType( SimDataTypes.WorldDifficulty ).GetEnumerator();
                 while ( iter.MoveNext() )
                 {
 					SimWorldDifficultyDefinition worldDifficulty = iter.Current.Value as SimWorldDifficultyDefinition;
@@ -91,7 +91,7 @@ namespace Lornetro
 			get
 			{
 				List<SimLocationDefinition> locations = new List<SimLocationDefinition>();
-				var iter = DataManager.GetAllTunableObjectsOfType( SimDataTypes.Location );
+				var iter = DataManager.GetAllTunableObjectsOfType( SimDataTypes.Location ).GetEnumerator();
 				while ( iter.MoveNext() )
 				{
 					SimLocationDefinition location = iter.Current.Value as SimLocationDefinition;

@@ -53,7 +53,7 @@ namespace Lornetro
 			get
 			{
 				List<SimLocationDefinition> locations = new List<SimLocationDefinition>();
-				var iter = DataManager.GetAllTunableObjectsOfType( SimDataTypes.Location );
+				var iter = DataManager.GetAllTunableObjectsOfType( SimDataTypes.Location ).GetEnumerator();
 				while ( iter.MoveNext() )
 				{
 					SimLocationDefinition location = iter.Current.Value as SimLocationDefinition;
@@ -74,7 +74,7 @@ namespace Lornetro
 			get
 			{
 				List<SimTunableObject> events = new List<SimTunableObject>();
-				IEnumerator<KeyValuePair<int, SimTunableObject>> iter = DataManager.GetAllTunableObjectsOfType(SimDataTypes.LocationEvent);
+				IEnumerator<KeyValuePair<int, SimTunableObject>> iter = DataManager.GetAllTunableObjectsOfType(SimDataTypes.LocationEvent).GetEnumerator();
 				while (iter.MoveNext())
 				{
 					SimLocationEventDefinition simLocationEvent = iter.Current.Value as SimLocationEventDefinition;

@@ -1,0 +1,9 @@
+namespace Lornetro
+{
+    public enum SimBattleDialogueType
+    {
+        Ally,
+        Enemy,
+        Narrator,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lornetro
+{
+    public enum SimBattleDialogueWindow
+    {
+        Left,
+        Right,
+        Center,
+    }
+}
