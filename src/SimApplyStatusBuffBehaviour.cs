@@ -53,7 +53,7 @@ public class SimApplyStatusBuffBehaviour : SimEffectBehaviour
 			conditionValue = (setValue == 0) ? 1 : setValue;
 		}
 
-		if (buffStatus == CleansePriority.FrontEnd && agent.HasConditionDebuff(StringManager.STANDBY, stanceCheck: true))
+		if (buffStatus == CleansePriority.FrontEnd && agent.HasConditionDebuff(StringManager.STANDBY, checkNewEffects: true))
 		{
 			this.IsEnabled = false;
 		}
@@ -69,7 +69,7 @@ public class SimApplyStatusBuffBehaviour : SimEffectBehaviour
 		if (IsEnabled == false && buffStatus == CleansePriority.BackEnd)
 		{
 			var victim = simManager.GetAgentByID(instance.selfId);
-			IsEnabled = !victim.HasConditionDebuff(StringManager.STSEXUAL_ASSAULT, stanceCheck: true);
+			IsEnabled = !victim.HasConditionDebuff(StringManager.STSEXUAL_ASSAULT, checkNewEffects: true);
 		}
 		
 		if (IsEnabled)
@@ -143,7 +143,7 @@ public class SimApplyStatusBuffBehaviour : SimEffectBehaviour
 		{
 			bool isTalismanSpawn = IsTalismanPassiveSpawn();
 
-			selfAgent.RemoveEffectsByCategory(simManager, EffectCategory.FALLEN, isMassRemoval: true, isPassiveBuffRemoval: true, isBuffRemoval: true, isTalismanRemoval: isTalismanSpawn);
+			selfAgent.RemoveEffectsByCategory(simManager, EffectCategory.FALLEN, true, true, true, isTalismanSpawn);
 		}
 	}
 
@@ -160,7 +160,7 @@ public class SimApplyStatusBuffBehaviour : SimEffectBehaviour
                         HandlePassiveImmunity(simManager, selfAgent);
                         break;
                     case 1:
-                        selfAgent.RemoveEffectsByCategory(simManager, EffectCategory.FALLEN, isMassRemoval: true, isPassiveBuffRemoval: true, isBuffRemoval: true, isTalismanRemoval: false);
+                        selfAgent.RemoveEffectsByCategory(simManager, EffectCategory.FALLEN, true, true, true, false);
                         break;
                     case 2:
                         CleanseSingle(simManager, selfAgent);

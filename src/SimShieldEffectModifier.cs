@@ -242,7 +242,7 @@ public class SimShieldEffectModifier : SimEffectBehaviour, IEffectBundleOwner {
     public override void OnCleanUp(BlackSimManager simManager) {
         SimPlayerAgent targetAgent = GetAffectedAgent(simManager);
         if(HasArmorDisplay()) {
-            if(targetAgent.agentType != SimPlayerAgent.Type.Eddie) {
+            if(targetAgent.agentType != SimAgentTypes.Eddie) {
                 var simEvent = new BlackSimEvent(BlackSimEvent.Type.ArmorActiveEvent, targetAgent, targetAgent, id);
                 simEvent.iData = new int[] { SimArmorType.ToInt(armorType), 0, 0 };
                 simManager.AddSimEvent(simEvent);
@@ -308,7 +308,7 @@ public class SimShieldEffectModifier : SimEffectBehaviour, IEffectBundleOwner {
         if(targetAgent.isVisible && !ignoreExpireEffects) {
             isConsumed = true;
 
-            if(targetAgent.agentType == SimPlayerAgent.Type.Eddie) {
+            if(targetAgent.agentType == SimAgentTypes.Eddie) {
                 RemoveFromEddies(simManager, targetAgent);
             }
 
@@ -318,7 +318,7 @@ public class SimShieldEffectModifier : SimEffectBehaviour, IEffectBundleOwner {
         // Remove shield UI
 
         if(HasArmorDisplay()) {
-            if(targetAgent.agentType != SimPlayerAgent.Type.Eddie) {
+            if(targetAgent.agentType != SimAgentTypes.Eddie) {
                 var simEvent = new BlackSimEvent(BlackSimEvent.Type.ArmorActiveEvent, targetAgent, targetAgent, id);
                 simEvent.iData = new int[] { SimArmorType.ToInt(armorType), 0, 0 };
                 simManager.AddSimEvent(simEvent);
@@ -359,7 +359,7 @@ public class SimShieldEffectModifier : SimEffectBehaviour, IEffectBundleOwner {
 
     void UpdateArmorDisplay(BlackSimManager simManager, SimPlayerAgent targetAgent, SimEffectVariables effectVar, fpInt32 originalValue, bool triggerKicker, bool triggerBehaviour, int animationTriggerId) {
         int displayBarFillAmount = ((absorbFlatAmount - absorbedSoFar) * 100) / absorbFlatAmount;
-        if(targetAgent.agentType != SimPlayerAgent.Type.Eddie) {
+        if(targetAgent.agentType != SimAgentTypes.Eddie) {
             var simEvent = new BlackSimEvent(BlackSimEvent.Type.ArmorUpdateEvent, targetAgent, targetAgent, id);
 
             simEvent.stringData = new string[] { effectVar.damageAffinityType, RHAgent.STAT_EFFECT_FRIENDLY_ABSORB_PERCENT };

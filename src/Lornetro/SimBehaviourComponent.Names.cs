@@ -23,6 +23,11 @@ namespace Lornetro
         public const string ConditionCompoundingDebuffStatus = "ConditionCompounding";
         public const string ConditionReductionStatus = "ConditionReduction";
 
+        // Events passed to an agent's effects when it takes damage or provokes an effect.
+        public const string TRIGGER_AGENT_TAKE_DIRECT_DAMAGE = "TakeDirectDamage";
+        public const string TRIGGER_AGENT_TAKE_SPREAD_DAMAGE = "TakeSpreadDamage";
+        public const string TRIGGER_AGENT_PROVOKE_EFFECT = "ProvokeEffect";
+
         public const string StatusTargetAllyType = SimSystemAgentTargeting.EffectTargetingMethods.TargetAllAllies;
 
         // Debuffs that take control away from the agent; they are never transferred.

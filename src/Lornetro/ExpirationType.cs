@@ -1,0 +1,7 @@
+namespace Lornetro
+{
+    public static class ExpirationType
+    {
+        public const string OnTurnEnd = SimEffectExpireType.TurnEnd;
+    }
+}

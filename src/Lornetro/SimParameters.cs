@@ -1,0 +1,7 @@
+namespace Lornetro
+{
+    public static class SimParameters
+    {
+        public const string PERCENT = SimEffectValueType.Percent;
+    }
+}

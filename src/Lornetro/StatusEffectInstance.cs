@@ -1,0 +1,10 @@
+namespace Lornetro
+{
+    public static class StatusEffectInstance
+    {
+        public enum StatusRuleType
+        {
+            DEFAULT,
+        }
+    }
+}
