@@ -1,5 +1,4 @@
 using Lornetro;
-using blackcomb.common.services.photon;
 using blackcomb.common.services.players;
 using blackcomb.common.services.quest;
 using online.common.services.matches;
@@ -11,6 +10,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Game.UI;
 
 public partial class BlackUnitySim : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using Lornetro;
 using Lornetro.Events;
 using blackcomb.common.services.quest;
 using online.common.services.photon;
-using online.protocol;
 using TalviNia;
 using System.Collections.Generic;
 using TalviNia.Analytics;

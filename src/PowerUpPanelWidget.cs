@@ -9,7 +9,6 @@ using blackcomb.common.services.inventory;
 using blackcomb.common.versioning;
 using Lornetro;
 using online.common.services.itemtx;
-using online.common.services.main;
 using TalviNia;
 using TalviNia.Tags;
 

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using JsonFx.Json;
 using BTree;
-using online.common.services.user;
 using UnityEngine;
 using SimUtil;
-using online.common.services.battle;
-using online.common.services.item;
 using common.x.tinyjson;
 
 namespace Lornetro
