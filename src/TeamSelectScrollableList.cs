@@ -20,6 +20,10 @@ public class TeamSelectScrollableList : SelectableItemsScrollableList
             if (teamSelectionScreen == null)
             {
                 teamSelectionScreen = GetComponentInParent<TeamSelectionScreen>();
+                if (teamSelectionScreen != null && teamSelectionScreen.PlayerTeamPanel != null)
+                {
+                    teamSelectionScreen.PlayerTeamPanel.onCharacterRemoved += UnMarkSelected;
+                }
             }
             return teamSelectionScreen;
         }
@@ -59,7 +63,7 @@ public class TeamSelectScrollableList : SelectableItemsScrollableList
         if (model.selected)
         {
             panel.RemoveCharacter(character);
-            base.OnItemClick(selectedElement);
+            SetSelected(model, false);
             return;
         }
 
@@ -72,8 +76,22 @@ public class TeamSelectScrollableList : SelectableItemsScrollableList
         bool added = trooper != null ? panel.AddTrooper(character, trooper.UserInfo) : panel.AddPlayerCharacter(character);
         if (added)
         {
-            base.OnItemClick(selectedElement);
+            SetSelected(model, true);
         }
+    }
+
+    private void SetSelected(SelectableListElementModel model, bool selected)
+    {
+        model.selected = selected;
+        if (selected && !currentElements.Contains(model))
+        {
+            currentElements.AddLast(model);
+        }
+        else if (!selected)
+        {
+            currentElements.Remove(model);
+        }
+        UpdateListElements();
     }
 
     private static PlayerCharacterViewModel GetCharacter(SelectableListElementModel model)
@@ -101,13 +119,27 @@ public class TeamSelectScrollableList : SelectableItemsScrollableList
             PlayerCharacterViewModel listCharacter = elementModel != null ? GetCharacter(elementModel) : null;
             if (listCharacter != null && listCharacter.ItemInstanceId == character.ItemInstanceId)
             {
-                elementModel.selected = true;
-                if (!currentElements.Contains(elementModel))
-                {
-                    currentElements.AddLast(elementModel);
-                }
+                SetSelected(elementModel, true);
             }
         }
-        UpdateListElements();
+    }
+
+    // Unmarks the element of a character taken out of the team panel.
+    public void UnMarkSelected(CharacterViewModel model)
+    {
+        PlayerCharacterViewModel character = model as PlayerCharacterViewModel;
+        if (character == null || listData == null)
+        {
+            return;
+        }
+        foreach (object item in listData)
+        {
+            SelectableListElementModel elementModel = item as SelectableListElementModel;
+            PlayerCharacterViewModel listCharacter = elementModel != null ? GetCharacter(elementModel) : null;
+            if (listCharacter != null && listCharacter.ItemInstanceId == character.ItemInstanceId)
+            {
+                SetSelected(elementModel, false);
+            }
+        }
     }
 }
