@@ -1,10 +1,8 @@
-using System;
+using UnityEngine;
 
-// Marks a list field to be drawn as a reorderable list in the inspector; it changes nothing at run time.
-[AttributeUsage(AttributeTargets.Field)]
-public class ReorderableListAttribute : UnityEngine.PropertyAttribute
+/// <summary>
+/// Inspector hint: show the list field as a list whose items can be dragged into another order.
+/// </summary>
+public class ReorderableListAttribute : PropertyAttribute
 {
-    public ReorderableListAttribute()
-    {
-    }
 }
