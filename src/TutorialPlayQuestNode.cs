@@ -103,8 +103,8 @@ public class TutorialPlayQuestNode : BehaviourTreeNode
 				
 				ScreenManager.Instance.PushScreen<GenericPopupOne>().FillWithErrorCode(
 					_dErr.GetString(DisplayedErrorCodes.DEC.TUPL0), 
-					DisplayedErrorCodes.GENERIC_PLEASE_RESTART,
-					DisplayedErrorCodes.GENERIC_RETURN_TO_TITLE, 
+					DisplayedErrorCodes.ER.GENERIC_PLEASE_RESTART,
+					DisplayedErrorCodes.ER.GENERIC_RETURN_TO_TITLE, 
 					Utility.GameFlowHelpers.ResetApp);
 				
 				return STATUS.STATE_FAILED;

@@ -4,7 +4,13 @@ namespace DisplayedErrorCodes
 {
     public class DisplayedErrors
     {
+        public const string TUPL0 = "TUPL0";
+
         public DisplayedErrors(string prefix)
+        {
+        }
+
+        public DisplayedErrors(System.Type codesType)
         {
         }
 
