@@ -6,7 +6,6 @@ using blackcomb.common.services.players;
 using online.client;
 using online.common.services.itemtx;
 using Lornetro;
-using Game.Ui.RewardItem;
 using TalviNia;
 using TalviNia.Tags;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using blackcomb.common.services.loot;
 using Lornetro;
 using DG.Tweening;
-using Game.Ui.RewardItem;
 using TalviNia.Tags;
 using System;
 using System.Collections.Generic;

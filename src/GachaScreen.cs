@@ -147,7 +147,7 @@ public class GachaScreen : BlackcombScreen, IServerRequestable
 
         StartCoroutine(InitializeScreenCoroutine());
         BlackcombOnlineManager.Instance.Client.InventoryClient.BeginGachaManagement();
-        TalviNia.AppState.ChangeAppState(EAppStates.Gacha);
+        AppState.ChangeAppState(EAppStates.Gacha);
         Singleton<EventBus>.Instance.Send<OnGachaScreenOpened>(new OnGachaScreenOpened());
         IsHandlingButtonInput = false;
 
