@@ -1,5 +1,4 @@
 using TalviNia;
-using TalviNia.Services;
 using System;
 using UnityEngine;
 using LornetroServiceLocator = BlackcombServiceLocator;

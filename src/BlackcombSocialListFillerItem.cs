@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Timers;
 
 using TalviNia;
-using TalviNia.Rag;
 using TalviNia.Tags;
 
 using online.common.services;

@@ -4,7 +4,6 @@ using System.Timers;
 using System.Collections;
 
 using TalviNia;
-using TalviNia.Rag;
 using TalviNia.Tags;
 
 using blackcomb.common;

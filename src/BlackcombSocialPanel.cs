@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using TalviNia;
-using TalviNia.Rag;
 using TalviNia.Tags;
 
 using online.common.services;

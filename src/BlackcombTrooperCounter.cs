@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using TalviNia;
-using TalviNia.Rag;
 using TalviNia.Tags;
 
 using RemoteCharacter = online.common.services.photon.AuthenticatePhotonClientResponse;

@@ -6,8 +6,6 @@ using System.Linq;
 using online.common.services.itemtx;
 using Lornetro;
 using Lornetro.Events;
-using TalviNia.Collections;
-using TalviNia.GameManagementSystem;
 using online.client.services.itemtx;
 using blackcomb.client.services;
 using blackcomb.common.services.quest;

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using online.client.bootstrap;
 using online.common;
-using TalviNia.Services;
 using TalviNia.Tags;
 using blackcomb.common;
 using blackcomb.client.services.inventory;

@@ -3,8 +3,6 @@ using Lornetro;
 using blackcomb.common.services.quest;
 using online.common.services.photon;
 using UnityEngine;
-using TalviNia.Tunables.Implementations;
-using TalviNia.Tunables;
 
 public class PausePopup : UIScreen
 {

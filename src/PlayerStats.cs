@@ -1,7 +1,6 @@
 using Lornetro;
 using GARLETOR;
 using TalviNia;
-using TalviNia.DataLogging;
 using TalviNia.Tags;
 using UnityEngine;
 

@@ -5,9 +5,7 @@ using Lornetro;
 using DG.Tweening;
 using GARLETOR;
 using TalviNia;
-using TalviNia.DataLogging;
 using TalviNia.Tags;
-using TalviNia.Tutorial;
 using UnityEngine;
 
 public class PlayerSwapper : MonoBehaviour

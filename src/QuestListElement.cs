@@ -3,7 +3,6 @@ using blackcomb.common;
 using blackcomb.common.services.quest;
 using TalviNia.Tags;
 using TalviNia;
-using TalviNia.DataAccess.Tunable;
 using Lornetro;
 using System;
 using System.Collections.Generic;

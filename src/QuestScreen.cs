@@ -11,7 +11,6 @@ using TalviNia;
 using TalviNia.Tags;
 
 using UnityEngine;
-using TalviNia.Json.ConcreteTypes;
 
 public class QuestScreen : BlackcombScreen
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using TalviNia;
 using TalviNia.Tags;
-using TalviNia.Json.ConcreteTypes;
 
 using UnityEngine;
 

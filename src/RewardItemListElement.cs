@@ -1,7 +1,6 @@
 using System;
 using Lornetro;
 using blackcomb.common.services.loot;
-using TalviNia.DataAccess.Tunable;
 using TalviNia.Tags;
 using TalviNia;
 

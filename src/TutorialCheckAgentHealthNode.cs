@@ -1,7 +1,6 @@
 using BehaviourTreeInternal;
 using BTree;
 using TalviNia;
-using TalviNia.BlackUnity;
 
     public partial class TutorialCheckAgentHealthNode : BehaviourTreeNode
     {

@@ -1,12 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using TalviNia.AppRequestHandling;
-using TalviNia.IRHIClient.Ticket;
-using TalviNia.OAuth;
-using TalviNia.Popup;
-using TalviNia.Popup.OneButton;
-using TalviNia.SensitiveUrlManager;
-using TalviNia.System;
 using TalviNia.Tags;
 using UnityEngine;
 using online.client;
