@@ -1,18 +1,14 @@
 using System;
-using System.Collections.Generic;
-using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 
 /// <summary>
 /// The game's tuning values. A tuning text has one value a line, "Type.field=value" (lines starting with # are
-/// comments); each value is kept by its key and set on the public static field it names, where there is one.
+/// comments); each value is set on the public static field it names, where there is one.
 /// The handler registered after loading remembers which texts were applied.
 /// </summary>
 public class TuningDataHandler
 {
-	static readonly Dictionary<string, string> s_Values = new Dictionary<string, string>();
-
 	public readonly string name;
 	public readonly bool hasOnlineTuning;
 	public readonly string onlineTuning;
@@ -52,7 +48,6 @@ public class TuningDataHandler
 
 			string key = line.Substring(0, equals).Trim();
 			string value = line.Substring(equals + 1).Trim();
-			s_Values[key] = value;
 			Apply(key, value);
 		}
 	}
