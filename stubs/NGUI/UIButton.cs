@@ -126,8 +126,14 @@ public class UIButton : UIButtonColor
 		if (current == null && isEnabled)
 		{
 			current = this;
-			EventDelegate.Execute(onClick);
-			current = null;
+			try
+			{
+				EventDelegate.Execute(onClick);
+			}
+			finally
+			{
+				current = null;
+			}
 		}
 	}
 

@@ -25,8 +25,14 @@ public class UIPopupList : UIWidgetContainer
 			if (mSelectedItem != null && current == null)
 			{
 				current = this;
-				EventDelegate.Execute(onChange);
-				current = null;
+				try
+				{
+					EventDelegate.Execute(onChange);
+				}
+				finally
+				{
+					current = null;
+				}
 			}
 		}
 	}

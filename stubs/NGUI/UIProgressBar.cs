@@ -40,8 +40,14 @@ public class UIProgressBar : UIWidgetContainer
 				if (current == null && enabled)
 				{
 					current = this;
-					EventDelegate.Execute(onChange);
-					current = null;
+					try
+					{
+						EventDelegate.Execute(onChange);
+					}
+					finally
+					{
+						current = null;
+					}
 				}
 			}
 		}

@@ -34,8 +34,14 @@ public class UIToggle : UIWidgetContainer
 		if (current == null)
 		{
 			current = this;
-			EventDelegate.Execute(onChange);
-			current = null;
+			try
+			{
+				EventDelegate.Execute(onChange);
+			}
+			finally
+			{
+				current = null;
+			}
 		}
 	}
 

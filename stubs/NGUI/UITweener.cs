@@ -55,8 +55,14 @@ public abstract class UITweener : MonoBehaviour
 			if (current == null)
 			{
 				current = this;
-				EventDelegate.Execute(onFinished);
-				current = null;
+				try
+				{
+					EventDelegate.Execute(onFinished);
+				}
+				finally
+				{
+					current = null;
+				}
 			}
 		}
 	}
