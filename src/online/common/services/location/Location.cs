@@ -1,0 +1,8 @@
+namespace online.common.services.location
+{
+	public class Location
+	{
+		public double latitude;
+		public double longitude;
+	}
+}
