@@ -1,0 +1,5 @@
+// A screen whose item list can open the sell screen.
+public interface ISellScreen
+{
+    void OnSellButton();
+}
