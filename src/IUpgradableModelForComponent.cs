@@ -5,7 +5,7 @@ using Lornetro.UpgradableModel;
 // What ItemUpgradeModelComponent needs of the item it computes upgrades for.
 public interface IUpgradableModelForComponent
 {
-    online.common.services.itemtx.ItemInstanceDTO ItemDTO { get; }
+    online.common.services.itemtx.ItemInstanceDTO ItemDTO { get; set; }
     long ItemInstanceId { get; }
     bool IsMaxLevel { get; }
     bool HasEvolution { get; }
