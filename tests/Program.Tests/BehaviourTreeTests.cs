@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using BTree;
@@ -67,6 +69,59 @@ namespace Program.Tests
 			tree.SetBlackboardEntry(done, false);
 			Assert.Equal(BehaviourTree.STATUS.STATE_FAILED, tree.Tick());
 			Assert.False(tree.GetBlackboardValue<bool>(done));
+		}
+		// An outer tree (JSON) whose only node runs the tree "inner" (XML) of the collection on the outer blackboard.
+		const string OuterJson =
+			"{\"RootId\":0," +
+			"\"Parameters\":{\"Keys\":[\"lives\"],\"TypeNames\":[\"System.Int32\"],\"Values\":[\"3\"]}," +
+			"\"Nodes\":[{\"Id\":0,\"TypeName\":\"SubtreeNode\",\"FieldNames\":[\"subTreeName\",\"cascadeContext\",\"mergeBlackboards\"],\"FieldValues\":[\"inner\",\"true\",\"true\"]}]}";
+
+		const string InnerXml =
+			"<Graph><Data RootId=\"0\">" +
+			"<Node Id=\"0\" Type=\"SequenceNode\" />" +
+			"<Node Id=\"1\" Type=\"WorldStateTestIntNode\"><Field Name=\"m_TestValue\" Value=\"lives\" /><Field Name=\"testAgainst\" Value=\"3\" /></Node>" +
+			"<Node Id=\"2\" Type=\"SetWorldStateBoolNode\"><Field Name=\"m_EntryKey\" Value=\"done\" /><Field Name=\"m_IsTrue\" Value=\"true\" /></Node>" +
+			"<Connection ParentId=\"0\" ChildId=\"1\" /><Connection ParentId=\"0\" ChildId=\"2\" />" +
+			"</Data></Graph>";
+
+		class TextLoader : BehaviourTreeLoader
+		{
+			public Dictionary<string, string> Files = new Dictionary<string, string>();
+
+			public override void LoadTree(string path, Action<BehaviourTree> onLoaded)
+			{
+				string text;
+				onLoaded(Files.TryGetValue(path, out text) ? Decode(text) : null);
+			}
+		}
+
+		[Fact]
+		public void SubtreeNodeRunsATreeOfTheCollection()
+		{
+			TextLoader loader = new TextLoader();
+			loader.Files["Trees/outer.json"] = OuterJson;
+			loader.Files["Trees/inner.xml"] = InnerXml;
+			BehaviourTreeCollection collection = BehaviourTreeCollection.Instance;
+			collection.SetTreeLoader(loader);
+
+			bool? loaded = null;
+			collection.LoadTrees(new[] { "Trees/outer.json", "Trees/inner.xml" }, true, success => loaded = success);
+			Assert.True(loaded);
+
+			try
+			{
+				BehaviourTree outer = collection.GetTree("outer", true);
+				Assert.IsType<SubtreeNode>(outer.Root);
+				Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, outer.Tick());
+				Assert.True(outer.GetBlackboardValue<bool>(new BlackboardKey("done")));
+
+				collection.UnloadTree("Trees/inner.xml");
+				Assert.Null(collection.GetTree("inner", false));
+			}
+			finally
+			{
+				BehaviourTreeCollection.ResetStaticVariables();
+			}
 		}
 	}
 }
