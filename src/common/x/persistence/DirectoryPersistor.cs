@@ -71,6 +71,23 @@ namespace common.x.persistence
 			}
 		}
 
+		/// <summary>
+		/// The size in bytes of a key's file, or -1 when there is none.
+		/// </summary>
+		public long GetFileSize(byte[] key)
+		{
+			try
+			{
+				FileInfo file = new FileInfo(PathOf(key));
+				return file.Exists ? file.Length : -1;
+			}
+			catch (Exception e)
+			{
+				Report(e);
+				return -1;
+			}
+		}
+
 		public void Remove(byte[] key)
 		{
 			try

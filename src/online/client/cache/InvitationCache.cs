@@ -93,6 +93,23 @@ namespace online.client.cache
 			Save();
 		}
 
+		public void AddOrUpdate(IEnumerable<InvitationDTO> invitations)
+		{
+			foreach (InvitationDTO invitation in invitations ?? new InvitationDTO[0])
+			{
+				Put(invitation);
+			}
+			Save();
+		}
+
+		public void Remove(IEnumerable<InvitationDTO> invitations)
+		{
+			foreach (InvitationDTO invitation in invitations ?? new InvitationDTO[0])
+			{
+				Remove(invitation);
+			}
+		}
+
 		public void Remove(InvitationDTO invitation)
 		{
 			if (invitation == null)

@@ -184,6 +184,7 @@ namespace online.common.services.invitation
 		public InvitationSetStatusRequest () {}
 		// id of invitation to alter
 		public long id { get; set; }
+		public InvitationStatus status { get; set; }
 	}						 
 	public class InvitationSetStatusResponse : InvitationResponseBase
 	{

@@ -5,12 +5,12 @@ namespace online.client.services.cms.imagelib.atlasing
 	/// </summary>
 	public class SpriteRect
 	{
-		public readonly ushort X;
-		public readonly ushort Y;
-		public readonly ushort Width;
-		public readonly ushort Height;
+		public readonly int X;
+		public readonly int Y;
+		public readonly int Width;
+		public readonly int Height;
 
-		public SpriteRect(ushort x, ushort y, ushort width, ushort height)
+		public SpriteRect(int x, int y, int width, int height)
 		{
 			X = x;
 			Y = y;
