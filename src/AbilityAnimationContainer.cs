@@ -5,5 +5,6 @@ public class AbilityAnimationContainer
     /// A plain class rather than a component, so it cannot sit on a GameObject.
     /// </summary>
     public VisualPlayerAgent animationTarget;
+    public CharacterAnimator.AbilityAnimation animationType;
     
 }

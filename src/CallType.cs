@@ -1,16 +1,14 @@
-/// <summary>
-/// The moments of an ability or effect at which its visual effects play.
-/// </summary>
+// The moments of an ability or effect at which its FX package plays effects.
 public enum CallType
 {
     OnCast,
     OnInvoke,
     OnHitTarget,
     OnHitReaction,
-    OnTeammateGotHit,
     OnTargetEffected,
+    OnTeammateGotHit,
     OnEffectInvoke,
     OnEffectUpdate,
     OnEffectTriggered,
-    OnEffectExpire
+    OnEffectExpire,
 }

@@ -1,5 +1,15 @@
+using System.Collections.Generic;
+
 public partial class CharacterAnimator
 {
+	// The layer each ability animation plays on.
+	private static Dictionary<AbilityAnimation, Layer> animationToLayerMap;
+
+	public void PlayAbilityAnimation(AbilityAnimation animationType, int layer)
+	{
+		PlayAbilityAnimation(animationType.ToString(), layer);
+	}
+
 	// The ability animations a character plays; their names are the animator states.
 	public enum AbilityAnimation
 	{

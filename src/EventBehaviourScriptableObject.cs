@@ -5,6 +5,24 @@ using JalleMex;
 
 public class EventBehaviourScriptableObject : TunableScriptableObject
 {
+    public enum EventPlaybackType
+    {
+        PlayOnHitAnimationTrigger,
+        NO_INTERACTION_ANIMATION,
+    }
+
+    public static class PlaybackType
+    {
+        public const EventPlaybackType PlayOnHitAnimationTrigger = EventPlaybackType.PlayOnHitAnimationTrigger;
+    }
+
+    public CharacterAnimator.AbilityAnimation animationType;
+    public CharacterAnimator.AbilityAnimation xLAnimationType;
+    public CameraTypes cameraType;
+    public CameraTypes xLCameraType;
+    public CameraTypes secondCamera;
+    public EventPlaybackType playbackType;
+
     public EventBehaviourScriptableObject()
     {
         cameraType = CameraTypes.Main;

@@ -4,4 +4,5 @@ public class InteractionEventScriptableObject : EventBehaviourScriptableObject
 {
     [HideInInspector]
     public InteractionData interactionData;
+    public InteractionType interactionType;
 }

@@ -14,6 +14,8 @@ public class InteractionFX
     /// </summary>
     [Tooltip ("Offset positive/negative from Trigger Event in seconds.")]
     public float triggerOffset = 0;
+
+    public FXTriggerEvent triggerEvent;
     
     /// <summary>
     /// Converts an event representing an animated hit to

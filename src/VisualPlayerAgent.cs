@@ -25,6 +25,7 @@ public class VisualPlayerAgent : VisualObject
     public bool isVisible = false;
     public bool isCurrentPlayer = false;
     public bool isFeigningDeath = false;
+    public Transform slotTransform;
 
     public Lornetro.SimBattleLineDefinition BattleLineDef { get; private set; }
 
