@@ -36,7 +36,8 @@ namespace Program.Tests
 			{
 				statusEffectId = DamageId,
 				statusTarget = SimSystemAgentTargeting.EffectTargetingMethods.TargetEnemy,
-				effectAffinity = SimEventDamageTypes.Physical,
+				// The physical damage type, named as SimBaseStatUtils.CalculateAbilityAmount names it.
+				effectAffinity = online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("", 6642),
 				effectAmount = 100,
 				amountType = SimEffectValueType.Percent,
 				secondaryModifiers = new SimStatModifier[0],
