@@ -1,10 +1,12 @@
 using System;
 using System.Collections;
 using BTree;
+using JalleMex;
 using UnityEngine;
 
 /// <summary>
-/// Loads tree files as text assets (from the asset bundles, else the resources) on the host's coroutines.
+/// Loads tree files as text assets through the resource loader (from the asset bundles, else the resources),
+/// waiting on the host's coroutines.
 /// </summary>
 public class BehaviourTreeLoaderBundles : BehaviourTreeLoader
 {
@@ -19,7 +21,8 @@ public class BehaviourTreeLoaderBundles : BehaviourTreeLoader
     {
         if (_host == null)
         {
-            onLoaded(Decode(LoadText(path)));
+            TextAsset textAsset = ResourceLoader.LoadAsset(path) as TextAsset;
+            onLoaded(Decode(textAsset == null ? null : textAsset.text));
             return;
         }
         _host.StartCoroutine(LoadTreeAsync(path, onLoaded));
@@ -27,19 +30,18 @@ public class BehaviourTreeLoaderBundles : BehaviourTreeLoader
 
     IEnumerator LoadTreeAsync(string path, Action<BehaviourTree> onLoaded)
     {
-        ResourceRequest request = Resources.LoadAsync(path);
-        while (!request.isDone)
+        bool done = false;
+        TextAsset textAsset = null;
+        ResourceLoader.Instance.LoadAsync(path, (loadedPath, asset) =>
+        {
+            textAsset = asset as TextAsset;
+            done = true;
+        });
+
+        while (!done)
         {
             yield return null;
         }
-
-        TextAsset textAsset = request.asset as TextAsset;
         onLoaded(Decode(textAsset == null ? null : textAsset.text));
-    }
-
-    static string LoadText(string path)
-    {
-        TextAsset textAsset = Resources.Load(path) as TextAsset;
-        return textAsset == null ? null : textAsset.text;
     }
 }
