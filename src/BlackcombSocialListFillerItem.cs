@@ -9,10 +9,6 @@ using online.common.services.accounts;
 
 using Lornetro;
 
-using com.brivebex.bento;
-using com.brivebex.bento.client;
-using com.brivebex.bento.requests;
-using com.brivebex.bento.responses;
 
 
 using blackcomb.common;

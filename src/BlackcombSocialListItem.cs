@@ -14,10 +14,6 @@ using online.common.services.photon;
 
 using Lornetro;
 
-using com.brivebex.bento;
-using com.brivebex.bento.client;
-using com.brivebex.bento.requests;
-using com.brivebex.bento.responses;
 
 
 using RemoteCharacter = online.common.services.photon.AuthenticatePhotonClientResponse;

@@ -6,9 +6,6 @@ using TalviNia.Tags;
 using online.common.services;
 using online.common.services.accounts;
 
-using com.brivebex.bento;
-using com.brivebex.bento.responses;
-using com.brivebex.bento.client;
 
 
 using RemoteCharacter = online.common.services.photon.AuthenticatePhotonClientResponse;
