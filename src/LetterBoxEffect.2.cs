@@ -1,0 +1,9 @@
+public partial class LetterBoxEffect
+{
+    // Who asks for the letter box; it shows while anyone does.
+    public enum Trigger
+    {
+        GAMEPLAYSCREEN,
+        TUTORIAL,
+    }
+}
