@@ -122,7 +122,7 @@ namespace DordaLia
             TimeShifter.ResetStaticVariables();
             LandingScreen.ResetStaticVariables();
             BlackcombAnalytics.ResetStaticVariables();
-            BlackcombGoogleAnalytics.ResetStaticVariables();
+            LornetroGoogleAnalytics.ResetStaticVariables();
             VFXGlobalParameters.ResetStaticVariables();
             AppState.ResetStaticVariables();
             TunableScriptableObjectDatabase.ResetStaticVariables();
@@ -150,8 +150,8 @@ namespace DordaLia
             DirectionalLightFX.ResetStaticVariables();
             TimeKeeper.ResetStaticVariables();
             ObjectStateBinder.ResetStaticVariables();
-            BlackcombAppsFlyer.ResetStaticVariables();
-            BlackcombFacebookAnalytics.ResetStaticVariables();
+            LornetroAppsFlyer.ResetStaticVariables();
+            LornetroFacebookAnalytics.ResetStaticVariables();
             DisplayedErrors.ResetStaticVariables();
             ServerSelector.ResetStaticVariables();
             GenericVFXManager.ResetStaticVariables();
