@@ -1,14 +1,9 @@
-using System;
 using System.Collections;
-using System.Net.Http;
-using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
 using UnityEngine;
 
 /// <summary>
-/// Makes HTTP calls (GET, or POST when there is a body) off the main thread and answers on it through the callback:
-/// the response as text or bytes, and 0 or an error code.
+/// Makes HTTP calls with Unity's WWW (GET, or POST when there is a body) and answers through the callback: the
+/// response as text or bytes, and 0 or an error code.
 /// </summary>
 public class WWWCallHelper : Singleton<WWWCallHelper>
 {
@@ -29,10 +24,10 @@ public class WWWCallHelper : Singleton<WWWCallHelper>
         public string url;
         public bool isDone;
         public string error;
-        public int statusCode;
+        public float progress;
     }
 
-    HttpClient _client;
+    bool _initialized;
 
     public static void ResetStaticVariables()
     {
@@ -41,74 +36,53 @@ public class WWWCallHelper : Singleton<WWWCallHelper>
 
     public void Initialize()
     {
-        if (_client == null)
-        {
-            _client = new HttpClient();
-            _client.Timeout = Timeout.InfiniteTimeSpan;
-        }
+        _initialized = true;
     }
 
     public ProgressStatus Call(string url, byte[] postData, CallResponse callback, FileType fileType, float timeout = 30f)
     {
-        Initialize();
+        if (!_initialized)
+        {
+            Initialize();
+        }
 
         ProgressStatus status = new ProgressStatus();
         status.url = url;
-        StartCoroutine(Run(status, postData, callback, fileType, timeout));
+        StartCoroutine(Run(status, postData, callback, fileType, timeout > 0f ? timeout : 30f));
         return status;
     }
 
     IEnumerator Run(ProgressStatus status, byte[] postData, CallResponse callback, FileType fileType, float timeout)
     {
-        CancellationTokenSource cancel = new CancellationTokenSource(TimeSpan.FromSeconds(timeout > 0f ? timeout : 30f));
-        Task<HttpResponseMessage> request;
-        try
+        using (WWW www = postData == null ? new WWW(status.url) : new WWW(status.url, postData))
         {
-            request = postData == null
-                ? _client.GetAsync(status.url, cancel.Token)
-                : _client.PostAsync(status.url, new ByteArrayContent(postData), cancel.Token);
-        }
-        catch (Exception e)
-        {
-            Finish(status, callback, null, e.Message, ERROR_FAILED);
-            yield break;
-        }
+            float started = Time.realtimeSinceStartup;
+            while (!www.isDone)
+            {
+                status.progress = www.progress;
+                if (Time.realtimeSinceStartup - started > timeout)
+                {
+                    Finish(status, callback, null, "timeout", ERROR_TIMEOUT);
+                    yield break;
+                }
+                yield return null;
+            }
 
-        while (!request.IsCompleted)
-        {
-            yield return null;
-        }
+            if (!string.IsNullOrEmpty(www.error))
+            {
+                Finish(status, callback, null, www.error, ERROR_FAILED);
+                yield break;
+            }
 
-        if (request.IsCanceled || request.IsFaulted)
-        {
-            bool timedOut = cancel.IsCancellationRequested;
-            string message = timedOut ? "timeout" : request.Exception.GetBaseException().Message;
-            Finish(status, callback, null, message, timedOut ? ERROR_TIMEOUT : ERROR_FAILED);
-            yield break;
+            object result = fileType == FileType.text ? (object)www.text : www.bytes;
+            Finish(status, callback, result, null, ERROR_NONE);
         }
-
-        HttpResponseMessage response = request.Result;
-        status.statusCode = (int)response.StatusCode;
-        Task<byte[]> body = response.Content.ReadAsByteArrayAsync();
-        while (!body.IsCompleted)
-        {
-            yield return null;
-        }
-
-        byte[] bytes = body.IsFaulted || body.IsCanceled ? new byte[0] : body.Result;
-        object result = fileType == FileType.text ? (object)Encoding.UTF8.GetString(bytes) : bytes;
-
-        if (!response.IsSuccessStatusCode)
-        {
-            Finish(status, callback, result, "HTTP " + status.statusCode, status.statusCode);
-            yield break;
-        }
-        Finish(status, callback, result, null, ERROR_NONE);
     }
 
     static void Finish(ProgressStatus status, CallResponse callback, object result, string error, int code)
     {
         status.isDone = true;
+        status.progress = 1f;
         status.error = error;
         if (callback != null)
         {
