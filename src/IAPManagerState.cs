@@ -1,9 +1,8 @@
-/// <summary>
-/// How the store's start-up ended: fine, fine with some catalogs or products missing, or unusable.
-/// </summary>
+// How the in-app purchase system came up: fully, with some catalogs missing,
+// or not at all.
 public enum IAPManagerState
 {
-	SUCCESS,
-	SUCCESS_WITH_ERRORS,
-	CRITICAL_ERROR
+    SUCCESS,
+    SUCCESS_WITH_ERRORS,
+    CRITICAL_ERROR,
 }
