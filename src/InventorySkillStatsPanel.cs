@@ -96,7 +96,7 @@ public class InventorySkillStatsPanel : InventoryBasePanel
 			if(j < talismanSetEffects.Count)
 			{
 				abilityModel2 = new AbilityViewModel(talismanSetEffects[j].instanceId, talismanSetEffects[j]);
-				if(abilityModel2 != null && abilityModel2.AbilityType!=AbilityType.None) talismanAbilitySlots[j].Configure(abilityModel2, OnClickAbility);
+				if(abilityModel2 != null && abilityModel2.AbilityType!=AbilityViewModel.Type.None) talismanAbilitySlots[j].Configure(abilityModel2, OnClickAbility);
 				else  talismanAbilitySlots[j].Reset();	
 			}
 			else
