@@ -1,5 +1,6 @@
 using BTree;
 using Lornetro;
+using Game.UI;
 
 
 public class TutorialScaleTimeNode : BehaviourTreeNode

@@ -16,6 +16,7 @@ using SimUtil;
 using JalleMex;
 using TalviNia;
 using BTree;
+using Game.UI;
 using DG.Tweening;
 using online.client.bootstrap;
 
