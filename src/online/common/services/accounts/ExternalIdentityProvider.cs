@@ -9,5 +9,8 @@ namespace online.common.services.accounts
 		GameCenter,
 		GooglePlay,
 		Steam,
+		Roadhouse,
+		Email,
+		Username,
 	}
 }

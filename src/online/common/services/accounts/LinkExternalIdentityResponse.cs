@@ -8,5 +8,6 @@ namespace online.common.services.accounts
 		public UserDTO user;
 		public ExternalIdentityDTO[] externalIdentities;
 		public string movedFromUserId;
+		public LinkExternalIdentityResult[] results;
 	}
 }

@@ -1,8 +1,10 @@
+using online.common.services.accounts;
+
 namespace online.common.services.social
 {
 	public class ExternalIdentityLookup
 	{
-		public string provider;
-		public string uid;
+		public ExternalIdentityProvider provider;
+		public string id;
 	}
 }

@@ -1,7 +1,9 @@
+using online.common.services.accounts;
+
 namespace online.common.services.social
 {
 	public class UserInfoByExternalIdentityResponse
 	{
-		public online.common.services.UserInfo[] users;
+		public ExternalIdentityDTO[] externalIdentities;
 	}
 }
