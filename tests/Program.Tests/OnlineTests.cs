@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using common.x.tinyjson;
+using blackcomb.common.services.teamdecks;
 using online.client.bootstrap;
 using online.client.services.datastore2;
 using online.common;
@@ -46,7 +47,8 @@ namespace Program.Tests
 				{
 					seenBody = reader.ReadToEnd();
 				}
-				byte[] answer = Encoding.UTF8.GetBytes("{\"kvps\":[{\"k\":\"lastOffer\",\"v\":\"1700000000\",\"lastModifiedOn\":12}]}");
+				byte[] answer = Encoding.UTF8.GetBytes("{\"result\":\"SUCCESS\",\"gameplayMode\":\"PVE\",\"defaultDeckId\":2," +
+					"\"updatedTeamDecks\":[{\"e1\":11,\"e2\":12,\"e3\":13,\"a1\":21,\"a2\":22,\"a3\":23}]}");
 				context.Response.ContentType = "application/json";
 				context.Response.Headers[Headers.XServerVersion] = "7";
 				context.Response.OutputStream.Write(answer, 0, answer.Length);
@@ -59,10 +61,11 @@ namespace Program.Tests
 				RequestFactory factory = new RequestFactory("device-1", ClientType.Android, "1.2.3",
 					"http://127.0.0.1:" + port + "/blackcomb-backend-service", http, null, UseHttps.Url, null, null);
 				factory.authenticator.SetSession(42, "token-42", null);
-				Datastore2Client client = new Datastore2Client(factory);
+				BlackcombTeamDeckClient client = new BlackcombTeamDeckClient(factory);
 
-				GetKeysResponse received = null;
-				IRequestHandle<GetKeysResponse> handle = client.GetKeys(new[] { "lastOffer" })
+				BlackcombUpdateTeamDecksReponse received = null;
+				IRequestHandle<BlackcombUpdateTeamDecksReponse> handle = client
+					.UpdateTeamDecks("PVE", 2, new[] { new BlackcombTeamDeckDto(new long[] { 11, 12, 13, 21, 22, 23 }) })
 					.WithSuccessHandler(resp => received = resp)
 					.Execute(10f);
 				DateTime giveUp = DateTime.UtcNow.AddSeconds(15);
@@ -72,18 +75,20 @@ namespace Program.Tests
 				}
 
 				await server.WaitAsync(TimeSpan.FromSeconds(5));
-				Assert.Equal("/blackcomb-backend-service/datastore2/getKeys", seenPath);
+				Assert.Equal("/blackcomb-backend-service/blackcombUpdateTeamDecks", seenPath);
 				Assert.Equal("POST", seenMethod);
 				Assert.Equal("token-42", seenToken);
 				Assert.Equal("Android", seenClientType);
-				string[] sentKeys = JSON.Load(seenBody)["keys"].Make<string[]>();
-				Assert.Equal(new[] { "lastOffer" }, sentKeys);
+				BlackcombUpdateTeamDecksRequest sent = JSON.Load(seenBody).Make<BlackcombUpdateTeamDecksRequest>();
+				Assert.Equal("PVE", sent.gameplayMode);
+				Assert.Equal(2, sent.defaultDeckId);
+				Assert.Equal("11,12,13,21,22,23", sent.updatedTeamDecks[0].ToString());
 
 				Assert.NotNull(received);
 				Assert.Same(received, handle.Response);
-				Assert.Equal("lastOffer", received.kvps[0].k);
-				Assert.Equal("1700000000", received.kvps[0].v);
-				Assert.Equal(12L, received.kvps[0].lastModifiedOn);
+				Assert.Equal(BlackcombUpdateTeamDecksReponse.Result.SUCCESS, received.result);
+				Assert.Equal(2, received.defaultDeckId);
+				Assert.Equal("11,12,13,21,22,23", received.updatedTeamDecks[0].ToString());
 				Assert.Equal("7", factory.ServerVersion);
 			}
 			finally
