@@ -2,7 +2,7 @@ using UnityEngine;
 using Lornetro;
 using online.common.services.itemtx;
 using online.common.services;
-using online.common.services.resource;
+using ItemDTO = online.common.services.itemtx.ItemInstanceDTO;
 using TalviNia;
 using System.Collections;
 using blackcomb.common.services.asyncpvp;

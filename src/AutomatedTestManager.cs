@@ -3,7 +3,6 @@ using BTree;
 using TalviNia.Analytics;
 using TalviNia;
 using TalviNia.Tags;
-using online.common.types;
 using online.common.services.photon;
 using Lornetro;
 using online.common.services.itemtx;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Lornetro;
 using blackcomb.common.services.inventory;
-using online.common.services.itemdef.requests; // For ItemDefTypes enum.
 using online.common.services.itemtx;
 
 /// We use ScrollableList.SelectableListElement on list elements, therefore class is derived from SelectableItemsScrollableList.

@@ -1,7 +1,6 @@
 using BTree;
 using Lornetro;
 using online.common.services.itemtx;
-using online.common.types;
 
 public class TestCheckReviveShardsNode : BehaviourTreeNode
 {

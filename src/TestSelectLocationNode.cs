@@ -3,7 +3,6 @@ using BTree;
 using TalviNia;
 using TalviNia.Tags;
 using Lornetro;
-using online.common.types;
 
 public partial class TestSelectLocationNode : BehaviourTreeNode
 {

@@ -4,7 +4,6 @@ using TalviNia.Analytics;
 using TalviNia;
 using TalviNia.Tags;
 using Lornetro;
-using online.common.types;
 
 public partial class TestSelectQuestNode : BehaviourTreeNode
 {

@@ -1,4 +1,3 @@
-using global::common.x.extensions;
 using blackcomb.common.services.players;
 using Lornetro;
 

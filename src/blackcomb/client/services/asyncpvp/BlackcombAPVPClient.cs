@@ -6,7 +6,6 @@ using blackcomb.common.services.asyncpvp;
 using blackcomb.common.services.players;
 using blackcomb.common.services.teamdecks;
 using common.x.systemex;
-using log = online.common.services.log;
 using DordaLia;
 using online.client;
 using online.client.bootstrap;

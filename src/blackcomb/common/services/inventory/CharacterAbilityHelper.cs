@@ -2,7 +2,6 @@ namespace blackcomb.common.services.inventory {
     using Lornetro;
     using blackcomb.common.random;
     using common;
-    using global::common.x.extensions;
     using online.common.services.itemtx;
     using System;
     using System.Collections;

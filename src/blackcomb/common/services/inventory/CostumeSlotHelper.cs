@@ -1,6 +1,5 @@
 namespace blackcomb.common.services.inventory {
     using Lornetro;
-    using global::common.x.extensions;
     using online.common.services.itemtx;
     using System;
 

@@ -1,5 +1,4 @@
 namespace blackcomb.common.services.inventory {
-    using global::common.x.extensions;
     using global::common.x.tinyjson;
     using global::common.x.tinyjson.types;
     using online.common.services.itemtx;
