@@ -155,12 +155,31 @@ public class BlackSimManager : SimManager
         agent.faction = challenger.faction;
         AddObject(agent);
         agent.SetCharacter(this, characterDef, modTarget, scenarioData.activeMods);
+        SetupAI(agent, characterDef.aiArchetype);
         challenger.AddPlayerAgent(agent);
 
         BlackSimEvent createdEvent = new BlackSimEvent(BlackSimEvent.Type.AgentCreated, agent, null, challenger.id);
         createdEvent.iData = new int[] { challenger.id, agent.isVisible ? 1 : 0 };
         AddSimEvent(createdEvent);
         return agent;
+    }
+
+    // The agent plays by its archetype's behaviour tree when its side is on autoplay or AI, and rolls
+    // its own interaction results with the archetype's odds.
+    private void SetupAI(SimPlayerAgent agent, SimAIArchitypeDefinition archetype)
+    {
+        if (archetype == null)
+        {
+            return;
+        }
+        agent.autoplayInteractionChances = archetype.interactionChances;
+        agent.autoplayEnergyInteractionChances = archetype.energyInteractionChances;
+        BTree.BehaviourTree tree = BTreeCollection != null ? BTreeCollection.GetTree(archetype.behaviourTree, true) : null;
+        if (tree != null)
+        {
+            agent.BTreeOperator = new BehaviourOperator { BehaviourTree = new BlackBehaviourTree(this, tree) };
+            agent.InitBTree(this);
+        }
     }
 
     public int GetQuestId()
