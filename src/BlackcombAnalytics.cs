@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using TalviNia.Analytics;
 using online.common.services.itemtx;
 using blackcomb.common.services.challenges;
 using BlackcombAnalyticsData = LornetroAnalyticsData;
