@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Lornetro;
 using blackcomb.common.services.quest;
 using System.Linq;
+using TalviNia;
 
 public class BlackcombScreenManager : MonoBehaviour
 {

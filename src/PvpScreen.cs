@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using GARLETOR = TalviNia.MathUtils.GARLETOR;
 using TalviNia.Tags;
 using TalviNia;
 using blackcomb.common;

@@ -1,8 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GARLETOR = TalviNia.MathUtils.GARLETOR;
 
 using Lornetro;
+using TalviNia.Tags;
 
 public class PvpStreakDetailsScreen : BlackcombScreen
 {

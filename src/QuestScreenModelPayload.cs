@@ -1,6 +1,5 @@
 using UnityEngine;
 using TalviNia.Tags;
-using GARLETOR = TalviNia.MathUtils.GARLETOR;
 using Lornetro;
 using TalviNia;
 
