@@ -1,10 +1,7 @@
 using UnityEngine;
-using GARLETORUnity.Core.UI.Components.Tweens;
-using GARLETORUnity.Core.UI;
 using TalviNia.Tags;
 using TalviNia;
 using System;
-using GARLETORUnity.Core.UI.Controllers;
 using System.Collections.Generic;
 using Lornetro;
 using blackcomb.common;

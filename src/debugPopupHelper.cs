@@ -1,6 +1,5 @@
 using System;
 using Object = System.Object;
-using Version = GARLETOR.V2_networkless.ArxVersion;
 
 public class DebugPopupHelper
 {
