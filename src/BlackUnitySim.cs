@@ -475,7 +475,7 @@ public partial class BlackUnitySim : MonoBehaviour
         if (previousVisualAgent != null)
         {
             inputManager.TargetPicker.PickObject(previousVisualAgent, true);
-            if (previousVisualAgent.simObject.agentType == SimAgentType.Assassin)
+            if (previousVisualAgent.simObject.primaryCharacterDefinition.classType == SimCharacterClassTypes.Assassin)
             {
                 timeShifter.Enable();
             }
