@@ -257,14 +257,6 @@ namespace Lornetro
         {
             get
             {
-                if (controlType == ControlType.Player)
-                {
-                    return maxHP;
-                }
-                else if (healthPoints > 0)
-                {
-                    healthPoints = 1;
-                }
                 return healthPoints;
             }
         }
