@@ -60,6 +60,7 @@ namespace blackcomb.client.services.asyncpvp {
         public BlackcombMatchStartDto MatchStartDTO { get; private set; }
         public APVPMatchStartInfo APVPMatchStartInfo { get; private set; }
         public APVPMatchEndInfo APVPMatchEndInfo { get; private set; }
+        public ServerResponseState ServerResponseState { get; set; }
         private BlackcombPlayerDTO playerDTOcache = null;
         private readonly IDateTimeProvider _dateTimeProvider;
 

@@ -34,6 +34,7 @@ namespace blackcomb.client.services.asyncpvp {
 		public long attackerUserID;
 		public long defenderUserID;
 		public long matchId;
+		public online.common.services.matches.MatchOutcome matchOutcome;
 		public byte[] commandLogData;
 		public ulong hash;
 		public int frameCount;

@@ -50,6 +50,7 @@ namespace blackcomb.client.services.match
         public MatchStartInfo MatchStartInfo { get; private set; }
 
         public MatchEndInfo MatchEndInfo { get; private set; }
+        public ServerResponseState ServerResponse { get; set; }
 
         public ItemTxResponse ItemTxResponse { get; private set; }
 

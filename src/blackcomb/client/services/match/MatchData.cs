@@ -11,6 +11,7 @@ namespace blackcomb.client.services.match
     {
         public string userId = null;
         public long matchId = 0;
+        public online.common.services.matches.MatchOutcome matchOutcome;
         public byte[] commandLogData = null;
         public ulong hash = 0;
         public int frameCount = 0;

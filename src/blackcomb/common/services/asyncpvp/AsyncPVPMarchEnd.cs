@@ -16,6 +16,7 @@ namespace blackcomb.common.services.asyncpvp
     public class AsyncPVPMatchEndRequest
     {
         public long matchId { get; set; }
+        public online.common.services.matches.MatchOutcome matchOutcome { get; set; }
         public string commandLogString { get; set; }
         public ulong lastFrameHash { get; set; }
         public int frameCount { get; set; }

@@ -30,6 +30,7 @@ namespace blackcomb.common.services.inspect {
 		private const long TalismanSlot = 1003L;
 
 		public event Action<BlackcombRemoteInspectResponse> onRemoteInspectSuccess;
+		public ServerResponseState ServerResponse { get; set; }
 		private IServerDateTimeProvider _serverDateTimeProvider;
 
 		private Dictionary<long, BlackcombRemotePlayer> remotePlayersCache = new Dictionary<long, BlackcombRemotePlayer>();

@@ -1,0 +1,9 @@
+using online.common.services.matches;
+
+namespace blackcomb.common.services.match
+{
+	public partial class BlackcombMatchEndRequest
+	{
+		public MatchOutcome matchOutcome { get; set; }
+	}
+}
