@@ -16,6 +16,7 @@ using SimUtil;
 using JalleMex;
 using TalviNia;
 using BTree;
+using Game.UI;
 using DG.Tweening;
 using online.client.bootstrap;
 
@@ -122,7 +123,7 @@ namespace DordaLia
             TimeShifter.ResetStaticVariables();
             LandingScreen.ResetStaticVariables();
             BlackcombAnalytics.ResetStaticVariables();
-            BlackcombGoogleAnalytics.ResetStaticVariables();
+            LornetroGoogleAnalytics.ResetStaticVariables();
             VFXGlobalParameters.ResetStaticVariables();
             AppState.ResetStaticVariables();
             TunableScriptableObjectDatabase.ResetStaticVariables();
@@ -150,8 +151,8 @@ namespace DordaLia
             DirectionalLightFX.ResetStaticVariables();
             TimeKeeper.ResetStaticVariables();
             ObjectStateBinder.ResetStaticVariables();
-            BlackcombAppsFlyer.ResetStaticVariables();
-            BlackcombFacebookAnalytics.ResetStaticVariables();
+            LornetroAppsFlyer.ResetStaticVariables();
+            LornetroFacebookAnalytics.ResetStaticVariables();
             DisplayedErrors.ResetStaticVariables();
             ServerSelector.ResetStaticVariables();
             GenericVFXManager.ResetStaticVariables();
