@@ -311,7 +311,15 @@ public class GameAccountManager : MonoBehaviour
 
 	private static string ProviderOf(BentoSocial.WrapperType wrapperType)
 	{
-		return wrapperType.ToString();
+		switch (wrapperType)
+		{
+			case BentoSocial.WrapperType.Facebook: return ExternalIdentityProvider.Facebook.ToString();
+			case BentoSocial.WrapperType.GameCenter: return ExternalIdentityProvider.GameCenter.ToString();
+			case BentoSocial.WrapperType.GooglePlay: return ExternalIdentityProvider.GooglePlay.ToString();
+			case BentoSocial.WrapperType.Steam: return ExternalIdentityProvider.Steam.ToString();
+			case BentoSocial.WrapperType.RoadhouseSocial: return ExternalIdentityProvider.Roadhouse.ToString();
+			default: return ExternalIdentityProvider.Error.ToString();
+		}
 	}
 
 	private ExternalIdentityDTO[] ExternalIdentities
@@ -389,9 +397,10 @@ public class GameAccountManager : MonoBehaviour
 		{
 			foreach (ExternalIdentityDTO identity in identities)
 			{
-				if (identity != null && identity.provider == ProviderOf(wrapperType))
+				ExternalIdentityProvider provider;
+				if (identity != null && identity.provider == ProviderOf(wrapperType) && Enum.TryParse(identity.provider, out provider))
 				{
-					lookups.Add(new ExternalIdentityLookup { provider = identity.provider, uid = identity.uid });
+					lookups.Add(new ExternalIdentityLookup { provider = provider, id = identity.id });
 				}
 			}
 		}
@@ -424,7 +433,17 @@ public class GameAccountManager : MonoBehaviour
 		SocialClient.ReportFriends(friends)
 			.WithSuccessHandler(resp =>
 			{
-				FriendsList = resp != null && resp.users != null ? new List<UserInfo>(resp.users) : new List<UserInfo>();
+				FriendsList = new List<UserInfo>();
+				if (resp != null && resp.externalIdentities != null)
+				{
+					foreach (ExternalIdentityDTO identity in resp.externalIdentities)
+					{
+						if (identity != null && identity.userInfo != null)
+						{
+							FriendsList.Add(identity.userInfo);
+						}
+					}
+				}
 				if (onClientReportFriendsSuccess != null)
 				{
 					onClientReportFriendsSuccess();
