@@ -12,6 +12,58 @@ public class AssetBundleManifestDownloader
 {
 	public static string errorMessage = string.Empty;
 
+	private readonly Action errorCallback;
+	public JalleMex.ManifestElement result;
+	public string error;
+
+	public AssetBundleManifestDownloader(Action errorCallback)
+	{
+		this.errorCallback = errorCallback;
+	}
+
+	public IEnumerator Download()
+	{
+		string serverBuildNumber = (BlackcombOnlineManager.Instance.HealthcheckClient.HealthCheck == null) ? JalleMex.AssetsDictionary.FAKE_SERVERBUILD_NUMBER : BlackcombOnlineManager.Instance.HealthcheckClient.HealthCheck.serverBuildNumber.ToString();
+		string platform = (Application.platform != RuntimePlatform.IPhonePlayer) ? "android" : "ios";
+		string url = BlackcombOnlineManager.Instance.GetManifestDirectory() + "/" + string.Format("AssetBundlesManifest_{0}_{1}_{2}.xml", platform, JalleMex.AssetBundleManager.MANIFEST_VERSION, serverBuildNumber);
+		string response = ReadManifestFromLocalStorage(serverBuildNumber);
+		if (response == null)
+		{
+			bool complete = false;
+			WWWCallHelper.ProgressStatus status = Singleton<WWWCallHelper>.Instance.Call(url, (byte[])null, delegate(object resp, int err)
+			{
+				response = (resp as string);
+				complete = true;
+			}, WWWCallHelper.FileType.text, 120f);
+			while (!complete)
+			{
+				yield return null;
+			}
+			error = status.error;
+		}
+		if (string.IsNullOrEmpty(error) && response != null)
+		{
+			try
+			{
+				result = XMLReader.ParseXmlString<JalleMex.ManifestElement>(FixCulture(response));
+				JalleMex.AssetsDictionary.Create(FixCulture(response));
+			}
+			catch (Exception e)
+			{
+				error = e.Message;
+				result = null;
+			}
+		}
+		if (result == null)
+		{
+			errorMessage = error ?? url;
+			if (errorCallback != null)
+			{
+				errorCallback();
+			}
+		}
+	}
+
 	public static string FixCulture(string manifest)
 	{
 		string a = typeof(TextAsset).AssemblyQualifiedName;

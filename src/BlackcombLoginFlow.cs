@@ -243,7 +243,7 @@ public partial class BlackcombLoginFlow : Singleton<BlackcombLoginFlow>
 	{
 	}
 
-	public IEnumerator BlackcombStart(bool runErrorRecovery)
+	public IEnumerator BlackcombStart(bool runErrorRecovery = false)
 	{
 		while (!LeanplumManager.Exists || !LeanplumManager.Instance.initialized)
 			yield return null;

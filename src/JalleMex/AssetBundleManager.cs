@@ -148,6 +148,10 @@ public class AssetBundleManager: Singleton<AssetBundleManager> {
 			}
 		}
 
+		public TextAsset GetTextAsset(string path) {
+			return LoadAsset(path) as TextAsset;
+		}
+
 		public void ForceUnload() {
 			refCount = 0;
 			UnloadAsset(null,null);
@@ -1068,6 +1072,27 @@ public class AssetBundleManager: Singleton<AssetBundleManager> {
 		dlThread.Start ();
 
 		return downloadcount;
+	}
+
+	public const string FULL_DATA_ASSET = "FullData";
+
+	public enum LoadingStatus { NotStarted, Loading, Complete }
+
+	public LoadingStatus loadingStatus = LoadingStatus.NotStarted;
+
+	public void Initialize(ManifestElement manifest) {
+		loadingStatus = LoadingStatus.Loading;
+		Initialize(new string[] { manifest.rootDirectory });
+		loadingStatus = LoadingStatus.Complete;
+	}
+
+	public ManagedAssetBundle GetAssetBundle(string errorCode, string bundleName) {
+		BundleElement element = AssetsDictionary.Instance == null ? null : AssetsDictionary.Instance.GetBundleElementByBundleName(bundleName);
+		if (element == null) {
+			Debug.LogWarning(errorCode + ": no bundle " + bundleName + " in the manifest");
+			return null;
+		}
+		return GetBundle(element.sha1);
 	}
 }
 }

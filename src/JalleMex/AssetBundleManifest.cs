@@ -16,6 +16,8 @@ namespace JalleMex
 		public string manifestFileSha1;
 		[XmlElement("Bundle", typeof(BundleElement))]
 		public List<BundleElement> bundles = new List<BundleElement>();
+
+		public List<BundleElement> assetBundles { get { return bundles; } }
 	}
 
 	[XmlRoot("Bundle")]

@@ -1,0 +1,28 @@
+using System.Collections;
+using blackcomb.common.services;
+
+public partial class BlackcombLoginFlow
+{
+	private IEnumerator SequencedStartSuccess(BlackcombStartResponse resp)
+	{
+		var client = BlackcombOnlineManager.Instance.Client;
+		if (resp.player != null)
+			client.PlayerClient.Update(resp.player);
+		if (resp.startDailyRewardsResponse != null)
+		{
+			client.DailyRewardsClient.Start(resp.startDailyRewardsResponse);
+			BlackcombOnlineManager.Instance.SetDailyRewardsResponse(resp.startDailyRewardsResponse);
+		}
+
+		if (resp.eventScheduleGetResponse != null && resp.eventScheduleGetResponse.schedules != null)
+			client.ScheduleClient.CacheScheduleData(resp.eventScheduleGetResponse.schedules);
+
+		yield return StartCoroutine(StartAndWaitForIAPManager(resp));
+
+		IsStartCallCompleted = true;
+		UnityEngine.Debug.Log("BlackcombLoginFlow: start call completed for user " + BlackcombOnlineManager.Instance.LoginUserId);
+
+		if (onPlayerStartSucceed != null)
+			onPlayerStartSucceed();
+	}
+}

@@ -1,0 +1,7 @@
+namespace online.common.services.eventschedule
+{
+	public class GetEventSchedulesResponse
+	{
+		public EventScheduleDTO[] schedules;
+	}
+}
