@@ -66,11 +66,11 @@ public class GameAccountManager : MonoBehaviour
 	public ILeaderboardsClient LeaderboardsClient { get; private set; }
 
 	// The friends the player's linked identities know who play the game.
-	public List<UserInfo> FriendsList { get; private set; }
+	public List<ExternalIdentityDTO> FriendsList { get; private set; }
 
 	public GameAccountManager()
 	{
-		FriendsList = new List<UserInfo>();
+		FriendsList = new List<ExternalIdentityDTO>();
 	}
 
 	protected virtual void Awake()
@@ -391,7 +391,7 @@ public class GameAccountManager : MonoBehaviour
 			{
 				if (identity != null && identity.provider == ProviderOf(wrapperType))
 				{
-					lookups.Add(new ExternalIdentityLookup { provider = identity.provider, uid = identity.uid });
+					lookups.Add(new ExternalIdentityLookup { provider = (ExternalIdentityProvider)Enum.Parse(typeof(ExternalIdentityProvider), identity.provider), id = identity.id });
 				}
 			}
 		}
@@ -424,7 +424,7 @@ public class GameAccountManager : MonoBehaviour
 		SocialClient.ReportFriends(friends)
 			.WithSuccessHandler(resp =>
 			{
-				FriendsList = resp != null && resp.users != null ? new List<UserInfo>(resp.users) : new List<UserInfo>();
+				FriendsList = resp != null && resp.externalIdentities != null ? new List<ExternalIdentityDTO>(resp.externalIdentities) : new List<ExternalIdentityDTO>();
 				if (onClientReportFriendsSuccess != null)
 				{
 					onClientReportFriendsSuccess();
