@@ -111,7 +111,11 @@ namespace UnityEngine
 			foreach (object a in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 			{
 				Type needed = ((RequireComponent)a).required;
-				if (needed != null && GetComponent(needed) == null)
+				if (needed == null || GetComponent(needed) != null)
+					continue;
+				if (needed.IsAbstract)
+					Debug.LogError("Adding component " + componentType.Name + " needs a " + needed.Name + ", which is abstract and can't be added");
+				else
 					AddComponent(needed);
 			}
 			Component c = (Component)Activator.CreateInstance(componentType, true);
