@@ -3,6 +3,7 @@ using System;
 using Lornetro;
 
 public class SortingDefinitions {
+	public enum SortingButtonState { DISABLED, ACTIVE_ASC, ACTIVE_DESC }
 	
 	public static void GetTypeNameFromItemDefId() {
 	}

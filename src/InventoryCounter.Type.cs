@@ -1,0 +1,8 @@
+public partial class InventoryCounter
+{
+    public enum type
+    {
+        CHARACTER,
+        TALISMAN,
+    }
+}
