@@ -400,7 +400,7 @@ public class GameAccountManager : MonoBehaviour
 				ExternalIdentityProvider provider;
 				if (identity != null && identity.provider == ProviderOf(wrapperType) && Enum.TryParse(identity.provider, out provider))
 				{
-					lookups.Add(new ExternalIdentityLookup { provider = (ExternalIdentityProvider)Enum.Parse(typeof(ExternalIdentityProvider), identity.provider), id = identity.id });
+					lookups.Add(new ExternalIdentityLookup { provider = provider, id = identity.id });
 				}
 			}
 		}
