@@ -39,6 +39,7 @@ namespace StandInServer
 				{ "/accounts/create", Login },
 				{ "/accounts/login", Login },
 				{ "/accounts/loginByEmail", Login },
+				{ "/blackcombStart", (route, request, response) => Player.Start(route, request, response) },
 			};
 		}
 
@@ -118,7 +119,7 @@ namespace StandInServer
 			path = path.Substring(ServicePath.Length);
 			if (path.StartsWith("/cdn/", StringComparison.Ordinal))
 			{
-				Cdn.Answer(context.Response, path.Substring("/cdn/".Length));
+				Cdn.Answer(context.Response, path.Substring("/cdn/".Length), BaseUrl + "/cdn");
 				return;
 			}
 			if (path.Contains("/event/"))
