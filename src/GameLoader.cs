@@ -19,6 +19,7 @@ using Lornetro;
 using JalleMex;
 
 using DordaLia;
+using DisplayedErrorCodes;
 
 [RequireComponent(typeof(ServerSelector))]
 public partial class GameLoader : AsyncLoader

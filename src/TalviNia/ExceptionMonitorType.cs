@@ -1,0 +1,7 @@
+namespace TalviNia
+{
+	public enum ExceptionMonitorType
+	{
+		Other,
+	}
+}

@@ -1,0 +1,9 @@
+namespace TalviNia
+{
+	public enum LogPriority
+	{
+		low,
+		mid,
+		high,
+	}
+}
