@@ -55,6 +55,8 @@ public class GameAccountManager : MonoBehaviour
 	public event Action<ApplicationCode> onLinkFailed;
 	public event Action<UnlinkExternalIdentityResponse> onUnlinkSuccess;
 	public event Action onClientReportFriendsSuccess;
+	public event Action<LoginResponse> onLogoutSuccess;
+	public event Action<ApplicationCode> onLogoutFailure;
 
 	public IAccountsClient AccountsClient { get; private set; }
 	public IHealthCheckClient HealthcheckClient { get; private set; }
@@ -117,6 +119,45 @@ public class GameAccountManager : MonoBehaviour
 	public string ThisClientVersion
 	{
 		get { return Application.version; }
+	}
+
+	// The name of the object that holds the manager.
+	public static string GetName()
+	{
+		return "GameAccountManager";
+	}
+
+	// Starts the analytics and remote variables service for the user, and waits until it has started.
+	public System.Collections.IEnumerator InitializeLeanPlum(string userId)
+	{
+		LeanplumVariablesInitializer.Initialize(userId);
+		while (!TalviNia.Analytics.LeanplumManager.Instance.initialized)
+		{
+			yield return null;
+		}
+	}
+
+	// Ends the session on the server.
+	public void Logout()
+	{
+		LoginResponse login = AccountsClient.loginResponse;
+		AccountsClient.Logout()
+			.WithSuccessHandler(() =>
+			{
+				if (onLogoutSuccess != null)
+				{
+					onLogoutSuccess(login);
+				}
+			})
+			.WithFailureHandler((failedRequest, reason, description) =>
+			{
+				if (onLogoutFailure != null)
+				{
+					onLogoutFailure((ApplicationCode)reason);
+				}
+				return false;
+			})
+			.Execute();
 	}
 
 	public virtual string GetServerUrl()

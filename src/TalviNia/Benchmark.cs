@@ -6,10 +6,11 @@ namespace TalviNia
 {
 	// Class: Benchmark
 	//
-	// Times named sections of the game (a using block, or a StartSimple/StopSimple
-	// pair) within the current profile context, and logs how long each took.
+	// Times named sections of the game (a using block, a StartSimple/StopSimple
+	// pair, or an instance with its marks) within the current profile context,
+	// and logs how long each took.
 	//
-	public static class Benchmark
+	public class Benchmark : IDisposable
 	{
 		public enum ProfileContext
 		{
@@ -50,6 +51,33 @@ namespace TalviNia
 				}
 				simple.Remove(name);
 			}
+			Log(name, watch);
+		}
+
+		private readonly string name;
+		private readonly Stopwatch watch = new Stopwatch();
+
+		public Benchmark() : this(string.Empty)
+		{
+		}
+
+		public Benchmark(string name)
+		{
+			this.name = name;
+		}
+
+		public void Start()
+		{
+			watch.Restart();
+		}
+
+		public void MarkTime(string mark)
+		{
+			Log(name + " [" + mark + "]", watch);
+		}
+
+		public void Dispose()
+		{
 			Log(name, watch);
 		}
 
