@@ -26,6 +26,11 @@ namespace online.client.services.healthcheck
 
 		public HealthCheckResponse HealthCheck { get; private set; }
 
+		public bool InitComplete
+		{
+			get { return HealthCheck != null; }
+		}
+
 		public IServiceRequest<HealthCheckResponse> CheckServerHealth(ClientType clientType, string clientVersion, string userId)
 		{
 			return CreatePostServiceRequest<HealthCheckRequest, HealthCheckResponse>()

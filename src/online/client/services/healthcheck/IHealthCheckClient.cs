@@ -11,6 +11,9 @@ namespace online.client.services.healthcheck
         /// </summary>
         HealthCheckResponse HealthCheck { get; }
 
+        /// <summary>Whether the server has answered the health check.</summary>
+        bool InitComplete { get; }
+
         IServiceRequest<HealthCheckResponse> CheckServerHealth(ClientType clientType, string clientVersion, string userId);
     }
 }

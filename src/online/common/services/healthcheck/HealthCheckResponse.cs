@@ -13,5 +13,8 @@ namespace online.common.services.healthcheck
 		public Dictionary<string, int> dataVersions;
 		public string cdn;
 		public string cdns;
+
+		public string CDN { get { return cdn; } }
+		public string CDNs { get { return cdns; } }
 	}
 }
