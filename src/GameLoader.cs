@@ -20,6 +20,7 @@ using JalleMex;
 
 using DordaLia;
 using DisplayedErrorCodes;
+using Game.UI;
 
 [RequireComponent(typeof(ServerSelector))]
 public partial class GameLoader : AsyncLoader
@@ -746,7 +747,7 @@ public partial class GameLoader : AsyncLoader
     {
         using (Benchmark.Start("IssueOnboardingBundleDownload"))
         {
-            yield return StartCoroutine(assetBundlePreloader.IssueOnboardingBundleDownload());
+            yield return StartCoroutine(assetBundlePreloader.BackgroundDownloadOnboardingBundles(this));
         }
     }
 
