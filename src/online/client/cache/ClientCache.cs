@@ -24,6 +24,11 @@ namespace online.client.cache
 		private readonly IExceptionReporter exceptionReporter;
 		private long userId;
 
+		public ClientCache(string userId, string path, IExceptionReporter exceptionReporter)
+			: this(long.TryParse(userId, out long id) ? id : 0L, path, exceptionReporter)
+		{
+		}
+
 		public ClientCache(long userId, string path, IExceptionReporter exceptionReporter)
 		{
 			this.exceptionReporter = exceptionReporter;

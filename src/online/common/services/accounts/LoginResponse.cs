@@ -12,5 +12,6 @@ namespace online.common.services.accounts
 		public UserDTO user;
 		public ExternalIdentityDTO[] externalIdentities;
 		public bool created;
+		public string result;
 	}
 }

@@ -1,0 +1,4 @@
+public partial class BlackcombLoginFlow
+{
+	private BentoSocial.WrapperType socialWrapperType;
+}
