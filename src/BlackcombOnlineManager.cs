@@ -12,6 +12,7 @@ using blackcomb.common.versioning;
 using common.x.tinyjson;
 using DisplayedErrorCodes;
 using static JalleMex.ResourceLoader;
+using JalleMex;
 using DordaLia;
 using online.client.bootstrap;
 using online.client.cache;
