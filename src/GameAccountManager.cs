@@ -66,11 +66,11 @@ public class GameAccountManager : MonoBehaviour
 	public ILeaderboardsClient LeaderboardsClient { get; private set; }
 
 	// The friends the player's linked identities know who play the game.
-	public List<UserInfo> FriendsList { get; private set; }
+	public List<ExternalIdentityDTO> FriendsList { get; private set; }
 
 	public GameAccountManager()
 	{
-		FriendsList = new List<UserInfo>();
+		FriendsList = new List<ExternalIdentityDTO>();
 	}
 
 	protected virtual void Awake()
@@ -400,7 +400,13 @@ public class GameAccountManager : MonoBehaviour
 				ExternalIdentityProvider provider;
 				if (identity != null && identity.provider == ProviderOf(wrapperType) && Enum.TryParse(identity.provider, out provider))
 				{
+<<<<<<< ours
 					lookups.Add(new ExternalIdentityLookup { provider = provider, id = identity.id });
+||||||| base
+					lookups.Add(new ExternalIdentityLookup { provider = identity.provider, uid = identity.uid });
+=======
+					lookups.Add(new ExternalIdentityLookup { provider = (ExternalIdentityProvider)Enum.Parse(typeof(ExternalIdentityProvider), identity.provider), id = identity.id });
+>>>>>>> theirs
 				}
 			}
 		}
@@ -433,6 +439,7 @@ public class GameAccountManager : MonoBehaviour
 		SocialClient.ReportFriends(friends)
 			.WithSuccessHandler(resp =>
 			{
+<<<<<<< ours
 				FriendsList = new List<UserInfo>();
 				if (resp != null && resp.externalIdentities != null)
 				{
@@ -444,6 +451,11 @@ public class GameAccountManager : MonoBehaviour
 						}
 					}
 				}
+||||||| base
+				FriendsList = resp != null && resp.users != null ? new List<UserInfo>(resp.users) : new List<UserInfo>();
+=======
+				FriendsList = resp != null && resp.externalIdentities != null ? new List<ExternalIdentityDTO>(resp.externalIdentities) : new List<ExternalIdentityDTO>();
+>>>>>>> theirs
 				if (onClientReportFriendsSuccess != null)
 				{
 					onClientReportFriendsSuccess();
