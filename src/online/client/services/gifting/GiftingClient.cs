@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using online.client.bootstrap;
 using online.client.services.itemtx;
 using online.common.services.gifting;

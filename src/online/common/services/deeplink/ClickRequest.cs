@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace online.common.services.deeplink
 {
 	[RhRoute("/deeplink/{ukey}/click", "GET")]

@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using online.client.bootstrap;
 
 namespace online.common.services.gifting

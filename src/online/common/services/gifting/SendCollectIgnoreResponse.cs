@@ -1,4 +1,3 @@
-using System;
 using online.common.services.itemtx;
 
 namespace online.common.services.gifting

@@ -1,5 +1,3 @@
-using System;
-
 namespace online.common.services.gifting
 {
 	public class SendGiftCardDTO

@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Generic;
-
 namespace online.common.services.healthcheck
 {
 	public class StoreUrlData

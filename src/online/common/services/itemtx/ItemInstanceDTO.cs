@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace online.common.services.itemtx
 {
@@ -15,7 +14,7 @@ namespace online.common.services.itemtx
 		public long? user_id;
 		public DateTime? createdOn;
 		public DateTime? modifiedOn;
-		
+
 		public ItemInstanceDTO Clone()
 		{
 			return (ItemInstanceDTO)MemberwiseClone();

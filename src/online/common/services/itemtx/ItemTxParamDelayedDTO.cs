@@ -10,7 +10,7 @@ namespace online.common.services.itemtx
 		public long itemDef_id;
 		public int quantity;
 		public DateTime? unlockOn;
-		
+
 		public ItemTxParamDelayedDTO Clone()
 		{
 			return (ItemTxParamDelayedDTO)MemberwiseClone();

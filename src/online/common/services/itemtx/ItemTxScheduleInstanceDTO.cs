@@ -9,7 +9,7 @@ namespace online.common.services.itemtx
 		public long itemInstance_id;
 		public DateTime? lastRunOn;
 		public DateTime? nextRunOn;
-		
+
 		public ItemTxScheduleInstanceDTO Clone()
 		{
 			return (ItemTxScheduleInstanceDTO)MemberwiseClone();

@@ -1,4 +1,3 @@
-using System;
 using online.common.services.itemtx;
 
 namespace online.common.services.productkey
@@ -13,7 +12,7 @@ namespace online.common.services.productkey
 			Failure_KeyInUse,
 			Failure_KeyExpired
 		}
-		
+
 		public Result result;
 		public ItemTxResponse.TxOutputDTO itemTxOutput;
 		public ProductKeyRedemption[] productKeyRedemptions;
