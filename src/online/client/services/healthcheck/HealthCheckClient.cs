@@ -51,16 +51,17 @@ namespace online.client.services.healthcheck
 		}
 
 		/// <summary>
-		/// The server's time now, from the offset of its clock at the last health check.
+		/// The server's time now, from the offset of its clock at the last health check (the
+		/// device's clock until the first one).
 		/// </summary>
 		public DateTime? ProjectedServerTime
 		{
-			get { return _serverOffset.HasValue ? _dateTimeProvider.UtcNow + _serverOffset.Value : (DateTime?)null; }
+			get { return _dateTimeProvider.UtcNow + (_serverOffset ?? TimeSpan.Zero); }
 		}
 
 		public DateTime UtcServerNow
 		{
-			get { return ProjectedServerTime ?? _dateTimeProvider.UtcNow; }
+			get { return ProjectedServerTime.Value; }
 		}
 
 		public string CDN
