@@ -311,7 +311,15 @@ public class GameAccountManager : MonoBehaviour
 
 	private static string ProviderOf(BentoSocial.WrapperType wrapperType)
 	{
-		return wrapperType.ToString();
+		switch (wrapperType)
+		{
+			case BentoSocial.WrapperType.Facebook: return ExternalIdentityProvider.Facebook.ToString();
+			case BentoSocial.WrapperType.GameCenter: return ExternalIdentityProvider.GameCenter.ToString();
+			case BentoSocial.WrapperType.GooglePlay: return ExternalIdentityProvider.GooglePlay.ToString();
+			case BentoSocial.WrapperType.Steam: return ExternalIdentityProvider.Steam.ToString();
+			case BentoSocial.WrapperType.RoadhouseSocial: return ExternalIdentityProvider.Roadhouse.ToString();
+			default: return ExternalIdentityProvider.Error.ToString();
+		}
 	}
 
 	private ExternalIdentityDTO[] ExternalIdentities
@@ -389,9 +397,10 @@ public class GameAccountManager : MonoBehaviour
 		{
 			foreach (ExternalIdentityDTO identity in identities)
 			{
-				if (identity != null && identity.provider == ProviderOf(wrapperType))
+				ExternalIdentityProvider provider;
+				if (identity != null && identity.provider == ProviderOf(wrapperType) && Enum.TryParse(identity.provider, out provider))
 				{
-					lookups.Add(new ExternalIdentityLookup { provider = (ExternalIdentityProvider)Enum.Parse(typeof(ExternalIdentityProvider), identity.provider), id = identity.id });
+					lookups.Add(new ExternalIdentityLookup { provider = provider, id = identity.id });
 				}
 			}
 		}
