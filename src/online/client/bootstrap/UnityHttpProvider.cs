@@ -15,7 +15,6 @@ namespace online.client.bootstrap
 	/// <summary>
 	/// The IHttpProvider of the game: sends each call on a background task and hands its outcome
 	/// to the callbacks on the game's thread, from Update (or from a request's coroutine polling).
-	/// Only loopback hosts are called.
 	/// </summary>
 	public class UnityHttpProvider : MonoBehaviour, IHttpProvider
 	{
@@ -127,12 +126,6 @@ namespace online.client.bootstrap
 		{
 			int sentIn = generation;
 			Interlocked.Increment(ref pending);
-			if (!IsLoopback(message.RequestUri))
-			{
-				Debug.LogWarning("UnityHttpProvider: not calling " + message.RequestUri + " (only loopback hosts are called)");
-				Enqueue(sentIn, () => Fail(onCallFailure, null, 0, "Host not reachable: " + message.RequestUri));
-				return;
-			}
 			if (headers != null)
 			{
 				foreach (string name in headers.AllKeys)
@@ -204,20 +197,6 @@ namespace online.client.bootstrap
 		private static void Enqueue(int sentIn, Action callback)
 		{
 			completed.Enqueue(new KeyValuePair<int, Action>(sentIn, callback));
-		}
-
-		private static bool IsLoopback(Uri uri)
-		{
-			if (uri == null || !uri.IsAbsoluteUri)
-			{
-				return false;
-			}
-			if (string.Equals(uri.Host, "localhost", StringComparison.OrdinalIgnoreCase))
-			{
-				return true;
-			}
-			IPAddress address;
-			return IPAddress.TryParse(uri.Host.Trim('[', ']'), out address) && IPAddress.IsLoopback(address);
 		}
 	}
 }
