@@ -1,6 +1,5 @@
 using Lornetro;
 using Lornetro.Events;
-using BlackcombAnalytics;
 using LeanplumSDK;
 using online.common.services.photon;
 using GARLETOR;

@@ -6,6 +6,9 @@ public static class SimArmorType
     public const string byHitCount = "byHitCount";
     public const string bySoakDamage = "bySoakDamage";
     public const string byPassthrough = "byPassthrough";
+    public const string StringDefault = bySoakDamage;
+    public const string StringOrange = byHitCount;
+    public const string StringBlack = byNormalReduction;
 
     public static int ToInt(string shieldType)
     {

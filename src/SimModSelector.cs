@@ -3,7 +3,7 @@ using System;
 [Serializable]
 public class SimModSelector
 {
-    [StringDropDown(typeof(Lornetro.SimPlayerAgentModTypes))]
+    [StringDropDown(typeof(Lornetro.SimPlayerAgentStatTypes))]
     public string modifierType;
 
     [StringDropDown(typeof(SimStatModifier.ModifierSampleType))]

@@ -4,7 +4,6 @@ using Lornetro;
 using blackcomb.common.random;
 using common.x.tinyjson;
 using online.common;
-using online.common.configurations;
 using GARLETOR;
 
 

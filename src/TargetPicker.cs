@@ -9,7 +9,6 @@ using online.common.services.photon;
 using common.x.tinyjson;
 
 using UnityEngine;
-using GARLETORDebug = TalviNia.GARLETORDebug;
 
 public partial class TargetPicker: MonoBehaviour
 {

@@ -1,4 +1,4 @@
 public partial class TutorialPlayAnimationOnCharacterNode
 {
-	public AbilityAnimation animation;
+	public CharacterAnimator.AbilityAnimation animation;
 }

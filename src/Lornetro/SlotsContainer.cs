@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Lornetro
 {
-    public class SlotsContainer: MonoBehaviour
+    public partial class SlotsContainer: MonoBehaviour
     {
         public GameObject pveSlots;
         public GameObject dungeonSlots;

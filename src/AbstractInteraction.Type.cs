@@ -1,0 +1,4 @@
+public abstract partial class AbstractInteraction
+{
+	public abstract InteractionType Type { get; }
+}

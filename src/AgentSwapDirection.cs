@@ -1,0 +1,6 @@
+public enum AgentSwapDirection
+{
+    NONE,
+    NEXT,
+    PREV,
+}

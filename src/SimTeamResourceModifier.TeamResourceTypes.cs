@@ -1,0 +1,10 @@
+public partial class SimTeamResourceModifier
+{
+    public enum TeamResourceTypes
+    {
+        Energy,
+        Special,
+    }
+
+    public TeamResourceTypes modifierType;
+}

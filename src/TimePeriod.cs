@@ -1,7 +1,0 @@
-// The time periods as the arena's time-shift visuals name them.
-public enum TimePeriod
-{
-    Past,
-    Present,
-    Future,
-}
