@@ -66,11 +66,11 @@ public class GameAccountManager : MonoBehaviour
 	public ILeaderboardsClient LeaderboardsClient { get; private set; }
 
 	// The friends the player's linked identities know who play the game.
-	public List<UserInfo> FriendsList { get; private set; }
+	public List<ExternalIdentityDTO> FriendsList { get; private set; }
 
 	public GameAccountManager()
 	{
-		FriendsList = new List<UserInfo>();
+		FriendsList = new List<ExternalIdentityDTO>();
 	}
 
 	protected virtual void Awake()
@@ -433,17 +433,7 @@ public class GameAccountManager : MonoBehaviour
 		SocialClient.ReportFriends(friends)
 			.WithSuccessHandler(resp =>
 			{
-				FriendsList = new List<UserInfo>();
-				if (resp != null && resp.externalIdentities != null)
-				{
-					foreach (ExternalIdentityDTO identity in resp.externalIdentities)
-					{
-						if (identity != null && identity.userInfo != null)
-						{
-							FriendsList.Add(identity.userInfo);
-						}
-					}
-				}
+				FriendsList = resp != null && resp.externalIdentities != null ? new List<ExternalIdentityDTO>(resp.externalIdentities) : new List<ExternalIdentityDTO>();
 				if (onClientReportFriendsSuccess != null)
 				{
 					onClientReportFriendsSuccess();
