@@ -1,19 +1,24 @@
 using UnityEngine;
 
+// Class: TimeShiftIndicator
+//
+// The battle HUD's time-shift button; greyed out and unclickable while disabled.
+//
 public class TimeShiftIndicator : MonoBehaviour
 {
-  private bool disabled;
+	private bool disabled;
 
-  public bool Disabled
-  {
-    get
-    {
-      return this.disabled;
-    }
-    set
-    {
-      this.disabled = value;
-      this.gameObject.SetActive(!value);
-    }
-  }
+	public bool Disabled
+	{
+		get { return disabled; }
+		set
+		{
+			disabled = value;
+			UIButton button = GetComponent<UIButton>();
+			if (button != null)
+			{
+				button.isEnabled = !value;
+			}
+		}
+	}
 }
