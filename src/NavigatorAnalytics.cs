@@ -373,6 +373,11 @@ public sealed class NavigatorAnalytics : Singleton<NavigatorAnalytics>
 		}
 	}
 	
+	public void TrackTutorialStepEvent(long userID, string tutorialStepID, string metaData = null)
+	{
+		TrackTutorialStepEvent(userID.ToString(), tutorialStepID, metaData);
+	}
+
 	public void TrackTutorialStepEvent(string userID, string tutorialStepID, string metaData = null)
 	{
 		NavigatorAnalyticsEvent navEvent = GetUsableEvent("tutorialstep");
