@@ -158,7 +158,7 @@ namespace StandInServer
 				context.Response.AddHeader(Headers.XSessionToken, Player.SessionToken);
 			}
 			context.Response.AddHeader(Headers.XServerVersion, PlayerState.ServerVersion);
-			Write(context.Response, 200, "application/json", response != null ? JSON.Dump(response) : "{}");
+			Write(context.Response, 200, "application/json", response != null ? JSON.Dump(response, EncodeOptions.NoTypeHints | EncodeOptions.IncludePublicProperties) : "{}");
 		}
 
 		private object HealthCheck(Route route, object request, object response)
