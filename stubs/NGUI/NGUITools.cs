@@ -18,6 +18,13 @@ public static class NGUITools
 		return go;
 	}
 
+	// The object's T, added where it has none.
+	public static T AddMissingComponent<T>(this GameObject go) where T : Component
+	{
+		T component = go.GetComponent<T>();
+		return component != null ? component : go.AddComponent<T>();
+	}
+
 	public static void Destroy(Object obj)
 	{
 		if (obj == null)
