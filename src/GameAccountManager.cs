@@ -400,13 +400,7 @@ public class GameAccountManager : MonoBehaviour
 				ExternalIdentityProvider provider;
 				if (identity != null && identity.provider == ProviderOf(wrapperType) && Enum.TryParse(identity.provider, out provider))
 				{
-<<<<<<< ours
 					lookups.Add(new ExternalIdentityLookup { provider = provider, id = identity.id });
-||||||| base
-					lookups.Add(new ExternalIdentityLookup { provider = identity.provider, uid = identity.uid });
-=======
-					lookups.Add(new ExternalIdentityLookup { provider = (ExternalIdentityProvider)Enum.Parse(typeof(ExternalIdentityProvider), identity.provider), id = identity.id });
->>>>>>> theirs
 				}
 			}
 		}
@@ -439,23 +433,7 @@ public class GameAccountManager : MonoBehaviour
 		SocialClient.ReportFriends(friends)
 			.WithSuccessHandler(resp =>
 			{
-<<<<<<< ours
-				FriendsList = new List<UserInfo>();
-				if (resp != null && resp.externalIdentities != null)
-				{
-					foreach (ExternalIdentityDTO identity in resp.externalIdentities)
-					{
-						if (identity != null && identity.userInfo != null)
-						{
-							FriendsList.Add(identity.userInfo);
-						}
-					}
-				}
-||||||| base
-				FriendsList = resp != null && resp.users != null ? new List<UserInfo>(resp.users) : new List<UserInfo>();
-=======
 				FriendsList = resp != null && resp.externalIdentities != null ? new List<ExternalIdentityDTO>(resp.externalIdentities) : new List<ExternalIdentityDTO>();
->>>>>>> theirs
 				if (onClientReportFriendsSuccess != null)
 				{
 					onClientReportFriendsSuccess();
