@@ -3,7 +3,7 @@ using Lornetro.Events;
 using TalviNia;
 using Tags = TalviNia.Tags;
 using TalviNia.Store;
-using TalviNia.Store.VirtualCurrencyPurchaseFlow;
+using static TalviNia.Store.VirtualCurrencyPurchaseFlow;
 using UnityEngine;
 
 public class BlackcombPurchaseResultDecorator : UIDecorator
