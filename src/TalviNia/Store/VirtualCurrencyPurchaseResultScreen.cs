@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace TalviNia.Store
+{
+    // Shows how a virtual-currency purchase ended; its decorators fill it from the purchase flow's result.
+    public class VirtualCurrencyPurchaseResultScreen : UIScreen
+    {
+        public void OnOKButtonClick()
+        {
+            PopMe();
+        }
+    }
+}
