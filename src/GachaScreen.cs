@@ -13,7 +13,7 @@ using TalviNia;
 using TalviNia.Analytics;
 using TalviNia.Tags;
 using UnityEngine;
-using ServiceLocator = TalviNia.ServiceLocator;
+using ServiceLocator = global::ServiceLocator;
 
 public class GachaScreen : BlackcombScreen, IServerRequestable
 {

@@ -1,3 +1,5 @@
+using blackcomb.common.services.inventory;
+
 public partial class OverflowItemNotificationWidget
 {
     // The items whose overflow the widget counts: those of a tag, or all equipment.

@@ -1,5 +1,4 @@
 using online.common.services.photon;
-using Game.UI.CutScene;
 using BTree;
 using UnityEngine;
 

@@ -1,0 +1,13 @@
+public partial class APVPMatchManager
+{
+    public APVPMatchState MatchState { get; private set; }
+
+    public enum APVPMatchState
+    {
+        None,
+        NormalMatch,
+        Revenge,
+        Replay,
+        DefenseTest,
+    }
+}

@@ -1,0 +1,6 @@
+public enum TabTypeIndex
+{
+    Challenges,
+    Mission,
+    Achievement,
+}
