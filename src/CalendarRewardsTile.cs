@@ -9,7 +9,6 @@ public class CalendarRewardsTile : MonoBehaviour
 {
 	[SerializeField] private UILabel dayLabel;
 	[SerializeField] private UILabel quantityLabel;
-	[SerializeField] private UISprite iconSprite;
 	[SerializeField] private GameObject claimedMarker;
 	[SerializeField] private GameObject todayMarker;
 
@@ -46,7 +45,7 @@ public class CalendarRewardsTile : MonoBehaviour
 		}
 		else
 		{
-			SimItemDefinition def = GameLoader.DataManager.GetAllTunableObjectsOfType(type, TuneDataType.io2Def)[(int)param.in_ItemDef_id] as SimItemDefinition;
+			SimItemDefinition def = GameLoader.DataManager.GetTunableObjectOfType(type, (int)param.in_ItemDef_id) as SimItemDefinition;
 			ItemViewModel = new ItemViewModel(def, quantity);
 		}
 

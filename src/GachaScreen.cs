@@ -13,7 +13,6 @@ using TalviNia;
 using TalviNia.Analytics;
 using TalviNia.Tags;
 using UnityEngine;
-using ServiceLocator = global::ServiceLocator;
 
 public class GachaScreen : BlackcombScreen, IServerRequestable
 {

@@ -1,0 +1,4 @@
+public partial class APVPTeamSelectionModel
+{
+    private APVPMatchManager.APVPMatchState apvpMatchState;
+}
