@@ -50,7 +50,7 @@ public class SimChangeStatModifier : SimEffectBehaviour
 				modifierValues[i]				=	totalAmount;
 			}
 
-			fpInt32 extraValue	=	 fpInt32.Zero;
+			fpInt32 extraValue	=	 fpInt32.kZero;
 			string extraString	=	"";
 
 			effectPlayerAgent.TriggerEffectEvents(simManager, SimEventTriggerTypes.RECEIVE_STAT_MOD, effectPlayerAgent, parameters, modifierValues[i], ref extraValue, ref extraString, modifiedStat[i]);

@@ -37,7 +37,7 @@ public class SimChargeEffectModifier : SimEffectBehaviour
 	{
 		if (CheckTrigger(triggerType, effectVar, extraParam))
 		{
-			fpInt32	triggerAmount =	fpInt32.Zero;
+			fpInt32	triggerAmount =	fpInt32.kZero;
 			
 			if (parameters.effectValueType == SimEffectValueType.Percent)
 			{

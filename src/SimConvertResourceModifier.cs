@@ -8,6 +8,8 @@ public class SimConvertResourceModifier : SimEffectBehaviour
 	[common.x.tinyjson.Exclude] // Exclude this from serialization.
 	private	int	amountValue = 0;
 
+	public SimConvertType conversionModifiers;
+
 	public					SimConvertResourceModifier() { }
 	public					SimConvertResourceModifier(SimConvertResourceModifier copyFrom) : base(copyFrom)
 	{

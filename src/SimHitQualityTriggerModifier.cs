@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Lornetro;
 
 [System.Serializable]
 public class SimHitQualityTriggerModifier : SimEffectTriggerByBehaviour
 {
+	public List<InteractionResultType> interactionMatchConditions = new List<InteractionResultType>();
 
 	public SimHitQualityTriggerModifier()
 	{

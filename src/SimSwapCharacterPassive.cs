@@ -442,8 +442,8 @@ public class SimSwapCharacterPassive : SimPassiveBehaviour, ITunableEffect
         _transformedOnRound = simManager.GetRoundCount();
         
         // Remove buffs and debuffs
-        fromAgent.RemoveEffectsByCategory(simManager, SimEffectCategory.BUFF);
-        toAgent.RemoveEffectsByCategory(simManager, SimEffectCategory.DEBUFF);
+        fromAgent.RemoveEffectsByCategory(simManager, SimEffectCategory.BUFF, false, false, false, false);
+        toAgent.RemoveEffectsByCategory(simManager, SimEffectCategory.DEBUFF, false, false, false, false);
 
         BlackSimEvent switchAnimationEvent = new BlackSimEvent(BlackSimEvent.Type.AnimationControllerChange, fromAgent, toAgent);
         switchAnimationEvent.iData = new int[] { 1 };

@@ -8,6 +8,7 @@ public class SimTargetHealthTriggerModifier : SimEffectTriggerByBehaviour
 {
 	public int triggerHealthPercent;
 	public int resultHealthPercent = -1;
+	public SimRuleFunction requirementOperator;
 	public bool requireDeathStatus;
     public bool feigningDeath;
     [StringDropDown(typeof(SimSystemAgentTargeting.EffectTargetingMethods))]

@@ -9,6 +9,8 @@ public class SimTeamResourceTriggerModifier : SimEffectTriggerByBehaviour
 	public int energyFlatAmount = -1;
 	public bool checkSpecial = true;
 	public int specialPercentAmount = -1;
+	public SimRuleFunction energyCheckOperator;
+	public SimRuleFunction specialCheckOperator;
 
 	public SimTeamResourceTriggerModifier()
 	{

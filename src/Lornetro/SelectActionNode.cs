@@ -7,6 +7,8 @@ namespace Lornetro
     {
         public bool prioritizeAITypeAction;
         public bool useTimePeriod;
+        public SimActionType actionType;
+        public SimTimePeriods actionTimePeriod;
 
         public BTree.BlackboardKey bbEventAiType;
 

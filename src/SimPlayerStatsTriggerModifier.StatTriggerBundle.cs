@@ -1,0 +1,9 @@
+using Lornetro;
+
+public partial class SimPlayerStatsTriggerModifier
+{
+	public partial class StatTriggerBundle
+	{
+		public SimRuleFunction statTriggerOperator;
+	}
+}

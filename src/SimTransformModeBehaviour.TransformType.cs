@@ -1,0 +1,10 @@
+public partial class SimTransformModeBehaviour
+{
+	public enum TransformType
+	{
+		AnimationController,
+		CharacterSwap,
+	}
+
+	public TransformType transformType;
+}
