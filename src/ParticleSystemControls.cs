@@ -1,20 +1,14 @@
 using UnityEngine;
 
-[RequireComponent(typeof(ParticleSystem))]
+// Controls for this object's particle system and the ones under it.
 public class ParticleSystemControls : MonoBehaviour
 {
-    private ParticleSystem pSystem;
-
-    void Awake()
-    {
-        pSystem = GetComponent<ParticleSystem>();
-    }
-
     public void KillAllParticles()
     {
-        if (pSystem == null)
-            pSystem = GetComponent<ParticleSystem>();
-        if (pSystem != null)
-            pSystem.Clear(true);
+        foreach (ParticleSystem system in GetComponentsInChildren<ParticleSystem>())
+        {
+            system.Stop(true);
+            system.Clear(true);
+        }
     }
 }

@@ -1,36 +1,33 @@
 using UnityEngine;
 
+// Plays this object's particles once its animator has been in the named state for playDelay seconds.
 public class PlayParticlesFromAnimationState : MonoBehaviour
 {
   [SerializeField]
-  protected Animator animator;
-  [SerializeField]
   protected string stateName;
   [SerializeField]
-  protected int layerIndex;
+  protected int layer;
   [SerializeField]
   protected float playDelay;
 
-  protected ParticleSystem particles;
   protected float timeInState;
   protected bool fired;
+  protected ParticleSystem particles;
+  protected Animator animator;
 
   protected virtual void Awake()
   {
     particles = GetComponent<ParticleSystem>();
-    if (animator == null)
-    {
-      animator = GetComponentInParent<Animator>();
-    }
+    animator = GetComponentInParent<Animator>();
   }
 
   protected bool GetNewState()
   {
-    if (animator == null || string.IsNullOrEmpty(stateName))
+    if (animator == null)
     {
-      return false;
+      animator = GetComponentInParent<Animator>();
     }
-    return animator.GetCurrentAnimatorStateInfo(layerIndex).IsName(stateName);
+    return animator != null && !string.IsNullOrEmpty(stateName) && animator.GetCurrentAnimatorStateInfo(layer).IsName(stateName);
   }
 
   public virtual void Update()
