@@ -1,0 +1,5 @@
+using Lornetro;
+
+public partial class SetVisibleByTimePeriodBraveNewWorldBoss {
+  private SimTimePeriods currentTimePeriod;
+}

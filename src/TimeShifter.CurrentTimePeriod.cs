@@ -1,0 +1,6 @@
+using Lornetro;
+
+public partial class TimeShifter
+{
+    public SimTimePeriods CurrentTimePeriod { get; private set; }
+}
