@@ -1,0 +1,13 @@
+namespace TalviNia.Store.Ads
+{
+	// The outcome of showing a rewarded video ad.
+	public class AdFlowResult
+	{
+		public AdFlowResultCode code;
+
+		public AdFlowResult(AdFlowResultCode code)
+		{
+			this.code = code;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace TalviNia.Store.Ads
+{
+	public enum AdFlowResultCode
+	{
+		Completed,
+		Aborted,
+		Error,
+		NotAvailable,
+	}
+}

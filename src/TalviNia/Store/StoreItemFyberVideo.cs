@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using JsonFx.Json;
+using UnityEngine;
+
+namespace TalviNia.Store
+{
+	// A store tile that offers a rewarded video.
+	public class StoreItemFyberVideo : UIStoreItem
+	{
+		private static int videosWatched;
+
+		protected PurchaseItem purchaseItem;
+		protected Dictionary<string, object> metaData;
+
+		public List<UIDecorator> decorators;
+
+		public static int VideosWatched { get { return videosWatched; } }
+
+		public static void ResetStaticVariables()
+		{
+			videosWatched = 0;
+		}
+
+		public override void Setup(PurchaseItem purchaseItem)
+		{
+			this.purchaseItem = purchaseItem;
+			this.metaData = JsonReader.Deserialize<Dictionary<string, object>>(purchaseItem.metaData) ?? new Dictionary<string, object>();
+			this.metaData["purchaseItem"] = purchaseItem;
+			if (decorators != null)
+			{
+				foreach (var decorator in decorators)
+				{
+					decorator.enabled = true;
+					decorator.Decorate(metaData);
+				}
+			}
+		}
+
+		public void OnVideoCompleted(Ads.AdFlowResult result)
+		{
+			if (result != null && result.code == Ads.AdFlowResultCode.Completed)
+			{
+				videosWatched++;
+			}
+		}
+	}
+}
