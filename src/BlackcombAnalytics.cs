@@ -34,6 +34,7 @@ public partial class BlackcombAnalytics : MonoBehaviour
 	public static void ResetStaticVariables()
 	{
 		analyticsData = null;
+		instance = null;
 	}
 
 	public float LifetimeSpend

@@ -481,7 +481,7 @@ public partial class GameLoader : AsyncLoader
 			int sdkVersion = android.GetStatic<int>(AnalyticsConstants.ANDROID_SDK_VERSION);
 			if (!BlackcombAnalytics.initialized)
             {
-                Lornetro.BlackcombAnalytics.Instance.InitializeAnalytics();
+                BlackcombAnalytics.Instance.InitializeAnalytics();
             }
             yield break;
         }

@@ -63,5 +63,9 @@ namespace blackcomb.common.services {
         /// but download them once we are approved.
         /// </summary>
         public OfferPackDataResponse offerPackDataResponse { get; set; }
+
+        public Dictionary<string, int> dataVersions { get; set; }
+
+        public online.common.services.location.Location location { get; set; }
     }
 }
