@@ -64,6 +64,8 @@ namespace blackcomb.common.services {
         /// </summary>
         public OfferPackDataResponse offerPackDataResponse { get; set; }
 
+        public BlackcombUserDataDTO userData { get; set; }
+
         public Dictionary<string, int> dataVersions { get; set; }
 
         public online.common.services.location.Location location { get; set; }
