@@ -63,5 +63,11 @@ namespace blackcomb.common.services {
         /// but download them once we are approved.
         /// </summary>
         public OfferPackDataResponse offerPackDataResponse { get; set; }
+
+        public BlackcombUserDataDTO userData { get; set; }
+
+        public Dictionary<string, int> dataVersions { get; set; }
+
+        public online.common.services.location.Location location { get; set; }
     }
 }
