@@ -14,6 +14,10 @@ namespace online.common.services.itemtx
 		public long? user_id;
 		public DateTime? createdOn;
 		public DateTime? modifiedOn;
+		public DateTime? expiryTime;
+		public DateTime? lastSaved;
+		public int? maxQuantity;
+		public bool isDestroyed;
 
 		public ItemInstanceDTO Clone()
 		{
