@@ -160,7 +160,7 @@ public class BlackcombScreenManager : MonoBehaviour
 
     public static void GoToSecretLocationQuests(int? questId = null)
     {
-        SimLocationDefinition location = (SimLocationDefinition)GameLoader.DataManager.GetTunableObjectOfType(BlackcombDataManager.SimDataTypes.Location, GlobalVars.GetSecretLocationId());
+        SimLocationDefinition location = (SimLocationDefinition)GameLoader.DataManager.GetTunableObjectOfType(SimDataTypes.Location, GlobalVars.GetSecretLocationId());
         SimEventBaseDefinition evt = location.Events.FirstOrDefault() as SimEventBaseDefinition;
 
         Singleton<ScreenTransitioner>.Instance.SetScreenModelPayload(new HomeScreenModelPayload
@@ -269,7 +269,7 @@ public class BlackcombScreenManager : MonoBehaviour
     {
         if (!DungeonNotificationManager.Instance.AreDungeonsUnlocked())
         {
-            SimQuestDefinition dungeonQuest = (SimQuestDefinition)GameLoader.DataManager.GetTunableObjectOfType(BlackcombDataManager.SimDataTypes.Quest, GlobalVars.TimeRiftDungeonsQuestIdUnlock);
+            SimQuestDefinition dungeonQuest = (SimQuestDefinition)GameLoader.DataManager.GetTunableObjectOfType(SimDataTypes.Quest, GlobalVars.TimeRiftDungeonsQuestIdUnlock);
             ScreenManager.Instance.PushScreen<GenericPopupThree>(null).
                 FillTemp(LocManager.Instance.GetLocString(Loading.UnlockTimeRifts),
                 LocManager.Instance.GetSubstitutedLocString(Loading.NeedMorePowerTo, $"[0xfa9f3c] {dungeonQuest.name}[-] ", $"[0xfa9f3c] {dungeonQuest.World.name }[-]"), false, LocManager.Instance.GetLocString(Loading.Back));

@@ -5,6 +5,10 @@ using BTree;
 
 public class BlackcombTutorial : Tutorial
 {
+    public const string CAMERA_UI_TAG = "TutorialCamera";
+    public const string CAMERA_BATTLE_TAG = "TutorialCamera";
+    public const string TAG_TO_HIDE = "TutorialCamera";
+
     public BehaviourTreeCollection  behaviourCollection;
     public string                   BtreeDataPath   { get; set; }
 

@@ -21,6 +21,7 @@ public class TutorialScreen : UIScreen {
     #endregion
 	#region Public Methods
 	#endregion
+    public const string SCREEN_NAME = "TutorialScreen";
     #region Private Fields
     private static Color transparentBlockerColor = new Color(0f, 0f, 0f, 1f / 255f);
     #endregion
