@@ -258,7 +258,11 @@ public class IAPManager : Singleton<IAPManager>, IBillingServiceCallback
 				sku = result.productId,
 				price = purchaseItem == null ? 0f : purchaseItem.priceInLocalCurrency,
 				result = result.result,
-				purchaseResult = result
+				purchaseResult = result,
+				currency = result.currencyType,
+				item = purchaseItem,
+				receipt = result.receipt,
+				itemTxOutput = result.itemTxOutput
 			});
 		}
 	}

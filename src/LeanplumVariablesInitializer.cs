@@ -2,10 +2,13 @@ using TalviNia;
 using UnityEngine;
 using TalviNia.Analytics;
 using online.common.services.photon;
+using BlackcombAnalyticsSettings = LornetroAnalyticsSettings;
 
 
 public static class LeanplumVariablesInitializer
 {
+	public const string VARIABLE_NAME_SPACE = "bc.";
+
 	public static void Initialize(string userId)
 	{
 		if(!Singleton<LeanplumManager>.Instance.initialized)

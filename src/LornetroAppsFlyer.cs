@@ -2,6 +2,7 @@ using UnityEngine;
 using Lornetro;
 using Lornetro.Events;
 using TalviNia.Store;
+using LornetroOnlineManager = BlackcombOnlineManager;
 using System.Collections.Generic;
 
 public class LornetroAppsFlyer {

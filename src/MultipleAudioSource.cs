@@ -5,6 +5,18 @@ using UnityEngine;
 
 public class MultipleAudioSource : MonoBehaviour
 {
+	public enum MultipleAudioFormat
+	{
+		AllTogether,
+		RandomSingle,
+		Sequential,
+		OnePerTrigger,
+		ModifiableLoop
+	}
+
+	[SerializeField]
+	public MultipleAudioFormat ClipFormat;
+
 	public int CurrentTriggerIndex {
 		get { return this.currentTriggerIndex; }
 		set { this.currentTriggerIndex = value; }

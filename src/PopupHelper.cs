@@ -2,6 +2,7 @@ using System;
 using TalviNia;
 using online.common.services.itemtx;
 using System.Collections.Generic;
+using System.Linq;
 
 public static class PopupHelper {
     

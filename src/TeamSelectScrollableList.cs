@@ -50,6 +50,17 @@ public class TeamSelectScrollableList : SelectableItemsScrollableList
         base.LoadList(data, poolName, prefabName, fillerPrefab);
     }
 
+    public bool pressBlockedOverride { get; set; }
+
+    public override void OnItemPressed(SelectableListElement selectedElement)
+    {
+        if (pressBlockedOverride)
+        {
+            return;
+        }
+        base.OnItemPressed(selectedElement);
+    }
+
     public override void OnItemClick(SelectableListElement selectedElement)
     {
         SelectableListElementModel model = selectedElement.SelectableData;

@@ -96,8 +96,15 @@ public class TeamSlot : MonoBehaviour
         }
     }
 
+    public bool clickBlockedOverride { get; set; }
+
     public void OnClick()
     {
+        if (clickBlockedOverride)
+        {
+            BlackcombServiceLocator.Get<BlackcombTutorialManager>().SendTutorialEvent(TutorialEvents.TAP, string.Empty);
+            return;
+        }
         if (IsDisplayingChar && teamPanel != null)
         {
             teamPanel.RemoveCharacter(this);

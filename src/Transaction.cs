@@ -9,4 +9,8 @@ public class Transaction
     public float price;
     public string result;
     public PurchaseResult purchaseResult;
+    public string currency;
+    public TalviNia.Store.PurchaseItem item;
+    public string receipt;
+    public online.common.services.itemtx.ItemTxResponse.TxOutputDTO itemTxOutput;
 }

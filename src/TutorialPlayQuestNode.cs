@@ -155,7 +155,7 @@ public class TutorialPlayQuestNode : BehaviourTreeNode
 					ScreenManager.Instance.PopScreen<BlockingScreen>();
 					ScreenManager.Instance.PopAllScreens();
 
-					if (resp.result == BlackcombMatchStartResponse.MatchStartState.Success)
+					if (resp.result == BlackcombMatchStartResponse.Result.SUCCESS)
 					{
 						_matchStartResult = Result.Success;
 					}

@@ -491,7 +491,7 @@ namespace blackcomb.client.services
         }
         #endregion
 
-		public bool IsCleared(int[] questIds) 
+		public bool IsCleared(params int[] questIds) 
 		{
 			return AreQuestsClear(questIds);
 		}

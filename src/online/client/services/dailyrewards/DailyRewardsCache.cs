@@ -12,6 +12,7 @@ namespace online.client.services.dailyrewards
 	{
 		public DRUserStateDTO UserState = new DRUserStateDTO();
 		public long? DrRewardTableEntryId;
+		public bool rewardWasCollected;
 		public readonly List<DRPolicyDTO> policies = new List<DRPolicyDTO>();
 		public readonly List<DRDayOfWeekDTO> dayOfWeekData = new List<DRDayOfWeekDTO>();
 		public readonly List<DRSequenceDTO> sequences = new List<DRSequenceDTO>();
@@ -68,6 +69,7 @@ namespace online.client.services.dailyrewards
 				UserState = resp.userState;
 			}
 			DrRewardTableEntryId = resp.drRewardTableEntryId;
+			rewardWasCollected = resp.txOutputs != null && resp.txOutputs.Length > 0;
 		}
 
 		public IEnumerable<DRSequenceDTO> GetAllSequencesForPolicy(long policyId)

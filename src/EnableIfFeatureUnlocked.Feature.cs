@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public partial class EnableIfFeatureUnlocked
+{
+    public enum Feature
+    {
+        SACRIFICE,
+        PVP,
+        DUNGEONS,
+        BNW
+    }
+
+    [SerializeField] private Feature feature;
+}

@@ -1,0 +1,10 @@
+public partial class OnKeyPressPopOrActions
+{
+	public enum StackBehaviour
+	{
+		PushUnder,
+		PushOver
+	}
+
+	public StackBehaviour stackBehaviour = StackBehaviour.PushUnder;
+}
