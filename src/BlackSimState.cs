@@ -27,6 +27,7 @@ public class BlackSimState : SimState
     public int AutoplayPickedTarget; //Used to track the auto-selected target so we can determine if the player selected this themselves. If so, we don't want it to change which is why we need to track that
     public int AutoplayPickedTargetAlly; //Used to track the auto-selected target so we can determine if the player selected this themselves. If so, we don't want it to change which is why we need to track that
     public bool CheatPerfectAccuracy = false;
+    public bool isDebug;
 
     public BlackSimState(int randomSeed, SimManager simManager, IFirstTurnDecider firstTurnDecider) 
         : base(randomSeed, simManager)
@@ -57,6 +58,7 @@ public class BlackSimState : SimState
         eventBehaviourInstanceCounter   = blackSource.eventBehaviourInstanceCounter;
 
         CheatPerfectAccuracy   = blackSource.CheatPerfectAccuracy;
+        isDebug = blackSource.isDebug;
 
         // Autoplay
         IsAutoplay          = blackSource.IsAutoplay;

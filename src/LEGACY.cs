@@ -64,4 +64,5 @@ public static class LEGACY
     public const string twoStarChar                = "twoStarChar";
     public const string vortexBonus                = "vortexBonus";
     public const string vortexCatagrory            = "vortexCatagrory";
+    public const string @void                      = "void";
 }

@@ -12,5 +12,7 @@ namespace Lornetro
         Challenger,
         PlayerChallenger,
         Eddie,
+        Assassin,
+        Conjuror,
     }
 }

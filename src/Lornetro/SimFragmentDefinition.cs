@@ -10,6 +10,7 @@ namespace Lornetro
 	{
 		public int itemDefId;
 		public int quantityRequired;
+		public int itemQuantityRedeemed;
 		public int convertPercent;
 		public bool alwaysVisible;
 		public string sourceLocIds;

@@ -1,0 +1,7 @@
+namespace Lornetro.Events
+{
+	public partial class EventRewardClaimEvent
+	{
+		public readonly EventRewardType rewardType;
+	}
+}

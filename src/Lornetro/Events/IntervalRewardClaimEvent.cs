@@ -1,0 +1,7 @@
+namespace Lornetro.Events
+{
+	public partial class IntervalRewardClaimEvent
+	{
+		public readonly IntervalRewardType rewardType;
+	}
+}

@@ -1,0 +1,7 @@
+namespace Lornetro.Events
+{
+	public partial class IntervalRewardFirstInteractionEvent
+	{
+		public readonly IntervalRewardType rewardType;
+	}
+}

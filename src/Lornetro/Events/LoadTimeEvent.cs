@@ -1,0 +1,7 @@
+namespace Lornetro.Events
+{
+	public partial class LoadTimeEvent
+	{
+		public readonly LoadTimeType type;
+	}
+}

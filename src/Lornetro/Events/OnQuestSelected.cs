@@ -1,0 +1,7 @@
+namespace Lornetro.Events
+{
+	public partial class OnQuestSelected
+	{
+		public readonly SimQuestDefinition questDef;
+	}
+}

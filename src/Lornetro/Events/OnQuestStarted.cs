@@ -1,0 +1,7 @@
+namespace Lornetro.Events
+{
+	public partial class OnQuestStarted
+	{
+		public readonly SimQuestDefinition questDef;
+	}
+}

@@ -1,0 +1,7 @@
+namespace Lornetro.Events
+{
+	public partial class OnSocialEvent
+	{
+		public readonly SocialEventType type;
+	}
+}

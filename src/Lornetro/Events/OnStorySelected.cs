@@ -1,0 +1,7 @@
+namespace Lornetro.Events
+{
+	public partial class OnStorySelected
+	{
+		public readonly SimStoryDefinition storyDef;
+	}
+}
