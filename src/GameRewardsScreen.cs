@@ -172,7 +172,7 @@ public class GameRewardsScreen : BlackcombScreen
 
 	private void EndPowerUpBarsAudioLoop()
 	{
-		Singleton<AudioManager>.Instance.StopModifiableAudioLoop(stopImmediately: false, powerupBarsLoop);
+		Singleton<AudioManager>.Instance.StopModifiableAudioLoop(withFade: true, powerupBarsLoop);
 	}
 
 	public override void OnPop()

@@ -167,7 +167,7 @@ public class PVETeamSelectionModel : TeamSelectionScreen.IModel
         .WithSuccessHandler((resp) =>
             {
 
-                if (resp.result == ApplicationCode.PhotonOperationOK)
+                if (resp.result == blackcomb.common.services.match.BlackcombMatchStartResponse.Result.SUCCESS)
                 {
 
                     Singleton<EventBus>.Instance.Send(new OnQuestStarted(questDef));

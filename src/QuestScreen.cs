@@ -36,6 +36,7 @@ public class QuestScreen : BlackcombScreen
 
 	private SimLocationDefinition locationDef;
 	private List<SimTunableObject> events;
+	private SimQuestDefinition currentQuest;
 
 	private bool onBackCalled = false;
 

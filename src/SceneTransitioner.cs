@@ -105,6 +105,7 @@ public class SceneTransitioner : Singleton<SceneTransitioner>
         public const string QUEST_WIN = "questWin";
         public const string QUEST_FAIL = "questFail";
         public const string INTRO_MOVIE = "IntroMovie";
+        public const string WORLDMAP = "WorldMap";
     }
 
     public void LoadScene<TTransitionScreen, UTargetScreen>(string transitionSceneName, string sceneName, TransitionInfo transitionInfo)

@@ -14,6 +14,8 @@ public class ScreenTransitioner : Singleton<ScreenTransitioner>
     private SimWorldDefinition lastSelectedWorldDef;
     private SimLocationDefinition lastSelectedLocationDef;
 
+    public bool transitionInProgress { get; private set; }
+
     public static new void ResetStaticVariables()
     {
         SingletonResetStaticVariables();
@@ -68,6 +70,16 @@ public class ScreenTransitioner : Singleton<ScreenTransitioner>
             screen.gameObject.SetActive(false);
         }
         return ScreenManager.Instance.PushScreen<T>();
+    }
+
+    // Undoes TransitionToScreenAndHideAll: pops the T screen and shows again the screens it hid.
+    public void HideScreenAndRestoreScreenStack<T>() where T : UIScreen
+    {
+        ScreenManager.Instance.PopScreen<T>();
+        foreach (UIScreen screen in ScreenManager.Instance.GetScreenStack())
+        {
+            screen.gameObject.SetActive(true);
+        }
     }
 
     public IEnumerator TransitionToScreenFromSceneChange(string screenName, string transitionScreenName = null)
@@ -127,6 +139,7 @@ public class ScreenTransitioner : Singleton<ScreenTransitioner>
         TransitionScreen transitionScreen = ScreenManager.Instance.ShowScreenOverlay<TransitionScreen>();
         if (transitionScreen != null)
         {
+            transitionInProgress = true;
             StartCoroutine(HideTransition(transitionScreen));
         }
     }
@@ -138,5 +151,6 @@ public class ScreenTransitioner : Singleton<ScreenTransitioner>
         {
             ScreenManager.Instance.HideScreenOverlay(transitionScreen);
         }
+        transitionInProgress = false;
     }
 }

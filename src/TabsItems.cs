@@ -90,6 +90,12 @@ public class TabsItems : MonoBehaviour
         }		
 	}
 
+	public int SelectedTabIndex
+	{
+		get { return selectedIndex; }
+		set { SetSelectedIndex(value); }
+	}
+
 	public int GetSelectedIndex()
 	{
 		return selectedIndex;

@@ -20,6 +20,7 @@ public class TeamSelectionScreen : BlackcombScreen
 	{
 		protected TeamPanel.IModel homeTeamModel;
 		protected TeamPanel.IModel awayTeamModel;
+		protected SimQuestDefinition questDef;
 
 		public abstract void SetTeamModels(TeamSelectionScreen teamSelectionScreen);
 		public abstract string GetLocationLabel();
@@ -268,6 +269,8 @@ public class TeamSelectionScreen : BlackcombScreen
 	private int enemyPartyCostMaximum = 0;
 
 	private bool isQuest = false;
+	private SimQuestDefinition _questDef;
+	private BlackcombQuestType _questType;
 	private bool isTeamDeckSetUp = false;
 	private bool isBackCalled = false;
 

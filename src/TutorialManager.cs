@@ -43,6 +43,19 @@ public class TutorialManager : MonoBehaviour
     }
     #endregion
 
+    public const string TUTORIAL_LAYER = "Tutorial";
+
+    public static TutorialManager Instance {
+        get { return BlackcombServiceLocator.Get<BlackcombTutorialManager>(); }
+    }
+
+    // The step of the world map tutorial the player has reached.
+    public global::TutorialEvent CurTutorialEventProgress { get; set; }
+
+    public bool CheckCanDoTutorialWorldMap() {
+        return IsEnabled && !IsTutorialActive;
+    }
+
     public TutorialManager () : base () {
         ActiveTutorial = null;
     }

@@ -1,0 +1,4 @@
+public partial class GameplayScreen
+{
+  public const string SCREEN_ID = "GameplayScreen";
+}
