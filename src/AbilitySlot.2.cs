@@ -1,4 +1,5 @@
 using UnityEngine;
+using System;
 
 public partial class AbilitySlot
 {
@@ -17,4 +18,6 @@ public partial class AbilitySlot
 
     [SerializeField]
     private AbilitySlotType type;
+
+    Action<CharacterAbilityViewModel> onClickCharacterAbilityAction;
 }

@@ -198,7 +198,7 @@ public class BattlePlaybackHandler
             }
 
             // Wait for agent to leave the dying state
-            while (vpa.IsInVisualState(VisualPlayerAgent.VisualState.Dying))
+            while (vpa.IsInVisualState((int)VisualPlayerAgent.VisualState.Dying))
             {
                 OnScreenDebugLog.Log("waiting for idle...", OnScreenDebugLog.Channel.Default);
                 yield return null;
@@ -297,7 +297,7 @@ public class BattlePlaybackHandler
             var vpa = visualManager.GetVisualObject(livingAgents[i].GetObjectId()) as VisualPlayerAgent;
             if (vpa.isFeigningDeath)
             {
-                while (!vpa.IsInVisualState(VisualPlayerAgent.VisualState.MoveBack) && !vpa.IsInVisualState(VisualPlayerAgent.VisualState.MoveForward))
+                while (!vpa.IsInVisualState((int)VisualPlayerAgent.VisualState.MoveBack) && !vpa.IsInVisualState((int)VisualPlayerAgent.VisualState.MoveForward))
                 {
                     clearLockAgain = true;
                     yield return null;

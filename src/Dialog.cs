@@ -9,6 +9,7 @@ public class Dialog
     {
         PLAYER,
         ENEMY,
+        NPC,
     }
 
     public enum DialogPosition

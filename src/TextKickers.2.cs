@@ -1,5 +1,7 @@
 public partial class TextKickers
 {
+    public const string STRING_ENCOUNTERED = "kicker.encountered";
+
     // What a kicker shows, which picks its prefab and where it flies to.
     public enum KickerType
     {

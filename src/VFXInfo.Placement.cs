@@ -5,4 +5,5 @@ public partial class VFXInfo
     // When the effect plays, and on which joint of the character.
     public CallType callType;
     public AgentJoint joint = AgentJoint.TORSO;
+    public VFXTargetAgentType vfxTargetAgentType;
 }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections.Generic;
 using Lornetro;
 
 namespace Lornetro
@@ -7,7 +8,7 @@ namespace Lornetro
 	public partial class CameraManager : MonoBehaviour
 	{
         // Comparison
-        public sealed class CameraTypeEnumComparer
+        public sealed class CameraTypeEnumComparer : IEqualityComparer<CameraTypes>
         {
             public static readonly CameraTypeEnumComparer Instance = new CameraTypeEnumComparer();
 
@@ -26,5 +27,25 @@ namespace Lornetro
                 return ((int)obj).GetHashCode();
             }
         }
+
+		// How the current camera follows its target (see Update).
+		public enum TargetTypes
+		{
+			WorldStatic,
+			RelativeStatic,
+			RelativeDynamic,
+			RelativeDynamic_Yonly,
+		}
+
+		public CameraTypes currentCameraType;
+		private CameraTypes secondCameraType;
+		private CameraTypes secondCamera;
+		private Dictionary<CameraTypes, Camera> cameraTypes;
+		private TargetTypes targetType;
+
+		public void SetActiveCamera(CameraTypes ct, CameraTypes sc = CameraTypes.NONE, VisualPlayerAgent caster = null)
+		{
+			SetActiveCamera(ct, sc, caster, null);
+		}
 	}
 }

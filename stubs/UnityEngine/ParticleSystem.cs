@@ -255,5 +255,9 @@ namespace UnityEngine
 
 			public float rotation { get; set; }
 		}
+
+		public void Simulate(float t, bool withChildren, bool restart)
+		{
+		}
 	}
 }

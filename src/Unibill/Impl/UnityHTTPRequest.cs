@@ -209,6 +209,7 @@ public static class AgentInfoPanelLocation
 {
 	public const string Default = "Default";
 	public const string ScreenAnchorTopRight = "ScreenAnchorTopRight";
+	public const string World = "World";
 }
 
 public static class AgentInfoPanelType

@@ -1,0 +1,8 @@
+namespace Lornetro
+{
+    public partial class BlackcombTutorialSendEvent
+    {
+        public TutorialEvents enableEvent;
+        public TutorialEvents disableEvent;
+    }
+}

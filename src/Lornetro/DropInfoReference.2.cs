@@ -1,0 +1,7 @@
+namespace Lornetro
+{
+	public partial class DropInfoReference
+	{
+		public string ReferenceType;
+	}
+}
