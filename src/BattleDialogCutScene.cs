@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using TalviNia.Tags;
 using Lornetro;
+using Game.UI;
 
 /// <summary>
 /// Battle dialog cut scene.

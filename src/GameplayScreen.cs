@@ -15,6 +15,7 @@ using PathologicalGames;
 using GARLETOR;
 using TalviNia.Tags;
 using UnityEngine;
+using Game.UI;
 
 public partial class GameplayScreen : UIScreen
 {

@@ -3,6 +3,7 @@ using Lornetro;
 using blackcomb.common.services.quest;
 using online.common.services.photon;
 using UnityEngine;
+using Game.UI;
 
 public class PausePopup : UIScreen
 {
