@@ -712,7 +712,7 @@ public class BlackcombOnlineManager : GameAccountManager {
                     errorCode = 0,
                     message = "ok"
                 };
-                LocationManager.Instance.ProcessLocationData(location);
+                online.client.services.location.LocationManager.Instance.ProcessLocationData(location);
             }
             yield return null;
             b.MarkTime("8");

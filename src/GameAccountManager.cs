@@ -89,12 +89,12 @@ public class GameAccountManager : MonoBehaviour
 		get { return PlayerPrefs.GetString(USER_ID_PREF, string.Empty); }
 	}
 
-	public long LoginUserId
+	public string LoginUserId
 	{
 		get
 		{
-			long id;
-			return long.TryParse(StoredUserId, out id) ? id : 0L;
+			string id = StoredUserId;
+			return string.IsNullOrEmpty(id) ? null : id;
 		}
 	}
 

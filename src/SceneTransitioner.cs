@@ -94,6 +94,8 @@ public class SceneTransitioner : Singleton<SceneTransitioner>
 
     public class TransitionInfo
     {
+        public const string VAL_MAIN_SCREEN_TRANSITION = "MainScreenTransition";
+
         public string transitionType;
         public int questId;
     }

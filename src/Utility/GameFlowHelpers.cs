@@ -16,11 +16,19 @@ namespace Utility
         /// </summary>
         public static void ResetApp()
         {
+            ResetApp(false);
+        }
+
+        /// <summary>
+        /// Resets the app to its first scene; accountSwitch tells the reset component that the account changes too.
+        /// </summary>
+        public static void ResetApp(bool accountSwitch)
+        {
             foreach (MonoBehaviour behaviour in Object.FindObjectsOfType<MonoBehaviour>())
             {
                 if (behaviour.GetType().Name == k_ResetComponent)
                 {
-                    behaviour.SendMessage(k_ResetMessage, false);
+                    behaviour.SendMessage(k_ResetMessage, accountSwitch);
                     return;
                 }
             }

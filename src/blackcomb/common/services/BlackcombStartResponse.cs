@@ -69,5 +69,11 @@ namespace blackcomb.common.services {
         public Dictionary<string, int> dataVersions { get; set; }
 
         public online.common.services.location.Location location { get; set; }
+
+        public PurchaseItemTxDTO[] iaps { get; set; }
+
+        public List<LeaderboardRealtimeItemData> leaderboardData { get; set; }
+
+        public Dictionary<string, string> dataSyncResult { get; set; }
     }
 }

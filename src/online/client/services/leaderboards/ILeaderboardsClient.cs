@@ -19,5 +19,7 @@ namespace online.client.services.leaderboards
         /// The limit defaults to 200 here too. There is no startRank parameter.
         /// </summary>
         IServiceRequest<LeaderboardsByMapResponse> GetLeaderboardsNearMeForMap(string leaderbaordDefId, string mapName, int limit = 200, LeaderboardStatEntryView view = null);
+
+        void CacheRowByID(int subCategoryId, LeaderboardEntryDTO[] rows);
     }
 }

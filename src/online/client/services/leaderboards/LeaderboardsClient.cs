@@ -7,9 +7,16 @@ namespace online.client.services.leaderboards
 {
 	public class LeaderboardsClient : AbstractServiceClient, ILeaderboardsClient
 	{
+		private readonly Dictionary<int, LeaderboardEntryDTO[]> cachedRows = new Dictionary<int, LeaderboardEntryDTO[]>();
+
 		public LeaderboardsClient(RequestFactory requestFactory)
 			: base(requestFactory)
 		{
+		}
+
+		public void CacheRowByID(int subCategoryId, LeaderboardEntryDTO[] rows)
+		{
+			cachedRows[subCategoryId] = rows;
 		}
 
 		public IServiceRequest<UserLeaderboardsResponse> GetUserLeaderboardsByMaps(string userId, string[] maps, string[] reportMetaKeys = null)

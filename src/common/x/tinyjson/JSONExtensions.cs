@@ -1,0 +1,10 @@
+namespace common.x.tinyjson
+{
+	public static class JSONExtensions
+	{
+		public static string JSONDumpString(this object data)
+		{
+			return JSON.Dump(data, EncodeOptions.NoTypeHints);
+		}
+	}
+}
