@@ -190,6 +190,22 @@ public class BlackcombOnlineManager : GameAccountManager {
 		SocialPointsReward = reward;
 	}
 
+	private common.x.persistence.AntiTamperPlayerPrefPersistor playerPrefs;
+	private long playerPrefsUserId;
+
+	/// <summary>
+	/// The local preferences of the logged in user.
+	/// </summary>
+	public common.x.persistence.AntiTamperPlayerPrefPersistor PlayerPrefs {
+		get {
+			if (playerPrefs == null || playerPrefsUserId != LoginUserId) {
+				playerPrefsUserId = LoginUserId;
+				playerPrefs = new common.x.persistence.AntiTamperPlayerPrefPersistor(playerPrefsUserId);
+			}
+			return playerPrefs;
+		}
+	}
+
 	public override string GetServerUrl() {
         return ServerSelector.SelectedServerUrl;
 	}

@@ -10,6 +10,8 @@ public class InventoryScreenPayload : ScreenModelPayload {
 	public long userId;
 	public UserInfo userInfo;
 	public StandardProfileDecorator profileDecorator;
+	public PlayerType playerType;
+	public InventoryCharacterPanel.State screenState;
 	public InventoryScreenPayload() {
 		// Every new payload opens the inventory on the stats view unless reassigned.
 		screenState = InventoryCharacterPanel.State.STATS;

@@ -101,6 +101,26 @@ namespace common.x.persistence
 			return LoadText(key) ?? defaultValue;
 		}
 
+		public string LoadStr(string key)
+		{
+			return LoadString(key);
+		}
+
+		public void SaveDateTime(string key, DateTime value)
+		{
+			SaveText(key, value.ToUniversalTime().Ticks.ToString(CultureInfo.InvariantCulture));
+		}
+
+		public DateTime? LoadDateTime(string key)
+		{
+			long ticks;
+			if (!long.TryParse(LoadText(key), NumberStyles.Integer, CultureInfo.InvariantCulture, out ticks))
+			{
+				return null;
+			}
+			return new DateTime(ticks, DateTimeKind.Utc);
+		}
+
 		public int LoadInt(string key, int defaultValue = 0)
 		{
 			int value;

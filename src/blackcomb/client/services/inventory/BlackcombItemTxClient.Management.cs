@@ -13,5 +13,14 @@ namespace blackcomb.client.services.inventory
 		}
 
 		public Management ActiveManagement { get; private set; }
+
+		/// <summary>
+		/// Item def tags that TagId does not name.
+		/// </summary>
+		public static class ItemTagType
+		{
+			public const long KEY = 10;
+			public const long MODIFIER = 11;
+		}
 	}
 }

@@ -65,6 +65,16 @@ namespace blackcomb.common.services.inventory
 		public const long OVERFLOW = 2002;
 		public const long EXPANSION_SLOT = 2004;
 
+		public const long CHARACTER_SLOT = CHARACTERS;
+		public const long OVERFLOW_SLOT = OVERFLOW;
+		public const long TALISMAN_SLOT_OWNED = TALISMAN_INVENTORY;
+		public const long TALISMAN_SLOT_0 = CHARACTER_TALISMAN_SLOT_1;
+		public const long TALISMAN_SLOT_1 = CHARACTER_TALISMAN_SLOT_2;
+		public const long TALISMAN_SLOT_2 = CHARACTER_TALISMAN_SLOT_3;
+		public const long TALISMAN_SLOT_3 = CHARACTER_TALISMAN_SLOT_4;
+		public const long TALISMAN_SLOT_4 = CHARACTER_TALISMAN_SLOT_5;
+		public const long TALISMAN_SLOT_5 = CHARACTER_TALISMAN_SLOT_6;
+
 		public static bool TryGetDefaultSlot(long itemDefId, out long defaultSlotId)
 		{
 			if (IsType(itemDefId, 30000000))

@@ -974,6 +974,11 @@ public EddieBattleCharacter() {
 		set;
 	}
 
+	public SimTimePeriods timePeriod {
+		get;
+		set;
+	}
+
 }
 
 public class InventoryItemSummaryDto 

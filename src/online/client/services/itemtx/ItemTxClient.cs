@@ -320,17 +320,17 @@ namespace online.client.services.itemtx
 			return _instancesByItemDefId.TryGetValue(itemDefId, out found) ? found.Sum(i => i.quantity) : 0;
 		}
 
-		public List<ItemInstanceDTO> GetItemInstancesFromSlotNo(long slotId)
+		public List<ItemInstanceDTO> GetItemInstancesFromSlotNo(long? slotId)
 		{
 			Dictionary<long, ItemInstanceDTO> slot;
-			return _instancesBySlot.TryGetValue(slotId, out slot) ? slot.Values.OrderBy(i => i.itemSlotSequence).ToList() : new List<ItemInstanceDTO>();
+			return slotId.HasValue && _instancesBySlot.TryGetValue(slotId.Value, out slot) ? slot.Values.OrderBy(i => i.itemSlotSequence).ToList() : new List<ItemInstanceDTO>();
 		}
 
-		public ItemInstanceDTO GetItemInstanceFromSlotSequence(long slotId, long slotSequence)
+		public ItemInstanceDTO GetItemInstanceFromSlotSequence(long? slotId, long slotSequence)
 		{
 			Dictionary<long, ItemInstanceDTO> slot;
 			ItemInstanceDTO instance = null;
-			if (_instancesBySlot.TryGetValue(slotId, out slot))
+			if (slotId.HasValue && _instancesBySlot.TryGetValue(slotId.Value, out slot))
 			{
 				slot.TryGetValue(slotSequence, out instance);
 			}
@@ -433,6 +433,50 @@ namespace online.client.services.itemtx
 		public ItemTxScheduleInstanceDTO GetItemTxScheduleFromItemInstance(long itemInstanceId)
 		{
 			return userItemTxScheduleInstanceCache.Find(s => s.itemInstance_id == itemInstanceId);
+		}
+
+		/// <summary>
+		/// What a generator has made since its schedule last ran and that is not in the user's items
+		/// yet: one instance a resource its transaction gives, capped at the schedule's storage.
+		/// </summary>
+		public List<ItemInstanceDTO> GetResourcesGenerated(long generatorInstanceId)
+		{
+			List<ItemInstanceDTO> generated = new List<ItemInstanceDTO>();
+			ItemTxScheduleInstanceDTO schedule = GetItemTxScheduleFromItemInstance(generatorInstanceId);
+			if (schedule == null || !schedule.nextRunOn.HasValue)
+			{
+				return generated;
+			}
+			ItemTxScheduleDefDTO def = userItemTxScheduleDefCache.Find(d => d.id == schedule.itemTxScheduleDef_id);
+			DateTime serverNow = DateTime.UtcNow.AddSeconds(-serverTimeDiff);
+			double elapsed = (serverNow - schedule.nextRunOn.Value.ToUniversalTime()).TotalSeconds;
+			if (def == null || def.intervalSeconds <= 0 || elapsed < 0)
+			{
+				return generated;
+			}
+			long runs = 1 + (long)(elapsed / def.intervalSeconds);
+			foreach (ItemTxParamDTO param in GetItemTxParamsFromItemTxId(def.itemTx_id))
+			{
+				if (param.outChangeQuantity <= 0)
+				{
+					continue;
+				}
+				long quantity = runs * param.outChangeQuantity;
+				if (def.storageMaxCapcity.HasValue && def.storageMaxCapcity.Value >= 0)
+				{
+					quantity = Math.Min(quantity, Math.Max(0, def.storageMaxCapcity.Value - GetItemDefQuantity(param.in_ItemDef_id)));
+				}
+				if (quantity > 0)
+				{
+					generated.Add(new ItemInstanceDTO
+					{
+						itemDef_id = param.in_ItemDef_id,
+						itemSlot_id = param.in_ItemSlot_id,
+						quantity = (int)Math.Min(quantity, int.MaxValue)
+					});
+				}
+			}
+			return generated;
 		}
 
 		/// <summary>

@@ -35,6 +35,7 @@ namespace online.common.services.itemtx
 				public int quantity;
 				public Result result;
 				public ItemDelta[] itemDeltas;
+				public ItemInstanceDTO[] itemsChanged;
 				public ItemTxParamDelayedDTO[] delayedParams;
 			}
 

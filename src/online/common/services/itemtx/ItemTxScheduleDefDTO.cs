@@ -8,6 +8,8 @@ namespace online.common.services.itemtx
 		public int level;
 		public int intervalSeconds;
 		public int maxQuantity;
+		public int? storageMaxCapcity;
+		public int version;
 		public string meta;
 	}
 }
