@@ -105,5 +105,11 @@ public class ExpandableListElement : SelectableItemsScrollableList.SelectableLis
         {
             get { return type == Type.Normal; }
         }
+
+        // Items first, then the empty places, then the expand button.
+        public int CompareTo(ExpandableListElementModel other)
+        {
+            return ((int)type).CompareTo((int)other.type);
+        }
     }
 }

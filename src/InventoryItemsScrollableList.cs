@@ -1,3 +1,5 @@
+using System;
+using System.Collections;
 using UnityEngine;
 
 public class InventoryItemsScrollableList : SelectableItemsScrollableList
@@ -12,6 +14,17 @@ public class InventoryItemsScrollableList : SelectableItemsScrollableList
             return inventoryScreen; 
         }
     }
+
+    public const int gridPosNormal = 0;
+    public const int gridPosMoveToCtrFlag = 1;
+
+    [SerializeField] private string listPoolName = "InventoryPool";
+    [SerializeField] private string characterPrefabName = "CharacterListElement";
+    [SerializeField] private string talismanPrefabName = "TalismanListElement";
+    [SerializeField] private string listFillerPrefabName = "FillerListElement";
+
+    // Flags of each cell by its index (gridPosMoveToCtrFlag: the list centers on that cell).
+    private Func<int, int> gridPosition;
 
     public System.Action<PlayerCharacterViewModel> OnCharacterSelected;
     public System.Action<PlayerTalismanViewModel> OnTalismanSelected;
@@ -47,6 +60,37 @@ public class InventoryItemsScrollableList : SelectableItemsScrollableList
 
             default:
                 break;
+        }
+    }
+
+    public void LoadList(IList data, Func<int, int> gridPosition, string prefabName, string fillerPrefab, bool centerOn)
+    {
+        this.gridPosition = gridPosition;
+        string defaultPrefab = elementType == ListElementType.TALISMAN ? talismanPrefabName : characterPrefabName;
+        LoadList(data, listPoolName, prefabName ?? defaultPrefab, fillerPrefab ?? listFillerPrefabName, centerOn);
+        CenterOnFlaggedCell();
+    }
+
+    private void CenterOnFlaggedCell()
+    {
+        if (gridPosition == null || listData == null)
+            return;
+
+        for (int i = 0; i < listData.Count; i++)
+        {
+            if ((gridPosition(i) & gridPosMoveToCtrFlag) == 0)
+                continue;
+
+            foreach (ScrollableListElement element in sclElements)
+            {
+                if (element != null && element.Data == listData[i])
+                {
+                    centeredChild = element.transform;
+                    CenterOnChild();
+                    return;
+                }
+            }
+            return;
         }
     }
 

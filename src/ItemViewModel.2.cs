@@ -6,4 +6,11 @@ public partial class ItemViewModel
     protected PlayerType playerType = PlayerType.LocalPlayer;
 
     public SimLootType LootType { get; set; }
+
+    // The sorting values of the item lists' sort buttons.
+    public static class SortType
+    {
+        public const int Name = (int)PivotBtn.SortType.Name;
+        public const int Star = (int)PivotBtn.SortType.Star;
+    }
 }

@@ -91,6 +91,12 @@ public class PlayerCharacterViewModel : CharacterViewModel, IUpgradableModel, IU
 		}
 	}
 
+	public bool HasSkillShards {
+		get {
+			return SacrificeHelper.GetSkillShardCount(this.ItemDTO.meta) > 0;
+		}
+	}
+
 	public int SacrificeValue {
 		get {
 			return this.SimDefinition.sacrificeValue;
@@ -161,6 +167,29 @@ public class PlayerCharacterViewModel : CharacterViewModel, IUpgradableModel, IU
 		return activeEffects;
 	}
 
+	// Overflowed characters first.
+	public static int OverflowSorterAsc(PlayerCharacterViewModel x, PlayerCharacterViewModel y)
+	{
+		return y.IsInOverflow.CompareTo(x.IsInOverflow);
+	}
+
+	// The representative character first.
+	public static int RepCharacterDesc(PlayerCharacterViewModel x, PlayerCharacterViewModel y)
+	{
+		return RemoteInventoryTools.IsRepCharacter(y.ItemDataProvider.Meta).CompareTo(RemoteInventoryTools.IsRepCharacter(x.ItemDataProvider.Meta));
+	}
+
+	// Unlocked characters first.
+	public static int LockedSorter(PlayerCharacterViewModel x, PlayerCharacterViewModel y)
+	{
+		return x.IsLocked.CompareTo(y.IsLocked);
+	}
+
+	public static new SortingParameter<PlayerCharacterViewModel>[] GetSortingParameters()
+	{
+		return Array.ConvertAll(CharacterViewModel.GetSortingParameters(), p => new SortingParameter<PlayerCharacterViewModel>(p.sortingValue, p.displayName, p.ascSortFunc, p.descSortFunc));
+	}
+
 	public static int AgentSorterDesc(IPlayerItemViewModel x, IPlayerItemViewModel y)
 	{
 		return CharacterViewModel.AgentSorterDesc(new PlayerCharacterViewModel(new ItemInstanceWrapper(x.ItemDTO)), new PlayerCharacterViewModel(new ItemInstanceWrapper(y.ItemDTO)));
@@ -209,7 +238,7 @@ public class PlayerCharacterViewModel : CharacterViewModel, IUpgradableModel, IU
 	{
 		IDataVersionProvider dataVersionProvider = BlackcombOnlineManager.Instance.DataVersionProvider;
 		this.abilityChanges = new Dictionary<SimAbilityIndex, int>();
-		BlackcombOnlineManager.Instance.Client.InventoryClient.PowerUpCharacter(this.ItemDataProvider.Id, this.SimDefinition.starLevel, materials as ItemTxCommandPowerUp.ItemReference[], this.abilityChanges, dataVersionProvider);
+		BlackcombOnlineManager.Instance.Client.InventoryClient.PowerUpCharacter(this.ItemDataProvider.Id, this.SimDefinition.starLevel, materials as online.common.services.itemtx.ItemTxCommandPowerUp.ItemReference[], this.abilityChanges, dataVersionProvider);
 	}
 
 	public bool ModelEvolve()

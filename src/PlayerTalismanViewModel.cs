@@ -5,6 +5,7 @@ using blackcomb.common.services.inventory;
 using blackcomb.common.versioning;
 using System;
 using System.Collections.Generic;
+using online.common.services.itemtx;
 public class PlayerTalismanViewModel: TalismanViewModel, IUpgradableModel, IUpgradableModelForComponent, IPlayerItemViewModel
 {
 	private ItemUpgradeModelComponent upgradeModelComponent;

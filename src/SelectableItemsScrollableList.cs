@@ -91,6 +91,16 @@ public class SelectableItemsScrollableList : ScrollableList
         currentElements.Remove(model);
     }
 
+    public void RemoveAllSelectedElements()
+    {
+        foreach (SelectableListElementModel model in currentElements)
+        {
+            model.selected = false;
+        }
+        currentElements.Clear();
+        UpdateListElements();
+    }
+
     public List<SelectableListElementModel> GetSelectedElements()
     {
         return new List<SelectableListElementModel>(currentElements);
