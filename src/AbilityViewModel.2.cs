@@ -12,6 +12,8 @@ public partial class AbilityViewModel
 
     public Type AbilityType { get; protected set; }
 
+    public SimActionCategory AbilityCategory { get; protected set; }
+
     // A character's ability: its level, whether it is locked, and the time period it belongs to.
     public int Level { get; protected set; }
     public bool IsLocked { get; protected set; }

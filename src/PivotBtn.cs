@@ -8,10 +8,10 @@ public static class PivotBtn
     {
         Type = 0,
         Level = 1,
-        Class = 2,
+        Cost = 2,
         Star = 3,
         Agent = 4,
-        Cost = 5,
+        Class = 5,
         Name = 6,
         Progress = 7,
     }

@@ -30,6 +30,12 @@ namespace Lornetro {
 			}
 		}
 
+		public IEnumerable<int> GetDataVersions(SimDataTypes dataType) {
+			List<int> versions = new List<int>(simTunableObjectDictionaryBySDTByVersion[dataType].SimData.Keys);
+			versions.Sort();
+			return versions;
+		}
+
 		public bool ReadData<T>(ref SimTunableObject sto, int dataVersion = defaultDataVersion) where T : SimTunableObject {
 			return ReadData(ref sto, dataVersion);
 		}

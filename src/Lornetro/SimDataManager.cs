@@ -157,6 +157,29 @@ namespace Lornetro {
 			return this.simTunableObjectDictionaryBySDTByVersion[dataType].SimData[dataVersion];
 		}
 
+		// allVersions: the objects of every data version, a later version's object over an earlier one's.
+		public Dictionary<int, SimTunableObject> GetAllTunableObjectsOfType(SimDataTypes dataType, bool allVersions) {
+			if (!allVersions) {
+				return this.GetAllTunableObjectsOfType(dataType, defaultDataVersion);
+			}
+			Dictionary<int, SimTunableObject> all = new Dictionary<int, SimTunableObject>();
+			foreach (KeyValuePair<int, Dictionary<int, SimTunableObject>> version in this.simTunableObjectDictionaryBySDTByVersion[dataType].SimData.OrderBy(x => x.Key)) {
+				foreach (KeyValuePair<int, SimTunableObject> kvp in version.Value) {
+					all[kvp.Key] = kvp.Value;
+				}
+			}
+			return all;
+		}
+
+		public SimTunableObject GetTunableObjectOfType(SimDataTypes dataType, long id, bool allVersions) {
+			if (!allVersions) {
+				return this.GetTunableObjectOfType(dataType, (int)id, defaultDataVersion);
+			}
+			SimTunableObject sto = null;
+			this.GetAllTunableObjectsOfType(dataType, true).TryGetValue((int)id, out sto);
+			return sto;
+		}
+
 		private IEnumerable<SimTunableObject> GetAllVersionsOfTunableObjectsOfType(SimDataTypes dataType) {
 			return this.simTunableObjectDictionaryBySDTByVersion[dataType].SimData.Values.SelectMany(x => x.Values);
 		}

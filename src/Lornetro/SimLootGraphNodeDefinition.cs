@@ -24,6 +24,28 @@ namespace Lornetro
 		{
 		}
 
+		// The data versions whose loot tables hold this one.
+		public IEnumerable<int> AvailableVersions
+		{
+			get
+			{
+				List<int> versions = new List<int>();
+				if (DataManager == null)
+				{
+					return versions;
+				}
+				foreach (int version in DataManager.GetDataVersions(dataType))
+				{
+					Dictionary<int, SimTunableObject> tables = DataManager.GetAllTunableObjectsOfType(dataType, version);
+					if (tables != null && tables.ContainsKey(id))
+					{
+						versions.Add(version);
+					}
+				}
+				return versions;
+			}
+		}
+
 		public IList<SimLootGraphEdgeDefinition> GetEdges(int version)
 		{
 			List<SimLootGraphEdgeDefinition> edges;
