@@ -21,11 +21,11 @@ public class TutorialScreen : UIScreen {
     #endregion
 	#region Public Methods
 	#endregion
-    public const string SCREEN_NAME = "TutorialScreen";
     #region Private Fields
     private static Color transparentBlockerColor = new Color(0f, 0f, 0f, 1f / 255f);
     #endregion
     #region Public Fields
+    public const string SCREEN_NAME = "TutorialScreen";
     public TutorialDialog dialog;
     public GameObject blocker;
     public GameObject highlightedGameObject {get; private set;}
