@@ -314,5 +314,6 @@ public abstract partial class AbstractInteraction : MonoBehaviour
 	
 	protected class InputBlockResult {
 		public bool hasClicked;
+		public InteractionResultType scoreTier;
 	}
 }

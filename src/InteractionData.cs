@@ -64,12 +64,14 @@ public class InteractionDataRouletteBar : InteractionData {
 }
 
 public class InteractionDataSwipeDirectionalInterval : InteractionData {
+	public System.Collections.Generic.List<InteractionSwipeDirection> directions;
 	public float repetitionDelay;
 	public float inputBlockLength;
 	public InteractionScoreTierTap scoreTier;
 }
 
 public class InteractionDataSwipeRapidDirectional : InteractionData {
+	public InteractionSwipeDirection direction;
 	public float powerupRate;
 	public float decayRate;
 	public InteractionScoreTierTap scoreTier;
@@ -79,6 +81,7 @@ public class InteractionDataSwipeRapidDirectional : InteractionData {
 /// This type adds no fields and uses only the base timing.
 /// </summary>
 public class InteractionDataSwipeRapidSuccessive : InteractionData {
+	public InteractionSwipeDirection direction;
 }
 
 public class InteractionDataTapSingle : InteractionData {

@@ -1,4 +1,5 @@
 using Lornetro;
+using TutorialEventType = TutorialEvents;
 
 using GARLETOR;
 

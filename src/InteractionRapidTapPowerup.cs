@@ -1,4 +1,5 @@
 using Lornetro;
+using AgentType = Lornetro.SimAgentTypes;
 
 using GARLETOR;
 

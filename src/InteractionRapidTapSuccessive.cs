@@ -106,7 +106,7 @@ public class InteractionRapidTapSuccessive : AbstractInteraction {
     }
 
     protected override void EvaluateInput() {
-        using (Lornetro.TalviNia.Benchmark.Start()) {
+        using (TalviNia.Benchmark.Start()) {
         WasAnyInput = true;
         if (OnInput != null) {
 

@@ -63,7 +63,7 @@ public class InteractionRoulette : AbstractInteraction {
     }
 
     protected override void Update() {
-        using (Lornetro.TalviNia.Benchmark.Start()) {
+        using (TalviNia.Benchmark.Start()) {
         base.Update();
 
         if (!IsInputTime)
@@ -106,7 +106,7 @@ public class InteractionRoulette : AbstractInteraction {
     /// Determine the result based on order from shortest to longest
     /// </summary>
     private int EvaluateResultSorted(float pointerPercent) {
-        using (Lornetro.TalviNia.Benchmark.Start()) {
+        using (TalviNia.Benchmark.Start()) {
 
         // List of our results from shortest to longest
         List<ResultStruc> resStruc = new List<ResultStruc>(Data.scoreTier.results.Count);

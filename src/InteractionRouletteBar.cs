@@ -57,7 +57,7 @@ public class InteractionRouletteBar : AbstractInteraction {
     }
 
     protected override void Update() {
-        using (Lornetro.TalviNia.Benchmark.Start()) {
+        using (TalviNia.Benchmark.Start()) {
         base.Update();
 
         if (!IsInputTime)

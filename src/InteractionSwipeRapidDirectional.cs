@@ -18,7 +18,7 @@ public class InteractionSwipeRapidDirectional : AbstractInteraction {
     #region Monobehaviour Methods
 
     protected override void Update() {
-        using (Lornetro.TalviNia.Benchmark.Start()) {
+        using (TalviNia.Benchmark.Start()) {
         base.Update();
 
         if (!IsPlaying || !IsInputTime)

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Lornetro;
+using TutorialEventAction = TutorialEvents;
 using online.common.services.photon;
 
 public class InteractionTapSingle : AbstractInteraction

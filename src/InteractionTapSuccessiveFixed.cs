@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Lornetro;
+using TutorialEventAction = TutorialEvents;
 using TalviNia;
 
 public class InteractionTapSuccessiveFixed : AbstractInteraction

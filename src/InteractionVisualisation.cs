@@ -3,6 +3,10 @@ using Lornetro;
 
 [System.Serializable]
 public class InteractionHintData {
+	public enum FingerTapEvent { None, Always, OnReachPerfect }
+
+	public InteractionType interactionType;
+	public FingerTapEvent fingerEvent;
 	public string locID_hintText;
 	public SimpleUILinkage iconSprite;
 }

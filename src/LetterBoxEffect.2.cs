@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 public partial class LetterBoxEffect
 {
     // Who asks for the letter box; it shows while anyone does.
@@ -6,4 +8,6 @@ public partial class LetterBoxEffect
         GAMEPLAYSCREEN,
         TUTORIAL,
     }
+
+    private Dictionary<Trigger, int> countReferences;
 }

@@ -2,6 +2,7 @@ using System;
 using GARLETOR;
 using common.x.tinyjson;
 using Lornetro;
+using AgentType = Lornetro.SimAgentTypes;
 
 [Serializable]
 public class SimCaseExtraTurnBehaviour : SimEffectBehaviour

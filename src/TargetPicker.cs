@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 
 using Lornetro;
+using SlotType = Lornetro.SlotTypes;
 
 using online.common.services.photon;
 using common.x.tinyjson;

@@ -10,6 +10,7 @@ using online.common.services;
 using blackcomb.common.services.players;
 using online.common.services.relation;
 using Lornetro;
+using AgentType = Lornetro.SimAgentTypes;
 using TalviNia;
 using blackcomb.common.services.quest;
 using online.common;

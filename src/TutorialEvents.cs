@@ -30,5 +30,9 @@ public enum TutorialEvents
     AGENT_TURN_COMPLETE,
     AGENT_DIE,
     GAME_END,
-    GAME_END_SERVER_RESPONSE
+    GAME_END_SERVER_RESPONSE,
+    OnReachOK,
+    OnReachGood,
+    OnReachPerfect,
+    OnInteractionFinished
 }

@@ -12,5 +12,7 @@ namespace Lornetro
         Challenger,
         PlayerChallenger,
         Eddie,
+        Player = Eddie,
+        Player1 = Eddie,
     }
 }

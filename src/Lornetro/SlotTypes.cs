@@ -6,5 +6,6 @@ namespace Lornetro
         Eddie,
         Ally,
         Summon,
+        SELECT_EDDIE = Eddie,
     }
 }

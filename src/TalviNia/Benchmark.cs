@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
 
 namespace TalviNia
 {
@@ -27,7 +28,7 @@ namespace TalviNia
 			Context = context;
 		}
 
-		public static IDisposable Start(string name)
+		public static IDisposable Start([CallerMemberName] string name = "")
 		{
 			return new Section(name);
 		}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// A camera's own transform animation; CameraManager switches it on when the camera becomes active.
+public class AnimateTransform : MonoBehaviour
+{
+}
