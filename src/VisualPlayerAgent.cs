@@ -77,6 +77,9 @@ public class VisualPlayerAgent : VisualObject
         get { return characterScriptableObject.characterSize != CharacterSize.Normal; }
     }
 
+    public AgentBattleData BattleData { get { return simObject != null ? new AgentBattleData(simObject) : null; } }
+    public AgentBattleData Targetable { get { return BattleData; } }
+
     public bool RequiresXLAnimCamera
     {
         get { return characterScriptableObject.characterSize >= CharacterSize.DoubleSize; }
