@@ -1,19 +1,17 @@
-using Lornetro;
+using System;
 
 // A visual agent's battle side as the interaction effects read it: the unit it is and the skill it fires.
 public class AgentBattleData
 {
-    private readonly SimPlayerAgent agent;
+    private readonly Func<int> fireSkillActionId;
 
-    public AgentBattleData(SimPlayerAgent agent)
+    public AgentBattleData(int baseUnit, Func<int> fireSkillActionId)
     {
-        this.agent = agent;
+        this.baseUnit = baseUnit;
+        this.fireSkillActionId = fireSkillActionId;
     }
 
-    public int baseUnit
-    {
-        get { return agent.primaryCharacterDefinition != null ? agent.primaryCharacterDefinition.unitNumber : 0; }
-    }
+    public int baseUnit { get; private set; }
 
     public AgentBattleData CurrentState
     {
@@ -23,6 +21,6 @@ public class AgentBattleData
     // The action the agent is firing, -1 when none.
     public int FireSkillActionID
     {
-        get { return agent.behaviourComponent != null && agent.currentAction != null ? agent.currentAction.instanceId : -1; }
+        get { return fireSkillActionId(); }
     }
 }

@@ -77,7 +77,20 @@ public class VisualPlayerAgent : VisualObject
         get { return characterScriptableObject.characterSize != CharacterSize.Normal; }
     }
 
-    public AgentBattleData BattleData { get { return simObject != null ? new AgentBattleData(simObject) : null; } }
+    public AgentBattleData BattleData
+    {
+        get
+        {
+            Lornetro.SimPlayerAgent sim = simObject;
+            if (sim == null)
+            {
+                return null;
+            }
+            int unit = sim.primaryCharacterDefinition != null ? sim.primaryCharacterDefinition.unitNumber : 0;
+            return new AgentBattleData(unit, () => sim.behaviourComponent != null && sim.currentAction != null ? sim.currentAction.instanceId : -1);
+        }
+    }
+
     public AgentBattleData Targetable { get { return BattleData; } }
 
     public bool RequiresXLAnimCamera
