@@ -26,7 +26,7 @@ public partial class BlackUnitySim
         {
             APVPMatchManager apvp = Singleton<APVPMatchManager>.Instance;
             PlayerPartyRecord localParty = InventoryTools.BuildSimPlayer(true);
-            PlayerPartyRecord opponentParty = InventoryTools.BuildSimPlayer(IsDefenseTest ? apvp.DefenseTeam : apvp.TargetOpponent.party);
+            PlayerPartyRecord opponentParty = IsDefenseTest ? InventoryTools.BuildSimPlayer(apvp.DefenseTeam) : apvp.TargetOpponent.party;
             scenarioData = scenarioBuilder.GenerateAsyncMultiplayerScenarioData(localParty, opponentParty, true, dataVersions);
         }
         else

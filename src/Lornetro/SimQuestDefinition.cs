@@ -4,6 +4,7 @@ using common.x.tinyjson;
 using GARLETOR;
 using System;
 using System.Collections.Generic;
+using blackcomb.common.services.quest;
 
 namespace Lornetro
 {
@@ -26,6 +27,10 @@ namespace Lornetro
         public long cooldownTime;
         public int unlockOffset;
         public string dropInfo;
+        public int playBattleCost;
+        public int reviveBattleCost;
+        public int aiPlayerLevel;
+        public string questPanelSprite;
         private static Dictionary<SimObjectiveType, string> objectiveTypeToComparisonFunction;
         [Exclude]
         private List<SimBattleLineDefinition> _battleLines;
@@ -404,6 +409,34 @@ namespace Lornetro
                 }
                 return string.Empty;
             }
+        }
+
+        // The eventType values of the quests that play as dungeons.
+        public static class EventType
+        {
+            public const int Challenge = (int)BlackcombQuestDefEventType.EVENT;
+            public const int WorldBoss = (int)BlackcombQuestDefEventType.SECRET_LOCATION;
+            public const int DailyDungeon = (int)BlackcombQuestDefEventType.REGULAR_DUNGEON;
+        }
+
+        public bool IsEventWorld()
+        {
+            return BlackcombQuestValidator.IsEventWorld(this);
+        }
+
+        public bool IsRegularDungeon()
+        {
+            return BlackcombQuestValidator.IsRegularDungeon(this);
+        }
+
+        public bool IsSecretLocation()
+        {
+            return BlackcombQuestValidator.IsSecretLocation(this);
+        }
+
+        public BlackcombQuestType GetQuestType()
+        {
+            return BlackcombQuestValidator.GetQuestType(this);
         }
 
         static SimQuestDefinition()
