@@ -42,5 +42,25 @@ namespace Lornetro
                 return ((int)obj).GetHashCode();
             }
         }
+
+		// How the current camera follows its target (see Update).
+		public enum TargetTypes
+		{
+			WorldStatic,
+			RelativeStatic,
+			RelativeDynamic,
+			RelativeDynamic_Yonly,
+		}
+
+		public CameraTypes currentCameraType;
+		private CameraTypes secondCameraType;
+		private CameraTypes secondCamera;
+		private Dictionary<CameraTypes, Camera> cameraTypes;
+		private TargetTypes targetType;
+
+		public void SetActiveCamera(CameraTypes ct, CameraTypes sc = CameraTypes.NONE, VisualPlayerAgent caster = null)
+		{
+			SetActiveCamera(ct, sc, caster, null);
+		}
 	}
 }
