@@ -7,21 +7,6 @@ namespace Lornetro
 {
 	public partial class CameraManager : MonoBehaviour
 	{
-		public CameraTypes currentCameraType;
-		private CameraTypes secondCameraType;
-		private CameraTypes secondCamera;
-		private Dictionary<CameraTypes, Camera> cameraTypes;
-		private TargetTypes targetType;
-
-		// How Update moves the current camera's target each frame
-		public enum TargetTypes
-		{
-			WorldStatic,
-			RelativeStatic,
-			RelativeDynamic,
-			RelativeDynamic_Yonly,
-		}
-
         // Comparison
         public sealed class CameraTypeEnumComparer : IEqualityComparer<CameraTypes>
         {
