@@ -12,6 +12,8 @@ namespace Lornetro
         Challenger,
         PlayerChallenger,
         Eddie,
+        Assassin,
+        Conjuror,
         Player = Eddie,
         Player1 = Eddie,
     }
