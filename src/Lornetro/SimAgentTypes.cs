@@ -14,7 +14,7 @@ namespace Lornetro
         Eddie,
         Assassin,
         Conjuror,
-        Player = Eddie,
-        Player1 = Eddie,
+        Player = Primary,
+        Player1 = Primary,
     }
 }
