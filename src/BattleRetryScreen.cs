@@ -39,6 +39,7 @@ public class BattleRetryScreen : BlackcombScreen {
 	private static readonly DisplayedErrorCodes.DisplayedErrors _dErr = new DisplayedErrorCodes.DisplayedErrors("BattleRetryScreen");
 
 	private Dictionary<int, SimTunableObject> questDict;
+	private SimEventBaseDefinition nextEvent;
 
 	private BattleRetryScreenOverlayModel _model;
 	public bool revivePlayer;

@@ -1,0 +1,5 @@
+using Lornetro;
+
+public partial class BattleRetryScreenOverlayModel {
+	public SimQuestDefinition simQuestDef;
+}
