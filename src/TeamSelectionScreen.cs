@@ -10,6 +10,7 @@ using online.common.services;
 using blackcomb.common.services.players;
 using online.common.services.relation;
 using Lornetro;
+using AgentType = Lornetro.SimAgentTypes;
 using TalviNia;
 using blackcomb.common.services.quest;
 using online.common;
@@ -20,6 +21,7 @@ public class TeamSelectionScreen : BlackcombScreen
 	{
 		protected TeamPanel.IModel homeTeamModel;
 		protected TeamPanel.IModel awayTeamModel;
+		protected SimQuestDefinition questDef;
 
 		public abstract void SetTeamModels(TeamSelectionScreen teamSelectionScreen);
 		public abstract string GetLocationLabel();
@@ -268,6 +270,8 @@ public class TeamSelectionScreen : BlackcombScreen
 	private int enemyPartyCostMaximum = 0;
 
 	private bool isQuest = false;
+	private SimQuestDefinition _questDef;
+	private BlackcombQuestType _questType;
 	private bool isTeamDeckSetUp = false;
 	private bool isBackCalled = false;
 
