@@ -10,6 +10,7 @@ using TalviNia;
 using TalviNia.Tags;
 using UnityEngine;
 using PathologicalGames;
+using SceneIds = SceneIDs;
 
 public class BattleRetryScreen : BlackcombScreen {
 
