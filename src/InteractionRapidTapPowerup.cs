@@ -6,6 +6,7 @@ using GARLETOR;
 using System.Collections;
 
 using UnityEngine;
+using Game.UI;
 
 
 

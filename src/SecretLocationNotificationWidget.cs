@@ -2,6 +2,7 @@ using blackcomb.client.services;
 using blackcomb.common.services.quest;
 using online.common.services.photon;
 using UnityEngine;
+using Lornetro;
 
 public class SecretLocationNotificationWidget : MonoBehaviour
 {

@@ -3,6 +3,7 @@ using System.Collections;
 using Lornetro;
 using TalviNia.Tags;
 using online.common.services.photon;
+using Game.UI;
 
 public class SettingsWidget : MonoBehaviour
 {
