@@ -6,6 +6,9 @@ namespace Lornetro
     [Serializable]
     public abstract class SimEventBaseDefinition : SimUnlockableType
     {
+        // The picture of the event's panel in the quest list.
+        public string questPanelSprite;
+
         public SimEventBaseDefinition(SimDataTypes type)
             : base(type)
         {

@@ -30,7 +30,6 @@ namespace Lornetro
         public int playBattleCost;
         public int reviveBattleCost;
         public int aiPlayerLevel;
-        public string questPanelSprite;
         private static Dictionary<SimObjectiveType, string> objectiveTypeToComparisonFunction;
         [Exclude]
         private List<SimBattleLineDefinition> _battleLines;
@@ -417,26 +416,6 @@ namespace Lornetro
             public const int Challenge = (int)BlackcombQuestDefEventType.EVENT;
             public const int WorldBoss = (int)BlackcombQuestDefEventType.SECRET_LOCATION;
             public const int DailyDungeon = (int)BlackcombQuestDefEventType.REGULAR_DUNGEON;
-        }
-
-        public bool IsEventWorld()
-        {
-            return BlackcombQuestValidator.IsEventWorld(this);
-        }
-
-        public bool IsRegularDungeon()
-        {
-            return BlackcombQuestValidator.IsRegularDungeon(this);
-        }
-
-        public bool IsSecretLocation()
-        {
-            return BlackcombQuestValidator.IsSecretLocation(this);
-        }
-
-        public BlackcombQuestType GetQuestType()
-        {
-            return BlackcombQuestValidator.GetQuestType(this);
         }
 
         static SimQuestDefinition()
