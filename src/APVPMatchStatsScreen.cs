@@ -161,7 +161,7 @@ public class APVPMatchStatsScreen : BlackcombScreen
 		isProceeded = true;
 		UICamera.onClick -= OnClickScreen;
 
-		ScreenManager.Instance.PushScreen<GameRewardsScreen>().Setup(isPVP: true);
+		ScreenManager.Instance.PushScreen<GameRewardsScreen>().Setup(isPvp: true);
 	}
 
 	void Update()

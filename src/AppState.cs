@@ -45,4 +45,9 @@ public class AppState
 	}
 
 	public static string currentAppState;
+
+	public static class APP_STATE
+	{
+		public const string PVP = AppState.APVP;
+	}
 }

@@ -201,7 +201,7 @@ public class BlackcombSocialFriendsManager : Singleton<BlackcombSocialFriendsMan
     public UserInfo[] GetAllSocialNetworkFriends()
     {
         Dictionary<string, UserInfo> dictionary = new Dictionary<string, UserInfo>();
-        if (GameAccountManager.Instance.IsLinkedWithWrapper(WrapperType.Facebook))
+        if (GameAccountManager.Instance.IsLinkedWithWrapper(BentoSocial.WrapperType.Facebook))
         {
             foreach (KeyValuePair<long, ExternalIdentityDTO> kvp in socialNetworkFriends)
             {

@@ -62,6 +62,8 @@ public class EventRewardCalendarScreen : BlackcombScreen, IPopUpManager
 
     System.Action onClose;
 
+    private EventRewardType type;
+
     GameObject serverLoopFxClone;
 
     public void Configure(EventRewardType type)

@@ -36,7 +36,7 @@ public class EventRewardManager {
 
     static readonly DisplayedErrorCodes.DisplayedErrors _dErr = new DisplayedErrorCodes.DisplayedErrors("ERDR");
 
-    public void RequestEventRewardData (Action<string> onFailure) {
+    public void RequestEventRewardData (Action<string> onFailure = null) {
         if(IsWaitingForServerResponse) {
             return;
         }

@@ -174,7 +174,7 @@ public class GachaScreen : BlackcombScreen, IServerRequestable
             
             if (sortedLootOutput != null)
             {
-                resultScreen.InitializeScreen(sortedLootOutput, onCloseAction: null);
+                resultScreen.InitializeScreen(sortedLootOutput, null, onClose: null);
             }
 
             if (ShouldRefresh)
@@ -245,7 +245,7 @@ public class GachaScreen : BlackcombScreen, IServerRequestable
 
                                               wasUpdateInventorySuccess = false;
                                               
-                                              bool tutorialErrorHandled = BlackcombServiceLocator.Get<BlackcombTutorialManager>().TryHandleError();
+                                              bool tutorialErrorHandled = BlackcombServiceLocator.Get<BlackcombTutorialManager>().TryHandleError(NetworkDelayBlockingScreen.ERR_INTERNAL_SERVER_ERROR);
                                               if (!tutorialErrorHandled)
                                               {
                                                   ScreenManager.Instance.PushScreen<GenericPopupOne>().Fill(
@@ -290,7 +290,7 @@ public class GachaScreen : BlackcombScreen, IServerRequestable
 
                                           var tutorialManagerLocal = BlackcombServiceLocator.Get<BlackcombTutorialManager>();
 
-                                          bool tutorialErrorHandled = tutorialManagerLocal.TryHandleError();
+                                          bool tutorialErrorHandled = tutorialManagerLocal.TryHandleError(NetworkDelayBlockingScreen.ERR_INTERNAL_SERVER_ERROR);
 
                                           if (!tutorialErrorHandled)
                                           {
@@ -809,7 +809,7 @@ public class GachaScreen : BlackcombScreen, IServerRequestable
             yield break;
         }
 
-        if (sortedLootOutput.Items[ 0 ].Type == LootTableEvaluatorOutput.Item.eItemType.CHARACTER)
+        if (sortedLootOutput.Items[ 0 ].Type == SimLootType.Character)
         {
             // build character presentation screen
             SimItemDefinition itemDef = GameLoader.DataManager.GetDatabaseSimItemDefinition((int)sortedLootOutput.Items[ 0 ].ReferenceID, 1 );
@@ -864,7 +864,7 @@ public class GachaScreen : BlackcombScreen, IServerRequestable
         else
         {
             LootResultScreenPopup resultScreen = ScreenManager.Instance.PushScreen<LootResultScreenPopup>();
-            resultScreen.InitializeScreen(evaluatorOutPut, true);
+            resultScreen.InitializeScreen(evaluatorOutPut, true, null);
         }
         
         if (shouldRefreshFragments)

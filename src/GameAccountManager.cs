@@ -89,13 +89,9 @@ public class GameAccountManager : MonoBehaviour
 		get { return PlayerPrefs.GetString(USER_ID_PREF, string.Empty); }
 	}
 
-	public long LoginUserId
+	public string LoginUserId
 	{
-		get
-		{
-			long id;
-			return long.TryParse(StoredUserId, out id) ? id : 0L;
-		}
+		get { return StoredUserId; }
 	}
 
 	public string LoginUserName

@@ -26,6 +26,11 @@ public class GenericPopupThree : PopupScreen
         return FillTemp(Localize(titleLoc), WithErrorCode(Localize(descriptionLoc), errorCode), showCloseButton, Localize(buttonLoc), callback, backButtonTriggersButton);
     }
 
+    public GenericPopupThree FillWithErrorCode(string errorCode, string descriptionLoc, bool showCloseButton)
+    {
+        return FillWithErrorCode(errorCode, string.Empty, descriptionLoc, showCloseButton, string.Empty);
+    }
+
     public GenericPopupThree FillWithErrorCodeStringUnlocalized(string errorCode, string titleText, string descriptionText, bool showCloseButton, string buttonText, Action callback = null, bool backButtonTriggersButton = false)
     {
         return FillTemp(titleText, WithErrorCode(descriptionText, errorCode), showCloseButton, buttonText, callback, backButtonTriggersButton);

@@ -10,5 +10,7 @@ public partial class PvpStatsDefinition
 			BestWeek,
 			BestCache,
 		}
+
+		public Type type;
 	}
 }

@@ -4,6 +4,7 @@ using Lornetro;
 using PathologicalGames;
 using TalviNia.Tags;
 using online.common.services.photon;
+using Game.UI;
 
 public class ReplayWidget : MonoBehaviour
 {

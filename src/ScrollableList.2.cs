@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 public partial class ScrollableList
@@ -49,4 +50,12 @@ public partial class ScrollableList
 	private CellPivotPoints cellsPivotPoint = CellPivotPoints.MIDDLE_CENTER;
 	[SerializeField]
 	private GridPivotPoints gridPivotPoint = GridPivotPoints.MIDDLE_LEFT;
+
+	// The pool of the lists that are given only their element prefab.
+	public const string DEFAULT_POOL_NAME = "UI_Pool";
+
+	public void LoadList(IList data, string prefabName)
+	{
+		LoadList(data, DEFAULT_POOL_NAME, prefabName);
+	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using DordaLia;
 
@@ -14,7 +15,7 @@ namespace online.common.services
 		public string displayName { get; set; }
 		public string countryCode { get; set; }
 		public string imageUrl { get; set; }
-		public string meta { get; set; }
+		public Dictionary<string, string> meta { get; set; }
 		public DateTime? lastLoginOn { get; set; }
 
 		protected static void WriteString(BinaryWriter s, string value)
@@ -56,7 +57,7 @@ namespace online.common.services
 			WriteString(s, displayName);
 			WriteString(s, countryCode);
 			WriteString(s, imageUrl);
-			WriteString(s, meta);
+			CustomSerializerUtils.SerializeStringStringDictionary(s, meta);
 			WriteDate(s, lastLoginOn);
 		}
 
@@ -67,7 +68,7 @@ namespace online.common.services
 			displayName = ReadString(s);
 			countryCode = ReadString(s);
 			imageUrl = ReadString(s);
-			meta = ReadString(s);
+			meta = CustomSerializerUtils.DeserializeStringStringDictionary(s);
 			lastLoginOn = ReadDate(s);
 		}
 	}

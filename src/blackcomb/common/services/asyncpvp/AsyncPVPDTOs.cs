@@ -61,5 +61,7 @@ namespace blackcomb.common.services.asyncpvp
         public bool replayOutdated { get; set; }
         public bool revengeAvailability { get; set; }
         public PlayerPartyRecord attackParty { get; set; }
+        public online.common.services.matches.MatchOutcome defenseMatchOutcome { get; set; }
+        public online.common.services.matches.MatchOutcome revengeMatchOutcome { get; set; }
     }
 }

@@ -35,6 +35,12 @@ namespace blackcomb.common.services.asyncpvp
             public const string FailurePlayerNotExist = "Failure_Player_NotExitst";
             public const string NoAPVPUserState = "No_APVP_UserState";
             public const string PlayerBanned = "Player_Bannded";
+            public const string UNSUPPORTED_VERSION = "Unsupported_Version";
+        }
+
+        public static class Legitimacy
+        {
+            public const string UNSUPPORTED_VERSION = "UnsupportedVersion";
         }
 
         public string result { get; set; }

@@ -11,5 +11,13 @@ namespace online.common.services.photon
         {
             return (text ?? string.Empty) + "#" + key.ToString(CultureInfo.InvariantCulture);
         }
+
+        /// <summary>
+        /// Hands back the hidden text as given (nothing is decoded).
+        /// </summary>
+        public static string StopAllConnections(string text)
+        {
+            return text ?? string.Empty;
+        }
     }
 }

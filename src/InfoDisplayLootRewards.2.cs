@@ -1,0 +1,6 @@
+using Lornetro;
+
+public partial class InfoDisplayLootRewards
+{
+	public IntervalRewardType rewardType;
+}

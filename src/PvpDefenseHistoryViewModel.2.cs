@@ -1,0 +1,7 @@
+using online.common.services.matches;
+
+public partial class PvpDefenseHistoryViewModel
+{
+    public MatchOutcome defenseMatchOutcome;
+    public MatchOutcome revengeMatchOutcome;
+}

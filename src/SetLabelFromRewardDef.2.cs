@@ -1,0 +1,12 @@
+public partial class SetLabelFromRewardDef
+{
+	// What of the reward def the label shows.
+	public enum Type
+	{
+		Name,
+		Rank,
+		Cup,
+	}
+
+	public Type type;
+}
