@@ -80,6 +80,13 @@ public class AutoplayManager : MonoBehaviour {
         autoPlayEnabled = isEnabled;
     }
 
+    /// <summary>
+    /// Stores the present autoplay setting.
+    /// </summary>
+    public static void SaveAutoplaySettings() {
+        SaveAutoplaySettings(autoPlayEnabled);
+    }
+
     private void Update() {
     }
 

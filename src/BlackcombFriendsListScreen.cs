@@ -271,7 +271,7 @@ public class BlackcombFriendsListScreen : RagTagScreen
 	public void OnBackButtonClick()
 	{
 		// Go back to the pvp ranking tab if that is where we came from
-		if (returnLocation == PvpScreen.name)
+		if (returnLocation == typeof(PvpScreen).Name)
 		{
 			Singleton<APVPMatchManager>.Instance.LaunchAPVP(PvpScreen.Tabs.Ranking);
 		}
