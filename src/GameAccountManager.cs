@@ -91,7 +91,11 @@ public class GameAccountManager : MonoBehaviour
 
 	public string LoginUserId
 	{
-		get { return StoredUserId; }
+		get
+		{
+			string id = StoredUserId;
+			return string.IsNullOrEmpty(id) ? null : id;
+		}
 	}
 
 	public string LoginUserName
