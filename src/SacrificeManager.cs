@@ -70,7 +70,7 @@ public class SacrificeManager : Singleton<SacrificeManager>
         }
     }
 
-    public void CheckSacrificeRequirements(Action onSuccess, Action failureTransition)
+    public void CheckSacrificeRequirements(Action onSuccess, Action failureTransition = null)
     {
         var level = BlackcombOnlineManager.Instance.Client.PlayerClient.Player.level;
         if (level < SacrificeVars.unlockReqRank)

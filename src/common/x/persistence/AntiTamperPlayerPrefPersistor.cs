@@ -86,6 +86,11 @@ namespace common.x.persistence
 			SaveText(key, value.ToString(CultureInfo.InvariantCulture));
 		}
 
+		public void Save(string key, ulong value)
+		{
+			SaveText(key, value.ToString(CultureInfo.InvariantCulture));
+		}
+
 		public void Save(string key, bool value)
 		{
 			SaveText(key, value ? "1" : "0");

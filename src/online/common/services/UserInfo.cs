@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using DordaLia;
 
@@ -14,7 +15,7 @@ namespace online.common.services
 		public string displayName { get; set; }
 		public string countryCode { get; set; }
 		public string imageUrl { get; set; }
-		public string meta { get; set; }
+		public Dictionary<string, string> meta { get; set; }
 		public DateTime? lastLoginOn { get; set; }
 
 		protected static void WriteString(BinaryWriter s, string value)
@@ -33,6 +34,35 @@ namespace online.common.services
 		protected static string ReadString(BinaryReader s)
 		{
 			return s.ReadByte() == 0 ? null : s.ReadString();
+		}
+
+		protected static void WriteMap(BinaryWriter s, Dictionary<string, string> value)
+		{
+			s.Write(value == null ? -1 : value.Count);
+			if (value != null)
+			{
+				foreach (KeyValuePair<string, string> pair in value)
+				{
+					s.Write(pair.Key);
+					WriteString(s, pair.Value);
+				}
+			}
+		}
+
+		protected static Dictionary<string, string> ReadMap(BinaryReader s)
+		{
+			int count = s.ReadInt32();
+			if (count < 0)
+			{
+				return null;
+			}
+			Dictionary<string, string> value = new Dictionary<string, string>(count);
+			for (int i = 0; i < count; i++)
+			{
+				string key = s.ReadString();
+				value[key] = ReadString(s);
+			}
+			return value;
 		}
 
 		protected static void WriteDate(BinaryWriter s, DateTime? value)
@@ -56,7 +86,7 @@ namespace online.common.services
 			WriteString(s, displayName);
 			WriteString(s, countryCode);
 			WriteString(s, imageUrl);
-			WriteString(s, meta);
+			WriteMap(s, meta);
 			WriteDate(s, lastLoginOn);
 		}
 
@@ -67,7 +97,7 @@ namespace online.common.services
 			displayName = ReadString(s);
 			countryCode = ReadString(s);
 			imageUrl = ReadString(s);
-			meta = ReadString(s);
+			meta = ReadMap(s);
 			lastLoginOn = ReadDate(s);
 		}
 	}
