@@ -7,4 +7,6 @@ public partial class CharacterPresentationScreen
         EVOLUTION,
         GACHA_RESULT,
     }
+
+    private Type screenType;
 }

@@ -472,7 +472,7 @@ public class FragmentInventoryScreen : BlackcombScreen
     {
         SetProcessing(false);
 
-        if (response.result == VShareResults.OK)
+        if (response.result == BlackcombFragmentClaimResponse.SUCCESS)
         {
             StartCoroutine(PresentClaimResults(response, viewModel));
         }
@@ -482,7 +482,7 @@ public class FragmentInventoryScreen : BlackcombScreen
     {
         SetProcessing(false);
 
-        if (response.result == VShareResults.OK)
+        if (response.result == BlackcombFragmentConvertResponse.SUCCESS)
         {
             StartCoroutine(PresentConvertResults(response, viewModel));
         }

@@ -48,7 +48,7 @@ public class FragmentListElement : SelectableItemsScrollableList.SelectableListE
 
     public class FragmentListElementModel : SelectableItemsScrollableList.SelectableListElementModel
     {
-        public FragmentListElementModel(FragmentViewModel model, bool isSelectable, bool isSelected)
+        public FragmentListElementModel(FragmentViewModel model, bool isSelectable = true, bool isSelected = false)
         {
             this.FragmentViewModel = model;
             this.selected = isSelected;

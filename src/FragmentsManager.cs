@@ -340,7 +340,7 @@ public class FragmentsManager : Singleton<FragmentsManager>
         return fragments;
     }
 
-    public bool ValidateSufficientClaimFunds(long cost, bool showPopup)
+    public bool ValidateSufficientClaimFunds(long cost, bool showPopup = true)
     {
         var resourceInstanceObj = BlackcombOnlineManager.Instance.Client.ItemTxClient.GetFirstItemInstanceFromItemDefId(3002L);
         int owned = (resourceInstanceObj != null) ? resourceInstanceObj.quantity : 0;

@@ -137,6 +137,11 @@ public partial class LootResultScreenPopup : BlackcombScreen, IPopUpManager
         InitializeScreenShared();
     }
     
+    public void InitializeScreen(List<LootTableEvaluatorOutput> lootOutput)
+    {
+        InitializeScreen(lootOutput, false, null);
+    }
+
     public void InitializeScreen(List<LootTableEvaluatorOutput> lootOutput, bool displayCurrencyAndXP, string screenOwner, bool startInventoryManagement = false)
     {
         this.screenOwner = screenOwner;

@@ -19,6 +19,31 @@ using UnityEngine;
 public class NotificationService : Singleton<NotificationService>
 {
     private const float SECONDS_BETWEEN_UNLOCK_NOTIFICATIONS = 24 * 60 * 60; // 24 hours 
+
+    // The item def tags whose new items the screens mark as seen (tag names as the item tx data has them).
+    public const string NonRefreshingContentTag = "Fragments";
+
+    public static class Notifications
+    {
+        public static class Gameplay
+        {
+            public static class Categories
+            {
+                public static class Inventory
+                {
+                    public static class Echos
+                    {
+                        public const string UPGRADE = "Echoes";
+                    }
+
+                    public static class Runes
+                    {
+                        public const string UPGRADE = "Runes";
+                    }
+                }
+            }
+        }
+    }
     private SettingsService _settingsService;
     public BlackcombInGameNotificationsClient _inGameNotifClient;
     private BlackcombQuestClient _questClient;

@@ -8,6 +8,24 @@ namespace Lornetro
 	[Serializable]
 	public class SimModifierDefinition : SimItemDefinition
 	{
+		// The stats a modifier changes, in the order of SimModifierDomain.
+		public enum TypesOfModifier
+		{
+			HPModifier = SimModifierDomain.HP,
+			APModifier = SimModifierDomain.AP,
+			MagicResistModifier = SimModifierDomain.MR,
+			SpModifier = SimModifierDomain.SP,
+			AttackModifier = SimModifierDomain.ATK,
+			DefenseModifier = SimModifierDomain.DEF,
+		}
+
+		// Whose modifiers: a battle's, or the player's own (kept as the data version 1 of the modifiers).
+		public enum Type
+		{
+			Battle,
+			Player,
+		}
+
 		public SimModifierTarget target;
 		public SimModifierDomain domain;
 		public SimModifierOp op;
