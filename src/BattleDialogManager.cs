@@ -83,6 +83,11 @@ public class BattleDialogManager : BaseDialogManager
     /// </summary>
     public bool TriggerDialog(string trigger, string value = null)
     {
+        if (csManager == null)
+        {
+            return false;
+        }
+
         string triggerType = GetTriggerType(trigger);
         for (int i = 0; i < sequences.Count; i++)
         {
