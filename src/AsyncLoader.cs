@@ -26,9 +26,13 @@ public abstract class AsyncLoader : MonoBehaviour
     int _enqueued;
     bool _running;
 
+    // Whether a loader has run all of its steps.
+    public static bool Complete { get; private set; }
+
     public static void ResetStaticVariables()
     {
         s_StepsRun = 0;
+        Complete = false;
     }
 
     protected virtual void Awake()
@@ -121,6 +125,7 @@ public abstract class AsyncLoader : MonoBehaviour
         }
 
         _running = false;
+        Complete = true;
 
         List<Action> callbacks = new List<Action>(_onComplete);
         _onComplete.Clear();

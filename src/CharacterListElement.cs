@@ -19,7 +19,7 @@ public class CharacterListElement : ExpandableListElement
 
     protected CharacterView characterView;
 
-    public event Action onCharacterConfigured;
+    public event Action<PlayerCharacterViewModel> onCharacterConfigured;
 
     public CharacterListElementModel CharModel { get; private set; }
 
@@ -36,7 +36,7 @@ public class CharacterListElement : ExpandableListElement
 
         if (onCharacterConfigured != null)
         {
-            onCharacterConfigured();
+            onCharacterConfigured(CharModel.pCharModel);
         }
     }
 

@@ -74,6 +74,7 @@ public class SettingsScreen : UIScreen
 	UITexture googlePlayAchievemenetSprite = null;
 
 	private SettingsService settingsService;
+	private Dictionary<string, LanguageCode> languageCodesMap;
 
     public SettingsScreen()
         : base()

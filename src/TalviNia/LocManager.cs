@@ -22,7 +22,13 @@ namespace TalviNia
 		private readonly Dictionary<string, string> localStrings = new Dictionary<string, string>();
 		private bool ready;
 
-		public LanguageCode currentLanguageCode { get; private set; }
+		private LanguageCode languageCode;
+
+		public LanguageCode currentLanguageCode
+		{
+			get { return languageCode; }
+			set { if (value != languageCode) SelectLanguage(value); }
+		}
 
 		public static new void ResetStaticVariables()
 		{
@@ -56,7 +62,7 @@ namespace TalviNia
 
 		private void LoadLanguage(LanguageCode code)
 		{
-			currentLanguageCode = code;
+			languageCode = code;
 			TextAsset english = Resources.Load<TextAsset>(FILE_PREFIX + GetFileLanguageName(LanguageCode.EN));
 			if (english != null)
 			{

@@ -10,6 +10,18 @@ namespace TalviNia.Store
 	//
 	public class PurchaseItem
 	{
+		// Keys of the metadata the store tiles and purchase popups hand to their decorators.
+		public static class MetaKey
+		{
+			public const string PURCHASE_ITEM = "purchaseItem";
+			public const string RESULT = "purchaseResult";
+			public const string RIBBON_COLOR = "RibbonColor";
+
+			public static void ResetStaticVariables()
+			{
+			}
+		}
+
 		public string sku;
 		public string name;
 		public string catalog;

@@ -466,6 +466,7 @@ namespace online.common.services.iap
 
 	public class PurchaseResult
 	{
+		public const string CANCELED_TRANSACTION = "CANCELED_TRANSACTION";
 		public static class Result
 		{
 			public const string NONE = "NONE";
