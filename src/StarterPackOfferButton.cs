@@ -10,6 +10,15 @@ using UnityEngine;
 
 public class StarterPackData
 {
+	public static class OfferState
+	{
+		public const int NOT_ELIGIBLE = 0;
+		public const int OFFERED = 1;
+		public const int AVAILABLE = 2;
+		public const int PURCHASED = 3;
+		public const int EXPIRED = 4;
+	}
+
 	public int offerType { get; set; }
 
 	public StarterPackOfferButton button { get; set; }

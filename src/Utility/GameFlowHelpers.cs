@@ -16,11 +16,27 @@ namespace Utility
         /// </summary>
         public static void ResetApp()
         {
+            Reset(false);
+        }
+
+        /// <summary>
+        /// Starts the game over on this device: what it stored locally (its account, settings) is deleted, and the app
+        /// resets as for an account switch.
+        /// </summary>
+        public static void ResetGame()
+        {
+            PlayerPrefs.DeleteAll();
+            PlayerPrefs.Save();
+            Reset(true);
+        }
+
+        static void Reset(bool isAccountSwitch)
+        {
             foreach (MonoBehaviour behaviour in Object.FindObjectsOfType<MonoBehaviour>())
             {
                 if (behaviour.GetType().Name == k_ResetComponent)
                 {
-                    behaviour.SendMessage(k_ResetMessage, false);
+                    behaviour.SendMessage(k_ResetMessage, isAccountSwitch);
                     return;
                 }
             }

@@ -4,6 +4,7 @@ using System.Collections;
 using UnityEngine;
 using System.Linq;
 using online.common.services.itemtx;
+using blackcomb.common.services.inventory;
 using TalviNia.Tags;
 
 namespace TalviNia.Store

@@ -9,6 +9,10 @@ namespace blackcomb.common.services.inventory
 		public const long STAMINA               = 3000L;
 		public const long STAMINA_GENERATOR     = 3001L;
 
+		// The first of the currency ids (stamina, its generator, gold, premium) that a store purchase spends or refills.
+		public const long StaminaRefill25       = STAMINA;
+		public const long StaminaMax            = STAMINA_GENERATOR;
+
 		public const long GOLD                  = 3002L;
 
 		public const long PREMIUM               = 3003L;

@@ -37,8 +37,8 @@ namespace online.common.services.photon
         public const string MSG_014904 = "ShowMoreInfo";
         public const string MSG_012723 = "ShowMoreInfo";
         public const string MSG_014407 = "Stamina items have no more info; buying instead.";
-        public const string MSG_015029 = "vcPurchaseFlowResult";
-        public const string MSG_013763 = "vcPurchaseFlowResult";
+        public const string MSG_015029 = "Result";
+        public const string MSG_013763 = "Result";
         public const string MSG_012637 = "storeTabForInsufficientCurrency";
         public const string MSG_015369 = "storeTabForInsufficientCurrency";
         public const string MSG_014693 = "No currency is spent by the purchase item of this result.";

@@ -1,0 +1,7 @@
+namespace Lornetro.Events
+{
+	public partial class OnInteractionInvoke
+	{
+		public readonly BlackSimEvent simEvent;
+	}
+}

@@ -1,0 +1,7 @@
+namespace Lornetro.Events
+{
+	public partial class OnInteractionResult
+	{
+		public readonly BlackSimEvent simEvent;
+	}
+}
