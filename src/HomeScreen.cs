@@ -890,18 +890,18 @@ public class HomeScreen : BlackcombScreen
 		if (gachaItems.Any(x => x.itemSlot_id == BlackcombItemSlots.BattleSlot ||
 								x.itemSlot_id == BlackcombItemSlots.CharacterSlot))
         {
-			BlackcombScreenManager.GoToGachaScreen();
+			BlackcombScreenManager.GoToGachaScreen(false);
         }
 		else
         {
-			BlackcombScreenManager.GoToCharactersScreen();
+			BlackcombScreenManager.GoToCharactersScreen(false);
         }
     }
 
 	[RagTagButton("My_Eddie_Btn")]
 	public void OnEddieClick()
 	{
-		BlackcombScreenManager.GoToCharactersScreen();
+		BlackcombScreenManager.GoToCharactersScreen(false);
 	}
 
 	[RagTagButton("Friends_Btn")]
@@ -909,7 +909,7 @@ public class HomeScreen : BlackcombScreen
 	{
 		if (Singleton<BlackcombSocialFriendsManager>.Instance.IsBlackcombSocialAvailable)
 		{
-			BlackcombScreenManager.GoToSocialScreen();
+			BlackcombScreenManager.GoToSocialScreen(BlackcombFriendsListScreen.State.MyTrooper, string.Empty);
 		}
 		else
 		{
@@ -924,7 +924,7 @@ public class HomeScreen : BlackcombScreen
 	    if(InventoryTools.IsCharacterOverflowed)
     	    PopupHelper.ShowOverflowPopup(this.OnOverflowPopupClick);
         else
-    		BlackcombScreenManager.GoToGachaScreen();
+    		BlackcombScreenManager.GoToGachaScreen(false);
 	}
 
     [RagTagButton("DailyChallenges_Btn")]
@@ -1090,7 +1090,7 @@ public class HomeScreen : BlackcombScreen
 
 		this.didClickOnWorld = false;
 
-		ServiceLocator.Get<Lornetro.Services.SettingsService>().SaveWorldRotation(
+		ServiceLocator.Get<SettingsService>().SaveWorldRotation(
 			this.spaceMapManager.RotationIndex,
 			this.spaceMapManager.SpaceMapType);
 

@@ -82,6 +82,8 @@ namespace Lornetro
   [Serializable]
   public class SimSpaceMapDefinition : SimUnlockableType
   {
+    public const int INVALID_ID = -1;
+
     public int page;
     public string encodedDialogueScript;
 
