@@ -190,6 +190,22 @@ public class BlackcombOnlineManager : GameAccountManager {
 		SocialPointsReward = reward;
 	}
 
+	private common.x.persistence.AntiTamperPlayerPrefPersistor playerPrefs;
+	private long playerPrefsUserId;
+
+	/// <summary>
+	/// The local preferences of the logged in user.
+	/// </summary>
+	public common.x.persistence.AntiTamperPlayerPrefPersistor PlayerPrefs {
+		get {
+			if (playerPrefs == null || playerPrefsUserId != LoginUserId) {
+				playerPrefsUserId = LoginUserId;
+				playerPrefs = new common.x.persistence.AntiTamperPlayerPrefPersistor(playerPrefsUserId);
+			}
+			return playerPrefs;
+		}
+	}
+
 	public override string GetServerUrl() {
         return ServerSelector.SelectedServerUrl;
 	}
@@ -712,7 +728,7 @@ public class BlackcombOnlineManager : GameAccountManager {
                     errorCode = 0,
                     message = "ok"
                 };
-                LocationManager.Instance.ProcessLocationData(location);
+                online.client.services.location.LocationManager.Instance.ProcessLocationData(location);
             }
             yield return null;
             b.MarkTime("8");

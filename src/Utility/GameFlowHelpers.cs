@@ -16,7 +16,7 @@ namespace Utility
         /// </summary>
         public static void ResetApp()
         {
-            Reset(false);
+            ResetApp(false);
         }
 
         /// <summary>
@@ -27,16 +27,19 @@ namespace Utility
         {
             PlayerPrefs.DeleteAll();
             PlayerPrefs.Save();
-            Reset(true);
+            ResetApp(true);
         }
 
-        static void Reset(bool isAccountSwitch)
+        /// <summary>
+        /// Resets the app to its first scene; accountSwitch tells the reset component that the account changes too.
+        /// </summary>
+        public static void ResetApp(bool accountSwitch)
         {
             foreach (MonoBehaviour behaviour in Object.FindObjectsOfType<MonoBehaviour>())
             {
                 if (behaviour.GetType().Name == k_ResetComponent)
                 {
-                    behaviour.SendMessage(k_ResetMessage, isAccountSwitch);
+                    behaviour.SendMessage(k_ResetMessage, accountSwitch);
                     return;
                 }
             }
