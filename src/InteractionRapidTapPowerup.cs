@@ -1,10 +1,12 @@
 using Lornetro;
+using AgentType = Lornetro.SimAgentTypes;
 
 using GARLETOR;
 
 using System.Collections;
 
 using UnityEngine;
+using Game.UI;
 
 
 

@@ -14,5 +14,7 @@ namespace Lornetro
         Eddie,
         Assassin,
         Conjuror,
+        Player = Primary,
+        Player1 = Primary,
     }
 }
