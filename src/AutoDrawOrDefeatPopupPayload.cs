@@ -7,6 +7,7 @@ using JalleMex;
 
 public class AutoDrawOrDefeatPopupPayload : ScreenModelPayload
 {
+    public PopupType PopupType;
     public int turnsLeft;
     public TimeSpan remainingTime;
 }
