@@ -53,6 +53,14 @@ public class BentoSocialWrapper
 
 	public void Logout()
 	{
+		LogoutBase();
+	}
+
+	/// <summary>
+	/// Signs the wrapper out: state, auth data and account data cleared (what every network's logout does).
+	/// </summary>
+	public void LogoutBase()
+	{
 		bool wasLoggedIn = connectionState == State.LoggedIn;
 		connectionState = State.LoggedOut;
 		authData = null;

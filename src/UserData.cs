@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using common.x.tinyjson;
 
 // Class: UserData
 //
@@ -7,4 +8,10 @@ using System.Collections.Generic;
 public static class UserData
 {
 	public static List<string> receipts;
+
+	// The user data to apply on the server after a data sync: the receipts, as JSON.
+	public static string GetUpdatedScript()
+	{
+		return receipts == null ? string.Empty : JSON.Dump(receipts, EncodeOptions.NoTypeHints);
+	}
 }

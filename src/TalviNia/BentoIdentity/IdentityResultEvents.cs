@@ -6,29 +6,80 @@ namespace TalviNia.BentoIdentity
 
     public class IdentityLoginResult
     {
+        public enum Code
+        {
+            Unknown,
+            Success,
+            Success_RequireLink,
+            Failed_IdentityInvalid,
+            Failed_ServerUnreachable,
+        }
+
+        public Code code;
         public string debugReason;
         public IdentityAuthData identityAuthData;
     }
     public class IdentityLinkResult
     {
+        public enum Code
+        {
+            Unknown,
+            Success,
+            Success_RequireResolve,
+            Failed_IdentityInvalid,
+            Failed_ServerUnreachable,
+        }
+
+        public Code code;
         public string debugReason;
         public IdentityAuthData identityAuthData;
         public LinkExternalIdentityResponse linkExternalIdentityResponse;
     }
     public class IdentitySwitchResult
     {
+        public enum Code
+        {
+            Unknown,
+            Success,
+            Failed_IdentityInvalid,
+            Failed_ServerUnreachable,
+        }
+
+        public Code code;
         public string debugReason;
     }
     public class IdentityInviteResult
     {
+        public enum Code
+        {
+            Unknown,
+            Success,
+        }
+
+        public Code code;
         public string debugReason;
     }
     public class IdentityLogoutResult
     {
+        public enum Code
+        {
+            Unknown,
+            Success,
+        }
+
+        public Code code;
         public string debugReason;
     }
     public class IdentityUnlinkResult
     {
+        public enum Code
+        {
+            Unknown,
+            Success,
+            Failed_ServerUnreachable,
+        }
+
+        public Code code;
         public string debugReason;
     }
 

@@ -27,6 +27,7 @@ using blackcomb.common.services.relation;
 
 using offerPacks;
 using blackcomb.client.services.challenges;
+using blackcomb.client.services.cheats;
 
 namespace blackcomb.client
 {
@@ -73,6 +74,7 @@ namespace blackcomb.client
 			TeamDeckClient = new common.services.teamdecks.BlackcombTeamDeckClient(requestFactory);
 			EventRewardsClient = new BlackcombEventRewardsClient(requestFactory, ItemTxClient, PlayerClient);			
 			OfferPackClient = new OfferPackClient(requestFactory);
+			CheatClient = new CheatClient(requestFactory);
 		}
 
 		public string InventoryCachePath{ get; private set; }
@@ -106,6 +108,7 @@ namespace blackcomb.client
 		public BlackcombRelationClient BlackcombRelationClient { get; private set; }
 		public BlackcombEventRewardsClient EventRewardsClient {get; private set;}
 		public IOfferPackClient OfferPackClient{ get; private set; }
+		public CheatClient CheatClient { get; private set; }
 
 		public ClientCache ClientCache { get; private set; }
     }

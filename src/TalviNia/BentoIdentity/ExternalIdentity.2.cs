@@ -1,0 +1,7 @@
+namespace TalviNia.BentoIdentity
+{
+	public sealed partial class ExternalIdentity
+	{
+		public BentoSocial.WrapperType WrapperType { get; private set; }
+	}
+}
