@@ -282,7 +282,7 @@ public class GameAccountManager : MonoBehaviour
 		PlayerPrefs.Save();
 	}
 
-	public void GetUserByEmail(string email, string password, Action<GetUserResponse> onSuccess, Action<ApplicationCode> onFailure)
+	public void GetUserByEmail(string email, string password, Action<GetUserResponse> onSuccess, Func<IRequestInfo, int, string, bool> onFailure)
 	{
 		AccountsClient.GetUserByEmail(email, password)
 			.WithSuccessHandler(resp =>
@@ -294,11 +294,7 @@ public class GameAccountManager : MonoBehaviour
 			})
 			.WithFailureHandler((failedRequest, reason, description) =>
 			{
-				if (onFailure != null)
-				{
-					onFailure((ApplicationCode)reason);
-				}
-				return true;
+				return onFailure == null || onFailure(failedRequest, reason, description);
 			})
 			.Execute();
 	}

@@ -5,7 +5,7 @@ namespace online.client.bootstrap
 	/// </summary>
 	public abstract class AbstractServiceClient
 	{
-		protected readonly RequestFactory requestFactory;
+		public readonly RequestFactory requestFactory;
 
 		protected AbstractServiceClient(RequestFactory requestFactory)
 		{
@@ -20,6 +20,11 @@ namespace online.client.bootstrap
 		protected IServiceRequest<TResp> CreatePostServiceRequest<TReq, TResp>()
 		{
 			return new PostServiceRequest<TReq, TResp>(requestFactory, null);
+		}
+
+		protected IServiceRequest<TResp> CreatePostServiceRequest<TReq, TResp>(IServiceLogger logger)
+		{
+			return new PostServiceRequest<TReq, TResp>(requestFactory, logger);
 		}
 
 		protected IServiceRequest<TResp> CreateGetServiceRequest<TReq, TResp>()

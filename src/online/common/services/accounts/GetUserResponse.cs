@@ -7,5 +7,7 @@ namespace online.common.services.accounts
 		public string userId;
 		public UserDTO user;
 		public ExternalIdentityDTO[] externalIdentities;
+		public string result;
+		public SaveGameDescription saveGameDesc;
 	}
 }
