@@ -14,7 +14,7 @@ namespace TalviNia.Store
 		public static class MetaKey
 		{
 			public const string PURCHASE_ITEM = "purchaseItem";
-			public const string RESULT = "purchaseResult";
+			public const string RESULT = "Result";
 			public const string RIBBON_COLOR = "RibbonColor";
 
 			public static void ResetStaticVariables()
