@@ -42,12 +42,11 @@ public class RealMoneyStoreScreen2 : BlackcombScreen
 
 	private string[] catalogNames = new string[0];
 	private int activeTab = -1;
+	private TabController _tabController;
 
-	public TabController tabController { get; private set; }
-
-	public RealMoneyStoreScreen2()
+	public TabController tabController
 	{
-		tabController = new TabController(this);
+		get { return _tabController ?? (_tabController = new TabController(this)); }
 	}
 
 	public void Setup(string[] items, int selectedTab = 0)

@@ -2,7 +2,8 @@ namespace online.common.services.photon
 {
     /// <summary>
     ///     Names the PvP team selection uses: localisation keys (each key is its own value) and the
-    ///     match-start result it answers.
+    ///     match-start result it answers. SUCCESS is the result the selection meets with its start-error
+    ///     popup (legitimacy cleared, back home): a banned player's.
     /// </summary>
     public static class PhotonNames
     {
@@ -16,6 +17,6 @@ namespace online.common.services.photon
         public const string NO_TICKETS_TITLE = "NO_TICKETS_TITLE";
         public const string MORE_TICKETS_BUTTON = "MORE_TICKETS_BUTTON";
         public const string CASH_SHOP_BUTTON_LABEL_NO_COST = "CASH_SHOP_BUTTON_LABEL_NO_COST";
-        public const string SUCCESS = blackcomb.common.services.asyncpvp.AsyncPVPMatchStartResponse.Result.Success;
+        public const string SUCCESS = blackcomb.common.services.asyncpvp.AsyncPVPMatchStartResponse.Result.PlayerBanned;
     }
 }
