@@ -77,6 +77,22 @@ public class VisualPlayerAgent : VisualObject
         get { return characterScriptableObject.characterSize != CharacterSize.Normal; }
     }
 
+    public AgentBattleData BattleData
+    {
+        get
+        {
+            Lornetro.SimPlayerAgent sim = simObject;
+            if (sim == null)
+            {
+                return null;
+            }
+            int unit = sim.primaryCharacterDefinition != null ? sim.primaryCharacterDefinition.unitNumber : 0;
+            return new AgentBattleData(unit, () => sim.behaviourComponent != null && sim.currentAction != null ? sim.currentAction.instanceId : -1);
+        }
+    }
+
+    public AgentBattleData Targetable { get { return BattleData; } }
+
     public bool RequiresXLAnimCamera
     {
         get { return characterScriptableObject.characterSize >= CharacterSize.DoubleSize; }
