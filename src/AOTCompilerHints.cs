@@ -57,7 +57,7 @@ internal static class AOTCompilerHints
 		PeerState ps;
 		DisconnectCause dc;
 		JoinType jt;
-		SimConvertResourceModifier.SimConvertType scc;
+		SimConvertType scc;
 		PunTeams.Team pt2;
 		ServerSettings.HostingOption ho;
 		ViewSynchronization vs;

@@ -124,4 +124,14 @@ public class CurrencyOverlayScreen : UIScreen
         ItemInstanceDTO item = BlackcombOnlineManager.Instance.Client.ItemTxClient.GetFirstItemInstanceFromItemDefId(ItemDefId.LootCurrency_Premium);
         return item != null ? item.quantity : 0;
     }
+
+    // Refreshes this overlay's amounts; forceRefresh rewrites every label.
+    public void UpdateSocialContainer(bool forceRefresh)
+    {
+        if (forceRefresh)
+        {
+            InvalidatePreviousValues();
+        }
+        UpdateValues();
+    }
 }

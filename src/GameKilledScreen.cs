@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Lornetro.Events;
 using blackcomb.common.services.match;
 using online.common.services.iap;

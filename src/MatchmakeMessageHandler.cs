@@ -2,9 +2,19 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using blackcomb.common.services.players;
+using CharacterRequestCode = MatchmakeMessageHandler.MatchmakeCode;
 
 public class MatchmakeMessageHandler : BlackMessageHandler
 {
+    // The codes of the matchmaking handshake's messages (MatchmakeMessageSender sends them).
+    public enum MatchmakeCode : byte
+    {
+        SeedSet = 100,
+        SeedAck = 101,
+        SetPlayerFormation = 102,
+        StartRound = 104
+    }
+
     private MatchmakeMultiplayer matchmakeMp;
 
     public MatchmakeMessageHandler(MatchmakeMultiplayer matchmakeMp, BlackMultiplayer multiplayer, GARLETOR.SkyNet.SkyNetManager skyNetManager) : base(multiplayer, skyNetManager)

@@ -143,8 +143,8 @@ public class NotificationService : Singleton<NotificationService>
             nFragmentTypes = newFragments,
             nFragmentClaims = newClaims,
             nNotifiedFragmentTypes = notifiedFragments,
-            pvpStoreSeen = savedPvpStoreSeen,
-            pvpRewardTabSeen = savedPvpRewardSeen
+            pvpStoreSeen = savedPvpStoreSeen ?? false,
+            pvpRewardTabSeen = savedPvpRewardSeen ?? false
         });
         _inGameNotifClient.PvpBtnSeen = _playerPrefs.LoadBool("PvpBtnSeen");
         lastNotifiedPvpPeriod = _playerPrefs.LoadInt("lastNotifiedPvpPeriod");

@@ -8,6 +8,7 @@ namespace Lornetro
 	{
 		public string speakerName;
 		public string locText;
+		public SimDialogueType dialogueType;
 		
 		// The original speakers position on VC screen (placement locator)
 		public string speakerPosition;

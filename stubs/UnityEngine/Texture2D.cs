@@ -83,5 +83,20 @@ namespace UnityEngine
 		{
 			return data != null && data.Length > 0;
 		}
+
+		public void SetPixels32(int x, int y, int blockWidth, int blockHeight, Color32[] colors)
+		{
+			for (int row = 0; row < blockHeight; row++)
+				for (int col = 0; col < blockWidth; col++)
+				{
+					int i = row * blockWidth + col;
+					if (colors != null && i < colors.Length)
+						SetPixel(x + col, y + row, colors[i]);
+				}
+		}
+
+		public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
+		{
+		}
 	}
 }

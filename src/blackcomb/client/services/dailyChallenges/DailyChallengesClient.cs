@@ -173,13 +173,13 @@ namespace blackcomb.client.services.dailyChallenges
 				// Get the Reward that this challenge wants to reward on completing and credit the player
                 _challengesClient.ApplyReward(completedChallenge.Rewards);
 
-                completedChallenge.Progress = 0;
+                completedChallenge.Progress = "0";
                 completedChallenge.Status = ChallengeStatus.OPEN;
             }
 
             foreach (KeyValuePair<long, DailyChallengeDto> openChallenge in OpenChallenges)
             {
-                openChallenge.Value.Progress = 0;
+                openChallenge.Value.Progress = "0";
             }
 
             List<DailyChallengeDto> rewardedChallengesList = new List<DailyChallengeDto>(RewardedChallenges.Values);
@@ -188,7 +188,7 @@ namespace blackcomb.client.services.dailyChallenges
             {
                 RewardedChallenges.Remove(rewardedChallenge.Id);
                 OpenChallenges[rewardedChallenge.Id] = rewardedChallenge;
-                rewardedChallenge.Progress = 0;
+                rewardedChallenge.Progress = "0";
                 rewardedChallenge.Status = ChallengeStatus.OPEN;
             }
 

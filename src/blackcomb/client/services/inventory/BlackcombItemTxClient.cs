@@ -105,7 +105,7 @@ namespace blackcomb.client.services.inventory
 		{
 			const string key = "123cd8a5-580d-4cd7-b898-ef5618ccc655";
 			const string valueTrue = "865bd785-9996-47aa-8e78-aab1225ce8ed";
-			return MetaHelper.ReadMetaValue(meta, key, defaultValue: false) == valueTrue;
+			return MetaHelper.ReadMetaValue(meta, key, createIfNotExists: false) == valueTrue;
 		}
 
 		void GetPrevRepCharacterSequence()
@@ -130,7 +130,7 @@ namespace blackcomb.client.services.inventory
 			}
 			const string isLockedKey = "1ba48045-25ea-4755-ae95-d15c51cd9f19";
 
-			return MetaHelper.ReadMetaValue(MetaHelper.GetMetaMap(item), isLockedKey, defaultValue: false);
+			return MetaHelper.ReadMetaValue(MetaHelper.GetMetaMap(item), isLockedKey, createIfNotExists: false);
 		}
 
 		public bool IsBeginCalled()
@@ -1811,13 +1811,13 @@ namespace blackcomb.client.services.inventory
 
 		public bool IsItemLocked(Dictionary<string, string> meta)
 		{
-			return MetaHelper.ReadMetaValue(meta, "6995", defaultValue: false) == "6506"
-				|| MetaHelper.ReadMetaValue(meta, "5428", defaultValue: false) == "5880";
+			return MetaHelper.ReadMetaValue(meta, "6995", createIfNotExists: false) == "6506"
+				|| MetaHelper.ReadMetaValue(meta, "5428", createIfNotExists: false) == "5880";
 		}
 
 		public bool IsDefending(Dictionary<string, string> meta)
 		{
-			return MetaHelper.ReadMetaValue(meta, "8807", defaultValue: false) == "6960";
+			return MetaHelper.ReadMetaValue(meta, "8807", createIfNotExists: false) == "6960";
 		}
 
 		public SimSlotExpansionDefinition GetNextSlotExpansionDef(long slotId)

@@ -335,7 +335,7 @@ namespace blackcomb.common.services.inventory
 		public static int GetRollSequenceFromItemDTO(ItemInstanceDTO itemInstanceDTO)
 		{
 			var metaMap = MetaHelper.GetMetaMap(itemInstanceDTO);
-			int rollSequence = int.Parse(MetaHelper.ReadMetaValue(metaMap, "rollSequence", "0", supressMetadataNotification: true));
+			int rollSequence = int.Parse(MetaHelper.ReadMetaValue(metaMap, "rollSequence", "0"));
 			return rollSequence;
 		}
 

@@ -17,7 +17,7 @@ namespace blackcomb.common.services.inventory
 			return "S15RVer";
 		}
 
-		public static SimIntervalRewardDefinition GetIntervalRewardDefinition (SimDataManager dataManager, IDataVersionProvider dataVersionProvider, int rewardType)
+		public static SimIntervalRewardDefinition GetIntervalRewardDefinition (SimDataManager dataManager, IDataVersionProvider dataVersionProvider, int rewardType = (int)IntervalRewardType.reward_A)
 		{
 			string versionKey = IntervalRewardHelper.GetVersionKeyForRewardType (rewardType);
 			int versionForData = dataVersionProvider.GetVersionForData (versionKey);

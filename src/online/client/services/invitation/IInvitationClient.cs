@@ -21,6 +21,8 @@ namespace online.client.services.invitation
 
         IServiceRequest<InvitationCancelResponse> Cancel(long invitationId);
 
+        IServiceRequest<InvitationSetStatusResponse> SetStatus(long invitationId, InvitationStatus status);
+
         InvitationDTO[] GetInvitationsHandledBy(IInvitationOutputHandler invitationOutputHandler);
 
         /// <summary>

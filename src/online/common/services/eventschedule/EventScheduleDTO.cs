@@ -12,5 +12,10 @@ namespace online.common.services.eventschedule
 		public DateTime endTime;
 		public DateTime? nextRunOn;
 		public long? itemTxScheduleDef_id;
+
+		public EventScheduleDTO Clone()
+		{
+			return (EventScheduleDTO)MemberwiseClone();
+		}
 	}
 }

@@ -6,7 +6,7 @@ namespace online.common.services.productkey
 	public class ProductKeyRedemption
 	{
 		public long id;
-		public string productKey;
+		public string prodKey;
 		public long product_id;
 		public string productName;
 		public DateTime? redeemedOn;

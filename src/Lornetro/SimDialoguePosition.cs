@@ -1,0 +1,8 @@
+namespace Lornetro
+{
+    public enum SimDialoguePosition
+    {
+        Left,
+        Right,
+    }
+}

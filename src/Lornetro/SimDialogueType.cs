@@ -1,0 +1,8 @@
+namespace Lornetro
+{
+    public enum SimDialogueType
+    {
+        Ally,
+        Enemy,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Lornetro
+{
+    public enum SimStoryType
+    {
+        Dialogue,
+        CutScene,
+    }
+}
