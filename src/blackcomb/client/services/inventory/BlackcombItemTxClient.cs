@@ -260,20 +260,20 @@ namespace blackcomb.client.services.inventory
 
 		public bool PowerUpCharacter(long characterInstanceId, long starLevel, ItemTxCommandPowerUp.ItemReference[] materials, Dictionary<SimAbilityIndex, int> deltas, IDataVersionProvider dataVersionProvider)
 		{
-			var starLevelTunableDefs = SimDataManager.GetAllTunableObjectsOfType(SimDataTypes.CharacterRankData, instanceId: 1);
+			var starLevelTunableDefs = SimDataManager.GetAllTunableObjectsOfType(SimDataTypes.CharacterRankData, dataVersion: 1);
 			var starLevelDef = starLevelTunableDefs[(int)starLevel] as SimGrowthCurveDefinition;
 
-			var maxLevel = GlobalVars.GetMaxLevelForItemTier(SimDataTypes.Characters, starLevel);
+			var maxLevel = GlobalVars.GetMaxLevelForItemTier(SimDataTypes.Characters, (int)starLevel);
 
 			return PowerUpItem(characterInstanceId, starLevel, starLevelDef, maxLevel, materials, deltas, dataVersionProvider);
 		}
 
 		public bool PowerUpTalisman(long talismanInstanceId, long starLevel, ItemTxCommandPowerUp.ItemReference[] materials, IDataVersionProvider dataVersionProvider)
 		{
-			var starLevelTunableDefs = SimDataManager.GetAllTunableObjectsOfType(SimDataTypes.TalismanRankData, instanceId: 1);
+			var starLevelTunableDefs = SimDataManager.GetAllTunableObjectsOfType(SimDataTypes.TalismanRankData, dataVersion: 1);
 			var starLevelDef = starLevelTunableDefs[(int)starLevel] as SimGrowthCurveDefinition;
 
-			var maxLevel = GlobalVars.GetMaxLevelForItemTier(SimDataTypes.Talisman, starLevel);
+			var maxLevel = GlobalVars.GetMaxLevelForItemTier(SimDataTypes.Talisman, (int)starLevel);
 
 			return PowerUpItem(talismanInstanceId, starLevel, starLevelDef, maxLevel, materials, null, dataVersionProvider);
 		}
@@ -398,7 +398,7 @@ namespace blackcomb.client.services.inventory
 		{
 			var player = playerClient.Player;
 
-			var versions = new BlackDataVersionProvider(player.versions);
+			IDataVersionProvider versions = new BlackDataVersionProvider(player.versions);
 			int playerRankDataVersion = versions.GetVersionForData("24ad322f-f9ff-46a8-acd4-0b16b783bcad");
 			var xpRangesBase = SimDataManager.GetAllTunableObjectsOfType(SimDataTypes.PlayerRankData, playerRankDataVersion)[0];
 			xpRanges = xpRangesBase as SimGrowthCurveDefinition;

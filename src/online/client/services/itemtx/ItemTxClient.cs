@@ -386,6 +386,11 @@ namespace online.client.services.itemtx
 			}
 		}
 
+		public int FindNextAvailableSequenceInSlot(long itemDefId, long? slotId, bool allowOverflow)
+		{
+			return slotId.HasValue ? FindNextAvailableSequenceInSlot(itemDefId, slotId.Value, allowOverflow) : -1;
+		}
+
 		public List<long> FindAllAvailableSequencesInSlot(long slotId, int warnLimit, int maxLimit)
 		{
 			List<long> free = new List<long>();

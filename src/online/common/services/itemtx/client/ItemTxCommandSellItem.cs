@@ -9,7 +9,7 @@ namespace online.common.services.itemtx.client
 
 		public long ItemInstanceId { get; set; }
 		public long ItemDefId { get; set; }
-		public int Quantity { get; set; }
+		public long Quantity { get; set; }
 		public int Level { get; set; }
 		public int RollSequence { get; set; }
 	}
