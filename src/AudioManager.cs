@@ -270,6 +270,12 @@ public class AudioManager : Singleton<AudioManager>
         PlayScreenMusic(topScreen.name);
     }
 
+    // The music of the screen on top.
+    public void PlayScreenMusic()
+    {
+        HandleScreenPushed();
+    }
+
     public void PlayScreenMusic(string screenName)
     {
         //find the screen name
@@ -403,6 +409,14 @@ public class AudioManager : Singleton<AudioManager>
         SetCurrentAudioSource(audioClip);
 
         ConfigureMusic(frontEndMusicGroup, frontEndMusicSnap, frontEndMusicTransitionTime);
+    }
+
+    /// <summary>
+    /// Stop the music.
+    /// </summary>
+    public void StopMusic()
+    {
+        StopMusic(false);
     }
 
     /// <summary>

@@ -47,7 +47,7 @@ public class BlackcombTrooperPanel :
 
     private void PopulateAll()
     {
-        BlackcombFriendsListScreen.SetPanelState(BlackcombFriendsListScreen.PanelState.Loading);
+        BlackcombFriendsListScreen.SetPanelState(BlackcombFriendsListScreen.State.MyTrooper);
         PopulateFriends(Singleton<BlackcombSocialFriendsManager>.Instance.GetInvitationsSent(), Singleton<BlackcombSocialFriendsManager>.Instance.GetAllTroopers(), grid);
         PopulateEmpty();        
         grid.repositionNow = true;

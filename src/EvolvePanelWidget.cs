@@ -11,6 +11,7 @@ using online.common.services.itemtx;
 public class EvolvePanelWidget : UpgradePanelWidget {
 
     public bool Evolving { get; private set; }
+    private EvolveType evolveType;
 
     [SerializeField] GameObject characterInfoContainer;
     [SerializeField] GameObject talismanInfoContainer;

@@ -157,7 +157,7 @@ public class InventorySkillStatsPanel : InventoryBasePanel
 
 			if(abilityModel != null)
 			{
-				if(abilityModel is CharacterAbilityViewModel ) abilitySlots[i].Configure(abilityModel as CharacterAbilityViewModel, OnClickAbility);
+				if(abilityModel is CharacterAbilityViewModel ) abilitySlots[i].Configure(abilityModel as CharacterAbilityViewModel, new System.Action<CharacterAbilityViewModel>(OnClickAbility));
 				else abilitySlots[i].Configure(abilityModel, OnClickAbility);
 			}
 			else

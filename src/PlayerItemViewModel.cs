@@ -60,6 +60,16 @@ public class PlayerItemViewModel : ItemViewModel, IPlayerItemViewModel
 		return x.ItemDTO.level.CompareTo(y.ItemDTO.level);
 	}
 
+	public static int NameSorterAsc(IPlayerItemViewModel x, IPlayerItemViewModel y)
+	{
+		return ItemViewModel.NameSorterAsc((ItemViewModel)x, (ItemViewModel)y);
+	}
+
+	public static int IdSorterAsc(IPlayerItemViewModel x, IPlayerItemViewModel y)
+	{
+		return x.ItemDTO.id.CompareTo(y.ItemDTO.id);
+	}
+
 	public static int ClassSorterAsc(IPlayerItemViewModel x, IPlayerItemViewModel y)
 	{
 		return ItemViewModel.ClassSorterAsc((ItemViewModel)x, (ItemViewModel)y);

@@ -5,7 +5,7 @@ using online.common.services.itemtx;
 //
 // A stack of a material (rune or echo) the player owns.
 //
-public class PlayerMaterialViewModel : MaterialViewModel
+public class PlayerMaterialViewModel : MaterialViewModel, IPlayerItemViewModel
 {
 	public ItemInstanceDTO ItemDTO { get; private set; }
 
@@ -21,10 +21,28 @@ public class PlayerMaterialViewModel : MaterialViewModel
 		}
 	}
 
+	public bool IsLocked {
+		get {
+			return InventoryTools.IsLocked(this.ItemDTO.id);
+		}
+	}
+
+	public bool IsStackable {
+		get {
+			return InventoryTools.ItemIsStackable(this.ItemDTO.itemDef_id);
+		}
+	}
+
 	public long Quantity {
 		get {
 			return this.ItemDTO.quantity;
 		}
+	}
+
+	// Ability echoes first.
+	public static int AbilityEchoSorter(IPlayerItemViewModel x, IPlayerItemViewModel y)
+	{
+		return PlayerEchoViewModel.AbilityEchoSorter(x, y);
 	}
 
 	public static int EvolutionMaterialSortAsc(IPlayerItemViewModel x, IPlayerItemViewModel y)

@@ -311,7 +311,7 @@ public class PowerUpScreen : BlackcombScreen, ISellScreen
     public override void OnReturn(UIScreen fromScreen)
     {
         base.OnReturn(fromScreen);
-        if (fromScreen.GetType() == typeof(RealMoneyStoreScreen))
+        if (fromScreen.GetType() == typeof(RealMoneyStoreScreen2))
         {
             ScreenManager.Instance.PopScreen<GenericPopupTwo>();
         }

@@ -34,6 +34,9 @@ public class SelectableItemsScrollableList : ScrollableList
     // The models of the selected elements, in the order they were selected.
     protected LinkedList<SelectableListElementModel> currentElements = new LinkedList<SelectableListElementModel>();
 
+    // In multiselect, how many elements can be selected at once (0: no limit).
+    protected int maxSelectableElements;
+
     // The element being held down, if any.
     protected SelectableListElement pressedElement;
 
@@ -58,6 +61,10 @@ public class SelectableItemsScrollableList : ScrollableList
                     current.selected = false;
                 }
                 currentElements.Clear();
+            }
+            else if (maxSelectableElements > 0 && currentElements.Count >= maxSelectableElements)
+            {
+                return;
             }
             model.selected = true;
             currentElements.AddLast(model);

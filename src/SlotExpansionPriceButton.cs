@@ -2,6 +2,7 @@ using UnityEngine;
 using TalviNia.Tags;
 
 using Lornetro;
+using SimLootTypes = Lornetro.SimLootType;
 
 public class SlotExpansionPriceButton : MonoBehaviour 
 {

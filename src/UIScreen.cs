@@ -28,6 +28,20 @@ public class UIScreen : MonoBehaviour
 
     public bool IsPushed { get; private set; }
 
+    private UIScreenTransitioner transitioner;
+
+    public UIScreenTransitioner Transitioner
+    {
+        get
+        {
+            if (transitioner == null)
+            {
+                transitioner = new UIScreenTransitioner();
+            }
+            return transitioner;
+        }
+    }
+
     public bool IsTransitioning { get; private set; }
 
     public bool IsOverlay { get; private set; }
@@ -152,7 +166,12 @@ public class UIScreen : MonoBehaviour
 
     internal void SetTransitioning(bool transitioning)
     {
+        bool popEnded = IsTransitioning && !transitioning && !IsPushed;
         IsTransitioning = transitioning;
+        if (popEnded && transitioner != null)
+        {
+            EventDelegate.Execute(transitioner.PopTransitionComplete);
+        }
     }
 
     internal void SetOverlay(bool overlay)

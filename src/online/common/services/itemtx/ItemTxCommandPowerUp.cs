@@ -10,7 +10,7 @@ namespace online.common.services.itemtx
 		public class ItemReference
 		{
 			public long ReferenceID { get; set; }
-			public int Quantity { get; set; }
+			public long Quantity { get; set; }
 			public long ItemInstanceId { get; set; }
 		}
 

@@ -1,0 +1,8 @@
+/// <summary>
+/// What the evolve panel evolves.
+/// </summary>
+public enum EvolveType
+{
+    CHARACTER,
+    TALISMAN,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Shared strings.
+/// </summary>
+public static class GARLETORString
+{
+	public const string EMPTY = "";
+}
