@@ -36,35 +36,6 @@ namespace online.common.services
 			return s.ReadByte() == 0 ? null : s.ReadString();
 		}
 
-		protected static void WriteMap(BinaryWriter s, Dictionary<string, string> value)
-		{
-			s.Write(value == null ? -1 : value.Count);
-			if (value != null)
-			{
-				foreach (KeyValuePair<string, string> pair in value)
-				{
-					s.Write(pair.Key);
-					WriteString(s, pair.Value);
-				}
-			}
-		}
-
-		protected static Dictionary<string, string> ReadMap(BinaryReader s)
-		{
-			int count = s.ReadInt32();
-			if (count < 0)
-			{
-				return null;
-			}
-			Dictionary<string, string> value = new Dictionary<string, string>(count);
-			for (int i = 0; i < count; i++)
-			{
-				string key = s.ReadString();
-				value[key] = ReadString(s);
-			}
-			return value;
-		}
-
 		protected static void WriteDate(BinaryWriter s, DateTime? value)
 		{
 			s.Write(value.HasValue);
@@ -86,7 +57,7 @@ namespace online.common.services
 			WriteString(s, displayName);
 			WriteString(s, countryCode);
 			WriteString(s, imageUrl);
-			WriteMap(s, meta);
+			CustomSerializerUtils.SerializeStringStringDictionary(s, meta);
 			WriteDate(s, lastLoginOn);
 		}
 
@@ -97,7 +68,7 @@ namespace online.common.services
 			displayName = ReadString(s);
 			countryCode = ReadString(s);
 			imageUrl = ReadString(s);
-			meta = ReadMap(s);
+			meta = CustomSerializerUtils.DeserializeStringStringDictionary(s);
 			lastLoginOn = ReadDate(s);
 		}
 	}
