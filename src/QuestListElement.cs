@@ -21,6 +21,13 @@ public class QuestListElement : ScrollableListElement
 
 	private static readonly Vector2 extendedSize = new Vector2(650, 464);
 
+	public enum State
+	{
+		NORMAL,
+		COLLAPSED = NORMAL,
+		EXTENDED
+	}
+
 	// VARIABLES --------------------------------------------------
 	[RagTag("Name_Lbl")] private UILabel nameLbl;
 
@@ -74,6 +81,8 @@ public class QuestListElement : ScrollableListElement
 	public float WidgetXExtendedSize { get { return collapsedSize.x; } }
 
 	public UIWidget Widget { get; private set; }
+
+	public State WidgetInternalState { get; private set; }
 
 	private void OnEnable()
 	{

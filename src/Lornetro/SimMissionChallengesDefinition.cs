@@ -9,7 +9,7 @@ namespace Lornetro
 		public string challengeType;
 		public string challengeGoal;
 		public string reward;
-		public int group;
+		public string group;
 		public int order;
 
 		public SimMissionChallengesDefinition() : base(SimDataTypes.MissionChallenge)

@@ -149,6 +149,29 @@ namespace TalviNia
 			return text;
 		}
 
+		// As above, the values given one by one.
+		public string GetSubstitutedLocString(string key, string[] keys, params object[] values)
+		{
+			return Substitute(GetLocString(key), keys, values, false);
+		}
+
+		// The string of key with tokens replaced, given as token, value, token, value ...
+		public string GetSubstitutedLocString(string key, params object[] tokensAndValues)
+		{
+			if (tokensAndValues == null)
+			{
+				return GetLocString(key);
+			}
+			string[] keys = new string[tokensAndValues.Length / 2];
+			object[] values = new object[keys.Length];
+			for (int i = 0; i < keys.Length; i++)
+			{
+				keys[i] = tokensAndValues[2 * i] != null ? tokensAndValues[2 * i].ToString() : null;
+				values[i] = tokensAndValues[2 * i + 1];
+			}
+			return Substitute(GetLocString(key), keys, values, false);
+		}
+
 		public string GetSubstitutedEnglishString(string key, string[] keys, object[] values, bool wrapKeys = false)
 		{
 			return Substitute(GetEnglishString(key), keys, values, wrapKeys);

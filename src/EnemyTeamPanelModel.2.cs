@@ -1,0 +1,6 @@
+using Lornetro;
+
+partial class EnemyTeamPanelModel
+{
+    private SimQuestDefinition questSimDef;
+}
