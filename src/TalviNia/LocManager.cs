@@ -138,11 +138,6 @@ namespace TalviNia
 			return Substitute(GetLocString(key), keys, values, wrapKeys);
 		}
 
-		public string GetSubstitutedLocString(string key, string[] keys, params object[] values)
-		{
-			return Substitute(GetLocString(key), keys, values, false);
-		}
-
 		// The string of key with "{0}", "{1}" ... replaced by values in order.
 		public string GetSubstitutedLocString(string key, params string[] values)
 		{
