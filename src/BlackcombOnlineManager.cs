@@ -191,7 +191,7 @@ public class BlackcombOnlineManager : GameAccountManager {
 	}
 
 	private common.x.persistence.AntiTamperPlayerPrefPersistor playerPrefs;
-	private long playerPrefsUserId;
+	private string playerPrefsUserId;
 
 	/// <summary>
 	/// The local preferences of the logged in user.
@@ -199,8 +199,10 @@ public class BlackcombOnlineManager : GameAccountManager {
 	public common.x.persistence.AntiTamperPlayerPrefPersistor PlayerPrefs {
 		get {
 			if (playerPrefs == null || playerPrefsUserId != LoginUserId) {
+				long userId;
 				playerPrefsUserId = LoginUserId;
-				playerPrefs = new common.x.persistence.AntiTamperPlayerPrefPersistor(playerPrefsUserId);
+				long.TryParse(playerPrefsUserId, out userId);
+				playerPrefs = new common.x.persistence.AntiTamperPlayerPrefPersistor(userId);
 			}
 			return playerPrefs;
 		}
