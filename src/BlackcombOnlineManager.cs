@@ -190,6 +190,24 @@ public class BlackcombOnlineManager : GameAccountManager {
 		SocialPointsReward = reward;
 	}
 
+	private common.x.persistence.AntiTamperPlayerPrefPersistor playerPrefs;
+	private string playerPrefsUserId;
+
+	/// <summary>
+	/// The local preferences of the logged in user.
+	/// </summary>
+	public common.x.persistence.AntiTamperPlayerPrefPersistor PlayerPrefs {
+		get {
+			if (playerPrefs == null || playerPrefsUserId != LoginUserId) {
+				long userId;
+				playerPrefsUserId = LoginUserId;
+				long.TryParse(playerPrefsUserId, out userId);
+				playerPrefs = new common.x.persistence.AntiTamperPlayerPrefPersistor(userId);
+			}
+			return playerPrefs;
+		}
+	}
+
 	public override string GetServerUrl() {
         return ServerSelector.SelectedServerUrl;
 	}

@@ -86,6 +86,11 @@ namespace common.x.persistence
 			SaveText(key, value.ToString(CultureInfo.InvariantCulture));
 		}
 
+		public void Save(string key, ulong value)
+		{
+			SaveText(key, value.ToString(CultureInfo.InvariantCulture));
+		}
+
 		public void Save(string key, bool value)
 		{
 			SaveText(key, value ? "1" : "0");
@@ -99,6 +104,26 @@ namespace common.x.persistence
 		public string LoadString(string key, string defaultValue = null)
 		{
 			return LoadText(key) ?? defaultValue;
+		}
+
+		public string LoadStr(string key)
+		{
+			return LoadString(key);
+		}
+
+		public void SaveDateTime(string key, DateTime value)
+		{
+			SaveText(key, value.ToUniversalTime().Ticks.ToString(CultureInfo.InvariantCulture));
+		}
+
+		public DateTime? LoadDateTime(string key)
+		{
+			long ticks;
+			if (!long.TryParse(LoadText(key), NumberStyles.Integer, CultureInfo.InvariantCulture, out ticks))
+			{
+				return null;
+			}
+			return new DateTime(ticks, DateTimeKind.Utc);
 		}
 
 		public int LoadInt(string key, int defaultValue = 0)
