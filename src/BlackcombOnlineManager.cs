@@ -208,6 +208,36 @@ public class BlackcombOnlineManager : GameAccountManager {
 		}
 	}
 
+	/// <summary>
+	/// The in-app purchases of the item shop, as the start response gave them.
+	/// </summary>
+	public online.common.services.iap.PurchaseItemTxDTO[] ItemShopIaps {
+		get;
+		private set;
+	}
+
+	/// <summary>
+	/// Merges the receipts the server's data sync reports into the local user data.
+	/// </summary>
+	/// <returns>Whether the server misses some of the local receipts, so that the local data goes to it.</returns>
+	private bool ApplyDataSync(Dictionary<string, string> dataSyncResult) {
+		List<string> serverReceipts = new List<string>();
+		string receiptsJson;
+		if (dataSyncResult.TryGetValue("receipts", out receiptsJson) && !string.IsNullOrEmpty(receiptsJson)) {
+			serverReceipts = JSON.Load(receiptsJson).Make<List<string>>() ?? serverReceipts;
+		}
+		if (UserData.receipts == null) {
+			UserData.receipts = new List<string>();
+		}
+		bool serverMissesData = UserData.receipts.Exists(receipt => !serverReceipts.Contains(receipt));
+		foreach (string receipt in serverReceipts) {
+			if (!UserData.receipts.Contains(receipt)) {
+				UserData.receipts.Add(receipt);
+			}
+		}
+		return serverMissesData;
+	}
+
 	public override string GetServerUrl() {
         return ServerSelector.SelectedServerUrl;
 	}
