@@ -144,11 +144,6 @@ namespace TalviNia
 			return Substitute(GetLocString(key), keys, values, wrapKeys);
 		}
 
-		public string GetSubstitutedLocString(string key, string[] keys, params object[] values)
-		{
-			return Substitute(GetLocString(key), keys, values, false);
-		}
-
 		// The string of key with "{0}", "{1}" ... replaced by values in order.
 		public string GetSubstitutedLocString(string key, params string[] values)
 		{
@@ -158,6 +153,29 @@ namespace TalviNia
 				text = text.Replace("{" + i + "}", values[i]);
 			}
 			return text;
+		}
+
+		// As above, the values given one by one.
+		public string GetSubstitutedLocString(string key, string[] keys, params object[] values)
+		{
+			return Substitute(GetLocString(key), keys, values, false);
+		}
+
+		// The string of key with tokens replaced, given as token, value, token, value ...
+		public string GetSubstitutedLocString(string key, params object[] tokensAndValues)
+		{
+			if (tokensAndValues == null)
+			{
+				return GetLocString(key);
+			}
+			string[] keys = new string[tokensAndValues.Length / 2];
+			object[] values = new object[keys.Length];
+			for (int i = 0; i < keys.Length; i++)
+			{
+				keys[i] = tokensAndValues[2 * i] != null ? tokensAndValues[2 * i].ToString() : null;
+				values[i] = tokensAndValues[2 * i + 1];
+			}
+			return Substitute(GetLocString(key), keys, values, false);
 		}
 
 		public string GetSubstitutedEnglishString(string key, string[] keys, object[] values, bool wrapKeys = false)
