@@ -275,7 +275,7 @@ namespace DordaLia
             blackcomb.common.services.loot.BlackcombLootEvaluator.ResetStaticVariables();
             SimQuestDefinition.ResetStaticVariables();
             SimDataManager.ResetStaticVariables();
-            BattleFormationDef.ResetStaticVariables();
+            SimScenarioData.BattleFormationDef.ResetStaticVariables();
             CharacterAnimator.ResetStaticVariables();
             Unibiller.ResetStaticVariables();
             GARLETORNativeHelpers.ResetStaticVariables();

@@ -5,6 +5,11 @@ namespace GARLETOR
         // The manager whose state is being ticked, for objects that raise events without being handed it.
         public static SimManager simManager;
 
+        public static void ResetStaticVariables()
+        {
+            simManager = null;
+        }
+
         public int objectId = -1;
         public FactionType faction;
 
