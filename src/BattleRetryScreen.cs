@@ -10,6 +10,7 @@ using TalviNia;
 using TalviNia.Tags;
 using UnityEngine;
 using PathologicalGames;
+using SceneIds = SceneIDs;
 
 public class BattleRetryScreen : BlackcombScreen {
 
@@ -39,6 +40,7 @@ public class BattleRetryScreen : BlackcombScreen {
 	private static readonly DisplayedErrorCodes.DisplayedErrors _dErr = new DisplayedErrorCodes.DisplayedErrors("BattleRetryScreen");
 
 	private Dictionary<int, SimTunableObject> questDict;
+	private SimEventBaseDefinition nextEvent;
 
 	private BattleRetryScreenOverlayModel _model;
 	public bool revivePlayer;

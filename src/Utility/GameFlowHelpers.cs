@@ -20,6 +20,17 @@ namespace Utility
         }
 
         /// <summary>
+        /// Starts the game over on this device: what it stored locally (its account, settings) is deleted, and the app
+        /// resets as for an account switch.
+        /// </summary>
+        public static void ResetGame()
+        {
+            PlayerPrefs.DeleteAll();
+            PlayerPrefs.Save();
+            ResetApp(true);
+        }
+
+        /// <summary>
         /// Resets the app to its first scene; accountSwitch tells the reset component that the account changes too.
         /// </summary>
         public static void ResetApp(bool accountSwitch)

@@ -36,6 +36,35 @@ namespace online.common.services
 			return s.ReadByte() == 0 ? null : s.ReadString();
 		}
 
+		protected static void WriteMap(BinaryWriter s, Dictionary<string, string> value)
+		{
+			s.Write(value == null ? -1 : value.Count);
+			if (value != null)
+			{
+				foreach (KeyValuePair<string, string> pair in value)
+				{
+					s.Write(pair.Key);
+					WriteString(s, pair.Value);
+				}
+			}
+		}
+
+		protected static Dictionary<string, string> ReadMap(BinaryReader s)
+		{
+			int count = s.ReadInt32();
+			if (count < 0)
+			{
+				return null;
+			}
+			Dictionary<string, string> value = new Dictionary<string, string>(count);
+			for (int i = 0; i < count; i++)
+			{
+				string key = s.ReadString();
+				value[key] = ReadString(s);
+			}
+			return value;
+		}
+
 		protected static void WriteDate(BinaryWriter s, DateTime? value)
 		{
 			s.Write(value.HasValue);
@@ -57,7 +86,7 @@ namespace online.common.services
 			WriteString(s, displayName);
 			WriteString(s, countryCode);
 			WriteString(s, imageUrl);
-			CustomSerializerUtils.SerializeStringStringDictionary(s, meta);
+			WriteMap(s, meta);
 			WriteDate(s, lastLoginOn);
 		}
 
@@ -68,7 +97,7 @@ namespace online.common.services
 			displayName = ReadString(s);
 			countryCode = ReadString(s);
 			imageUrl = ReadString(s);
-			meta = CustomSerializerUtils.DeserializeStringStringDictionary(s);
+			meta = ReadMap(s);
 			lastLoginOn = ReadDate(s);
 		}
 	}
