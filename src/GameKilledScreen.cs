@@ -26,7 +26,7 @@ public class GameKilledScreen : BlackcombScreen
     /// <summary>
     /// Flag that's set if the player revived after a fatal damage
     /// </summary>
-    public bool Revived { private set; get; }
+    public bool Revived { set; get; }
     
     /// <summary>
     /// UIScreen's OnPush

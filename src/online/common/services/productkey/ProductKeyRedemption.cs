@@ -6,9 +6,14 @@ namespace online.common.services.productkey
 	public class ProductKeyRedemption
 	{
 		public long id;
-		public string prodKey;
+		public string productKey;
 		public long product_id;
 		public string productName;
 		public DateTime? redeemedOn;
+
+		public string prodKey
+		{
+			get { return productKey; }
+		}
 	}
 }
