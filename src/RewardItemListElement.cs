@@ -14,7 +14,7 @@ public class RewardItemListElement: ScrollableListElement
 		LootTableEvaluatorOutput.Item itemReward = Data as LootTableEvaluatorOutput.Item;
 		if(itemReward != null)
 		{
-			ISimTunableObject temp = GameLoader.DataManager.GetAllTunableObjectsOfType((SimDataTypes)itemReward.Type, (int)ID.SimIdBases.READABLE_BASE)[(int)itemReward.ReferenceID];
+			SimTunableObject temp = GameLoader.DataManager.GetAllTunableObjectsOfType((SimDataTypes)itemReward.Type, (int)ID.SimIdBases.READABLE_BASE)[(int)itemReward.ReferenceID];
 			SimItemDefinition itemDef = temp as SimItemDefinition;
 
 			ItemViewModel viewModel = new ItemViewModel(itemDef, -1);

@@ -2,6 +2,12 @@ using UnityEngine;
 
 public partial class ScrollableList
 {
+	// Loads new data into the list with the pool and prefabs it was last loaded with.
+	public void LoadList(System.Collections.IList data)
+	{
+		LoadList(data, poolName, prefabName, fillerPrefabName);
+	}
+
 	public void UpdateElements()
 	{
 		UpdateListElements();

@@ -1,6 +1,7 @@
 using blackcomb.client.services;
 using blackcomb.common.services.quest;
 using online.common.services.photon;
+using Lornetro;
 using UnityEngine;
 
 public class SecretLocationNotificationWidget : MonoBehaviour
