@@ -12,5 +12,9 @@ namespace Lornetro
         Challenger,
         PlayerChallenger,
         Eddie,
+        Assassin,
+        Conjuror,
+        Player = Primary,
+        Player1 = Primary,
     }
 }

@@ -22,7 +22,13 @@ namespace TalviNia
 		private readonly Dictionary<string, string> localStrings = new Dictionary<string, string>();
 		private bool ready;
 
-		public LanguageCode currentLanguageCode { get; private set; }
+		private LanguageCode languageCode;
+
+		public LanguageCode currentLanguageCode
+		{
+			get { return languageCode; }
+			set { if (value != languageCode) SelectLanguage(value); }
+		}
 
 		public static new void ResetStaticVariables()
 		{
@@ -56,7 +62,7 @@ namespace TalviNia
 
 		private void LoadLanguage(LanguageCode code)
 		{
-			currentLanguageCode = code;
+			languageCode = code;
 			TextAsset english = Resources.Load<TextAsset>(FILE_PREFIX + GetFileLanguageName(LanguageCode.EN));
 			if (english != null)
 			{
@@ -136,6 +142,11 @@ namespace TalviNia
 		public string GetSubstitutedLocString(string key, string[] keys, object[] values, bool wrapKeys = false)
 		{
 			return Substitute(GetLocString(key), keys, values, wrapKeys);
+		}
+
+		public string GetSubstitutedLocString(string key, string[] keys, params object[] values)
+		{
+			return Substitute(GetLocString(key), keys, values, false);
 		}
 
 		// The string of key with "{0}", "{1}" ... replaced by values in order.
