@@ -160,12 +160,6 @@ namespace TalviNia
 			return text;
 		}
 
-		// As above, the values given one by one.
-		public string GetSubstitutedLocString(string key, string[] keys, params object[] values)
-		{
-			return Substitute(GetLocString(key), keys, values, false);
-		}
-
 		// The string of key with tokens replaced, given as token, value, token, value ...
 		public string GetSubstitutedLocString(string key, params object[] tokensAndValues)
 		{
