@@ -11,6 +11,11 @@ public class HomeScreenModelPayload : ScreenModelPayload
     public const String SECRET_LOCATIONS = "secretLocationDungeon";
   }
   
+  public class HomeScreenTransitionType
+  {
+    public const String Home = "none";
+  }
+
   /// <summary>
   /// Starts empty rather than null.
   /// </summary>

@@ -256,7 +256,7 @@ public class TeamPanel : MonoBehaviour
             {
                 rented.Add(new RentalTrooperDTO
                 {
-                    trooperUserId = Convert.ToInt64(slot.TrooperUserInfo.userId),
+                    trooperUserId = Convert.ToInt64(slot.TrooperUserInfo.id),
                     trooperInstanceId = model.ItemInstanceId
                 });
             }
