@@ -1326,4 +1326,35 @@ public class AudioManager : Singleton<AudioManager>
             }
         }
     }
+
+    // A bank of sound labels, each naming an audio clip.
+    [System.Serializable]
+    public class AudioLabel
+    {
+        public string clipName;
+    }
+
+    [System.Serializable]
+    public class AudioPool
+    {
+        public List<AudioLabel> labels = new List<AudioLabel>();
+    }
+
+    public List<AudioPool> AssetPools = new List<AudioPool>();
+
+    // Whether a music loop is playing, given as a prefab's loop or as a clip.
+    public bool CheckMusicPrefabLoopPlaying()
+    {
+        return currentLoopInfo != null || (currentMusicAudioSource != null && currentMusicAudioSource.isPlaying && currentMusicAudioSource.loop);
+    }
+
+    // Plays clip as the looping music.
+    public void PlayMusicPrefabLoop(AudioClip clip)
+    {
+        PlayFrontEndMusic(clip);
+        if (currentMusicAudioSource != null)
+        {
+            currentMusicAudioSource.loop = true;
+        }
+    }
 }

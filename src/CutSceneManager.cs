@@ -124,4 +124,108 @@ public class CutSceneManager : MonoBehaviour
 	void OnDestroy() {
 		ServiceLocator.Unregister<CutSceneManager>();
 	}
+
+	private const string STORY_PANEL_PREFAB = "StoryCutScenePanel";
+
+	private List<object> cutscene = new List<object>();
+	private List<string> characters = new List<string>();
+	private List<MultiItemDefintion> characterItems = new List<MultiItemDefintion>();
+
+	/// <summary>
+	/// The elements of a story's cut scene, in order: its dialogue lines and sounds.
+	/// </summary>
+	public List<object> Cutscene { get { return cutscene; } }
+
+	/// <summary>
+	/// The names of the characters that speak in the cut scene, each once.
+	/// </summary>
+	public List<string> Characters { get { return characters; } }
+
+	public CutSceneManager()
+	{
+	}
+
+	public CutSceneManager(Lornetro.SimDialogueDefinition[] dialogue)
+	{
+		if (dialogue == null)
+		{
+			return;
+		}
+		foreach (Lornetro.SimDialogueDefinition line in dialogue)
+		{
+			cutscene.Add(line);
+			foreach (string character in line.Characters)
+			{
+				if (!string.IsNullOrEmpty(character) && !characters.Contains(character))
+				{
+					characters.Add(character);
+					characterItems.Add(new MultiItemDefintion { Model_Prefab = Resources.Load<GameObject>(character) });
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// The visual of the character at index in Characters.
+	/// </summary>
+	public CutSceneCharacter UseCharacter(int index)
+	{
+		return new CutSceneCharacter(characters[index], characterItems[index]);
+	}
+
+	/// <summary>
+	/// Plays the cut scene's dialogue lines one after the other in the story panel.
+	/// </summary>
+	public IEnumerator ProcessCutscene()
+	{
+		_isProcessing = true;
+		GameObject panelPrefab = Resources.Load<GameObject>(STORY_PANEL_PREFAB);
+		StoryScreen storyScreen = Object.FindObjectOfType<StoryScreen>();
+
+		foreach (object element in cutscene)
+		{
+			if (!_isProcessing)
+			{
+				break;
+			}
+			Lornetro.SimDialogueDefinition line = element as Lornetro.SimDialogueDefinition;
+			if (line == null || panelPrefab == null)
+			{
+				continue;
+			}
+
+			GameObject panelObject = (GameObject)Object.Instantiate(panelPrefab);
+			StoryCutScenePanel panel = panelObject.GetComponent<StoryCutScenePanel>();
+			if (panel != null)
+			{
+				currentCutScene = panel;
+				panel.SetCutSceneData(new StoryCutScenePanel.StoryCutScenePanelModel(line, storyScreen));
+				panel.ConfigureCutScene();
+				panel.Play();
+				while (_isProcessing && !panel.IsComplete)
+				{
+					yield return null;
+				}
+				currentCutScene = null;
+			}
+			Object.Destroy(panelObject);
+		}
+
+		_isProcessing = false;
+	}
+
+	/// <summary>
+	/// A character of a cut scene and its visual.
+	/// </summary>
+	public class CutSceneCharacter
+	{
+		public string Name { get; private set; }
+		public MultiItemDefintion MultiItemDef { get; private set; }
+
+		public CutSceneCharacter(string name, MultiItemDefintion multiItemDef)
+		{
+			Name = name;
+			MultiItemDef = multiItemDef;
+		}
+	}
 }

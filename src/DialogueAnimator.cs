@@ -33,4 +33,43 @@ public class DialogueAnimator : MonoBehaviour {
             }
         }
     }
+
+    public const string SPEAKER = "Speaker";
+    public const string DIM = "Dim";
+    public const string DIMMED = "Dimmed";
+
+    // The animator state the character stands in while another one speaks.
+    public string DimState { get; set; }
+
+    // Where the character stands while in a dialogue.
+    public Transform DialogueLocation {
+        get {
+            Transform location = transform.Find("DialogueLocation");
+            return location != null ? location : transform;
+        }
+    }
+
+    public void ResetAnim() {
+        StopAllCoroutines();
+        transform.localPosition = dialoguePositionOffset;
+        transform.localEulerAngles = dialogueRotationOffset;
+    }
+
+    // Plays trigger and moves the character from start to end (offset by dialoguePositionOffset).
+    public void TriggerAnim(string trigger, Vector3 start, Vector3 end) {
+        CharacterAnimator characterAnimator = GetComponent<CharacterAnimator>();
+        if (characterAnimator != null && characterAnimator.animator != null) {
+            characterAnimator.animator.SetTrigger(trigger);
+        }
+        transform.localPosition = start + dialoguePositionOffset;
+        StartCoroutine(MoveTo(end + dialoguePositionOffset));
+    }
+
+    private System.Collections.IEnumerator MoveTo(Vector3 end) {
+        while ((transform.localPosition - end).sqrMagnitude > 0.01f) {
+            transform.localPosition = Vector3.Lerp(transform.localPosition, end, Time.deltaTime * 10f);
+            yield return null;
+        }
+        transform.localPosition = end;
+    }
 }

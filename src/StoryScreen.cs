@@ -127,7 +127,7 @@ public partial class StoryScreen : BlackcombScreen
             Vector3 localPos = (spacing * i) + startPos;
             characterAsset.transform.localPosition = localPos;
             characterAsset.layer = LayerMask.NameToLayer("StoryCamera" + (i + 1));
-            objectsCreator = new VisualObjectsCreator(null);
+            objectsCreator = new VisualObjectsCreator();
             MultiItemDefintion multidef = csManager.UseCharacter(i).MultiItemDef;
             LoadCharacterModel(csManager.Characters[i], multidef.Model_Prefab);
         }

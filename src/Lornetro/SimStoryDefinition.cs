@@ -9,6 +9,7 @@ namespace Lornetro
 	public class SimStoryDefinition : SimEventBaseDefinition, ILornetroQuestDef
 	{
 		public string storyScenario;
+		public int lootValue;
 		private SimDialogueDefinition[] dialogue;
 
 		public SimStoryDefinition()
@@ -246,6 +247,17 @@ namespace Lornetro
 			}
 		}
 		#endregion
+
+		/// <summary>
+		/// What the story's cut scene is made of: its dialogue.
+		/// </summary>
+		public SimDialogueDefinition[] Resources
+		{
+			get
+			{
+				return Dialogue;
+			}
+		}
 
         /// <summary>
         /// This looks very wrong that we are caching the result.

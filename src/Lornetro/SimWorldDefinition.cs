@@ -19,6 +19,8 @@ namespace Lornetro
 		public string	lockedDescription;
 		public string	descriptionLocId;
 		public string	worldMusic;
+		public string	backgroundMusicLabel;
+		public string	backgroundMusicLabel2;
 		public string	encodedDialogueScript;
 		public string	eventType;
 		public string	className;

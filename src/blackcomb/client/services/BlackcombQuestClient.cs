@@ -18,6 +18,9 @@ namespace blackcomb.client.services
 	
 	public class BlackcombQuestClient : AbstractServiceClient, IBlackcombQuest
 	{
+		// Set while the quests' state is being fetched from the server.
+		public static bool IS_QUEST_STATE_LOADING;
+
         public readonly List<IBlackcombQuestDef> questDefs = new List<IBlackcombQuestDef>();
         public Dictionary<int, BlackcombIQuestDefVersions> QuestDefsByIdAndVersion { get; private set; }
         public Dictionary<int, BlackcombQuestDTO> QuestIntancesByDefId           { get; private set; } 
