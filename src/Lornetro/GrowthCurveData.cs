@@ -5,9 +5,9 @@ namespace Lornetro
 	/// </summary>
 	public enum GrowthCurveData
 	{
-		PlayerXP = PlayerRankDataIndexes.XP,
-		PartyCost = PlayerRankDataIndexes.Cost,
-		PlayerStamina = PlayerRankDataIndexes.Stamina,
-		PlayerFriendLimit = PlayerRankDataIndexes.Friends,
+		PlayerXP = 0,
+		PartyCost = 1,
+		PlayerStamina = 2,
+		PlayerFriendLimit = 3,
 	}
 }

@@ -1,10 +1,10 @@
 namespace Lornetro
 {
 	/// <summary>
-	/// Ids of the player rank growth curves the team selection reads.
+	/// Ids of the player rank growth curves the team selection reads (as PlayerRankDataIndexes).
 	/// </summary>
 	public enum PlayerRankEnum
 	{
-		MaxPartyCost = PlayerRankDataIndexes.Cost,
+		MaxPartyCost = 1,
 	}
 }
