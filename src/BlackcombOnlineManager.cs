@@ -191,7 +191,7 @@ public class BlackcombOnlineManager : GameAccountManager {
 	}
 
 	private common.x.persistence.AntiTamperPlayerPrefPersistor playerPrefs;
-	private long playerPrefsUserId;
+	private string playerPrefsUserId;
 
 	/// <summary>
 	/// The local preferences of the logged in user.
@@ -199,11 +199,43 @@ public class BlackcombOnlineManager : GameAccountManager {
 	public common.x.persistence.AntiTamperPlayerPrefPersistor PlayerPrefs {
 		get {
 			if (playerPrefs == null || playerPrefsUserId != LoginUserId) {
+				long userId;
 				playerPrefsUserId = LoginUserId;
-				playerPrefs = new common.x.persistence.AntiTamperPlayerPrefPersistor(playerPrefsUserId);
+				long.TryParse(playerPrefsUserId, out userId);
+				playerPrefs = new common.x.persistence.AntiTamperPlayerPrefPersistor(userId);
 			}
 			return playerPrefs;
 		}
+	}
+
+	/// <summary>
+	/// The in-app purchases of the item shop, as the start response gave them.
+	/// </summary>
+	public online.common.services.iap.PurchaseItemTxDTO[] ItemShopIaps {
+		get;
+		private set;
+	}
+
+	/// <summary>
+	/// Merges the receipts the server's data sync reports into the local user data.
+	/// </summary>
+	/// <returns>Whether the server misses some of the local receipts, so that the local data goes to it.</returns>
+	private bool ApplyDataSync(Dictionary<string, string> dataSyncResult) {
+		List<string> serverReceipts = new List<string>();
+		string receiptsJson;
+		if (dataSyncResult.TryGetValue("receipts", out receiptsJson) && !string.IsNullOrEmpty(receiptsJson)) {
+			serverReceipts = JSON.Load(receiptsJson).Make<List<string>>() ?? serverReceipts;
+		}
+		if (UserData.receipts == null) {
+			UserData.receipts = new List<string>();
+		}
+		bool serverMissesData = UserData.receipts.Exists(receipt => !serverReceipts.Contains(receipt));
+		foreach (string receipt in serverReceipts) {
+			if (!UserData.receipts.Contains(receipt)) {
+				UserData.receipts.Add(receipt);
+			}
+		}
+		return serverMissesData;
 	}
 
 	public override string GetServerUrl() {

@@ -105,7 +105,7 @@ namespace blackcomb.client.services.inventory
 		{
 			const string key = "123cd8a5-580d-4cd7-b898-ef5618ccc655";
 			const string valueTrue = "865bd785-9996-47aa-8e78-aab1225ce8ed";
-			return MetaHelper.ReadMetaValue(meta, key, defaultValue: false) == valueTrue;
+			return MetaHelper.ReadMetaValue(meta, key, createIfNotExists: false) == valueTrue;
 		}
 
 		void GetPrevRepCharacterSequence()
@@ -130,7 +130,7 @@ namespace blackcomb.client.services.inventory
 			}
 			const string isLockedKey = "1ba48045-25ea-4755-ae95-d15c51cd9f19";
 
-			return MetaHelper.ReadMetaValue(MetaHelper.GetMetaMap(item), isLockedKey, defaultValue: false);
+			return MetaHelper.ReadMetaValue(MetaHelper.GetMetaMap(item), isLockedKey, createIfNotExists: false);
 		}
 
 		public bool IsBeginCalled()
@@ -260,20 +260,20 @@ namespace blackcomb.client.services.inventory
 
 		public bool PowerUpCharacter(long characterInstanceId, long starLevel, ItemTxCommandPowerUp.ItemReference[] materials, Dictionary<SimAbilityIndex, int> deltas, IDataVersionProvider dataVersionProvider)
 		{
-			var starLevelTunableDefs = SimDataManager.GetAllTunableObjectsOfType(SimDataTypes.CharacterRankData, instanceId: 1);
+			var starLevelTunableDefs = SimDataManager.GetAllTunableObjectsOfType(SimDataTypes.CharacterRankData, dataVersion: 1);
 			var starLevelDef = starLevelTunableDefs[(int)starLevel] as SimGrowthCurveDefinition;
 
-			var maxLevel = GlobalVars.GetMaxLevelForItemTier(SimDataTypes.Characters, starLevel);
+			var maxLevel = GlobalVars.GetMaxLevelForItemTier(SimDataTypes.Characters, (int)starLevel);
 
 			return PowerUpItem(characterInstanceId, starLevel, starLevelDef, maxLevel, materials, deltas, dataVersionProvider);
 		}
 
 		public bool PowerUpTalisman(long talismanInstanceId, long starLevel, ItemTxCommandPowerUp.ItemReference[] materials, IDataVersionProvider dataVersionProvider)
 		{
-			var starLevelTunableDefs = SimDataManager.GetAllTunableObjectsOfType(SimDataTypes.TalismanRankData, instanceId: 1);
+			var starLevelTunableDefs = SimDataManager.GetAllTunableObjectsOfType(SimDataTypes.TalismanRankData, dataVersion: 1);
 			var starLevelDef = starLevelTunableDefs[(int)starLevel] as SimGrowthCurveDefinition;
 
-			var maxLevel = GlobalVars.GetMaxLevelForItemTier(SimDataTypes.Talisman, starLevel);
+			var maxLevel = GlobalVars.GetMaxLevelForItemTier(SimDataTypes.Talisman, (int)starLevel);
 
 			return PowerUpItem(talismanInstanceId, starLevel, starLevelDef, maxLevel, materials, null, dataVersionProvider);
 		}
@@ -398,7 +398,7 @@ namespace blackcomb.client.services.inventory
 		{
 			var player = playerClient.Player;
 
-			var versions = new BlackDataVersionProvider(player.versions);
+			IDataVersionProvider versions = new BlackDataVersionProvider(player.versions);
 			int playerRankDataVersion = versions.GetVersionForData("24ad322f-f9ff-46a8-acd4-0b16b783bcad");
 			var xpRangesBase = SimDataManager.GetAllTunableObjectsOfType(SimDataTypes.PlayerRankData, playerRankDataVersion)[0];
 			xpRanges = xpRangesBase as SimGrowthCurveDefinition;
@@ -1811,13 +1811,13 @@ namespace blackcomb.client.services.inventory
 
 		public bool IsItemLocked(Dictionary<string, string> meta)
 		{
-			return MetaHelper.ReadMetaValue(meta, "6995", defaultValue: false) == "6506"
-				|| MetaHelper.ReadMetaValue(meta, "5428", defaultValue: false) == "5880";
+			return MetaHelper.ReadMetaValue(meta, "6995", createIfNotExists: false) == "6506"
+				|| MetaHelper.ReadMetaValue(meta, "5428", createIfNotExists: false) == "5880";
 		}
 
 		public bool IsDefending(Dictionary<string, string> meta)
 		{
-			return MetaHelper.ReadMetaValue(meta, "8807", defaultValue: false) == "6960";
+			return MetaHelper.ReadMetaValue(meta, "8807", createIfNotExists: false) == "6960";
 		}
 
 		public SimSlotExpansionDefinition GetNextSlotExpansionDef(long slotId)
