@@ -16,8 +16,8 @@ namespace TalviNia
 		public const string SCREEN_STORY_LOCKED_POPUP_TITLE = "SCREEN_STORY_LOCKED_POPUP_TITLE";
 		public const string SCREEN_STORY_LOCKED_POPUP_BODY = "SCREEN_STORY_LOCKED_POPUP_BODY";
 
-		public const string HOME_SECTION_DUNGEONS = "dungeons";
-		public const string HOME_SECTION_LIVEEVENTS = "liveevents";
+		public const string HOME_SECTION_DUNGEONS = "timerift";
+		public const string HOME_SECTION_LIVEEVENTS = "bnwworld";
 
 		public const string RATE_APP_POPUP_TITLE_LABEL = "RATE_APP_POPUP_TITLE_LABEL";
 		public const string RATE_APP_POPUP_DESCRIPTION_LABEL = "RATE_APP_POPUP_DESCRIPTION_LABEL";
