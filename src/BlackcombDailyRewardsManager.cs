@@ -33,7 +33,7 @@ public class BlackcombDailyRewardsManager
 		}
 	}
 
-	public void TryStartDailyRewards(bool showCalendarPopup)
+	public void TryStartDailyRewards(bool showCalendarPopup = false)
 	{
 		if (!BlackcombOnlineManager.Instance.Client.PlayerClient.Player.canCollectDailyRewards && IsBlackcombDailyRewardsAvailable && !IsWaitingForResponse)
 		{

@@ -1,6 +1,3 @@
-// Runs once the battle simulation is in the build (define SIM_BUILT, or drop this guard, when
-// BlackSimManager and SimPlayerAgent compile).
-#if SIM_BUILT
 using System.Collections.Generic;
 using GARLETOR;
 using Lornetro;
@@ -116,4 +113,3 @@ namespace Program.Tests
 		}
 	}
 }
-#endif

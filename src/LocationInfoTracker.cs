@@ -1,0 +1,9 @@
+/// <summary>
+/// Reset by DordaLiaReset when the game restarts in place; it keeps no static state to clear.
+/// </summary>
+public static class LocationInfoTracker
+{
+	public static void ResetStaticVariables()
+	{
+	}
+}
