@@ -1,4 +1,7 @@
 using System;
+using System.Reflection;
+using TalviNia.Tags;
+using UnityEngine.SceneManagement;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -20,9 +23,14 @@ namespace Start
 			new[] { "APVPMatchManager", "APVPMatchManager" },
 			new[] { "BlackcombTutorialManager", "BlackcombTutorialManager" },
 			new[] { "BlackcombScreenManager", "BlackcombScreenManager" },
-			new[] { "LandingScreen", "LandingScreen" },
+			new[] { "ScreenManager", "ScreenManager" },
+			// The landing screen waits, inactive, under the screen manager until the boot pushes it.
+			new[] { "ScreenManager/" + Loading.InitialLoadScreen, "LandingScreen" },
 			new[] { "GameLoader", "ServerSelector", "GameLoader" },
 		};
+
+		// The scene the game starts in, as BlackcombScreenManager names it.
+		private const string BootSceneName = "InitialLoadBlackcomb";
 
 		public static Type GameType(string name)
 		{
@@ -33,9 +41,19 @@ namespace Start
 		public static bool Load()
 		{
 			bool complete = true;
+			var loaded = new System.Collections.Generic.List<GameObject>();
+			SceneManager.LoadScene(BootSceneName, LoadSceneMode.Single);
+			FrameLoop.Step();
 			foreach (string[] sceneObject in SceneObjects)
 			{
-				GameObject gameObject = new GameObject(sceneObject[0]);
+				// As a scene loads: every object is made and set up first, then woken (Awake) in order.
+				string[] path = sceneObject[0].Split('/');
+				GameObject gameObject = new GameObject(path[path.Length - 1]);
+				gameObject.SetActive(false);
+				if (path.Length > 1)
+					gameObject.transform.SetParent(loaded.Find(o => o.name == path[0]).transform, false);
+				else
+					loaded.Add(gameObject);
 				for (int i = 1; i < sceneObject.Length; i++)
 				{
 					Type type = GameType(sceneObject[i]);
@@ -45,10 +63,58 @@ namespace Start
 						complete = false;
 						continue;
 					}
-					gameObject.AddComponent(type);
+					Wire(gameObject.AddComponent(type));
 				}
 			}
+			foreach (GameObject gameObject in loaded)
+			{
+				gameObject.SetActive(true);
+			}
 			return complete;
+		}
+
+		/// <summary>
+		/// Sets what the scene's file would set on a component: each serialized reference to an object or asset gets a
+		/// child object holding that component, or a blank asset.
+		/// </summary>
+		private static void Wire(Component component)
+		{
+			for (Type t = component.GetType(); t != null && t.Assembly == component.GetType().Assembly; t = t.BaseType)
+			{
+				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					RagTagAttribute ragTag = field.GetCustomAttribute<RagTagAttribute>();
+					if (field.IsInitOnly || !(ragTag != null || field.IsPublic || field.IsDefined(typeof(SerializeField), true)) || field.GetValue(component) != null)
+						continue;
+					Type type = field.FieldType;
+					string name = ragTag != null ? ragTag.Tag : field.Name;
+					object value = null;
+					if (type == typeof(GameObject))
+						value = Child(component, name, ragTag != null);
+					else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+						value = Child(component, name, ragTag != null).AddComponent(type);
+					else if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
+						value = Activator.CreateInstance(type);
+					if (value != null)
+						field.SetValue(component, value);
+				}
+				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					foreach (RagTagButtonAttribute button in method.GetCustomAttributes<RagTagButtonAttribute>())
+					{
+						Child(component, button.Tag, true).AddComponent<UIButton>();
+					}
+				}
+			}
+		}
+
+		private static GameObject Child(Component parent, string name, bool tagged)
+		{
+			GameObject child = new GameObject(name);
+			child.transform.SetParent(parent.transform, false);
+			if (tagged)
+				RagTag.Add(child, name);
+			return child;
 		}
 
 		/// <summary>Runs frames until the landing screen is ready to start the game, a script fails, or maxFrames pass.</summary>

@@ -119,6 +119,7 @@ namespace UnityEngine
 					AddComponent(needed);
 			}
 			Component c = (Component)Activator.CreateInstance(componentType, true);
+			StandIn.SerializedDefaults.Fill(c);
 			c.gameObject = this;
 			components.Add(c);
 			Behaviour b = c as Behaviour;
