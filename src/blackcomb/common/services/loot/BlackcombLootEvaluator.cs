@@ -312,7 +312,7 @@ namespace blackcomb.common.services.loot
             var edges = root.GetEdges(version);
             for (int i = 0; i < edges.Count; i++)
             {
-                w = edges[i].Weight;
+                w = prevW + edges[i].Weight;
                 if (val >= prevW && val < w)
                 {
                     index = i;
