@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using System.Reflection;
+using blackcomb.client;
 using blackcomb.client.services.inventory;
 using blackcomb.common.random;
 using blackcomb.common.services.loot;
+using blackcomb.common.services.players;
 using blackcomb.common.versioning;
 using Lornetro;
 using online.client.services.itemtx;
@@ -17,6 +19,7 @@ namespace Program.Tests
 		public const long Gold = 3002;
 		public readonly SimDataManager data = new SimDataManager();
 		public readonly ItemTxClient items = new ItemTxClient(null, null, null);
+		public readonly BlackcombPlayerClient player = new BlackcombPlayerClient(null);
 		public readonly BlackcombItemTxClient client;
 		public readonly IDataVersionProvider versions = new BlackDataVersionProvider("");
 		readonly List<ItemDefDTO> defs = new List<ItemDefDTO> { new ItemDefDTO { id = Gold, isStackable = true, maxQuantity = 999999 } };
@@ -24,7 +27,8 @@ namespace Program.Tests
 
 		public Inventory()
 		{
-			client = new BlackcombItemTxClient(null, items, null, null, null) { SimDataManager = data };
+			player.Update(new BlackcombPlayerDTO { level = 1, partyDTO = new BlackcombPartyDTO() });
+			client = new BlackcombItemTxClient(null, items, player, null, null) { SimDataManager = data };
 		}
 
 		public void Define(SimItemDefinition item, bool stackable, long tag)
