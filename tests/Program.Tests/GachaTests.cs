@@ -1,12 +1,14 @@
 using System.Collections.Generic;
 using System.Reflection;
 using blackcomb.client;
+using blackcomb.client.services.challenges;
 using blackcomb.client.services.inventory;
 using blackcomb.common.random;
 using blackcomb.common.services.loot;
 using blackcomb.common.services.players;
 using blackcomb.common.versioning;
 using Lornetro;
+using online.client.bootstrap;
 using online.client.services.itemtx;
 using online.common.services.itemtx;
 using Xunit;
@@ -18,17 +20,19 @@ namespace Program.Tests
 	{
 		public const long Gold = 3002;
 		public readonly SimDataManager data = new SimDataManager();
-		public readonly ItemTxClient items = new ItemTxClient(null, null, null);
+		public readonly ItemTxClient items;
 		public readonly BlackcombPlayerClient player = new BlackcombPlayerClient(null);
 		public readonly BlackcombItemTxClient client;
 		public readonly IDataVersionProvider versions = new BlackDataVersionProvider("");
 		readonly List<ItemDefDTO> defs = new List<ItemDefDTO> { new ItemDefDTO { id = Gold, isStackable = true, maxQuantity = 999999 } };
 		readonly List<ItemDef_itemDefTagDTO> tags = new List<ItemDef_itemDefTagDTO>();
 
-		public Inventory()
+		public Inventory(RequestFactory factory = null)
 		{
+			items = new ItemTxClient(factory, null, null);
+			BlackcombInGameNotificationsClient notifications = new BlackcombInGameNotificationsClient(items);
 			player.Update(new BlackcombPlayerDTO { level = 1, partyDTO = new BlackcombPartyDTO() });
-			client = new BlackcombItemTxClient(null, items, player, null, null) { SimDataManager = data };
+			client = new BlackcombItemTxClient(factory, items, player, notifications, new ChallengesClient(factory, items, notifications)) { SimDataManager = data };
 		}
 
 		public void Define(SimItemDefinition item, bool stackable, long tag)
