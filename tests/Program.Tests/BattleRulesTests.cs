@@ -1,6 +1,26 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using blackcomb.client;
+using blackcomb.client.services;
+using blackcomb.client.services.asyncpvp;
+using blackcomb.client.services.challenges;
+using blackcomb.client.services.match;
+using blackcomb.common.services.loot;
+using blackcomb.common.services.match;
+using common.x.tinyjson;
 using GARLETOR;
 using Lornetro;
+using online.client.bootstrap;
+using online.common;
+using online.common.services.itemtx;
+using online.common.services.matches;
+using UnityEngine;
 using Xunit;
 
 namespace Program.Tests
@@ -107,5 +127,158 @@ namespace Program.Tests
 
 	public class BattleRulesTests
 	{
+	}
+
+	public class BattleResultsTests
+	{
+		static int FreePort()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
+		}
+
+		// Answers one call: the body the client sent goes to `sent`.
+		static Task AnswerOnce(HttpListener listener, int status, string json, Action<string, string> sent)
+		{
+			return Task.Run(() =>
+			{
+				HttpListenerContext context = listener.GetContext();
+				using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+				{
+					sent(context.Request.Url.AbsolutePath, reader.ReadToEnd());
+				}
+				context.Response.StatusCode = status;
+				byte[] answer = Encoding.UTF8.GetBytes(json);
+				context.Response.ContentType = "application/json";
+				context.Response.OutputStream.Write(answer, 0, answer.Length);
+				context.Response.Close();
+			});
+		}
+
+		static void Run<T>(IRequestHandle<T> handle)
+		{
+			DateTime giveUp = DateTime.UtcNow.AddSeconds(15);
+			while (handle.MoveNext() && DateTime.UtcNow < giveUp)
+			{
+				Thread.Sleep(5);
+			}
+		}
+
+		static BlackcombMatchClient MatchClient(int port, Inventory inventory, string cachePath)
+		{
+			UnityHttpProvider http = new GameObject("http").AddComponent<UnityHttpProvider>();
+			RequestFactory factory = new RequestFactory("device-1", ClientType.Android, "1.2.3",
+				"http://127.0.0.1:" + port + "/blackcomb-backend-service", http, null, UseHttps.Url, null, null);
+			factory.authenticator.SetSession(42, "token-42", null);
+			BlackcombInGameNotificationsClient notifications = new BlackcombInGameNotificationsClient(inventory.items);
+			ChallengesClient challenges = new ChallengesClient(factory, inventory.items, notifications);
+			return new BlackcombMatchClient(factory, inventory.items, inventory.player, notifications,
+				new BlackcombQuestClient(factory, inventory.client, null, null, null, null, null), challenges,
+				new BlackcombAPVPClient(factory, inventory.items, notifications, inventory.player, challenges, null, cachePath, null),
+				cachePath, null);
+		}
+
+		// What MatchClientManager.EndMatch reads off the finished sim.
+		static MatchEndParameters EndOf(OneOnOne battle)
+		{
+			return new MatchEndParameters
+			{
+				userId = "42", matchId = 77,
+				commandLogData = battle.sim.GetCommandLogData(),
+				matchOutcome = battle.sim.IsLocalPlayerWin() ? MatchOutcome.WIN : MatchOutcome.LOSE,
+				hash = battle.sim.ActiveState.Hash,
+				frameCount = battle.sim.ActiveState.CurrentFrame,
+				battleReport = battle.sim.battleReport,
+				stats = new online.common.services.Stat[0], trooperUserIds = new string[0],
+			};
+		}
+
+		[Fact]
+		public async Task WonBattleIsReportedAndTheServersRewardsLandInTheInventory()
+		{
+			OneOnOne battle = new OneOnOne(300, 60, 80, 20);
+			battle.PlayOut();
+			Assert.True(battle.sim.IsLocalPlayerWin());
+
+			BlackcombMatchEndResponse answer = new BlackcombMatchEndResponse
+			{
+				result = BlackcombMatchEndResponse.Result.SUCCESS,
+				lootOutput = new LootTableEvaluatorOutput { Result = LootTableEvaluationResult.Success },
+				rewards = new ItemTxResponse { txOutput = new ItemTxResponse.TxOutputDTO { txInstanceOutputs = new[] { new ItemTxResponse.TxOutputDTO.TxInstanceOutputDTO
+				{
+					itemsChanged = new ItemInstanceDTO[0],
+					itemDeltas = new[] { new ItemDelta { itemInstance_id = 11, itemDef_id = Inventory.Gold, quantityDelta = 25 } },
+				} } } },
+			};
+			int port = FreePort();
+			HttpListener listener = new HttpListener();
+			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			listener.Start();
+			string path = null, body = null;
+			Task server = AnswerOnce(listener, 200, JSON.Dump(answer, EncodeOptions.NoTypeHints | EncodeOptions.IncludePublicProperties), (p, b) => { path = p; body = b; });
+			string cachePath = Path.Combine(Path.GetTempPath(), "tsim-match-" + port);
+			try
+			{
+				Inventory inventory = new Inventory();
+				ItemInstanceDTO gold = new ItemInstanceDTO { id = 11, itemDef_id = Inventory.Gold, quantity = 100, itemSlot_id = 2001, itemSlotSequence = 2 };
+				inventory.Start(gold);
+				BlackcombMatchClient client = MatchClient(port, inventory, cachePath);
+
+				Run(client.EndMatch(EndOf(battle)).Execute(10f));
+				await server.WaitAsync(TimeSpan.FromSeconds(5));
+
+				Assert.Equal("/blackcomb-backend-service/blackcombMatchEnd", path);
+				BlackcombMatchEndRequest sent = JSON.Load(body).Make<BlackcombMatchEndRequest>();
+				Assert.Equal(77, sent.matchId);
+				Assert.Equal(MatchOutcome.WIN, sent.matchOutcome);
+				Assert.Equal(battle.sim.ActiveState.Hash, sent.lastFrameHash);
+				Assert.Equal(battle.sim.GetCommandLogData(), Convert.FromBase64String(sent.commandLogString));
+				Assert.Equal(ServerResponseState.Success, client.ServerResponse);
+				Assert.Equal(125, gold.quantity);
+				Assert.Empty(client.LoadEscrow());
+			}
+			finally
+			{
+				listener.Stop();
+				if (Directory.Exists(cachePath)) Directory.Delete(cachePath, true);
+			}
+		}
+
+		[Fact]
+		public async Task MatchEndTheServerFailsIsKeptInEscrow()
+		{
+			OneOnOne battle = new OneOnOne(80, 20, 300, 60);
+			battle.PlayOut();
+			Assert.False(battle.sim.IsLocalPlayerWin());
+
+			int port = FreePort();
+			HttpListener listener = new HttpListener();
+			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			listener.Start();
+			Task server = AnswerOnce(listener, 500, "{}", (p, b) => { });
+			string cachePath = Path.Combine(Path.GetTempPath(), "tsim-match-" + port);
+			try
+			{
+				Inventory inventory = new Inventory();
+				inventory.Start();
+				BlackcombMatchClient client = MatchClient(port, inventory, cachePath);
+
+				Run(client.EndMatch(EndOf(battle)).Execute(10f));
+				await server.WaitAsync(TimeSpan.FromSeconds(5));
+
+				Assert.Equal(ServerResponseState.Failure, client.ServerResponse);
+				BlackcombMatchEndRequest kept = Assert.Single(client.LoadEscrow());
+				Assert.Equal(77, kept.matchId);
+				Assert.Equal(MatchOutcome.LOSE, kept.matchOutcome);
+			}
+			finally
+			{
+				listener.Stop();
+				if (Directory.Exists(cachePath)) Directory.Delete(cachePath, true);
+			}
+		}
 	}
 }
