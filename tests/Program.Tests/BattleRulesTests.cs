@@ -104,10 +104,10 @@ namespace Program.Tests
 
 		public SimMatchReferee Referee { get { return sim.ActiveState.matchReferee; } }
 
-		// Plays like a player: the acting character strikes the first living enemy, every interaction perfect.
-		public void PlayOut(int maxTicks = 200)
+		// Plays like a player: the acting character strikes the first living enemy, every interaction resulted alike.
+		public void PlayOut(int maxTicks = 200, InteractionResultType result = InteractionResultType.PERFECT, Func<bool> until = null)
 		{
-			for (int tick = 0; tick < maxTicks && !Referee.IsGameOver; tick++)
+			for (int tick = 0; tick < maxTicks && !Referee.IsGameOver && (until == null || !until()); tick++)
 			{
 				if (Referee.IsWaitingForActions)
 				{
@@ -118,7 +118,7 @@ namespace Program.Tests
 				}
 				else
 				{
-					synchro.AddCommand(new SimCommandResultInteraction((int)InteractionResultType.PERFECT));
+					synchro.AddCommand(new SimCommandResultInteraction((int)result));
 				}
 				sim.Tick();
 			}
@@ -127,6 +127,64 @@ namespace Program.Tests
 
 	public class BattleRulesTests
 	{
+		static int DamageOfFirstStrike(InteractionResultType result)
+		{
+			OneOnOne battle = new OneOnOne(1000, 60, 1000, 20);
+			SimPlayerAgent grunt = battle.sim.GetLivingCharactersOfFaction(FactionType.Team2)[0];
+			battle.PlayOut(result: result, until: () => battle.events.Exists(e => e.type == (int)BlackSimEvent.Type.AgentTurnComplete));
+			return 1000 - grunt.CurrentHealthPoints;
+		}
+
+		[Fact]
+		public void TheInteractionsTimingScalesTheDamageDealt()
+		{
+			int[] tuned = { GlobalVars.InteractionOK, GlobalVars.InteractionGood, GlobalVars.InteractionPerfect };
+			GlobalVars.InteractionOK = 50;
+			GlobalVars.InteractionGood = 100;
+			GlobalVars.InteractionPerfect = 150;
+			try
+			{
+				int ok = DamageOfFirstStrike(InteractionResultType.OK);
+				int good = DamageOfFirstStrike(InteractionResultType.GOOD);
+				int perfect = DamageOfFirstStrike(InteractionResultType.PERFECT);
+
+				Assert.True(ok > 0);
+				Assert.Equal(good * 50 / 100, ok);
+				Assert.Equal(good * 150 / 100, perfect);
+			}
+			finally
+			{
+				GlobalVars.InteractionOK = tuned[0];
+				GlobalVars.InteractionGood = tuned[1];
+				GlobalVars.InteractionPerfect = tuned[2];
+			}
+		}
+
+		[Fact]
+		public void ReviveAfterALossRestoresTheTeamAndGivesThePlayerTheTurn()
+		{
+			OneOnOne battle = new OneOnOne(80, 20, 300, 60);
+			battle.PlayOut();
+			Assert.True(battle.Referee.IsGameOver);
+			Assert.False(battle.sim.IsLocalPlayerWin());
+			SimPlayerChallenger player = battle.sim.GetLocalPlayerChallenger();
+			SimPlayerAgent hero = player.playerAgents[0];
+			Assert.False(hero.isAlive);
+
+			battle.synchro.AddCommand(new SimCommandRevive(player.id));
+			battle.sim.Tick();
+
+			Assert.False(battle.Referee.IsGameOver);
+			Assert.True(hero.isAlive);
+			Assert.Equal(hero.maxHP, hero.CurrentHealthPoints);
+			battle.PlayOut(until: () => battle.Referee.IsWaitingForActions);
+			Assert.Same(player, battle.sim.GetCurrentTurnChallenger());
+
+			// The battle goes on to a second end.
+			battle.PlayOut();
+			Assert.True(battle.Referee.IsGameOver);
+			Assert.Equal(2, battle.events.FindAll(e => e.type == (int)BlackSimEvent.Type.GameEnded).Count);
+		}
 	}
 
 	public class BattleResultsTests
