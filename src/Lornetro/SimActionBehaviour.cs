@@ -73,6 +73,26 @@ namespace Lornetro
             return false;
         }
 
+        // The acting team pays as the ability is used: its energy cost for a secondary ability, the
+        // full special bar for a special one (CanAffordAction checks both before).
+        public override void OnInvoke(BlackSimManager simManager)
+        {
+            SimPlayerAgent self = GetAffectedAgent(simManager);
+            if (self != null)
+            {
+                SimPlayerChallenger team = simManager.GetPlayerChallengerByFaction(self.faction);
+                if (actionCategory == SimActionCategory.Secondary && energyCost > 0)
+                {
+                    team.AddEnergy(self.GetObjectId(), self.GetObjectId(), -energyCost);
+                }
+                else if (actionCategory == SimActionCategory.Special)
+                {
+                    team.SetSpecialPoints(0);
+                }
+            }
+            base.OnInvoke(simManager);
+        }
+
         protected void AddEventActionInvoke(BlackSimManager simManager)
         {
             BlackSimEvent simEvent = new BlackSimEvent(BlackSimEvent.Type.ActionInvoke, GetSourceAgent(simManager), GetSourceTargetAgent(simManager), id);

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using BTree;
@@ -17,12 +19,32 @@ namespace Program.Tests
 			"<Connection ParentId=\"0\" ChildId=\"1\" /><Connection ParentId=\"0\" ChildId=\"2\" />" +
 			"</Data></Graph>";
 
+		// The archetype's tree with energy: an energy attack when the team can pay for it, else a basic one.
+		const string EnergyTreeXml =
+			"<Graph><Data RootId=\"0\">" +
+			"<Node Id=\"0\" Type=\"SequenceNode\" />" +
+			"<Node Id=\"1\" Type=\"SelectorNode\" />" +
+			"<Node Id=\"2\" Type=\"SequenceNode\" />" +
+			"<Node Id=\"3\" Type=\"Lornetro.CheckEnergyActionResourcesNode\"><Field Name=\"eventAiType\" Value=\"Damage\" /></Node>" +
+			"<Node Id=\"4\" Type=\"Lornetro.SelectActionEnergyNode\"><Field Name=\"eventAiType\" Value=\"Damage\" /><Field Name=\"excludeAiType\" Value=\"Heal\" /></Node>" +
+			"<Node Id=\"5\" Type=\"Lornetro.SelectActionBasicNode\"><Field Name=\"eventAiType\" Value=\"Damage\" /><Field Name=\"excludeAiType\" Value=\"Heal\" /></Node>" +
+			"<Node Id=\"6\" Type=\"Lornetro.SelectAutoplayManualEnemyTargetNode\" />" +
+			"<Connection ParentId=\"0\" ChildId=\"1\" /><Connection ParentId=\"0\" ChildId=\"6\" />" +
+			"<Connection ParentId=\"1\" ChildId=\"2\" /><Connection ParentId=\"1\" ChildId=\"5\" />" +
+			"<Connection ParentId=\"2\" ChildId=\"3\" /><Connection ParentId=\"2\" ChildId=\"4\" />" +
+			"</Data></Graph>";
+
 		static BehaviourTreeCollection Trees()
+		{
+			return Trees(AutoTreeXml);
+		}
+
+		static BehaviourTreeCollection Trees(string xml)
 		{
 			GraphEditor graphEditor = new GraphEditor();
 			BehaviourTreeGraph graph = new BehaviourTreeGraph();
 			graphEditor.Graph = graph;
-			using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(AutoTreeXml)))
+			using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(xml)))
 			{
 				new BehaviourTreeCodecXml().Decode(graphEditor, stream);
 			}
@@ -60,6 +82,61 @@ namespace Program.Tests
 			Assert.True(battle.sim.IsLocalPlayerWin());
 			BlackSimEvent result = battle.events.Find(e => e.type == (int)BlackSimEvent.Type.InteractionResulted);
 			Assert.Equal((int)InteractionResultType.PERFECT, result.iData[0]);
+		}
+	
+		[Fact]
+		public void TurningAutoplayOffHandsTheNextTurnBackToThePlayer()
+		{
+			OneOnOne battle = new OneOnOne(1000, 60, 1000, 20, Archetype(), Trees());
+			SimPlayerAgent grunt = battle.sim.GetLivingCharactersOfFaction(FactionType.Team2)[0];
+			battle.synchro.AddCommand(new SimCommandAutoplaySelectTarget(grunt.GetObjectId()));
+			battle.synchro.AddCommand(new SimCommandAutoplay(true));
+			battle.sim.Tick();
+			battle.synchro.AddCommand(new SimCommandAutoplay(false));
+
+			for (int tick = 0; tick < 200 && !battle.Referee.IsWaitingForActions; tick++)
+			{
+				battle.synchro.AddCommand(new SimCommandResultInteraction((int)InteractionResultType.GOOD));
+				battle.sim.Tick();
+			}
+
+			Assert.False(battle.sim.ActiveState.IsAutoplay);
+			Assert.True(battle.Referee.IsWaitingForActions);
+			Assert.Same(battle.sim.GetLocalPlayerChallenger(), battle.sim.GetCurrentTurnChallenger());
+			BlackSimEvent off = battle.events.FindLast(e => e.type == (int)BlackSimEvent.Type.AutoplayStateChanged);
+			Assert.Equal(0, off.iData[0]);
+		}
+	
+		[Fact]
+		public void AutoplaySpendsTheTeamsEnergyOnTheEnergyAttackOnceItCanPay()
+		{
+			OneOnOne battle = new OneOnOne(1000, 60, 1000, 20, Archetype(), Trees(EnergyTreeXml), blastCost: 3);
+			SimPlayerChallenger team = battle.sim.GetLocalPlayerChallenger();
+			SimPlayerAgent hero = team.playerAgents[0];
+			SimPlayerAgent grunt = battle.sim.GetLivingCharactersOfFaction(FactionType.Team2)[0];
+			battle.synchro.AddCommand(new SimCommandAutoplaySelectTarget(grunt.GetObjectId()));
+			battle.synchro.AddCommand(new SimCommandAutoplay(true));
+			Func<List<int>> heroActions = () => battle.events
+				.FindAll(e => e.type == (int)BlackSimEvent.Type.InteractionResulted && e.source == hero)
+				.ConvertAll(e => e.payload.id);
+
+			// With no energy the hero strikes; then the team is given energy for one blast.
+			Run(battle, () => heroActions().Count == 1);
+			Assert.Equal(new[] { OneOnOne.AttackId }, heroActions());
+			team.SetEnergy(3);
+			Run(battle, () => heroActions().Count == 2);
+			Assert.Equal(OneOnOne.BlastId, heroActions()[1]);
+			Run(battle, () => heroActions().Count == 3);
+			Assert.Equal(OneOnOne.AttackId, heroActions()[2]);
+		}
+
+		static void Run(OneOnOne battle, Func<bool> until)
+		{
+			for (int tick = 0; tick < 200 && !until(); tick++)
+			{
+				battle.synchro.AddCommand(new SimCommandResultInteraction((int)InteractionResultType.GOOD));
+				battle.sim.Tick();
+			}
 		}
 	}
 }

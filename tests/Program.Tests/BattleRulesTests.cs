@@ -29,6 +29,8 @@ namespace Program.Tests
 	internal sealed class OneOnOne
 	{
 		public const int AttackId = SimDataDefinition.actionBaseValue + 1;
+		public const int BlastId = SimDataDefinition.actionBaseValue + 2;
+		public const int FinisherId = SimDataDefinition.actionBaseValue + 3;
 		public const int DamageId = SimDataDefinition.effectBaseValue + 1;
 		public const int HeroId = SimDataDefinition.characterBaseValue + 1;
 		public const int GruntId = SimDataDefinition.characterBaseValue + 2;
@@ -46,9 +48,11 @@ namespace Program.Tests
 			public override void OnHealthChangedActions(BlackSimEvent simEvent) { events.Add(simEvent); }
 			public override void OnInteractionResulted(BlackSimEvent simEvent) { events.Add(simEvent); }
 			public override void OnActionInvoke(BlackSimEvent simEvent) { events.Add(simEvent); }
+			public override void OnEnergyChanged(BlackSimEvent simEvent) { events.Add(simEvent); }
 		}
 
-		public OneOnOne(int heroHp, int heroAtk, int gruntHp, int gruntAtk, SimAIArchitypeDefinition archetype = null, BehaviourTreeCollection trees = null)
+		// blastCost > 0 gives both characters an energy attack of that cost, and a special attack.
+		public OneOnOne(int heroHp, int heroAtk, int gruntHp, int gruntAtk, SimAIArchitypeDefinition archetype = null, BehaviourTreeCollection trees = null, int blastCost = 0)
 		{
 			SimDataManager data = new SimDataManager();
 			data.UpdateData(new SimDamageEffectModifier { id = DamageId, name = "hit", DataManager = data });
@@ -66,8 +70,30 @@ namespace Program.Tests
 			// Ability levels are keyed by the action's id, as the data files hold them.
 			data.GetAllTunableObjectsOfType(SimDataTypes.CharacterAbilityLevels)[AttackId] =
 				new SimAbilityLevelDefinition { id = AttackId, abilityId = AttackId, maxLevel = 1, DataManager = data };
-			data.UpdateData(Character(data, HeroId, "hero", heroHp, heroAtk));
-			data.UpdateData(Character(data, GruntId, "grunt", gruntHp, gruntAtk));
+			if (blastCost > 0)
+			{
+				SimAttackEffectBehaviour blast = new SimAttackEffectBehaviour { id = BlastId, name = "blast", aiType = SimEventAIType.Damage_Magic,
+					actionCategory = SimActionCategory.Secondary, energyCost = blastCost, DataManager = data };
+				blast.effectBundles.AddRange(attack.effectBundles);
+				data.UpdateData(blast);
+				data.GetAllTunableObjectsOfType(SimDataTypes.CharacterAbilityLevels)[BlastId] =
+					new SimAbilityLevelDefinition { id = BlastId, abilityId = BlastId, maxLevel = 1, DataManager = data };
+				SimAttackEffectBehaviour finisher = new SimAttackEffectBehaviour { id = FinisherId, name = "finisher", aiType = SimEventAIType.Damage_Physical,
+					actionCategory = SimActionCategory.Special, DataManager = data };
+				finisher.effectBundles.AddRange(attack.effectBundles);
+				data.UpdateData(finisher);
+				data.GetAllTunableObjectsOfType(SimDataTypes.CharacterAbilityLevels)[FinisherId] =
+					new SimAbilityLevelDefinition { id = FinisherId, abilityId = FinisherId, maxLevel = 1, DataManager = data };
+			}
+			SimCharacterDefinition hero = Character(data, HeroId, "hero", heroHp, heroAtk);
+			SimCharacterDefinition grunt = Character(data, GruntId, "grunt", gruntHp, gruntAtk);
+			if (blastCost > 0)
+			{
+				hero.energyAbilityPresent = grunt.energyAbilityPresent = BlastId;
+				hero.specialAbility_1 = grunt.specialAbility_1 = FinisherId;
+			}
+			data.UpdateData(hero);
+			data.UpdateData(grunt);
 
 			sim = new BlackSimManager(data, 1234, false, false, null);
 			sim.BTreeCollection = trees;
@@ -105,7 +131,7 @@ namespace Program.Tests
 		public SimMatchReferee Referee { get { return sim.ActiveState.matchReferee; } }
 
 		// Plays like a player: the acting character strikes the first living enemy, every interaction resulted alike.
-		public void PlayOut(int maxTicks = 200, InteractionResultType result = InteractionResultType.PERFECT, Func<bool> until = null)
+		public void PlayOut(int maxTicks = 200, InteractionResultType result = InteractionResultType.PERFECT, Func<bool> until = null, int heroAction = AttackId)
 		{
 			for (int tick = 0; tick < maxTicks && !Referee.IsGameOver && (until == null || !until()); tick++)
 			{
@@ -114,7 +140,7 @@ namespace Program.Tests
 					SimPlayerChallenger side = sim.GetCurrentTurnChallenger();
 					SimPlayerAgent actor = side.playerAgents.Find(a => a.isAlive && a.HasTurn());
 					SimPlayerAgent target = sim.GetLivingCharactersOfOtherFaction(side.faction)[0];
-					synchro.AddCommand(new SimCommandChooseAction(actor.GetObjectId(), target.GetObjectId(), AttackId));
+					synchro.AddCommand(new SimCommandChooseAction(actor.GetObjectId(), target.GetObjectId(), side.faction == FactionType.Team1 ? heroAction : AttackId));
 				}
 				else
 				{
@@ -158,6 +184,27 @@ namespace Program.Tests
 				GlobalVars.InteractionGood = tuned[1];
 				GlobalVars.InteractionPerfect = tuned[2];
 			}
+		}
+
+		[Fact]
+		public void UsingAnAbilityPaysForIt()
+		{
+			OneOnOne battle = new OneOnOne(1000, 60, 1000, 20, blastCost: 3);
+			SimPlayerChallenger team = battle.sim.GetLocalPlayerChallenger();
+			SimPlayerAgent hero = team.playerAgents[0];
+			Func<int, Func<bool>> heroActed = count => () => battle.events.FindAll(e => e.type == (int)BlackSimEvent.Type.InteractionResulted && e.source == hero).Count == count;
+			battle.PlayOut(until: () => battle.Referee.IsWaitingForActions);
+			team.SetEnergy(4);
+			team.SetSpecialPoints(GlobalVars.SpecialMaxValue);
+
+			battle.PlayOut(until: heroActed(1), heroAction: OneOnOne.BlastId);
+			Assert.Equal(1, team.energyPoints);
+			Assert.True(team.IsSpecialFull());
+
+			// The special empties the bar; the strike itself earns a little back.
+			battle.PlayOut(until: heroActed(2), heroAction: OneOnOne.FinisherId);
+			Assert.False(team.IsSpecialFull());
+			Assert.True(team.specialPoints < GlobalVars.SpecialMaxValue / 10);
 		}
 
 		[Fact]
