@@ -236,48 +236,8 @@ namespace Program.Tests
 
 	public class BattleResultsTests
 	{
-		static int FreePort()
+		static BlackcombMatchClient MatchClient(RequestFactory factory, Inventory inventory, string cachePath)
 		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			return port;
-		}
-
-		// Answers one call: the body the client sent goes to `sent`.
-		static Task AnswerOnce(HttpListener listener, int status, string json, Action<string, string> sent)
-		{
-			return Task.Run(() =>
-			{
-				HttpListenerContext context = listener.GetContext();
-				using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-				{
-					sent(context.Request.Url.AbsolutePath, reader.ReadToEnd());
-				}
-				context.Response.StatusCode = status;
-				byte[] answer = Encoding.UTF8.GetBytes(json);
-				context.Response.ContentType = "application/json";
-				context.Response.OutputStream.Write(answer, 0, answer.Length);
-				context.Response.Close();
-			});
-		}
-
-		static void Run<T>(IRequestHandle<T> handle)
-		{
-			DateTime giveUp = DateTime.UtcNow.AddSeconds(15);
-			while (handle.MoveNext() && DateTime.UtcNow < giveUp)
-			{
-				Thread.Sleep(5);
-			}
-		}
-
-		static BlackcombMatchClient MatchClient(int port, Inventory inventory, string cachePath)
-		{
-			UnityHttpProvider http = new GameObject("http").AddComponent<UnityHttpProvider>();
-			RequestFactory factory = new RequestFactory("device-1", ClientType.Android, "1.2.3",
-				"http://127.0.0.1:" + port + "/blackcomb-backend-service", http, null, UseHttps.Url, null, null);
-			factory.authenticator.SetSession(42, "token-42", null);
 			BlackcombInGameNotificationsClient notifications = new BlackcombInGameNotificationsClient(inventory.items);
 			ChallengesClient challenges = new ChallengesClient(factory, inventory.items, notifications);
 			return new BlackcombMatchClient(factory, inventory.items, inventory.player, notifications,
@@ -302,7 +262,7 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public async Task WonBattleIsReportedAndTheServersRewardsLandInTheInventory()
+		public void WonBattleIsReportedAndTheServersRewardsLandInTheInventory()
 		{
 			OneOnOne battle = new OneOnOne(300, 60, 80, 20);
 			battle.PlayOut();
@@ -318,71 +278,63 @@ namespace Program.Tests
 					itemDeltas = new[] { new ItemDelta { itemInstance_id = 11, itemDef_id = Inventory.Gold, quantityDelta = 25 } },
 				} } } },
 			};
-			int port = FreePort();
-			HttpListener listener = new HttpListener();
-			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-			listener.Start();
-			string path = null, body = null;
-			Task server = AnswerOnce(listener, 200, JSON.Dump(answer, EncodeOptions.NoTypeHints | EncodeOptions.IncludePublicProperties), (p, b) => { path = p; body = b; });
-			string cachePath = Path.Combine(Path.GetTempPath(), "tsim-match-" + port);
-			try
+			using (OneCall server = new OneCall(200, JSON.Dump(answer, EncodeOptions.NoTypeHints | EncodeOptions.IncludePublicProperties)))
 			{
-				Inventory inventory = new Inventory();
-				ItemInstanceDTO gold = new ItemInstanceDTO { id = 11, itemDef_id = Inventory.Gold, quantity = 100, itemSlot_id = 2001, itemSlotSequence = 2 };
-				inventory.Start(gold);
-				BlackcombMatchClient client = MatchClient(port, inventory, cachePath);
+				string cachePath = Path.Combine(Path.GetTempPath(), "tsim-match-" + server.port);
+				try
+				{
+					Inventory inventory = new Inventory();
+					ItemInstanceDTO gold = new ItemInstanceDTO { id = 11, itemDef_id = Inventory.Gold, quantity = 100, itemSlot_id = 2001, itemSlotSequence = 2 };
+					inventory.Start(gold);
+					BlackcombMatchClient client = MatchClient(server.Factory(), inventory, cachePath);
 
-				Run(client.EndMatch(EndOf(battle)).Execute(10f));
-				await server.WaitAsync(TimeSpan.FromSeconds(5));
+					server.Run(client.EndMatch(EndOf(battle)).Execute(10f));
 
-				Assert.Equal("/blackcomb-backend-service/blackcombMatchEnd", path);
-				BlackcombMatchEndRequest sent = JSON.Load(body).Make<BlackcombMatchEndRequest>();
-				Assert.Equal(77, sent.matchId);
-				Assert.Equal(MatchOutcome.WIN, sent.matchOutcome);
-				Assert.Equal(battle.sim.ActiveState.Hash, sent.lastFrameHash);
-				Assert.Equal(battle.sim.GetCommandLogData(), Convert.FromBase64String(sent.commandLogString));
-				Assert.Equal(ServerResponseState.Success, client.ServerResponse);
-				Assert.Equal(125, gold.quantity);
-				Assert.Empty(client.LoadEscrow());
-			}
-			finally
-			{
-				listener.Stop();
-				if (Directory.Exists(cachePath)) Directory.Delete(cachePath, true);
+					Assert.Equal("/blackcomb-backend-service/blackcombMatchEnd", server.path);
+					BlackcombMatchEndRequest sent = JSON.Load(server.body).Make<BlackcombMatchEndRequest>();
+					Assert.Equal(77, sent.matchId);
+					Assert.Equal(MatchOutcome.WIN, sent.matchOutcome);
+					Assert.Equal(battle.sim.ActiveState.Hash, sent.lastFrameHash);
+					Assert.NotEmpty(sent.commandLogString);
+					Assert.Equal(battle.sim.GetCommandLogData(), Convert.FromBase64String(sent.commandLogString));
+					Assert.Equal(ServerResponseState.Success, client.ServerResponse);
+					Assert.Equal(125, gold.quantity);
+					Assert.Empty(client.LoadEscrow());
+				}
+				finally
+				{
+					if (Directory.Exists(cachePath)) Directory.Delete(cachePath, true);
+				}
 			}
 		}
 
 		[Fact]
-		public async Task MatchEndTheServerFailsIsKeptInEscrow()
+		public void MatchEndTheServerFailsIsKeptInEscrow()
 		{
 			OneOnOne battle = new OneOnOne(80, 20, 300, 60);
 			battle.PlayOut();
 			Assert.False(battle.sim.IsLocalPlayerWin());
 
-			int port = FreePort();
-			HttpListener listener = new HttpListener();
-			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-			listener.Start();
-			Task server = AnswerOnce(listener, 500, "{}", (p, b) => { });
-			string cachePath = Path.Combine(Path.GetTempPath(), "tsim-match-" + port);
-			try
+			using (OneCall server = new OneCall(500, "{}"))
 			{
-				Inventory inventory = new Inventory();
-				inventory.Start();
-				BlackcombMatchClient client = MatchClient(port, inventory, cachePath);
+				string cachePath = Path.Combine(Path.GetTempPath(), "tsim-match-" + server.port);
+				try
+				{
+					Inventory inventory = new Inventory();
+					inventory.Start();
+					BlackcombMatchClient client = MatchClient(server.Factory(), inventory, cachePath);
 
-				Run(client.EndMatch(EndOf(battle)).Execute(10f));
-				await server.WaitAsync(TimeSpan.FromSeconds(5));
+					server.Run(client.EndMatch(EndOf(battle)).Execute(10f));
 
-				Assert.Equal(ServerResponseState.Failure, client.ServerResponse);
-				BlackcombMatchEndRequest kept = Assert.Single(client.LoadEscrow());
-				Assert.Equal(77, kept.matchId);
-				Assert.Equal(MatchOutcome.LOSE, kept.matchOutcome);
-			}
-			finally
-			{
-				listener.Stop();
-				if (Directory.Exists(cachePath)) Directory.Delete(cachePath, true);
+					Assert.Equal(ServerResponseState.Failure, client.ServerResponse);
+					BlackcombMatchEndRequest kept = Assert.Single(client.LoadEscrow());
+					Assert.Equal(77, kept.matchId);
+					Assert.Equal(MatchOutcome.LOSE, kept.matchOutcome);
+				}
+				finally
+				{
+					if (Directory.Exists(cachePath)) Directory.Delete(cachePath, true);
+				}
 			}
 		}
 	}

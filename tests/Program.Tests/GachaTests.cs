@@ -4,9 +4,11 @@ using blackcomb.client;
 using blackcomb.client.services.challenges;
 using blackcomb.client.services.inventory;
 using blackcomb.common.random;
+using blackcomb.common.services.inventory;
 using blackcomb.common.services.loot;
 using blackcomb.common.services.players;
 using blackcomb.common.versioning;
+using common.x.tinyjson;
 using Lornetro;
 using online.client.bootstrap;
 using online.client.services.itemtx;
@@ -101,6 +103,43 @@ namespace Program.Tests
 			Assert.Equal(30, gold.quantity);
 		}
 	
+		[Fact]
+		public void OpeningTheServerRefusesIsRolledBack()
+		{
+			using (OneCall server = new OneCall(500, "{}"))
+			{
+				Inventory inventory = new Inventory(server.Factory());
+				inventory.Define(new SimKeyDefinition { id = TicketId, name = "ticket", lootValue = 50, goldRatio = 2f, useTable = "gacha" }, true, 7);
+				inventory.Define(new SimTalismanDefinition { id = TalismanId, name = "charm", lootValue = 10 }, false, 3);
+				inventory.AddLootTable(new SimLootGraphNodeDefinition
+				{
+					id = 1, name = "gacha", Operator = SimLootTableOperator.Or,
+					lootTypes = new[] { SimLootType.Talisman }, typeReferenceIds = new[] { TalismanId }, weights = new[] { 1 }, quantityOverrides = new[] { 1 },
+				});
+				ItemInstanceDTO ticket = new ItemInstanceDTO { id = 10, itemDef_id = TicketId, quantity = 2, itemSlot_id = 2001, itemSlotSequence = 10,
+					meta = "{\"" + RollSequenceKey + "\":\"4\"}" };
+				ItemInstanceDTO gold = new ItemInstanceDTO { id = 11, itemDef_id = Inventory.Gold, quantity = 130, itemSlot_id = 2001, itemSlotSequence = 2 };
+				inventory.Start(ticket, gold);
+
+				inventory.client.BeginGachaManagement();
+				List<LootTableEvaluatorOutput> outputs = new List<LootTableEvaluatorOutput>();
+				Assert.True(inventory.client.OpenGacha(ticket, "gacha", 1, outputs, inventory.versions));
+				Assert.Equal(3, inventory.items.userItemInstanceCache.Count);
+				server.Run(inventory.client.EndGachaManagement().Execute(10f));
+
+				Assert.Equal("/blackcomb-backend-service/blackcombGacha", server.path);
+				BlackcombGachaRequest sent = JSON.Load(server.body).Make<BlackcombGachaRequest>();
+				GachaTicketDTO opened = Assert.Single(sent.tickets);
+				Assert.Equal(ticket.id, opened.ItemInstanceId);
+				Assert.Equal(4, opened.RollSequence);
+
+				Assert.NotEmpty(inventory.client.Error);
+				Assert.Equal(2, inventory.items.GetItemInstanceByItemId(ticket.id).quantity);
+				Assert.Equal(130, inventory.items.GetItemInstanceByItemId(gold.id).quantity);
+				Assert.Equal(2, inventory.items.userItemInstanceCache.Count);
+			}
+		}
+
 		[Fact]
 		public void TicketWhoseLootNamesAnUnknownItemIsNotSpent()
 		{

@@ -18,67 +18,87 @@ using Xunit;
 
 namespace Program.Tests
 {
-	public class SacrificeTests
+	// One call answered on a free port of 127.0.0.1, the way the game's server would; the client's path and body are kept.
+	internal sealed class OneCall : IDisposable
 	{
-		const int CharacterId = SimDataDefinition.characterBaseValue + 1;
+		readonly HttpListener listener = new HttpListener();
+		readonly Task served;
+		public readonly int port;
+		public string path, body;
 
-		static int FreePort()
+		public OneCall(int status, string json)
 		{
 			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			port = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
-			return port;
-		}
-
-		[Fact]
-		public async Task SacrificedCharactersAreSentBySlotAndLeaveTheInventoryOnSuccess()
-		{
-			int port = FreePort();
-			HttpListener listener = new HttpListener();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
-			string seenPath = null, seenBody = null;
-			Task server = Task.Run(() =>
+			served = Task.Run(() =>
 			{
 				HttpListenerContext context = listener.GetContext();
-				seenPath = context.Request.Url.AbsolutePath;
+				path = context.Request.Url.AbsolutePath;
 				using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
 				{
-					seenBody = reader.ReadToEnd();
+					body = reader.ReadToEnd();
 				}
-				byte[] answer = Encoding.UTF8.GetBytes("{\"sacrificeResult\":\"5C209E3BC8F4CDEB81428566DE155A76\"," +
-					"\"loot\":{\"txInstanceOutputs\":[]},\"invMngOutput\":{\"txInstanceOutputs\":[]}}");
+				context.Response.StatusCode = status;
+				byte[] answer = Encoding.UTF8.GetBytes(json);
 				context.Response.ContentType = "application/json";
 				context.Response.OutputStream.Write(answer, 0, answer.Length);
 				context.Response.Close();
 			});
+		}
 
-			try
+		public RequestFactory Factory()
+		{
+			UnityHttpProvider http = new GameObject("http").AddComponent<UnityHttpProvider>();
+			RequestFactory factory = new RequestFactory("device-1", ClientType.Android, "1.2.3",
+				"http://127.0.0.1:" + port + "/blackcomb-backend-service", http, null, UseHttps.Url, null, null);
+			factory.authenticator.SetSession(42, "token-42", null);
+			return factory;
+		}
+
+		// Runs the request to its end, as the frame loop would.
+		public void Run<T>(IRequestHandle<T> handle)
+		{
+			DateTime giveUp = DateTime.UtcNow.AddSeconds(15);
+			while (handle.MoveNext() && DateTime.UtcNow < giveUp)
 			{
-				UnityHttpProvider http = new GameObject("http").AddComponent<UnityHttpProvider>();
-				RequestFactory factory = new RequestFactory("device-1", ClientType.Android, "1.2.3",
-					"http://127.0.0.1:" + port + "/blackcomb-backend-service", http, null, UseHttps.Url, null, null);
-				factory.authenticator.SetSession(42, "token-42", null);
-				Inventory inventory = new Inventory(factory);
+				Thread.Sleep(5);
+			}
+			served.Wait(TimeSpan.FromSeconds(5));
+		}
+
+		public void Dispose()
+		{
+			listener.Stop();
+		}
+	}
+
+	public class SacrificeTests
+	{
+		const int CharacterId = SimDataDefinition.characterBaseValue + 1;
+
+		[Fact]
+		public void SacrificedCharactersAreSentBySlotAndLeaveTheInventoryOnSuccess()
+		{
+			using (OneCall server = new OneCall(200, "{\"sacrificeResult\":\"5C209E3BC8F4CDEB81428566DE155A76\"," +
+				"\"loot\":{\"txInstanceOutputs\":[]},\"invMngOutput\":{\"txInstanceOutputs\":[]}}"))
+			{
+				Inventory inventory = new Inventory(server.Factory());
 				ItemInstanceDTO fodder = new ItemInstanceDTO { id = 5, itemDef_id = CharacterId, quantity = 1, itemSlot_id = 1, itemSlotSequence = 7 };
 				ItemInstanceDTO kept = new ItemInstanceDTO { id = 6, itemDef_id = CharacterId, quantity = 1, itemSlot_id = 1, itemSlotSequence = 8 };
 				inventory.Start(fodder, kept);
 
 				BlackcombSacrificeResponse received = null;
-				IRequestHandle<BlackcombSacrificeResponse> handle = inventory.client
+				server.Run(inventory.client
 					.SacrificeCharacters(new List<ItemInstanceDTO> { fodder }, 99)
 					.WithSuccessHandler(resp => received = resp)
-					.Execute(10f);
-				DateTime giveUp = DateTime.UtcNow.AddSeconds(15);
-				while (handle.MoveNext() && DateTime.UtcNow < giveUp)
-				{
-					Thread.Sleep(5);
-				}
+					.Execute(10f));
 
-				await server.WaitAsync(TimeSpan.FromSeconds(5));
-				Assert.Equal("/blackcomb-backend-service/blackcombSacrifice", seenPath);
-				BlackcombSacrificeRequest sent = JSON.Load(seenBody).Make<BlackcombSacrificeRequest>();
+				Assert.Equal("/blackcomb-backend-service/blackcombSacrifice", server.path);
+				BlackcombSacrificeRequest sent = JSON.Load(server.body).Make<BlackcombSacrificeRequest>();
 				Assert.Equal(99UL, sent.requestHash);
 				SacrificeItemRequest item = Assert.Single(sent.sacrificeItems);
 				Assert.Equal(1, item.itemSlotId);
@@ -88,12 +108,8 @@ namespace Program.Tests
 				Assert.Null(inventory.items.GetItemInstanceByItemId(fodder.id));
 				Assert.Same(kept, inventory.items.GetItemInstanceByItemId(kept.id));
 			}
-			finally
-			{
-				listener.Stop();
-			}
 		}
-	
+
 		[Fact]
 		public void ValueRisesFromTheRarityFloorWithLevelAndAddsSkillShards()
 		{
