@@ -8,6 +8,9 @@ public partial class BlackcombLoginFlow
 		var client = BlackcombOnlineManager.Instance.Client;
 		if (resp.player != null)
 			client.PlayerClient.Update(resp.player);
+		// The game's data, then the tutorials and the player's progress through them (read from the player just set).
+		GameLoader.DataManager.LoadAll();
+		BlackcombServiceLocator.Get<BlackcombTutorialManager>().Initialize(GameLoader.DataManager);
 		if (resp.startDailyRewardsResponse != null)
 		{
 			client.DailyRewardsClient.Start(resp.startDailyRewardsResponse);

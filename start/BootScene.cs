@@ -16,6 +16,7 @@ namespace Start
 		// The boot scene's objects, each with its components, in the order their Awake needs them.
 		private static readonly string[][] SceneObjects =
 		{
+			new[] { "GARLETORNativeHelpers", "GARLETORNativeHelpers" },
 			new[] { "AudioManager", "AudioManager" },
 			new[] { "BlackMultiplayer", "BlackMultiplayer" },
 			new[] { "SkyNetManager", "GARLETOR.SkyNet.SkyNetManager" },
@@ -27,6 +28,12 @@ namespace Start
 			// The landing screen waits, inactive, under the screen manager until the boot pushes it.
 			new[] { "ScreenManager/" + Loading.InitialLoadScreen, "LandingScreen" },
 			new[] { "GameLoader", "ServerSelector", "GameLoader" },
+		};
+
+		// The prefabs the boot loads from Resources, each with its components.
+		private static readonly string[][] Prefabs =
+		{
+			new[] { "Shared/BentoObjects", "BentoObjectLocator" },
 		};
 
 		// The scene the game starts in, as BlackcombScreenManager names it.
@@ -41,6 +48,11 @@ namespace Start
 		public static bool Load()
 		{
 			bool complete = true;
+			foreach (string[] prefab in Prefabs)
+			{
+				string[] components = prefab;
+				UnityEngine.StandIn.Assets.Register(prefab[0], () => MakePrefab(components));
+			}
 			var loaded = new System.Collections.Generic.List<GameObject>();
 			SceneManager.LoadScene(BootSceneName, LoadSceneMode.Single);
 			FrameLoop.Step();
@@ -108,6 +120,19 @@ namespace Start
 			}
 		}
 
+		// A prefab: an inactive object outside the scene, set up as its asset file would set it.
+		private static GameObject MakePrefab(string[] prefab)
+		{
+			GameObject gameObject = new GameObject(prefab[0].Substring(prefab[0].LastIndexOf('/') + 1));
+			gameObject.SetActive(false);
+			UnityEngine.Object.DontDestroyOnLoad(gameObject);
+			for (int i = 1; i < prefab.Length; i++)
+			{
+				Wire(gameObject.AddComponent(GameType(prefab[i])));
+			}
+			return gameObject;
+		}
+
 		private static GameObject Child(Component parent, string name, bool tagged)
 		{
 			GameObject child = new GameObject(name);
@@ -125,11 +150,14 @@ namespace Start
 				&& FrameLoop.Exceptions.Count == 0;
 		}
 
+		// Ready when the landing screen shows its start button: the boot, login and start call are done.
 		private static bool IsLandingReady(Type landingScreen)
 		{
-			Type gameLoader = GameType("GameLoader");
-			object complete = gameLoader != null ? gameLoader.GetField("isComplete").GetValue(null) : null;
-			return complete is bool && (bool)complete && landingScreen != null;
+			LandingScreen screen = LandingScreen.Instance;
+			GameObject startButton = screen != null
+				? (GameObject)typeof(LandingScreen).GetField("startBtnGO", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen)
+				: null;
+			return GameLoader.isComplete && startButton != null && startButton.activeInHierarchy;
 		}
 	}
 }

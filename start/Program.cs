@@ -31,7 +31,8 @@ namespace Start
 					return 2;
 				}
 				bool ready = BootScene.Run(30 * 60 * 5);
-				Debug.Log(ready ? "[start] landing screen ready" : "[start] the boot did not reach the landing screen");
+				Debug.Log(ready ? "[start] landing screen ready" : "[start] the boot did not reach the landing screen (it stopped in loading step "
+					+ typeof(AsyncLoader).GetField("s_StepsRun", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null) + ")");
 				return ready ? 0 : 1;
 			}
 			finally

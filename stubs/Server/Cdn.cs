@@ -1,18 +1,74 @@
-// Stand-in for the game's server: the CDN files that the client downloads (the asset bundle manifest).
+// Stand-in for the game's server: the CDN files that the client downloads - the asset bundle manifest, listing the base
+// bundle and the onboarding bundles that the game asks for, and those bundles as blank placeholders, each sent with the
+// header, block hashes and checksum that the client's AssetBundleManager checks.
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Net;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using blackcomb.common.services.hash;
+using JalleMex;
 
 namespace StandInServer
 {
 	public static class Cdn
 	{
+		private static readonly Dictionary<string, byte[]> bundles = new Dictionary<string, byte[]>();
+		private static readonly Dictionary<string, string> names = new Dictionary<string, string>();
+
+		static Cdn()
+		{
+			var bundleNames = new List<string> { BACaseAssets.BASE_BUNDLE_NAME };
+			FieldInfo onboarding = typeof(AssetBundlePreloader).GetField("onboardingBundles", BindingFlags.NonPublic | BindingFlags.Static);
+			bundleNames.AddRange((List<string>)onboarding.GetValue(null));
+			foreach (string name in bundleNames.Distinct())
+			{
+				byte[] content = Encoding.UTF8.GetBytes("blank placeholder bundle " + name);
+				string sha1 = Convert.ToHexString(SHA1.HashData(content)).ToLowerInvariant();
+				bundles[sha1] = content;
+				names[sha1] = name;
+			}
+		}
+
 		public static void Answer(HttpListenerResponse response, string file, string cdnUrl)
 		{
 			if (file.StartsWith("AssetBundlesManifest_") && file.EndsWith(".xml"))
 			{
-				GameServer.Write(response, 200, "text/xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?><Manifest rootDirectory=\"" + cdnUrl + "\"></Manifest>");
+				var xml = new StringBuilder("<?xml version=\"1.0\" encoding=\"utf-8\"?><Manifest rootDirectory=\"" + cdnUrl + "\">");
+				foreach (KeyValuePair<string, byte[]> bundle in bundles)
+				{
+					xml.Append("<Bundle name=\"" + names[bundle.Key] + "\" sha1=\"" + bundle.Key + "\" size=\"" + (bundle.Value.Length + 1023) / 1024 + "\" />");
+				}
+				GameServer.Write(response, 200, "text/xml", xml.Append("</Manifest>").ToString());
+				return;
+			}
+			string[] parts = file.Split('/');
+			byte[] content;
+			if (parts.Length == 2 && parts[1] == AssetBundleManager.BUNDLES_VERSION && bundles.TryGetValue(parts[0], out content))
+			{
+				GameServer.Write(response, 200, "application/octet-stream", Packed(content));
 				return;
 			}
 			GameServer.Write(response, 404, "text/plain", "not found");
+		}
+
+		// Format byte, sizes, one hash a block, the header's checksum, then the bundle itself (uncompressed).
+		private static byte[] Packed(byte[] content)
+		{
+			var header = new List<byte> { AssetBundleManager.BUNDLE_FORMAT_UNCOMPRESSED };
+			header.AddRange(BitConverter.GetBytes(content.Length));
+			header.AddRange(BitConverter.GetBytes(content.Length));
+			for (int offset = 0; offset < content.Length; offset += AssetBundleManager.BLOCK_HASH_BLOCKSIZE)
+			{
+				int length = Math.Min(AssetBundleManager.BLOCK_HASH_BLOCKSIZE, content.Length - offset);
+				header.AddRange(BitConverter.GetBytes(BlackcombXxHashEx.Hash(content, offset, length)));
+			}
+			ulong checksum = BlackcombXxHashEx.Hash(header.ToArray(), 0, header.Count);
+			header.AddRange(BitConverter.GetBytes(checksum));
+			header.AddRange(content);
+			return header.ToArray();
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Resources: loads text assets from the project's resources folder ($UNITY_STANDIN_RESOURCES, else src/Resources found above the program), else null.
+// Stand-in for Unity's UnityEngine.Resources: hands out the assets the host registered (StandIn.Assets), loads text assets from the project's resources folder ($UNITY_STANDIN_RESOURCES, else src/Resources found above the program), else null.
 using System;
 using System.IO;
 using System.Linq;
@@ -52,6 +52,9 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type systemTypeInstance)
 		{
+			Object registered = StandIn.Assets.Find(path, systemTypeInstance);
+			if (registered != null)
+				return registered;
 			string file = FindFile(path);
 			if (file == null || !systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
 				return null;

@@ -12,6 +12,9 @@ namespace online.client.bootstrap
 		public DateTime? sessionExpiry;
 		public string accountSecret;
 
+		// Raised when a login sets the session: requests that waited for it are sent then.
+		public event Action SessionSet;
+
 		public bool IsAuthenticated
 		{
 			get { return !string.IsNullOrEmpty(sessionToken); }
@@ -22,6 +25,11 @@ namespace online.client.bootstrap
 			this.userId = userId;
 			this.sessionToken = sessionToken;
 			this.sessionExpiry = sessionExpiry;
+			Action sessionSet = SessionSet;
+			if (sessionSet != null && IsAuthenticated)
+			{
+				sessionSet();
+			}
 		}
 
 		public void Clear()

@@ -215,11 +215,23 @@ namespace online.client.bootstrap
 				}
 				state = State.Sent;
 			}
+			if (!PreExecuteCheck() && requestFactory != null && requestFactory.HttpProvider != null)
+			{
+				// An authenticated route called while the login is in flight is sent once the session is set.
+				Action sendWithSession = null;
+				sendWithSession = () =>
+				{
+					requestFactory.authenticator.SessionSet -= sendWithSession;
+					EndpointUrl = BuildUrl();
+					Send(timeout);
+				};
+				requestFactory.authenticator.SessionSet += sendWithSession;
+				return;
+			}
 			if (!PreExecuteCheck())
 			{
 				EndpointUrl = BuildUrl();
-				string why = requestFactory == null || requestFactory.HttpProvider == null ? "no HTTP provider" : "no session for an authenticated route";
-				Arrive(false, null, (int)ApplicationCode.HttpClientPreconditionFailed, "Request not sent: " + why, null);
+				Arrive(false, null, (int)ApplicationCode.HttpClientPreconditionFailed, "Request not sent: no HTTP provider", null);
 				return;
 			}
 			EndpointUrl = BuildUrl();
