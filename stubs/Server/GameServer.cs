@@ -9,8 +9,13 @@ using System.Net;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using blackcomb.common.services.dailyRewards;
+using blackcomb.common.services.teamdecks;
 using common.x.tinyjson;
 using online.common;
+using online.common.services.accounts;
+using online.common.services.dailyrewards;
+using online.common.services.itemtx;
 
 namespace StandInServer
 {
@@ -40,6 +45,11 @@ namespace StandInServer
 				{ "/accounts/login", Login },
 				{ "/accounts/loginByEmail", Login },
 				{ "/blackcombStart", (route, request, response) => Player.Start(route, request, response) },
+				{ "/accounts/getUserByEmail", GetUserByEmail },
+				{ "/accounts/linkExternalIdentity", LinkExternalIdentity },
+				{ "/accounts/unlinkExternalIdentity", UnlinkExternalIdentity },
+				{ "/blackcombUpdateTeamDecks", UpdateTeamDecks },
+				{ "/blackcombDailyRewards", DailyRewards },
 			};
 		}
 
@@ -172,21 +182,217 @@ namespace StandInServer
 			return response;
 		}
 
+		// The identities linked with the player's account: provider, id and the token (for e-mail, the password).
+		private readonly List<ExternalAuthentication> identities = new List<ExternalAuthentication>();
+
+		// The team decks saved by gameplay mode, with the default tab of each.
+		private readonly Dictionary<string, BlackcombTeamDeckDto[]> teamDecks = new Dictionary<string, BlackcombTeamDeckDto[]>();
+		private readonly Dictionary<string, int> defaultDecks = new Dictionary<string, int>();
+
+		// The daily rewards' login streak: its length and the player's local day of the last collection.
+		private int loginSequence;
+		private DateTime? lastLoginLocalDay;
+		public const long DailyRewardItemDefId = 3002;
+		public const int DailyRewardPerStreakDay = 100;
+
+		private ExternalAuthentication FindIdentity(string provider, string uid)
+		{
+			return identities.FirstOrDefault(i => i.provider == provider && i.uid == uid);
+		}
+
+		private bool IsEmailAccount(string email, string password)
+		{
+			return identities.Any(i => (i.provider == ExternalIdentityProvider.Roadhouse.ToString() || i.provider == ExternalIdentityProvider.Email.ToString())
+				&& string.Equals(i.uid, email, StringComparison.OrdinalIgnoreCase) && i.token == password);
+		}
+
+		private ExternalIdentityDTO[] IdentityDtos()
+		{
+			return identities.Select(i => new ExternalIdentityDTO { provider = i.provider, id = i.uid, displayName = i.uid }).ToArray();
+		}
+
 		private object Login(Route route, object request, object response)
 		{
+			LoginByEmailRequest byEmail = request as LoginByEmailRequest;
+			LoginRequest login = request as LoginRequest;
+			if (byEmail != null && !IsEmailAccount(byEmail.email, byEmail.password))
+			{
+				Dtos.Set(response, "result", "NOT_FOUND");
+				return response;
+			}
+			if (login != null && login.userId == null && login.externalAuthentications != null
+				&& !login.externalAuthentications.All(a => FindIdentity(a.provider, a.uid) != null))
+			{
+				Dtos.Set(response, "result", "NOT_FOUND");
+				return response;
+			}
 			bool created = Player.UserId == null;
 			Player.Login();
+			Dtos.Set(response, "result", "SUCCESS");
 			Dtos.Set(response, "userId", Player.UserId);
 			Dtos.Set(response, "sessionToken", Player.SessionToken);
 			Dtos.Set(response, "sessionExpiry", (long)(DateTime.UtcNow.AddDays(1) - new DateTime(1970, 1, 1)).TotalMilliseconds);
 			Dtos.Set(response, "accountSecret", Player.AccountSecret);
 			Dtos.Set(response, "created", created);
-			object user = Dtos.Get(response, "user");
+			Dtos.Set(response, "externalIdentities", IdentityDtos());
+			SetUser(Dtos.Get(response, "user"));
+			return response;
+		}
+
+		private void SetUser(object user)
+		{
 			Dtos.Set(user, "userId", Player.UserId);
 			Dtos.Set(user, "id", Player.UserId);
 			Dtos.Set(user, "username", "player" + Player.UserId);
 			Dtos.Set(user, "displayName", "Player " + Player.UserId);
+			ExternalAuthentication email = identities.FirstOrDefault(i => i.provider == ExternalIdentityProvider.Roadhouse.ToString() || i.provider == ExternalIdentityProvider.Email.ToString());
+			Dtos.Set(user, "email", email != null ? email.uid : null);
+		}
+
+		// An e-mail account's user ("" as the result where it exists), or NOT_FOUND.
+		private object GetUserByEmail(Route route, object request, object response)
+		{
+			GetUserByEmailRequest req = (GetUserByEmailRequest)request;
+			GetUserResponse resp = (GetUserResponse)response;
+			resp.result = req != null && IsEmailAccount(req.email, req.password) ? string.Empty : "NOT_FOUND";
+			if (resp.result == string.Empty)
+			{
+				resp.userId = Player.UserId;
+				SetUser(resp.user);
+				resp.externalIdentities = IdentityDtos();
+				resp.saveGameDesc = new SaveGameDescription { userId = Player.UserId, saveGameData = Player.Progress };
+			}
+			return resp;
+		}
+
+		// Links each identity with the account, unless another token already holds it there.
+		private object LinkExternalIdentity(Route route, object request, object response)
+		{
+			LinkExternalIdentityRequest req = (LinkExternalIdentityRequest)request;
+			LinkExternalIdentityResponse resp = (LinkExternalIdentityResponse)response;
+			List<LinkExternalIdentityResult> results = new List<LinkExternalIdentityResult>();
+			foreach (ExternalAuthentication auth in req.externalAuthentications ?? new ExternalAuthentication[0])
+			{
+				LinkExternalIdentityResult result = new LinkExternalIdentityResult();
+				ExternalAuthentication linked = FindIdentity(auth.provider, auth.uid);
+				if (string.IsNullOrEmpty(auth.uid) || string.IsNullOrEmpty(auth.token))
+				{
+					result.result = LinkExternalIdentityResult.Result.AUTHENTICATION_FAILED;
+				}
+				else if (linked != null)
+				{
+					result.result = linked.token == auth.token ? LinkExternalIdentityResult.Result.ALREADY_LINKED : LinkExternalIdentityResult.Result.AUTHENTICATION_FAILED;
+				}
+				else if (identities.Any(i => i.provider == auth.provider))
+				{
+					result.result = LinkExternalIdentityResult.Result.ACCOUNT_ALREADY_IN_USE;
+				}
+				else
+				{
+					identities.Add(auth);
+					result.result = LinkExternalIdentityResult.Result.SUCCESS;
+				}
+				result.externalIdentity = new ExternalIdentityDTO { provider = auth.provider, id = auth.uid, displayName = auth.uid };
+				results.Add(result);
+			}
+			resp.userId = Player.UserId;
+			SetUser(resp.user);
+			resp.results = results.ToArray();
+			resp.externalIdentities = IdentityDtos();
+			return resp;
+		}
+
+		private object UnlinkExternalIdentity(Route route, object request, object response)
+		{
+			UnlinkExternalIdentityRequest req = (UnlinkExternalIdentityRequest)request;
+			foreach (online.common.services.social.ExternalIdentityLookup lookup in req.externalIdentities ?? new online.common.services.social.ExternalIdentityLookup[0])
+			{
+				identities.RemoveAll(i => i.provider == lookup.provider.ToString() && i.uid == lookup.id);
+			}
+			((UnlinkExternalIdentityResponse)response).externalIdentities = IdentityDtos();
 			return response;
+		}
+
+		// Saves a mode's decks where every character in them is the player's; answers the mode's saved decks.
+		private object UpdateTeamDecks(Route route, object request, object response)
+		{
+			BlackcombUpdateTeamDecksRequest req = (BlackcombUpdateTeamDecksRequest)request;
+			BlackcombUpdateTeamDecksReponse resp = (BlackcombUpdateTeamDecksReponse)response;
+			HashSet<long> owned = new HashSet<long>(Player.Items.Select(item => item[0]));
+			bool valid = req.updatedTeamDecks != null && req.defaultDeckId >= 0 && req.defaultDeckId < req.updatedTeamDecks.Length
+				&& req.updatedTeamDecks.All(deck => deck != null && new[] { deck.e1, deck.e2, deck.e3, deck.a1, deck.a2, deck.a3 }
+					.All(id => id == 0 || owned.Contains(id)));
+			if (valid)
+			{
+				teamDecks[req.gameplayMode] = req.updatedTeamDecks;
+				defaultDecks[req.gameplayMode] = req.defaultDeckId;
+			}
+			BlackcombTeamDeckDto[] saved;
+			int defaultDeck;
+			teamDecks.TryGetValue(req.gameplayMode, out saved);
+			defaultDecks.TryGetValue(req.gameplayMode, out defaultDeck);
+			resp.result = valid ? BlackcombUpdateTeamDecksReponse.Result.SUCCESS : BlackcombUpdateTeamDecksReponse.Result.FAILURE_INVALID_TEAM_DECK;
+			resp.gameplayMode = req.gameplayMode;
+			resp.defaultDeckId = defaultDeck;
+			resp.updatedTeamDecks = saved ?? new BlackcombTeamDeckDto[0];
+			return resp;
+		}
+
+		// The first login of each local day collects the streak's reward; a missed day starts the streak again.
+		private object DailyRewards(Route route, object request, object response)
+		{
+			BlackcombDailyRewardsRequest req = (BlackcombDailyRewardsRequest)request;
+			BlackcombDailyRewardsResponse resp = (BlackcombDailyRewardsResponse)response;
+			StartDailyRewardsResponse rewards = resp.dailyRewardsResponse;
+			DateTime today = req.dailyRewardsRequest.loginLocalTime.Date;
+			int missedDays = lastLoginLocalDay.HasValue ? Math.Max(0, (int)(today - lastLoginLocalDay.Value).TotalDays - 1) : 0;
+			bool collect = !lastLoginLocalDay.HasValue || today > lastLoginLocalDay.Value;
+						if (collect)
+			{
+				loginSequence = missedDays > 0 ? 1 : loginSequence + 1;
+				lastLoginLocalDay = today;
+				long[] item = Player.Items.FirstOrDefault(i => i[1] == DailyRewardItemDefId);
+				int quantity = DailyRewardPerStreakDay * loginSequence;
+				if (item == null)
+				{
+					item = new long[] { Player.Items.Count == 0 ? 1 : Player.Items.Max(i => i[0]) + 1, DailyRewardItemDefId, 0 };
+					Player.Items.Add(item);
+				}
+				item[2] += quantity;
+				ItemInstanceDTO instance = new ItemInstanceDTO { id = item[0], itemDef_id = item[1], quantity = (int)item[2], level = 1, createdOn = DateTime.UtcNow };
+				rewards.txOutputs = new[]
+				{
+					new ItemTxResponse.TxOutputDTO
+					{
+						serverTime = DateTime.UtcNow,
+						txInstanceOutputs = new[]
+						{
+							new ItemTxResponse.TxOutputDTO.TxInstanceOutputDTO
+							{
+								quantity = 1,
+								result = ItemTxResponse.Result.Success,
+								itemDeltas = new[] { new ItemDelta { itemInstance_id = item[0], itemDef_id = item[1], quantityDelta = quantity, itemInstance = instance } },
+								itemsChanged = new[] { instance }
+							}
+						}
+					}
+				};
+			}
+			else
+			{
+				rewards.txOutputs = new ItemTxResponse.TxOutputDTO[0];
+			}
+			rewards.userState = new DRUserStateDTO
+			{
+				loginSequence = loginSequence,
+				missedDays = missedDays,
+				streakBroken = collect && missedDays > 0,
+				lastLoginLocalTime = req.dailyRewardsRequest.loginLocalTime
+			};
+			Dtos.Set(resp.player, "level", Player.Level);
+			Dtos.Set(resp.player, "experience", Player.Experience);
+			Dtos.Set(resp.player, "progress", Player.Progress);
+			return resp;
 		}
 
 		public static void Write(HttpListenerResponse response, int status, string contentType, string text)
