@@ -9,9 +9,12 @@ using System.Net;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using blackcomb.common.services.challenges;
+using blackcomb.common.services.dailyChallenges;
 using blackcomb.common.services.dailyRewards;
 using blackcomb.common.services.teamdecks;
 using common.x.tinyjson;
+using common.x.tinyjson.types;
 using online.common;
 using online.common.services.accounts;
 using online.common.services.dailyrewards;
@@ -50,6 +53,7 @@ namespace StandInServer
 				{ "/accounts/unlinkExternalIdentity", UnlinkExternalIdentity },
 				{ "/blackcombUpdateTeamDecks", UpdateTeamDecks },
 				{ "/blackcombDailyRewards", DailyRewards },
+				{ "/blackcombChallenge/collectRewards", CollectChallengeRewards },
 			};
 		}
 
@@ -194,6 +198,78 @@ namespace StandInServer
 		private DateTime? lastLoginLocalDay;
 		public const long DailyRewardItemDefId = 3002;
 		public const int DailyRewardPerStreakDay = 100;
+
+		// Today's daily challenges of the player, as the client was sent them.
+		public readonly List<DailyChallengeDto> DailyChallenges = new List<DailyChallengeDto>();
+
+		// Credits a quantity of an item definition to the player and answers the changed instance.
+		private ItemInstanceDTO Credit(long itemDefId, int quantity)
+		{
+			long[] item = Player.Items.FirstOrDefault(i => i[1] == itemDefId);
+			if (item == null)
+			{
+				item = new long[] { Player.Items.Count == 0 ? 1 : Player.Items.Max(i => i[0]) + 1, itemDefId, 0 };
+				Player.Items.Add(item);
+			}
+			item[2] += quantity;
+			return new ItemInstanceDTO { id = item[0], itemDef_id = item[1], quantity = (int)item[2], level = 1, createdOn = DateTime.UtcNow };
+		}
+
+		private static ItemTxResponse.TxOutputDTO TxOutput(IEnumerable<ItemDelta> deltas)
+		{
+			ItemDelta[] all = deltas.ToArray();
+			return new ItemTxResponse.TxOutputDTO
+			{
+				serverTime = DateTime.UtcNow,
+				txInstanceOutputs = new[]
+				{
+					new ItemTxResponse.TxOutputDTO.TxInstanceOutputDTO
+					{
+						quantity = 1,
+						result = ItemTxResponse.Result.Success,
+						itemDeltas = all,
+						itemsChanged = all.Select(d => d.itemInstance).ToArray()
+					}
+				}
+			};
+		}
+
+		// Pays each completed daily challenge's rewards once; a challenge not completed (or already paid) fails the call.
+		private object CollectChallengeRewards(Route route, object request, object response)
+		{
+			CollectChallengeRewardsRequest req = (CollectChallengeRewardsRequest)request;
+			CollectChallengeRewardsResponse resp = (CollectChallengeRewardsResponse)response;
+			List<DailyChallengeDto> collected = new List<DailyChallengeDto>();
+			foreach (long id in req.dailyChallengeIds ?? new List<long>())
+			{
+				DailyChallengeDto challenge = DailyChallenges.FirstOrDefault(c => c.Id == id);
+				if (challenge == null || challenge.Status != DailyChallengeStatus.COMPLETED)
+				{
+					resp.result = CollectChallengeRewardsResponse.Result.FAILURE_REWARDS_NOT_COLLECTED;
+					resp.TxOutput = TxOutput(new ItemDelta[0]);
+					return resp;
+				}
+				collected.Add(challenge);
+			}
+			List<ItemDelta> deltas = new List<ItemDelta>();
+			foreach (DailyChallengeDto challenge in collected)
+			{
+				challenge.Status = DailyChallengeStatus.REWARDED;
+				foreach (Variant reward in (ProxyArray)JSON.Load(string.IsNullOrEmpty(challenge.Rewards) ? "[]" : challenge.Rewards))
+				{
+					long defId = (long)reward["itemDefId"];
+					int quantity = (int)reward["quantity"];
+					deltas.Add(new ItemDelta { itemInstance_id = 0, itemDef_id = defId, quantityDelta = quantity, itemInstance = Credit(defId, quantity) });
+				}
+			}
+			foreach (ItemDelta delta in deltas)
+			{
+				delta.itemInstance_id = delta.itemInstance.id;
+			}
+			resp.result = CollectChallengeRewardsResponse.Result.SUCCESS;
+			resp.TxOutput = TxOutput(deltas);
+			return resp;
+		}
 
 		private ExternalAuthentication FindIdentity(string provider, string uid)
 		{
