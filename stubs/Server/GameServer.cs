@@ -12,6 +12,7 @@ using System.Threading;
 using blackcomb.common.services.challenges;
 using blackcomb.common.services.dailyChallenges;
 using blackcomb.common.services.dailyRewards;
+using blackcomb.common.services.quest;
 using blackcomb.common.services.teamdecks;
 using common.x.tinyjson;
 using common.x.tinyjson.types;
@@ -54,6 +55,7 @@ namespace StandInServer
 				{ "/blackcombUpdateTeamDecks", UpdateTeamDecks },
 				{ "/blackcombDailyRewards", DailyRewards },
 				{ "/blackcombChallenge/collectRewards", CollectChallengeRewards },
+				{ "/blackcombQuestSysStart", StartQuests },
 			};
 		}
 
@@ -198,6 +200,28 @@ namespace StandInServer
 		private DateTime? lastLoginLocalDay;
 		public const long DailyRewardItemDefId = 3002;
 		public const int DailyRewardPerStreakDay = 100;
+
+		// The player's quest instances; each change of one raises its changeNumber above all before.
+		public readonly List<BlackcombQuestDTO> Quests = new List<BlackcombQuestDTO>();
+		public const string QuestCacheKey = "BlackcombQuestInstance";
+
+		// The quest instances changed since the change number the client's cache hash names, and the newest change number.
+		private object StartQuests(Route route, object request, object response)
+		{
+			StartBlackcombQuestClientRequest req = (StartBlackcombQuestClientRequest)request;
+			StartBlackcombQuestClientResponse resp = (StartBlackcombQuestClientResponse)response;
+			string known;
+			int since = 0;
+			if (req != null && req.cacheHash != null && req.cacheHash.TryGetValue(QuestCacheKey, out known))
+			{
+				int.TryParse(known, out since);
+			}
+			int newest = Quests.Count == 0 ? 0 : Quests.Max(q => q.changeNumber);
+			resp.errorRecovery = since > newest;
+			resp.questInstances = Quests.Where(q => resp.errorRecovery || q.changeNumber > since).ToArray();
+			resp.cacheHash = new Dictionary<string, string> { { QuestCacheKey, newest.ToString() } };
+			return resp;
+		}
 
 		// Today's daily challenges of the player, as the client was sent them.
 		public readonly List<DailyChallengeDto> DailyChallenges = new List<DailyChallengeDto>();

@@ -1,0 +1,82 @@
+using System;
+using blackcomb.client.services;
+using blackcomb.common.services.quest;
+using Lornetro;
+using online.common;
+using Xunit;
+
+namespace Program.Tests
+{
+	public class QuestTests
+	{
+		const int Cleared = SimDataDefinition.questBaseValue + 1;
+		const int Played = SimDataDefinition.questBaseValue + 2;
+		const int Untouched = SimDataDefinition.questBaseValue + 3;
+
+		static BlackcombQuestClient Quests(StandInGame game)
+		{
+			SimDataManager data = new SimDataManager();
+			foreach (int id in new[] { Cleared, Played, Untouched })
+			{
+				data.UpdateData(new SimQuestDefinition
+				{
+					id = id, name = "quest" + id, DataManager = data, numberofplays = -1,
+					star1Type = SimObjectiveType.TurnsUsed, star1Value = 10,
+					star2Type = SimObjectiveType.PerfectHits, star2Value = 3,
+					star3Type = SimObjectiveType.UsedSpecialMove, star3Value = 2,
+				});
+			}
+			game.Client.InventoryClient.SimDataManager = data;
+			Assert.NotNull(StandInGame.Run(game.Client.HealthcheckClient.CheckServerHealth(ClientType.Android, "1", game.Server.Player.UserId)));
+			BlackcombQuestClient quests = game.Client.QuestClient;
+			quests.DeleteCacheEntriesFromDisk();
+			return quests;
+		}
+
+		static BlackcombQuestDTO Instance(long id, int questDefId, int changeNumber)
+		{
+			long now = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+			return new BlackcombQuestDTO { id = id, questDefId = questDefId, questDefVersion = 1, changeNumber = changeNumber, playsCounter = 1, lastTimePlayed = now, firstTimePlayed = now };
+		}
+
+		[Fact]
+		public void QuestProgressComesFromTheServerAndLaterStartsAddOnlyWhatChanged()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				BlackcombQuestDTO cleared = Instance(1, Cleared, 1);
+				cleared.successCounter = 1;
+				cleared.objective1Met = true;
+				cleared.objective2Counter = 3;
+				cleared.objective3Counter = 1;
+				game.Server.Quests.Add(cleared);
+				BlackcombQuestClient quests = Quests(game);
+
+				Assert.NotNull(StandInGame.Run(quests.StartSystem()));
+				Assert.True(quests.IsCleared(Cleared));
+				Assert.False(quests.IsCleared(Played));
+				bool first, second, third;
+				quests.GetObjectives(Cleared, out first, out second, out third);
+				Assert.True(first && second);
+				Assert.False(third);
+				Assert.False(quests.IsComplete(new[] { Cleared }));
+				Assert.Equal(1, quests.SkullCount());
+
+				BlackcombQuestDTO played = Instance(2, Played, 2);
+				played.playsCounter = 3;
+				game.Server.Quests.Add(played);
+				cleared.objective3Counter = 2;
+				cleared.changeNumber = 3;
+				Assert.Equal(2, StandInGame.Run(quests.StartSystem()).questInstances.Length);
+				quests.InvalidateCachedSkullCount();
+
+				Assert.Equal(3, quests.NumberOfPlays(Played));
+				Assert.False(quests.IsCleared(Played));
+				Assert.True(quests.IsComplete(new[] { Cleared }));
+				Assert.Equal(new[] { 1, 3, 0 }, Array.ConvertAll(new[] { Cleared, Played, Untouched }, id => quests.GetQuestProgress(id).NumberOfPlays));
+				Assert.Empty(StandInGame.Run(quests.StartSystem()).questInstances);
+				Assert.Equal(2, quests.QuestIntances.Length);
+			}
+		}
+	}
+}
