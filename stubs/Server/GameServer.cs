@@ -12,6 +12,7 @@ using System.Threading;
 using blackcomb.common.services.challenges;
 using blackcomb.common.services.dailyChallenges;
 using blackcomb.common.services.dailyRewards;
+using blackcomb.common.services.inventory;
 using blackcomb.common.services.quest;
 using blackcomb.common.services.teamdecks;
 using common.x.tinyjson;
@@ -56,6 +57,7 @@ namespace StandInServer
 				{ "/blackcombDailyRewards", DailyRewards },
 				{ "/blackcombChallenge/collectRewards", CollectChallengeRewards },
 				{ "/blackcombQuestSysStart", StartQuests },
+				{ "/blackcombFragmentClaim", ClaimFromFragments },
 			};
 		}
 
@@ -200,6 +202,44 @@ namespace StandInServer
 		private DateTime? lastLoginLocalDay;
 		public const long DailyRewardItemDefId = 3002;
 		public const int DailyRewardPerStreakDay = 100;
+
+		// The game's tuning data, as the server holds it (fragment recipes and the like); none until it is given.
+		public Lornetro.SimDataManager Data;
+
+		private ItemDelta Debit(long[] item, int quantity)
+		{
+			item[2] -= quantity;
+			ItemInstanceDTO instance = new ItemInstanceDTO { id = item[0], itemDef_id = item[1], quantity = (int)item[2], level = 1 };
+			return new ItemDelta { itemInstance_id = item[0], itemDef_id = item[1], quantityDelta = -quantity, itemInstance = instance };
+		}
+
+		// Turns the fragment recipe's quantity of fragments into a new instance of the item they make.
+		private object ClaimFromFragments(Route route, object request, object response)
+		{
+			BlackcombFragmentClaimRequest req = (BlackcombFragmentClaimRequest)request;
+			BlackcombFragmentClaimResponse resp = (BlackcombFragmentClaimResponse)response;
+			Lornetro.SimFragmentDefinition recipe = Data == null ? null
+				: Data.GetTunableObjectOfType(Lornetro.SimDataTypes.Fragments, (int)req.fragmentDefId) as Lornetro.SimFragmentDefinition;
+			long[] fragments = Player.Items.FirstOrDefault(i => i[1] == req.fragmentDefId);
+			if (recipe == null || recipe.quantityRequired <= 0 || recipe.itemDefId == 0)
+			{
+				resp.result = BlackcombFragmentClaimResponse.INVALID_FRAGMENT_CONFIG;
+				return resp;
+			}
+			if (fragments == null || fragments[2] < recipe.quantityRequired)
+			{
+				resp.result = BlackcombFragmentClaimResponse.INSUFFICIENT_QUANTITY;
+				return resp;
+			}
+			ItemDelta spent = Debit(fragments, recipe.quantityRequired);
+			long[] made = { Player.Items.Max(i => i[0]) + 1, recipe.itemDefId, Math.Max(1, recipe.itemQuantityRedeemed) };
+			Player.Items.Add(made);
+			ItemInstanceDTO instance = new ItemInstanceDTO { id = made[0], itemDef_id = made[1], quantity = (int)made[2], level = 1, createdOn = DateTime.UtcNow };
+			ItemDelta gained = new ItemDelta { itemInstance_id = made[0], itemDef_id = made[1], quantityDelta = (int)made[2], itemInstance = instance };
+			resp.result = BlackcombFragmentClaimResponse.SUCCESS;
+			resp.rewards = TxOutput(new[] { spent, gained });
+			return resp;
+		}
 
 		// The player's quest instances; each change of one raises its changeNumber above all before.
 		public readonly List<BlackcombQuestDTO> Quests = new List<BlackcombQuestDTO>();
