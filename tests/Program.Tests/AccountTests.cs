@@ -50,7 +50,7 @@ namespace Program.Tests
 				FrameLoop.Step();
 				Thread.Sleep(2);
 			}
-			Assert.True(condition(), "timed out");
+			Assert.True(condition(), "timed out" + string.Concat(FrameLoop.Exceptions.ConvertAll(e => "\n" + e)));
 		}
 
 		// Runs a request to its end and gives its response.

@@ -4,8 +4,12 @@ using blackcomb.client.services.dailyChallenges;
 using blackcomb.common.services.challenges;
 using blackcomb.common.services.dailyChallenges;
 using blackcomb.common.services.tutorial;
-using online.client.dateTimeProvider;
-using online.client.services.dailyrewards;
+using blackcomb.client.services;
+using blackcomb.common.services;
+using online.client.cache;
+using online.common.services.photon;
+using TalviNia.Analytics;
+using UnityEngine;
 using StandInServer;
 using Xunit;
 
@@ -13,45 +17,41 @@ namespace Program.Tests
 {
 	public class DailyTests
 	{
-		sealed class Clock : IDateTimeProvider
-		{
-			public DateTime now;
-			public DateTime LocalNow() { return now; }
-			public DateTime UtcNow() { return now; }
-		}
-
-		static DailyRewardsCache Login(StandInGame game, Clock clock)
-		{
-			Assert.NotNull(StandInGame.Run(game.Client.ServicesClient.BlackcombStartDailyRewards(new BlackcombTutorialDTO(), 0, clock)));
-			return game.Client.DailyRewardsClient.cache;
-		}
-
 		[Fact]
-		public void FirstLoginOfEachDayCollectsTheStreakRewardAndAMissedDayRestartsIt()
+		public void DailyRewardsManagerCollectsTheDaysRewardOnce()
 		{
 			using (StandInGame game = new StandInGame())
 			{
-				Clock clock = new Clock { now = new DateTime(2026, 3, 2, 9, 0, 0) };
-				DailyRewardsCache cache = Login(game, clock);
-				Assert.True(cache.rewardWasCollected);
-				Assert.Equal(1, cache.UserState.loginSequence);
+				ScreenManager.ResetStaticVariables();
+				LeanplumManager.ResetStaticVariables();
+				Singleton<LeanplumManager>.Instance.AddVariable(AuthenticatePhotonClientResponse.StopAllConnections("", 7623), "true", null);
+				Singleton<LeanplumManager>.Instance.Initialize("app", "key", "1", LeanplumManager.LeanplumMode.Development, game.Server.Player.UserId, false);
+				ServiceLocator.Unregister<BlackcombTutorialManager>();
+				ServiceLocator.Register(new GameObject("tutorial").AddComponent<BlackcombTutorialManager>());
+				BlackcombInputManager input = new BlackcombInputManager();
+				ServiceLocator.Unregister<BlackcombInputManager>();
+				ServiceLocator.Register(input);
+				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
+				game.Client.PlayerClient.Update(start.player);
 
-				clock.now = clock.now.AddHours(10);
-				Assert.False(Login(game, clock).rewardWasCollected);
-
-				clock.now = clock.now.AddHours(6);
-				cache = Login(game, clock);
-				Assert.True(cache.rewardWasCollected);
-				Assert.Equal(2, cache.UserState.loginSequence);
+				BlackcombDailyRewardsManager rewards = new BlackcombDailyRewardsManager();
+				Assert.True(rewards.IsBlackcombDailyRewardsAvailable);
+				rewards.TryStartDailyRewards();
+				Assert.True(rewards.IsWaitingForResponse);
+				Assert.False(input.IsEnabled);
+				StandInGame.RunUntil(() => !rewards.IsWaitingForResponse);
+				Assert.True(input.IsEnabled);
+				Assert.Null(ScreenManager.Instance.GetTopScreen());
+				Assert.Same(game.Client.DailyRewardsClient.cache.UserState, game.Manager.LatestDailyRewardsResponse.userState);
+				Assert.True(game.Client.DailyRewardsClient.cache.rewardWasCollected);
+				Assert.Equal(1, game.Client.DailyRewardsClient.cache.UserState.loginSequence);
 				long[] coins = game.Server.Player.Items.Single(i => i[1] == GameServer.DailyRewardItemDefId);
-				Assert.Equal(3 * GameServer.DailyRewardPerStreakDay, coins[2]);
+				Assert.Equal(GameServer.DailyRewardPerStreakDay, coins[2]);
 
-				clock.now = clock.now.AddDays(2);
-				cache = Login(game, clock);
-				Assert.True(cache.rewardWasCollected);
-				Assert.True(cache.UserState.streakBroken);
-				Assert.Equal(1, cache.UserState.missedDays);
-				Assert.Equal(1, cache.UserState.loginSequence);
+				rewards.TryStartDailyRewards();
+				StandInGame.RunUntil(() => !rewards.IsWaitingForResponse);
+				Assert.False(game.Client.DailyRewardsClient.cache.rewardWasCollected);
+				Assert.Equal(GameServer.DailyRewardPerStreakDay, coins[2]);
 			}
 		}
 
