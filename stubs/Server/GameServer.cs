@@ -335,6 +335,12 @@ namespace StandInServer
 			return resp;
 		}
 
+		// Links an identity with the player's account, as done from another device.
+		public void LinkIdentity(string provider, string uid, string token)
+		{
+			identities.Add(new ExternalAuthentication { provider = provider, uid = uid, token = token });
+		}
+
 		private ExternalAuthentication FindIdentity(string provider, string uid)
 		{
 			return identities.FirstOrDefault(i => i.provider == provider && i.uid == uid);

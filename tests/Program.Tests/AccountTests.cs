@@ -5,6 +5,7 @@ using System.Threading;
 using online.client.bootstrap;
 using online.common.services.accounts;
 using StandInServer;
+using TalviNia.Tags;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.StandIn;
@@ -50,7 +51,7 @@ namespace Program.Tests
 				FrameLoop.Step();
 				Thread.Sleep(2);
 			}
-			Assert.True(condition(), "timed out" + string.Concat(FrameLoop.Exceptions.ConvertAll(e => "\n" + e)));
+			Assert.True(condition(), "timed out; top screen " + ScreenManager.Instance.GetTopScreen() + string.Concat(FrameLoop.Exceptions.ConvertAll(e => "\n" + e)));
 		}
 
 		// Runs a request to its end and gives its response.
@@ -74,50 +75,85 @@ namespace Program.Tests
 	public class AccountTests
 	{
 		[Fact]
-		public void LinkedEmailSwitchesIntoTheAccountAndAWrongPasswordIsNotFound()
+		public void LinkedIdentitiesAreKeptPerProviderAndUnlinkingRemovesOnlyThatOne()
 		{
 			using (StandInGame game = new StandInGame())
 			{
 				GameAccountManager accounts = GameAccountManager.Instance;
-				LinkExternalIdentityResponse linked = null;
-				accounts.LinkAccount(BentoSocial.WrapperType.RoadhouseSocial, "ana@example.com", "Secret123", false, resp => linked = resp, code => Assert.Fail(code.ToString()));
-				StandInGame.RunUntil(() => linked != null);
-				Assert.Equal(LinkExternalIdentityResult.Result.SUCCESS, linked.results[0].result);
+				LinkExternalIdentityResponse email = null, google = null;
+				accounts.LinkAccount(BentoSocial.WrapperType.RoadhouseSocial, "ana@example.com", "Secret123", false, resp => email = resp, code => Assert.Fail(code.ToString()));
+				StandInGame.RunUntil(() => email != null);
+				accounts.LinkAccount(BentoSocial.WrapperType.GooglePlay, "g-77", "gtoken", false, resp => google = resp, code => Assert.Fail(code.ToString()));
+				StandInGame.RunUntil(() => google != null);
+				Assert.Equal(LinkExternalIdentityResult.Result.SUCCESS, email.results[0].result);
 				Assert.True(accounts.IsLinkedWithWrapper(BentoSocial.WrapperType.RoadhouseSocial));
+				Assert.True(accounts.IsLinkedWithWrapper(BentoSocial.WrapperType.GooglePlay));
 				Assert.False(accounts.IsLinkedWithWrapper(BentoSocial.WrapperType.Facebook));
-
-				LoginResponse switched = null;
-				accounts.onSwitchSuccess += resp => switched = resp;
-				accounts.SwitchAccountByEmail("ana@example.com", "wrong-password");
-				StandInGame.RunUntil(() => switched != null);
-				Assert.Equal("NOT_FOUND", switched.result);
-
-				switched = null;
-				accounts.SwitchAccountByEmail("ana@example.com", "Secret123");
-				StandInGame.RunUntil(() => switched != null);
-				Assert.Equal("SUCCESS", switched.result);
-				Assert.Equal(game.Server.Player.UserId, accounts.LoginUserId);
-				Assert.Equal("ana@example.com", accounts.LoginUserEmail);
-				Assert.Equal(game.Server.Player.SessionToken, game.Manager.RequestFactory.authenticator.sessionToken);
-			}
-		}
-
-		[Fact]
-		public void UnlinkingRemovesOnlyThatProvidersIdentity()
-		{
-			using (StandInGame game = new StandInGame())
-			{
-				GameAccountManager accounts = GameAccountManager.Instance;
-				int links = 0;
-				accounts.LinkAccount(BentoSocial.WrapperType.RoadhouseSocial, "ana@example.com", "Secret123", false, resp => links++, code => Assert.Fail(code.ToString()));
-				accounts.LinkAccount(BentoSocial.WrapperType.GooglePlay, "g-77", "gtoken", false, resp => links++, code => Assert.Fail(code.ToString()));
-				StandInGame.RunUntil(() => links == 2);
 
 				UnlinkExternalIdentityResponse unlinked = null;
 				accounts.UnlinkAccount(BentoSocial.WrapperType.GooglePlay, resp => unlinked = resp, code => Assert.Fail(code.ToString()));
 				StandInGame.RunUntil(() => unlinked != null);
 				Assert.False(accounts.IsLinkedWithWrapper(BentoSocial.WrapperType.GooglePlay));
 				Assert.True(accounts.IsLinkedWithWrapper(BentoSocial.WrapperType.RoadhouseSocial));
+			}
+		}
+
+		// The e-mail login screen as its prefab would be: the e-mail and password fields, tagged, under the screen object.
+		static BlackcombEmailLoginScreen PushEmailLoginScreen(out UIInput email, out UIInput password)
+		{
+			GameObject screen = new GameObject("BlackcombEmailLoginScreen");
+			screen.transform.SetParent(ScreenManager.Instance.transform, false);
+			email = Field(screen, "EmailField");
+			password = Field(screen, "PasswordField");
+			screen.AddComponent<BlackcombEmailLoginScreen>();
+			return ScreenManager.Instance.PushScreen<BlackcombEmailLoginScreen>();
+		}
+
+		static UIInput Field(GameObject screen, string tag)
+		{
+			GameObject field = new GameObject(tag);
+			field.transform.SetParent(screen.transform, false);
+			RagTag.Add(field, tag);
+			return field.AddComponent<UIInput>();
+		}
+
+		static void Login(BlackcombEmailLoginScreen screen, UIInput email, UIInput password, string emailText, string passwordText, Func<bool> done)
+		{
+			email.value = emailText;
+			password.value = passwordText;
+			screen.OnLogin();
+			StandInGame.RunUntil(done);
+		}
+
+		[Fact]
+		public void EmailLoginScreenRefusesBadInputAndWrongPasswordsAndLogsInWithTheRightOne()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				ScreenManager.ResetStaticVariables();
+				BentoSocialUI.ResetStaticVariables();
+				GameAccountManager accounts = GameAccountManager.Instance;
+				game.Server.LinkIdentity(ExternalIdentityProvider.Roadhouse.ToString(), "ana@example.com", "Secret123");
+				UIInput email, password;
+				BlackcombEmailLoginScreen screen = PushEmailLoginScreen(out email, out password);
+				int requests = game.Server.Requests.Count;
+
+				Login(screen, email, password, "not-an-email", "Secret123", () => ScreenManager.Instance.GetTopScreen() is GenericPopupThree);
+				Assert.Equal(requests, game.Server.Requests.Count);
+				ScreenManager.Instance.PopScreen();
+
+				Login(screen, email, password, "ana@example.com", "Wrong1234", () => ScreenManager.Instance.GetTopScreen() is GenericPopupThree);
+				Assert.Null(accounts.LoginUserId);
+				ScreenManager.Instance.PopAllScreensAbove(screen);
+
+				Login(screen, email, password, "ana@example.com", "Secret123", () => accounts.LoginUserId != null);
+				Assert.Equal(game.Server.Player.UserId, accounts.LoginUserId);
+				Assert.Equal("ana@example.com", accounts.LoginUserEmail);
+				ScreenManager.Instance.PopScreen<BentoLoadingScreen>();
+				StandInGame.RunUntil(() => BentoSocialUI.IsLoginComplete);
+
+				Login(screen, email, password, "ana@example.com", "Wrong1234", () => ScreenManager.Instance.GetTopScreen() is GenericPopupThree);
+				Assert.Contains("POST " + StandInServer.GameServer.ServicePath + "/accounts/getUserByEmail", game.Server.Requests);
 			}
 		}
 
