@@ -5,6 +5,7 @@ using System.Threading;
 using online.client.bootstrap;
 using online.common.services.accounts;
 using StandInServer;
+using TalviNia.BentoIdentity;
 using TalviNia.Tags;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -154,6 +155,44 @@ namespace Program.Tests
 
 				Login(screen, email, password, "ana@example.com", "Wrong1234", () => ScreenManager.Instance.GetTopScreen() is GenericPopupThree);
 				Assert.Contains("POST " + StandInServer.GameServer.ServicePath + "/accounts/getUserByEmail", game.Server.Requests);
+			}
+		}
+
+		[Fact]
+		public void IdentityFlowLinksASignedInIdentityAndEndsASignedOutLoginAfterItsPopup()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				ScreenManager.ResetStaticVariables();
+				BentoSocial.ResetStaticVariables();
+				new GameObject("social").AddComponent<BentoSocial>().Initialize();
+				ExternalIdentityFlow flow = new ExternalIdentityFlow();
+				IdentityFlowResult result = null;
+
+				flow.Login(new ExternalIdentity(BentoSocial.WrapperType.Facebook), r => result = r);
+				GenericPopupOne failed = Assert.IsType<GenericPopupOne>(ScreenManager.Instance.GetTopScreen());
+				Assert.Null(result);
+				failed.OnButtonClick();
+				Assert.NotEqual(IdentityFlowResult.Code.Success, result.code);
+				Assert.Null(ScreenManager.Instance.GetTopScreen());
+
+				BentoSocialWrapper google = BentoSocial.instance.activeWrappers[BentoSocial.WrapperType.GooglePlay];
+				google.connectionState = BentoSocialWrapper.State.LoggedIn;
+				ExternalIdentity identity = new ExternalIdentity(BentoSocial.WrapperType.GooglePlay);
+				result = null;
+				flow.Link(identity, r => result = r, new IdentityAuthData("g-77", "gtoken"), false);
+				Assert.IsType<BentoLoadingScreen>(ScreenManager.Instance.GetTopScreen());
+				StandInGame.RunUntil(() => ScreenManager.Instance.GetTopScreen() is GenericPopupFour);
+				((GenericPopupFour)ScreenManager.Instance.GetTopScreen()).OnButtonClick();
+				Assert.Equal(IdentityFlowResult.Code.Success, result.code);
+				Assert.True(identity.IsLinked());
+				Assert.Null(ScreenManager.Instance.GetTopScreen());
+
+				int requests = game.Server.Requests.Count;
+				result = null;
+				flow.Link(identity, r => result = r, new IdentityAuthData("g-77", "gtoken"), false);
+				Assert.Equal(IdentityFlowResult.Code.Success, result.code);
+				Assert.Equal(requests, game.Server.Requests.Count);
 			}
 		}
 
