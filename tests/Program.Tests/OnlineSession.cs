@@ -1,0 +1,60 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using online.client.bootstrap;
+using StandInServer;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace Program.Tests
+{
+	// The game's online manager and client, logged in against the server stand-in on a free port of 127.0.0.1.
+	internal sealed class OnlineSession : IDisposable
+	{
+		public readonly GameServer Server;
+		public readonly BlackcombOnlineManager Manager;
+
+		public OnlineSession()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			Server = new GameServer(port);
+			Server.Start();
+			Server.Player.Login();
+			typeof(ServerSelector).GetProperty("SelectedServerUrl").SetValue(null, "http://127.0.0.1:" + port + GameServer.ServicePath);
+			if (BlackcombOnlineManager.Instance != null)
+			{
+				UnityEngine.Object.DestroyImmediate(BlackcombOnlineManager.Instance.gameObject);
+			}
+			Manager = BlackcombOnlineManager.Create(new GameObject("http").AddComponent<UnityHttpProvider>());
+			Manager.Initialize();
+			Manager.RequestFactory.authenticator.SetSession(long.Parse(Server.Player.UserId), Server.Player.SessionToken, null);
+		}
+
+		public blackcomb.client.BlackcombClient Client
+		{
+			get { return Manager.Client; }
+		}
+
+		// Runs a request to its end, as the frame loop would.
+		public static T Run<T>(IServiceRequest<T> request) where T : class
+		{
+			IRequestHandle<T> handle = request.Execute(10f);
+			DateTime giveUp = DateTime.UtcNow.AddSeconds(15);
+			while (handle.MoveNext() && DateTime.UtcNow < giveUp)
+			{
+				Thread.Sleep(5);
+			}
+			return handle.Response;
+		}
+
+		public void Dispose()
+		{
+			Server.Dispose();
+		}
+	}
+}
