@@ -29,7 +29,7 @@ public class ChallengesManager : Singleton<ChallengesManager>
 
                 Singleton<NotificationService>.Instance.UpdateFragments();
 
-                if (resp.result != "RESULT_OK")
+                if (resp.result != CollectChallengeRewardsResponse.Result.SUCCESS)
                 {
                     ScreenManager.Instance.PushScreen<GenericPopupOne>().Fill(
                         "RESULT_ERROR_POPUP_TITLE",

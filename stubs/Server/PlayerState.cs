@@ -46,6 +46,9 @@ namespace StandInServer
 		};
 		public readonly List<KeyValuePair<long, MatchOutcome>> Attacks = new List<KeyValuePair<long, MatchOutcome>>();
 
+		// The challenges (daily, missions, achievements) as they stand, sent with each match end.
+		public FetchChallengeResponse Challenges;
+
 		// Challenge rewards collected: the challenge ids sent by /blackcombChallenge/collectRewards.
 		public readonly List<long> CollectedChallenges = new List<long>();
 
@@ -93,7 +96,7 @@ namespace StandInServer
 					((AsyncPVPMatchEndResponse)response).result = AsyncPVPMatchEndResponse.Result.Success;
 					((AsyncPVPMatchEndResponse)response).rewards = null;
 					((AsyncPVPMatchEndResponse)response).player = null;
-					((AsyncPVPMatchEndResponse)response).challengeResponse = null;
+					((AsyncPVPMatchEndResponse)response).challengeResponse = Challenges;
 					((AsyncPVPMatchEndResponse)response).rewardResp = null;
 					break;
 				case "/blackcombChallenge/collectRewards":

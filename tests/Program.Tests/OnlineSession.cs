@@ -22,6 +22,7 @@ namespace Program.Tests
 			probe.Start();
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
+			GameLoader.DataManager = new Lornetro.SimDataManager();
 			Server = new GameServer(port);
 			Server.Start();
 			Server.Player.Login();
@@ -50,6 +51,18 @@ namespace Program.Tests
 				Thread.Sleep(5);
 			}
 			return handle.Response;
+		}
+
+		// Runs frames, with the server's answers arriving in between, until the condition holds.
+		public static bool RunFramesUntil(Func<bool> condition)
+		{
+			DateTime giveUp = DateTime.UtcNow.AddSeconds(15);
+			while (!condition() && DateTime.UtcNow < giveUp)
+			{
+				FrameLoop.Step();
+				Thread.Sleep(2);
+			}
+			return condition();
 		}
 
 		public void Dispose()
