@@ -3,6 +3,8 @@ using blackcomb.client.services.achievementChallenge;
 using blackcomb.client.services.asyncpvp;
 using blackcomb.common.services.achievementChallenge;
 using blackcomb.common.services.challenges;
+using blackcomb.common.services.missionChallenge;
+using UnityEngine;
 using online.common.services.matches;
 using UnityEngine.StandIn;
 using Xunit;
@@ -58,6 +60,65 @@ namespace Program.Tests
 				Assert.Empty(achievements.RewardedAchievements);
 				Assert.False(ScreenManager.Instance.GetTopScreen() is GenericPopupOne);
 				Assert.Empty(FrameLoop.Exceptions);
+			}
+		}
+	
+		// A mission as the server sends it: its sim definition serialized, with the data cells' escapes.
+		static MissionChallengeDto Mission(long id, string group, int order, int goal, int progress, int status)
+		{
+			string challenge = "{\"id\":" + id + ",\"name\":\"MISSION_" + id + "\",\"group\":\"" + group + "\",\"order\":" + order +
+				",\"challengeGoal\":\"" + goal + "\",\"challengeType\":\"{&quot;type&quot;:&quot;win&quot;}\"" +
+				",\"reward\":\"[{&quot;itemDefId&quot;:900&comma;&quot;quantity&quot;:" + id + "}]\"}";
+			return new MissionChallengeDto { Id = id, Challenge = challenge, Progress = progress.ToString(), Rewards = "[{\"itemDefId\":900,\"quantity\":1}]", Status = status };
+		}
+
+		[Fact]
+		public void MissionsAreListedMostAdvancedFirstAndACompletedOneIsCollected()
+		{
+			FrameLoop.Reset();
+			ScreenManager.ResetStaticVariables();
+			using (OnlineSession session = new OnlineSession())
+			{
+				session.Server.Player.Challenges = new FetchChallengeResponse
+				{
+					MissionChallenges = new[]
+					{
+						Mission(21, "A", 1, 4, 2, MissionStatus.OPEN),
+						Mission(22, "B", 2, 3, 3, MissionStatus.COMPLETED),
+						Mission(23, "C", 0, 5, 0, MissionStatus.OPEN)
+					}
+				};
+				EndAMatch(session);
+
+				MissionPanel panel = new GameObject("missions").AddComponent<MissionPanel>();
+				// Unity does not serialize a list of delegates, so it stays null on a new panel; the stand-in makes it empty.
+				panel.challengeSortFuncs = null;
+				List<MissionChallengeViewModel> missions = new List<MissionChallengeViewModel>();
+				foreach (MissionChallengeDto dto in session.Client.ChallengesClient.MissionChallengeClient.OpenChallenges.Values)
+				{
+					missions.Add(new MissionChallengeViewModel(ChallengeHelpers.GetMissionChallengeSimDef(dto.Challenge)));
+				}
+				foreach (MissionChallengeDto dto in session.Client.ChallengesClient.MissionChallengeClient.CompletedChallenges.Values)
+				{
+					missions.Add(new MissionChallengeViewModel(ChallengeHelpers.GetMissionChallengeSimDef(dto.Challenge)));
+				}
+				missions.Sort(panel.ChallengeSortFunc);
+
+				Assert.Equal(new long[] { 22, 21, 23 }, missions.ConvertAll(m => m.ChallengeId));
+				Assert.True(missions[0].IsComplete);
+				Assert.False(missions[1].IsComplete);
+				Assert.Equal(0.5f, missions[1].NormalizedProgress);
+				Assert.Equal(900, missions[0].RewardItemDefId);
+				Assert.Equal(22, missions[0].RewardQuantity);
+
+				session.Client.ChallengesClient.MissionChallengeClient.MarkQuestForRewardCollection(22);
+				bool done = false;
+				Singleton<ChallengesManager>.Instance.CollectRewards(() => done = true);
+				Assert.True(OnlineSession.RunFramesUntil(() => done));
+
+				Assert.Equal(new long[] { 22 }, session.Server.Player.CollectedChallenges);
+				Assert.Empty(session.Client.ChallengesClient.MissionChallengeClient.RewardedChallenges);
+				Assert.Equal(2, session.Client.ChallengesClient.MissionChallengeClient.MissionChallengesCount);
 			}
 		}
 	}
