@@ -144,7 +144,7 @@ namespace blackcomb.client.services.eventRewards
             {
                 return 0;
             }
-            return (int) (((player.newPlayerFirstCollection - player.newPlayerRewardCollectionTime).TotalDays) + 0.5);
+            return (int) (((player.newPlayerRewardCollectionTime - player.newPlayerFirstCollection).TotalDays) + 0.5);
         }
 
         public bool IsLastNewPlayerReward(int version, int rewardSeq)

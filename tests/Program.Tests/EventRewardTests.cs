@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using blackcomb.common.services.eventRewards;
+using Lornetro.Events;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Program.Tests
+{
+	public class EventRewardTests
+	{
+		// The new player calendar on the server: three days, day n gives 10 * n of item 3002.
+		static OnlineSession Calendar()
+		{
+			OnlineSession session = new OnlineSession();
+			for (int day = 1; day <= 3; day++)
+			{
+				session.Server.Player.EventRewards.Add(new BlackcombEventRewardDto
+				{
+					id = day, name = "newplayer", version = 1, sequence = day,
+					txProgram = "[{\"ItemDefId\":3002,\"Quantity\":" + (10 * day) + "}]"
+				});
+			}
+			session.Client.PlayerClient.Update(session.Server.Player.PlayerDto());
+			return session;
+		}
+
+		[Fact]
+		public void NewPlayerCalendarIsClaimedDayByDayUntilItEnds()
+		{
+			FrameLoop.Reset();
+			EventBus.ResetStaticVariables();
+			using (OnlineSession session = Calendar())
+			{
+				session.Server.Player.NewPlayerFirstCollection = DateTime.UtcNow.AddDays(-2);
+				EventRewardManager events = new EventRewardManager();
+				List<string> failures = new List<string>();
+				events.RequestEventRewardData(failures.Add);
+				Assert.True(OnlineSession.RunFramesUntil(() => !events.IsWaitingForServerResponse));
+				Assert.Equal(3, events.NewPlayerCalendarLength);
+
+				List<int> claimed = new List<int>();
+				List<int> daysFromStart = new List<int>();
+				int ended = 0;
+				events.onEventEnd += type => ended++;
+				Singleton<EventBus>.Instance.AddListener<EventRewardClaimEvent>((sender, e) => daysFromStart.Add(e.daysFromStart));
+				for (int day = 1; day <= 4; day++)
+				{
+					events.ClaimReward(EventRewardType.NEW_PLAYER, (seq, reward) => claimed.Add(seq),
+						(error, debugCode, retry) => failures.Add(debugCode));
+					Assert.True(OnlineSession.RunFramesUntil(() => !events.IsWaitingForServerResponse));
+				}
+
+				Assert.Equal(new[] { 1, 2, 3 }, claimed);
+				Assert.Equal(1, ended);
+				Assert.Equal(new[] { "ERNP03" }, failures);
+				Assert.Equal(new[] { 2, 2, 2 }, daysFromStart);
+				Assert.Equal(60, session.Client.ItemTxClient.GetItemDefQuantity(3002));
+				Assert.True(session.Client.PlayerClient.Player.newPlayerRewardsCompleted);
+				Assert.True(events.HasRewardBeenCollected(EventRewardType.NEW_PLAYER, 3));
+			}
+		}
+	}
+}
