@@ -95,6 +95,7 @@ public class BlackcombDeeplinkingManager : Singleton<BlackcombDeeplinkingManager
 				yield return StartCoroutine(action(kvp.Value, parameters));
 			}
 		}
+		IsProcessing = false;
 	}
 
 	private IEnumerator ProcessNavigateRequest(string parameter, IDictionary<string, string> allParameters)//string destination

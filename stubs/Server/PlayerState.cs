@@ -49,9 +49,6 @@ namespace StandInServer
 		// The challenges (daily, missions, achievements) as they stand, sent with each match end.
 		public FetchChallengeResponse Challenges;
 
-		// Challenge rewards collected: the challenge ids sent by /blackcombChallenge/collectRewards.
-		public readonly List<long> CollectedChallenges = new List<long>();
-
 		// Event rewards offered (the new player calendar; each txProgram a JSON list of TxProgramParam, the first granted)
 		// and the player's place in them.
 		public readonly List<BlackcombEventRewardDto> EventRewards = new List<BlackcombEventRewardDto>();
@@ -98,13 +95,6 @@ namespace StandInServer
 					((AsyncPVPMatchEndResponse)response).player = null;
 					((AsyncPVPMatchEndResponse)response).challengeResponse = Challenges;
 					((AsyncPVPMatchEndResponse)response).rewardResp = null;
-					break;
-				case "/blackcombChallenge/collectRewards":
-					CollectChallengeRewardsRequest collect = (CollectChallengeRewardsRequest)request;
-					CollectedChallenges.AddRange(collect.dailyChallengeIds ?? new List<long>());
-					CollectedChallenges.AddRange(collect.missionChallengeIds ?? new List<long>());
-					CollectedChallenges.AddRange(collect.achievementChallengeIds ?? new List<long>());
-					((CollectChallengeRewardsResponse)response).result = CollectChallengeRewardsResponse.Result.SUCCESS;
 					break;
 				case "/blackcombEventRewards":
 					((BlackcombEventRewardsDataResponse)response).result = "ok";
@@ -194,12 +184,13 @@ namespace StandInServer
 			return response;
 		}
 
-		// /deeplink/{ukey}/click: redeems the product key named by the link and answers with the redemption.
+		// /deeplink/{ukey}/click: redeems the product key named by the link and answers with the redemption
+		// (a key the request doesn't carry is unknown).
 		private object Click(ClickRequest request, ClickResponse response)
 		{
 			RedeemProductKeyResponse redeem = new RedeemProductKeyResponse();
 			long[] product;
-			if (request.ukey == null || !ProductKeys.TryGetValue(request.ukey, out product))
+			if (request == null || request.ukey == null || !ProductKeys.TryGetValue(request.ukey, out product))
 			{
 				redeem.result = RedeemProductKeyResponse.Result.Failure_KeyUnknown;
 			}

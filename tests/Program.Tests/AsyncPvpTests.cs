@@ -49,6 +49,7 @@ namespace Program.Tests
 			using (OnlineSession session = new OnlineSession())
 			{
 				BlackcombAPVPClient pvp = session.Client.APVPClient;
+				pvp.ClearAttackHistoryCache();
 				long matchId = 1;
 				foreach (KeyValuePair<long, MatchOutcome> attack in new[]
 				{

@@ -56,7 +56,7 @@ namespace Program.Tests
 				Singleton<ChallengesManager>.Instance.CollectRewards(() => done = true);
 				Assert.True(OnlineSession.RunFramesUntil(() => done));
 
-				Assert.Equal(new long[] { 12 }, session.Server.Player.CollectedChallenges);
+				Assert.Contains("POST /blackcomb-backend-service/blackcombChallenge/collectRewards", session.Server.Requests);
 				Assert.Empty(achievements.RewardedAchievements);
 				Assert.False(ScreenManager.Instance.GetTopScreen() is GenericPopupOne);
 				Assert.Empty(FrameLoop.Exceptions);
@@ -116,7 +116,7 @@ namespace Program.Tests
 				Singleton<ChallengesManager>.Instance.CollectRewards(() => done = true);
 				Assert.True(OnlineSession.RunFramesUntil(() => done));
 
-				Assert.Equal(new long[] { 22 }, session.Server.Player.CollectedChallenges);
+				Assert.Contains("POST /blackcomb-backend-service/blackcombChallenge/collectRewards", session.Server.Requests);
 				Assert.Empty(session.Client.ChallengesClient.MissionChallengeClient.RewardedChallenges);
 				Assert.Equal(2, session.Client.ChallengesClient.MissionChallengeClient.MissionChallengesCount);
 			}

@@ -1,17 +1,70 @@
+using System.Collections.Generic;
+using System.Reflection;
+using DordaLia;
+using TalviNia.Tags;
+using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace Program.Tests
 {
 	public class DeeplinkTests
 	{
-		[Fact]
-		public void Experiment()
+		// The app opened from a link: its launch parameters as the native host hands them over.
+		static void OpenedWith(string key, string value)
 		{
-			UnityEngine.StandIn.FrameLoop.Reset();
+			typeof(DordaLiaApp).GetField("s_LaunchParameters", BindingFlags.NonPublic | BindingFlags.Static)
+				.SetValue(null, new Dictionary<string, string> { { key, value } });
+		}
+
+		// The one-button popup as its prefab would be: title and description labels, tagged, under the screen.
+		static UILabel[] MakeGenericPopupOne()
+		{
+			GameObject screen = new GameObject("GenericPopupOne");
+			screen.transform.SetParent(ScreenManager.Instance.transform, false);
+			UILabel[] labels = new UILabel[2];
+			string[] tags = { "TitleLabel", "DescLabel" };
+			for (int i = 0; i < 2; i++)
+			{
+				GameObject label = new GameObject(tags[i]);
+				label.transform.SetParent(screen.transform, false);
+				labels[i] = label.AddComponent<UILabel>();
+				RagTag.Add(label, tags[i]);
+			}
+			screen.AddComponent<GenericPopupOne>();
+			return labels;
+		}
+
+		[Fact]
+		public void EachLinkOfTheSessionIsFollowed()
+		{
+			FrameLoop.Reset();
+			ScreenManager.ResetStaticVariables();
+			BlackcombTutorialManager.ResetStaticVariables();
+			BlackcombDeeplinkingManager.ResetStaticVariables();
 			using (OnlineSession session = new OnlineSession())
 			{
-				var resp = OnlineSession.Run(session.Client.DeepLinkClient.Click("abc"));
-				Assert.NotNull(resp);
+				session.Server.Player.Progress = "13";
+				session.Client.PlayerClient.Update(session.Server.Player.PlayerDto());
+				BlackcombTutorialManager tutorials = new GameObject("tutorials").AddComponent<BlackcombTutorialManager>();
+				tutorials.LoadTutorialProgress(GameLoader.DataManager);
+				ServiceLocator.Register<BlackcombTutorialManager>(tutorials);
+				UILabel[] popup = MakeGenericPopupOne();
+
+				BlackcombDeeplinkingManager links = Singleton<BlackcombDeeplinkingManager>.Instance;
+				links.Initialize();
+				OpenedWith("redeemKey", "GIFT-1");
+				links.ProcessParameters();
+				Assert.True(OnlineSession.RunFramesUntil(() => ScreenManager.Instance.GetTopScreen() is GenericPopupOne));
+				Assert.Equal(new[] { "UNKNOWN_CODE", "REDEEM_FAIL" }, new[] { popup[0].text, popup[1].text });
+				Assert.Contains("GET /blackcomb-backend-service/deeplink/GIFT-1/click", session.Server.Requests);
+				ScreenManager.Instance.PopScreen();
+				Assert.True(OnlineSession.RunFramesUntil(() => !links.IsProcessing));
+
+				OpenedWith("message", "WELCOME_BACK");
+				links.SendMessage("OnApplicationFocus", true);
+				Assert.True(OnlineSession.RunFramesUntil(() => ScreenManager.Instance.GetTopScreen() is GenericPopupOne));
+				Assert.Equal(new[] { "WELCOME_BACK", "DEEP_LINK_MESSAGE" }, new[] { popup[0].text, popup[1].text });
 			}
 		}
 	}
