@@ -16,6 +16,7 @@ namespace TalviNia.Store
 			this.purchaseItem = purchaseItem;
 			this.metaData = JsonReader.Deserialize<Dictionary<string, object>>(purchaseItem.metaData) ?? new Dictionary<string, object>();
 			this.metaData["purchaseItem"] = purchaseItem;
+			this.metaData["PurchaseItem"] = purchaseItem;
 			if (decorators != null)
 			{
 				foreach (var decorator in decorators)

@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+using System.Linq;
+using online.common.services.iap;
+using TalviNia.Store;
+using TalviNia.Tags;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Program.Tests
+{
+	public class OfferTests
+	{
+		// A store tile prefab: the item script, and the standard decorator with its tagged title and price labels.
+		static GameObject Tile<T>(string name) where T : UIStoreItem
+		{
+			GameObject tile = new GameObject(name);
+			tile.SetActive(false);
+			foreach (string tag in new[] { "Title", "Current Price" })
+			{
+				GameObject label = new GameObject(tag);
+				label.transform.SetParent(tile.transform, false);
+				label.AddComponent<UILabel>();
+				RagTag.Add(label, tag);
+			}
+			tile.AddComponent<RagTagAssembler>();
+			StandardDecorator decorator = tile.AddComponent<StandardDecorator>();
+			typeof(T).GetField("decorators").SetValue(tile.AddComponent<T>(), new List<UIDecorator> { decorator });
+			return tile;
+		}
+
+		static string Label(UIStoreItem tile, string name)
+		{
+			return tile.GetComponentsInChildren<UILabel>(true).Single(l => l.gameObject.name == name).text;
+		}
+
+		[Fact]
+		public void StoreShowsATileOfTheRightKindForEachItemOnSale()
+		{
+			FrameLoop.Reset();
+			StoreScreenPopulator populator = new GameObject("store").AddComponent<StoreScreenPopulator>();
+			populator.storeTileIAP = Tile<StoreItemIAP>("iap");
+			populator.storeTileVC = Tile<StoreItemVirtualCurrency>("vc");
+			populator.storeTileIAPTimed = Tile<StoreItemIAPTimed>("timed");
+			GameObject container = new GameObject("grid");
+
+			var catalog = new PurchaseCatalog
+			{
+				purchaseItems = new List<PurchaseItem>
+				{
+					new PurchaseItem { sku = "gems_100", metaData = "{\"Title\":\"GEMS_100\"}", localizedPriceString = "$0.99" },
+					new PurchaseItem { sku = "vc_stamina", quantity = 2, metaData = "{\"Title\":\"STAMINA\",\"currencyAmount\":\"30\"}" },
+					new PurchaseItem { sku = "gems_weekly", metaData = "{\"Title\":\"WEEKLY\"}", localizedPriceString = "$4.99",
+						purchaseRestriction = new PurchaseRestriction { RestrictionPeriod = PurchaseRestriction.WEEKLY, MaxPurchasesPerPeriod = 1, PurchasesThisPeriod = 1 } },
+					new PurchaseItem { sku = "gems_flash", metaData = "{\"Title\":\"FLASH\",\"availability\":\"3600\",\"utcTrueStamp\":\"1\"}", localizedPriceString = "$1.99" }
+				}
+			};
+			populator.PopulateFrom(container, catalog);
+
+			UIStoreItem[] tiles = container.GetComponentsInChildren<UIStoreItem>(true);
+			Assert.Equal(new[] { typeof(StoreItemIAP), typeof(StoreItemVirtualCurrency), typeof(StoreItemIAPTimed) }, tiles.Select(t => t.GetType()));
+			Assert.Equal(new[] { "GEMS_100", "STAMINA", "FLASH" }, tiles.Select(t => Label(t, "Title")));
+			Assert.Equal(new[] { "$0.99", "60", "$1.99" }, tiles.Select(t => Label(t, "Current Price")));
+		}
+	}
+}
