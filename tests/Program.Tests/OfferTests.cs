@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using blackcomb.common.services.quest;
+using common.x.systemex;
 using online.common.services.iap;
 using TalviNia.Store;
 using TalviNia.Tags;
@@ -61,6 +64,32 @@ namespace Program.Tests
 			Assert.Equal(new[] { typeof(StoreItemIAP), typeof(StoreItemVirtualCurrency), typeof(StoreItemIAPTimed) }, tiles.Select(t => t.GetType()));
 			Assert.Equal(new[] { "GEMS_100", "STAMINA", "FLASH" }, tiles.Select(t => Label(t, "Title")));
 			Assert.Equal(new[] { "$0.99", "60", "$1.99" }, tiles.Select(t => Label(t, "Current Price")));
+		}
+	
+		[Fact]
+		public void OfferPackComesBackOnlyOnceItsRetriggerTimeHasPassed()
+		{
+			FrameLoop.Reset();
+			using (OnlineSession session = new OnlineSession())
+			{
+				var offers = session.Client.OfferPackClient;
+				var clock = session.Client.ServerDateTimeProvider;
+				BlackcombQuestDTO cleared = new BlackcombQuestDTO { firstTimeSuccess = DateTime.UtcNow.AddMinutes(-90).ToUnixTime() };
+				BlackcombQuestDTO notCleared = new BlackcombQuestDTO();
+
+				Assert.True(offers.IsOfferRetriggered(clock, "STARTER_PACK", 60, cleared));
+				Assert.False(offers.IsOfferRetriggered(clock, "STARTER_PACK", 120, cleared));
+				Assert.False(offers.IsOfferRetriggered(clock, "STARTER_PACK", 0, notCleared));
+				Assert.Null(offers.GetDateTimeValueFromEpocSec("STARTER_PACK"));
+
+				OnlineSession.Run(offers.UpdateData(new[] { "STARTER_PACK" }));
+				Assert.InRange(offers.GetDateTimeValueFromEpocSec("STARTER_PACK").Value, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddMinutes(1));
+				Assert.False(offers.IsOfferRetriggered(clock, "STARTER_PACK", 60, cleared));
+
+				session.Server.Player.LastOffered["STARTER_PACK"] = DateTime.UtcNow.AddMinutes(-61).ToUnixTime();
+				OnlineSession.Run(offers.UpdateData(new string[0]));
+				Assert.True(offers.IsOfferRetriggered(clock, "STARTER_PACK", 60, notCleared));
+			}
 		}
 	}
 }
