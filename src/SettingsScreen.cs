@@ -122,7 +122,7 @@ public class SettingsScreen : UIScreen
 				qualityPopUpList.AddItem( LocManager.Instance.GetLocString( "screen.settings.quality." + value.ToString() ), (SettingsService.QUALITY)value );
 			}
 		}
-		qualityPopUpList.value = settingsService.Quality.ToString();
+		qualityPopUpList.value = LocManager.Instance.GetLocString("screen.settings.quality." + settingsService.Quality.ToString());
 		qualityBtnLabel.text = LocManager.Instance.GetLocString("screen.settings.quality." + settingsService.Quality.ToString());
 		qualityPopUpList.onChange.Add( new EventDelegate( new EventDelegate.Callback( OnQualitySettingsChange ) ) );
 	}
@@ -280,7 +280,7 @@ public class SettingsScreen : UIScreen
 	
 	private void OnQualitySettingsChange()
 	{
-		qualityBtnLabel.text = LocManager.Instance.GetLocString("screen.settings.quality." + qualityPopUpList.value);
+		qualityBtnLabel.text = LocManager.Instance.GetLocString("screen.settings.quality." + qualityPopUpList.data);
 	}
 
 	private void OnLanguageChanged()

@@ -1,0 +1,149 @@
+using System.Collections;
+using System.Reflection;
+using DordaLia;
+using online.client.bootstrap;
+using online.common.services.photon;
+using TalviNia;
+using TalviNia.Tags;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Utility;
+using Xunit;
+
+namespace Program.Tests
+{
+	[Collection("FrameLoop")]
+	public class SettingsTests
+	{
+		class Loader : AsyncLoader
+		{
+		}
+
+		static IEnumerator NoStep()
+		{
+			yield break;
+		}
+
+		static T Tagged<T>(GameObject screen, string tag) where T : Component
+		{
+			GameObject go = new GameObject(tag);
+			go.transform.SetParent(screen.transform, false);
+			RagTag.Add(go, tag);
+			return go.AddComponent<T>();
+		}
+
+		// A logged-in player whose loading has finished: the online manager, the audio manager with its
+		// mixer, the strings and the settings service as GameLoader registers it.
+		static AudioMixer StartGame()
+		{
+			FrameLoop.Reset();
+			ScreenManager.ResetStaticVariables();
+			ServiceLocator.Clear();
+			AsyncLoader.ResetStaticVariables();
+			BlackcombOnlineManager.ResetStaticVariables();
+			AudioManager.ResetStaticVariables();
+			LocManager.ResetStaticVariables();
+			PlayerPrefs.DeleteAll();
+			PlayerPrefs.SetString("GameAccountManager.userId", "1234");
+			BlackcombOnlineManager.Create(new GameObject("http").AddComponent<UnityHttpProvider>()).Initialize();
+			AudioManager audio = new GameObject("AudioManager").AddComponent<AudioManager>();
+			AudioMixer mixer = new AudioMixer();
+			typeof(AudioManager).GetField("masterMixer", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(audio, mixer);
+			LocManager.Instance.Initialize();
+			ServiceLocator.Register<SettingsService>(new SettingsService(AudioManager.Instance, LocManager.Instance));
+			new GameObject("loader").AddComponent<Loader>().Enqueue(NoStep(), 0);
+			FrameLoop.RunUntil(() => AsyncLoader.Complete, 10);
+			return mixer;
+		}
+
+		class Screen
+		{
+			public UISlider sfx, music;
+			public UIPopupList quality, language;
+			public UILabel qualityLabel;
+		}
+
+		static Screen MakeSettingsScreen()
+		{
+			GameObject go = new GameObject("SettingsScreen");
+			go.SetActive(false);
+			go.transform.SetParent(ScreenManager.Instance.transform, false);
+			Screen screen = new Screen();
+			screen.sfx = Tagged<UISlider>(go, "SFXSlider");
+			screen.music = Tagged<UISlider>(go, "MusicSlider");
+			screen.quality = Tagged<UIPopupList>(go, "QualityList");
+			screen.qualityLabel = Tagged<UILabel>(go, "QualityBtnLabel");
+			screen.language = Tagged<UIPopupList>(go, "LanguageList");
+			Tagged<UILabel>(go, "LanguageBtnLabel");
+			Tagged<UILabel>(go, "GameVersionLabel");
+			Tagged<UILabel>(go, "SettingsRoadhouseID");
+			Tagged<UIButton>(go, "GPGS_Btn");
+			Tagged<UISprite>(go, "GooglePlayBtnSpriteActive");
+			Tagged<UITexture>(go, "GooglePlayAchievementBtnSpriteActive");
+			go.AddComponent<SettingsScreen>();
+			return screen;
+		}
+
+		[Fact]
+		public void SettingsChosenOnTheScreenAreAppliedAndKeptWhenItCloses()
+		{
+			AudioMixer mixer = StartGame();
+			Screen screen = MakeSettingsScreen();
+			ScreenManager.Instance.PushScreen<BlockingScreen>();
+			ScreenManager.Instance.PushScreen<SettingsScreen>();
+			FrameLoop.RunFrames(2);
+			Assert.Empty(FrameLoop.Exceptions);
+
+			Assert.Equal(1f, screen.sfx.value);
+			Assert.Equal(SettingsService.QUALITY.Quality1, screen.quality.data);
+
+			screen.sfx.value = 0.25f;
+			float sfx;
+			mixer.GetFloat("SFXVolume", out sfx);
+			Assert.Equal(-60f, sfx);
+
+			screen.quality.value = LocManager.Instance.GetLocString("screen.settings.quality.Quality3");
+			Assert.Equal(LocManager.Instance.GetLocString("screen.settings.quality.Quality3"), screen.qualityLabel.text);
+
+			ScreenManager.Instance.PopScreen();
+			Assert.Empty(FrameLoop.Exceptions);
+
+			SettingsService reloaded = new SettingsService(AudioManager.Instance, LocManager.Instance);
+			Assert.Equal(0.25f, reloaded.SfxVol);
+			Assert.Equal(1f, reloaded.MusicVol);
+			Assert.Equal(SettingsService.QUALITY.Quality3, reloaded.Quality);
+			Assert.Equal(LanguageCode.EN, reloaded.Language);
+		}
+			[Fact]
+		public void ResetGameForgetsTheDeviceAccountAndStartsTheFirstSceneAgain()
+		{
+			StartGame();
+			// The reset object goes by a name the reset keeps (a hidden string, as the game computes it).
+			new GameObject(AuthenticatePhotonClientResponse.StopAllConnections("", 9887)).AddComponent<DordaLiaReset>();
+			GameObject leftOver = new GameObject("HomeScreen");
+			int loads = 0;
+			UnityEngine.Events.UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => loads++;
+			SceneManager.sceneLoaded += onLoaded;
+			try
+			{
+				FrameLoop.RunFrames(1);
+
+				GameFlowHelpers.ResetGame();
+				FrameLoop.RunUntil(() => loads > 0, 120);
+
+				Assert.Empty(FrameLoop.Exceptions);
+				Assert.Equal(1, loads);
+				Assert.False(PlayerPrefs.HasKey("GameAccountManager.userId"));
+				Assert.True(leftOver == null);
+				Assert.False(ServiceLocator.IsRegistered<SettingsService>());
+				Assert.False(AsyncLoader.Complete);
+			}
+			finally
+			{
+				SceneManager.sceneLoaded -= onLoaded;
+			}
+		}
+	}
+}
