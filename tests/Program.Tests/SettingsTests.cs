@@ -36,7 +36,7 @@ namespace Program.Tests
 
 		// A logged-in player whose loading has finished: the online manager, the audio manager with its
 		// mixer, the strings and the settings service as GameLoader registers it.
-		static AudioMixer StartGame()
+		internal static AudioMixer StartGame()
 		{
 			FrameLoop.Reset();
 			ScreenManager.ResetStaticVariables();
@@ -58,14 +58,14 @@ namespace Program.Tests
 			return mixer;
 		}
 
-		class Screen
+		internal class Screen
 		{
 			public UISlider sfx, music;
 			public UIPopupList quality, language;
-			public UILabel qualityLabel;
+			public UILabel qualityLabel, languageLabel, playerId;
 		}
 
-		static Screen MakeSettingsScreen()
+		internal static Screen MakeSettingsScreen()
 		{
 			GameObject go = new GameObject("SettingsScreen");
 			go.SetActive(false);
@@ -76,9 +76,9 @@ namespace Program.Tests
 			screen.quality = Tagged<UIPopupList>(go, "QualityList");
 			screen.qualityLabel = Tagged<UILabel>(go, "QualityBtnLabel");
 			screen.language = Tagged<UIPopupList>(go, "LanguageList");
-			Tagged<UILabel>(go, "LanguageBtnLabel");
+			screen.languageLabel = Tagged<UILabel>(go, "LanguageBtnLabel");
 			Tagged<UILabel>(go, "GameVersionLabel");
-			Tagged<UILabel>(go, "SettingsRoadhouseID");
+			screen.playerId = Tagged<UILabel>(go, "SettingsRoadhouseID");
 			Tagged<UIButton>(go, "GPGS_Btn");
 			Tagged<UISprite>(go, "GooglePlayBtnSpriteActive");
 			Tagged<UITexture>(go, "GooglePlayAchievementBtnSpriteActive");
