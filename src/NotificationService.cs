@@ -149,7 +149,7 @@ public class NotificationService : Singleton<NotificationService>
         int savedCompletedChallenges = _playerPrefs.LoadInt("CompletedChallenges");
         int savedCompletedAchievements = _playerPrefs.LoadInt("CompletedAchievements");
         int savedNewAchievements = _playerPrefs.LoadInt("NewAchievements");
-        long savedChallengeEndTime = _playerPrefs.LoadLong("ChallengeStartTime");
+        long savedChallengeEndTime = _playerPrefs.LoadLong("ChallengeEndTime");
         bool? savedPvpStoreSeen = _playerPrefs.LoadBool("PvpStoreSeen");        
         bool? savedPvpRewardSeen = _playerPrefs.LoadBool("PvpRewardsTabSeen");
         _inGameNotifClient.SetValues(new BlackcombInGameNotificationsClient.InitializationValues
