@@ -272,6 +272,12 @@ public class SceneTransitioner : Singleton<SceneTransitioner>
         }
     }
 
+    // The loading screen has been up its minimum time: the scene change goes on if its scene has loaded.
+    void ClearLoadingScreenTimeout()
+    {
+        LevelWasLoaded();
+    }
+
     void LevelWasLoaded()
     {
         CancelInvoke("ClearLoadingScreenTimeout");
