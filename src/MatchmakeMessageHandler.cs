@@ -27,7 +27,7 @@ public class MatchmakeMessageHandler : BlackMessageHandler
         switch(code)
         {
         case (byte)CharacterRequestCode.SeedSet:
-            int seed = (int)content["seed"];
+            int seed = (int)content["ᮥꝨ᱂qꞮ቙ሲᖇᑢ꠭ᄭॏᅱྰᘖᛵᙦῐᕻῠḲꞬᮡȊᩮ᷄ƔǊꑢ"];
             matchmakeMp.SetSeed(seed);
             
             return true;
@@ -38,7 +38,7 @@ public class MatchmakeMessageHandler : BlackMessageHandler
             return true;
 
         case (byte)CharacterRequestCode.SetPlayerFormation:
-            string playerPartyString = (string)content["playerParty"];
+            string playerPartyString = (string)content["ᵑᵚթϷ؋ηïǃ̹ʹɾ˅Kʻˉ४ॠӷᴿ═¿£З۰ӭӢ۠՚Կٹ௵"];
             common.x.tinyjson.types.Variant jsonVariant =  common.x.tinyjson.JSON.Load(playerPartyString);
             PlayerPartyRecord opponentParty = null;
             common.x.tinyjson.JSON.MakeInto<PlayerPartyRecord>(jsonVariant, out opponentParty);

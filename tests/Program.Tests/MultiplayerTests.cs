@@ -1,0 +1,121 @@
+using System.Collections.Generic;
+using GARLETOR.SkyNet;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Program.Tests
+{
+	// Real-time multiplayer: the game's BlackMultiplayer with its matchmaking and gameplay states against an
+	// opponent made of a second SkyNetManager, both over the in-process Photon stand-in (SkyNetPhoton).
+	public class MultiplayerTests
+	{
+		static SkyNetManager MakePeer(string name, out SkyNetPhoton photon)
+		{
+			GameObject go = new GameObject(name);
+			SkyNetManager manager = go.AddComponent<SkyNetManager>();
+			photon = go.AddComponent<SkyNetPhoton>();
+			photon.PeerName = name;
+			return manager;
+		}
+
+		static BlackMultiplayer MakeGame(out MatchmakeMultiplayer matchmake)
+		{
+			SkyNetPhoton photon;
+			ServiceLocator.Unregister<SkyNetManager>();
+			ServiceLocator.Register<SkyNetManager>(MakePeer("player", out photon));
+
+			GameObject go = new GameObject("Multiplayer");
+			photon.transform.SetParent(go.transform, false);
+			BlackMultiplayer multiplayer = go.AddComponent<BlackMultiplayer>();
+			matchmake = go.AddComponent<MatchmakeMultiplayer>();
+			go.AddComponent<GameplayMultiplayer>();
+			return multiplayer;
+		}
+
+		static void Reset()
+		{
+			FrameLoop.Reset();
+			SkyNetPhoton.ResetStaticVariables();
+			SkyNetManager.ResetStaticVariables();
+			BlackMultiplayer.ResetStaticVariables();
+		}
+
+		[Fact]
+		public void GuestJoinsTheHostsRoomTakesItsSeedAndStartsTheRoundWithIt()
+		{
+			Reset();
+			SkyNetPhoton hostPhoton;
+			SkyNetManager host = MakePeer("host", out hostPhoton);
+			host.Init(hostPhoton);
+			List<byte> hostReceived = new List<byte>();
+			int readyPeer = 0;
+			host.OnDataReceived += (code, content, sender) => hostReceived.Add(code);
+			host.OnPeerGameReady += peer => readyPeer = peer;
+			host.Connect();
+			host.Host("duel", new HostOptions { isPublic = true, maxPlayers = 2 });
+			Assert.True(FrameLoop.RunUntil(() => host.GetPeerList().Count == 1, 10));
+
+			MatchmakeMultiplayer matchmake;
+			BlackMultiplayer multiplayer = MakeGame(out matchmake);
+			bool joined = false, roundStarted = false;
+			multiplayer.OnRoomJoined += () => joined = true;
+			multiplayer.OnRoundStarted += () => roundStarted = true;
+			multiplayer.Connect();
+			FrameLoop.RunFrames(2);
+			matchmake.Join("duel");
+			Assert.True(FrameLoop.RunUntil(() => joined && host.GetPeerList().Count == 2, 10));
+			Assert.False(multiplayer.IsHost);
+			Assert.Equal(2, multiplayer.MyPlayerSequence);
+			Assert.Equal("player", multiplayer.GetPlayerOneName());
+			Assert.Equal("host", multiplayer.GetPlayerTwoName());
+
+			new MatchmakeMessageSender(host).SendSeed(4242);
+			Assert.True(FrameLoop.RunUntil(() => hostReceived.Contains((byte)MatchmakeMessageHandler.MatchmakeCode.SeedAck), 10));
+			Assert.Equal(4242, multiplayer.matchSeed);
+
+			multiplayer.OnGameReady();
+			Assert.True(FrameLoop.RunUntil(() => readyPeer != 0, 10));
+			Assert.Equal(multiplayer.PlayerId, readyPeer);
+			host.StartRound();
+			Assert.True(FrameLoop.RunUntil(() => roundStarted, 10));
+			Assert.True(multiplayer.IsRoundRunning());
+			Assert.Empty(FrameLoop.Exceptions);
+		}
+
+		[Fact]
+		public void HostSendsTheMatchSeedOnlyOnceTheSecondPlayerHasJoined()
+		{
+			Reset();
+			MatchmakeMultiplayer matchmake;
+			BlackMultiplayer multiplayer = MakeGame(out matchmake);
+			bool joined = false;
+			multiplayer.OnRoomJoined += () => joined = true;
+			multiplayer.Connect();
+			FrameLoop.RunFrames(2);
+			matchmake.Host("duel");
+			Assert.True(FrameLoop.RunUntil(() => joined, 10));
+			Assert.True(multiplayer.IsHost);
+
+			SkyNetPhoton guestPhoton;
+			SkyNetManager guest = MakePeer("guest", out guestPhoton);
+			guest.Init(guestPhoton);
+			List<object> seeds = new List<object>();
+			guest.OnDataReceived += (code, content, sender) =>
+			{
+				if (code == (byte)MatchmakeMessageHandler.MatchmakeCode.SeedSet)
+				{
+					seeds.AddRange(((Dictionary<object, object>)content).Values);
+				}
+			};
+			guest.Connect();
+			FrameLoop.RunFrames(2);
+			Assert.Empty(seeds);
+			guest.Join(null);
+
+			Assert.True(FrameLoop.RunUntil(() => seeds.Count > 0, 10));
+			Assert.Equal(new object[] { multiplayer.matchSeed }, seeds);
+			Assert.Empty(FrameLoop.Exceptions);
+		}
+	}
+}
