@@ -1,0 +1,178 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using blackcomb.common.services.hash;
+using JalleMex;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Program.Tests
+{
+	// Asset bundle download as the preloader runs it: AssetBundleManager fetches each bundle from a CDN on 127.0.0.1,
+	// checks its header checksum and its blocks' hashes, and writes it to the cache.
+	public class AssetBundleTests
+	{
+		static int FreePort()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
+		}
+
+		// The bundle as the CDN sends it: format, sizes, one hash a block, the header's checksum, then the bundle.
+		static byte[] Packed(byte[] bundle, bool spoilHeader, bool spoilBlock)
+		{
+			List<byte> header = new List<byte> { AssetBundleManager.BUNDLE_FORMAT_UNCOMPRESSED };
+			header.AddRange(BitConverter.GetBytes(bundle.Length));
+			header.AddRange(BitConverter.GetBytes(bundle.Length));
+			for (int at = 0; at < bundle.Length; at += AssetBundleManager.BLOCK_HASH_BLOCKSIZE)
+			{
+				int length = Math.Min(AssetBundleManager.BLOCK_HASH_BLOCKSIZE, bundle.Length - at);
+				header.AddRange(BitConverter.GetBytes(BlackcombXxHashEx.Hash(bundle, at, length)));
+			}
+			ulong checksum = BlackcombXxHashEx.Hash(header.ToArray(), 0, header.Count) + (spoilHeader ? 1UL : 0UL);
+			List<byte> packed = new List<byte>(header);
+			packed.AddRange(BitConverter.GetBytes(checksum));
+			byte[] body = (byte[])bundle.Clone();
+			if (spoilBlock)
+			{
+				body[body.Length - 1] ^= 0xff;
+			}
+			packed.AddRange(body);
+			return packed.ToArray();
+		}
+
+		static HttpListener Cdn(int port, Dictionary<string, byte[]> files, List<string> asked)
+		{
+			HttpListener listener = new HttpListener();
+			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			listener.Start();
+			Task.Run(() =>
+			{
+				while (listener.IsListening)
+				{
+					HttpListenerContext context;
+					try
+					{
+						context = listener.GetContext();
+					}
+					catch (Exception)
+					{
+						return;
+					}
+					string path = context.Request.Url.AbsolutePath;
+					lock (asked)
+					{
+						asked.Add(path);
+					}
+					byte[] file;
+					context.Response.StatusCode = files.TryGetValue(path, out file) ? 200 : 404;
+					file = file ?? new byte[0];
+					context.Response.ContentLength64 = file.Length;
+					context.Response.OutputStream.Write(file, 0, file.Length);
+					context.Response.Close();
+				}
+			});
+			return listener;
+		}
+
+		static bool Download(string[] urls, List<BundleElement> bundles)
+		{
+			bool failed = false;
+			IEnumerator run = new AssetBundlePreloader().ImmediateDownloadBundles(bundles, urls, () => failed = true);
+			DateTime giveUp = DateTime.UtcNow.AddSeconds(30);
+			while (run.MoveNext() && DateTime.UtcNow < giveUp)
+			{
+				Thread.Sleep(5);
+			}
+			return !failed;
+		}
+
+		[Fact]
+		public void BundleWhoseHeaderAndBlocksCheckOutIsWrittenToTheCacheAndFetchedOnce()
+		{
+			FrameLoop.Reset();
+			AssetBundleManager.Destroy();
+			GARLETORNativeHelpers.ResetStaticVariables();
+			new GameObject("GARLETORNativeHelpers").AddComponent<GARLETORNativeHelpers>();
+			byte[] bundle = Enumerable.Range(0, AssetBundleManager.BLOCK_HASH_BLOCKSIZE + 1000).Select(i => (byte)(i * 7)).ToArray();
+			int port = FreePort();
+			List<string> asked = new List<string>();
+			HttpListener cdn = Cdn(port, new Dictionary<string, byte[]> { { "/bundles/aa11/v5", Packed(bundle, false, false) } }, asked);
+			try
+			{
+				string[] urls = { "http://127.0.0.1:" + port + "/bundles" };
+				AssetBundleManager manager = AssetBundleManager.Instance;
+				manager.Initialize(urls);
+				List<BundleElement> bundles = new List<BundleElement> { new BundleElement { name = "ui", sha1 = "aa11", size = "1" } };
+
+				Assert.True(Download(urls, bundles));
+				Assert.False(manager.DidFail());
+				Assert.Equal(bundle, File.ReadAllBytes(manager.GetBundlePath("aa11")));
+
+				Assert.True(Download(urls, bundles));
+				Assert.Equal(new[] { "/bundles/aa11/v5" }, asked);
+			}
+			finally
+			{
+				cdn.Stop();
+				AssetBundleManager.Destroy();
+			}
+		}
+
+		[Fact]
+		public void BundleWithABadHeaderChecksumOrACorruptBlockFailsAfterItsRetriesAndLeavesNothingCached()
+		{
+			FrameLoop.Reset();
+			AssetBundleManager.Destroy();
+			GARLETORNativeHelpers.ResetStaticVariables();
+			new GameObject("GARLETORNativeHelpers").AddComponent<GARLETORNativeHelpers>();
+			byte[] bundle = Enumerable.Range(0, 5000).Select(i => (byte)i).ToArray();
+			int port = FreePort();
+			List<string> asked = new List<string>();
+			HttpListener cdn = Cdn(port, new Dictionary<string, byte[]>
+			{
+				{ "/b/head/v5", Packed(bundle, true, false) },
+				{ "/b/block/v5", Packed(bundle, false, true) }
+			}, asked);
+			try
+			{
+				// The manifest the preloader reads when it works out what is missing: the onboarding bundles and these two.
+				List<string> names = (List<string>)typeof(AssetBundlePreloader).GetField("onboardingBundles",
+					System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+				AssetsDictionary.Create("<Manifest>" + string.Concat(names.Concat(new[] { "head", "block" })
+					.Select(n => "<Bundle name=\"" + n + "\" sha1=\"" + n + "\" size=\"1000\"/>")) + "</Manifest>");
+				string[] urls = { "http://127.0.0.1:" + port + "/b" };
+				AssetBundleManager manager = AssetBundleManager.Instance;
+				manager.Initialize(urls);
+
+				foreach (string sha in new[] { "head", "block" })
+				{
+					manager.ResetDownloadState();
+					Assert.False(Download(urls, new List<BundleElement> { new BundleElement { name = sha, sha1 = sha, size = "1" } }));
+					Assert.True(manager.DidFail());
+					Assert.False(manager.DidFailOutOfDiskSpace());
+					Assert.False(manager.IsBundleCached(sha));
+					Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(manager.GetBundlePath(sha)), "bundle.ts")));
+				}
+				Assert.Equal(3, asked.Count(p => p == "/b/head/v5"));
+				Assert.Equal(3, asked.Count(p => p == "/b/block/v5"));
+			}
+			finally
+			{
+				cdn.Stop();
+				AssetBundleManager.Destroy();
+				AssetsDictionary.ResetStaticVariables();
+			}
+		}
+	}
+}
