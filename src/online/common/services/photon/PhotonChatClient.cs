@@ -132,7 +132,7 @@ namespace online.common.services.photon
                 Message = messageText
             };
 
-            string messageJson = JSON.Dump(message, EncodeOptions.NoTypeHints);
+            string messageJson = JSON.Dump(message, EncodeOptions.NoTypeHints | EncodeOptions.IncludePublicProperties);
 
             PhotonMessageWrapper wrapper = new PhotonMessageWrapper()
             {

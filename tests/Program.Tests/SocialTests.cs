@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using online.client.bootstrap;
+using online.client.services.invitation;
+using online.client.services.relation;
+using online.common;
+using online.common.services.invitation;
+using online.common.services.photon;
+using online.common.services.relation;
+using StandInServer;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Program.Tests
+{
+	// Friends, invitations and chat: the game's managers over its own clients, against the server stand-in, and
+	// its Photon chat client over the in-process chat stand-in.
+	public class SocialTests
+	{
+		static int FreePort()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
+		}
+
+		static bool RunUntil(Func<bool> condition)
+		{
+			DateTime giveUp = DateTime.UtcNow.AddSeconds(10);
+			while (!condition() && DateTime.UtcNow < giveUp)
+			{
+				FrameLoop.Step();
+				Thread.Sleep(2);
+			}
+			return condition();
+		}
+
+		static RequestFactory Factory(string baseUrl)
+		{
+			UnityHttpProvider http = new GameObject("http").AddComponent<UnityHttpProvider>();
+			RequestFactory factory = new RequestFactory("device-1", ClientType.Android, "1.2.3", baseUrl, http, null, UseHttps.Url, null, null);
+			factory.authenticator.SetSession(42, "token-42", null);
+			return factory;
+		}
+
+		[Fact]
+		public void InvitationAndRelationCallsReachTheServerAndTellTheManagersListenersBeforeTheCaller()
+		{
+			FrameLoop.Reset();
+			InvitationManager.ResetStaticVariables();
+			RelationManager.ResetStaticVariables();
+			using (GameServer server = new GameServer(FreePort()))
+			{
+				server.Start();
+				RequestFactory factory = Factory(server.BaseUrl);
+				InvitationClient invitationClient = new InvitationClient(factory, null);
+				InvitationManager.Instance.StartManager(invitationClient);
+				RelationManager.Instance.StartManager(new RelationClient(factory, invitationClient, null));
+
+				List<string> seen = new List<string>();
+				InvitationManager.Instance.onRefreshInvitationsSuccess += response => seen.Add("invitations event");
+				RelationManager.Instance.onAddRelationSuccess += response => seen.Add("relation event");
+				InvitationManager.Instance.RefreshAllInvitations(response => seen.Add("invitations caller"));
+				Assert.True(RunUntil(() => seen.Count == 2));
+				RelationManager.Instance.AddRelation(7, 3, response => seen.Add("relation caller"));
+				Assert.True(RunUntil(() => seen.Count == 4));
+
+				Assert.Equal(new[] { "invitations event", "invitations caller", "relation event", "relation caller" }, seen);
+				Assert.Contains("POST " + GameServer.ServicePath + "/inviteget", server.Requests);
+				Assert.Contains("POST " + GameServer.ServicePath + "/relationadd", server.Requests);
+			}
+		}
+
+		[Fact]
+		public void InvitationPastTheLimitIsRefusedWithoutACallAndAFailedCallReachesTheGenericFailure()
+		{
+			FrameLoop.Reset();
+			InvitationManager.ResetStaticVariables();
+			using (GameServer server = new GameServer(FreePort()))
+			{
+				server.Start();
+				InvitationClient invitationClient = new InvitationClient(Factory(server.BaseUrl), null);
+				invitationClient.OnInvitationLimitChanged(3, 1);
+				invitationClient.OnInvitationReceived(new InvitationDTO { id = 90, invitationType = 3, status = InvitationStatus.Pending });
+				InvitationManager.Instance.StartManager(invitationClient);
+				InvitationSendResponse sent = null;
+				InvitationManager.Instance.SendInvitation(7, 3, response => sent = response);
+				Assert.True(RunUntil(() => sent != null));
+				Assert.Equal(InvitationResponseStatus.Failure_InvitationOverflow, sent.responseStatus);
+				Assert.DoesNotContain(server.Requests, r => r.Contains("/invitesend"));
+
+				InvitationManager.Instance.StartManager(new InvitationClient(Factory(server.BaseUrl + "/gone"), null));
+				List<string> seen = new List<string>();
+				InvitationManager.Instance.onGenericServerFailure += () => seen.Add("event");
+				InvitationManager.Instance.onCancelInvitationSuccess += response => seen.Add("success");
+				InvitationManager.Instance.CancelInvitation(90, response => seen.Add("success"), () => seen.Add("caller"));
+				Assert.True(RunUntil(() => seen.Count == 2));
+				Assert.Equal(new[] { "event", "caller" }, seen);
+			}
+		}
+
+		class PassingVerifier : IPhotonChatMessageVerifier
+		{
+			public Action<string, PhotonMessageWrapper> MessageVerified { get; set; }
+			public int RejectedMessagesCount { get { return 0; } }
+			public Action<string> LogCallback { get; set; }
+			public void EnqueueMessage(string userId, PhotonMessageWrapper messageWrapper) { MessageVerified(userId, messageWrapper); }
+		}
+
+		class PassingFilter : IPhotonChatUserFilter
+		{
+			public Action<string, PhotonMessageWrapper> UserMessageVerified { get; set; }
+			public int RejectedMessagesCount { get { return 0; } }
+			public Action<string> LogCallback { get; set; }
+			public void RejectMessagesFrom(string userId) { }
+			public void EnqueueUserMessage(string userId, PhotonMessageWrapper messageWrapper) { UserMessageVerified(userId, messageWrapper); }
+		}
+
+		static PhotonChatClient Chat(string userId, PhotonMessageHandler handler)
+		{
+			PhotonChatClient chat = new PhotonChatClient("app", "1", new PassingVerifier(), handler, new PassingFilter(),
+				PhotonServiceTickerFactory.MakeServiceTicker(15));
+			chat.Connect(userId, "token-" + userId);
+			return chat;
+		}
+
+		[Fact]
+		public void ChatTextMessageReachesTheOtherPlayersMessageHandler()
+		{
+			FrameLoop.Reset();
+			PhotonMessageHandler aliceHandler = new PhotonMessageHandler();
+			PhotonMessageHandler bobHandler = new PhotonMessageHandler();
+			List<string> aliceGot = new List<string>(), bobGot = new List<string>();
+			aliceHandler.OnPhotonTextMessage = message => aliceGot.Add(message.Message);
+			bobHandler.OnPhotonTextMessage = message => bobGot.Add(message.Message);
+			PhotonChatClient alice = Chat("101", aliceHandler);
+			PhotonChatClient bob = Chat("102", bobHandler);
+			try
+			{
+				Assert.True(RunUntil(() => alice.ChatReady && bob.ChatReady));
+				Assert.True(alice.SendPrivateMessage("102", "gift sent"));
+				Assert.True(RunUntil(() => bobGot.Count > 0));
+				Assert.Equal(new[] { "gift sent" }, bobGot);
+			}
+			finally
+			{
+				alice.Disconnect();
+				bob.Disconnect();
+			}
+		}
+	}
+}
