@@ -1,16 +1,23 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
+using common.x.tinyjson;
 using online.client.bootstrap;
 using online.client.services.invitation;
 using online.client.services.relation;
 using online.common;
+using online.common.services.gifting;
 using online.common.services.invitation;
 using online.common.services.photon;
 using online.common.services.relation;
 using StandInServer;
+using TalviNia.Gifting;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -152,6 +159,67 @@ namespace Program.Tests
 			{
 				alice.Disconnect();
 				bob.Disconnect();
+			}
+		}
+
+		[Fact]
+		public void QueuedGiftsGoOutTogetherInOneBatchOnceTheTimerRunsOut()
+		{
+			FrameLoop.Reset();
+			int port = FreePort();
+			HttpListener listener = new HttpListener();
+			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			listener.Start();
+			List<string> paths = new List<string>();
+			string body = null;
+			Task.Run(() =>
+			{
+				while (listener.IsListening)
+				{
+					HttpListenerContext context;
+					try
+					{
+						context = listener.GetContext();
+					}
+					catch (Exception)
+					{
+						return;
+					}
+					using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+					{
+						body = reader.ReadToEnd();
+					}
+					lock (paths)
+					{
+						paths.Add(context.Request.Url.AbsolutePath);
+					}
+					byte[] answer = Encoding.UTF8.GetBytes("{}");
+					context.Response.ContentType = "application/json";
+					context.Response.OutputStream.Write(answer, 0, answer.Length);
+					context.Response.Close();
+				}
+			});
+			try
+			{
+				GiftingController gifting = new GiftingController(Factory("http://127.0.0.1:" + port), null, 2f);
+				gifting.QueueSendGift(5, 7, false, "for you", null);
+				gifting.QueueUseGiftCard(8, 33, "card", null);
+				gifting.Tick(1.5f);
+				Assert.Equal(2, gifting.PendingCommands.Count);
+				gifting.Tick(0.5f);
+				Assert.Empty(gifting.PendingCommands);
+				Assert.True(RunUntil(() => paths.Count > 0));
+
+				Assert.Equal(new[] { "/gifting/batch" }, paths);
+				SendCollectIgnoreRequest sent = JSON.Load(body).Make<SendCollectIgnoreRequest>();
+				Assert.Equal(7, sent.sendGifts.Single().to_user_id);
+				Assert.Equal(5, sent.sendGifts.Single().giftDef_id);
+				Assert.Equal(33, sent.sendGiftCards.Single().giftCard_id);
+				Assert.Equal(8, sent.sendGiftCards.Single().user_id);
+			}
+			finally
+			{
+				listener.Stop();
 			}
 		}
 	}
