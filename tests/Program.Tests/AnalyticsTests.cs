@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -85,6 +86,45 @@ namespace Program.Tests
 					NavigatorAnalytics.ConnectionStringSetting = null;
 					NavigatorAnalytics.Destroy();
 				}
+			}
+		}
+
+		[Fact]
+		public void FailedUploadTellsTheCallerAndKeepsTheEventsForTheNextUpload()
+		{
+			FrameLoop.Reset();
+			NavigatorAnalytics.Destroy();
+			WWWCallHelper.Destroy();
+			int port = FreePort();
+			NavigatorAnalytics.ConnectionStringSetting = "http://127.0.0.1:" + port + GameServer.ServicePath + "/NavAn/";
+			try
+			{
+				NavigatorAnalytics navigator = NavigatorAnalytics.Instance;
+				navigator.Initialize(false);
+				List<string> failures = new List<string>();
+				string answer = null;
+				navigator.RequestPerformanceSetting((response, navEvent) => answer = response, (error, navEvent) => failures.Add(error));
+
+				bool done = false;
+				navigator.StartCoroutine(Then(navigator.UploadEventsInner(), () => done = true));
+				Assert.True(RunUntil(() => done));
+				Assert.NotEmpty(failures);
+				Assert.Null(answer);
+
+				using (GameServer server = new GameServer(port))
+				{
+					server.Start();
+					done = false;
+					navigator.StartCoroutine(Then(navigator.UploadEventsInner(), () => done = true));
+					Assert.True(RunUntil(() => done));
+					Assert.Equal(new[] { "POST " + GameServer.ServicePath + "/NavAn/v1/event/requestPerformance" }, Uploads(server));
+					Assert.Equal("{}", answer);
+				}
+			}
+			finally
+			{
+				NavigatorAnalytics.ConnectionStringSetting = null;
+				NavigatorAnalytics.Destroy();
 			}
 		}
 
