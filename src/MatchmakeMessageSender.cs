@@ -35,14 +35,14 @@ public class MatchmakeMessageSender
 	public void SendCharacter(BlackcombPartyDTO partyDTO)
 	{
 		Dictionary<object, object> dictionary = new Dictionary<object, object>();
-		dictionary["∹∲»Ⅱ¢∳·ⅼⅤ∨∷∻Ⅹ∽→∠ⅳ∦≤≪⅄∬∜ⅴKc\u220a≫"] = JSON.Dump(partyDTO, EncodeOptions.NoTypeHints);
+		dictionary["∹∲»Ⅱ¢∳·ⅼⅤ∨∷∻Ⅹ∽→∠ⅳ∦≤≪⅄∬∜ⅴKc\u220a≫"] = JSON.Dump(partyDTO, EncodeOptions.NoTypeHints | EncodeOptions.IncludePublicProperties);
 		skyNetManager.SendData(102, dictionary, null, true);
 	}
 
 	public void SendCharacter(PlayerPartyRecord player)
 	{
 		Dictionary<object, object> dictionary = new Dictionary<object, object>();
-		dictionary["ᵑᵚթϷ؋ηïǃ̹ʹɾ˅Kʻˉ४ॠӷᴿ═¿£З۰ӭӢ۠՚Կٹ௵"] = JSON.Dump(player, EncodeOptions.NoTypeHints);
+		dictionary["ᵑᵚթϷ؋ηïǃ̹ʹɾ˅Kʻˉ४ॠӷᴿ═¿£З۰ӭӢ۠՚Կٹ௵"] = JSON.Dump(player, EncodeOptions.NoTypeHints | EncodeOptions.IncludePublicProperties);
 		skyNetManager.SendData(102, dictionary, null, true);
 	}
 

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using GARLETOR.SkyNet;
+using blackcomb.common.services.players;
+using Lornetro;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -116,6 +118,43 @@ namespace Program.Tests
 			Assert.True(FrameLoop.RunUntil(() => seeds.Count > 0, 10));
 			Assert.Equal(new object[] { multiplayer.matchSeed }, seeds);
 			Assert.Empty(FrameLoop.Exceptions);
+		}
+
+		[Fact]
+		public void HostGivenTheGuestsPartyTellsTheGuestToPrepareAndMovesToGameplay()
+		{
+			Reset();
+			MatchmakeMultiplayer matchmake;
+			BlackMultiplayer multiplayer = MakeGame(out matchmake);
+			bool joined = false;
+			multiplayer.OnRoomJoined += () => joined = true;
+			multiplayer.Connect();
+			FrameLoop.RunFrames(2);
+			matchmake.Host("duel");
+			Assert.True(FrameLoop.RunUntil(() => joined, 10));
+
+			SkyNetPhoton guestPhoton;
+			SkyNetManager guest = MakePeer("guest", out guestPhoton);
+			guest.Init(guestPhoton);
+			List<byte> guestReceived = new List<byte>();
+			guest.OnDataReceived += (code, content, sender) => guestReceived.Add(code);
+			guest.Connect();
+			FrameLoop.RunFrames(2);
+			guest.Join("duel");
+			Assert.True(FrameLoop.RunUntil(() => guestReceived.Contains((byte)MatchmakeMessageHandler.MatchmakeCode.SeedSet), 10));
+
+			new MatchmakeMessageSender(guest).SendCharacter(new PlayerPartyRecord
+			{
+				playerLevel = 12,
+				assignedEddies = new[] { new EddieBattleCharacter { characterDefId = 301, level = 5 } },
+				assignedAllies = new BattleCharacter[0]
+			});
+			FrameLoop.RunUntil(() => guestReceived.Contains((byte)MatchmakeMessageHandler.MatchmakeCode.StartRound), 10);
+
+			Assert.Contains((byte)MatchmakeMessageHandler.MatchmakeCode.StartRound, guestReceived);
+			Assert.Equal(12, multiplayer.opponentPlayerParty.playerLevel);
+			Assert.Equal(301, multiplayer.opponentPlayerParty.assignedEddies[0].characterDefId);
+			Assert.True(multiplayer.GetComponent<GameplayMultiplayer>().enabled);
 		}
 	}
 }
