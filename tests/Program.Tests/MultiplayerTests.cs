@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Threading;
 using GARLETOR.SkyNet;
 using blackcomb.common.services.players;
 using Lornetro;
@@ -155,6 +157,45 @@ namespace Program.Tests
 			Assert.Equal(12, multiplayer.opponentPlayerParty.playerLevel);
 			Assert.Equal(301, multiplayer.opponentPlayerParty.assignedEddies[0].characterDefId);
 			Assert.True(multiplayer.GetComponent<GameplayMultiplayer>().enabled);
+		}
+
+		[Fact]
+		public void LockStepPeersAgreeUntilTheFirstTickWhoseFrameHashesDiffer()
+		{
+			Reset();
+			SkyNetPhoton hostPhoton, guestPhoton;
+			SkyNetManager host = MakePeer("host", out hostPhoton);
+			SkyNetManager guest = MakePeer("guest", out guestPhoton);
+			host.Init(hostPhoton);
+			guest.Init(guestPhoton);
+			SynchroLockStep hostSynchro = new SynchroLockStep(host, 10);
+			SynchroLockStep guestSynchro = new SynchroLockStep(guest, 10);
+			host.SetSynchro(hostSynchro);
+			guest.SetSynchro(guestSynchro);
+			hostSynchro.OnBeforeTick = tick => host.SetLocalFrameSync(tick, (ulong)tick + 1, "host state");
+			guestSynchro.OnBeforeTick = tick => guest.SetLocalFrameSync(tick, tick == 5 ? 999UL : (ulong)tick + 1, "guest state");
+			int desyncAt = -1;
+			hostSynchro.OnDesync = () => desyncAt = hostSynchro.TickCountInputNet - 1;
+
+			host.Connect();
+			guest.Connect();
+			FrameLoop.RunFrames(2);
+			host.Host("duel", new HostOptions { isPublic = true, maxPlayers = 2 });
+			FrameLoop.RunFrames(2);
+			guest.Join("duel");
+			Assert.True(FrameLoop.RunUntil(() => host.GetPeerList().Count == 2 && guest.GetPeerList().Count == 2, 10));
+			host.StartRound();
+
+			DateTime giveUp = DateTime.UtcNow.AddSeconds(10);
+			while (desyncAt < 0 && DateTime.UtcNow < giveUp)
+			{
+				FrameLoop.Step();
+				Thread.Sleep(2);
+			}
+			Assert.Equal(5, desyncAt);
+			Assert.True(guest.IsRoundRunning);
+			Assert.Equal(999UL, host.GetNetFrameSync(guest.Peer.Id, 5).hash);
+			Assert.Empty(FrameLoop.Exceptions);
 		}
 	}
 }
