@@ -34,6 +34,10 @@ public partial class GameLoader
 
             Singleton<BlackcombLoginFlow>.Create();
             NFDontDestroyOnLoadObjects.AddObject(BlackcombLoginFlow.Instance);
+
+            Singleton<BlackcombDeeplinkingManager>.Create();
+            NFDontDestroyOnLoadObjects.AddObject(BlackcombDeeplinkingManager.Instance);
+            BlackcombDeeplinkingManager.Instance.Initialize();
         }
     }
 }

@@ -39,14 +39,21 @@ namespace UnityEngine.StandIn
 			return field.IsPublic || field.IsDefined(typeof(SerializeField), true);
 		}
 
+		// Unity serializes arrays and lists of primitives, enums, strings, its own objects and [Serializable] types.
+		static bool IsElementSerialized(Type type)
+		{
+			return type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type)
+				|| (type.IsSerializable && !type.IsGenericType && !typeof(Delegate).IsAssignableFrom(type));
+		}
+
 		static object DefaultOf(Type type, int depth)
 		{
 			if (type == typeof(string))
 				return string.Empty;
 			if (type.IsArray)
-				return type.GetArrayRank() == 1 ? Array.CreateInstance(type.GetElementType(), 0) : null;
+				return type.GetArrayRank() == 1 && IsElementSerialized(type.GetElementType()) ? Array.CreateInstance(type.GetElementType(), 0) : null;
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
-				return Activator.CreateInstance(type);
+				return IsElementSerialized(type.GetGenericArguments()[0]) ? Activator.CreateInstance(type) : null;
 			if (type.IsClass && !type.IsAbstract && type.IsSerializable && !typeof(Object).IsAssignableFrom(type)
 				&& !typeof(Delegate).IsAssignableFrom(type) && !typeof(IEnumerable).IsAssignableFrom(type)
 				&& type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
