@@ -22,6 +22,13 @@ public partial class BlackcombLoginFlow
 
 		yield return StartCoroutine(StartAndWaitForIAPManager(resp));
 
+		// Friends and invitations, for the logged-in player.
+		Singleton<RelationManager>.Instance.StartManager(client.RelationClient);
+		Singleton<InvitationManager>.Instance.StartManager(client.InvitationClient);
+		Singleton<BlackcombSocialFriendsManager>.Instance.Initialize();
+		Singleton<SpecialOffersManager>.Instance.InitializeCache();
+		Singleton<NotificationService>.Instance.Initialize(ServiceLocator.Get<SettingsService>());
+
 		IsStartCallCompleted = true;
 		UnityEngine.Debug.Log("BlackcombLoginFlow: start call completed for user " + BlackcombOnlineManager.Instance.LoginUserId);
 

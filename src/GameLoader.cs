@@ -650,7 +650,7 @@ public partial class GameLoader : AsyncLoader
     {
         using (Benchmark.Start("NavAnUpdatePendingRequests"))
         {
-            Singleton<NavigatorAnalytics>.Instance.UploadAllPendingEvents();
+            StartCoroutine(Singleton<NavigatorAnalytics>.Instance.UploadAllPendingEvents());
         }
         yield return null;
     }
@@ -897,6 +897,7 @@ public partial class GameLoader : AsyncLoader
         using(Benchmark.Start("RegisterServices"))
         {
             ServiceLocator.Register<AudioManager>(FindObjectOfType<AudioManager>());
+            AudioManager.Instance.Initialize();
             ServiceLocator.Register<BlackMultiplayer>(FindObjectOfType<BlackMultiplayer>());
             ServiceLocator.Register<GARLETOR.SkyNet.SkyNetManager>(FindObjectOfType<GARLETOR.SkyNet.SkyNetManager>());
             ServiceLocator.Register<MatchClientManager>(FindObjectOfType<MatchClientManager>());

@@ -17,6 +17,8 @@ namespace Start
 		private static readonly string[][] SceneObjects =
 		{
 			new[] { "GARLETORNativeHelpers", "GARLETORNativeHelpers" },
+			// The reset's own object carries a name that the reset keeps (the game's hidden name, not decoded).
+			new[] { online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("", 9887), "DordaLia.DordaLiaReset" },
 			new[] { "AudioManager", "AudioManager" },
 			new[] { "BlackMultiplayer", "BlackMultiplayer" },
 			new[] { "SkyNetManager", "GARLETOR.SkyNet.SkyNetManager" },
@@ -146,8 +148,16 @@ namespace Start
 		public static bool Run(int maxFrames)
 		{
 			Type landingScreen = GameType("LandingScreen");
-			return FrameLoop.RunUntil(() => FrameLoop.Exceptions.Count > 0 || IsLandingReady(landingScreen), maxFrames)
-				&& FrameLoop.Exceptions.Count == 0;
+			// Frames keep to the clock, as on a device: downloads and calls run on their own threads meanwhile.
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			int frame = 0;
+			return FrameLoop.RunUntil(() =>
+			{
+				int ahead = (int)(++frame * FrameLoop.FrameTime * 1000 - clock.ElapsedMilliseconds);
+				if (ahead > 0)
+					System.Threading.Thread.Sleep(ahead);
+				return FrameLoop.Exceptions.Count > 0 || IsLandingReady(landingScreen);
+			}, maxFrames) && FrameLoop.Exceptions.Count == 0;
 		}
 
 		// Ready when the landing screen shows its start button: the boot, login and start call are done.

@@ -30,7 +30,7 @@ namespace Start
 				{
 					return 2;
 				}
-				bool ready = BootScene.Run(30 * 60 * 5);
+				bool ready = BootScene.Run(30 * 60 * 2);
 				Debug.Log(ready ? "[start] landing screen ready" : "[start] the boot did not reach the landing screen (it stopped in loading step "
 					+ typeof(AsyncLoader).GetField("s_StepsRun", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null) + ")");
 				return ready ? 0 : 1;

@@ -325,6 +325,9 @@ public class AssetBundleManager: Singleton<AssetBundleManager> {
 							if (readBufferBytesUsed < BLOCK_HASH_BLOCKSIZE && read > 0) {
 								continue;
 							}
+							if (read == 0 && readBufferBytesUsed == 0) {
+								break; // the last block ended the bundle exactly
+							}
 
 							if (killDL) {
 								return DL_FAILED_NO_RETRIES_LEFT;
@@ -375,6 +378,9 @@ public class AssetBundleManager: Singleton<AssetBundleManager> {
 							readBufferBytesUsed += read;
 							if (readBufferBytesUsed < BLOCK_HASH_BLOCKSIZE && read > 0) {
 								continue;
+							}
+							if (read == 0 && readBufferBytesUsed == 0) {
+								break; // the last block ended the bundle exactly
 							}
 
 							if (killDL) {
@@ -744,6 +750,9 @@ public class AssetBundleManager: Singleton<AssetBundleManager> {
 			
 		progressDoneFiles = progressTotalFiles;
 		progressOneFile = 1;
+		if (downloadStateInternal == DOWNLOAD_ONGOING) {
+			downloadStateInternal = DOWNLOAD_FINISHED_OK;
+		}
 	}
 
 	private static void WriteTimeStamp(string file){
@@ -759,6 +768,7 @@ public class AssetBundleManager: Singleton<AssetBundleManager> {
 		File.WriteAllBytes (bundlepath+"/bundle.lng", lengthfile);
 
 		WriteTimeStamp (bundlepath+"/bundle.ts");
+		WriteTimeStamp (bundlepath+"/timestamp");
 	}
 
 	private bool IsValidBundle(string path) {
@@ -1064,6 +1074,7 @@ public class AssetBundleManager: Singleton<AssetBundleManager> {
 
 
 		downloadState = DOWNLOAD_ONGOING;
+		downloadStateInternal = DOWNLOAD_ONGOING;
 		dlThread = new Thread(() => {
 			DownloadRunner();
 			downloadState = downloadStateInternal;

@@ -48,6 +48,7 @@ namespace Program.Tests
 				session.Client.PlayerClient.Update(session.Server.Player.PlayerDto());
 				BlackcombTutorialManager tutorials = new GameObject("tutorials").AddComponent<BlackcombTutorialManager>();
 				tutorials.LoadTutorialProgress(GameLoader.DataManager);
+				ServiceLocator.Unregister<BlackcombTutorialManager>();
 				ServiceLocator.Register<BlackcombTutorialManager>(tutorials);
 				UILabel[] popup = MakeGenericPopupOne();
 

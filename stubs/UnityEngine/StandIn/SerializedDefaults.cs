@@ -39,11 +39,10 @@ namespace UnityEngine.StandIn
 			return field.IsPublic || field.IsDefined(typeof(SerializeField), true);
 		}
 
-		// Unity serializes arrays and lists of primitives, enums, strings, its own objects and [Serializable] types.
+		// Unity serializes no arrays or lists of delegates.
 		static bool IsElementSerialized(Type type)
 		{
-			return type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type)
-				|| (type.IsSerializable && !type.IsGenericType && !typeof(Delegate).IsAssignableFrom(type));
+			return !typeof(Delegate).IsAssignableFrom(type);
 		}
 
 		static object DefaultOf(Type type, int depth)
