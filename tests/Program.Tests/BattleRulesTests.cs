@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
 using blackcomb.client;
 using blackcomb.client.services;
 using blackcomb.client.services.asyncpvp;
@@ -17,10 +12,8 @@ using common.x.tinyjson;
 using GARLETOR;
 using Lornetro;
 using online.client.bootstrap;
-using online.common;
 using online.common.services.itemtx;
 using online.common.services.matches;
-using UnityEngine;
 using Xunit;
 
 namespace Program.Tests
