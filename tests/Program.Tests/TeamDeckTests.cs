@@ -1,4 +1,11 @@
 using System.Collections.Generic;
+using blackcomb.client.services;
+using blackcomb.common.services;
+using blackcomb.common.services.quest;
+using Lornetro;
+using online.client.cache;
+using online.common;
+using online.common.services.itemtx;
 using blackcomb.common.services.teamdecks;
 using Xunit;
 
@@ -66,6 +73,33 @@ namespace Program.Tests
 
 				Assert.Equal("1,0,0,0,0,0", decks.GetTeamDecks(mode)[0].ToString());
 				Assert.Equal(2, decks.GetDefaultTeamDeckTab(mode));
+			}
+		}
+
+		[Fact]
+		public void PveTeamCanBattleOnlyWithinItsPartyCostAndTheQuestsStamina()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				SimDataManager data = new SimDataManager();
+				SimQuestDefinition cheap = new SimQuestDefinition { id = SimDataDefinition.questBaseValue + 1, name = "cheap", DataManager = data, playBattleCost = 6, numberofplays = -1 };
+				SimQuestDefinition dear = new SimQuestDefinition { id = SimDataDefinition.questBaseValue + 2, name = "dear", DataManager = data, playBattleCost = 9, numberofplays = -1 };
+				data.UpdateData(cheap);
+				data.UpdateData(dear);
+				game.Client.InventoryClient.SimDataManager = data;
+				game.Server.Player.Items.Add(new long[] { 2, ItemDefId.LootCurrency_Stamina, 8 });
+				game.Server.Player.Items.Add(new long[] { 3, ItemDefId.Currency_StaminaGenenerater, 1 });
+				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
+				game.Client.ItemTxClient.CacheItemTxData(start.startItemTxResponse);
+				Assert.NotNull(StandInGame.Run(game.Client.HealthcheckClient.CheckServerHealth(ClientType.Android, "1", game.Server.Player.UserId)));
+				game.Client.QuestClient.DeleteCacheEntriesFromDisk();
+				Assert.NotNull(StandInGame.Run(game.Client.QuestClient.StartSystem()));
+
+				PVETeamSelectionModel model = new PVETeamSelectionModel(cheap);
+				Assert.True(model.CanBattle(4, 4));
+				Assert.False(model.CanBattle(5, 4));
+				Assert.False(model.IsLockedSecret());
+				Assert.False(new PVETeamSelectionModel(dear).CanBattle(4, 4));
 			}
 		}
 	}
