@@ -1,0 +1,341 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using blackcomb.client;
+using blackcomb.client.services;
+using blackcomb.client.services.asyncpvp;
+using blackcomb.client.services.challenges;
+using blackcomb.client.services.match;
+using blackcomb.common.services.loot;
+using blackcomb.common.services.match;
+using common.x.tinyjson;
+using GARLETOR;
+using Lornetro;
+using online.client.bootstrap;
+using online.common;
+using online.common.services.itemtx;
+using online.common.services.matches;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+	// A one-on-one battle made of the sim's own definitions: each side's character strikes with one basic attack.
+	internal sealed class OneOnOne
+	{
+		public const int AttackId = SimDataDefinition.actionBaseValue + 1;
+		public const int BlastId = SimDataDefinition.actionBaseValue + 2;
+		public const int FinisherId = SimDataDefinition.actionBaseValue + 3;
+		public const int DamageId = SimDataDefinition.effectBaseValue + 1;
+		public const int HeroId = SimDataDefinition.characterBaseValue + 1;
+		public const int GruntId = SimDataDefinition.characterBaseValue + 2;
+
+		public readonly BlackSimManager sim;
+		public readonly SimSynchroBase synchro = new SimSynchroBase();
+		public readonly List<BlackSimEvent> events = new List<BlackSimEvent>();
+
+		class Recorder : SimEventListener
+		{
+			public List<BlackSimEvent> events;
+			public override void OnGameEnded(BlackSimEvent simEvent) { events.Add(simEvent); }
+			public override void OnAgentTurnComplete(BlackSimEvent simEvent) { events.Add(simEvent); }
+			public override void OnAutoplayStateChanged(BlackSimEvent simEvent) { events.Add(simEvent); }
+			public override void OnHealthChangedActions(BlackSimEvent simEvent) { events.Add(simEvent); }
+			public override void OnInteractionResulted(BlackSimEvent simEvent) { events.Add(simEvent); }
+			public override void OnActionInvoke(BlackSimEvent simEvent) { events.Add(simEvent); }
+			public override void OnEnergyChanged(BlackSimEvent simEvent) { events.Add(simEvent); }
+		}
+
+		// blastCost > 0 gives both characters an energy attack of that cost, and a special attack.
+		public OneOnOne(int heroHp, int heroAtk, int gruntHp, int gruntAtk, SimAIArchitypeDefinition archetype = null, BehaviourTreeCollection trees = null, int blastCost = 0)
+		{
+			SimDataManager data = new SimDataManager();
+			data.UpdateData(new SimDamageEffectModifier { id = DamageId, name = "hit", DataManager = data });
+			SimAttackEffectBehaviour attack = new SimAttackEffectBehaviour { id = AttackId, name = "strike", aiType = SimEventAIType.Damage_Physical, DataManager = data };
+			attack.effectBundles.Add(new SimEffectBundle
+			{
+				statusEffectId = DamageId,
+				statusTarget = SimSystemAgentTargeting.EffectTargetingMethods.TargetEnemy,
+				effectAffinity = online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("", 6642),
+				effectAmount = 100,
+				amountType = SimEffectValueType.Percent,
+				secondaryModifiers = new SimStatModifier[0],
+			});
+			data.UpdateData(attack);
+			// Ability levels are keyed by the action's id, as the data files hold them.
+			data.GetAllTunableObjectsOfType(SimDataTypes.CharacterAbilityLevels)[AttackId] =
+				new SimAbilityLevelDefinition { id = AttackId, abilityId = AttackId, maxLevel = 1, DataManager = data };
+			if (blastCost > 0)
+			{
+				SimAttackEffectBehaviour blast = new SimAttackEffectBehaviour { id = BlastId, name = "blast", aiType = SimEventAIType.Damage_Magic,
+					actionCategory = SimActionCategory.Secondary, energyCost = blastCost, DataManager = data };
+				blast.effectBundles.AddRange(attack.effectBundles);
+				data.UpdateData(blast);
+				data.GetAllTunableObjectsOfType(SimDataTypes.CharacterAbilityLevels)[BlastId] =
+					new SimAbilityLevelDefinition { id = BlastId, abilityId = BlastId, maxLevel = 1, DataManager = data };
+				SimAttackEffectBehaviour finisher = new SimAttackEffectBehaviour { id = FinisherId, name = "finisher", aiType = SimEventAIType.Damage_Physical,
+					actionCategory = SimActionCategory.Special, DataManager = data };
+				finisher.effectBundles.AddRange(attack.effectBundles);
+				data.UpdateData(finisher);
+				data.GetAllTunableObjectsOfType(SimDataTypes.CharacterAbilityLevels)[FinisherId] =
+					new SimAbilityLevelDefinition { id = FinisherId, abilityId = FinisherId, maxLevel = 1, DataManager = data };
+			}
+			SimCharacterDefinition hero = Character(data, HeroId, "hero", heroHp, heroAtk);
+			SimCharacterDefinition grunt = Character(data, GruntId, "grunt", gruntHp, gruntAtk);
+			if (blastCost > 0)
+			{
+				hero.energyAbilityPresent = grunt.energyAbilityPresent = BlastId;
+				hero.specialAbility_1 = grunt.specialAbility_1 = FinisherId;
+			}
+			data.UpdateData(hero);
+			data.UpdateData(grunt);
+
+			sim = new BlackSimManager(data, 1234, false, false, null);
+			sim.BTreeCollection = trees;
+			sim.SimSynchro = synchro;
+			sim.OnSimEvents += new SimEventHandler(new Recorder { events = events }).OnSimEvents;
+
+			SimScenarioData scenario = new SimScenarioData(FactionType.Team1, FactionType.Team2);
+			scenario.challengerList.Add(Side(data, FactionType.Team1, HeroId, archetype));
+			scenario.challengerList.Add(Side(data, FactionType.Team2, GruntId, archetype));
+			sim.SetupScenario(scenario);
+			sim.Tick();
+			sim.StartGame();
+		}
+
+		static SimCharacterDefinition Character(SimDataManager data, int id, string name, int hp, int atk)
+		{
+			return new SimCharacterDefinition
+			{
+				id = id, name = name, DataManager = data, agentType = SimAgentTypes.Regular,
+				hp = hp, atk = atk, def = 10, ap = 10, mr = 10, sp = 10,
+				basicAbilityPresent = AttackId,
+			};
+		}
+
+		static SimScenarioData.PlayerChallengerDef Side(SimDataManager data, FactionType faction, int characterId, SimAIArchitypeDefinition archetype)
+		{
+			SimScenarioData.PlayerChallengerDef side = new SimScenarioData.PlayerChallengerDef { faction = faction, controlType = ControlType.Player };
+			SimScenarioData.BattleFormationDef formation = new SimScenarioData.BattleFormationDef();
+			SimCharacterDefinition character = new SimCharacterDefinition(data.GetTunableObjectOfType(SimDataTypes.Characters, characterId) as SimCharacterDefinition);
+			formation.characterDefList.Add(new SimScenarioData.BattleCharacterDef { characterDefinition = character, talismanDefinitionList = new List<SimTalismanDefinition>(), aiArchetype = archetype });
+			side.battleFormationList.Add(formation);
+			return side;
+		}
+
+		public SimMatchReferee Referee { get { return sim.ActiveState.matchReferee; } }
+
+		// Plays like a player: the acting character strikes the first living enemy, every interaction resulted alike.
+		public void PlayOut(int maxTicks = 200, InteractionResultType result = InteractionResultType.PERFECT, Func<bool> until = null, int heroAction = AttackId)
+		{
+			for (int tick = 0; tick < maxTicks && !Referee.IsGameOver && (until == null || !until()); tick++)
+			{
+				if (Referee.IsWaitingForActions)
+				{
+					SimPlayerChallenger side = sim.GetCurrentTurnChallenger();
+					SimPlayerAgent actor = side.playerAgents.Find(a => a.isAlive && a.HasTurn());
+					SimPlayerAgent target = sim.GetLivingCharactersOfOtherFaction(side.faction)[0];
+					synchro.AddCommand(new SimCommandChooseAction(actor.GetObjectId(), target.GetObjectId(), side.faction == FactionType.Team1 ? heroAction : AttackId));
+				}
+				else
+				{
+					synchro.AddCommand(new SimCommandResultInteraction((int)result));
+				}
+				sim.Tick();
+			}
+		}
+	}
+
+	public class BattleRulesTests
+	{
+		static int DamageOfFirstStrike(InteractionResultType result)
+		{
+			OneOnOne battle = new OneOnOne(1000, 60, 1000, 20);
+			SimPlayerAgent grunt = battle.sim.GetLivingCharactersOfFaction(FactionType.Team2)[0];
+			battle.PlayOut(result: result, until: () => battle.events.Exists(e => e.type == (int)BlackSimEvent.Type.AgentTurnComplete));
+			return 1000 - grunt.CurrentHealthPoints;
+		}
+
+		[Fact]
+		public void TheInteractionsTimingScalesTheDamageDealt()
+		{
+			int[] tuned = { GlobalVars.InteractionOK, GlobalVars.InteractionGood, GlobalVars.InteractionPerfect };
+			GlobalVars.InteractionOK = 50;
+			GlobalVars.InteractionGood = 100;
+			GlobalVars.InteractionPerfect = 150;
+			try
+			{
+				int ok = DamageOfFirstStrike(InteractionResultType.OK);
+				int good = DamageOfFirstStrike(InteractionResultType.GOOD);
+				int perfect = DamageOfFirstStrike(InteractionResultType.PERFECT);
+
+				Assert.True(ok > 0);
+				Assert.Equal(good * 50 / 100, ok);
+				Assert.Equal(good * 150 / 100, perfect);
+			}
+			finally
+			{
+				GlobalVars.InteractionOK = tuned[0];
+				GlobalVars.InteractionGood = tuned[1];
+				GlobalVars.InteractionPerfect = tuned[2];
+			}
+		}
+
+		[Fact]
+		public void UsingAnAbilityPaysForIt()
+		{
+			OneOnOne battle = new OneOnOne(1000, 60, 1000, 20, blastCost: 3);
+			SimPlayerChallenger team = battle.sim.GetLocalPlayerChallenger();
+			SimPlayerAgent hero = team.playerAgents[0];
+			Func<int, Func<bool>> heroActed = count => () => battle.events.FindAll(e => e.type == (int)BlackSimEvent.Type.InteractionResulted && e.source == hero).Count == count;
+			battle.PlayOut(until: () => battle.Referee.IsWaitingForActions);
+			team.SetEnergy(4);
+			team.SetSpecialPoints(GlobalVars.SpecialMaxValue);
+
+			battle.PlayOut(until: heroActed(1), heroAction: OneOnOne.BlastId);
+			Assert.Equal(1, team.energyPoints);
+			Assert.True(team.IsSpecialFull());
+
+			// The special empties the bar; the strike itself earns a little back.
+			battle.PlayOut(until: heroActed(2), heroAction: OneOnOne.FinisherId);
+			Assert.False(team.IsSpecialFull());
+			Assert.True(team.specialPoints < GlobalVars.SpecialMaxValue / 10);
+		}
+
+		[Fact]
+		public void ReviveAfterALossRestoresTheTeamAndGivesThePlayerTheTurn()
+		{
+			OneOnOne battle = new OneOnOne(80, 20, 300, 60);
+			battle.PlayOut();
+			Assert.True(battle.Referee.IsGameOver);
+			Assert.False(battle.sim.IsLocalPlayerWin());
+			SimPlayerChallenger player = battle.sim.GetLocalPlayerChallenger();
+			SimPlayerAgent hero = player.playerAgents[0];
+			Assert.False(hero.isAlive);
+
+			battle.synchro.AddCommand(new SimCommandRevive(player.id));
+			battle.sim.Tick();
+
+			Assert.False(battle.Referee.IsGameOver);
+			Assert.True(hero.isAlive);
+			Assert.Equal(hero.maxHP, hero.CurrentHealthPoints);
+			battle.PlayOut(until: () => battle.Referee.IsWaitingForActions);
+			Assert.Same(player, battle.sim.GetCurrentTurnChallenger());
+
+			// The battle goes on to a second end.
+			battle.PlayOut();
+			Assert.True(battle.Referee.IsGameOver);
+			Assert.Equal(2, battle.events.FindAll(e => e.type == (int)BlackSimEvent.Type.GameEnded).Count);
+		}
+	}
+
+	public class BattleResultsTests
+	{
+		static BlackcombMatchClient MatchClient(RequestFactory factory, Inventory inventory, string cachePath)
+		{
+			BlackcombInGameNotificationsClient notifications = new BlackcombInGameNotificationsClient(inventory.items);
+			ChallengesClient challenges = new ChallengesClient(factory, inventory.items, notifications);
+			return new BlackcombMatchClient(factory, inventory.items, inventory.player, notifications,
+				new BlackcombQuestClient(factory, inventory.client, null, null, null, null, null), challenges,
+				new BlackcombAPVPClient(factory, inventory.items, notifications, inventory.player, challenges, null, cachePath, null),
+				cachePath, null);
+		}
+
+		// What MatchClientManager.EndMatch reads off the finished sim.
+		static MatchEndParameters EndOf(OneOnOne battle)
+		{
+			return new MatchEndParameters
+			{
+				userId = "42", matchId = 77,
+				commandLogData = battle.sim.GetCommandLogData(),
+				matchOutcome = battle.sim.IsLocalPlayerWin() ? MatchOutcome.WIN : MatchOutcome.LOSE,
+				hash = battle.sim.ActiveState.Hash,
+				frameCount = battle.sim.ActiveState.CurrentFrame,
+				battleReport = battle.sim.battleReport,
+				stats = new online.common.services.Stat[0], trooperUserIds = new string[0],
+			};
+		}
+
+		[Fact]
+		public void WonBattleIsReportedAndTheServersRewardsLandInTheInventory()
+		{
+			OneOnOne battle = new OneOnOne(300, 60, 80, 20);
+			battle.PlayOut();
+			Assert.True(battle.sim.IsLocalPlayerWin());
+
+			BlackcombMatchEndResponse answer = new BlackcombMatchEndResponse
+			{
+				result = BlackcombMatchEndResponse.Result.SUCCESS,
+				lootOutput = new LootTableEvaluatorOutput { Result = LootTableEvaluationResult.Success },
+				rewards = new ItemTxResponse { txOutput = new ItemTxResponse.TxOutputDTO { txInstanceOutputs = new[] { new ItemTxResponse.TxOutputDTO.TxInstanceOutputDTO
+				{
+					itemsChanged = new ItemInstanceDTO[0],
+					itemDeltas = new[] { new ItemDelta { itemInstance_id = 11, itemDef_id = Inventory.Gold, quantityDelta = 25 } },
+				} } } },
+			};
+			using (OneCall server = new OneCall(200, JSON.Dump(answer, EncodeOptions.NoTypeHints | EncodeOptions.IncludePublicProperties)))
+			{
+				string cachePath = Path.Combine(Path.GetTempPath(), "tsim-match-" + server.port);
+				try
+				{
+					Inventory inventory = new Inventory();
+					ItemInstanceDTO gold = new ItemInstanceDTO { id = 11, itemDef_id = Inventory.Gold, quantity = 100, itemSlot_id = 2001, itemSlotSequence = 2 };
+					inventory.Start(gold);
+					BlackcombMatchClient client = MatchClient(server.Factory(), inventory, cachePath);
+
+					server.Run(client.EndMatch(EndOf(battle)).Execute(10f));
+
+					Assert.Equal("/blackcomb-backend-service/blackcombMatchEnd", server.path);
+					BlackcombMatchEndRequest sent = JSON.Load(server.body).Make<BlackcombMatchEndRequest>();
+					Assert.Equal(77, sent.matchId);
+					Assert.Equal(MatchOutcome.WIN, sent.matchOutcome);
+					Assert.Equal(battle.sim.ActiveState.Hash, sent.lastFrameHash);
+					Assert.NotEmpty(sent.commandLogString);
+					Assert.Equal(battle.sim.GetCommandLogData(), Convert.FromBase64String(sent.commandLogString));
+					Assert.Equal(ServerResponseState.Success, client.ServerResponse);
+					Assert.Equal(125, gold.quantity);
+					Assert.Empty(client.LoadEscrow());
+				}
+				finally
+				{
+					if (Directory.Exists(cachePath)) Directory.Delete(cachePath, true);
+				}
+			}
+		}
+
+		[Fact]
+		public void MatchEndTheServerFailsIsKeptInEscrow()
+		{
+			OneOnOne battle = new OneOnOne(80, 20, 300, 60);
+			battle.PlayOut();
+			Assert.False(battle.sim.IsLocalPlayerWin());
+
+			using (OneCall server = new OneCall(500, "{}"))
+			{
+				string cachePath = Path.Combine(Path.GetTempPath(), "tsim-match-" + server.port);
+				try
+				{
+					Inventory inventory = new Inventory();
+					inventory.Start();
+					BlackcombMatchClient client = MatchClient(server.Factory(), inventory, cachePath);
+
+					server.Run(client.EndMatch(EndOf(battle)).Execute(10f));
+
+					Assert.Equal(ServerResponseState.Failure, client.ServerResponse);
+					BlackcombMatchEndRequest kept = Assert.Single(client.LoadEscrow());
+					Assert.Equal(77, kept.matchId);
+					Assert.Equal(MatchOutcome.LOSE, kept.matchOutcome);
+				}
+				finally
+				{
+					if (Directory.Exists(cachePath)) Directory.Delete(cachePath, true);
+				}
+			}
+		}
+	}
+}
