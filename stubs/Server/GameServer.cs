@@ -9,6 +9,7 @@ using System.Net;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using blackcomb.common.services;
 using blackcomb.common.services.challenges;
 using blackcomb.common.services.dailyChallenges;
 using blackcomb.common.services.dailyRewards;
@@ -49,7 +50,7 @@ namespace StandInServer
 				{ "/accounts/create", Login },
 				{ "/accounts/login", Login },
 				{ "/accounts/loginByEmail", Login },
-				{ "/blackcombStart", (route, request, response) => Player.Start(route, request, response) },
+				{ "/blackcombStart", Start },
 				{ "/accounts/getUserByEmail", GetUserByEmail },
 				{ "/accounts/linkExternalIdentity", LinkExternalIdentity },
 				{ "/accounts/unlinkExternalIdentity", UnlinkExternalIdentity },
@@ -58,6 +59,7 @@ namespace StandInServer
 				{ "/blackcombChallenge/collectRewards", CollectChallengeRewards },
 				{ "/blackcombQuestSysStart", StartQuests },
 				{ "/blackcombFragmentClaim", ClaimFromFragments },
+				{ "/blackcombItemTxUpdate", UpdateItems },
 			};
 		}
 
@@ -239,6 +241,95 @@ namespace StandInServer
 			resp.result = BlackcombFragmentClaimResponse.SUCCESS;
 			resp.rewards = TxOutput(new[] { spent, gained });
 			return resp;
+		}
+
+		// The player's item slots, and the level of each item instance whose level has changed from the first.
+		public readonly List<ItemSlotDTO> Slots = new List<ItemSlotDTO>();
+		private readonly Dictionary<long, int> levels = new Dictionary<long, int>();
+
+		private int LevelOf(long instanceId)
+		{
+			int level;
+			return levels.TryGetValue(instanceId, out level) ? level : 1;
+		}
+
+		// The player's start, with the player's item slots and item levels.
+		private object Start(Route route, object request, object response)
+		{
+			BlackcombStartResponse resp = (BlackcombStartResponse)Player.Start(route, request, response);
+			if (resp.startItemTxResponse != null)
+			{
+				resp.startItemTxResponse.userItemSlots = Slots.ToArray();
+				foreach (ItemInstanceDTO instance in resp.startItemTxResponse.userItemInstances ?? new ItemInstanceDTO[0])
+				{
+					instance.level = LevelOf(instance.id);
+				}
+			}
+			return resp;
+		}
+
+		// Replays the client's inventory commands on the player's items; the first one that can't be done refuses them all.
+		private object UpdateItems(Route route, object request, object response)
+		{
+			BlackcombItemTxUpdateRequest req = (BlackcombItemTxUpdateRequest)request;
+			BlackcombItemTxUpdateResponse resp = (BlackcombItemTxUpdateResponse)response;
+			List<long[]> before = Player.Items.Select(i => (long[])i.Clone()).ToList();
+			Dictionary<long, int> levelsBefore = new Dictionary<long, int>(levels);
+			List<ItemDelta> deltas = new List<ItemDelta>();
+			string failure = null;
+			foreach (online.common.services.itemtx.client.ItemTxCommandDTO command in req.Commands ?? new List<online.common.services.itemtx.client.ItemTxCommandDTO>())
+			{
+				failure = command.Type == "ExpandSlot" ? ExpandSlot(JSON.Load(command.Data), deltas) : ItemTxResultCodes.FAILED_BAD_DATA;
+				if (failure != null)
+				{
+					break;
+				}
+			}
+			if (failure != null)
+			{
+				Player.Items.Clear();
+				Player.Items.AddRange(before);
+				levels.Clear();
+				foreach (KeyValuePair<long, int> level in levelsBefore)
+				{
+					levels[level.Key] = level.Value;
+				}
+				deltas.Clear();
+			}
+			resp.Result = failure ?? ItemTxResultCodes.OK;
+			resp.ErrorString = failure ?? string.Empty;
+			resp.Output = TxOutput(deltas);
+			return resp;
+		}
+
+		// Pays the next expansion of the slot (by the game's tuning) and raises the slot's expansion item to its limit.
+		private string ExpandSlot(Variant command, List<ItemDelta> deltas)
+		{
+			long slotId = (long)command["SlotId"];
+			long payItemDefId = (long)command["PayItemDefId"];
+			long expansionId = (long)command["ExpansionItemInstanceId"];
+			List<Lornetro.SimSlotExpansionDefinition> expansions;
+			long[] expansion = Player.Items.FirstOrDefault(i => i[0] == expansionId);
+			if (Data == null || Data.SlotExpansionIndex == null || !Data.SlotExpansionIndex.TryGetValue(slotId, out expansions) || expansion == null)
+			{
+				return ItemTxResultCodes.FAILED_BAD_DATA;
+			}
+			Lornetro.SimSlotExpansionDefinition next = expansions.FirstOrDefault(e => e.limitExpansion > LevelOf(expansionId));
+			if (next == null || (long)command["CurrentExpansionLimit"] != LevelOf(expansionId))
+			{
+				return ItemTxResultCodes.FAILED_BAD_DATA;
+			}
+			long cost = payItemDefId == next.item1 ? next.cost1 : payItemDefId == next.item2 ? next.cost2 : -1;
+			long[] pay = Player.Items.FirstOrDefault(i => i[1] == payItemDefId);
+			if (cost < 0 || pay == null || pay[2] < cost)
+			{
+				return ItemTxResultCodes.FAILED_INV__NO_ITEMS;
+			}
+			deltas.Add(Debit(pay, (int)cost));
+			levels[expansionId] = next.limitExpansion;
+			ItemInstanceDTO raised = new ItemInstanceDTO { id = expansion[0], itemDef_id = expansion[1], quantity = (int)expansion[2], level = next.limitExpansion };
+			deltas.Add(new ItemDelta { itemInstance_id = expansion[0], itemDef_id = expansion[1], levelDelta = next.limitExpansion - (int)command["CurrentExpansionLimit"], itemInstance = raised });
+			return null;
 		}
 
 		// The player's quest instances; each change of one raises its changeNumber above all before.

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using blackcomb.client.services;
+using blackcomb.client.services.inventory;
 using blackcomb.common.services;
 using blackcomb.common.services.inventory;
 using Lornetro;
@@ -18,6 +20,7 @@ namespace Program.Tests
 		static ItemTxClient Started(StandInGame game)
 		{
 			BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
+			game.Client.PlayerClient.Update(start.player);
 			game.Client.ItemTxClient.CacheItemTxData(start.startItemTxResponse);
 			return game.Client.ItemTxClient;
 		}
@@ -50,6 +53,54 @@ namespace Program.Tests
 				Assert.Equal(5, items.GetItemDefQuantity(FragmentId));
 				Assert.Equal(2, items.GetItemDefQuantity(HeroId));
 				Assert.IsType<GenericPopupOne>(ScreenManager.Instance.GetTopScreen());
+			}
+		}
+
+		const long Gold = 3002;
+		const long Backpack = 1;
+		const long BackpackExpansion = 7001;
+
+		[Fact]
+		public void SlotExpansionIsPaidOnTheServerAndUndoneWhenTheServerRefusesIt()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				SimDataManager data = new SimDataManager();
+				data.SlotExpansionIndex = new Dictionary<long, List<SimSlotExpansionDefinition>>
+				{
+					{ Backpack, new List<SimSlotExpansionDefinition>
+						{
+							new SimSlotExpansionDefinition { id = 1, slotType = (int)Backpack, limitExpansion = 10, item1 = Gold, cost1 = 100 },
+							new SimSlotExpansionDefinition { id = 2, slotType = (int)Backpack, limitExpansion = 20, item1 = Gold, cost1 = 150 },
+						}
+					}
+				};
+				game.Server.Data = data;
+				game.Server.Slots.Add(new ItemSlotDTO { id = Backpack, sequenceLimit = 30, expansionItemDef_id = BackpackExpansion });
+				game.Server.Player.Items.Add(new long[] { 2, Gold, 300 });
+				game.Server.Player.Items.Add(new long[] { 3, BackpackExpansion, 1 });
+				ItemTxClient items = Started(game);
+				BlackcombItemTxClient inventory = game.Client.InventoryClient;
+				inventory.SimDataManager = data;
+
+				inventory.BeginInventoryManagement();
+				Assert.True(inventory.ExpandSlot(Backpack, Gold));
+				Assert.Equal(200, items.GetItemDefQuantity(Gold));
+				BlackcombItemTxUpdateResponse saved = StandInGame.Run(inventory.EndInventoryManagement());
+				Assert.Equal(ItemTxResultCodes.OK, saved.Result);
+				Assert.Equal(200, game.Server.Player.Items.Find(i => i[1] == Gold)[2]);
+				Assert.Equal(10, inventory.GetAddedSlotExpansionLimit(Backpack));
+
+				game.Server.Player.Items.Find(i => i[1] == Gold)[2] = 120;
+				inventory.BeginInventoryManagement();
+				Assert.True(inventory.ExpandSlot(Backpack, Gold));
+				Assert.Equal(20, inventory.GetAddedSlotExpansionLimit(Backpack));
+				BlackcombItemTxUpdateResponse refused = StandInGame.Run(inventory.EndInventoryManagement());
+				Assert.Equal(ItemTxResultCodes.FAILED_INV__NO_ITEMS, refused.Result);
+				Assert.Contains(ItemTxResultCodes.FAILED_INV__NO_ITEMS, inventory.Error);
+				Assert.Equal(200, items.GetItemDefQuantity(Gold));
+				Assert.Equal(10, inventory.GetAddedSlotExpansionLimit(Backpack));
+				Assert.Equal(120, game.Server.Player.Items.Find(i => i[1] == Gold)[2]);
 			}
 		}
 	}
