@@ -584,36 +584,13 @@ namespace StandInServer
 			DateTime today = req.dailyRewardsRequest.loginLocalTime.Date;
 			int missedDays = lastLoginLocalDay.HasValue ? Math.Max(0, (int)(today - lastLoginLocalDay.Value).TotalDays - 1) : 0;
 			bool collect = !lastLoginLocalDay.HasValue || today > lastLoginLocalDay.Value;
-						if (collect)
+			if (collect)
 			{
 				loginSequence = missedDays > 0 ? 1 : loginSequence + 1;
 				lastLoginLocalDay = today;
-				long[] item = Player.Items.FirstOrDefault(i => i[1] == DailyRewardItemDefId);
 				int quantity = DailyRewardPerStreakDay * loginSequence;
-				if (item == null)
-				{
-					item = new long[] { Player.Items.Count == 0 ? 1 : Player.Items.Max(i => i[0]) + 1, DailyRewardItemDefId, 0 };
-					Player.Items.Add(item);
-				}
-				item[2] += quantity;
-				ItemInstanceDTO instance = new ItemInstanceDTO { id = item[0], itemDef_id = item[1], quantity = (int)item[2], level = 1, createdOn = DateTime.UtcNow };
-				rewards.txOutputs = new[]
-				{
-					new ItemTxResponse.TxOutputDTO
-					{
-						serverTime = DateTime.UtcNow,
-						txInstanceOutputs = new[]
-						{
-							new ItemTxResponse.TxOutputDTO.TxInstanceOutputDTO
-							{
-								quantity = 1,
-								result = ItemTxResponse.Result.Success,
-								itemDeltas = new[] { new ItemDelta { itemInstance_id = item[0], itemDef_id = item[1], quantityDelta = quantity, itemInstance = instance } },
-								itemsChanged = new[] { instance }
-							}
-						}
-					}
-				};
+				ItemInstanceDTO instance = Credit(DailyRewardItemDefId, quantity);
+				rewards.txOutputs = new[] { TxOutput(new[] { new ItemDelta { itemInstance_id = instance.id, itemDef_id = instance.itemDef_id, quantityDelta = quantity, itemInstance = instance } }) };
 			}
 			else
 			{

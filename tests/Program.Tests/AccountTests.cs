@@ -19,6 +19,7 @@ namespace Program.Tests
 	{
 		public readonly GameServer Server;
 		public readonly BlackcombOnlineManager Manager;
+		private readonly Lornetro.SimDataManager data = GameLoader.DataManager;
 
 		public StandInGame()
 		{
@@ -67,9 +68,12 @@ namespace Program.Tests
 			return handle.Response;
 		}
 
+		// Stops the server and gives back the tuning data and social sign-in the test may have replaced.
 		public void Dispose()
 		{
 			Server.Dispose();
+			GameLoader.DataManager = data;
+			BentoSocial.ResetStaticVariables();
 		}
 	}
 

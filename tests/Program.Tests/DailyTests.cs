@@ -31,27 +31,35 @@ namespace Program.Tests
 				BlackcombInputManager input = new BlackcombInputManager();
 				ServiceLocator.Unregister<BlackcombInputManager>();
 				ServiceLocator.Register(input);
-				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
-				game.Client.PlayerClient.Update(start.player);
+				try
+				{
+					BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
+					game.Client.PlayerClient.Update(start.player);
 
-				BlackcombDailyRewardsManager rewards = new BlackcombDailyRewardsManager();
-				Assert.True(rewards.IsBlackcombDailyRewardsAvailable);
-				rewards.TryStartDailyRewards();
-				Assert.True(rewards.IsWaitingForResponse);
-				Assert.False(input.IsEnabled);
-				StandInGame.RunUntil(() => !rewards.IsWaitingForResponse);
-				Assert.True(input.IsEnabled);
-				Assert.Null(ScreenManager.Instance.GetTopScreen());
-				Assert.Same(game.Client.DailyRewardsClient.cache.UserState, game.Manager.LatestDailyRewardsResponse.userState);
-				Assert.True(game.Client.DailyRewardsClient.cache.rewardWasCollected);
-				Assert.Equal(1, game.Client.DailyRewardsClient.cache.UserState.loginSequence);
-				long[] coins = game.Server.Player.Items.Single(i => i[1] == GameServer.DailyRewardItemDefId);
-				Assert.Equal(GameServer.DailyRewardPerStreakDay, coins[2]);
+					BlackcombDailyRewardsManager rewards = new BlackcombDailyRewardsManager();
+					Assert.True(rewards.IsBlackcombDailyRewardsAvailable);
+					rewards.TryStartDailyRewards();
+					Assert.True(rewards.IsWaitingForResponse);
+					Assert.False(input.IsEnabled);
+					StandInGame.RunUntil(() => !rewards.IsWaitingForResponse);
+					Assert.True(input.IsEnabled);
+					Assert.Null(ScreenManager.Instance.GetTopScreen());
+					Assert.Same(game.Client.DailyRewardsClient.cache.UserState, game.Manager.LatestDailyRewardsResponse.userState);
+					Assert.True(game.Client.DailyRewardsClient.cache.rewardWasCollected);
+					Assert.Equal(1, game.Client.DailyRewardsClient.cache.UserState.loginSequence);
+					long[] coins = game.Server.Player.Items.Single(i => i[1] == GameServer.DailyRewardItemDefId);
+					Assert.Equal(GameServer.DailyRewardPerStreakDay, coins[2]);
 
-				rewards.TryStartDailyRewards();
-				StandInGame.RunUntil(() => !rewards.IsWaitingForResponse);
-				Assert.False(game.Client.DailyRewardsClient.cache.rewardWasCollected);
-				Assert.Equal(GameServer.DailyRewardPerStreakDay, coins[2]);
+					rewards.TryStartDailyRewards();
+					StandInGame.RunUntil(() => !rewards.IsWaitingForResponse);
+					Assert.False(game.Client.DailyRewardsClient.cache.rewardWasCollected);
+					Assert.Equal(GameServer.DailyRewardPerStreakDay, coins[2]);
+				}
+				finally
+				{
+					ServiceLocator.Unregister<BlackcombTutorialManager>();
+					ServiceLocator.Unregister<BlackcombInputManager>();
+				}
 			}
 		}
 
