@@ -253,14 +253,21 @@ namespace StandInServer
 			return levels.TryGetValue(instanceId, out level) ? level : 1;
 		}
 
-		// The player's start, with the player's item slots and item levels.
+		// The player's start, with the player's item slots (where the server has any) and item levels.
 		private object Start(Route route, object request, object response)
 		{
-			BlackcombStartResponse resp = (BlackcombStartResponse)Player.Start(route, request, response);
-			if (resp.startItemTxResponse != null)
+			BlackcombStartResponse resp = Player.Start(route, request, response) as BlackcombStartResponse;
+			if (resp == null || resp.startItemTxResponse == null)
+			{
+				return resp ?? response;
+			}
+			if (Slots.Count > 0)
 			{
 				resp.startItemTxResponse.userItemSlots = Slots.ToArray();
-				foreach (ItemInstanceDTO instance in resp.startItemTxResponse.userItemInstances ?? new ItemInstanceDTO[0])
+			}
+			if (levels.Count > 0 && resp.startItemTxResponse.userItemInstances != null)
+			{
+				foreach (ItemInstanceDTO instance in resp.startItemTxResponse.userItemInstances)
 				{
 					instance.level = LevelOf(instance.id);
 				}
