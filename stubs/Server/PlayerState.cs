@@ -46,6 +46,9 @@ namespace StandInServer
 		};
 		public readonly List<KeyValuePair<long, MatchOutcome>> Attacks = new List<KeyValuePair<long, MatchOutcome>>();
 
+		// The reward of the last finished PvP period, not yet claimed: reward tier, item definition id and quantity.
+		public long[] PeriodReward;
+
 		// The challenges (daily, missions, achievements) as they stand, sent with each match end.
 		public FetchChallengeResponse Challenges;
 
@@ -86,6 +89,17 @@ namespace StandInServer
 				case "/asyncPVPOpponents":
 					((AsyncPVPOpponentsResponse)response).result = AsyncPVPOpponentsResponse.Result.Success;
 					((AsyncPVPOpponentsResponse)response).opponents = new List<AsyncPVPDefenderDTO>(Opponents);
+					break;
+				case "/asyncPVPPeriodReward":
+					AsyncPVPPeriodRewardResponse period = (AsyncPVPPeriodRewardResponse)response;
+					period.result = AsyncPVPPeriodRewardResponse.Result.Success;
+					period.itemTxOutput = null;
+					if (PeriodReward != null)
+					{
+						period.rewardTierId = (int)PeriodReward[0];
+						period.itemTxOutput = Grant(PeriodReward[1], (int)PeriodReward[2]);
+						PeriodReward = null;
+					}
 					break;
 				case "/asyncPVPMatchEnd":
 					AsyncPVPMatchEndRequest end = (AsyncPVPMatchEndRequest)request;

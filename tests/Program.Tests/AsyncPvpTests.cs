@@ -82,5 +82,29 @@ namespace Program.Tests
 					session.Server.Player.Attacks.Select(a => a.Value));
 			}
 		}
+	
+		[Fact]
+		public void PeriodRewardIsHeldForItsPopupAndLandsOnceClaimed()
+		{
+			FrameLoop.Reset();
+			using (OnlineSession session = new OnlineSession())
+			{
+				BlackcombAPVPClient pvp = session.Client.APVPClient;
+				OnlineSession.Run(pvp.ClaimPeriodReward());
+				Assert.False(pvp.ShowPeriodRewardPopup);
+
+				session.Server.Player.PeriodReward = new long[] { 3, 3002, 250 };
+				OnlineSession.Run(pvp.ClaimPeriodReward());
+				Assert.True(pvp.ShowPeriodRewardPopup);
+				Assert.Equal(3, pvp.RewardTierId);
+				Assert.Equal(0, session.Client.ItemTxClient.GetItemDefQuantity(3002));
+
+				pvp.ClaimAPVPPeriodRewards();
+				Assert.False(pvp.ShowPeriodRewardPopup);
+				Assert.Equal(250, session.Client.ItemTxClient.GetItemDefQuantity(3002));
+				pvp.ClaimAPVPPeriodRewards();
+				Assert.Equal(250, session.Client.ItemTxClient.GetItemDefQuantity(3002));
+			}
+		}
 	}
 }
