@@ -3,7 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using blackcomb.common.services.quest;
 using common.x.systemex;
+using online.client.bootstrap;
+using online.client.services.iap;
+using online.common;
 using online.common.services.iap;
+using Unibill;
+using Unibill.Impl;
 using TalviNia.Store;
 using TalviNia.Tags;
 using UnityEngine;
@@ -90,6 +95,44 @@ namespace Program.Tests
 				OnlineSession.Run(offers.UpdateData(new string[0]));
 				Assert.True(offers.IsOfferRetriggered(clock, "STARTER_PACK", 60, notCleared));
 			}
+		}
+	
+		static PurchaseItemTxDTO Item(string sku, string currency, int price, int quantity = 1)
+		{
+			return new PurchaseItemTxDTO { productId = sku, itemTx_id = -1, qty = quantity, isVisible = true,
+				meta = "{\"PURCHASE_USING\":\"" + currency + "\",\"PURCHASE_FOR\":\"item\",\"originalValue\":\"" + price + "\"}" };
+		}
+
+		[Fact]
+		public void PvpStoreKnowsItsCheapestItemInTheTokensItSells()
+		{
+			FrameLoop.Reset();
+			StoreHelper.ResetStaticVariables();
+			Singleton<IAPManager>.Destroy();
+			var config = new UnibillConfiguration(new PurchasableItem[0]);
+			UnityHttpProvider http = new GameObject("http").AddComponent<UnityHttpProvider>();
+			var factory = new RequestFactory("device-1", ClientType.Android, "1.2.3", "http://127.0.0.1:9/blackcomb-backend-service", http, null, UseHttps.Url, null, null);
+			var start = new StartIapSystemResponse
+			{
+				storeCatalogName = "store",
+				purchaseItems = new[] { Item("gems_100", "gems", 1) },
+				catalogsResponse = new GetCatalogsResponse
+				{
+					catalogs = new[]
+					{
+						new CatalogEntryDTO { name = "pvp_heroes", items = new[] { Item("hero_box", "arena", 120), Item("hero_shards", "arena", 40, 2), Item("gold_pile", "gold", 5) } },
+						new CatalogEntryDTO { name = "pvp_gear", items = new[] { Item("gear_box", "arena", 95) } }
+					}
+				}
+			};
+			Singleton<IAPManager>.Instance.Initialize(new IapClient(factory), t => { }, (item, result) => { }, (item, why) => { }, state => { }, start, null,
+				IAPManager.OnPurchaseCallbackState.Process, null, new UnityEditorBillingService(config, new ProductIdRemapper(config)));
+
+			StoreHelper.SetPVPStoreCatalogs(new[] { "pvp_heroes", "pvp_retired", "pvp_gear" });
+			Assert.Equal(new[] { "pvp_heroes", "pvp_gear" }, StoreHelper.GetPVPStoreCatalogs());
+			Assert.Equal(80, StoreHelper.GetLowestCostItemInCatalog(StoreHelper.GetPVPStoreCatalogs(), "arena"));
+			Assert.Equal(5, StoreHelper.GetLowestCostItemInCatalog(StoreHelper.GetPVPStoreCatalogs(), "gold"));
+			Assert.Equal(0, StoreHelper.GetLowestCostItemInCatalog(StoreHelper.GetPVPStoreCatalogs(), "gems"));
 		}
 	}
 }
