@@ -12,6 +12,8 @@ using System.Threading;
 using blackcomb.common.services.challenges;
 using blackcomb.common.services.dailyChallenges;
 using blackcomb.common.services.dailyRewards;
+using blackcomb.common.services.inventory;
+using blackcomb.common.services.quest;
 using blackcomb.common.services.teamdecks;
 using common.x.tinyjson;
 using common.x.tinyjson.types;
@@ -54,6 +56,8 @@ namespace StandInServer
 				{ "/blackcombUpdateTeamDecks", UpdateTeamDecks },
 				{ "/blackcombDailyRewards", DailyRewards },
 				{ "/blackcombChallenge/collectRewards", CollectChallengeRewards },
+				{ "/blackcombQuestSysStart", StartQuests },
+				{ "/blackcombFragmentClaim", ClaimFromFragments },
 			};
 		}
 
@@ -199,6 +203,66 @@ namespace StandInServer
 		public const long DailyRewardItemDefId = 3002;
 		public const int DailyRewardPerStreakDay = 100;
 
+		// The game's tuning data, as the server holds it (fragment recipes and the like); none until it is given.
+		public Lornetro.SimDataManager Data;
+
+		private ItemDelta Debit(long[] item, int quantity)
+		{
+			item[2] -= quantity;
+			ItemInstanceDTO instance = new ItemInstanceDTO { id = item[0], itemDef_id = item[1], quantity = (int)item[2], level = 1 };
+			return new ItemDelta { itemInstance_id = item[0], itemDef_id = item[1], quantityDelta = -quantity, itemInstance = instance };
+		}
+
+		// Turns the fragment recipe's quantity of fragments into a new instance of the item they make.
+		private object ClaimFromFragments(Route route, object request, object response)
+		{
+			BlackcombFragmentClaimRequest req = (BlackcombFragmentClaimRequest)request;
+			BlackcombFragmentClaimResponse resp = (BlackcombFragmentClaimResponse)response;
+			Lornetro.SimFragmentDefinition recipe = Data == null ? null
+				: Data.GetTunableObjectOfType(Lornetro.SimDataTypes.Fragments, (int)req.fragmentDefId) as Lornetro.SimFragmentDefinition;
+			long[] fragments = Player.Items.FirstOrDefault(i => i[1] == req.fragmentDefId);
+			if (recipe == null || recipe.quantityRequired <= 0 || recipe.itemDefId == 0)
+			{
+				resp.result = BlackcombFragmentClaimResponse.INVALID_FRAGMENT_CONFIG;
+				return resp;
+			}
+			if (fragments == null || fragments[2] < recipe.quantityRequired)
+			{
+				resp.result = BlackcombFragmentClaimResponse.INSUFFICIENT_QUANTITY;
+				return resp;
+			}
+			ItemDelta spent = Debit(fragments, recipe.quantityRequired);
+			long[] made = { Player.Items.Max(i => i[0]) + 1, recipe.itemDefId, Math.Max(1, recipe.itemQuantityRedeemed) };
+			Player.Items.Add(made);
+			ItemInstanceDTO instance = new ItemInstanceDTO { id = made[0], itemDef_id = made[1], quantity = (int)made[2], level = 1, createdOn = DateTime.UtcNow };
+			ItemDelta gained = new ItemDelta { itemInstance_id = made[0], itemDef_id = made[1], quantityDelta = (int)made[2], itemInstance = instance };
+			resp.result = BlackcombFragmentClaimResponse.SUCCESS;
+			resp.rewards = TxOutput(new[] { spent, gained });
+			return resp;
+		}
+
+		// The player's quest instances; each change of one raises its changeNumber above all before.
+		public readonly List<BlackcombQuestDTO> Quests = new List<BlackcombQuestDTO>();
+		public const string QuestCacheKey = "BlackcombQuestInstance";
+
+		// The quest instances changed since the change number the client's cache hash names, and the newest change number.
+		private object StartQuests(Route route, object request, object response)
+		{
+			StartBlackcombQuestClientRequest req = (StartBlackcombQuestClientRequest)request;
+			StartBlackcombQuestClientResponse resp = (StartBlackcombQuestClientResponse)response;
+			string known;
+			int since = 0;
+			if (req != null && req.cacheHash != null && req.cacheHash.TryGetValue(QuestCacheKey, out known))
+			{
+				int.TryParse(known, out since);
+			}
+			int newest = Quests.Count == 0 ? 0 : Quests.Max(q => q.changeNumber);
+			resp.errorRecovery = since > newest;
+			resp.questInstances = Quests.Where(q => resp.errorRecovery || q.changeNumber > since).ToArray();
+			resp.cacheHash = new Dictionary<string, string> { { QuestCacheKey, newest.ToString() } };
+			return resp;
+		}
+
 		// Today's daily challenges of the player, as the client was sent them.
 		public readonly List<DailyChallengeDto> DailyChallenges = new List<DailyChallengeDto>();
 
@@ -269,6 +333,12 @@ namespace StandInServer
 			resp.result = CollectChallengeRewardsResponse.Result.SUCCESS;
 			resp.TxOutput = TxOutput(deltas);
 			return resp;
+		}
+
+		// Links an identity with the player's account, as done from another device.
+		public void LinkIdentity(string provider, string uid, string token)
+		{
+			identities.Add(new ExternalAuthentication { provider = provider, uid = uid, token = token });
 		}
 
 		private ExternalAuthentication FindIdentity(string provider, string uid)
