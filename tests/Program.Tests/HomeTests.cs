@@ -1,4 +1,7 @@
 using JalleMex;
+using TalviNia;
+using TalviNia.Analytics;
+using TalviNia.Tags;
 using Lornetro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -30,6 +33,51 @@ namespace Program.Tests
 			FrameLoop.RunFrames(30);
 			Assert.Empty(FrameLoop.Exceptions);
 			Assert.IsType<EmptyTrooperViewPopup>(ScreenManager.Instance.GetTopScreen());
+		}
+			static UILabel Tagged(GameObject screen, string tag)
+		{
+			GameObject go = new GameObject(tag);
+			go.transform.SetParent(screen.transform, false);
+			RagTag.Add(go, tag);
+			return go.AddComponent<UILabel>();
+		}
+
+		// A popup as its prefab would be: title and text labels under the screen object.
+		static UILabel MakePopup<T>(out UILabel text) where T : UIScreen
+		{
+			GameObject screen = new GameObject(typeof(T).Name);
+			screen.transform.SetParent(ScreenManager.Instance.transform, false);
+			UILabel title = Tagged(screen, "TitleLabel");
+			text = Tagged(screen, "DescLabel");
+			screen.AddComponent<T>();
+			return title;
+		}
+
+		[Fact]
+		public void HomeButtonsOfFeaturesNotSwitchedOnExplainWhyInAPopup()
+		{
+			FrameLoop.Reset();
+			ScreenManager.ResetStaticVariables();
+			LeanplumManager.ResetStaticVariables();
+			UILabel text;
+			UILabel title = MakePopup<GenericPopupOne>(out text);
+			UILabel friendsText;
+			UILabel friendsTitle = MakePopup<GenericPopupThree>(out friendsText);
+			GameObject homeGo = new GameObject("HomeScreen");
+			homeGo.SetActive(false);
+			homeGo.transform.SetParent(ScreenManager.Instance.transform, false);
+			HomeScreen home = homeGo.AddComponent<HomeScreen>();
+
+			home.OnDungeons();
+			Assert.IsType<GenericPopupOne>(ScreenManager.Instance.GetTopScreen());
+			Assert.Equal(LocManager.Instance.GetLocString(StringKeys.DUNGEONS_LOCKED), title.text);
+			Assert.Equal(LocManager.Instance.GetLocString(StringKeys.DUNGEONS_LOCKED_TEXT), text.text);
+			ScreenManager.Instance.PopScreen();
+
+			home.OnFriendsClick();
+			Assert.IsType<GenericPopupThree>(ScreenManager.Instance.GetTopScreen());
+			Assert.Equal(LocManager.Instance.GetLocString(StringKeys.WANNA_START_ADVENTURE_WITH_FRICENDS_1), friendsTitle.text);
+			Assert.Equal(LocManager.Instance.GetLocString(StringKeys.WANNA_START_ADVENTURE_WITH_FRICENDS_2), friendsText.text);
 		}
 	}
 }

@@ -31,14 +31,28 @@ namespace TalviNia.Analytics
 			}
 		}
 
-		public static Dictionary<string, ILeanplumVariable> variables = new Dictionary<string, ILeanplumVariable>();
+		// The registered variables by name; a name never registered reads as a variable with no value.
+		public class VariableTable : Dictionary<string, ILeanplumVariable>
+		{
+			public new ILeanplumVariable this[string name]
+			{
+				get
+				{
+					ILeanplumVariable variable;
+					return name != null && TryGetValue(name, out variable) ? variable : new Variable { name = name };
+				}
+				set { base[name] = value; }
+			}
+		}
+
+		public static VariableTable variables = new VariableTable();
 
 		public bool initialized { get; private set; }
 		public bool initializing { get; private set; }
 
 		public static new void ResetStaticVariables()
 		{
-			variables = new Dictionary<string, ILeanplumVariable>();
+			variables = new VariableTable();
 			SingletonResetStaticVariables();
 		}
 
