@@ -161,7 +161,8 @@ public partial class SettingsService
         if (value.CompareTo(utcNowStr) == 0)
         {
             //this is the first time we're starting the app
-            PlayerPrefs.SetString(LAST_TIME_RATE_APP, DateTime.UtcNow.ToString(info));
+            value = DateTime.UtcNow.ToString(info);
+            PlayerPrefs.SetString(LAST_TIME_RATE_APP, value);
         }
 
         lastTimeShown = DateTime.Parse(value, info);

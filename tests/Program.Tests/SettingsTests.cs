@@ -1,4 +1,6 @@
+using System;
 using System.Collections;
+using System.Globalization;
 using System.Reflection;
 using DordaLia;
 using online.client.bootstrap;
@@ -144,6 +146,26 @@ namespace Program.Tests
 			{
 				SceneManager.sceneLoaded -= onLoaded;
 			}
+		}
+			[Fact]
+		public void RateAppPopupIsDueAWeekAfterTheFirstLaunchOrTheLastShowingAndNeverOnceDismissed()
+		{
+			StartGame();
+			Assert.False(ServiceLocator.Get<SettingsService>().IsTimeToShowRatePopup);
+			Assert.False(new SettingsService(AudioManager.Instance, LocManager.Instance).IsTimeToShowRatePopup);
+
+			CultureInfo culture = new CultureInfo(TalviNia.Constants.CULTUREINFO);
+			PlayerPrefs.SetString("RATE_APP", DateTime.UtcNow.AddDays(-8).ToString(culture));
+			SettingsService settings = new SettingsService(AudioManager.Instance, LocManager.Instance);
+			Assert.True(settings.IsTimeToShowRatePopup);
+
+			settings.RatePopUpShown();
+			Assert.False(settings.IsTimeToShowRatePopup);
+
+			PlayerPrefs.SetString("RATE_APP", DateTime.UtcNow.AddDays(-8).ToString(culture));
+			settings = new SettingsService(AudioManager.Instance, LocManager.Instance);
+			settings.DisableRatePopUp();
+			Assert.False(new SettingsService(AudioManager.Instance, LocManager.Instance).IsTimeToShowRatePopup);
 		}
 	}
 }
