@@ -566,7 +566,7 @@ public class AudioManager : Singleton<AudioManager>
                 spawnAudio.transform.position = sourceTransform.position;
             }
 
-            pool.Despawn(audioSource.transform, audioSource.clip.length, transform);
+            pool.Despawn(spawnAudio.transform, audioSource.clip.length, transform);
 
             return spawnAudio;
         }

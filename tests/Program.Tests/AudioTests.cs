@@ -99,7 +99,7 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void OneShotSoundIsSpawnedFromThePoolAndReturnedWhenTheClipEnds()
+		public void OneShotSoundsAreSpawnedFromThePoolAndReturnedWhenTheClipEnds()
 		{
 			AudioMixer mixer;
 			AudioSource first, second;
@@ -109,6 +109,17 @@ namespace Program.Tests
 			Assert.True(audio.IsPlayingAnyAudioSource);
 			FrameLoop.RunFrames(15);
 			Assert.False(audio.IsPlayingAnyAudioSource);
+
+			// A sound source of a prefab (as the game's buttons and effects hold them): its copy is played and returned.
+			AudioSource source = new GameObject("HitSound").AddComponent<AudioSource>();
+			source.clip = Clip("hit", 0.2f);
+			AudioSource played = audio.PlaySound(source);
+			Assert.NotSame(source, played);
+			Assert.True(audio.IsPlayingAnyAudioSource);
+			FrameLoop.RunFrames(15);
+			Assert.False(audio.IsPlayingAnyAudioSource);
+			Assert.True(source.gameObject.activeSelf);
+			Assert.Empty(FrameLoop.Exceptions);
 		}
 	}
 }
