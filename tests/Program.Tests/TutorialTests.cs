@@ -26,16 +26,25 @@ namespace Program.Tests
 			"<Connection ParentId=\"0\" ChildId=\"1\" />" +
 			"</Data></Graph>";
 
+		// A tutorial's tree that fails: it needs three lives on its blackboard, which has none.
+		const string NeedsThreeLivesXml =
+			"<Graph><Data RootId=\"0\">" +
+			"<Node Id=\"0\" Type=\"SequenceNode\" />" +
+			"<Node Id=\"1\" Type=\"WorldStateTestIntNode\"><Field Name=\"m_TestValue\" Value=\"lives\" /><Field Name=\"testAgainst\" Value=\"3\" /></Node>" +
+			"<Connection ParentId=\"0\" ChildId=\"1\" />" +
+			"</Data></Graph>";
+
 		// The tree files as the asset bundles would hand them over.
 		class TextLoader : BehaviourTreeLoader
 		{
 			public override void LoadTree(string path, Action<BehaviourTree> onLoaded)
 			{
-				string screen = path.EndsWith("tut_trooper") ? "EmptyTrooperViewPopup" : "InventoryScreen";
+				string xml = path.EndsWith("tut_check") ? NeedsThreeLivesXml
+					: string.Format(WaitForScreenXml, path.EndsWith("tut_trooper") ? "EmptyTrooperViewPopup" : "InventoryScreen");
 				GraphEditor graphEditor = new GraphEditor();
 				BehaviourTreeGraph graph = new BehaviourTreeGraph();
 				graphEditor.Graph = graph;
-				using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(string.Format(WaitForScreenXml, screen))))
+				using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(xml)))
 				{
 					new BehaviourTreeCodecXml().Decode(graphEditor, stream);
 				}
@@ -54,6 +63,7 @@ namespace Program.Tests
 			IDictionary versions = (IDictionary)wrapper.GetType().GetField("SimData", Fields).GetValue(wrapper);
 			Dictionary<int, SimTunableObject> tutorials = (Dictionary<int, SimTunableObject>)versions[1];
 			tutorials[4] = new SimTutorialDefinition { id = 4, name = "trooper", behaviourName = "tut_trooper", appState = "HOME", triggerName = "HOME", isEnabled = true, nextId = 5, DataManager = data };
+			tutorials[6] = new SimTutorialDefinition { id = 6, name = "check", behaviourName = "tut_check", appState = "STORE", triggerName = "STORE", isEnabled = true, DataManager = data };
 			tutorials[5] = new SimTutorialDefinition { id = 5, name = "after", behaviourName = "tut_after", appState = "HOME", triggerName = "HOME", isEnabled = true, requireCompletionId = 4, DataManager = data };
 			return data;
 		}
@@ -116,6 +126,29 @@ namespace Program.Tests
 			tutorials = Launch("");
 			Assert.True(tutorials.IsTutorialCompleted(4));
 			Assert.Equal(5, tutorials.Progress.uncompletedTutorialId);
+			tutorials.StartCoroutine(tutorials.StartTutorials());
+			FrameLoop.RunFrames(3);
+			Assert.Empty(FrameLoop.Exceptions);
+			Assert.Equal(5, tutorials.ActiveTutorial.Data.Id);
+		}
+			[Fact]
+		public void FailedTutorialIsNotRetriedUntilThePlayerComesBackToItsAppState()
+		{
+			PlayerPrefs.DeleteAll();
+			BlackcombTutorialManager tutorials = Launch("");
+
+			tutorials.OnAppStateChange("STORE");
+			Assert.Equal(6, tutorials.ActiveTutorial.Data.Id);
+			FrameLoop.RunFrames(3);
+			Assert.Empty(FrameLoop.Exceptions);
+			Assert.False(tutorials.IsTutorialActive);
+			Assert.False(tutorials.IsTutorialCompleted(6));
+			tutorials.OnTrigger("STORE");
+			Assert.False(tutorials.IsTutorialActive);
+
+			tutorials.OnAppStateChange("INVENTORY");
+			tutorials.OnAppStateChange("STORE");
+			Assert.Equal(6, tutorials.ActiveTutorial.Data.Id);
 		}
 	}
 }
