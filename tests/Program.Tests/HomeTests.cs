@@ -79,5 +79,31 @@ namespace Program.Tests
 			Assert.Equal(LocManager.Instance.GetLocString(StringKeys.WANNA_START_ADVENTURE_WITH_FRICENDS_1), friendsTitle.text);
 			Assert.Equal(LocManager.Instance.GetLocString(StringKeys.WANNA_START_ADVENTURE_WITH_FRICENDS_2), friendsText.text);
 		}
+			// The home screen's start-up popups for a player with nothing waiting for them (no daily reward, gifts,
+		// rewards or rating due): the presentation is over at once and the home screen can be used.
+		[Fact]
+		public void HomePopupsWithNothingPendingLetTheHomeScreenBeUsedAtOnce()
+		{
+			PlayerPrefs.DeleteAll();
+			SettingsTests.StartGame();
+			// What GameLoader and the start set up before the home screen.
+			typeof(GameLoader).GetProperty("DebugPopupHelper").SetValue(null, new DebugPopupHelper());
+			Lornetro.SimDataManager data = new Lornetro.SimDataManager();
+			TutorialTests.Place(data, SimDataTypes.World, new Lornetro.SimWorldDefinition { id = 6, name = "world6", nestedSpaceMapId = -1, DataManager = data });
+			GameLoader.DataManager = data;
+			BlackcombOnlineManager.Instance.Client.PlayerClient.Update(new blackcomb.common.services.players.BlackcombPlayerDTO { progress = "" });
+			BlackcombTutorialManager tutorials = new GameObject("TutorialManager").AddComponent<BlackcombTutorialManager>();
+			ServiceLocator.Register<BlackcombTutorialManager>(tutorials);
+			tutorials.LoadTutorialProgress(data);
+			ServiceLocator.Register<BlackcombDailyRewardsManager>(tutorials.DailyRewardsManager = new BlackcombDailyRewardsManager());
+			SpecialOffersManager.Instance.InitializeCache();
+			PopUpManager popups = new GameObject("PopUpManager").AddComponent<PopUpManager>();
+
+			popups.SetUp();
+
+			Assert.True(popups.PresentationComplete);
+			Assert.Empty(popups.screens);
+			Assert.Empty(ScreenManager.Instance.GetScreenStack());
+		}
 	}
 }

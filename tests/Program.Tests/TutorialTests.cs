@@ -52,19 +52,23 @@ namespace Program.Tests
 			}
 		}
 
-		// The tutorials' rows, placed as the data files' loader places them (tutorial ids have no id range that
-		// UpdateData would accept).
+		// A row of the game's data, placed as the data files' loader places it (UpdateData takes only ids in a
+		// type's id range, and tutorials have none).
+		internal static void Place(SimDataManager data, SimDataTypes type, SimTunableObject row)
+		{
+			const BindingFlags Fields = BindingFlags.Instance | BindingFlags.NonPublic;
+			IDictionary wrappers = (IDictionary)typeof(SimDataManager).GetProperty("simTunableObjectDictionaryBySDTByVersion", Fields).GetValue(data);
+			object wrapper = wrappers[type];
+			IDictionary versions = (IDictionary)wrapper.GetType().GetField("SimData", Fields).GetValue(wrapper);
+			((Dictionary<int, SimTunableObject>)versions[1])[row.id] = row;
+		}
+
 		static SimDataManager TutorialData()
 		{
 			SimDataManager data = new SimDataManager();
-			const BindingFlags Fields = BindingFlags.Instance | BindingFlags.NonPublic;
-			IDictionary wrappers = (IDictionary)typeof(SimDataManager).GetProperty("simTunableObjectDictionaryBySDTByVersion", Fields).GetValue(data);
-			object wrapper = wrappers[SimDataTypes.Tutorial];
-			IDictionary versions = (IDictionary)wrapper.GetType().GetField("SimData", Fields).GetValue(wrapper);
-			Dictionary<int, SimTunableObject> tutorials = (Dictionary<int, SimTunableObject>)versions[1];
-			tutorials[4] = new SimTutorialDefinition { id = 4, name = "trooper", behaviourName = "tut_trooper", appState = "HOME", triggerName = "HOME", isEnabled = true, nextId = 5, DataManager = data };
-			tutorials[6] = new SimTutorialDefinition { id = 6, name = "check", behaviourName = "tut_check", appState = "STORE", triggerName = "STORE", isEnabled = true, DataManager = data };
-			tutorials[5] = new SimTutorialDefinition { id = 5, name = "after", behaviourName = "tut_after", appState = "HOME", triggerName = "HOME", isEnabled = true, requireCompletionId = 4, DataManager = data };
+			Place(data, SimDataTypes.Tutorial, new SimTutorialDefinition { id = 4, name = "trooper", behaviourName = "tut_trooper", appState = "HOME", triggerName = "HOME", isEnabled = true, nextId = 5, DataManager = data });
+			Place(data, SimDataTypes.Tutorial, new SimTutorialDefinition { id = 6, name = "check", behaviourName = "tut_check", appState = "STORE", triggerName = "STORE", isEnabled = true, DataManager = data });
+			Place(data, SimDataTypes.Tutorial, new SimTutorialDefinition { id = 5, name = "after", behaviourName = "tut_after", appState = "HOME", triggerName = "HOME", isEnabled = true, requireCompletionId = 4, DataManager = data });
 			return data;
 		}
 
