@@ -76,6 +76,11 @@ namespace Program.Tests
 			// The track already playing is not started over on another source.
 			audio.PlayFrontEndMusic(Clip("store", 60f));
 			Assert.Equal("home", first.clip.name);
+
+			audio.StopMusic(true);
+			Assert.True(audio.IsPlayingMusic);
+			FrameLoop.RunFrames(60);
+			Assert.False(audio.IsPlayingMusic);
 		}
 
 		[Fact]
