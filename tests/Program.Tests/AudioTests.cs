@@ -76,6 +76,11 @@ namespace Program.Tests
 			// The track already playing is not started over on another source.
 			audio.PlayFrontEndMusic(Clip("store", 60f));
 			Assert.Equal("home", first.clip.name);
+
+			audio.StopMusic(true);
+			Assert.True(audio.IsPlayingMusic);
+			FrameLoop.RunFrames(60);
+			Assert.False(audio.IsPlayingMusic);
 		}
 
 		[Fact]
@@ -99,7 +104,7 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void OneShotSoundIsSpawnedFromThePoolAndReturnedWhenTheClipEnds()
+		public void OneShotSoundsAreSpawnedFromThePoolAndReturnedWhenTheClipEnds()
 		{
 			AudioMixer mixer;
 			AudioSource first, second;
@@ -109,6 +114,17 @@ namespace Program.Tests
 			Assert.True(audio.IsPlayingAnyAudioSource);
 			FrameLoop.RunFrames(15);
 			Assert.False(audio.IsPlayingAnyAudioSource);
+
+			// A sound source of a prefab (as the game's buttons and effects hold them): its copy is played and returned.
+			AudioSource source = new GameObject("HitSound").AddComponent<AudioSource>();
+			source.clip = Clip("hit", 0.2f);
+			AudioSource played = audio.PlaySound(source);
+			Assert.NotSame(source, played);
+			Assert.True(audio.IsPlayingAnyAudioSource);
+			FrameLoop.RunFrames(15);
+			Assert.False(audio.IsPlayingAnyAudioSource);
+			Assert.True(source.gameObject.activeSelf);
+			Assert.Empty(FrameLoop.Exceptions);
 		}
 	}
 }
