@@ -126,6 +126,7 @@ namespace Program.Tests
 			{
 				cdn.Stop();
 				AssetBundleManager.Destroy();
+				GARLETORNativeHelpers.ResetStaticVariables();
 			}
 		}
 
@@ -171,6 +172,7 @@ namespace Program.Tests
 			{
 				cdn.Stop();
 				AssetBundleManager.Destroy();
+				GARLETORNativeHelpers.ResetStaticVariables();
 				AssetsDictionary.ResetStaticVariables();
 			}
 		}

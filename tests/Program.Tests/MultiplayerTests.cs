@@ -12,8 +12,16 @@ namespace Program.Tests
 {
 	// Real-time multiplayer: the game's BlackMultiplayer with its matchmaking and gameplay states against an
 	// opponent made of a second SkyNetManager, both over the in-process Photon stand-in (SkyNetPhoton).
-	public class MultiplayerTests
+	public class MultiplayerTests : IDisposable
 	{
+		public void Dispose()
+		{
+			ServiceLocator.Unregister<SkyNetManager>();
+			BlackMultiplayer.ResetStaticVariables();
+			SkyNetPhoton.ResetStaticVariables();
+			FrameLoop.Reset();
+		}
+
 		static SkyNetManager MakePeer(string name, out SkyNetPhoton photon)
 		{
 			GameObject go = new GameObject(name);
