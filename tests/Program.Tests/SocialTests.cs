@@ -222,5 +222,17 @@ namespace Program.Tests
 				listener.Stop();
 			}
 		}
+
+		[Fact]
+		public void ChatServiceTicksNoMoreOftenThanTheDelayItWasMadeWith()
+		{
+			FrameLoop.Reset();
+			IPhotonServiceTicker ticker = PhotonServiceTickerFactory.MakeServiceTicker(60000);
+			int ticks = 0;
+			ticker.OnServiceTick += () => ticks++;
+			ticker.BeginServiceTick();
+			FrameLoop.RunFrames(10);
+			Assert.Equal(1, ticks);
+		}
 	}
 }

@@ -8,6 +8,7 @@ namespace online.common.services.photon
         {
             var go = new GameObject("PhotonServiceTicker");
             var photonTicker = go.AddComponent<PhotonUnityServiceTicker>();
+            photonTicker.TickDelayMilliseconds = tickDelayMilliseconds;
             UnityEngine.Object.DontDestroyOnLoad(go);
             return photonTicker;
         }
