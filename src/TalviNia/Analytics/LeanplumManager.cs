@@ -31,7 +31,6 @@ namespace TalviNia.Analytics
 			}
 		}
 
-		// A variable never registered reads as an empty one, as GetVariable hands it out.
 		// The registered variables by name; a name never registered reads as a variable with no value.
 		public class VariableTable : Dictionary<string, ILeanplumVariable>
 		{
