@@ -11,6 +11,10 @@ public partial class BlackcombLoginFlow
 		// The game's data, then the tutorials and the player's progress through them (read from the player just set).
 		GameLoader.DataManager.LoadAll();
 		BlackcombServiceLocator.Get<BlackcombTutorialManager>().Initialize(GameLoader.DataManager);
+		if (resp.teamDecksResponse != null)
+			Singleton<TeamDecksManager>.Instance.UpdateTeamDecks(resp.teamDecksResponse);
+		if (resp.challengeResponse != null)
+			client.ChallengesClient.UpdateChallengeData(resp.challengeResponse);
 		if (resp.startDailyRewardsResponse != null)
 		{
 			client.DailyRewardsClient.Start(resp.startDailyRewardsResponse);

@@ -8,7 +8,7 @@ using UnityEngine;
 //
 public class NetworkDelayBlockingScreen : BlockingScreen
 {
-    public const string ERR_OK = "OK";
+    public const string ERR_OK = blackcomb.common.services.inventory.ItemTxResultCodes.OK;
     public const string ERR_INTERNAL_SERVER_ERROR = "ERR_INTERNAL_SERVER_ERROR";
 
     public GameObject spinner;
