@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using blackcomb.common.services;
 using blackcomb.common.services.challenges;
@@ -162,6 +163,15 @@ namespace StandInServer
 			if (!string.IsNullOrEmpty(body))
 			{
 				requestDto = JSON.MakeFromType(JSON.Load(body), route.RequestType);
+			}
+			Match tokens = route.Pattern.Match(path);
+			foreach (string token in route.Pattern.GetGroupNames().Where(name => !char.IsDigit(name[0])))
+			{
+				if (route.RequestType != null)
+				{
+					requestDto = requestDto ?? Activator.CreateInstance(route.RequestType);
+					Dtos.Set(requestDto, token, Uri.UnescapeDataString(tokens.Groups[token].Value));
+				}
 			}
 			object response = route.ResponseType != null ? Dtos.Make(route.ResponseType, requestDto) : null;
 			Func<Route, object, object, object> handler;

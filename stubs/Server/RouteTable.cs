@@ -40,7 +40,9 @@ namespace StandInServer
 				{
 					Method = route.Method.ToUpperInvariant(),
 					Path = route.Path,
-					Pattern = new Regex("^" + Regex.Replace(Regex.Escape(route.Path), @"\\\{[^}]*}", "[^/]+") + "$"),
+					// A {token} of the path is captured under its name, for the request's member of that name.
+					Pattern = new Regex("^" + Regex.Replace(Regex.Escape(route.Path), @"\\\{([^}]*)}",
+						m => Regex.IsMatch(m.Groups[1].Value, @"^[A-Za-z_]\w*$") ? "(?<" + m.Groups[1].Value + ">[^/]+)" : "[^/]+") + "$"),
 					RequestType = type,
 					ResponseType = response
 				});
