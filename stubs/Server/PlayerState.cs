@@ -7,6 +7,7 @@ using blackcomb.common.services.asyncpvp;
 using blackcomb.common.services.challenges;
 using blackcomb.common.services.eventRewards;
 using blackcomb.common.services.players;
+using blackcomb.common.services.teamdecks;
 using common.x.tinyjson;
 using offerPacks;
 using online.common.services;
@@ -268,8 +269,8 @@ namespace StandInServer
 					Dtos.Set(deck, "e1", Items[0][0]);
 				}
 				deckList.SetValue(deck, 0);
-				byMode["PVE"] = deckList;
-				tabs["PVE"] = 0;
+				byMode[BlackcombGameplayMode.CAMPAIGN] = deckList;
+				tabs[BlackcombGameplayMode.CAMPAIGN] = 0;
 			}
 			return response;
 		}
