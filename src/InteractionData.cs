@@ -78,7 +78,7 @@ public class InteractionDataSwipeRapidDirectional : InteractionData {
 }
 
 /// <summary>
-/// This type adds no fields and uses only the base timing.
+/// This type adds only the swipe direction and uses the base timing.
 /// </summary>
 public class InteractionDataSwipeRapidSuccessive : InteractionData {
 	public InteractionSwipeDirection direction;
