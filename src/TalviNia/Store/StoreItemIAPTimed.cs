@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using JsonFx.Json;
 using UnityEngine;
 
 namespace TalviNia.Store
@@ -14,17 +13,7 @@ namespace TalviNia.Store
 		public override void Setup(PurchaseItem purchaseItem)
 		{
 			this.purchaseItem = purchaseItem;
-			this.metaData = JsonReader.Deserialize<Dictionary<string, object>>(purchaseItem.metaData) ?? new Dictionary<string, object>();
-			this.metaData["purchaseItem"] = purchaseItem;
-			this.metaData["PurchaseItem"] = purchaseItem;
-			if (decorators != null)
-			{
-				foreach (var decorator in decorators)
-				{
-					decorator.enabled = true;
-					decorator.Decorate(metaData);
-				}
-			}
+			this.metaData = Decorate(purchaseItem, decorators);
 		}
 	}
 }
