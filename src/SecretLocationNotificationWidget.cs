@@ -3,7 +3,6 @@ using blackcomb.common.services.quest;
 using online.common.services.photon;
 using Lornetro;
 using UnityEngine;
-using Lornetro;
 
 public class SecretLocationNotificationWidget : MonoBehaviour
 {

@@ -25,10 +25,7 @@ namespace Program.Tests
 		{
 			FrameLoop.Reset();
 			PlayerPrefs.DeleteAll();
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
+			int port = OnlineSession.FreePort();
 			Server = new GameServer(port);
 			Server.Start();
 			Server.Player.Login();

@@ -14,15 +14,6 @@ namespace Program.Tests
 {
 	public class AnalyticsTests
 	{
-		static int FreePort()
-		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			return port;
-		}
-
 		static IEnumerator Then(IEnumerator first, Action done)
 		{
 			yield return first;
@@ -54,7 +45,7 @@ namespace Program.Tests
 			FrameLoop.Reset();
 			NavigatorAnalytics.Destroy();
 			WWWCallHelper.Destroy();
-			using (GameServer server = new GameServer(FreePort()))
+			using (GameServer server = new GameServer(OnlineSession.FreePort()))
 			{
 				server.Start();
 				NavigatorAnalytics.ConnectionStringSetting = server.BaseUrl + "/NavAn/";
@@ -95,7 +86,7 @@ namespace Program.Tests
 			FrameLoop.Reset();
 			NavigatorAnalytics.Destroy();
 			WWWCallHelper.Destroy();
-			int port = FreePort();
+			int port = OnlineSession.FreePort();
 			NavigatorAnalytics.ConnectionStringSetting = "http://127.0.0.1:" + port + GameServer.ServicePath + "/NavAn/";
 			try
 			{

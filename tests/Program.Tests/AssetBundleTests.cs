@@ -19,15 +19,6 @@ namespace Program.Tests
 	// checks its header checksum and its blocks' hashes, and writes it to the cache.
 	public class AssetBundleTests
 	{
-		static int FreePort()
-		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			return port;
-		}
-
 		// The bundle as the CDN sends it: format, sizes, one hash a block, the header's checksum, then the bundle.
 		static byte[] Packed(byte[] bundle, bool spoilHeader, bool spoilBlock)
 		{
@@ -105,7 +96,7 @@ namespace Program.Tests
 			GARLETORNativeHelpers.ResetStaticVariables();
 			new GameObject("GARLETORNativeHelpers").AddComponent<GARLETORNativeHelpers>();
 			byte[] bundle = Enumerable.Range(0, AssetBundleManager.BLOCK_HASH_BLOCKSIZE + 1000).Select(i => (byte)(i * 7)).ToArray();
-			int port = FreePort();
+			int port = OnlineSession.FreePort();
 			List<string> asked = new List<string>();
 			HttpListener cdn = Cdn(port, new Dictionary<string, byte[]> { { "/bundles/aa11/v5", Packed(bundle, false, false) } }, asked);
 			try
@@ -138,7 +129,7 @@ namespace Program.Tests
 			GARLETORNativeHelpers.ResetStaticVariables();
 			new GameObject("GARLETORNativeHelpers").AddComponent<GARLETORNativeHelpers>();
 			byte[] bundle = Enumerable.Range(0, 5000).Select(i => (byte)i).ToArray();
-			int port = FreePort();
+			int port = OnlineSession.FreePort();
 			List<string> asked = new List<string>();
 			HttpListener cdn = Cdn(port, new Dictionary<string, byte[]>
 			{

@@ -16,12 +16,19 @@ namespace Program.Tests
 		public readonly GameServer Server;
 		public readonly BlackcombOnlineManager Manager;
 
-		public OnlineSession()
+		// A port of 127.0.0.1 that nothing listens on.
+		public static int FreePort()
 		{
 			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
+			return port;
+		}
+
+		public OnlineSession()
+		{
+			int port = FreePort();
 			GameLoader.DataManager = new Lornetro.SimDataManager();
 			Server = new GameServer(port);
 			Server.Start();

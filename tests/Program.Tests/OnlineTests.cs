@@ -19,19 +19,10 @@ namespace Program.Tests
 {
 	public class OnlineTests
 	{
-		private static int FreePort()
-		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			return port;
-		}
-
 		[Fact]
 		public async Task ServiceCallGoesThroughRequestFactoryAndUnityHttpProvider()
 		{
-			int port = FreePort();
+			int port = OnlineSession.FreePort();
 			HttpListener listener = new HttpListener();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
@@ -100,7 +91,7 @@ namespace Program.Tests
 		[Fact]
 		public async Task FailedCallReachesTheFailureHandlerWithTheServersReason()
 		{
-			int port = FreePort();
+			int port = OnlineSession.FreePort();
 			HttpListener listener = new HttpListener();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();

@@ -28,15 +28,6 @@ namespace Program.Tests
 	// its Photon chat client over the in-process chat stand-in.
 	public class SocialTests
 	{
-		static int FreePort()
-		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			return port;
-		}
-
 		static bool RunUntil(Func<bool> condition)
 		{
 			DateTime giveUp = DateTime.UtcNow.AddSeconds(10);
@@ -62,7 +53,7 @@ namespace Program.Tests
 			FrameLoop.Reset();
 			InvitationManager.ResetStaticVariables();
 			RelationManager.ResetStaticVariables();
-			using (GameServer server = new GameServer(FreePort()))
+			using (GameServer server = new GameServer(OnlineSession.FreePort()))
 			{
 				server.Start();
 				RequestFactory factory = Factory(server.BaseUrl);
@@ -89,7 +80,7 @@ namespace Program.Tests
 		{
 			FrameLoop.Reset();
 			InvitationManager.ResetStaticVariables();
-			using (GameServer server = new GameServer(FreePort()))
+			using (GameServer server = new GameServer(OnlineSession.FreePort()))
 			{
 				server.Start();
 				InvitationClient invitationClient = new InvitationClient(Factory(server.BaseUrl), null);
@@ -166,7 +157,7 @@ namespace Program.Tests
 		public void QueuedGiftsGoOutTogetherInOneBatchOnceTheTimerRunsOut()
 		{
 			FrameLoop.Reset();
-			int port = FreePort();
+			int port = OnlineSession.FreePort();
 			HttpListener listener = new HttpListener();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
