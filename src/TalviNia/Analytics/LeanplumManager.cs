@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using LeanplumSDK;
 using UnityEngine;
 
 namespace TalviNia.Analytics
@@ -7,9 +8,8 @@ namespace TalviNia.Analytics
 	// Class: LeanplumManager
 	//
 	// The game's Leanplum variables: each is registered with its default value
-	// (AddVariable) before Initialize, and read by name. This build talks to no
-	// Leanplum server, so the variables keep their defaults and Initialize
-	// finishes at once.
+	// (AddVariable) before Initialize, and read by name. Initialize starts the
+	// Leanplum SDK for the user; the values it fetches replace the defaults.
 	//
 	public class LeanplumManager : Singleton<LeanplumManager>
 	{
@@ -87,14 +87,51 @@ namespace TalviNia.Analytics
 				return;
 			}
 			initializing = true;
-			Debug.Log("[LeanplumManager] " + mode + " start for user " + userId + " (app " + appVersion + "): no Leanplum server, variables keep their defaults");
-			initializing = false;
-			initialized = true;
+			if (mode == LeanplumMode.Development)
+			{
+				Leanplum.SetAppIdForDevelopmentMode(appId, accessKey);
+			}
+			else
+			{
+				Leanplum.SetAppIdForProductionMode(appId, accessKey);
+			}
+			Leanplum.SetAppVersion(appVersion);
+			Leanplum.Start(userId, success =>
+			{
+				if (success && fetchVariables)
+				{
+					SetFetchedVariables();
+				}
+				initializing = false;
+				initialized = success;
+			});
 		}
 
-		// Events go nowhere in this build, so there is nothing waiting to be sent.
+		// Hands the events the SDK holds on, and takes the variables it fetches with them.
 		public void FlushEvents()
 		{
+			Leanplum.ForceContentUpdate(SetFetchedVariables);
+		}
+
+		private void SetFetchedVariables()
+		{
+			foreach (KeyValuePair<string, object> pair in (Dictionary<string, object>)Leanplum.ObjectForKeyPath())
+			{
+				ILeanplumVariable known;
+				Variable variable = variables.TryGetValue(pair.Key, out known) ? known as Variable : null;
+				if (variable == null)
+				{
+					variables[pair.Key] = new Variable { name = pair.Key, value = pair.Value };
+				}
+				else if (!Equals(variable.valueString, Convert.ToString(pair.Value)))
+				{
+					variable.value = pair.Value;
+					if (variable.onValueChanged != null)
+					{
+						variable.onValueChanged(variable.valueString);
+					}
+				}
+			}
 		}
 	}
 }
