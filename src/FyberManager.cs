@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The Fyber ads SDK's manager. The SDK is not in this build: initialising is accepted and logged, and the
-/// manager reports itself initialized so that the login flow goes on.
+/// The Fyber ads SDK's manager: starts the SDK's plugin for the user; initialized once the plugin has started.
 /// </summary>
 public class FyberManager : Singleton<FyberManager>
 {
@@ -15,7 +14,8 @@ public class FyberManager : Singleton<FyberManager>
 
 	public void Initialize(string securityToken, string userId, string appKey, bool enableLogging)
 	{
-		Debug.Log("FyberManager: initialize for user " + userId + " (SDK not in this build)");
-		initialized = true;
+		SponsorPayPlugin plugin = SponsorPayPluginMonoBehaviour.PluginInstance;
+		plugin.EnableLogging(enableLogging);
+		initialized = !string.IsNullOrEmpty(plugin.start(appKey, userId, securityToken));
 	}
 }
