@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Bento's social sign-in: one wrapper per network (Facebook, Game Center, Google Play, Steam, Roadhouse).
-/// The networks' SDKs are not in this build, so a login is accepted and logged and stays signed out: Login answers
-/// false and there is no auth data, which the callers treat as a login that did not happen.
+/// Bento's social sign-in: one wrapper per network (Facebook, Game Center, Google Play, Steam, Roadhouse), each
+/// signing in through its network's SDK where this build has one.
 /// </summary>
 public class BentoSocial : MonoBehaviour
 {

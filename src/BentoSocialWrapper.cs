@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using Facebook.Unity;
+using GooglePlayGames;
 using UnityEngine;
 
 /// <summary>
@@ -42,13 +45,38 @@ public class BentoSocialWrapper
 	}
 
 	/// <summary>
-	/// The network's SDK is not in this build: the login is logged and the wrapper stays signed out.
+	/// Asks the network's SDK to sign the player in: true when the sign-in has begun, and onLoggedIn then tells the
+	/// answer (auth data and account id when signed in). A network with no SDK in this build stays signed out.
 	/// </summary>
 	public bool Login()
 	{
+		switch (type)
+		{
+			case BentoSocial.WrapperType.Facebook:
+				connectionState = State.LoggingIn;
+				FB.LogInWithReadPermissions(new List<string> { "public_profile", "user_friends" }, result => OnSignIn(
+					result.AccessToken == null ? null : new AuthData(result.AccessToken.UserId, result.AccessToken.TokenString)));
+				return true;
+			case BentoSocial.WrapperType.GooglePlay:
+				connectionState = State.LoggingIn;
+				PlayGamesPlatform.Instance.Authenticate(success => OnSignIn(
+					success ? new AuthData(PlayGamesPlatform.Instance.GetUserId(), PlayGamesPlatform.Instance.GetIdToken()) : null));
+				return true;
+		}
 		Debug.Log("BentoSocialWrapper: " + type + " sign-in is not available; staying signed out");
 		connectionState = State.LoggedOut;
 		return false;
+	}
+
+	private void OnSignIn(AuthData signedIn)
+	{
+		authData = signedIn;
+		accountData.id = signedIn == null ? null : signedIn.id;
+		connectionState = signedIn == null ? State.LoggedOut : State.LoggedIn;
+		if (onLoggedIn != null)
+		{
+			onLoggedIn(this, accountData.id);
+		}
 	}
 
 	public void Logout()

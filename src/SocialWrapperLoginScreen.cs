@@ -1,9 +1,11 @@
 using online.common.services.accounts;
+using TalviNia.BentoIdentity;
 using TalviNia.Tags;
 
 /// <summary>
-/// Bento's sign-in screen: one button per social network. When the network's account already belongs to another
-/// player, the data transfer screen lets the player choose which progress to keep.
+/// Bento's sign-in screen: one button per social network, each signing in through the game's identity flow, which
+/// shows the answer. When the network's account already belongs to another player, the data transfer screen lets the
+/// player choose which progress to keep.
 /// </summary>
 public class SocialWrapperLoginScreen : UIScreen
 {
@@ -21,10 +23,13 @@ public class SocialWrapperLoginScreen : UIScreen
 
 	protected void Login(BentoSocial.WrapperType wrapperType)
 	{
-		if (!BentoSocial.Login(wrapperType))
+		new ExternalIdentityFlow().Login(new ExternalIdentity(wrapperType), result =>
 		{
-			BentoSocialUI.PopupOneButton();
-		}
+			if (result.code == IdentityFlowResult.Code.Success)
+			{
+				BentoSocialUI.SocialLoginComplete(GameAccountManager.Instance.LoginUserName);
+			}
+		});
 	}
 
 	public virtual void HandleAccountInUse(BentoSocial.WrapperType loginWrapperType, LinkExternalIdentityResult result)

@@ -1,4 +1,5 @@
-// Stand-in for the Facebook SDK for Unity's Facebook.Unity.FB: app events are accepted and logged, nothing is sent.
+// Stand-in for the Facebook SDK for Unity's Facebook.Unity.FB: app events are accepted and logged, nothing is sent;
+// a login answers not signed in (no access token).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,6 +16,17 @@ namespace Facebook.Unity
 		public static void LogPurchase(float logPurchase, string currency = null, Dictionary<string, object> parameters = null)
 		{
 			Console.WriteLine("[FB] LogPurchase {0} {1}{2}", logPurchase, currency, Describe(parameters));
+		}
+
+		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+		{
+			Console.WriteLine("[FB] LogInWithReadPermissions {0}: not signed in", string.Join(",", permissions));
+			callback(new LoginResult());
+		}
+
+		private sealed class LoginResult : ILoginResult
+		{
+			public AccessToken AccessToken { get { return null; } }
 		}
 
 		private static string Describe(Dictionary<string, object> parameters)

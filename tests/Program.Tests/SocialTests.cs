@@ -18,14 +18,15 @@ using online.common.services.photon;
 using online.common.services.relation;
 using StandInServer;
 using TalviNia.Gifting;
+using TalviNia.Tags;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
 namespace Program.Tests
 {
-	// Friends, invitations and chat: the game's managers over its own clients, against the server stand-in, and
-	// its Photon chat client over the in-process chat stand-in.
+	// Social sign-in, friends, invitations and chat: the game's managers over its own clients, against the server
+	// stand-in, and its Photon chat client over the in-process chat stand-in.
 	public class SocialTests
 	{
 		static bool RunUntil(Func<bool> condition)
@@ -45,6 +46,34 @@ namespace Program.Tests
 			RequestFactory factory = new RequestFactory("device-1", ClientType.Android, "1.2.3", baseUrl, http, null, UseHttps.Url, null, null);
 			factory.authenticator.SetSession(42, "token-42", null);
 			return factory;
+		}
+
+		[Fact]
+		public void GooglePlaySignInFromTheLoginScreenAnswersNotSignedInAndShowsTheFailedSignInPopup()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				ScreenManager.ResetStaticVariables();
+				BentoSocialUI.ResetStaticVariables();
+				new GameObject("social").AddComponent<BentoSocial>().Initialize();
+				GameObject popup = new GameObject("GenericPopupOne");
+				popup.transform.SetParent(ScreenManager.Instance.transform, false);
+				GameObject title = new GameObject("TitleLabel");
+				title.transform.SetParent(popup.transform, false);
+				RagTag.Add(title, "TitleLabel");
+				UILabel titleLabel = title.AddComponent<UILabel>();
+				popup.AddComponent<GenericPopupOne>();
+				SocialWrapperLoginScreen screen = ScreenManager.Instance.PushScreen<SocialWrapperLoginScreen>();
+
+				screen.OnGooglePlayLoginButton();
+
+				GenericPopupOne failed = Assert.IsType<GenericPopupOne>(ScreenManager.Instance.GetTopScreen());
+				Assert.Equal(TalviNia.LocManager.Instance.GetLocString(AuthenticatePhotonClientResponse.StopAllConnections("", 5456)), titleLabel.text);
+				Assert.Equal(BentoSocialWrapper.State.LoggedOut, BentoSocial.instance.activeWrappers[BentoSocial.WrapperType.GooglePlay].connectionState);
+				failed.OnButtonClick();
+				Assert.Same(screen, ScreenManager.Instance.GetTopScreen());
+				Assert.False(BentoSocialUI.IsLoginComplete);
+			}
 		}
 
 		[Fact]
