@@ -11,8 +11,9 @@ using Unibill.Impl;
 // Class: IAPManager
 //
 // The store's catalogs and the purchase of their items. Catalogs come with the IAP system's start response;
-// real-money purchases go to the billing service, and an item is granted only once the billing service
-// reports it paid with a receipt and the server has verified that receipt.
+// real-money purchases go to the billing service given, else to Unibill's billing front (Unibiller), and an
+// item is granted only once the billing service reports it paid with a receipt and the server has verified
+// that receipt (the server grants it).
 //
 public class IAPManager : Singleton<IAPManager>, IBillingServiceCallback
 {
@@ -58,6 +59,10 @@ public class IAPManager : Singleton<IAPManager>, IBillingServiceCallback
 		if (_billingService != null)
 		{
 			_billingService.initialise(this);
+		}
+		else
+		{
+			Unibiller.Initialise(this);
 		}
 	}
 
@@ -188,13 +193,20 @@ public class IAPManager : Singleton<IAPManager>, IBillingServiceCallback
 			Fail(purchaseItem, "restricted or unknown item");
 			return;
 		}
-		if (!Initialized || _billingService == null)
+		if (!Initialized)
 		{
 			Fail(purchaseItem, "billing is not available");
 			return;
 		}
 		_pendingPurchases[purchaseItem.sku] = purchaseItem;
-		_billingService.purchase(purchaseItem, purchaseItem.cookie);
+		if (_billingService != null)
+		{
+			_billingService.purchase(purchaseItem, purchaseItem.cookie);
+		}
+		else
+		{
+			Unibiller.initiatePurchase(purchaseItem.sku, purchaseItem.cookie);
+		}
 	}
 
 	public void onSetupComplete(bool successful)
@@ -214,13 +226,54 @@ public class IAPManager : Singleton<IAPManager>, IBillingServiceCallback
 			return;
 		}
 		_pendingPurchases.Remove(platformSpecificId);
-		if (string.IsNullOrEmpty(receipt) || !_billingService.hasReceipt(platformSpecificId))
+		if (string.IsNullOrEmpty(receipt))
 		{
 			Fail(purchaseItem, PurchaseResult.Result.INVALID_RECEIPT);
 			return;
 		}
-		// The IAP client has no route to verify a store receipt with the server: nothing is granted unverified.
-		Fail(purchaseItem, PurchaseResult.Result.GATEWAY_NOTFOUND);
+		PurchasePriceDTO price;
+		_prices.TryGetValue(purchaseItem, out price);
+		PurchaseRequest request = new PurchaseRequest
+		{
+			productId = platformSpecificId,
+			receipt = receipt,
+			price = purchaseItem.priceInLocalCurrency,
+			currencyType = price == null ? null : price.Currency,
+			cookie = purchaseItem.cookie
+		};
+		_iapClient.VerifyPurchase(new[] { request })
+			.WithSuccessHandler(resp => Verified(purchaseItem, resp.results == null ? null : resp.results.FirstOrDefault()))
+			.WithFailureHandler((info, reason, description) =>
+			{
+				Fail(purchaseItem, PurchaseResult.Result.NONE);
+				return true;
+			})
+			.Execute();
+	}
+
+	// The server's answer on the receipt: only a verified purchase is reported a success (the server has granted it).
+	private void Verified(PurchaseItem purchaseItem, PurchaseResult result)
+	{
+		if (result == null || result.result != PurchaseResult.Result.SUCCESS)
+		{
+			Fail(purchaseItem, result == null ? PurchaseResult.Result.NONE : result.result);
+			return;
+		}
+		Report(purchaseItem, result);
+		if (_callbackState == OnPurchaseCallbackState.Process && _onPurchaseSuccess != null)
+		{
+			_onPurchaseSuccess(purchaseItem, result);
+		}
+	}
+
+	// The billing service ended the purchase unpaid.
+	public void onPurchaseCancelledEvent(string item)
+	{
+		PurchaseItem purchaseItem;
+		if (item != null && _pendingPurchases.TryGetValue(item, out purchaseItem))
+		{
+			Fail(purchaseItem, PurchaseResult.CANCELED_TRANSACTION);
+		}
 	}
 
 	public void onPurchaseReceiptRetrieved(string platformSpecificId, string receipt)

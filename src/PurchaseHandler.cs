@@ -1,16 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// First stop of every finished store transaction: logs it and counts the session's purchases; the game's
-/// handlers then act on it.
+/// First stop of every finished store transaction: the items that a verified purchase granted reach the player's
+/// item caches; the game's handlers then act on it.
 /// </summary>
 public static class PurchaseHandler
 {
-	static int s_PurchasesThisSession;
-
 	public static void ResetStaticVariables()
 	{
-		s_PurchasesThisSession = 0;
 	}
 
 	public static void HandlePurchase(Transaction transaction)
@@ -20,7 +17,10 @@ public static class PurchaseHandler
 			return;
 		}
 
-		++s_PurchasesThisSession;
-		Debug.Log("PurchaseHandler: transaction " + s_PurchasesThisSession + " of the session: " + transaction.sku + " " + transaction.result + " (" + transaction.price + ")");
+		Debug.Log("PurchaseHandler: transaction " + transaction.sku + " " + transaction.result + " (" + transaction.price + ")");
+		if (transaction.itemTxOutput != null && IAPManager.Instance.ItemTxClient != null)
+		{
+			IAPManager.Instance.ItemTxClient.UpdateUserCache(transaction.itemTxOutput);
+		}
 	}
 }

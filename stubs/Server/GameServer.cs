@@ -26,7 +26,7 @@ using online.common.services.itemtx;
 
 namespace StandInServer
 {
-	public class GameServer : IDisposable
+	public partial class GameServer : IDisposable
 	{
 		public const string ServicePath = "/blackcomb-backend-service";
 
@@ -61,6 +61,7 @@ namespace StandInServer
 				{ "/blackcombQuestSysStart", StartQuests },
 				{ "/blackcombFragmentClaim", ClaimFromFragments },
 				{ "/blackcombItemTxUpdate", UpdateItems },
+				{ "/iap/verify", VerifyPurchase },
 			};
 		}
 

@@ -7,6 +7,8 @@ namespace Unibill.Impl
 
 		void onPurchaseSucceeded(string platformSpecificId, string receipt, string transactionId);
 
+		void onPurchaseCancelledEvent(string item);
+
 		void onPurchaseReceiptRetrieved(string platformSpecificId, string receipt);
 
 		void onTransactionsRestoredSuccess();

@@ -1,48 +1,65 @@
 using System.Collections.Generic;
+using System.Linq;
 using Lornetro.Store;
-using online.client.bootstrap;
-using online.client.services.iap;
-using online.common;
 using online.common.services.iap;
+using TalviNia.Store;
 using Unibill;
 using Unibill.Impl;
-using UnityEngine;
 using Xunit;
 
 namespace Program.Tests
 {
 	public class StoreTests
 	{
+		// A real-money purchase through the IAP manager as the login flow starts it (no billing service given: Unibill's
+		// billing front), against the server stand-in's receipt check.
 		[Fact]
-		public void PurchaseWithoutAVerifiedReceiptGrantsNothing()
+		public void RealMoneyPurchaseIsGrantedOnlyWhenPaidAndItsStoreReceiptIsVerified()
 		{
-			var config = new UnibillConfiguration(new[] { new PurchasableItem("gems_100", PurchaseType.Consumable) });
-			var billing = new UnityEditorBillingService(config, new ProductIdRemapper(config));
-			UnityHttpProvider http = new GameObject("http").AddComponent<UnityHttpProvider>();
-			var factory = new RequestFactory("device-1", ClientType.Android, "1.2.3",
-				"http://127.0.0.1:9/blackcomb-backend-service", http, null, UseHttps.Url, null, null);
-			var start = new StartIapSystemResponse
+			using (StandInGame game = new StandInGame())
 			{
-				storeCatalogName = "store",
-				purchaseItems = new[] { new PurchaseItemTxDTO { productId = "gems_100", itemTx_id = 7, qty = 1, isVisible = true,
-					PurchasePrice = new PurchasePriceDTO { Sku = "gems_100", Price = 0.99f, Currency = "USD" } } }
-			};
-			var transactions = new List<Transaction>();
-			int successes = 0, failures = 0;
-			BlackcombPurchaseHandler.ResetStaticVariables();
-			BlackcombPurchaseHandler.OnPurchaseSuccess += () => successes++;
-			BlackcombPurchaseHandler.OnPurchaseFailure += () => failures++;
+				Singleton<IAPManager>.Destroy();
+				Unibiller.ResetStaticVariables();
+				BlackcombPurchaseHandler.ResetStaticVariables();
+				game.Server.IapProducts["gems_100"] = new long[] { 3003, 100 };
+				var start = new StartIapSystemResponse
+				{
+					storeCatalogName = "store",
+					purchaseItems = new[] { new PurchaseItemTxDTO { productId = "gems_100", itemTx_id = 7, qty = 1, isVisible = true,
+						PurchasePrice = new PurchasePriceDTO { Sku = "gems_100", Price = 0.99f, Currency = "USD" } } }
+				};
+				var transactions = new List<Transaction>();
+				int successes = 0;
+				BlackcombPurchaseHandler.OnPurchaseSuccess += () => successes++;
+				IAPManager manager = Singleton<IAPManager>.Instance;
+				manager.Initialize(game.Client.IapClient, t => { PurchaseHandler.HandlePurchase(t); transactions.Add(t); },
+					BlackcombPurchaseHandler.HandlePurchaseSuccess, BlackcombPurchaseHandler.HandlePurchaseFailure, state => { }, start,
+					game.Client.ItemTxClient, IAPManager.OnPurchaseCallbackState.Process, null, null);
+				PurchaseItem gems = manager.GetPurchaseCatalog("store").purchaseItems[0];
 
-			IAPManager manager = new GameObject("iap").AddComponent<IAPManager>();
-			manager.Initialize(new IapClient(factory), transactions.Add, BlackcombPurchaseHandler.HandlePurchaseSuccess,
-				BlackcombPurchaseHandler.HandlePurchaseFailure, state => { }, start, null,
-				IAPManager.OnPurchaseCallbackState.Process, null, billing);
-			manager.Purchase(manager.GetPurchaseCatalog("store").purchaseItems[0]);
+				manager.Purchase(gems);
+				Assert.Equal(PurchaseResult.CANCELED_TRANSACTION, Assert.Single(transactions).result);
+				Assert.DoesNotContain(game.Server.Requests, r => r.EndsWith("/iap/verify"));
 
-			Assert.True(billing.purchaseCalled);
-			Assert.Equal(0, successes);
-			Assert.Equal(1, failures);
-			Assert.NotEqual(PurchaseResult.Result.SUCCESS, Assert.Single(transactions).result);
+				Unibiller.Pay("gems_100");
+				manager.Purchase(gems);
+				StandInGame.RunUntil(() => transactions.Count == 2);
+				Assert.Equal(PurchaseResult.Result.SUCCESS, transactions[1].result);
+				Assert.Equal(1, successes);
+				Assert.Equal(100, game.Server.Player.Items.Single(i => i[1] == 3003)[2]);
+				Assert.Equal(100, game.Client.ItemTxClient.GetItemDefQuantity(3003));
+
+				// The editor's billing service pays everything, but its receipts are not the store's.
+				var config = new UnibillConfiguration(new[] { new PurchasableItem("gems_100", PurchaseType.Consumable) });
+				manager.Initialize(game.Client.IapClient, transactions.Add, BlackcombPurchaseHandler.HandlePurchaseSuccess,
+					BlackcombPurchaseHandler.HandlePurchaseFailure, state => { }, start, game.Client.ItemTxClient,
+					IAPManager.OnPurchaseCallbackState.Process, null, new UnityEditorBillingService(config, new ProductIdRemapper(config)));
+				manager.Purchase(manager.GetPurchaseCatalog("store").purchaseItems[0]);
+				StandInGame.RunUntil(() => transactions.Count == 3);
+				Assert.Equal(PurchaseResult.Result.INVALID_RECEIPT, transactions[2].result);
+				Assert.Equal(1, successes);
+				Assert.Equal(100, game.Server.Player.Items.Single(i => i[1] == 3003)[2]);
+			}
 		}
 	}
 }

@@ -14,6 +14,8 @@ namespace online.client.services.iap
 
         IServiceRequest<StartIapSystemResponse> Start(StartIapSystemRequest request);
 
+        IServiceRequest<VerifyPurchaseResponse> VerifyPurchase(PurchaseRequest[] requests);
+
         IServiceRequest<VerifyVCPurchaseResponse> VerifyVCPurchase(VCPurchaseRequest[] requests);
 
         IServiceRequest<ClaimEscrowRewardsResponse> ClaimAllEscrowRewards();

@@ -2,26 +2,34 @@ using System;
 using System.Collections.Generic;
 using online.client.bootstrap;
 using online.common.services.iap;
+using UnityEngine;
 
 namespace online.client.services.iap
 {
 	/// <summary>
-	/// In-app purchases: the store's catalogs and items, verification of virtual-currency
-	/// purchases, escrowed rewards, and the signing data of watch-ad claims.
+	/// In-app purchases: the store's catalogs and items, verification of store receipts and of
+	/// virtual-currency purchases, escrowed rewards, and the signing data of watch-ad claims.
 	/// </summary>
 	public class IapClient : AbstractServiceClient, IIapClient
 	{
 		/// <summary>
 		/// The client half of the key that signs watch-ad claims (base64); the server sends the other.
+		/// This code holds no client half, so it is empty.
 		/// </summary>
-		public readonly string SECRET = Convert.ToBase64String(new byte[16]);
+		public readonly string SECRET = string.Empty;
+
+		private const string DataSecretKey = "IapClient.DataSecret";
+		private const string DataNonceKey = "IapClient.DataNonce";
 
 		private readonly Dictionary<string, CatalogUID> _catalogs = new Dictionary<string, CatalogUID>();
 
 		public IapClient(RequestFactory requestFactory)
 			: base(requestFactory)
 		{
-			DataSecret = SECRET;
+			DataSecret = PlayerPrefs.GetString(DataSecretKey, string.Empty);
+			long nonce;
+			long.TryParse(PlayerPrefs.GetString(DataNonceKey, "0"), out nonce);
+			DataNonce = nonce;
 		}
 
 		public StartIapSystemResponse LastStartResponse { get; private set; }
@@ -30,8 +38,6 @@ namespace online.client.services.iap
 
 		public long DataNonce { get; private set; }
 
-		public int UntrustedExpiration { get; private set; }
-
 		public void Start(StartIapSystemResponse resp)
 		{
 			if (resp == null)
@@ -39,11 +45,6 @@ namespace online.client.services.iap
 				return;
 			}
 			LastStartResponse = resp;
-			if (!string.IsNullOrEmpty(resp.dataSignature))
-			{
-				DataSecret = resp.dataSignature;
-			}
-			DataNonce = resp.watchAdCount;
 		}
 
 		public IServiceRequest<StartIapSystemResponse> Start(StartIapSystemRequest request)
@@ -51,6 +52,12 @@ namespace online.client.services.iap
 			return CreatePostServiceRequest<StartIapSystemRequest, StartIapSystemResponse>()
 				.WithPostBody(request)
 				.WithSuccessHandler(Start);
+		}
+
+		public IServiceRequest<VerifyPurchaseResponse> VerifyPurchase(PurchaseRequest[] requests)
+		{
+			return CreatePostServiceRequest<VerifyPurchaseRequest, VerifyPurchaseResponse>()
+				.WithPostBody(new VerifyPurchaseRequest { requests = requests });
 		}
 
 		public IServiceRequest<VerifyVCPurchaseResponse> VerifyVCPurchase(VCPurchaseRequest[] requests)
@@ -93,13 +100,16 @@ namespace online.client.services.iap
 		}
 
 		/// <summary>
-		/// Takes the server's answer to a watch-ad claim: the next secret and until when it holds.
+		/// Takes the server's answer to a watch-ad claim: the next secret and its expiration, which the next claim
+		/// carries as its nonce; both kept in the player prefs for the next sessions.
 		/// </summary>
 		public void UpdateUntrustedInfo(string dataSecret, int expiration)
 		{
 			DataSecret = dataSecret;
-			UntrustedExpiration = expiration;
-			DataNonce++;
+			DataNonce = expiration;
+			PlayerPrefs.SetString(DataSecretKey, dataSecret);
+			PlayerPrefs.SetString(DataNonceKey, expiration.ToString());
+			PlayerPrefs.Save();
 		}
 	}
 }
