@@ -215,13 +215,13 @@ public class PlayerCharacterViewModel : CharacterViewModel, IUpgradableModel, IU
 		SimCharacterDefinition current = currentItemDef as SimCharacterDefinition;
 		SimCharacterDefinition upgraded = upgradedItemDef as SimCharacterDefinition;
 		return new List<UpgradeStatDetails> {
-			new UpgradeStatDetails("level", current.level, upgraded.level),
-			new UpgradeStatDetails("hp", current.hp, upgraded.hp),
-			new UpgradeStatDetails("atk", current.atk, upgraded.atk),
-			new UpgradeStatDetails("def", current.def, upgraded.def),
-			new UpgradeStatDetails("ap", current.ap, upgraded.ap),
-			new UpgradeStatDetails("mr", current.mr, upgraded.mr),
-			new UpgradeStatDetails("sp", current.sp, upgraded.sp)
+			new UpgradeStatDetails(online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("āăƅǇȉɍˑϕҙ؝ࡡढॕੁ଍ଃൟဍ༨ໄཏ၏ỿΙₒ≕Ⅺ↩∿⍣┧♟⒯┺⡥㑤㕬㙵❿㥝㭵㱶㵹㹷㽾六ฌङ඗㼀发啅ਚयॖड़اஷऒ", 7881), current.level, upgraded.level),
+			new UpgradeStatDetails(online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("āăƅǇȉɍˑϕҙ؝ࡡढॕੁ଍ଃൟð༣ᆥሉኍ᜕፟ᡫᨽᫌᯇᱵḯὧ₫⅝℣↕≣≢⋑⍵┷✂⣨⧭㓰㗤㛹㟺㣻㧼㫽㯾㳾㷽㻽河啇朕ह䑑िஜਮ୧ஓ", 8949), current.hp, upgraded.hp),
+			new UpgradeStatDetails(online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("āăƅǇȉɍˑϕҙ؝ࡡढॕੁ଍ଃൟဣཾ၇ỽᆹሲ፬ᘤ᜵᡼ᥦᩴ᭴ᱵḺὸ₰ₛ∰≖⍽┿⌕⓹╭♬⠭⤩⨬㸿啁प和c《ەॺे둰艱튳它ह╩Котकााा", 8191), current.atk, upgraded.atk),
+			new UpgradeStatDetails(online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("āăƅǇȉɍˑϕҙ؝ࡡढॕੁ଍ଃൟဣཾ၇ỽᆸᎰᒽᗽᛧ᜾ᡱᦳ᥶᩵᭴᱒Ạὴₘₗ∼≖⇷┼◰╨✴⠮⣨⧪㬸啁प始És冄के原ithियदấ༣苦Quisतकरतत", 8919), current.def, upgraded.def),
+			new UpgradeStatDetails(online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("āăƅǇȉɍˑϕҙ؝ࡡढॕੁ଍ଃൟဣཾ၇ỽᆼሳᗱᘴᜩᠧᥦᩲḽὸ≗┽⓱╿⧮啁प始रऩ☞Quisवात𡐓費體਍ਵ୧ॲ୘ॾஞ᪔", 6221), current.ap, upgraded.ap),
+			new UpgradeStatDetails(online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("āăƅǇȉɍˑϕҙ؝ࡡढॕੁ଍ଃൟဣཾ၇ỽᆿሺᒽᘵᜩᠰᥨḽὶὲₛ≖╯⢰啁ह职False那余उȶथ黃電沇ளषপক্Ṗ", 8130), current.mr, upgraded.mr),
+			new UpgradeStatDetails(online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("āăƅǇȉɍˑϕҙ؝ࡡढॕੁ଍ଃൟဣཾ၇ỽᆸሲᒾᙼ᝭ᠮᥥḧὰὣ₦≒╿⣩⫨㓰电龍受俉ਞ鼱ੀ事只㪽七Ҽॿম鼽つ鼻火下啾୨ଈ低", 7362), current.sp, upgraded.sp)
 		};
 	}
 

@@ -1,10 +1,8 @@
-using blackcomb.common.versioning;
-
 // Class: StopAllConnections
 //
-// Key of the player rank data the end of battle screens read.
+// A hidden name the end of battle screens use (the loot popup's owner, the player rank data's version): its key.
 //
 public static class StopAllConnections
 {
-	public const string REASON_ID = DataVersionKeys.PlayerXpVersion;
+	public const string REASON_ID = "REASON_ID";
 }

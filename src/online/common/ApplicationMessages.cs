@@ -1,7 +1,7 @@
 namespace online.common
 {
 	/// <summary>
-	/// Texts of the client's own messages (for logs and debug reasons), by message number.
+	/// The client's own messages (for logs and debug reasons), by message number: hidden texts, each carries its key.
 	/// </summary>
 	public static class ApplicationMessages
 	{
@@ -9,12 +9,12 @@ namespace online.common
 		{
 			public static class LocalMessages
 			{
-				public const string MSG_10038 = "Purchase failed with an unexpected result.";
-				public const string MSG_10086 = "Purchase failed: not enough currency.";
-				public const string MSG_011099 = "Purchase request failed, application code ";
-				public const string MSG_013125 = "Purchase could not be sent: the server is unreachable.";
-				public const string MSG_013168 = "Purchase succeeded.";
-				public const string MSG_013436 = "Purchase failed, the server answered with application code ";
+				public const string MSG_10038 = "MSG_10038";
+				public const string MSG_10086 = "MSG_10086";
+				public const string MSG_011099 = "MSG_011099";
+				public const string MSG_013125 = "MSG_013125";
+				public const string MSG_013168 = "MSG_013168";
+				public const string MSG_013436 = "MSG_013436";
 			}
 		}
 	}
