@@ -3,6 +3,6 @@ using blackcomb.common.services.inventory;
 // Item slots the home screen checks for gacha canisters.
 public static class BlackcombItemSlots
 {
-	public const long CharacterSlot = SlotId.CHARACTERS;
-	public const long BattleSlot = 2;
+	public const long CharacterSlot = SlotId.TEMP_SLOT;
+	public const long BattleSlot = SlotId.OVERFLOW;
 }

@@ -385,9 +385,7 @@ public class GameAccountManager : MonoBehaviour
 	// Whether the wrapper's identity is logged in on this device and linked with the account.
 	public bool IsValiedExternalIdentityLoggedIn(BentoSocial.WrapperType wrapperType)
 	{
-		BentoSocialWrapper wrapper;
-		bool loggedIn = BentoSocial.instance != null && BentoSocial.instance.activeWrappers.TryGetValue(wrapperType, out wrapper) && wrapper != null;
-		return loggedIn && IsLinkedWithWrapper(wrapperType);
+		return BentoSocial.IsLoggedIn(wrapperType) && IsLinkedWithWrapper(wrapperType);
 	}
 
 	public void LinkAccount(BentoSocial.WrapperType wrapperType, string id, string token, bool allowMove,

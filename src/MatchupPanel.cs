@@ -26,7 +26,7 @@ public class MatchupPanel : UILoadingPanel
 		ForceServerRefresh = false;
 		ShowLoadingScreen(() =>
 		{
-			Singleton<APVPMatchManager>.Instance.GetOpponents(0, false, bypassCache).WithSuccessHandler((AsyncPVPOpponentsResponse resp) =>
+			Singleton<APVPMatchManager>.Instance.GetOpponents(BlackcombOnlineManager.Instance.Client.APVPClient.GetNumberOfDefeats(1), false, bypassCache).WithSuccessHandler((AsyncPVPOpponentsResponse resp) =>
 			{
 				if (resp.result == AsyncPVPOpponentsResponse.Result.Success)
 				{

@@ -3,7 +3,7 @@ using blackcomb.client.services;
 using Lornetro;
 using UnityEngine;
 
-// A ring of worlds the home screen turns through; the current world is the furthest unlocked one.
+// A ring of worlds the home screen turns through; the current world is the one it is turned to.
 public class SpaceMap : MonoBehaviour
 {
 	public SpaceMapType spaceMapType;
@@ -37,31 +37,18 @@ public class SpaceMap : MonoBehaviour
 			this.spaceMapWorlds.Add(world);
 		}
 		this.WorldsAreLoaded = true;
-		RotateToIndex(GetCurrentIndex());
-	}
-
-	public int GetCurrentIndex()
-	{
-		int current = 0;
-		for (int i = 0; i < this.spaceMapWorlds.Count; i++)
-		{
-			if (!this.spaceMapWorlds[i].IsLocked)
-			{
-				current = i;
-			}
-		}
-		return current;
+		RotateToIndex(ServiceLocator.Get<SettingsService>().LoadWorldRotation(this.spaceMapType));
 	}
 
 	public World GetCurrentWorld()
 	{
-		return this.spaceMapWorlds.Count == 0 ? null : this.spaceMapWorlds[GetCurrentIndex()];
+		return this.spaceMapWorlds.Count == 0 ? null : this.spaceMapWorlds[this.RotationIndex];
 	}
 
 	public World GetNextWorld()
 	{
-		int next = GetCurrentIndex() + 1;
-		return next < this.spaceMapWorlds.Count ? this.spaceMapWorlds[next] : null;
+		int next = this.RotationIndex + 1;
+		return next < this.spaceMapWorlds.Count ? this.spaceMapWorlds[next] : GetCurrentWorld();
 	}
 
 	public void RotateToIndex(int index)

@@ -83,7 +83,7 @@ public class SpaceMapManager : MonoBehaviour
 	{
 		SpaceMap map = GetCorrectSpaceMap();
 		World next = map.GetNextWorld();
-		int target = next != null ? next.index : map.GetCurrentIndex();
+		int target = next != null ? next.index : map.RotationIndex;
 		yield return null;
 		map.RotateToIndex(target);
 	}

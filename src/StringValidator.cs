@@ -1,4 +1,5 @@
 using System.Text.RegularExpressions;
+using online.common;
 
 // Class: StringValidator
 //
@@ -6,8 +7,6 @@ using System.Text.RegularExpressions;
 //
 public static class StringValidator
 {
-  private const int MIN_PASSWORD_LENGTH = 6;
-
   private static readonly Regex emailPattern = new Regex(@"^[^@\s]+@[^@\s]+\.[^@\s]+$");
 
   public static bool IsValidEmail(string email)
@@ -17,6 +16,6 @@ public static class StringValidator
 
   public static bool IsValidPassword(string password)
   {
-    return !string.IsNullOrEmpty(password) && password.Length >= MIN_PASSWORD_LENGTH && password.Trim().Length == password.Length;
+    return !string.IsNullOrEmpty(password) && password.Length >= Constraints.MinPasswordLength && password.Length <= Constraints.MaxPasswordLength;
   }
 }

@@ -12,5 +12,7 @@ namespace Lornetro
 		void GetObjectives(int questId, out bool obj1, out bool obj2, out bool obj3);
 
 		int NumberOfPlays(int questId);
+
+		int SkullCount();
 	}
 }

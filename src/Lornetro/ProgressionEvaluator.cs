@@ -52,26 +52,10 @@ namespace Lornetro
 					{
 						return true;
 					}
-					return CountSkulls(args, ibq, cachedValue) >= args[0];
+					return (cachedValue >= 0 ? cachedValue : ibq.SkullCount()) >= args[0];
 				default:
 					return false;
 			}
-		}
-
-		private static int CountSkulls(List<int> args, IBlackcombQuest ibq, int cachedValue)
-		{
-			if (cachedValue >= 0)
-			{
-				return cachedValue;
-			}
-			int skulls = 0;
-			for (int i = 1; i < args.Count; i++)
-			{
-				bool obj1, obj2, obj3;
-				ibq.GetObjectives(args[i], out obj1, out obj2, out obj3);
-				skulls += (obj1 ? 1 : 0) + (obj2 ? 1 : 0) + (obj3 ? 1 : 0);
-			}
-			return skulls;
 		}
 
 		private static List<int> ParseArgs(string[] args)

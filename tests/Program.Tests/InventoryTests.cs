@@ -90,6 +90,7 @@ namespace Program.Tests
 				Assert.Equal(ItemTxResultCodes.OK, saved.Result);
 				Assert.Equal(200, game.Server.Player.Items.Find(i => i[1] == Gold)[2]);
 				Assert.Equal(10, inventory.GetAddedSlotExpansionLimit(Backpack));
+				Assert.Equal(40, items.GetExpandedSequenceLimit(Backpack));
 
 				game.Server.Player.Items.Find(i => i[1] == Gold)[2] = 120;
 				inventory.BeginInventoryManagement();

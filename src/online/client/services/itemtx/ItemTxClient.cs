@@ -343,7 +343,7 @@ namespace online.client.services.itemtx
 		}
 
 		/// <summary>
-		/// The item whose quantity counts the extra sequences bought for a slot.
+		/// The item whose level counts the extra sequences bought for a slot.
 		/// </summary>
 		public ItemInstanceDTO GetSlotExpansionItem(long slotId)
 		{
@@ -363,7 +363,7 @@ namespace online.client.services.itemtx
 				return 0;
 			}
 			ItemInstanceDTO expansion = GetSlotExpansionItem(slotId);
-			return slot.sequenceLimit + (expansion != null ? expansion.quantity : 0);
+			return slot.sequenceLimit + (expansion != null ? expansion.level : 0);
 		}
 
 		/// <summary>
@@ -485,15 +485,14 @@ namespace online.client.services.itemtx
 		}
 
 		/// <summary>
-		/// For an item refilled over time: seconds until its next unit and until it is full.
+		/// For an item refilled over time: seconds until its next unit and the seconds each unit takes.
 		/// </summary>
 		public void GetTimeUntilNextResource(long itemInstanceId, out int secToNextResource, out int resourceReloadInSec)
 		{
 			secToNextResource = 0;
 			resourceReloadInSec = 0;
 			ItemTxScheduleInstanceDTO schedule = GetItemTxScheduleFromItemInstance(itemInstanceId);
-			ItemInstanceDTO item = GetItemInstanceByItemId(itemInstanceId);
-			if (schedule == null || item == null)
+			if (schedule == null)
 			{
 				return;
 			}
@@ -504,8 +503,7 @@ namespace online.client.services.itemtx
 			}
 			DateTime serverNow = DateTime.UtcNow.AddSeconds(-serverTimeDiff);
 			secToNextResource = Math.Max(0, (int)(schedule.nextRunOn.Value.ToUniversalTime() - serverNow).TotalSeconds);
-			int missing = Math.Max(0, def.maxQuantity - item.quantity);
-			resourceReloadInSec = missing == 0 ? 0 : secToNextResource + (missing - 1) * def.intervalSeconds;
+			resourceReloadInSec = def.intervalSeconds;
 		}
 	}
 }

@@ -4,7 +4,7 @@ namespace online.common.services.itemtx.client
 	{
 		public override string Type
 		{
-			get { return "SetRepChar"; }
+			get { return "RepCharacter"; }
 		}
 
 		public long repCharacterSequence { get; set; }
