@@ -95,12 +95,12 @@ public class BentoSocial : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Asks the network to send the invitation to the player's friends; the request is logged and reported done.
+	/// Asks the network to send the invitation to the player's friends: only a signed-in network sends it and reports it done.
 	/// </summary>
 	public static void InviteFriendsToGame(WrapperType type, object invitationData)
 	{
 		Debug.Log("BentoSocial: invitation through " + type + ": " + invitationData);
-		if (onFriendsInvited != null)
+		if (IsLoggedIn(type) && onFriendsInvited != null)
 		{
 			onFriendsInvited(type);
 		}

@@ -426,9 +426,15 @@ public partial class BlackUnitySim : MonoBehaviour
 
     }
 
+    // Online, the state each tick leaves goes to the other peers as a hash with the next tick (the state itself for a desync report).
     public void OnSimManagerPostTick()
     {
-
+        if (multiplayer.isOnline)
+        {
+            SkyNetManager skyNetManager = ServiceLocator.Get<SkyNetManager>();
+            string state = SimManager.ActiveState.ToJson();
+            skyNetManager.SetLocalFrameSync(skyNetManager.Peer.TickCount, SimState.ComputeHash(state), state);
+        }
     }
 
     public void OnVisualsCompleted()

@@ -186,9 +186,27 @@ public class VisualManager : MonoBehaviour
         }
     }
 
+    // Shows (or hides) the info bar of every visible agent that has one.
     public void ToggleAllInfoBars(bool enable)
     {
         infoBarsEnabled = enable;
+        GameplayScreen gameplayScreen = GameplayServiceLocatorHelper.Get<GameplayScreen>();
+        for (int i = 0; i < visualObjectList.Count; i++)
+        {
+            VisualPlayerAgent visualAgent = visualObjectList[i] as VisualPlayerAgent;
+            if (visualAgent == null || !gameplayScreen.InfoPanelController.HasAgentInfoPanel(visualAgent))
+            {
+                continue;
+            }
+            if (enable && visualAgent.simObject.isVisible && !visualAgent.simObject.isDead)
+            {
+                gameplayScreen.ShowInfoBar(visualAgent);
+            }
+            else
+            {
+                gameplayScreen.HideInfoBar(visualAgent);
+            }
+        }
     }
 
     // Brings every visual agent's visibility in line with its sim agent.
