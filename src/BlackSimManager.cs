@@ -10,10 +10,6 @@ public class BlackSimManager : SimManager
 {
     public const string STRING_KEY__BEHAVIOUR_AGENT_ID = "BehaviourAgentId";
 
-    private const int DefaultEnergyStart = 0;
-    private const int DefaultEnergyIncrement = 1;
-    private const int DefaultEnergyMax = 5;
-
     public readonly SimDataManager dataManager;
     public SimScenarioData scenarioData;
     public SimBattleReport battleReport = new SimBattleReport();
@@ -81,9 +77,9 @@ public class BlackSimManager : SimManager
         for (int i = 0; i < challengers.Length; i++)
         {
             SimScenarioData.PlayerChallengerDef def = scenarioData.challengerList[i];
-            int energyStart = GetPlayerRankValue(PlayerRankDataIndexes.EnergyStart, def.playerLevel, DefaultEnergyStart);
-            int energyInc = GetPlayerRankValue(PlayerRankDataIndexes.EnergyInc, def.playerLevel, DefaultEnergyIncrement);
-            int energyMax = GetPlayerRankValue(PlayerRankDataIndexes.EnergyMax, def.playerLevel, DefaultEnergyMax);
+            int energyStart = GetPlayerRankValue(PlayerRankDataIndexes.EnergyStart, def.playerLevel);
+            int energyInc = GetPlayerRankValue(PlayerRankDataIndexes.EnergyInc, def.playerLevel);
+            int energyMax = GetPlayerRankValue(PlayerRankDataIndexes.EnergyMax, def.playerLevel);
 
             SimPlayerChallenger challenger = new SimPlayerChallenger(this, ActiveState, referee, energyStart, energyInc, energyMax);
             challenger.id = i;
@@ -101,33 +97,10 @@ public class BlackSimManager : SimManager
         }
     }
 
-    private int GetPlayerRankValue(int index, int playerLevel, int defaultValue)
+    private int GetPlayerRankValue(int index, int playerLevel)
     {
-        if (dataManager == null)
-        {
-            return defaultValue;
-        }
-        Dictionary<int, SimTunableObject> rankData;
-        try
-        {
-            rankData = dataManager.GetAllTunableObjectsOfType(SimDataTypes.PlayerRankData);
-        }
-        catch (KeyNotFoundException)
-        {
-            return defaultValue;
-        }
-        SimTunableObject curveObject;
-        if (!rankData.TryGetValue(index, out curveObject))
-        {
-            return defaultValue;
-        }
-        SimGrowthCurveDefinition curve = curveObject as SimGrowthCurveDefinition;
-        if (curve == null || curve.Data == null || curve.Data.Length == 0)
-        {
-            return defaultValue;
-        }
-        int level = System.Math.Max(0, System.Math.Min(playerLevel - 1, curve.Data.Length - 1));
-        return curve.Data[level];
+        SimGrowthCurveDefinition curve = dataManager.GetAllTunableObjectsOfType(SimDataTypes.PlayerRankData)[index] as SimGrowthCurveDefinition;
+        return curve.Data[playerLevel - 1];
     }
 
     private void CreateFormationAgents(int challengerId, int wave)

@@ -16,35 +16,35 @@ namespace Lornetro
 
         public static string CustomRegexVariableBBB = "[0-9]";
 
-        public static int MaxLevel = 60;
+        public static int MaxLevel;
 
-        public static int CharacterTier1Max = 20;
+        public static int CharacterTier1Max;
 
-        public static int CharacterTier2Max = 30;
+        public static int CharacterTier2Max;
 
-        public static int CharacterTier3Max = 40;
+        public static int CharacterTier3Max;
 
-        public static int CharacterTier4Max = 50;
+        public static int CharacterTier4Max;
 
-        public static int CharacterTier5Max = 60;
+        public static int CharacterTier5Max;
 
-        public static int TalismanTier1Max = 20;
+        public static int TalismanTier1Max;
 
-        public static int TalismanTier2Max = 30;
+        public static int TalismanTier2Max;
 
-        public static int TalismanTier3Max = 40;
+        public static int TalismanTier3Max;
 
-        public static int TalismanTier4Max = 50;
+        public static int TalismanTier4Max;
 
-        public static int TalismanTier5Max = 60;
+        public static int TalismanTier5Max;
 
-        public static int SpecialMaxValue = 100;
+        public static int SpecialMaxValue;
 
         public static int SpecialStartValue;
 
         public static int SpecialIncValue;
 
-        public static int EnergyMaxValue = 100;
+        public static int EnergyMaxValue;
 
         public static int InteractionOK;
 
@@ -62,27 +62,27 @@ namespace Lornetro
 
         public static int HealthRecoveryPercentPerWave;
 
-        public static int AffinityOffense = 100;
+        public static int AffinityOffense;
 
-        public static int AffinityDefense = 100;
+        public static int AffinityDefense;
 
-        public static int AffinityXPBonus = 100;
+        public static int AffinityXPBonus;
 
-        public static int GoldValue = 1;
+        public static int GoldValue;
 
-        public static int XPValue = 1;
+        public static int XPValue;
 
-        public static int PlayerXPValue = 1;
+        public static int PlayerXPValue;
 
-        public static int StaminaValue = 1;
+        public static int StaminaValue;
 
-        public static int PremiumValue = 1;
+        public static int PremiumValue;
 
-        public static int SocialValue = 1;
+        public static int SocialValue;
 
         public static int OpenSoulCount;
 
-        public static int TeamDeckCount = 1;
+        public static int TeamDeckCount;
 
         public static int SecretLocationId;
 
@@ -122,30 +122,30 @@ namespace Lornetro
 
         public static int RecommendedFriendRefreshTime;
 
-        public static int GameplaySpeedPercent1 = 100;
+        public static int GameplaySpeedPercent1;
 
-        public static int GameplaySpeedPercent2 = 125;
+        public static int GameplaySpeedPercent2;
 
-        public static int GameplaySpeedPercent3 = 150;
+        public static int GameplaySpeedPercent3;
 
-        public static int GameplaySpeedLabel1 = 1;
+        public static int GameplaySpeedLabel1;
 
-        public static int GameplaySpeedLabel2 = 2;
+        public static int GameplaySpeedLabel2;
 
-        public static int GameplaySpeedLabel3 = 3;
+        public static int GameplaySpeedLabel3;
 
-        public static int GameplaySpeedLabel4 = 4;
+        public static int GameplaySpeedLabel4;
 
-        public static int GameplaySpeedLabel5 = 5;
+        public static int GameplaySpeedLabel5;
 
-        public static int GameAutoplaySpeedPercent = 100;
+        public static int GameAutoplaySpeedPercent;
 
         // Comma-separated chances (percent) of one more extra turn, by the number of extra turns already taken.
-        public static string PvpExtraTurnLimit = "";
+        public static string PvpExtraTurnLimit;
 
-        public static string DungeonExtraTurnLimit = "";
+        public static string DungeonExtraTurnLimit;
 
-        public static string CampaignExtraTurnLimit = "";
+        public static string CampaignExtraTurnLimit;
 
         public static int GetSecretLocationId()
         {

@@ -9,16 +9,16 @@ namespace Lornetro
 	/// </summary>
 	public static class SacrificeVars
 	{
-		public static int unlockReqRank = 1;
-		public static int maxSacrifices = 5;
-		public static float resetAfterDuration = 30f;
-		public static int vortexLootRolls = 1;
-		public static float skillShardValue = 1f;
-		public static float rarityLevelFloat1 = 1f;
-		public static float rarityLevelFloat2 = 1f;
-		public static float rarityLevelFloat3 = 1f;
-		public static float rarityLevelFloat4 = 1f;
-		public static float rarityLevelFloat5 = 1f;
+		public static int unlockReqRank;
+		public static int maxSacrifices;
+		public static float resetAfterDuration;
+		public static int vortexLootRolls;
+		public static float skillShardValue;
+		public static float rarityLevelFloat1;
+		public static float rarityLevelFloat2;
+		public static float rarityLevelFloat3;
+		public static float rarityLevelFloat4;
+		public static float rarityLevelFloat5;
 
 		// Item definition ids that may not be sacrificed or sold, separated by ','.
 		public static string sacrificeBlockList = string.Empty;

@@ -78,6 +78,7 @@ namespace Program.Tests
 				data.GetAllTunableObjectsOfType(SimDataTypes.CharacterAbilityLevels)[FinisherId] =
 					new SimAbilityLevelDefinition { id = FinisherId, abilityId = FinisherId, maxLevel = 1, DataManager = data };
 			}
+			Energy(data);
 			SimCharacterDefinition hero = Character(data, HeroId, "hero", heroHp, heroAtk);
 			SimCharacterDefinition grunt = Character(data, GruntId, "grunt", gruntHp, gruntAtk);
 			if (blastCost > 0)
@@ -99,6 +100,15 @@ namespace Program.Tests
 			sim.SetupScenario(scenario);
 			sim.Tick();
 			sim.StartGame();
+		}
+
+		// The player rank data's energy, at level 1: none at the start, one more a turn, five at most.
+		internal static void Energy(SimDataManager data)
+		{
+			Dictionary<int, SimTunableObject> rank = data.GetAllTunableObjectsOfType(SimDataTypes.PlayerRankData);
+			rank[PlayerRankDataIndexes.EnergyStart] = new SimGrowthCurveDefinition { Data = new[] { 0 } };
+			rank[PlayerRankDataIndexes.EnergyInc] = new SimGrowthCurveDefinition { Data = new[] { 1 } };
+			rank[PlayerRankDataIndexes.EnergyMax] = new SimGrowthCurveDefinition { Data = new[] { 5 } };
 		}
 
 		static SimCharacterDefinition Character(SimDataManager data, int id, string name, int hp, int atk)
@@ -182,22 +192,31 @@ namespace Program.Tests
 		[Fact]
 		public void UsingAnAbilityPaysForIt()
 		{
-			OneOnOne battle = new OneOnOne(1000, 60, 1000, 20, blastCost: 3);
-			SimPlayerChallenger team = battle.sim.GetLocalPlayerChallenger();
-			SimPlayerAgent hero = team.playerAgents[0];
-			Func<int, Func<bool>> heroActed = count => () => battle.events.FindAll(e => e.type == (int)BlackSimEvent.Type.InteractionResulted && e.source == hero).Count == count;
-			battle.PlayOut(until: () => battle.Referee.IsWaitingForActions);
-			team.SetEnergy(4);
-			team.SetSpecialPoints(GlobalVars.SpecialMaxValue);
+			int tuned = GlobalVars.SpecialMaxValue;
+			GlobalVars.SpecialMaxValue = 100;
+			try
+			{
+				OneOnOne battle = new OneOnOne(1000, 60, 1000, 20, blastCost: 3);
+				SimPlayerChallenger team = battle.sim.GetLocalPlayerChallenger();
+				SimPlayerAgent hero = team.playerAgents[0];
+				Func<int, Func<bool>> heroActed = count => () => battle.events.FindAll(e => e.type == (int)BlackSimEvent.Type.InteractionResulted && e.source == hero).Count == count;
+				battle.PlayOut(until: () => battle.Referee.IsWaitingForActions);
+				team.SetEnergy(4);
+				team.SetSpecialPoints(GlobalVars.SpecialMaxValue);
 
-			battle.PlayOut(until: heroActed(1), heroAction: OneOnOne.BlastId);
-			Assert.Equal(1, team.energyPoints);
-			Assert.True(team.IsSpecialFull());
+				battle.PlayOut(until: heroActed(1), heroAction: OneOnOne.BlastId);
+				Assert.Equal(1, team.energyPoints);
+				Assert.True(team.IsSpecialFull());
 
-			// The special empties the bar; the strike itself earns a little back.
-			battle.PlayOut(until: heroActed(2), heroAction: OneOnOne.FinisherId);
-			Assert.False(team.IsSpecialFull());
-			Assert.True(team.specialPoints < GlobalVars.SpecialMaxValue / 10);
+				// The special empties the bar; the strike itself earns a little back.
+				battle.PlayOut(until: heroActed(2), heroAction: OneOnOne.FinisherId);
+				Assert.False(team.IsSpecialFull());
+				Assert.True(team.specialPoints < GlobalVars.SpecialMaxValue / 10);
+			}
+			finally
+			{
+				GlobalVars.SpecialMaxValue = tuned;
+			}
 		}
 
 		[Fact]

@@ -41,6 +41,7 @@ namespace Program.Tests
 			});
 			data.UpdateData(attack);
 
+			OneOnOne.Energy(data);
 			data.UpdateData(Character(data, HeroId, "hero", 300, 60));
 			data.UpdateData(Character(data, GruntId, "grunt", 80, 20));
 			return data;

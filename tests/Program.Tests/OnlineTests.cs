@@ -99,7 +99,7 @@ namespace Program.Tests
 			{
 				HttpListenerContext context = listener.GetContext();
 				context.Response.StatusCode = 500;
-				context.Response.Headers[Headers.XHttpErrorReason] = ((int)ApplicationCode.SessionExpired).ToString();
+				context.Response.Headers[Headers.XHttpErrorReason] = ((int)ApplicationCode.HttpServerServiceUnavailable).ToString();
 				context.Response.Close();
 			});
 
@@ -128,7 +128,7 @@ namespace Program.Tests
 
 				await server.WaitAsync(TimeSpan.FromSeconds(5));
 				Assert.Equal(500, status);
-				Assert.Equal((int)ApplicationCode.SessionExpired, reason);
+				Assert.Equal((int)ApplicationCode.HttpServerServiceUnavailable, reason);
 				Assert.Null(handle.Response);
 			}
 			finally

@@ -11,11 +11,6 @@ namespace online.client.services.gifting
 	/// </summary>
 	public class GiftingClient : AbstractServiceClient, IGiftingClient
 	{
-		/// <summary>
-		/// Meta key of an item that may not be given away.
-		/// </summary>
-		public const string LockedMetaKey = "locked";
-
 		private readonly ItemTxClient _itemTxClient;
 		private readonly GiftCache _cache = new GiftCache();
 
@@ -171,7 +166,7 @@ namespace online.client.services.gifting
 
 		/// <summary>
 		/// Checks gifts about to be sent: each must have a known definition, and a gift card must
-		/// be the user's and not locked. Fills the results and tells whether all passed.
+		/// be the user's. Fills the results and tells whether all passed.
 		/// </summary>
 		public bool ValidGiftDefsAndCheckLockedItems(SendGiftDTO[] sendGifts, SendGiftCardDTO[] sendGiftCards, GiftResultDTO[] giftResults, GiftResultDTO[] giftCardResults)
 		{
@@ -197,10 +192,6 @@ namespace online.client.services.gifting
 				if (!_cache.giftCards.TryGetValue(sendGiftCards[i].giftCard_id, out card) || !_cache.giftDefs.ContainsKey(card.giftDef_id))
 				{
 					result = GiftResult.FAILURE_NOT_FOUND;
-				}
-				else if (card.meta != null && card.meta.Contains("\"" + LockedMetaKey + "\":\"true\""))
-				{
-					result = GiftResult.FAILURE_ITEM_LOCKED;
 				}
 				valid &= result == GiftResult.SUCCESS;
 				if (giftCardResults != null && i < giftCardResults.Length)
