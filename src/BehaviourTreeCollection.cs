@@ -69,11 +69,6 @@ public class BehaviourTreeCollection
         return name;
     }
 
-    public bool HasTree(string name)
-    {
-        return !string.IsNullOrEmpty(name) && _trees.ContainsKey(GetTreeName(name));
-    }
-
     public void AddTree(string name, BehaviourTree tree)
     {
         if (string.IsNullOrEmpty(name) || tree == null)

@@ -15,7 +15,6 @@ public class BlackSimManager : SimManager
     public SimBattleReport battleReport = new SimBattleReport();
     public BehaviourTreeCollection BTreeCollection;
 
-    private readonly int randomSeed;
     private readonly bool isMultiplayer;
     private readonly bool isAPVPEnabled;
     private bool localPlayerDraw;
@@ -24,7 +23,6 @@ public class BlackSimManager : SimManager
     public BlackSimManager(SimDataManager dataManager, int randomSeed, bool isMultiplayer, bool isAPVPEnabled, IFirstTurnDecider firstTurnDecider)
     {
         this.dataManager = dataManager;
-        this.randomSeed = randomSeed;
         this.isMultiplayer = isMultiplayer;
         this.isAPVPEnabled = isAPVPEnabled;
         activeState = new BlackSimState(randomSeed, this, firstTurnDecider);
@@ -51,11 +49,6 @@ public class BlackSimManager : SimManager
     public bool IsAPVPEnabled
     {
         get { return isAPVPEnabled; }
-    }
-
-    public int RandomSeed
-    {
-        get { return randomSeed; }
     }
 
     protected override SimCommandLogEntry CreateLogEntry(ushort frameIndex, SimCommand command)

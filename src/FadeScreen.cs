@@ -4,7 +4,7 @@ using UnityEngine;
 // Class: FadeScreen
 //
 // A black overlay over the scene: FadeIn clears it over fadeDuration seconds
-// (the scene fades in), FadeOut darkens it again.
+// (the scene fades in).
 //
 public class FadeScreen : MonoBehaviour
 {
@@ -26,11 +26,6 @@ public class FadeScreen : MonoBehaviour
     public IEnumerator FadeIn()
     {
         yield return StartCoroutine(Fade(1f, 0f));
-    }
-
-    public IEnumerator FadeOut()
-    {
-        yield return StartCoroutine(Fade(0f, 1f));
     }
 
     private IEnumerator Fade(float from, float to)

@@ -8,8 +8,6 @@ public class UnitySimDriver
     private readonly SimManager simManager;
     private readonly ISimSynchro simSynchro;
 
-    public int TickCount { get; private set; }
-
     public UnitySimDriver(SimManager simManager, ISimSynchro simSynchro)
     {
         this.simManager = simManager;
@@ -19,17 +17,11 @@ public class UnitySimDriver
 
     private void OnSynchroTick()
     {
-        TickCount++;
         simManager.Tick();
     }
 
     public void OnTickEnd()
     {
         simSynchro.InduceTick();
-    }
-
-    public void Dispose()
-    {
-        simSynchro.OnTick -= OnSynchroTick;
     }
 }

@@ -21,24 +21,9 @@ namespace GARLETOR
             entries = new List<SimCommandLogEntry>(size);
         }
 
-        public int Count
-        {
-            get { return entries.Count; }
-        }
-
-        public List<SimCommandLogEntry> Entries
-        {
-            get { return entries; }
-        }
-
         public void Add(SimCommandLogEntry entry)
         {
             entries.Add(entry);
-        }
-
-        public void Clear()
-        {
-            entries.Clear();
         }
 
         public virtual void SaveGameSpecificData(BinaryWriter bw)

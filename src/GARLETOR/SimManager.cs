@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 
 namespace GARLETOR
 {
@@ -97,26 +96,12 @@ namespace GARLETOR
             return commandLog.ToBytes();
         }
 
-        public bool LoadCommandLog(byte[] data)
-        {
-            using (MemoryStream stream = new MemoryStream(data))
-            {
-                BinaryReader br = new BinaryReader(stream);
-                return commandLog.Load(br, this);
-            }
-        }
-
         public void AddSimEvent(SimEvent simEvent)
         {
             if (simEvent != null)
             {
                 bufferedEvents.Add(simEvent);
             }
-        }
-
-        public List<SimEvent> BufferedEvents
-        {
-            get { return bufferedEvents; }
         }
 
         // Hands the events raised so far to the listeners, in the order they were raised.

@@ -6,7 +6,6 @@ namespace common.x.tinyjson
 	public enum EncodeOptions
 	{
 		None = 0,
-		PrettyPrint = 1,
 		NoTypeHints = 2,
 		IncludePublicProperties = 4,
 		EnforceHierarchyOrder = 8

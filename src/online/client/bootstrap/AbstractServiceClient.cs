@@ -32,11 +32,6 @@ namespace online.client.bootstrap
 			return new GetServiceRequest<TReq, TResp>(requestFactory, null);
 		}
 
-		protected IServiceRequest<TResp> CreateDeleteServiceRequest<TReq, TResp>()
-		{
-			return new DeleteServiceRequest<TReq, TResp>(requestFactory, null);
-		}
-
 		protected IServiceRequest CreatePostServiceRequest<TReq>()
 		{
 			return new ServiceRequestWithoutResponse<object>(CreatePostServiceRequest<TReq, object>());

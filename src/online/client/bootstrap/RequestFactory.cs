@@ -23,7 +23,6 @@ namespace online.client.bootstrap
 			ClientVersion = clientVersion;
 			HttpProvider = httpProvider;
 			Logger = logger;
-			UseHttps = useHttps;
 			BaseUrl = ApplyHttps(baseUrl, useHttps);
 			this.authenticator = authenticator ?? new Authenticator();
 			DefaultHeaders = defaultHeaders != null ? new Dictionary<string, string>(defaultHeaders) : new Dictionary<string, string>();
@@ -38,8 +37,6 @@ namespace online.client.bootstrap
 		public string ClientVersion { get; private set; }
 
 		public string BaseUrl { get; set; }
-
-		public UseHttps UseHttps { get; private set; }
 
 		public IHttpProvider HttpProvider { get; private set; }
 
@@ -60,11 +57,6 @@ namespace online.client.bootstrap
 		public void AddFailureHandler(Func<IRequestInfo, int, string, bool> handler)
 		{
 			failureHandlers.Add(handler);
-		}
-
-		public void RemoveFailureHandler(Func<IRequestInfo, int, string, bool> handler)
-		{
-			failureHandlers.Remove(handler);
 		}
 
 		public long NextRequestId()

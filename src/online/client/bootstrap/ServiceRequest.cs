@@ -63,11 +63,6 @@ namespace online.client.bootstrap
 
 		public ApplicationCode ApplicationCode { get; private set; }
 
-		public string Method
-		{
-			get { return method; }
-		}
-
 		public string Description
 		{
 			get { return method + " " + (EndpointUrl ?? (route != null ? route.Path : typeof(TReq).Name)); }
@@ -86,16 +81,6 @@ namespace online.client.bootstrap
 		public IRequestHandle<TResp> Handle
 		{
 			get { return this; }
-		}
-
-		public bool IsDone
-		{
-			get { return state == State.Done; }
-		}
-
-		public bool Succeeded
-		{
-			get { return state == State.Done && succeeded; }
 		}
 
 		#region IRequestInfo
@@ -467,11 +452,6 @@ namespace online.client.bootstrap
 		}
 
 		#region IEnumerator
-
-		public object PostBody
-		{
-			get { return postBody; }
-		}
 
 		public object Current
 		{

@@ -26,15 +26,6 @@ namespace online.client.bootstrap
 			Timeout = System.Threading.Timeout.InfiniteTimeSpan
 		};
 		private static int generation;
-		private static int pending;
-
-		/// <summary>
-		/// Calls sent whose callbacks have not run yet.
-		/// </summary>
-		public static int PendingCalls
-		{
-			get { return pending; }
-		}
 
 		public static void ResetStaticVariables()
 		{
@@ -43,7 +34,6 @@ namespace online.client.bootstrap
 			while (completed.TryDequeue(out ignored))
 			{
 			}
-			pending = 0;
 		}
 
 		/// <summary>
@@ -58,7 +48,6 @@ namespace online.client.bootstrap
 				{
 					continue;
 				}
-				Interlocked.Decrement(ref pending);
 				try
 				{
 					item.Value();
@@ -125,7 +114,6 @@ namespace online.client.bootstrap
 		                         OnHttpCallSuccess onCallSuccess, OnHttpCallFailure onCallFailure, float timeout)
 		{
 			int sentIn = generation;
-			Interlocked.Increment(ref pending);
 			if (headers != null)
 			{
 				foreach (string name in headers.AllKeys)

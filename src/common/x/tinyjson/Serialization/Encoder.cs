@@ -13,7 +13,6 @@ namespace common.x.tinyjson.Serialization
 	{
 		private readonly StringBuilder builder = new StringBuilder();
 		private readonly EncodeOptions options;
-		private int indent;
 
 		private Encoder(EncodeOptions options)
 		{
@@ -25,11 +24,6 @@ namespace common.x.tinyjson.Serialization
 			Encoder encoder = new Encoder(options);
 			encoder.EncodeValue(value, false);
 			return encoder.builder.ToString();
-		}
-
-		private bool PrettyPrint
-		{
-			get { return (options & EncodeOptions.PrettyPrint) == EncodeOptions.PrettyPrint; }
 		}
 
 		private bool TypeHints
@@ -121,7 +115,7 @@ namespace common.x.tinyjson.Serialization
 					WriteKey(pair.Key, ref first);
 					EncodeValue(pair.Value, false);
 				}
-				EndObject(first);
+				EndObject();
 			}
 		}
 
@@ -149,7 +143,7 @@ namespace common.x.tinyjson.Serialization
 				WriteKey(member.Name, ref first);
 				EncodeValue(memberValue, memberValue != null && memberValue.GetType() != member.Type);
 			}
-			EndObject(first);
+			EndObject();
 		}
 
 		private void EncodeDictionary(IDictionary value)
@@ -167,7 +161,7 @@ namespace common.x.tinyjson.Serialization
 				WriteKey(Convert.ToString(entry.Key, CultureInfo.InvariantCulture), ref first);
 				EncodeValue(entry.Value, valueType != null && entry.Value != null && entry.Value.GetType() != valueType);
 			}
-			EndObject(first);
+			EndObject();
 		}
 
 		private void EncodeArray(IEnumerable value)
@@ -182,7 +176,6 @@ namespace common.x.tinyjson.Serialization
 				elementType = value.GetType().GetGenericArguments()[0];
 			}
 			builder.Append('[');
-			indent++;
 			bool first = true;
 			foreach (object item in value)
 			{
@@ -191,13 +184,7 @@ namespace common.x.tinyjson.Serialization
 					builder.Append(',');
 				}
 				first = false;
-				NewLine();
 				EncodeValue(item, elementType != null && item != null && item.GetType() != elementType);
-			}
-			indent--;
-			if (!first)
-			{
-				NewLine();
 			}
 			builder.Append(']');
 		}
@@ -205,16 +192,10 @@ namespace common.x.tinyjson.Serialization
 		private void BeginObject()
 		{
 			builder.Append('{');
-			indent++;
 		}
 
-		private void EndObject(bool empty)
+		private void EndObject()
 		{
-			indent--;
-			if (!empty)
-			{
-				NewLine();
-			}
 			builder.Append('}');
 		}
 
@@ -225,18 +206,8 @@ namespace common.x.tinyjson.Serialization
 				builder.Append(',');
 			}
 			first = false;
-			NewLine();
 			EncodeString(key);
-			builder.Append(PrettyPrint ? ": " : ":");
-		}
-
-		private void NewLine()
-		{
-			if (PrettyPrint)
-			{
-				builder.Append('\n');
-				builder.Append('\t', indent);
-			}
+			builder.Append(':');
 		}
 
 		private void EncodeString(string value)
