@@ -26,7 +26,7 @@ using online.common.services.itemtx;
 
 namespace StandInServer
 {
-	public class GameServer : IDisposable
+	public partial class GameServer : IDisposable
 	{
 		public const string ServicePath = "/blackcomb-backend-service";
 
@@ -60,7 +60,25 @@ namespace StandInServer
 				{ "/blackcombChallenge/collectRewards", CollectChallengeRewards },
 				{ "/blackcombQuestSysStart", StartQuests },
 				{ "/blackcombFragmentClaim", ClaimFromFragments },
+				{ "/blackcombFragmentConvert", ConvertFragments },
 				{ "/blackcombItemTxUpdate", UpdateItems },
+				{ "/blackcombGacha", OpenGacha },
+				{ "/blackcombSacrifice", Sacrifice },
+				{ "/blackcombSacrificeLoot", SacrificeLoot },
+				{ "/blackcombIntervalRewardFirstInteract", FirstIntervalRewardInteraction },
+				{ "/blackcombIntervalRewardClaim", ClaimIntervalReward },
+				{ "/blackcombCheat", Cheat },
+				{ "/blackcombMatchStart", MatchStart },
+				{ "/blackcombMatchEnd", MatchEnd },
+				{ "/blackcombMatchStartAndEnd", MatchStartAndEnd },
+				{ "/blackcombMatchError", MatchError },
+				{ "/blackcombRevive", Revive },
+				{ "/asyncPVPOpponents", PvpOpponents },
+				{ "/asyncPVPMatchStart", PvpMatchStart },
+				{ "/asyncPVPMatchEnd", PvpMatchEnd },
+				{ "/asyncPVPTeamUpdate", PvpTeamUpdate },
+				{ "/asyncPVPGetDefenseTeam", PvpDefenseTeam },
+				{ "/asyncPVPGetPlayerData", PvpPlayerData },
 			};
 		}
 
@@ -209,238 +227,11 @@ namespace StandInServer
 		private readonly Dictionary<string, BlackcombTeamDeckDto[]> teamDecks = new Dictionary<string, BlackcombTeamDeckDto[]>();
 		private readonly Dictionary<string, int> defaultDecks = new Dictionary<string, int>();
 
-		// The daily rewards' login streak: its length and the player's local day of the last collection.
-		private int loginSequence;
-		private DateTime? lastLoginLocalDay;
-		public const long DailyRewardItemDefId = 3002;
-		public const int DailyRewardPerStreakDay = 100;
-
-		// The game's tuning data, as the server holds it (fragment recipes and the like); none until it is given.
-		public Lornetro.SimDataManager Data;
-
-		private ItemDelta Debit(long[] item, int quantity)
+		// The game's data, as the server holds it (item definitions, loot tables, quests and the like); none until it is given.
+		public Lornetro.SimDataManager Data
 		{
-			item[2] -= quantity;
-			ItemInstanceDTO instance = new ItemInstanceDTO { id = item[0], itemDef_id = item[1], quantity = (int)item[2], level = 1 };
-			return new ItemDelta { itemInstance_id = item[0], itemDef_id = item[1], quantityDelta = -quantity, itemInstance = instance };
-		}
-
-		// Turns the fragment recipe's quantity of fragments into a new instance of the item they make.
-		private object ClaimFromFragments(Route route, object request, object response)
-		{
-			BlackcombFragmentClaimRequest req = (BlackcombFragmentClaimRequest)request;
-			BlackcombFragmentClaimResponse resp = (BlackcombFragmentClaimResponse)response;
-			Lornetro.SimFragmentDefinition recipe = Data == null ? null
-				: Data.GetTunableObjectOfType(Lornetro.SimDataTypes.Fragments, (int)req.fragmentDefId) as Lornetro.SimFragmentDefinition;
-			long[] fragments = Player.Items.FirstOrDefault(i => i[1] == req.fragmentDefId);
-			if (recipe == null || recipe.quantityRequired <= 0 || recipe.itemDefId == 0)
-			{
-				resp.result = BlackcombFragmentClaimResponse.INVALID_FRAGMENT_CONFIG;
-				return resp;
-			}
-			if (fragments == null || fragments[2] < recipe.quantityRequired)
-			{
-				resp.result = BlackcombFragmentClaimResponse.INSUFFICIENT_QUANTITY;
-				return resp;
-			}
-			ItemDelta spent = Debit(fragments, recipe.quantityRequired);
-			long[] made = { Player.Items.Max(i => i[0]) + 1, recipe.itemDefId, Math.Max(1, recipe.itemQuantityRedeemed) };
-			Player.Items.Add(made);
-			ItemInstanceDTO instance = new ItemInstanceDTO { id = made[0], itemDef_id = made[1], quantity = (int)made[2], level = 1, createdOn = DateTime.UtcNow };
-			ItemDelta gained = new ItemDelta { itemInstance_id = made[0], itemDef_id = made[1], quantityDelta = (int)made[2], itemInstance = instance };
-			resp.result = BlackcombFragmentClaimResponse.SUCCESS;
-			resp.rewards = TxOutput(new[] { spent, gained });
-			return resp;
-		}
-
-		// The player's item slots, and the level of each item instance whose level has changed from the first.
-		public readonly List<ItemSlotDTO> Slots = new List<ItemSlotDTO>();
-		private readonly Dictionary<long, int> levels = new Dictionary<long, int>();
-
-		private int LevelOf(long instanceId)
-		{
-			int level;
-			return levels.TryGetValue(instanceId, out level) ? level : 1;
-		}
-
-		// The player's start, with the player's item slots (where the server has any) and item levels.
-		private object Start(Route route, object request, object response)
-		{
-			BlackcombStartResponse resp = Player.Start(route, request, response) as BlackcombStartResponse;
-			if (resp == null || resp.startItemTxResponse == null)
-			{
-				return resp ?? response;
-			}
-			if (Slots.Count > 0)
-			{
-				resp.startItemTxResponse.userItemSlots = Slots.ToArray();
-			}
-			if (levels.Count > 0 && resp.startItemTxResponse.userItemInstances != null)
-			{
-				foreach (ItemInstanceDTO instance in resp.startItemTxResponse.userItemInstances)
-				{
-					instance.level = LevelOf(instance.id);
-				}
-			}
-			return resp;
-		}
-
-		// Replays the client's inventory commands on the player's items; the first one that can't be done refuses them all.
-		private object UpdateItems(Route route, object request, object response)
-		{
-			BlackcombItemTxUpdateRequest req = (BlackcombItemTxUpdateRequest)request;
-			BlackcombItemTxUpdateResponse resp = (BlackcombItemTxUpdateResponse)response;
-			List<long[]> before = Player.Items.Select(i => (long[])i.Clone()).ToList();
-			Dictionary<long, int> levelsBefore = new Dictionary<long, int>(levels);
-			List<ItemDelta> deltas = new List<ItemDelta>();
-			string failure = null;
-			foreach (online.common.services.itemtx.client.ItemTxCommandDTO command in req.Commands ?? new List<online.common.services.itemtx.client.ItemTxCommandDTO>())
-			{
-				failure = command.Type == "ExpandSlot" ? ExpandSlot(JSON.Load(command.Data), deltas) : ItemTxResultCodes.FAILED_BAD_DATA;
-				if (failure != null)
-				{
-					break;
-				}
-			}
-			if (failure != null)
-			{
-				Player.Items.Clear();
-				Player.Items.AddRange(before);
-				levels.Clear();
-				foreach (KeyValuePair<long, int> level in levelsBefore)
-				{
-					levels[level.Key] = level.Value;
-				}
-				deltas.Clear();
-			}
-			resp.Result = failure ?? ItemTxResultCodes.OK;
-			resp.ErrorString = failure ?? string.Empty;
-			resp.Output = TxOutput(deltas);
-			return resp;
-		}
-
-		// Pays the next expansion of the slot (by the game's tuning) and raises the slot's expansion item to its limit.
-		private string ExpandSlot(Variant command, List<ItemDelta> deltas)
-		{
-			long slotId = (long)command["SlotId"];
-			long payItemDefId = (long)command["PayItemDefId"];
-			long expansionId = (long)command["ExpansionItemInstanceId"];
-			List<Lornetro.SimSlotExpansionDefinition> expansions;
-			long[] expansion = Player.Items.FirstOrDefault(i => i[0] == expansionId);
-			if (Data == null || Data.SlotExpansionIndex == null || !Data.SlotExpansionIndex.TryGetValue(slotId, out expansions) || expansion == null)
-			{
-				return ItemTxResultCodes.FAILED_BAD_DATA;
-			}
-			Lornetro.SimSlotExpansionDefinition next = expansions.FirstOrDefault(e => e.limitExpansion > LevelOf(expansionId));
-			if (next == null || (long)command["CurrentExpansionLimit"] != LevelOf(expansionId))
-			{
-				return ItemTxResultCodes.FAILED_BAD_DATA;
-			}
-			long cost = payItemDefId == next.item1 ? next.cost1 : payItemDefId == next.item2 ? next.cost2 : -1;
-			long[] pay = Player.Items.FirstOrDefault(i => i[1] == payItemDefId);
-			if (cost < 0 || pay == null || pay[2] < cost)
-			{
-				return ItemTxResultCodes.FAILED_INV__NO_ITEMS;
-			}
-			deltas.Add(Debit(pay, (int)cost));
-			levels[expansionId] = next.limitExpansion;
-			ItemInstanceDTO raised = new ItemInstanceDTO { id = expansion[0], itemDef_id = expansion[1], quantity = (int)expansion[2], level = next.limitExpansion };
-			deltas.Add(new ItemDelta { itemInstance_id = expansion[0], itemDef_id = expansion[1], levelDelta = next.limitExpansion - (int)command["CurrentExpansionLimit"], itemInstance = raised });
-			return null;
-		}
-
-		// The player's quest instances; each change of one raises its changeNumber above all before.
-		public readonly List<BlackcombQuestDTO> Quests = new List<BlackcombQuestDTO>();
-		public const string QuestCacheKey = "BlackcombQuestInstance";
-
-		// The quest instances changed since the change number the client's cache hash names, and the newest change number.
-		private object StartQuests(Route route, object request, object response)
-		{
-			StartBlackcombQuestClientRequest req = (StartBlackcombQuestClientRequest)request;
-			StartBlackcombQuestClientResponse resp = (StartBlackcombQuestClientResponse)response;
-			string known;
-			int since = 0;
-			if (req != null && req.cacheHash != null && req.cacheHash.TryGetValue(QuestCacheKey, out known))
-			{
-				int.TryParse(known, out since);
-			}
-			int newest = Quests.Count == 0 ? 0 : Quests.Max(q => q.changeNumber);
-			resp.errorRecovery = since > newest;
-			resp.questInstances = Quests.Where(q => resp.errorRecovery || q.changeNumber > since).ToArray();
-			resp.cacheHash = new Dictionary<string, string> { { QuestCacheKey, newest.ToString() } };
-			return resp;
-		}
-
-		// Today's daily challenges of the player, as the client was sent them.
-		public readonly List<DailyChallengeDto> DailyChallenges = new List<DailyChallengeDto>();
-
-		// Credits a quantity of an item definition to the player and answers the changed instance.
-		private ItemInstanceDTO Credit(long itemDefId, int quantity)
-		{
-			long[] item = Player.Items.FirstOrDefault(i => i[1] == itemDefId);
-			if (item == null)
-			{
-				item = new long[] { Player.Items.Count == 0 ? 1 : Player.Items.Max(i => i[0]) + 1, itemDefId, 0 };
-				Player.Items.Add(item);
-			}
-			item[2] += quantity;
-			return new ItemInstanceDTO { id = item[0], itemDef_id = item[1], quantity = (int)item[2], level = 1, createdOn = DateTime.UtcNow };
-		}
-
-		private static ItemTxResponse.TxOutputDTO TxOutput(IEnumerable<ItemDelta> deltas)
-		{
-			ItemDelta[] all = deltas.ToArray();
-			return new ItemTxResponse.TxOutputDTO
-			{
-				serverTime = DateTime.UtcNow,
-				txInstanceOutputs = new[]
-				{
-					new ItemTxResponse.TxOutputDTO.TxInstanceOutputDTO
-					{
-						quantity = 1,
-						result = ItemTxResponse.Result.Success,
-						itemDeltas = all,
-						itemsChanged = all.Select(d => d.itemInstance).ToArray()
-					}
-				}
-			};
-		}
-
-		// Pays each completed daily challenge's rewards once; a challenge not completed (or already paid) fails the call.
-		private object CollectChallengeRewards(Route route, object request, object response)
-		{
-			CollectChallengeRewardsRequest req = (CollectChallengeRewardsRequest)request;
-			CollectChallengeRewardsResponse resp = (CollectChallengeRewardsResponse)response;
-			List<DailyChallengeDto> collected = new List<DailyChallengeDto>();
-			foreach (long id in req.dailyChallengeIds ?? new List<long>())
-			{
-				DailyChallengeDto challenge = DailyChallenges.FirstOrDefault(c => c.Id == id);
-				if (challenge == null || challenge.Status != DailyChallengeStatus.COMPLETED)
-				{
-					resp.result = CollectChallengeRewardsResponse.Result.FAILURE_REWARDS_NOT_COLLECTED;
-					resp.TxOutput = TxOutput(new ItemDelta[0]);
-					return resp;
-				}
-				collected.Add(challenge);
-			}
-			List<ItemDelta> deltas = new List<ItemDelta>();
-			foreach (DailyChallengeDto challenge in collected)
-			{
-				challenge.Status = DailyChallengeStatus.REWARDED;
-				foreach (Variant reward in (ProxyArray)JSON.Load(string.IsNullOrEmpty(challenge.Rewards) ? "[]" : challenge.Rewards))
-				{
-					long defId = (long)reward["itemDefId"];
-					int quantity = (int)reward["quantity"];
-					deltas.Add(new ItemDelta { itemInstance_id = 0, itemDef_id = defId, quantityDelta = quantity, itemInstance = Credit(defId, quantity) });
-				}
-			}
-			foreach (ItemDelta delta in deltas)
-			{
-				delta.itemInstance_id = delta.itemInstance.id;
-			}
-			resp.result = CollectChallengeRewardsResponse.Result.SUCCESS;
-			resp.TxOutput = TxOutput(deltas);
-			return resp;
+			get { return Player.Data; }
+			set { Player.Data = value; }
 		}
 
 		// Links an identity with the player's account, as done from another device.
@@ -570,9 +361,13 @@ namespace StandInServer
 		// Saves a mode's decks where every character in them is the player's; answers the mode's saved decks.
 		private object UpdateTeamDecks(Route route, object request, object response)
 		{
-			BlackcombUpdateTeamDecksRequest req = (BlackcombUpdateTeamDecksRequest)request;
-			BlackcombUpdateTeamDecksReponse resp = (BlackcombUpdateTeamDecksReponse)response;
-			HashSet<long> owned = new HashSet<long>(Player.Items.Select(item => item[0]));
+			return SaveTeamDecks((BlackcombUpdateTeamDecksRequest)request);
+		}
+
+		private BlackcombUpdateTeamDecksReponse SaveTeamDecks(BlackcombUpdateTeamDecksRequest req)
+		{
+			BlackcombUpdateTeamDecksReponse resp = new BlackcombUpdateTeamDecksReponse();
+			HashSet<long> owned = new HashSet<long>(Player.Items.Select(item => item.id));
 			bool valid = req.updatedTeamDecks != null && req.defaultDeckId >= 0 && req.defaultDeckId < req.updatedTeamDecks.Length
 				&& req.updatedTeamDecks.All(deck => deck != null && new[] { deck.e1, deck.e2, deck.e3, deck.a1, deck.a2, deck.a3 }
 					.All(id => id == 0 || owned.Contains(id)));
@@ -589,40 +384,6 @@ namespace StandInServer
 			resp.gameplayMode = req.gameplayMode;
 			resp.defaultDeckId = defaultDeck;
 			resp.updatedTeamDecks = saved ?? new BlackcombTeamDeckDto[0];
-			return resp;
-		}
-
-		// The first login of each local day collects the streak's reward; a missed day starts the streak again.
-		private object DailyRewards(Route route, object request, object response)
-		{
-			BlackcombDailyRewardsRequest req = (BlackcombDailyRewardsRequest)request;
-			BlackcombDailyRewardsResponse resp = (BlackcombDailyRewardsResponse)response;
-			StartDailyRewardsResponse rewards = resp.dailyRewardsResponse;
-			DateTime today = req.dailyRewardsRequest.loginLocalTime.Date;
-			int missedDays = lastLoginLocalDay.HasValue ? Math.Max(0, (int)(today - lastLoginLocalDay.Value).TotalDays - 1) : 0;
-			bool collect = !lastLoginLocalDay.HasValue || today > lastLoginLocalDay.Value;
-			if (collect)
-			{
-				loginSequence = missedDays > 0 ? 1 : loginSequence + 1;
-				lastLoginLocalDay = today;
-				int quantity = DailyRewardPerStreakDay * loginSequence;
-				ItemInstanceDTO instance = Credit(DailyRewardItemDefId, quantity);
-				rewards.txOutputs = new[] { TxOutput(new[] { new ItemDelta { itemInstance_id = instance.id, itemDef_id = instance.itemDef_id, quantityDelta = quantity, itemInstance = instance } }) };
-			}
-			else
-			{
-				rewards.txOutputs = new ItemTxResponse.TxOutputDTO[0];
-			}
-			rewards.userState = new DRUserStateDTO
-			{
-				loginSequence = loginSequence,
-				missedDays = missedDays,
-				streakBroken = collect && missedDays > 0,
-				lastLoginLocalTime = req.dailyRewardsRequest.loginLocalTime
-			};
-			Dtos.Set(resp.player, "level", Player.Level);
-			Dtos.Set(resp.player, "experience", Player.Experience);
-			Dtos.Set(resp.player, "progress", Player.Progress);
 			return resp;
 		}
 

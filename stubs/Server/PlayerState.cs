@@ -1,16 +1,18 @@
 // Stand-in for the game's server: the one player's state that its answers are made from.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using blackcomb.common.services;
 using blackcomb.common.services.asyncpvp;
 using blackcomb.common.services.challenges;
 using blackcomb.common.services.eventRewards;
+using blackcomb.common.services.inventory;
 using blackcomb.common.services.players;
+using blackcomb.common.services.quest;
 using blackcomb.common.services.teamdecks;
 using common.x.tinyjson;
+using Lornetro;
 using offerPacks;
-using online.common.services;
 using online.common.services.datastore2;
 using online.common.services.deeplink;
 using online.common.services.itemtx;
@@ -24,9 +26,14 @@ namespace StandInServer
 		public const long ServerBuildNumber = 1;
 		public const string ServerVersion = "1";
 
-		// A new player's first items: item definition id and quantity. The definitions themselves come with the
-		// game's tuning data, which the client reads from its own resources.
-		public static readonly long[][] StarterItems = { new long[] { 1, 1 } };
+		// A new player's first items: item definition id and quantity (the characters and items the game data defines,
+		// the currencies, the stamina generator and the slot expansions).
+		public static readonly long[][] StarterItems =
+		{
+			new long[] { ItemDefIds.STAMINA, 20 }, new long[] { ItemDefIds.STAMINA_GENERATOR, 1 }, new long[] { ItemDefIds.GOLD, 1000 },
+			new long[] { ItemDefIds.PREMIUM, 50 }, new long[] { ItemDefIds.ASYNCPVPTICKET, 5 },
+			new long[] { ItemDefIds.SLOT_EXPANSION_CHARACTERS, 1 }, new long[] { ItemDefIds.SLOT_EXPANSION_TALISMAN, 1 },
+		};
 
 		private static long nextUserId = 1000;
 
@@ -37,20 +44,31 @@ namespace StandInServer
 		public long Level = 1;
 		public int Experience;
 		public string Progress = string.Empty;
-		public readonly List<long[]> Items = new List<long[]>();
+		// The player's meta as the server keeps it (the interval rewards' claims...); exp_percent is computed on each answer.
+		public readonly Dictionary<string, string> Meta = new Dictionary<string, string>();
+		public BlackcombPartyDTO Party = new BlackcombPartyDTO();
+		public long RepCharacterSequence;
+		public long? ActiveQuestId;
 
-		// Async PvP: the opponents offered, and each finished attack (defender id, outcome).
-		public readonly List<AsyncPVPDefenderDTO> Opponents = new List<AsyncPVPDefenderDTO>
-		{
-			new AsyncPVPDefenderDTO { userId = 2001, playerLevel = 3, vp = 120, rank = 5, userInfo = new UserInfo { id = "2001", username = "rival1" } },
-			new AsyncPVPDefenderDTO { userId = 2002, playerLevel = 4, vp = 150, rank = 4, userInfo = new UserInfo { id = "2002", username = "rival2" } },
-		};
+		// The player's items, the slots where they differ from the catalog's, and the generators' schedules.
+		public readonly List<ItemInstanceDTO> Items = new List<ItemInstanceDTO>();
+		public readonly List<ItemSlotDTO> Slots = new List<ItemSlotDTO>();
+		public readonly List<ItemTxScheduleInstanceDTO> Schedules = new List<ItemTxScheduleInstanceDTO>();
+		private long lastItemId;
+
+		// The game's data, as the server holds it (GameServer.Data).
+		public SimDataManager Data;
+
+		// Async PvP: the player's victory points, streak and defense team, and each finished attack (defender id, outcome).
+		public int VictoryPoints = -1;
+		public int Streak;
+		public BlackcombPartyDTO DefenseParty;
 		public readonly List<KeyValuePair<long, MatchOutcome>> Attacks = new List<KeyValuePair<long, MatchOutcome>>();
 
 		// The reward of the last finished PvP period, not yet claimed: reward tier, item definition id and quantity.
 		public long[] PeriodReward;
 
-		// The challenges (daily, missions, achievements) as they stand, sent with each match end.
+		// The challenges (daily, missions, achievements) as they stand, sent with the start and each match end.
 		public FetchChallengeResponse Challenges;
 
 		// Event rewards offered (the new player calendar; each txProgram a JSON list of TxProgramParam, the first granted)
@@ -60,7 +78,7 @@ namespace StandInServer
 		public DateTime NewPlayerFirstCollection;
 		public DateTime NewPlayerLastCollection;
 
-		// Product keys a deeplink can redeem: key -> item definition id and quantity; used keys are kept.
+		// Product keys a redeem code or a deeplink can redeem: key -> item definition id and quantity; used keys are kept.
 		public readonly Dictionary<string, long[]> ProductKeys = new Dictionary<string, long[]>();
 		public readonly HashSet<string> UsedProductKeys = new HashSet<string>();
 
@@ -73,13 +91,147 @@ namespace StandInServer
 			{
 				UserId = (nextUserId++).ToString();
 				AccountSecret = Guid.NewGuid().ToString("N");
-				long instanceId = 1;
 				foreach (long[] item in StarterItems)
 				{
-					Items.Add(new long[] { instanceId++, item[0], item[1] });
+					Add(item[0], (int)item[1]);
 				}
+				ProductKeys["WELCOME1"] = new long[] { ItemDefIds.GOLD, 500 };
+				EventRewards.AddRange(Catalog.NewPlayerCalendar());
+				Challenges = Catalog.Challenges(Data);
 			}
 			SessionToken = Guid.NewGuid().ToString("N");
+		}
+
+		public long NewItemId()
+		{
+			lastItemId = Math.Max(lastItemId, Items.Count == 0 ? 0 : Items.Max(i => i.id)) + 1;
+			return lastItemId;
+		}
+
+		// A new instance of an item definition, in its default slot's first free sequence.
+		public ItemInstanceDTO Add(long itemDefId, int quantity)
+		{
+			long slot = Catalog.DefaultSlot(itemDefId);
+			long sequence = Catalog.CurrencySequence(itemDefId);
+			while (sequence == 0 || Items.Any(i => i.itemSlot_id == slot && i.itemSlotSequence == sequence))
+			{
+				sequence++;
+			}
+			ItemInstanceDTO item = new ItemInstanceDTO
+			{
+				id = NewItemId(), itemDef_id = itemDefId, itemSlot_id = slot, itemSlotSequence = sequence, quantity = quantity, level = 1, meta = Catalog.NewMeta(itemDefId, 1),
+				user_id = UserId == null ? (long?)null : long.Parse(UserId), createdOn = DateTime.UtcNow
+			};
+			Items.Add(item);
+			if (itemDefId == ItemDefIds.STAMINA_GENERATOR)
+			{
+				Schedules.Add(new ItemTxScheduleInstanceDTO { id = item.id, itemTxScheduleDef_id = Level, itemInstance_id = item.id, lastRunOn = DateTime.UtcNow, nextRunOn = DateTime.UtcNow.AddSeconds(Catalog.StaminaSeconds) });
+			}
+			return item;
+		}
+
+		// Adds a quantity of an item definition (to its stack, where it stacks) and answers the changed instance.
+		public ItemDelta Credit(long itemDefId, int quantity)
+		{
+			ItemInstanceDTO item = Catalog.IsStackable(itemDefId) ? Items.FirstOrDefault(i => i.itemDef_id == itemDefId) : null;
+			if (item == null)
+			{
+				item = Add(itemDefId, quantity);
+			}
+			else
+			{
+				item.quantity += quantity;
+			}
+			return new ItemDelta { itemInstance_id = item.id, itemDef_id = itemDefId, itemSlot_id = item.itemSlot_id, itemSlotSequence = item.itemSlotSequence, quantityDelta = quantity, itemInstance = item.Clone() };
+		}
+
+		// Adds the items to the player's and answers with the deltas, as an inventory transaction does.
+		public ItemTxResponse.TxOutputDTO Grant(long itemDefId, int quantity)
+		{
+			return TxOutput(new[] { Credit(itemDefId, quantity) });
+		}
+
+		public static ItemTxResponse.TxOutputDTO TxOutput(IEnumerable<ItemDelta> deltas)
+		{
+			ItemDelta[] all = deltas.ToArray();
+			return new ItemTxResponse.TxOutputDTO
+			{
+				serverTime = DateTime.UtcNow,
+				txInstanceOutputs = new[]
+				{
+					new ItemTxResponse.TxOutputDTO.TxInstanceOutputDTO
+					{
+						quantity = 1,
+						result = ItemTxResponse.Result.Success,
+						itemDeltas = all,
+						itemsChanged = all.Select(d => d.itemInstance).ToArray()
+					}
+				}
+			};
+		}
+
+		// The player's meta as the client reads it: what the server keeps, and the progress to the next level by the
+		// game's player rank data.
+		public string MetaJson()
+		{
+			Dictionary<string, string> meta = new Dictionary<string, string>(Meta);
+			SimTunableObject curve = null;
+			float progress = 0;
+			if (Data != null && Data.GetAllTunableObjectsOfType(SimDataTypes.PlayerRankData).TryGetValue(PlayerRankDataIndexes.XP, out curve)
+				&& ((SimGrowthCurveDefinition)curve).Data.Length > Level)
+			{
+				int lastXp, nextLevel, nextXp;
+				PlayerRankDataIndexes.GetProgressToNextLevel(((SimGrowthCurveDefinition)curve).Data, (int)Level, out lastXp, out nextLevel, out nextXp);
+				progress = nextXp > lastXp ? (Experience - lastXp) / (float)(nextXp - lastXp) : 1f;
+			}
+			meta["exp_percent"] = progress.ToString(System.Globalization.CultureInfo.InvariantCulture);
+			return JSON.Dump(meta, EncodeOptions.NoTypeHints);
+		}
+
+		public BlackcombPlayerDTO PlayerDto()
+		{
+			return new BlackcombPlayerDTO
+			{
+				level = Level,
+				experience = Experience,
+				progress = Progress,
+				meta = MetaJson(),
+				partyDTO = new BlackcombPartyDTO(Party),
+				repCharacterSequence = RepCharacterSequence,
+				activeQuestId = ActiveQuestId,
+				versions = string.Empty,
+				newPlayerRewardVersion = 1,
+				newPlayerRewardCollectionSeq = NewPlayerRewardSeq,
+				newPlayerFirstCollection = NewPlayerFirstCollection,
+				newPlayerRewardCollectionTime = NewPlayerLastCollection,
+				newPlayerRewardsCompleted = EventRewards.Any(r => r.name == "newplayer") && NewPlayerRewardSeq >= EventRewards.Where(r => r.name == "newplayer").Max(r => r.sequence)
+			};
+		}
+
+		// Takes the player as the game's rules left it on the server's copy (level, experience, meta, party).
+		public void Update(BlackcombPlayerDTO player)
+		{
+			Level = player.level;
+			Experience = player.experience;
+			foreach (KeyValuePair<string, string> entry in MetaHelper.GetMetaMap(player.meta))
+			{
+				Meta[entry.Key] = entry.Value;
+			}
+			Meta.Remove("exp_percent");
+			Party = player.partyDTO ?? Party;
+			RepCharacterSequence = player.repCharacterSequence;
+		}
+
+		// The item system's start: the catalog made from the game data and the player's items, slots and schedules.
+		public StartItemTxSystemResponse ItemTxStart()
+		{
+			StartItemTxSystemResponse resp = Catalog.ItemTxStart(Data);
+			resp.userItemInstances = Items.Select(i => i.Clone()).ToArray();
+			resp.userItemSlots = resp.itemSlots.Select(s => Slots.FirstOrDefault(own => own.id == s.id) ?? s).Concat(Slots.Where(own => !resp.itemSlots.Any(s => s.id == own.id))).ToArray();
+			resp.userItemTxScheduleInstances = Schedules.Select(s => s.Clone()).ToArray();
+			resp.userItemTxParamDelayed = new ItemTxParamDelayedDTO[0];
+			resp.serverTime = DateTime.UtcNow;
+			return resp;
 		}
 
 		// The answer of a route with no handler of its own: the response as made from the request.
@@ -87,10 +239,6 @@ namespace StandInServer
 		{
 			switch (route.Path)
 			{
-				case "/asyncPVPOpponents":
-					((AsyncPVPOpponentsResponse)response).result = AsyncPVPOpponentsResponse.Result.Success;
-					((AsyncPVPOpponentsResponse)response).opponents = new List<AsyncPVPDefenderDTO>(Opponents);
-					break;
 				case "/asyncPVPPeriodReward":
 					AsyncPVPPeriodRewardResponse period = (AsyncPVPPeriodRewardResponse)response;
 					period.result = AsyncPVPPeriodRewardResponse.Result.Success;
@@ -102,15 +250,6 @@ namespace StandInServer
 						PeriodReward = null;
 					}
 					break;
-				case "/asyncPVPMatchEnd":
-					AsyncPVPMatchEndRequest end = (AsyncPVPMatchEndRequest)request;
-					Attacks.Add(new KeyValuePair<long, MatchOutcome>(end.matchId, end.matchOutcome));
-					((AsyncPVPMatchEndResponse)response).result = AsyncPVPMatchEndResponse.Result.Success;
-					((AsyncPVPMatchEndResponse)response).rewards = null;
-					((AsyncPVPMatchEndResponse)response).player = null;
-					((AsyncPVPMatchEndResponse)response).challengeResponse = Challenges;
-					((AsyncPVPMatchEndResponse)response).rewardResp = null;
-					break;
 				case "/blackcombEventRewards":
 					((BlackcombEventRewardsDataResponse)response).result = "ok";
 					((BlackcombEventRewardsDataResponse)response).rewardData = EventRewards.ToArray();
@@ -120,6 +259,8 @@ namespace StandInServer
 					return CollectNewPlayerReward((CollectNewPlayerRewardRequest)request, (CollectNewPlayerRewardResponse)response);
 				case "/deeplink/{ukey}/click":
 					return Click((ClickRequest)request, (ClickResponse)response);
+				case "/productkeys/redeem":
+					return Redeem(((RedeemProductKeyRequest)request).productKey);
 				case "/offerPackUpdate":
 					double now = (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
 					foreach (string key in ((OfferPackUpdateRequest)request).LastOfferedTypes ?? new string[0])
@@ -132,56 +273,14 @@ namespace StandInServer
 			return response;
 		}
 
-		// Adds the items to the player's and answers with the deltas, as an inventory transaction does.
-		public ItemTxResponse.TxOutputDTO Grant(long itemDefId, int quantity)
-		{
-			long[] item = Items.FirstOrDefault(i => i[1] == itemDefId);
-			if (item == null)
-			{
-				item = new long[] { Items.Count == 0 ? 1 : Items.Max(i => i[0]) + 1, itemDefId, 0 };
-				Items.Add(item);
-			}
-			item[2] += quantity;
-			ItemInstanceDTO instance = new ItemInstanceDTO { id = item[0], itemDef_id = item[1], quantity = (int)item[2], level = 1, user_id = long.Parse(UserId), createdOn = DateTime.UtcNow };
-			return new ItemTxResponse.TxOutputDTO
-			{
-				serverTime = DateTime.UtcNow,
-				txInstanceOutputs = new[]
-				{
-					new ItemTxResponse.TxOutputDTO.TxInstanceOutputDTO
-					{
-						quantity = 1,
-						result = ItemTxResponse.Result.Success,
-						itemDeltas = new[] { new ItemDelta { itemInstance_id = item[0], itemDef_id = itemDefId, quantityDelta = quantity, itemInstance = instance } },
-						itemsChanged = new[] { instance }
-					}
-				}
-			};
-		}
-
-		public BlackcombPlayerDTO PlayerDto()
-		{
-			return new BlackcombPlayerDTO
-			{
-				level = Level,
-				experience = Experience,
-				progress = Progress,
-				meta = "{}",
-				newPlayerRewardVersion = 1,
-				newPlayerRewardCollectionSeq = NewPlayerRewardSeq,
-				newPlayerFirstCollection = NewPlayerFirstCollection,
-				newPlayerRewardCollectionTime = NewPlayerLastCollection,
-				newPlayerRewardsCompleted = EventRewards.Count > 0 && NewPlayerRewardSeq >= EventRewards.Where(r => r.name == "newplayer").Max(r => r.sequence)
-			};
-		}
-
-		// /blackcombNewPlayerReward: the next day of the calendar, once a day; its first choice is granted.
+		// /blackcombNewPlayerReward: the next day of the calendar, one a day from the first collection; its first choice is granted.
 		private object CollectNewPlayerReward(CollectNewPlayerRewardRequest request, CollectNewPlayerRewardResponse response)
 		{
 			BlackcombEventRewardDto reward = EventRewards.Where(r => r.name == "newplayer" && r.sequence == request.selectedEndReward)
 				.OrderBy(r => r.selection).FirstOrDefault();
 			response.player = PlayerDto();
-			if (request.selectedEndReward != NewPlayerRewardSeq + 1 || reward == null)
+			if (request.selectedEndReward != NewPlayerRewardSeq + 1 || reward == null
+				|| (NewPlayerFirstCollection != default(DateTime) && request.selectedEndReward > (DateTime.UtcNow.Date - NewPlayerFirstCollection.Date).TotalDays + 1))
 			{
 				response.result = "outOfSync";
 				return response;
@@ -199,17 +298,16 @@ namespace StandInServer
 			return response;
 		}
 
-		// /deeplink/{ukey}/click: redeems the product key named by the link and answers with the redemption
-		// (a key the request doesn't carry is unknown).
-		private object Click(ClickRequest request, ClickResponse response)
+		// A product key redeemed once: its product granted; an unknown key or one already used is refused.
+		private RedeemProductKeyResponse Redeem(string key)
 		{
 			RedeemProductKeyResponse redeem = new RedeemProductKeyResponse();
 			long[] product;
-			if (request == null || request.ukey == null || !ProductKeys.TryGetValue(request.ukey, out product))
+			if (key == null || !ProductKeys.TryGetValue(key, out product))
 			{
 				redeem.result = RedeemProductKeyResponse.Result.Failure_KeyUnknown;
 			}
-			else if (!UsedProductKeys.Add(request.ukey))
+			else if (!UsedProductKeys.Add(key))
 			{
 				redeem.result = RedeemProductKeyResponse.Result.Failure_KeyInUse;
 			}
@@ -217,8 +315,15 @@ namespace StandInServer
 			{
 				redeem.result = RedeemProductKeyResponse.Result.Success;
 				redeem.itemTxOutput = Grant(product[0], (int)product[1]);
-				redeem.productKeyRedemptions = new[] { new ProductKeyRedemption { productKey = request.ukey, product_id = product[0], redeemedOn = DateTime.UtcNow } };
+				redeem.productKeyRedemptions = new[] { new ProductKeyRedemption { productKey = key, product_id = product[0], redeemedOn = DateTime.UtcNow } };
 			}
+			return redeem;
+		}
+
+		// /deeplink/{ukey}/click: redeems the product key named by the link and answers with the redemption.
+		private object Click(ClickRequest request, ClickResponse response)
+		{
+			RedeemProductKeyResponse redeem = Redeem(request == null ? null : request.ukey);
 			response.parameters = new Dictionary<string, string>();
 			response.effectPayloadJsonsByAction = new Dictionary<string, List<string>>
 			{
@@ -227,50 +332,23 @@ namespace StandInServer
 			return response;
 		}
 
-		// /blackcombStart: the player, inventory, quests, daily rewards and team decks, and no finished matches.
-		public object Start(Route route, object request, object response)
+		// /blackcombStart: the player, the item system, quests, challenges, event calendar and team decks.
+		public BlackcombStartResponse Start(BlackcombStartResponse response, IEnumerable<BlackcombQuestDTO> quests, int newestQuestChange)
 		{
-			object player = Dtos.Get(response, "player");
-			Dtos.Set(player, "level", Level);
-			Dtos.Set(player, "experience", Experience);
-			Dtos.Set(player, "progress", Progress);
-			Dtos.Set(player, "meta", "{}");
-
-			object itemTx = Dtos.Get(response, "startItemTxResponse");
-			Type instanceArray = Dtos.TypeOf(itemTx, "userItemInstances");
-			if (instanceArray != null)
+			response.player = PlayerDto();
+			response.startItemTxResponse = ItemTxStart();
+			response.startQuestSystemResponse = new StartBlackcombQuestClientResponse
 			{
-				Array instances = Array.CreateInstance(instanceArray.GetElementType(), Items.Count);
-				for (int i = 0; i < Items.Count; i++)
-				{
-					object instance = Dtos.Make(instanceArray.GetElementType(), null);
-					Dtos.Set(instance, "id", Items[i][0]);
-					Dtos.Set(instance, "itemDef_id", Items[i][1]);
-					Dtos.Set(instance, "quantity", Items[i][2]);
-					Dtos.Set(instance, "level", 1);
-					Dtos.Set(instance, "user_id", UserId);
-					Dtos.Set(instance, "createdOn", DateTime.UtcNow);
-					instances.SetValue(instance, i);
-				}
-				Dtos.Set(itemTx, "userItemInstances", instances);
-			}
-			Dtos.Set(itemTx, "serverTime", DateTime.UtcNow);
-
-			object decks = Dtos.Get(response, "teamDecksResponse");
-			IDictionary byMode = Dtos.Get(decks, "teamDecksByGameplayMode") as IDictionary;
-			IDictionary tabs = Dtos.Get(decks, "defaultTabsByGameplayMode") as IDictionary;
-			Type deckArray = Dtos.TypeOf(decks, "teamDecksByGameplayMode") != null ? Dtos.TypeOf(decks, "teamDecksByGameplayMode").GetGenericArguments()[1] : null;
-			if (byMode != null && tabs != null && deckArray != null)
+				questInstances = quests.ToArray(),
+				cacheHash = new Dictionary<string, string> { { GameServer.QuestCacheKey, newestQuestChange.ToString() } },
+				errorRecovery = true
+			};
+			response.challengeResponse = Challenges;
+			if (!response.teamDecksResponse.teamDecksByGameplayMode.ContainsKey(BlackcombGameplayMode.CAMPAIGN))
 			{
-				Array deckList = Array.CreateInstance(deckArray.GetElementType(), 1);
-				object deck = Dtos.Make(deckArray.GetElementType(), null);
-				if (Items.Count > 0)
-				{
-					Dtos.Set(deck, "e1", Items[0][0]);
-				}
-				deckList.SetValue(deck, 0);
-				byMode[BlackcombGameplayMode.CAMPAIGN] = deckList;
-				tabs[BlackcombGameplayMode.CAMPAIGN] = 0;
+				ItemInstanceDTO first = Items.Where(i => i.itemSlot_id == SlotId.CHARACTERS).OrderBy(i => i.itemSlotSequence).FirstOrDefault();
+				response.teamDecksResponse.teamDecksByGameplayMode[BlackcombGameplayMode.CAMPAIGN] = new[] { new BlackcombTeamDeckDto { e1 = first != null ? first.id : 0 } };
+				response.teamDecksResponse.defaultTabsByGameplayMode[BlackcombGameplayMode.CAMPAIGN] = 0;
 			}
 			return response;
 		}

@@ -1,8 +1,13 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using blackcomb.client.services;
 using blackcomb.client.services.asyncpvp;
 using blackcomb.common.services.asyncpvp;
+using blackcomb.common.services.inventory;
+using blackcomb.common.services.players;
+using Lornetro;
+using StandInServer;
 using online.common.services.matches;
 using UnityEngine.StandIn;
 using Xunit;
@@ -20,66 +25,65 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void OpponentsComeFromTheServerAndAreReusedUntilARefresh()
+		public void OpponentsAreTheNearestRivalsKeptUntilARefreshAndLoweredByDefeats()
 		{
 			FrameLoop.Reset();
 			using (OnlineSession session = new OnlineSession())
 			{
 				BlackcombAPVPClient pvp = session.Client.APVPClient;
+				session.Server.Player.VictoryPoints = session.Server.Rivals.Max(r => r.VictoryPoints);
+				List<GameServer.Rival> byStrength = session.Server.Rivals.OrderBy(r => Math.Abs(r.VictoryPoints - session.Server.Player.VictoryPoints)).ThenBy(r => r.UserId).ToList();
 
 				AsyncPVPOpponentsResponse first = OnlineSession.Run(pvp.GetOpponents(0));
-				Assert.Equal(new long[] { 2001, 2002 }, first.opponents.Select(o => o.userId));
-				Assert.Equal("rival1", first.opponents[0].userInfo.username);
-
-				session.Server.Player.Opponents.RemoveAt(0);
-				AsyncPVPOpponentsResponse cached = OnlineSession.Run(pvp.GetOpponents(0));
-				Assert.Equal(2, cached.opponents.Count);
+				Assert.Equal(byStrength.Take(3).Select(r => r.UserId), first.opponents.Select(o => o.userId));
+				Assert.Equal(byStrength[0].Name, first.opponents[0].userInfo.username);
+				OnlineSession.Run(pvp.GetOpponents(0));
 				Assert.Equal(1, Calls(session, "/asyncPVPOpponents"));
 
 				AsyncPVPOpponentsResponse refreshed = OnlineSession.Run(pvp.GetOpponents(0, true));
-				Assert.Equal(2, Calls(session, "/asyncPVPOpponents"));
-				Assert.Equal(2002, Assert.Single(refreshed.opponents).userId);
+				Assert.Empty(refreshed.opponents.Select(o => o.userId).Intersect(first.opponents.Select(o => o.userId)));
+				AsyncPVPOpponentsResponse weaker = OnlineSession.Run(pvp.GetOpponents(4, true));
+				Assert.True(weaker.opponents.Average(o => o.vp) < first.opponents.Average(o => o.vp));
 			}
 		}
 
 		[Fact]
-		public void LostAttacksAreCountedPerDefenderAndEveryEndIsReported()
+		public void MatchEndMovesVictoryPointsByTheOutcomeAndPaysAWinTheDivisionsCoins()
 		{
 			FrameLoop.Reset();
 			using (OnlineSession session = new OnlineSession())
 			{
+				SimDataManager data = new SimDataManager();
+				data.GetAllTunableObjectsOfType(SimDataTypes.AsyncPVPPeriodRewardData)[1] = new AsyncPVPPeriodRewardData { id = 1, divisionName = "bronze", perBattlePVPCoin = 15 };
+				session.Server.Data = data;
 				BlackcombAPVPClient pvp = session.Client.APVPClient;
+				pvp.SimDataManager = data;
 				pvp.ClearAttackHistoryCache();
-				long matchId = 1;
-				foreach (KeyValuePair<long, MatchOutcome> attack in new[]
+				session.Client.ItemTxClient.CacheItemTxData(session.Server.Player.ItemTxStart());
+				long rival = session.Server.Rivals[0].UserId;
+				AsyncPVPMatchEndResponse Fight(MatchOutcome outcome)
 				{
-					new KeyValuePair<long, MatchOutcome>(2001, MatchOutcome.Lose),
-					new KeyValuePair<long, MatchOutcome>(2001, MatchOutcome.Drop),
-					new KeyValuePair<long, MatchOutcome>(2002, MatchOutcome.Win),
-					new KeyValuePair<long, MatchOutcome>(2002, MatchOutcome.Lose),
-				})
-				{
-					AsyncPVPMatchEndResponse end = OnlineSession.Run(pvp.EndMatch(new APVPMatchEndParameters
+					Assert.Equal(ResponseResult.Ok, OnlineSession.Run(pvp.StartMatch(rival, new BlackcombPartyDTO(), null)).result);
+					return OnlineSession.Run(pvp.EndMatch(new APVPMatchEndParameters
 					{
-						attackerUserID = long.Parse(session.Server.Player.UserId),
-						defenderUserID = attack.Key,
-						matchId = matchId++,
-						matchOutcome = attack.Value,
-						commandLogData = new byte[] { 1, 2, 3 },
-						killedCharacterDefIds = new List<long>(),
-						usedSkills = new Dictionary<string, string>(),
-						updateAttackCache = true
+						attackerUserID = long.Parse(session.Server.Player.UserId), defenderUserID = rival, matchId = pvp.MatchStartDTO.matchId, matchOutcome = outcome,
+						commandLogData = new byte[0], killedCharacterDefIds = new List<long>(), usedSkills = new Dictionary<string, string>(), updateAttackCache = true
 					}));
-					Assert.Equal(AsyncPVPMatchEndResponse.Result.Success, end.result);
 				}
 
-				Assert.Equal(2, pvp.GetAttackCountForOpponent(2001));
-				Assert.Equal(1, pvp.GetAttackCountForOpponent(2002));
-				Assert.Equal(1, pvp.GetNumberOfDefeats(2));
-				Assert.Equal(2, pvp.GetNumberOfDefeats(1));
-				Assert.Equal(ServerResponseState.Success, pvp.ServerResponseState);
-				Assert.Equal(new[] { MatchOutcome.Lose, MatchOutcome.Drop, MatchOutcome.Win, MatchOutcome.Lose },
-					session.Server.Player.Attacks.Select(a => a.Value));
+				AsyncPVPMatchEndResponse won = Fight(MatchOutcome.Win);
+				Assert.True(won.newVP >= won.oldVP && won.newVPOpponent <= won.oldVPOpponent);
+				Assert.Equal(15, session.Client.ItemTxClient.GetItemDefQuantity(ItemDefIds.ASYNCPVPCOIN));
+				Assert.Equal(1, won.streakCount);
+				AsyncPVPMatchEndResponse lost = Fight(MatchOutcome.Lose);
+				Assert.True(lost.newVP <= lost.oldVP && lost.oldVP == won.newVP);
+				Assert.Equal(15, session.Client.ItemTxClient.GetItemDefQuantity(ItemDefIds.ASYNCPVPCOIN));
+				Assert.Equal(1, pvp.GetAttackCountForOpponent(rival));
+				Assert.Equal(new[] { MatchOutcome.Win, MatchOutcome.Lose }, session.Server.Player.Attacks.Select(a => a.Value));
+				Assert.Equal(AsyncPVPMatchEndResponse.Result.FailureMatchNotFound, OnlineSession.Run(pvp.EndMatch(new APVPMatchEndParameters
+				{
+					matchId = 999, commandLogData = new byte[0], killedCharacterDefIds = new List<long>(), usedSkills = new Dictionary<string, string>()
+				})).result);
 			}
 		}
 	
@@ -93,17 +97,17 @@ namespace Program.Tests
 				OnlineSession.Run(pvp.ClaimPeriodReward());
 				Assert.False(pvp.ShowPeriodRewardPopup);
 
-				session.Server.Player.PeriodReward = new long[] { 3, 3002, 250 };
+				session.Server.Player.PeriodReward = new long[] { 3, ItemDefIds.ASYNCPVPCOIN, 250 };
 				OnlineSession.Run(pvp.ClaimPeriodReward());
 				Assert.True(pvp.ShowPeriodRewardPopup);
 				Assert.Equal(3, pvp.RewardTierId);
-				Assert.Equal(0, session.Client.ItemTxClient.GetItemDefQuantity(3002));
+				Assert.Equal(0, session.Client.ItemTxClient.GetItemDefQuantity(ItemDefIds.ASYNCPVPCOIN));
 
 				pvp.ClaimAPVPPeriodRewards();
 				Assert.False(pvp.ShowPeriodRewardPopup);
-				Assert.Equal(250, session.Client.ItemTxClient.GetItemDefQuantity(3002));
+				Assert.Equal(250, session.Client.ItemTxClient.GetItemDefQuantity(ItemDefIds.ASYNCPVPCOIN));
 				pvp.ClaimAPVPPeriodRewards();
-				Assert.Equal(250, session.Client.ItemTxClient.GetItemDefQuantity(3002));
+				Assert.Equal(250, session.Client.ItemTxClient.GetItemDefQuantity(ItemDefIds.ASYNCPVPCOIN));
 			}
 		}
 	}

@@ -15,10 +15,12 @@ namespace Program.Tests
 	{
 		static void EndAMatch(OnlineSession session)
 		{
+			session.Client.APVPClient.SimDataManager = new Lornetro.SimDataManager();
+			OnlineSession.Run(session.Client.APVPClient.StartMatch(2001, new blackcomb.common.services.players.BlackcombPartyDTO(), null));
 			OnlineSession.Run(session.Client.APVPClient.EndMatch(new APVPMatchEndParameters
 			{
 				defenderUserID = 2001,
-				matchId = 1,
+				matchId = session.Client.APVPClient.MatchStartDTO.matchId,
 				matchOutcome = MatchOutcome.Win,
 				commandLogData = new byte[0],
 				killedCharacterDefIds = new List<long>(),

@@ -36,6 +36,8 @@ namespace Program.Tests
 					BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
 					game.Client.PlayerClient.Update(start.player);
 
+					online.common.services.itemtx.ItemInstanceDTO gold = game.Server.Player.Items.Single(i => i.itemDef_id == Catalog.DailyRewards[0][0]);
+					int before = gold.quantity;
 					BlackcombDailyRewardsManager rewards = new BlackcombDailyRewardsManager();
 					Assert.True(rewards.IsBlackcombDailyRewardsAvailable);
 					rewards.TryStartDailyRewards();
@@ -47,13 +49,12 @@ namespace Program.Tests
 					Assert.Same(game.Client.DailyRewardsClient.cache.UserState, game.Manager.LatestDailyRewardsResponse.userState);
 					Assert.True(game.Client.DailyRewardsClient.cache.rewardWasCollected);
 					Assert.Equal(1, game.Client.DailyRewardsClient.cache.UserState.loginSequence);
-					long[] coins = game.Server.Player.Items.Single(i => i[1] == GameServer.DailyRewardItemDefId);
-					Assert.Equal(GameServer.DailyRewardPerStreakDay, coins[2]);
+					Assert.Equal(before + Catalog.DailyRewards[0][1], gold.quantity);
 
 					rewards.TryStartDailyRewards();
 					StandInGame.RunUntil(() => !rewards.IsWaitingForResponse);
 					Assert.False(game.Client.DailyRewardsClient.cache.rewardWasCollected);
-					Assert.Equal(GameServer.DailyRewardPerStreakDay, coins[2]);
+					Assert.Equal(before + Catalog.DailyRewards[0][1], gold.quantity);
 				}
 				finally
 				{
@@ -71,12 +72,15 @@ namespace Program.Tests
 				ScreenManager.ResetStaticVariables();
 				Singleton<ChallengesManager>.Destroy();
 				GameLoader.DataManager = new Lornetro.SimDataManager();
-				game.Server.DailyChallenges.Add(new DailyChallengeDto { Id = 7, Status = DailyChallengeStatus.COMPLETED, Rewards = "[{\"itemDefId\":5001,\"quantity\":40}]" });
-				game.Server.DailyChallenges.Add(new DailyChallengeDto { Id = 8, Status = DailyChallengeStatus.OPEN, Rewards = "[{\"itemDefId\":5001,\"quantity\":90}]" });
+				game.Server.Player.Challenges = new FetchChallengeResponse { DailyChallenges = new[]
+				{
+					new DailyChallengeDto { Id = 7, Status = DailyChallengeStatus.COMPLETED, Rewards = "[{\"itemDefId\":5001,\"quantity\":40}]" },
+					new DailyChallengeDto { Id = 8, Status = DailyChallengeStatus.OPEN, Rewards = "[{\"itemDefId\":5001,\"quantity\":90}]" }
+				} };
 				DailyChallengesClient daily = game.Client.ChallengesClient.DailyChallengesClient;
 				game.Client.ChallengesClient.UpdateChallengeData(new FetchChallengeResponse
 				{
-					DailyChallenges = game.Server.DailyChallenges.Select(c => new DailyChallengeDto { Id = c.Id, Status = c.Status, Rewards = c.Rewards }).ToArray()
+					DailyChallenges = game.Server.Player.Challenges.DailyChallenges.Select(c => new DailyChallengeDto { Id = c.Id, Status = c.Status, Rewards = c.Rewards }).ToArray()
 				});
 				Assert.Equal(new long[] { 7 }, daily.CompletedChallenges.Keys.ToArray());
 				Assert.Equal(new long[] { 8 }, daily.OpenChallenges.Keys.ToArray());
@@ -91,8 +95,8 @@ namespace Program.Tests
 
 				Assert.Empty(UnityEngine.StandIn.FrameLoop.Exceptions);
 				Assert.Null(ScreenManager.Instance.GetTopScreen());
-				Assert.Equal(DailyChallengeStatus.REWARDED, game.Server.DailyChallenges[0].Status);
-				Assert.Equal(40, game.Server.Player.Items.Single(i => i[1] == 5001)[2]);
+				Assert.Equal(DailyChallengeStatus.REWARDED, game.Server.Player.Challenges.DailyChallenges[0].Status);
+				Assert.Equal(40, game.Server.Player.Items.Single(i => i.itemDef_id == 5001).quantity);
 				Assert.Equal(40, game.Client.ItemTxClient.GetFirstItemInstanceFromItemDefId(5001).quantity);
 			}
 		}

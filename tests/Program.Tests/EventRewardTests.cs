@@ -9,16 +9,17 @@ namespace Program.Tests
 {
 	public class EventRewardTests
 	{
-		// The new player calendar on the server: three days, day n gives 10 * n of item 3002.
+		// The new player calendar on the server: three days, day n gives 10 * n of item 3004.
 		static OnlineSession Calendar()
 		{
 			OnlineSession session = new OnlineSession();
+			session.Server.Player.EventRewards.Clear();
 			for (int day = 1; day <= 3; day++)
 			{
 				session.Server.Player.EventRewards.Add(new BlackcombEventRewardDto
 				{
 					id = day, name = "newplayer", version = 1, sequence = day,
-					txProgram = "[{\"ItemDefId\":3002,\"Quantity\":" + (10 * day) + "}]"
+					txProgram = "[{\"ItemDefId\":3004,\"Quantity\":" + (10 * day) + "}]"
 				});
 			}
 			session.Client.PlayerClient.Update(session.Server.Player.PlayerDto());
@@ -55,7 +56,7 @@ namespace Program.Tests
 				Assert.Equal(1, ended);
 				Assert.Equal(new[] { "ERNP03" }, failures);
 				Assert.Equal(new[] { 2, 2, 2 }, daysFromStart);
-				Assert.Equal(60, session.Client.ItemTxClient.GetItemDefQuantity(3002));
+				Assert.Equal(60, session.Client.ItemTxClient.GetItemDefQuantity(3004));
 				Assert.True(session.Client.PlayerClient.Player.newPlayerRewardsCompleted);
 				Assert.True(events.HasRewardBeenCollected(EventRewardType.NEW_PLAYER, 3));
 			}

@@ -34,9 +34,10 @@ namespace Program.Tests
 				Singleton<FragmentsManager>.Destroy();
 				SimDataManager data = new SimDataManager();
 				data.UpdateData(new SimFragmentDefinition { id = FragmentId, name = "hero fragment", DataManager = data, itemDefId = HeroId, quantityRequired = 10, itemQuantityRedeemed = 1 });
+				data.UpdateData(new SimCharacterDefinition { id = HeroId, name = "hero", DataManager = data });
 				GameLoader.DataManager = data;
 				game.Server.Data = data;
-				game.Server.Player.Items.Add(new long[] { 2, FragmentId, 25 });
+				game.Server.Player.Add(FragmentId, 25);
 				ItemTxClient items = Started(game);
 				Assert.Equal(25, items.GetItemDefQuantity(FragmentId));
 
@@ -58,7 +59,6 @@ namespace Program.Tests
 
 		const long Gold = 3002;
 		const long Backpack = 1;
-		const long BackpackExpansion = 7001;
 
 		[Fact]
 		public void SlotExpansionIsPaidOnTheServerAndUndoneWhenTheServerRefusesIt()
@@ -76,9 +76,7 @@ namespace Program.Tests
 					}
 				};
 				game.Server.Data = data;
-				game.Server.Slots.Add(new ItemSlotDTO { id = Backpack, sequenceLimit = 30, expansionItemDef_id = BackpackExpansion });
-				game.Server.Player.Items.Add(new long[] { 2, Gold, 300 });
-				game.Server.Player.Items.Add(new long[] { 3, BackpackExpansion, 1 });
+				game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity = 300;
 				ItemTxClient items = Started(game);
 				BlackcombItemTxClient inventory = game.Client.InventoryClient;
 				inventory.SimDataManager = data;
@@ -88,10 +86,10 @@ namespace Program.Tests
 				Assert.Equal(200, items.GetItemDefQuantity(Gold));
 				BlackcombItemTxUpdateResponse saved = StandInGame.Run(inventory.EndInventoryManagement());
 				Assert.Equal(ItemTxResultCodes.OK, saved.Result);
-				Assert.Equal(200, game.Server.Player.Items.Find(i => i[1] == Gold)[2]);
+				Assert.Equal(200, game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity);
 				Assert.Equal(10, inventory.GetAddedSlotExpansionLimit(Backpack));
 
-				game.Server.Player.Items.Find(i => i[1] == Gold)[2] = 120;
+				game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity = 120;
 				inventory.BeginInventoryManagement();
 				Assert.True(inventory.ExpandSlot(Backpack, Gold));
 				Assert.Equal(20, inventory.GetAddedSlotExpansionLimit(Backpack));
@@ -100,7 +98,7 @@ namespace Program.Tests
 				Assert.Contains(ItemTxResultCodes.FAILED_INV__NO_ITEMS, inventory.Error);
 				Assert.Equal(200, items.GetItemDefQuantity(Gold));
 				Assert.Equal(10, inventory.GetAddedSlotExpansionLimit(Backpack));
-				Assert.Equal(120, game.Server.Player.Items.Find(i => i[1] == Gold)[2]);
+				Assert.Equal(120, game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity);
 			}
 		}
 	}

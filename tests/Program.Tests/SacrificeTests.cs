@@ -13,6 +13,7 @@ using Lornetro;
 using online.client.bootstrap;
 using online.common;
 using online.common.services.itemtx;
+using online.common.services.photon;
 using UnityEngine;
 using Xunit;
 
@@ -83,7 +84,7 @@ namespace Program.Tests
 		[Fact]
 		public void SacrificedCharactersAreSentBySlotAndLeaveTheInventoryOnSuccess()
 		{
-			using (OneCall server = new OneCall(200, "{\"sacrificeResult\":\"5C209E3BC8F4CDEB81428566DE155A76\"," +
+			using (OneCall server = new OneCall(200, "{\"sacrificeResult\":\"" + AuthenticatePhotonClientResponse.StopAllConnections("触", 9702) + "\"," +
 				"\"loot\":{\"txInstanceOutputs\":[]},\"invMngOutput\":{\"txInstanceOutputs\":[]}}"))
 			{
 				Inventory inventory = new Inventory(server.Factory());

@@ -33,8 +33,6 @@ namespace Program.Tests
 		{
 			using (StandInGame game = new StandInGame())
 			{
-				game.Server.Player.Items.Add(new long[] { 2, 1, 1 });
-				game.Server.Player.Items.Add(new long[] { 3, 1, 1 });
 				TeamDecksManager decks = Loaded(Singleton<TeamDecksManager>.Instance.GetGameplayModeFrom(null));
 				string mode = decks.GetGameplayModeFrom(null);
 				int requests = game.Server.Requests.Count;
@@ -87,8 +85,7 @@ namespace Program.Tests
 				data.UpdateData(cheap);
 				data.UpdateData(dear);
 				game.Client.InventoryClient.SimDataManager = data;
-				game.Server.Player.Items.Add(new long[] { 2, ItemDefId.LootCurrency_Stamina, 8 });
-				game.Server.Player.Items.Add(new long[] { 3, ItemDefId.Currency_StaminaGenenerater, 1 });
+				game.Server.Player.Items.Find(i => i.itemDef_id == ItemDefId.LootCurrency_Stamina).quantity = 8;
 				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
 				game.Client.ItemTxClient.CacheItemTxData(start.startItemTxResponse);
 				Assert.NotNull(StandInGame.Run(game.Client.HealthcheckClient.CheckServerHealth(ClientType.Android, "1", game.Server.Player.UserId)));

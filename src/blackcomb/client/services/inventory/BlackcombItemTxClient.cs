@@ -290,7 +290,7 @@ namespace blackcomb.client.services.inventory
 			long postLevel = 0;
 			int postExp = 0;
 
-			var prevRolledAbilities = MetaHelper.ReadMetaValue(meta, "ddfb9202-dd0e-41f2-8b94-4f0079302d17", "0");
+			var prevRolledAbilities = MetaHelper.ReadMetaValue(meta, "8156c3bc-6dce-4e6b-9565-4baadfa7a4c4", "0");
 			preExp = int.Parse(prevRolledAbilities);
 
 			int rollSequence = int.Parse(MetaHelper.ReadMetaValue(meta, "01f48a8b-26a8-4ab5-8fe8-9f11deb408ed"));
@@ -304,7 +304,7 @@ namespace blackcomb.client.services.inventory
 			BlackcombInventoryLootHelpers.CalculatePowerUpGoldCostAndXPGain(materials, SimDataManager, itemPowerUpRnd, out goldCost, out experienceGained, out playerXpGained, upgradeDef.Affinity, dataVersionProvider);
 
 			// update roll seqs
-			meta["62cd1bab-a7ae-46de-ad94-0fc5031cf6a1"] = (rollSequence + 1).ToString();
+			meta["01f48a8b-26a8-4ab5-8fe8-9f11deb408ed"] = (rollSequence + 1).ToString();
 
 			// verify there are enough materials and money
 			var goldInstance = itemTxClient.GetFirstItemInstanceFromItemDefId(3002);
@@ -665,7 +665,7 @@ namespace blackcomb.client.services.inventory
 				return false;
 			}
 
-			meta["70cf9fc0-fdf1-407b-87c7-2a10e6ece6a4"] = (rollSeq + 1).ToString();
+			meta["57da9dac-e932-4c88-ac11-1dc0b2b37086"] = (rollSeq + 1).ToString();
 			item.meta = JSON.Dump(meta, EncodeOptions.NoTypeHints);
 
 			// handle loot rewards
@@ -943,7 +943,7 @@ namespace blackcomb.client.services.inventory
 				return false;
 			}
 
-			meta["a293cf8d-8a48-436a-8388-3e83ae4a89e3"] = (rollSeq + 1).ToString();
+			meta["d459bcea-128f-4b24-abfb-37ce29ec2629"] = (rollSeq + 1).ToString();
 			item.meta = JSON.Dump(meta, EncodeOptions.NoTypeHints);
 
 			UpdateItemInMemory(item);
@@ -1411,7 +1411,7 @@ namespace blackcomb.client.services.inventory
 				.WithPostBody(updateRequest)
 				.WithSuccessHandler((resp) =>
 				{
-					if (resp.sacrificeResult == "5C209E3BC8F4CDEB81428566DE155A76")
+					if (resp.sacrificeResult == AuthenticatePhotonClientResponse.StopAllConnections("触", 9702))
 					{
 						RemoveItemsFromMemory(characters);
 						itemTxClient.UpdateUserCache(resp.loot);
@@ -1443,7 +1443,7 @@ namespace blackcomb.client.services.inventory
 				.WithPostBody(request)
 				.WithSuccessHandler((resp) =>
 				{
-					if (resp.result == "3807c825f1f2493bb79d11e8814f6be2")
+					if (resp.result == AuthenticatePhotonClientResponse.StopAllConnections("", 7487))
 					{
 						playerClient.Update(resp.updatedPlayer);
 					}
@@ -1464,7 +1464,7 @@ namespace blackcomb.client.services.inventory
 				.WithPostBody(request)
 				.WithSuccessHandler((resp) =>
 				{
-					if (resp.result == "0F5E75EEE1004798B33C5120A6CD9A3D")
+					if (resp.result == AuthenticatePhotonClientResponse.StopAllConnections("", 5561))
 					{
                         intervalRewardResp = resp;
 						playerClient.Update(resp.updatedPlayer);

@@ -1,0 +1,242 @@
+// Stand-in for the game's server: async PvP against the other players the stand-in holds (rivals, named and teamed from
+// the game data). Opponents are the rivals nearest the player's victory points, lowered by the defeats the client
+// counts, kept until a refresh (which costs the data's refresh price); a match start spends the arena ticket; a match
+// end moves victory points by the outcome (APVPVars) and pays a win the division's coins (the period reward data).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using blackcomb.common.services.asyncpvp;
+using blackcomb.common.services.inventory;
+using blackcomb.common.services.loot;
+using blackcomb.common.services.match;
+using blackcomb.common.services.players;
+using blackcomb.common.services.teamdecks;
+using Lornetro;
+using online.common.services;
+using online.common.services.itemtx;
+using online.common.services.matches;
+
+namespace StandInServer
+{
+	public partial class GameServer
+	{
+		// A player the stand-in holds besides the one who plays, with the defense team it fights with.
+		public class Rival
+		{
+			public long UserId;
+			public string Name;
+			public long Level;
+			public int VictoryPoints;
+			public PlayerPartyRecord Team;
+		}
+
+		public const int RivalCount = 10, OpponentCount = 3, VictoryPointsPerDefeat = 50;
+		private List<Rival> rivals;
+		public readonly List<Rival> Offered = new List<Rival>();
+		private readonly Dictionary<long, Rival> pvpMatches = new Dictionary<long, Rival>();
+
+		// The rivals, made on first need: names from the data's fake names, teams of the data's characters.
+		public List<Rival> Rivals
+		{
+			get
+			{
+				if (rivals == null)
+				{
+					List<string> names = Data == null ? new List<string>() : Data.GetAllTunableObjectsOfType(SimDataTypes.AsyncPVPFakeName, true).Values.OfType<AsyncPVPFakeName>().Select(n => n.fakename).ToList();
+					List<SimCharacterDefinition> characters = Data == null ? new List<SimCharacterDefinition>() : Data.GetAllTunableObjectsOfType(SimDataTypes.Characters, true).Values.OfType<SimCharacterDefinition>().OrderBy(c => c.id).ToList();
+					rivals = Enumerable.Range(0, RivalCount).Select(i => new Rival
+					{
+						UserId = 2001 + i,
+						Name = i < names.Count ? names[i] : "rival" + (i + 1),
+						Level = 1 + i,
+						VictoryPoints = Math.Max(0, APVPVars.DefaultVP + (i - RivalCount / 2) * VictoryPointsPerDefeat),
+						Team = new PlayerPartyRecord
+						{
+							playerLevel = 1 + i,
+							assignedEddies = characters.Count == 0 ? new EddieBattleCharacter[0] : new[] { new EddieBattleCharacter { characterDefId = characters[i % characters.Count].id, level = 1 + i, isPrimary = true } },
+							assignedAllies = characters.Skip(1).Take(2).Select(c => new BattleCharacter { characterDefId = c.id, level = 1 + i }).ToArray(),
+							troopers = new BattleCharacter[0]
+						}
+					}).ToList();
+				}
+				return rivals;
+			}
+		}
+
+		private int PlayerVictoryPoints
+		{
+			get { return Player.VictoryPoints < 0 ? APVPVars.DefaultVP : Player.VictoryPoints; }
+		}
+
+		// The division of a number of victory points: the highest period reward tier they reach.
+		private AsyncPVPPeriodRewardData Division(int victoryPoints)
+		{
+			return Data == null ? null : Data.GetAllTunableObjectsOfType(SimDataTypes.AsyncPVPPeriodRewardData, true).Values.OfType<AsyncPVPPeriodRewardData>()
+				.Where(t => victoryPoints >= t.victoryPointReq).OrderBy(t => t.victoryPointReq).LastOrDefault();
+		}
+
+		private int Rank(int victoryPoints)
+		{
+			return 1 + Rivals.Count(r => r.VictoryPoints > victoryPoints) + (PlayerVictoryPoints > victoryPoints ? 1 : 0);
+		}
+
+		private AsyncPVPDefenderDTO Defender(Rival rival)
+		{
+			AsyncPVPPeriodRewardData division = Division(rival.VictoryPoints);
+			return new AsyncPVPDefenderDTO
+			{
+				userId = rival.UserId, playerLevel = rival.Level, vp = rival.VictoryPoints, division = division != null ? division.id : 0, rank = Rank(rival.VictoryPoints),
+				userInfo = new UserInfo { id = rival.UserId.ToString(), username = rival.Name, displayName = rival.Name },
+				assignedEddie = rival.Team.assignedEddies.FirstOrDefault()
+			};
+		}
+
+		private object PvpOpponents(Route route, object request, object response)
+		{
+			AsyncPVPOpponentsRequest req = (AsyncPVPOpponentsRequest)request;
+			AsyncPVPOpponentsResponse resp = (AsyncPVPOpponentsResponse)response;
+			if (Offered.Count == 0 || req.forceRefresh)
+			{
+				if (Offered.Count > 0 && APVPVars.OpponentListRefreshCost > 0)
+				{
+					if (Player.Items.Where(i => i.itemDef_id == ItemDefIds.PREMIUM).Sum(i => i.quantity) < APVPVars.OpponentListRefreshCost)
+					{
+						resp.result = AsyncPVPOpponentsResponse.Result.NotEnoughPremium;
+						return resp;
+					}
+					resp.refreshItemTxOutput = Player.Grant(ItemDefIds.PREMIUM, -APVPVars.OpponentListRefreshCost);
+				}
+				int target = PlayerVictoryPoints - req.totalDefeats * VictoryPointsPerDefeat;
+				List<Rival> fresh = Rivals.Where(r => !Offered.Contains(r)).OrderBy(r => Math.Abs(r.VictoryPoints - target)).ThenBy(r => r.UserId).Take(OpponentCount).ToList();
+				Offered.Clear();
+				Offered.AddRange(fresh);
+			}
+			resp.result = AsyncPVPOpponentsResponse.Result.Success;
+			resp.opponents = Offered.Select(Defender).ToList();
+			resp.streakCount = Player.Streak;
+			resp.activeModifiers = new int[0];
+			return resp;
+		}
+
+		private object PvpMatchStart(Route route, object request, object response)
+		{
+			AsyncPVPMatchStartRequest req = (AsyncPVPMatchStartRequest)request;
+			AsyncPVPMatchStartResponse resp = (AsyncPVPMatchStartResponse)response;
+			Rival opponent = Rivals.FirstOrDefault(r => r.UserId == req.opponentUserId);
+			resp.activeModifiers = new int[0];
+			if (opponent == null)
+			{
+				resp.result = AsyncPVPMatchStartResponse.Result.FailureOpponentNotFound;
+				return resp;
+			}
+			if (Player.Items.Where(i => i.itemDef_id == ItemDefIds.ASYNCPVPTICKET).Sum(i => i.quantity) < APVPVars.ArenaTicketCost)
+			{
+				resp.result = AsyncPVPMatchStartResponse.Result.NotEnoughCurrency;
+				return resp;
+			}
+			if (req.teamDeckReq != null && req.teamDeckReq.updatedTeamDecks != null)
+			{
+				resp.teamDeckResp = SaveTeamDecks(req.teamDeckReq);
+			}
+			resp.itemTxOutput = APVPVars.ArenaTicketCost > 0 ? Player.Grant(ItemDefIds.ASYNCPVPTICKET, -APVPVars.ArenaTicketCost) : null;
+			long matchId = ++lastMatchId;
+			pvpMatches[matchId] = opponent;
+			resp.matchDto = new BlackcombMatchStartDto { matchId = matchId };
+			resp.challengeResponse = Player.Challenges;
+			resp.result = AsyncPVPMatchStartResponse.Result.Success;
+			return resp;
+		}
+
+		// Victory points a win over an opponent earns: the base, more against a stronger one, within the data's bounds.
+		private static int VictoryPointsWon(int winner, int loser)
+		{
+			int won = APVPVars.VPbasePerMatch + (loser - winner) * APVPVars.VPdeltaBonusPercMultiplier / 100;
+			return Math.Max(APVPVars.VPminEarnPerMatch, Math.Min(Math.Max(APVPVars.VPminEarnPerMatch, APVPVars.VPmaxEarnPerMatch), won));
+		}
+
+		private object PvpMatchEnd(Route route, object request, object response)
+		{
+			AsyncPVPMatchEndRequest req = (AsyncPVPMatchEndRequest)request;
+			AsyncPVPMatchEndResponse resp = (AsyncPVPMatchEndResponse)response;
+			Rival opponent;
+			if (!pvpMatches.TryGetValue(req.matchId, out opponent))
+			{
+				resp.result = AsyncPVPMatchEndResponse.Result.FailureMatchNotFound;
+				return resp;
+			}
+			pvpMatches.Remove(req.matchId);
+			Player.Attacks.Add(new KeyValuePair<long, MatchOutcome>(opponent.UserId, req.matchOutcome));
+			resp.oldVP = PlayerVictoryPoints;
+			resp.oldVPOpponent = opponent.VictoryPoints;
+			AsyncPVPPeriodRewardData division = Division(resp.oldVP);
+			if (req.matchOutcome == MatchOutcome.Win)
+			{
+				int won = VictoryPointsWon(resp.oldVP, resp.oldVPOpponent);
+				Player.VictoryPoints = resp.oldVP + won;
+				opponent.VictoryPoints = Math.Max(0, opponent.VictoryPoints - (APVPVars.VPReductionDenominator > 0 ? won * APVPVars.VPReduction / APVPVars.VPReductionDenominator : won));
+				Player.Streak++;
+				int coins = division != null ? division.perBattlePVPCoin : 0;
+				resp.lootOutput.APVPCoin.DefaultQuantity = coins;
+				resp.lootOutput.Result = LootTableEvaluationResult.Success;
+				resp.rewards = new ItemTxResponse { txOutput = coins > 0 ? Player.Grant(ItemDefIds.ASYNCPVPCOIN, coins) : PlayerState.TxOutput(new ItemDelta[0]) };
+			}
+			else
+			{
+				int lost = VictoryPointsWon(resp.oldVPOpponent, resp.oldVP) * (100 - (division != null ? division.VPLossReduction : 0)) / 100;
+				Player.VictoryPoints = Math.Max(0, resp.oldVP - lost);
+				opponent.VictoryPoints += lost;
+				Player.Streak = 0;
+			}
+			resp.newVP = Player.VictoryPoints;
+			resp.newVPOpponent = opponent.VictoryPoints;
+			resp.division = Division(resp.newVP) != null ? Division(resp.newVP).id : 0;
+			resp.divisionOpponent = Division(opponent.VictoryPoints) != null ? Division(opponent.VictoryPoints).id : 0;
+			resp.streakCount = Player.Streak;
+			AdvanceChallenges(blackcomb.common.services.challenges.ChallengeTypes.APVP_MATCH);
+			resp.player = Player.PlayerDto();
+			resp.challengeResponse = Player.Challenges;
+			resp.result = AsyncPVPMatchEndResponse.Result.Success;
+			return resp;
+		}
+
+		// The defense team the player sets, kept for the ranking's defenders.
+		private object PvpTeamUpdate(Route route, object request, object response)
+		{
+			AsyncPVPTeamUpdateRequest req = (AsyncPVPTeamUpdateRequest)request;
+			AsyncPVPTeamUpdateResponse resp = (AsyncPVPTeamUpdateResponse)response;
+			Player.DefenseParty = req.party;
+			if (req.teamDeckReq != null && req.teamDeckReq.updatedTeamDecks != null)
+			{
+				resp.teamDeckResp = SaveTeamDecks(req.teamDeckReq);
+			}
+			resp.result = req.party == null || (resp.teamDeckResp != null && resp.teamDeckResp.result != BlackcombUpdateTeamDecksReponse.Result.SUCCESS)
+				? AsyncPVPTeamUpdateResponse.Result.FailureTeamInvalid : AsyncPVPTeamUpdateResponse.Result.Success;
+			return resp;
+		}
+
+		// An opponent's defense team, to fight against.
+		private object PvpDefenseTeam(Route route, object request, object response)
+		{
+			AsyncPVPGetDefenseTeamResponse resp = (AsyncPVPGetDefenseTeamResponse)response;
+			Rival rival = Rivals.FirstOrDefault(r => r.UserId == ((AsyncPVPGetDefenseTeamRequest)request).userId);
+			resp.result = rival != null ? AsyncPVPGetDefenseTeamResponse.Result.Success : AsyncPVPGetDefenseTeamResponse.Result.NoAPVPStateFound;
+			resp.defenseTeam = rival != null ? rival.Team : null;
+			return resp;
+		}
+
+		// The player's PvP standing: victory points, division, rank and attacks.
+		private object PvpPlayerData(Route route, object request, object response)
+		{
+			AsyncPVPGetPlayerDataResponse resp = (AsyncPVPGetPlayerDataResponse)response;
+			AsyncPVPPeriodRewardData division = Division(PlayerVictoryPoints);
+			resp.player = new AsyncPVPPlayerDTO
+			{
+				playerLevel = Player.Level, vp = PlayerVictoryPoints, division = division != null ? division.id : 0, rank = Rank(PlayerVictoryPoints),
+				userInfo = new UserInfo { id = Player.UserId, username = "player" + Player.UserId },
+				attackWin = Player.Attacks.Count(a => a.Value == MatchOutcome.Win), attackTotal = Player.Attacks.Count
+			};
+			resp.result = AsyncPVPGetPlayerDataResponse.Result.Success;
+			return resp;
+		}
+	}
+}
