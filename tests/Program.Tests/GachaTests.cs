@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.Reflection;
 using blackcomb.client;
+using blackcomb.client.services;
 using blackcomb.client.services.challenges;
 using blackcomb.client.services.inventory;
 using blackcomb.common.random;
+using blackcomb.common.services;
 using blackcomb.common.services.inventory;
 using blackcomb.common.services.loot;
 using blackcomb.common.services.players;
@@ -137,6 +139,40 @@ namespace Program.Tests
 				Assert.Equal(2, inventory.items.GetItemInstanceByItemId(ticket.id).quantity);
 				Assert.Equal(130, inventory.items.GetItemInstanceByItemId(gold.id).quantity);
 				Assert.Equal(2, inventory.items.userItemInstanceCache.Count);
+			}
+		}
+
+		[Fact]
+		public void TicketOpenedOnTheClientIsReplayedOnTheServerWithTheSameLoot()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				Inventory setup = new Inventory();
+				setup.Define(new SimKeyDefinition { id = TicketId, name = "ticket", lootValue = 50, goldRatio = 2f, useTable = "gacha" }, true, BlackcombItemTxClient.ItemTagType.KEY);
+				setup.Define(new SimTalismanDefinition { id = TalismanId, name = "charm", lootValue = 10 }, false, TagId.TALISMAN);
+				setup.AddLootTable(new SimLootGraphNodeDefinition
+				{
+					id = 1, name = "gacha", Operator = SimLootTableOperator.Or,
+					lootTypes = new[] { SimLootType.Talisman }, typeReferenceIds = new[] { TalismanId }, weights = new[] { 1 }, quantityOverrides = new[] { 1 },
+				});
+				game.Server.Data = setup.data;
+				long ticket = game.Server.Player.Add(TicketId, 2).id;
+				ItemTxClient items = game.Client.ItemTxClient;
+				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new online.client.cache.DateTimeProvider() }));
+				items.CacheItemTxData(start.startItemTxResponse);
+				game.Client.PlayerClient.Update(start.player);
+				BlackcombItemTxClient client = game.Client.InventoryClient;
+				client.SimDataManager = setup.data;
+
+				client.BeginGachaManagement();
+				Assert.True(client.OpenGacha(items.GetItemInstanceByItemId(ticket), "gacha", 2, new List<LootTableEvaluatorOutput>(), setup.versions));
+				BlackcombGachaResponse opened = StandInGame.Run(client.EndGachaManagement());
+
+				Assert.Equal(BlackcombGachaResponse.EBlackcombGachaResult.SUCCESS, opened.gachaResult);
+				Assert.Null(items.GetItemInstanceByItemId(ticket));
+				Assert.DoesNotContain(game.Server.Player.Items, i => i.itemDef_id == TicketId);
+				Assert.Equal(new[] { 1003L, 1003L }, game.Server.Player.Items.FindAll(i => i.itemDef_id == TalismanId).ConvertAll(i => i.itemSlot_id.Value));
+				Assert.Equal(game.Server.Player.Items.FindAll(i => i.itemDef_id == TalismanId).ConvertAll(i => i.id), items.GetItemInstancesByTag(TagId.TALISMAN).ConvertAll(i => i.id));
 			}
 		}
 

@@ -101,5 +101,35 @@ namespace Program.Tests
 				Assert.Equal(120, game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity);
 			}
 		}
+
+		[Fact]
+		public void SoldTalismanLeavesAndPaysItsSellLootOnTheServerAsOnTheClient()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				Inventory setup = new Inventory();
+				setup.Define(new SimTalismanDefinition { id = SimDataDefinition.talismanBaseValue + 1, name = "charm", lootValueOverride = 10, sellTable = "sell" }, false, TagId.TALISMAN);
+				setup.AddLootTable(new SimLootGraphNodeDefinition
+				{
+					id = 1, name = "sell", Operator = SimLootTableOperator.Or,
+					lootTypes = new[] { SimLootType.Gold }, typeReferenceIds = new[] { 0 }, weights = new[] { 1 }, quantityOverrides = new[] { 25 },
+				});
+				game.Server.Data = setup.data;
+				long charm = game.Server.Player.Add(SimDataDefinition.talismanBaseValue + 1, 1).id;
+				ItemTxClient items = Started(game);
+				BlackcombItemTxClient inventory = game.Client.InventoryClient;
+				inventory.SimDataManager = setup.data;
+				int gold = items.GetItemDefQuantity(Gold);
+
+				inventory.BeginInventoryManagement();
+				Assert.True(inventory.SellItem(charm, 1, setup.versions));
+				Assert.Equal(ItemTxResultCodes.OK, StandInGame.Run(inventory.EndInventoryManagement()).Result);
+
+				Assert.Null(items.GetItemInstanceByItemId(charm));
+				Assert.DoesNotContain(game.Server.Player.Items, i => i.id == charm);
+				Assert.True(items.GetItemDefQuantity(Gold) > gold);
+				Assert.Equal(items.GetItemDefQuantity(Gold), game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity);
+			}
+		}
 	}
 }
