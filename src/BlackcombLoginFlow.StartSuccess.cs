@@ -8,8 +8,7 @@ public partial class BlackcombLoginFlow
 		var client = BlackcombOnlineManager.Instance.Client;
 		if (resp.player != null)
 			client.PlayerClient.Update(resp.player);
-		// The game's data, then the tutorials and the player's progress through them (read from the player just set).
-		GameLoader.DataManager.LoadAll();
+		// The tutorials and the player's progress through them (read from the player just set), on the game's data.
 		BlackcombServiceLocator.Get<BlackcombTutorialManager>().Initialize(GameLoader.DataManager);
 		if (resp.teamDecksResponse != null)
 			Singleton<TeamDecksManager>.Instance.UpdateTeamDecks(resp.teamDecksResponse);

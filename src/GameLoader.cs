@@ -333,6 +333,7 @@ public partial class GameLoader : AsyncLoader
             Enqueue(LoadTuningData(), 20);
             Enqueue(ScriptableObjectDatabase.Instance.BuildDatabase(), 22);
             Enqueue(LoadAllTunableScriptableObjects(), 24);
+            Enqueue(LoadSimData(), 25);
             Enqueue(BlackcombLoginFlow.Instance.BlackcombStart(), 26);
             Enqueue(ResetSleepSetting(), 29);
             Enqueue(WaitForOnboardinbBundleDownloadToFinish(), 30);
@@ -844,6 +845,21 @@ public partial class GameLoader : AsyncLoader
             // We don't wait for the update values to finish if it fails.
         }
         yield break;
+    }
+
+    /// <summary>
+    /// Reads the game's data files, which come in the onboarding bundles, into the data manager.
+    /// </summary>
+    private IEnumerator LoadSimData()
+    {
+        using (Benchmark.Start("LoadSimData"))
+        {
+            while (AssetBundleManager.Instance.IsRunning())
+                yield return null;
+
+            DataManager.PreloadAll();
+            DataManager.LoadAll();
+        }
     }
 
     private IEnumerator LoadAllTunableScriptableObjects()

@@ -151,13 +151,27 @@ public sealed class ReflectionCache
         }
 
         /// <summary>
-        /// Builds a value of this type from its text; null when the type is not a primitive, an enum or a string, or the text does not parse.
+        /// Builds a value of this type from its text; null when the type is not a primitive, an enum, a string or an array of
+        /// these, or the text does not parse.
         /// </summary>
         public object ConstructPrimitiveType(string value)
         {
             if (primitiveType == PrimitiveType.String)
             {
                 return value ?? string.Empty;
+            }
+
+            // An array of such values is written in one cell, its values separated by ';'.
+            if (type.IsArray && primitiveType == PrimitiveType.None)
+            {
+                TypeEntry element = Instance.GetTypeEntry(type.GetElementType());
+                string[] parts = string.IsNullOrEmpty(value) ? new string[0] : value.Split(';');
+                Array array = Array.CreateInstance(element.type, parts.Length);
+                for (int i = 0; i < parts.Length; i++)
+                {
+                    array.SetValue(element.ConstructPrimitiveType(parts[i]), i);
+                }
+                return array;
             }
 
             if (primitiveType == PrimitiveType.None)

@@ -7,8 +7,7 @@ namespace Lornetro
     [Serializable]
     public class AIGlobalVars
     {
-        // NOTE: All arguments that return an integer have been declared "readonly".
-        public static readonly int eddieSwapHPThresholdPercent;
+        public static int eddieSwapHPThresholdPercent;
 
         internal static void Initialize(SimDataManager manager)
         {

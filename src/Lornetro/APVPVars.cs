@@ -11,136 +11,134 @@ namespace Lornetro
     [Serializable]
     public class APVPVars
     {
-        // NOTE: All arguments that return an integer have been declared "readonly".
+        public static int MinimumLevelForPVP;
 
-        public static readonly int MinimumLevelForPVP;
+        public static int OpponentListRefreshTime;
 
-        public static readonly int OpponentListRefreshTime;
+        public static int drawButtonThreshold;
 
-        public static readonly int drawButtonThreshold;
+        public static int noKillDrawButtonThreshold;
 
-        public static readonly int noKillDrawButtonThreshold;
+        public static int autoDrawThreshold;
 
-        public static readonly int autoDrawThreshold;
+        public static int autoDefeatThreshold;
 
-        public static readonly int autoDefeatThreshold;
+        public static int ArenaTicketCost;
 
-        public static readonly int ArenaTicketCost;
+        public static int OpponentListRefreshCost;
 
-        public static readonly int OpponentListRefreshCost;
+        public static string battleArena;
 
-        public static readonly string battleArena;
+        public static string battleMusic;
 
-        public static readonly string battleMusic;
+        public static int firstTurnChance;
 
-        public static readonly int firstTurnChance;
+        public static int secondPlayerEnergyBonus;
 
-        public static readonly int secondPlayerEnergyBonus;
+        public static int secondPlayerSpecialInitialAmount;
 
-        public static readonly int secondPlayerSpecialInitialAmount;
+        public static int firstPlayerEnergyBonus;
 
-        public static readonly int firstPlayerEnergyBonus;
+        public static int firstPlayerSpecialInitialAmount;
 
-        public static readonly int firstPlayerSpecialInitialAmount;
+        public static int apvpSpecialRate;
 
-        public static readonly int apvpSpecialRate;
+        public static int autoDefeatPopupThreshold;
 
-        public static readonly int autoDefeatPopupThreshold;
+        public static int VPminEarnPerMatch;
 
-        public static readonly int VPminEarnPerMatch;
+        public static int VPmaxEarnPerMatch;
 
-        public static readonly int VPmaxEarnPerMatch;
+        public static int VPbasePerMatch;
 
-        public static readonly int VPbasePerMatch;
+        public static int VPdeltaBonusPercMultiplier;
 
-        public static readonly int VPdeltaBonusPercMultiplier;
+        public static int VPReduction;
 
-        public static readonly int VPReduction;
+        public static int VPReductionDenominator;
 
-        public static readonly int VPReductionDenominator;
+        public static int DefaultVP;
 
-        public static readonly int DefaultVP;
+        public static int DefaultDivision;
 
-        public static readonly int DefaultDivision;
+        public static int OpponentListAutoRefreshTime;
 
-        public static readonly int OpponentListAutoRefreshTime;
+        public static int VPCompressionBase;
 
-        public static readonly int VPCompressionBase;
+        public static int VPCompressionClampMin;
 
-        public static readonly int VPCompressionClampMin;
+        public static int VPCompressionClampMax;
 
-        public static readonly int VPCompressionClampMax;
+        public static int VPCompressionTargetMax;
 
-        public static readonly int VPCompressionTargetMax;
+        public static int VPCompressionUnderScale;
 
-        public static readonly int VPCompressionUnderScale;
+        public static int VictoryPointMMRWeight;
 
-        public static readonly int VictoryPointMMRWeight;
+        public static int BattlePowerMMRLogWeight;
 
-        public static readonly int BattlePowerMMRLogWeight;
+        public static int TailsmanPowerWeight;
 
-        public static readonly int TailsmanPowerWeight;
+        public static int ForceRefreshMMREaseRate;
 
-        public static readonly int ForceRefreshMMREaseRate;
+        public static int APVPListBeatenBonusStaminaQuantity;
 
-        public static readonly int APVPListBeatenBonusStaminaQuantity;
+        public static int RankingServerRequestCooolDownTime;
 
-        public static readonly int RankingServerRequestCooolDownTime;
+        public static int MaxRevengesPerDayGlobal;
 
-        public static readonly int MaxRevengesPerDayGlobal;
+        public static int MaxRevengesPerDayPerPlayer;
 
-        public static readonly int MaxRevengesPerDayPerPlayer;
+        public static int MaxRevengesType;
 
-        public static readonly int MaxRevengesType;
+        public static int APVPTutorialNumber;
 
-        public static readonly int APVPTutorialNumber;
+        public static int APVPCoinValue;
 
-        public static readonly int APVPCoinValue;
+        public static int APVPTicketValue;
 
-        public static readonly int APVPTicketValue;
+        public static int MatchmakingTableMMRRankMin;
 
-        public static readonly int MatchmakingTableMMRRankMin;
+        public static int MatchmakingTableMMRRankMax;
 
-        public static readonly int MatchmakingTableMMRRankMax;
+        public static int MatchmakingTableVPRankMin;
 
-        public static readonly int MatchmakingTableVPRankMin;
+        public static int MatchmakingTableVPRankMax;
 
-        public static readonly int MatchmakingTableVPRankMax;
+        public static int MatchmakingRatioMinimumAttacks;
 
-        public static readonly int MatchmakingRatioMinimumAttacks;
+        public static int MatchmakingRatioMinimumDefenses;
 
-        public static readonly int MatchmakingRatioMinimumDefenses;
+        public static int AttackListPlayerMemory;
 
-        public static readonly int AttackListPlayerMemory;
+        public static int AttackListSize;
 
-        public static readonly int AttackListSize;
+        public static int MatchmakingRecentlyAttackedReduction;
 
-        public static readonly int MatchmakingRecentlyAttackedReduction;
+        public static int MatchmakingNotRecentlyPlayedReduction;
 
-        public static readonly int MatchmakingNotRecentlyPlayedReduction;
+        public static int VPAttackLossReduction;
 
-        public static readonly int VPAttackLossReduction;
+        public static int VPDefenseLossReduction;
 
-        public static readonly int VPDefenseLossReduction;
+        public static int DefenseListSize;
 
-        public static readonly int DefenseListSize;
+        public static int TalismanPowerGlobal;
 
-        public static readonly int TalismanPowerGlobal;
+        public static int FakePlayerMaxVP;
 
-        public static readonly int FakePlayerMaxVP;
+        public static int FakePlayerMinVP;
 
-        public static readonly int FakePlayerMinVP;
+        public static int DeltaStrengthBWFakeGroups;
 
-        public static readonly int DeltaStrengthBWFakeGroups;
+        public static int MinStrengthFakeGroup;
 
-        public static readonly int MinStrengthFakeGroup;
+        public static int MaxStrengthFakeGroup;
 
-        public static readonly int MaxStrengthFakeGroup;
-
-        public static readonly int MatchmakingStrengthReduction;
-        public static readonly int AttackListMaxAttacks;
-        public static readonly int IgnoreFilterCharacterStrength;
-        public static readonly int IgnoreFilterTalismanStrength;
+        public static int MatchmakingStrengthReduction;
+        public static int AttackListMaxAttacks;
+        public static int IgnoreFilterCharacterStrength;
+        public static int IgnoreFilterTalismanStrength;
 
         public static int GetMatchmakingRecentlyAttackedReduction(lornetro.common.versioning.IDataVersionProvider dataVersionProvider)
         {

@@ -11,6 +11,11 @@ namespace Lornetro {
 
 		private Dictionary<SimDataTypes, SimDataWrapper> _simTunableObjectDictionaryBySDTByVersion;
 
+		// A data manager that reads its data files through the given file manager.
+		public SimDataManager(SimFileManager fileManager) : this() {
+			this.fileManager = fileManager;
+		}
+
 		// Every data type has its place from the start, with an empty first version, so that a type
 		// whose file is empty or not yet loaded reads as having no objects.
 		private Dictionary<SimDataTypes, SimDataWrapper> simTunableObjectDictionaryBySDTByVersion {

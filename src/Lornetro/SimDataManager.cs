@@ -297,6 +297,7 @@ namespace Lornetro {
 			GlobalVars.Initialize(this);
 			APVPVars.Initialize(this);
 			SacrificeVars.Initialize(this);
+			AIGlobalVars.Initialize(this);
 
 			// Build fast accesss structures from data
 			BuildLootTableIndex();

@@ -38,7 +38,7 @@ namespace Lornetro
 			if (this == null)
 				return;
 				
-			this.filePathToDataMap.Add(path, obj as TextAsset);
+			this.filePathToDataMap[path] = obj as TextAsset;
 			this.preloadCounter--;
 		}
 		

@@ -1,11 +1,15 @@
 // Stand-in for the game's server: the CDN files that the client downloads - the asset bundle manifest, listing the base
-// bundle and the onboarding bundles that the game asks for, and those bundles as blank placeholders, each sent with the
-// header, block hashes and checksum that the client's AssetBundleManager checks.
+// bundle and the onboarding bundles that the game asks for, and those bundles, each sent with the header, block hashes and
+// checksum that the client's AssetBundleManager checks. The game's data files (DataScripts beside the program) are the
+// assets of the core onboarding bundle, packed as a zip (the AssetBundle stand-in's layout); the other bundles are blank.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Security;
 using System.Security.Cryptography;
 using System.Text;
 using blackcomb.common.services.hash;
@@ -17,6 +21,10 @@ namespace StandInServer
 	{
 		private static readonly Dictionary<string, byte[]> bundles = new Dictionary<string, byte[]>();
 		private static readonly Dictionary<string, string> names = new Dictionary<string, string>();
+		private static readonly Dictionary<string, List<string>> assets = new Dictionary<string, List<string>>();
+
+		public const string DataBundleName = "bundle_ui_core";
+		public const string DataAssetFolder = "WaterBoatResources/DataScripts/";
 
 		static Cdn()
 		{
@@ -25,10 +33,36 @@ namespace StandInServer
 			bundleNames.AddRange((List<string>)onboarding.GetValue(null));
 			foreach (string name in bundleNames.Distinct())
 			{
-				byte[] content = Encoding.UTF8.GetBytes("blank placeholder bundle " + name);
+				var paths = new List<string>();
+				byte[] content = name == DataBundleName ? DataBundle(paths) : Encoding.UTF8.GetBytes("blank placeholder bundle " + name);
 				string sha1 = Convert.ToHexString(SHA1.HashData(content)).ToLowerInvariant();
 				bundles[sha1] = content;
 				names[sha1] = name;
+				assets[sha1] = paths;
+			}
+		}
+
+		// A zip of the data files, each entry named by its asset path.
+		private static byte[] DataBundle(List<string> paths)
+		{
+			using (var stream = new MemoryStream())
+			{
+				using (var zip = new ZipArchive(stream, ZipArchiveMode.Create, true))
+				{
+					foreach (string file in Directory.GetFiles(ServerData.Folder).OrderBy(f => f, StringComparer.Ordinal))
+					{
+						string path = DataAssetFolder + Path.GetFileName(file);
+						ZipArchiveEntry entry = zip.CreateEntry(path);
+						entry.LastWriteTime = new DateTimeOffset(2000, 1, 1, 0, 0, 0, TimeSpan.Zero);
+						using (Stream entryStream = entry.Open())
+						{
+							byte[] content = File.ReadAllBytes(file);
+							entryStream.Write(content, 0, content.Length);
+						}
+						paths.Add(path);
+					}
+				}
+				return stream.ToArray();
 			}
 		}
 
@@ -39,7 +73,12 @@ namespace StandInServer
 				var xml = new StringBuilder("<?xml version=\"1.0\" encoding=\"utf-8\"?><Manifest rootDirectory=\"" + cdnUrl + "\">");
 				foreach (KeyValuePair<string, byte[]> bundle in bundles)
 				{
-					xml.Append("<Bundle name=\"" + names[bundle.Key] + "\" sha1=\"" + bundle.Key + "\" size=\"" + (bundle.Value.Length + 1023) / 1024 + "\" />");
+					xml.Append("<Bundle name=\"" + names[bundle.Key] + "\" sha1=\"" + bundle.Key + "\" size=\"" + (bundle.Value.Length + 1023) / 1024 + "\">");
+					foreach (string path in assets[bundle.Key])
+					{
+						xml.Append("<Asset path=\"" + SecurityElement.Escape(path) + "\" type=\"TextAsset\" />");
+					}
+					xml.Append("</Bundle>");
 				}
 				GameServer.Write(response, 200, "text/xml", xml.Append("</Manifest>").ToString());
 				return;

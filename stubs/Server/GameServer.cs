@@ -42,6 +42,7 @@ namespace StandInServer
 		public GameServer(int port)
 		{
 			Port = port;
+			Data = ServerData.Load();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Prefixes.Add("http://localhost:" + port + "/");
 			routes = RouteTable.Build(typeof(RhRoute).Assembly);
