@@ -1,6 +1,6 @@
 // Stand-in for the game's server: quests and PvE matches. A match start spends the quest's stamina, records the quest
-// and its team and counts the play; a match end applies the outcome - on a win the loot of the enemies killed (the
-// game's loot evaluator over their loot tables), the player's and the team's experience, the quest's success and the
+// and its team and counts the play; a match end applies the outcome - on a win the quest's drop and the loot of the
+// enemies killed (the game's loot evaluator over the loot tables they name), the player's and the team's experience, the quest's success and the
 // objectives met (stars) by the game's quest rules, and the challenges it advances; on a loss nothing.
 using System;
 using System.Collections.Generic;
@@ -181,6 +181,11 @@ namespace StandInServer
 			{
 				ItemRules rules = new ItemRules(Player);
 				LootTableEvaluatorInput input = new LootTableEvaluatorInput();
+				SimLootGraphNodeDefinition drop = quest is SimQuestDefinition ? Data.GetLootTable(((SimQuestDefinition)quest).dropInfo, 1) : null;
+				if (drop != null)
+				{
+					input.Parameters.Add(new LootTableEvaluatorInput.Parameter { LootTable = drop, Value = 1, Version = 1 });
+				}
 				foreach (SimBattleReport.KilledEnemyReport killed in req.killedEnemies ?? new SimBattleReport.KilledEnemyReport[0])
 				{
 					SimLootGraphNodeDefinition table = Data.GetLootTable(killed.killLootTable, 1);

@@ -26,12 +26,16 @@ namespace StandInServer
 		public const long ServerBuildNumber = 1;
 		public const string ServerVersion = "1";
 
-		// A new player's first items: item definition id and quantity (the characters and items the game data defines,
-		// the currencies, the stamina generator and the slot expansions).
+		// A new player's first items: item definition id and quantity - the characters, talismans and items the game data
+		// gives a new player (notes/data-ids.md), the currencies, the stamina generator and the slot expansions. The
+		// first three characters make the new player's team (eddie, two allies).
 		public static readonly long[][] StarterItems =
 		{
-			new long[] { ItemDefIds.STAMINA, 20 }, new long[] { ItemDefIds.STAMINA_GENERATOR, 1 }, new long[] { ItemDefIds.GOLD, 1000 },
-			new long[] { ItemDefIds.PREMIUM, 50 }, new long[] { ItemDefIds.ASYNCPVPTICKET, 5 },
+			new long[] { 30000001, 1 }, new long[] { 30000002, 1 }, new long[] { 30000003, 1 }, new long[] { 30000004, 1 },
+			new long[] { 60000001, 1 }, new long[] { 60000002, 1 }, new long[] { 110000001, 3 }, new long[] { 110000002, 3 },
+			new long[] { 50000001, 1 }, new long[] { 120000001, 1 }, new long[] { 150000001, 10 },
+			new long[] { ItemDefIds.GOLD, 2000 }, new long[] { ItemDefIds.PREMIUM, 50 }, new long[] { ItemDefIds.STAMINA, 30 },
+			new long[] { ItemDefIds.STAMINA_GENERATOR, 1 }, new long[] { ItemDefIds.ASYNCPVPTICKET, 5 },
 			new long[] { ItemDefIds.SLOT_EXPANSION_CHARACTERS, 1 }, new long[] { ItemDefIds.SLOT_EXPANSION_TALISMAN, 1 },
 		};
 
@@ -346,8 +350,8 @@ namespace StandInServer
 			response.challengeResponse = Challenges;
 			if (!response.teamDecksResponse.teamDecksByGameplayMode.ContainsKey(BlackcombGameplayMode.CAMPAIGN))
 			{
-				ItemInstanceDTO first = Items.Where(i => i.itemSlot_id == SlotId.CHARACTERS).OrderBy(i => i.itemSlotSequence).FirstOrDefault();
-				response.teamDecksResponse.teamDecksByGameplayMode[BlackcombGameplayMode.CAMPAIGN] = new[] { new BlackcombTeamDeckDto { e1 = first != null ? first.id : 0 } };
+				long[] team = Items.Where(i => i.itemSlot_id == SlotId.CHARACTERS).OrderBy(i => i.itemSlotSequence).Select(i => i.id).Concat(new long[3]).Take(3).ToArray();
+				response.teamDecksResponse.teamDecksByGameplayMode[BlackcombGameplayMode.CAMPAIGN] = new[] { new BlackcombTeamDeckDto { e1 = team[0], a1 = team[1], a2 = team[2] } };
 				response.teamDecksResponse.defaultTabsByGameplayMode[BlackcombGameplayMode.CAMPAIGN] = 0;
 			}
 			return response;

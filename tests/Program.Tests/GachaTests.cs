@@ -143,36 +143,27 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void TicketOpenedOnTheClientIsReplayedOnTheServerWithTheSameLoot()
+		public void KeyOpenedOnTheClientIsReplayedOnTheServerWithTheSameLoot()
 		{
 			using (StandInGame game = new StandInGame())
 			{
-				Inventory setup = new Inventory();
-				setup.Define(new SimKeyDefinition { id = TicketId, name = "ticket", lootValue = 50, goldRatio = 2f, useTable = "gacha" }, true, BlackcombItemTxClient.ItemTagType.KEY);
-				setup.Define(new SimTalismanDefinition { id = TalismanId, name = "charm", lootValue = 10 }, false, TagId.TALISMAN);
-				setup.AddLootTable(new SimLootGraphNodeDefinition
-				{
-					id = 1, name = "gacha", Operator = SimLootTableOperator.Or,
-					lootTypes = new[] { SimLootType.Talisman }, typeReferenceIds = new[] { TalismanId }, weights = new[] { 1 }, quantityOverrides = new[] { 1 },
-				});
-				game.Server.Data = setup.data;
-				long ticket = game.Server.Player.Add(TicketId, 2).id;
-				ItemTxClient items = game.Client.ItemTxClient;
 				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new online.client.cache.DateTimeProvider() }));
+				ItemTxClient items = game.Client.ItemTxClient;
 				items.CacheItemTxData(start.startItemTxResponse);
 				game.Client.PlayerClient.Update(start.player);
 				BlackcombItemTxClient client = game.Client.InventoryClient;
-				client.SimDataManager = setup.data;
+				client.SimDataManager = game.Server.Data;
+				ItemInstanceDTO key = items.GetFirstItemInstanceFromItemDefId(SimDataDefinition.keysBaseValue + 1);
 
 				client.BeginGachaManagement();
-				Assert.True(client.OpenGacha(items.GetItemInstanceByItemId(ticket), "gacha", 2, new List<LootTableEvaluatorOutput>(), setup.versions));
-				BlackcombGachaResponse opened = StandInGame.Run(client.EndGachaManagement());
+				List<LootTableEvaluatorOutput> outputs = new List<LootTableEvaluatorOutput>();
+				Assert.True(client.OpenGacha(key, null, 1, outputs, new BlackDataVersionProvider("")));
+				Assert.Equal(BlackcombGachaResponse.EBlackcombGachaResult.SUCCESS, StandInGame.Run(client.EndGachaManagement()).gachaResult);
 
-				Assert.Equal(BlackcombGachaResponse.EBlackcombGachaResult.SUCCESS, opened.gachaResult);
-				Assert.Null(items.GetItemInstanceByItemId(ticket));
-				Assert.DoesNotContain(game.Server.Player.Items, i => i.itemDef_id == TicketId);
-				Assert.Equal(new[] { 1003L, 1003L }, game.Server.Player.Items.FindAll(i => i.itemDef_id == TalismanId).ConvertAll(i => i.itemSlot_id.Value));
-				Assert.Equal(game.Server.Player.Items.FindAll(i => i.itemDef_id == TalismanId).ConvertAll(i => i.id), items.GetItemInstancesByTag(TagId.TALISMAN).ConvertAll(i => i.id));
+				long won = Assert.Single(Assert.Single(outputs).Items).ReferenceID;
+				Assert.Null(items.GetItemInstanceByItemId(key.id));
+				Assert.DoesNotContain(game.Server.Player.Items, i => i.id == key.id);
+				Assert.Equal(game.Server.Player.Items.FindAll(i => i.itemDef_id == won).ConvertAll(i => i.id), items.GetItemInstancesFromItemDefId(won, out List<ItemInstanceDTO> mine) ? mine.ConvertAll(i => i.id) : null);
 			}
 		}
 

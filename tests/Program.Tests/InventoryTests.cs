@@ -14,7 +14,7 @@ namespace Program.Tests
 	public class InventoryTests
 	{
 		const int FragmentId = SimDataDefinition.fragmentBaseValue + 1;
-		const int HeroId = SimDataDefinition.characterBaseValue + 1;
+		const int ChickenId = SimDataDefinition.characterBaseValue + 5;
 
 		// The game's start as the login flow takes it: the player's items into the item cache.
 		static ItemTxClient Started(StandInGame game)
@@ -32,12 +32,8 @@ namespace Program.Tests
 			{
 				ScreenManager.ResetStaticVariables();
 				Singleton<FragmentsManager>.Destroy();
-				SimDataManager data = new SimDataManager();
-				data.UpdateData(new SimFragmentDefinition { id = FragmentId, name = "hero fragment", DataManager = data, itemDefId = HeroId, quantityRequired = 10, itemQuantityRedeemed = 1 });
-				data.UpdateData(new SimCharacterDefinition { id = HeroId, name = "hero", DataManager = data });
-				GameLoader.DataManager = data;
-				game.Server.Data = data;
-				game.Server.Player.Add(FragmentId, 25);
+				GameLoader.DataManager = game.Server.Data;
+				game.Server.Player.Items.Find(i => i.itemDef_id == FragmentId).quantity = 25;
 				ItemTxClient items = Started(game);
 				Assert.Equal(25, items.GetItemDefQuantity(FragmentId));
 
@@ -52,7 +48,7 @@ namespace Program.Tests
 				Assert.Equal(2, claimed);
 				Assert.Equal(1, refused);
 				Assert.Equal(5, items.GetItemDefQuantity(FragmentId));
-				Assert.Equal(2, items.GetItemDefQuantity(HeroId));
+				Assert.Equal(2, items.GetItemDefQuantity(ChickenId));
 				Assert.IsType<GenericPopupOne>(ScreenManager.Instance.GetTopScreen());
 			}
 		}
@@ -103,30 +99,22 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void SoldTalismanLeavesAndPaysItsSellLootOnTheServerAsOnTheClient()
+		public void SoldCharacterLeavesAndPaysItsSellLootOnTheServerAsOnTheClient()
 		{
 			using (StandInGame game = new StandInGame())
 			{
-				Inventory setup = new Inventory();
-				setup.Define(new SimTalismanDefinition { id = SimDataDefinition.talismanBaseValue + 1, name = "charm", lootValueOverride = 10, sellTable = "sell" }, false, TagId.TALISMAN);
-				setup.AddLootTable(new SimLootGraphNodeDefinition
-				{
-					id = 1, name = "sell", Operator = SimLootTableOperator.Or,
-					lootTypes = new[] { SimLootType.Gold }, typeReferenceIds = new[] { 0 }, weights = new[] { 1 }, quantityOverrides = new[] { 25 },
-				});
-				game.Server.Data = setup.data;
-				long charm = game.Server.Player.Add(SimDataDefinition.talismanBaseValue + 1, 1).id;
 				ItemTxClient items = Started(game);
 				BlackcombItemTxClient inventory = game.Client.InventoryClient;
-				inventory.SimDataManager = setup.data;
+				inventory.SimDataManager = game.Server.Data;
+				long turtle = items.GetFirstItemInstanceFromItemDefId(SimDataDefinition.characterBaseValue + 4).id;
 				int gold = items.GetItemDefQuantity(Gold);
 
 				inventory.BeginInventoryManagement();
-				Assert.True(inventory.SellItem(charm, 1, setup.versions));
+				Assert.True(inventory.SellItem(turtle, 1, new blackcomb.common.versioning.BlackDataVersionProvider("")));
 				Assert.Equal(ItemTxResultCodes.OK, StandInGame.Run(inventory.EndInventoryManagement()).Result);
 
-				Assert.Null(items.GetItemInstanceByItemId(charm));
-				Assert.DoesNotContain(game.Server.Player.Items, i => i.id == charm);
+				Assert.Null(items.GetItemInstanceByItemId(turtle));
+				Assert.DoesNotContain(game.Server.Player.Items, i => i.id == turtle);
 				Assert.True(items.GetItemDefQuantity(Gold) > gold);
 				Assert.Equal(items.GetItemDefQuantity(Gold), game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity);
 			}
