@@ -83,6 +83,10 @@ namespace StandInServer
 			resp.Result = failure ?? ItemTxResultCodes.OK;
 			resp.ErrorString = failure ?? string.Empty;
 			resp.Output = failure == null ? rules.Commit() : PlayerState.TxOutput(new ItemDelta[0]);
+			foreach (ItemTxCommandDTO command in failure == null ? req.Commands ?? new List<ItemTxCommandDTO>() : new List<ItemTxCommandDTO>())
+			{
+				AdvanceChallenges(command.Type == "PowerUp" ? ChallengeTypes.POWER_UP : command.Type == "ExpandSlot" ? ChallengeTypes.EXPAND_INVENTORY : command.Type == "SetRepChar" ? ChallengeTypes.SET_REP_CHAR : null);
+			}
 			resp.ChallengeResponse = Player.Challenges;
 			return resp;
 		}
@@ -150,6 +154,8 @@ namespace StandInServer
 				SacrificeData.vortexTierId++;
 				resp.vortexResult = AuthenticatePhotonClientResponse.StopAllConnections("触", 5276);
 			}
+			SetChallenges(done => done + value, ChallengeTypes.SACRIFICE_POINTS);
+			SetChallenges(done => done + characters.Count, ChallengeTypes.SACRIFICE_EDDIES);
 			resp.sacrificeResult = AuthenticatePhotonClientResponse.StopAllConnections("触", 9702);
 			resp.sacrificeData = SacrificeData;
 			resp.loot = rules.Commit();
@@ -194,6 +200,7 @@ namespace StandInServer
 				return resp;
 			}
 			rules.Items.userItemInstanceCache[made.id] = made;
+			AdvanceChallenges(ChallengeTypes.FRAGMENTS_CLAIM);
 			resp.result = BlackcombFragmentClaimResponse.SUCCESS;
 			resp.rewards = rules.Commit();
 			resp.challengeResponse = Player.Challenges;
@@ -233,13 +240,15 @@ namespace StandInServer
 			return resp;
 		}
 
-		// The player's meta key of an interval reward's last claim, and its answers, as the game's interval rewards read them.
+		// The player's meta keys of an interval reward's first look and last claim, as the game's interval rewards read them.
+		private static readonly string IntervalRewardSeenKey = AuthenticatePhotonClientResponse.StopAllConnections("", 8759);
 		private static readonly string IntervalRewardClaimKey = AuthenticatePhotonClientResponse.StopAllConnections("", 8856);
 
 		// The first look at an interval reward starts its clock.
 		private object FirstIntervalRewardInteraction(Route route, object request, object response)
 		{
 			IntervalRewardFirstInteractResponse resp = (IntervalRewardFirstInteractResponse)response;
+			Player.Meta[IntervalRewardSeenKey] = "1";
 			if (!Player.Meta.ContainsKey(IntervalRewardClaimKey))
 			{
 				Player.Meta[IntervalRewardClaimKey] = ((long)(DateTime.UtcNow - DateTimeEx.Epoch).TotalSeconds).ToString();
@@ -300,6 +309,7 @@ namespace StandInServer
 				lastLoginLocalDay = today;
 				long[] reward = Catalog.DailyRewards[loginSequence - 1];
 				rewards.txOutputs = new[] { Player.Grant(reward[0], (int)reward[1]) };
+				AdvanceChallenges(ChallengeTypes.COLLECT_DAILY_REWARD);
 			}
 			rewards.cacheUpdateData = Catalog.DailyRewardCalendar();
 			rewards.userState = DailyRewardState(missedDays, collect && missedDays > 0, req.dailyRewardsRequest.loginLocalTime);

@@ -223,6 +223,7 @@ namespace StandInServer
 					q.objective3Met = q.objective3Met || BlackcombQuestValidator.IsObjectiveComplete(quest.Objective3Amount, q.objective3Counter, quest.Objective3ComparisonFunction);
 				});
 				AdvanceChallenges(ChallengeTypes.WIN, ChallengeTypes.CLEAR_QUEST);
+				SetChallenges(done => (int)Player.Level, ChallengeTypes.PLAYER_RANK);
 			}
 			else
 			{
@@ -264,6 +265,12 @@ namespace StandInServer
 		// Open challenges whose type is one of those given advance by one; those reaching their goal are completed.
 		private void AdvanceChallenges(params string[] types)
 		{
+			SetChallenges(done => done + 1, types);
+		}
+
+		// Open challenges whose type is one of those given take the progress given; those reaching their goal are completed.
+		private void SetChallenges(Func<int, int> next, params string[] types)
+		{
 			FetchChallengeResponse challenges = Player.Challenges;
 			if (challenges == null)
 			{
@@ -272,24 +279,24 @@ namespace StandInServer
 			foreach (blackcomb.common.services.dailyChallenges.DailyChallengeDto c in challenges.DailyChallenges ?? new blackcomb.common.services.dailyChallenges.DailyChallengeDto[0])
 			{
 				int status = c.Status;
-				c.Progress = Advance(string.IsNullOrEmpty(c.Challenge) ? null : ChallengeHelpers.GetDailyChallengeSimDef(c.Challenge), c.Progress, types, ref status);
+				c.Progress = Advance(string.IsNullOrEmpty(c.Challenge) ? null : ChallengeHelpers.GetDailyChallengeSimDef(c.Challenge), c.Progress, types, next, ref status);
 				c.Status = status;
 			}
 			foreach (blackcomb.common.services.missionChallenge.MissionChallengeDto c in challenges.MissionChallenges ?? new blackcomb.common.services.missionChallenge.MissionChallengeDto[0])
 			{
 				int status = c.Status;
-				c.Progress = Advance(string.IsNullOrEmpty(c.Challenge) ? null : ChallengeHelpers.GetMissionChallengeSimDef(c.Challenge), c.Progress, types, ref status);
+				c.Progress = Advance(string.IsNullOrEmpty(c.Challenge) ? null : ChallengeHelpers.GetMissionChallengeSimDef(c.Challenge), c.Progress, types, next, ref status);
 				c.Status = status;
 			}
 			foreach (blackcomb.common.services.achievementChallenge.AchievementChallengeDto c in challenges.AchievementChallenges ?? new blackcomb.common.services.achievementChallenge.AchievementChallengeDto[0])
 			{
 				int status = c.Status;
-				c.Progress = Advance(string.IsNullOrEmpty(c.Challenge) ? null : ChallengeHelpers.GetAchievementChallengeSimDef(c.Challenge), c.Progress, types, ref status);
+				c.Progress = Advance(string.IsNullOrEmpty(c.Challenge) ? null : ChallengeHelpers.GetAchievementChallengeSimDef(c.Challenge), c.Progress, types, next, ref status);
 				c.Status = status;
 			}
 		}
 
-		private static string Advance(SimTunableObject def, string progress, string[] types, ref int status)
+		private static string Advance(SimTunableObject def, string progress, string[] types, Func<int, int> next, ref int status)
 		{
 			if (def == null)
 			{
@@ -303,7 +310,7 @@ namespace StandInServer
 			{
 				return progress;
 			}
-			done++;
+			done = next(done);
 			status = done >= goal ? ChallengeStatus.COMPLETED : status;
 			return done.ToString();
 		}

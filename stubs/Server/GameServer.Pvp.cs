@@ -238,5 +238,46 @@ namespace StandInServer
 			resp.result = AsyncPVPGetPlayerDataResponse.Result.Success;
 			return resp;
 		}
+
+		// The player's own defense team, by the slot sequences of its characters.
+		private object PvpOwnDefenseTeam(Route route, object request, object response)
+		{
+			AsyncPVPGetUIDefenseTeamResponse resp = (AsyncPVPGetUIDefenseTeamResponse)response;
+			BlackcombPartyDTO party = Player.DefenseParty ?? new BlackcombPartyDTO();
+			resp.uiDisplayDefenseTeam = new[] { party.eddie1SlotSequence, party.eddie2SlotSequence, party.eddie3SlotSequence, party.ally1SlotSequence, party.ally2SlotSequence, party.ally3SlotSequence }
+				.Where(s => s.HasValue).Select(s => new ItemAssignedToDefenseTeam { itemSlot_id = SlotId.CHARACTERS, itemSlotSequence = s.Value }).ToArray();
+			resp.result = AsyncPVPGetUIDefenseTeamResponse.Result.Success;
+			return resp;
+		}
+
+		// The ranking: the rivals and the player by victory points.
+		private object PvpRanking(Route route, object request, object response)
+		{
+			AsyncPVPRankingResponse resp = (AsyncPVPRankingResponse)response;
+			resp.opponents = Rivals.Select(r => new AsyncPVPRankingPlayerDTO { userId = r.UserId, playerLevel = r.Level, vp = r.VictoryPoints, userInfo = new UserInfo { id = r.UserId.ToString(), username = r.Name } })
+				.Concat(new[] { new AsyncPVPRankingPlayerDTO { userId = long.Parse(Player.UserId), playerLevel = Player.Level, vp = PlayerVictoryPoints, userInfo = new UserInfo { id = Player.UserId, username = "player" + Player.UserId } } })
+				.OrderByDescending(p => p.vp).ToList();
+			foreach (AsyncPVPRankingPlayerDTO ranked in resp.opponents)
+			{
+				ranked.rank = Rank(ranked.vp);
+				ranked.division = Division(ranked.vp) != null ? Division(ranked.vp).id : 0;
+			}
+			resp.result = AsyncPVPRankingResponse.Result.Success;
+			return resp;
+		}
+
+		// No rival attacks on its own: the defense history stays empty.
+		private object PvpDefenseHistory(Route route, object request, object response)
+		{
+			Dtos.Set(response, "result", AsyncPVPDefHistoryResponse.Result.Success);
+			return response;
+		}
+
+		private object PvpMatchError(Route route, object request, object response)
+		{
+			AsyncPVPMatchErrorResponse resp = (AsyncPVPMatchErrorResponse)response;
+			resp.result = pvpMatches.Remove(((AsyncPVPMatchErrorRequest)request).matchId) ? AsyncPVPMatchErrorResponse.Result.Success : AsyncPVPMatchErrorResponse.Result.FailureMatchNotFound;
+			return resp;
+		}
 	}
 }

@@ -80,6 +80,12 @@ namespace StandInServer
 				{ "/asyncPVPTeamUpdate", PvpTeamUpdate },
 				{ "/asyncPVPGetDefenseTeam", PvpDefenseTeam },
 				{ "/asyncPVPGetPlayerData", PvpPlayerData },
+				{ "/asyncPVPGetUIDefenseTeam", PvpOwnDefenseTeam },
+				{ "/asyncPVPRanking", PvpRanking },
+				{ "/asyncPVPDefHistory", PvpDefenseHistory },
+				{ "/asyncPVPNewHistoryCount", PvpDefenseHistory },
+				{ "/asyncPVPMatchError", PvpMatchError },
+				{ "/itemtx/start", (route, request, response) => Player.ItemTxStart() },
 			};
 		}
 
