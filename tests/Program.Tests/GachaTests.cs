@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.Reflection;
 using blackcomb.client;
+using blackcomb.client.services;
 using blackcomb.client.services.challenges;
 using blackcomb.client.services.inventory;
 using blackcomb.common.random;
+using blackcomb.common.services;
 using blackcomb.common.services.inventory;
 using blackcomb.common.services.loot;
 using blackcomb.common.services.players;
@@ -137,6 +139,31 @@ namespace Program.Tests
 				Assert.Equal(2, inventory.items.GetItemInstanceByItemId(ticket.id).quantity);
 				Assert.Equal(130, inventory.items.GetItemInstanceByItemId(gold.id).quantity);
 				Assert.Equal(2, inventory.items.userItemInstanceCache.Count);
+			}
+		}
+
+		[Fact]
+		public void KeyOpenedOnTheClientIsReplayedOnTheServerWithTheSameLoot()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new online.client.cache.DateTimeProvider() }));
+				ItemTxClient items = game.Client.ItemTxClient;
+				items.CacheItemTxData(start.startItemTxResponse);
+				game.Client.PlayerClient.Update(start.player);
+				BlackcombItemTxClient client = game.Client.InventoryClient;
+				client.SimDataManager = game.Server.Data;
+				ItemInstanceDTO key = items.GetFirstItemInstanceFromItemDefId(SimDataDefinition.keysBaseValue + 1);
+
+				client.BeginGachaManagement();
+				List<LootTableEvaluatorOutput> outputs = new List<LootTableEvaluatorOutput>();
+				Assert.True(client.OpenGacha(key, null, 1, outputs, new BlackDataVersionProvider("")));
+				Assert.Equal(BlackcombGachaResponse.EBlackcombGachaResult.SUCCESS, StandInGame.Run(client.EndGachaManagement()).gachaResult);
+
+				long won = Assert.Single(Assert.Single(outputs).Items).ReferenceID;
+				Assert.Null(items.GetItemInstanceByItemId(key.id));
+				Assert.DoesNotContain(game.Server.Player.Items, i => i.id == key.id);
+				Assert.Equal(game.Server.Player.Items.FindAll(i => i.itemDef_id == won).ConvertAll(i => i.id), items.GetItemInstancesFromItemDefId(won, out List<ItemInstanceDTO> mine) ? mine.ConvertAll(i => i.id) : null);
 			}
 		}
 

@@ -36,6 +36,7 @@ namespace Program.Tests
 					BlackcombPurchaseHandler.HandlePurchaseSuccess, BlackcombPurchaseHandler.HandlePurchaseFailure, state => { }, start,
 					game.Client.ItemTxClient, IAPManager.OnPurchaseCallbackState.Process, null, null);
 				PurchaseItem gems = manager.GetPurchaseCatalog("store").purchaseItems[0];
+				long serverPremium = game.Server.Player.Items.Where(i => i.itemDef_id == 3003).Sum(i => i.quantity);
 
 				manager.Purchase(gems);
 				Assert.Equal(PurchaseResult.CANCELED_TRANSACTION, Assert.Single(transactions).result);
@@ -46,8 +47,8 @@ namespace Program.Tests
 				StandInGame.RunUntil(() => transactions.Count == 2);
 				Assert.Equal(PurchaseResult.Result.SUCCESS, transactions[1].result);
 				Assert.Equal(1, successes);
-				Assert.Equal(100, game.Server.Player.Items.Single(i => i[1] == 3003)[2]);
-				Assert.Equal(100, game.Client.ItemTxClient.GetItemDefQuantity(3003));
+				Assert.Equal(serverPremium + 100, game.Server.Player.Items.Where(i => i.itemDef_id == 3003).Sum(i => i.quantity));
+				Assert.Equal(serverPremium + 100, game.Client.ItemTxClient.GetItemDefQuantity(3003));
 
 				// The editor's billing service pays everything, but its receipts are not the store's.
 				var config = new UnibillConfiguration(new[] { new PurchasableItem("gems_100", PurchaseType.Consumable) });
@@ -58,7 +59,7 @@ namespace Program.Tests
 				StandInGame.RunUntil(() => transactions.Count == 3);
 				Assert.Equal(PurchaseResult.Result.INVALID_RECEIPT, transactions[2].result);
 				Assert.Equal(1, successes);
-				Assert.Equal(100, game.Server.Player.Items.Single(i => i[1] == 3003)[2]);
+				Assert.Equal(serverPremium + 100, game.Server.Player.Items.Where(i => i.itemDef_id == 3003).Sum(i => i.quantity));
 			}
 		}
 	}

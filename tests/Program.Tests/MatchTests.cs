@@ -1,0 +1,70 @@
+using blackcomb.client.services;
+using blackcomb.client.services.match;
+using blackcomb.common.services;
+using blackcomb.common.services.inventory;
+using blackcomb.common.services.match;
+using blackcomb.common.services.players;
+using blackcomb.common.services.teamdecks;
+using Lornetro;
+using online.client.cache;
+using online.client.services.itemtx;
+using online.common.services;
+using online.common.services.matches;
+using Xunit;
+
+namespace Program.Tests
+{
+	public class MatchTests
+	{
+		const int FirstQuest = SimDataDefinition.questBaseValue + 1;
+		const int KillGrunt = 3;
+
+		[Fact]
+		public void WonMatchLandsTheQuestsDropTheKilledEnemiesLootAndAStarALostOneNothing()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				SimDataManager data = game.Server.Data;
+				game.Client.InventoryClient.SimDataManager = data;
+				BlackcombMatchClient match = game.Client.MatchClient;
+				match.SimDataManager = data;
+				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
+				ItemTxClient items = game.Client.ItemTxClient;
+				items.CacheItemTxData(start.startItemTxResponse);
+				game.Client.PlayerClient.Update(start.player);
+				game.Client.QuestClient.DeleteCacheEntriesFromDisk();
+				game.Client.QuestClient.Start(start.startQuestSystemResponse);
+				BlackcombTeamDeckDto team = start.teamDecksResponse.teamDecksByGameplayMode[BlackcombGameplayMode.CAMPAIGN][0];
+				BlackcombUpdateTeamDecksRequest deck = new BlackcombUpdateTeamDecksRequest { gameplayMode = BlackcombGameplayMode.CAMPAIGN, updatedTeamDecks = new[] { team } };
+				int gold = items.GetItemDefQuantity(ItemDefIds.GOLD), stamina = items.GetItemDefQuantity(ItemDefIds.STAMINA);
+				BlackcombMatchEndResponse Play(MatchOutcome outcome)
+				{
+					BlackcombMatchStartResponse started = StandInGame.Run(match.StartMatch(FirstQuest, new BlackcombPartyDTO(), null, deck));
+					Assert.Equal(BlackcombMatchStartResponse.Result.SUCCESS, started.result);
+					SimBattleReport report = new SimBattleReport();
+					report.AddKilledEnemy(1, KillGrunt, 1, SimDataDefinition.characterBaseValue + 6);
+					return StandInGame.Run(match.EndMatch(new MatchEndParameters
+					{
+						userId = game.Server.Player.UserId, matchId = started.matchDto.matchId, matchOutcome = outcome, commandLogData = new byte[0], battleReport = report,
+						stats = new[] { new Stat { name = SimObjectiveType.PerfectHits.ToString(), value = 3 } }, trooperUserIds = new string[0]
+					}));
+				}
+
+				Assert.Equal(BlackcombMatchEndResponse.Result.SUCCESS, Play(MatchOutcome.Lose).result);
+				Assert.Equal(gold, items.GetItemDefQuantity(ItemDefIds.GOLD));
+				Assert.False(game.Client.QuestClient.IsCleared(FirstQuest));
+
+				BlackcombMatchEndResponse won = Play(MatchOutcome.Win);
+				Assert.True(won.lootOutput.Gold.Quantity >= 100 && won.lootOutput.PlayerXP.Quantity > 0);
+				Assert.Equal(gold + won.lootOutput.Gold.Quantity, items.GetItemDefQuantity(ItemDefIds.GOLD));
+				Assert.Equal(items.GetItemDefQuantity(ItemDefIds.GOLD), game.Server.Player.Items.Find(i => i.itemDef_id == ItemDefIds.GOLD).quantity);
+				Assert.Equal(stamina - 2 * 3, items.GetItemDefQuantity(ItemDefIds.STAMINA));
+				Assert.True(won.player.level > 1 || won.player.experience > 0);
+				Assert.NotEqual("0", MetaHelper.ReadMetaValue(MetaHelper.GetMetaMap(items.GetItemInstanceByItemId(team.e1)), ExperienceMetaTags.LEVEL_META_CLAZZ, "0"));
+				Assert.True(game.Client.QuestClient.IsCleared(FirstQuest));
+				Assert.Equal(new[] { StarRewardState.Locked, StarRewardState.NewlyUnlocked, StarRewardState.Locked }, match.MatchEndInfo.StarRewards.ConvertAll(s => s.State));
+				Assert.Equal(2, game.Client.QuestClient.GetQuestProgress(FirstQuest).NumberOfPlays);
+			}
+		}
+	}
+}
