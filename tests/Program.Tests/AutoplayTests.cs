@@ -61,7 +61,7 @@ namespace Program.Tests
 		[Fact]
 		public void AutoplayFightsTheBattleWithoutThePlayersCommands()
 		{
-			OneOnOne battle = new OneOnOne(300, 60, 80, 20, Archetype(), Trees());
+			OneOnOne battle = new OneOnOne(OneOnOne.GruntId, Archetype(), Trees());
 			// The target picker selects the first enemy for the player, as at the battle's start.
 			SimPlayerAgent grunt = battle.sim.GetLivingCharactersOfFaction(FactionType.Team2)[0];
 			battle.synchro.AddCommand(new SimCommandAutoplaySelectTarget(grunt.GetObjectId()));
@@ -86,7 +86,7 @@ namespace Program.Tests
 		[Fact]
 		public void TurningAutoplayOffHandsTheNextTurnBackToThePlayer()
 		{
-			OneOnOne battle = new OneOnOne(1000, 60, 1000, 20, Archetype(), Trees());
+			OneOnOne battle = new OneOnOne(OneOnOne.BossId, Archetype(), Trees());
 			SimPlayerAgent grunt = battle.sim.GetLivingCharactersOfFaction(FactionType.Team2)[0];
 			battle.synchro.AddCommand(new SimCommandAutoplaySelectTarget(grunt.GetObjectId()));
 			battle.synchro.AddCommand(new SimCommandAutoplay(true));
@@ -109,7 +109,7 @@ namespace Program.Tests
 		[Fact]
 		public void AutoplaySpendsTheTeamsEnergyOnTheEnergyAttackOnceItCanPay()
 		{
-			OneOnOne battle = new OneOnOne(1000, 60, 1000, 20, Archetype(), Trees(EnergyTreeXml), blastCost: 3);
+			OneOnOne battle = new OneOnOne(OneOnOne.BossId, Archetype(), Trees(EnergyTreeXml));
 			SimPlayerChallenger team = battle.sim.GetLocalPlayerChallenger();
 			SimPlayerAgent hero = team.playerAgents[0];
 			SimPlayerAgent grunt = battle.sim.GetLivingCharactersOfFaction(FactionType.Team2)[0];

@@ -14,19 +14,20 @@ using Lornetro;
 using online.client.bootstrap;
 using online.common.services.itemtx;
 using online.common.services.matches;
+using StandInServer;
 using Xunit;
 
 namespace Program.Tests
 {
-	// A one-on-one battle made of the sim's own definitions: each side's character strikes with one basic attack.
+	// A one-on-one battle of two of the shipped characters: the player's hero (or the character given) against an enemy.
 	internal sealed class OneOnOne
 	{
-		public const int AttackId = SimDataDefinition.actionBaseValue + 1;
-		public const int BlastId = SimDataDefinition.actionBaseValue + 2;
-		public const int FinisherId = SimDataDefinition.actionBaseValue + 3;
-		public const int DamageId = SimDataDefinition.effectBaseValue + 1;
-		public const int HeroId = SimDataDefinition.characterBaseValue + 1;
-		public const int GruntId = SimDataDefinition.characterBaseValue + 2;
+		public const int AttackId = 10000001;
+		public const int BlastId = 10000002;
+		public const int FinisherId = 10000003;
+		public const int HeroId = 30000001;
+		public const int GruntId = 30000006;
+		public const int BossId = 30000008;
 
 		public readonly BlackSimManager sim;
 		public readonly SimSynchroBase synchro = new SimSynchroBase();
@@ -44,71 +45,20 @@ namespace Program.Tests
 			public override void OnEnergyChanged(BlackSimEvent simEvent) { events.Add(simEvent); }
 		}
 
-		// blastCost > 0 gives both characters an energy attack of that cost, and a special attack.
-		public OneOnOne(int heroHp, int heroAtk, int gruntHp, int gruntAtk, SimAIArchitypeDefinition archetype = null, BehaviourTreeCollection trees = null, int blastCost = 0)
+		public OneOnOne(int enemyId, SimAIArchitypeDefinition archetype = null, BehaviourTreeCollection trees = null, int heroId = HeroId)
 		{
-			SimDataManager data = new SimDataManager();
-			data.UpdateData(new SimDamageEffectModifier { id = DamageId, name = "hit", DataManager = data });
-			SimAttackEffectBehaviour attack = new SimAttackEffectBehaviour { id = AttackId, name = "strike", aiType = SimEventAIType.Damage_Physical, DataManager = data };
-			attack.effectBundles.Add(new SimEffectBundle
-			{
-				statusEffectId = DamageId,
-				statusTarget = SimSystemAgentTargeting.EffectTargetingMethods.TargetEnemy,
-				effectAffinity = online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("", 6642),
-				effectAmount = 100,
-				amountType = SimEffectValueType.Percent,
-				secondaryModifiers = new SimStatModifier[0],
-			});
-			data.UpdateData(attack);
-			// Ability levels are keyed by the action's id, as the data files hold them.
-			data.GetAllTunableObjectsOfType(SimDataTypes.CharacterAbilityLevels)[AttackId] =
-				new SimAbilityLevelDefinition { id = AttackId, abilityId = AttackId, maxLevel = 1, DataManager = data };
-			if (blastCost > 0)
-			{
-				SimAttackEffectBehaviour blast = new SimAttackEffectBehaviour { id = BlastId, name = "blast", aiType = SimEventAIType.Damage_Magic,
-					actionCategory = SimActionCategory.Secondary, energyCost = blastCost, DataManager = data };
-				blast.effectBundles.AddRange(attack.effectBundles);
-				data.UpdateData(blast);
-				data.GetAllTunableObjectsOfType(SimDataTypes.CharacterAbilityLevels)[BlastId] =
-					new SimAbilityLevelDefinition { id = BlastId, abilityId = BlastId, maxLevel = 1, DataManager = data };
-				SimAttackEffectBehaviour finisher = new SimAttackEffectBehaviour { id = FinisherId, name = "finisher", aiType = SimEventAIType.Damage_Physical,
-					actionCategory = SimActionCategory.Special, DataManager = data };
-				finisher.effectBundles.AddRange(attack.effectBundles);
-				data.UpdateData(finisher);
-				data.GetAllTunableObjectsOfType(SimDataTypes.CharacterAbilityLevels)[FinisherId] =
-					new SimAbilityLevelDefinition { id = FinisherId, abilityId = FinisherId, maxLevel = 1, DataManager = data };
-			}
-			SimCharacterDefinition hero = Character(data, HeroId, "hero", heroHp, heroAtk);
-			SimCharacterDefinition grunt = Character(data, GruntId, "grunt", gruntHp, gruntAtk);
-			if (blastCost > 0)
-			{
-				hero.energyAbilityPresent = grunt.energyAbilityPresent = BlastId;
-				hero.specialAbility_1 = grunt.specialAbility_1 = FinisherId;
-			}
-			data.UpdateData(hero);
-			data.UpdateData(grunt);
-
+			SimDataManager data = ServerData.Load();
 			sim = new BlackSimManager(data, 1234, false, false, null);
 			sim.BTreeCollection = trees;
 			sim.SimSynchro = synchro;
 			sim.OnSimEvents += new SimEventHandler(new Recorder { events = events }).OnSimEvents;
 
 			SimScenarioData scenario = new SimScenarioData(FactionType.Team1, FactionType.Team2);
-			scenario.challengerList.Add(Side(data, FactionType.Team1, HeroId, archetype));
-			scenario.challengerList.Add(Side(data, FactionType.Team2, GruntId, archetype));
+			scenario.challengerList.Add(Side(data, FactionType.Team1, heroId, archetype));
+			scenario.challengerList.Add(Side(data, FactionType.Team2, enemyId, archetype));
 			sim.SetupScenario(scenario);
 			sim.Tick();
 			sim.StartGame();
-		}
-
-		static SimCharacterDefinition Character(SimDataManager data, int id, string name, int hp, int atk)
-		{
-			return new SimCharacterDefinition
-			{
-				id = id, name = name, DataManager = data, agentType = SimAgentTypes.Regular,
-				hp = hp, atk = atk, def = 10, ap = 10, mr = 10, sp = 10,
-				basicAbilityPresent = AttackId,
-			};
 		}
 
 		static SimScenarioData.PlayerChallengerDef Side(SimDataManager data, FactionType faction, int characterId, SimAIArchitypeDefinition archetype)
@@ -123,8 +73,9 @@ namespace Program.Tests
 
 		public SimMatchReferee Referee { get { return sim.ActiveState.matchReferee; } }
 
-		// Plays like a player: the acting character strikes the first living enemy, every interaction resulted alike.
-		public void PlayOut(int maxTicks = 200, InteractionResultType result = InteractionResultType.PERFECT, Func<bool> until = null, int heroAction = AttackId)
+		// Plays like a player: the acting character uses its basic ability (the hero the one given) on the first living
+		// enemy, every interaction resulted alike.
+		public void PlayOut(int maxTicks = 200, InteractionResultType result = InteractionResultType.PERFECT, Func<bool> until = null, int heroAction = 0)
 		{
 			for (int tick = 0; tick < maxTicks && !Referee.IsGameOver && (until == null || !until()); tick++)
 			{
@@ -133,7 +84,8 @@ namespace Program.Tests
 					SimPlayerChallenger side = sim.GetCurrentTurnChallenger();
 					SimPlayerAgent actor = side.playerAgents.Find(a => a.isAlive && a.HasTurn());
 					SimPlayerAgent target = sim.GetLivingCharactersOfOtherFaction(side.faction)[0];
-					synchro.AddCommand(new SimCommandChooseAction(actor.GetObjectId(), target.GetObjectId(), side.faction == FactionType.Team1 ? heroAction : AttackId));
+					int action = side.faction == FactionType.Team1 && heroAction != 0 ? heroAction : actor.primaryCharacterDefinition.basicAbilityPresent;
+					synchro.AddCommand(new SimCommandChooseAction(actor.GetObjectId(), target.GetObjectId(), action));
 				}
 				else
 				{
@@ -148,41 +100,28 @@ namespace Program.Tests
 	{
 		static int DamageOfFirstStrike(InteractionResultType result)
 		{
-			OneOnOne battle = new OneOnOne(1000, 60, 1000, 20);
-			SimPlayerAgent grunt = battle.sim.GetLivingCharactersOfFaction(FactionType.Team2)[0];
+			OneOnOne battle = new OneOnOne(OneOnOne.BossId);
+			SimPlayerAgent boss = battle.sim.GetLivingCharactersOfFaction(FactionType.Team2)[0];
 			battle.PlayOut(result: result, until: () => battle.events.Exists(e => e.type == (int)BlackSimEvent.Type.AgentTurnComplete));
-			return 1000 - grunt.CurrentHealthPoints;
+			return boss.maxHP - boss.CurrentHealthPoints;
 		}
 
 		[Fact]
 		public void TheInteractionsTimingScalesTheDamageDealt()
 		{
-			int[] tuned = { GlobalVars.InteractionOK, GlobalVars.InteractionGood, GlobalVars.InteractionPerfect };
-			GlobalVars.InteractionOK = 50;
-			GlobalVars.InteractionGood = 100;
-			GlobalVars.InteractionPerfect = 150;
-			try
-			{
-				int ok = DamageOfFirstStrike(InteractionResultType.OK);
-				int good = DamageOfFirstStrike(InteractionResultType.GOOD);
-				int perfect = DamageOfFirstStrike(InteractionResultType.PERFECT);
+			int ok = DamageOfFirstStrike(InteractionResultType.OK);
+			int good = DamageOfFirstStrike(InteractionResultType.GOOD);
+			int perfect = DamageOfFirstStrike(InteractionResultType.PERFECT);
 
-				Assert.True(ok > 0);
-				Assert.Equal(good * 50 / 100, ok);
-				Assert.Equal(good * 150 / 100, perfect);
-			}
-			finally
-			{
-				GlobalVars.InteractionOK = tuned[0];
-				GlobalVars.InteractionGood = tuned[1];
-				GlobalVars.InteractionPerfect = tuned[2];
-			}
+			Assert.True(ok > 0 && ok < good && good < perfect);
+			Assert.Equal(good * GlobalVars.InteractionOK / GlobalVars.InteractionGood, ok);
+			Assert.Equal(good * GlobalVars.InteractionPerfect / GlobalVars.InteractionGood, perfect);
 		}
 
 		[Fact]
 		public void UsingAnAbilityPaysForIt()
 		{
-			OneOnOne battle = new OneOnOne(1000, 60, 1000, 20, blastCost: 3);
+			OneOnOne battle = new OneOnOne(OneOnOne.BossId);
 			SimPlayerChallenger team = battle.sim.GetLocalPlayerChallenger();
 			SimPlayerAgent hero = team.playerAgents[0];
 			Func<int, Func<bool>> heroActed = count => () => battle.events.FindAll(e => e.type == (int)BlackSimEvent.Type.InteractionResulted && e.source == hero).Count == count;
@@ -203,7 +142,7 @@ namespace Program.Tests
 		[Fact]
 		public void ReviveAfterALossRestoresTheTeamAndGivesThePlayerTheTurn()
 		{
-			OneOnOne battle = new OneOnOne(80, 20, 300, 60);
+			OneOnOne battle = new OneOnOne(OneOnOne.BossId, heroId: OneOnOne.GruntId);
 			battle.PlayOut();
 			Assert.True(battle.Referee.IsGameOver);
 			Assert.False(battle.sim.IsLocalPlayerWin());
@@ -257,7 +196,7 @@ namespace Program.Tests
 		[Fact]
 		public void WonBattleIsReportedAndTheServersRewardsLandInTheInventory()
 		{
-			OneOnOne battle = new OneOnOne(300, 60, 80, 20);
+			OneOnOne battle = new OneOnOne(OneOnOne.GruntId);
 			battle.PlayOut();
 			Assert.True(battle.sim.IsLocalPlayerWin());
 
@@ -304,7 +243,7 @@ namespace Program.Tests
 		[Fact]
 		public void MatchEndTheServerFailsIsKeptInEscrow()
 		{
-			OneOnOne battle = new OneOnOne(80, 20, 300, 60);
+			OneOnOne battle = new OneOnOne(OneOnOne.BossId, heroId: OneOnOne.GruntId);
 			battle.PlayOut();
 			Assert.False(battle.sim.IsLocalPlayerWin());
 

@@ -70,7 +70,7 @@ namespace Program.Tests
 			{
 				ScreenManager.ResetStaticVariables();
 				Singleton<ChallengesManager>.Destroy();
-				GameLoader.DataManager = new Lornetro.SimDataManager();
+				GameLoader.DataManager = StandInServer.ServerData.Load();
 				game.Server.DailyChallenges.Add(new DailyChallengeDto { Id = 7, Status = DailyChallengeStatus.COMPLETED, Rewards = "[{\"itemDefId\":5001,\"quantity\":40}]" });
 				game.Server.DailyChallenges.Add(new DailyChallengeDto { Id = 8, Status = DailyChallengeStatus.OPEN, Rewards = "[{\"itemDefId\":5001,\"quantity\":90}]" });
 				DailyChallengesClient daily = game.Client.ChallengesClient.DailyChallengesClient;

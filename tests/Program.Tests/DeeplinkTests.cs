@@ -44,7 +44,7 @@ namespace Program.Tests
 			BlackcombDeeplinkingManager.ResetStaticVariables();
 			using (OnlineSession session = new OnlineSession())
 			{
-				session.Server.Player.Progress = "13";
+				session.Server.Player.Progress = "1";
 				session.Client.PlayerClient.Update(session.Server.Player.PlayerDto());
 				BlackcombTutorialManager tutorials = new GameObject("tutorials").AddComponent<BlackcombTutorialManager>();
 				tutorials.LoadTutorialProgress(GameLoader.DataManager);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using blackcomb.client;
 using blackcomb.client.services.challenges;
 using blackcomb.client.services.inventory;
@@ -13,15 +12,16 @@ using Lornetro;
 using online.client.bootstrap;
 using online.client.services.itemtx;
 using online.common.services.itemtx;
+using StandInServer;
 using Xunit;
 
 namespace Program.Tests
 {
-	// A player's inventory as the item client holds it after the server's start call, over sim data made here.
+	// A player's inventory as the item client holds it after the server's start call, over the shipped data.
 	internal sealed class Inventory
 	{
 		public const long Gold = 3002;
-		public readonly SimDataManager data = new SimDataManager();
+		public readonly SimDataManager data = ServerData.Load();
 		public readonly ItemTxClient items;
 		public readonly BlackcombPlayerClient player = new BlackcombPlayerClient(null);
 		public readonly BlackcombItemTxClient client;
@@ -37,19 +37,11 @@ namespace Program.Tests
 			client = new BlackcombItemTxClient(factory, items, player, notifications, new ChallengesClient(factory, items, notifications)) { SimDataManager = data };
 		}
 
-		public void Define(SimItemDefinition item, bool stackable, long tag)
+		// The server's definition of one of the shipped items: whether it stacks, and its tag.
+		public void Define(long id, bool stackable, long tag)
 		{
-			data.UpdateData(item);
-			defs.Add(new ItemDefDTO { id = item.id, isStackable = stackable, maxQuantity = 999999 });
-			tags.Add(new ItemDef_itemDefTagDTO { itemDef_id = item.id, itemDefTag_id = tag });
-		}
-
-		// Loot tables are indexed by name once the data files are read, as SimDataManager.LoadAll does.
-		public void AddLootTable(SimLootGraphNodeDefinition table)
-		{
-			table.DataManager = data;
-			data.GetAllTunableObjectsOfType(SimDataTypes.LootTable)[table.id] = table;
-			typeof(SimDataManager).GetMethod("BuildLootTableIndex", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(data, null);
+			defs.Add(new ItemDefDTO { id = id, isStackable = stackable, maxQuantity = 999999 });
+			tags.Add(new ItemDef_itemDefTagDTO { itemDef_id = id, itemDefTag_id = tag });
 		}
 
 		public void Start(params ItemInstanceDTO[] owned)
@@ -65,8 +57,9 @@ namespace Program.Tests
 
 	public class GachaTests
 	{
-		const int TicketId = SimDataDefinition.keysBaseValue + 1;
-		const int TalismanId = SimDataDefinition.talismanBaseValue + 1;
+		// The bronze key: its loot value (50) at a gold ratio of 2 costs 100 gold, and it opens the table gacha_key.
+		const int TicketId = 120000001;
+		const int TalismanId = 60000002;
 		// The ticket's roll sequence, under the key OpenGacha reads it from.
 		const string RollSequenceKey = "d459bcea-128f-4b24-abfb-37ce29ec2629";
 
@@ -74,20 +67,15 @@ namespace Program.Tests
 		public void OpeningATicketAwardsItsLootAndSpendsTheTicketAndItsGold()
 		{
 			Inventory inventory = new Inventory();
-			inventory.Define(new SimKeyDefinition { id = TicketId, name = "ticket", lootValue = 50, goldRatio = 2f, useTable = "gacha" }, true, 7);
-			inventory.Define(new SimTalismanDefinition { id = TalismanId, name = "charm", lootValue = 10 }, false, 3);
-			inventory.AddLootTable(new SimLootGraphNodeDefinition
-			{
-				id = 1, name = "gacha", Operator = SimLootTableOperator.Or,
-				lootTypes = new[] { SimLootType.Talisman }, typeReferenceIds = new[] { TalismanId }, weights = new[] { 1 }, quantityOverrides = new[] { 1 },
-			});
+			inventory.Define(TicketId, true, 7);
+			inventory.Define(TalismanId, false, 3);
 			ItemInstanceDTO ticket = new ItemInstanceDTO { id = 10, itemDef_id = TicketId, quantity = 2, itemSlot_id = 2001, itemSlotSequence = 10,
 				meta = "{\"" + RollSequenceKey + "\":\"0\"}" };
 			ItemInstanceDTO gold = new ItemInstanceDTO { id = 11, itemDef_id = Inventory.Gold, quantity = 130, itemSlot_id = 2001, itemSlotSequence = 2 };
 			inventory.Start(ticket, gold);
 
 			List<LootTableEvaluatorOutput> outputs = new List<LootTableEvaluatorOutput>();
-			Assert.True(inventory.client.OpenGacha(ticket, "gacha", 1, outputs, inventory.versions));
+			Assert.True(inventory.client.OpenGacha(ticket, "gacha_key", 1, outputs, inventory.versions));
 
 			LootTableEvaluatorOutput.Item loot = Assert.Single(Assert.Single(outputs).Items);
 			Assert.Equal(SimLootType.Talisman, loot.Type);
@@ -98,7 +86,7 @@ namespace Program.Tests
 			Assert.Equal(1003, charm.itemSlot_id);
 
 			// A second opening costs 100 gold more than is left: nothing is taken.
-			Assert.False(inventory.client.OpenGacha(ticket, "gacha", 1, outputs, inventory.versions));
+			Assert.False(inventory.client.OpenGacha(ticket, "gacha_key", 1, outputs, inventory.versions));
 			Assert.Equal(1, ticket.quantity);
 			Assert.Equal(30, gold.quantity);
 		}
@@ -109,13 +97,9 @@ namespace Program.Tests
 			using (OneCall server = new OneCall(500, "{}"))
 			{
 				Inventory inventory = new Inventory(server.Factory());
-				inventory.Define(new SimKeyDefinition { id = TicketId, name = "ticket", lootValue = 50, goldRatio = 2f, useTable = "gacha" }, true, 7);
-				inventory.Define(new SimTalismanDefinition { id = TalismanId, name = "charm", lootValue = 10 }, false, 3);
-				inventory.AddLootTable(new SimLootGraphNodeDefinition
-				{
-					id = 1, name = "gacha", Operator = SimLootTableOperator.Or,
-					lootTypes = new[] { SimLootType.Talisman }, typeReferenceIds = new[] { TalismanId }, weights = new[] { 1 }, quantityOverrides = new[] { 1 },
-				});
+				inventory.Define(TicketId, true, 7);
+				inventory.Define(TalismanId, false, 3);
+				inventory.Define(60000001, false, 3);
 				ItemInstanceDTO ticket = new ItemInstanceDTO { id = 10, itemDef_id = TicketId, quantity = 2, itemSlot_id = 2001, itemSlotSequence = 10,
 					meta = "{\"" + RollSequenceKey + "\":\"4\"}" };
 				ItemInstanceDTO gold = new ItemInstanceDTO { id = 11, itemDef_id = Inventory.Gold, quantity = 130, itemSlot_id = 2001, itemSlotSequence = 2 };
@@ -123,7 +107,7 @@ namespace Program.Tests
 
 				inventory.client.BeginGachaManagement();
 				List<LootTableEvaluatorOutput> outputs = new List<LootTableEvaluatorOutput>();
-				Assert.True(inventory.client.OpenGacha(ticket, "gacha", 1, outputs, inventory.versions));
+				Assert.True(inventory.client.OpenGacha(ticket, "gacha_key", 1, outputs, inventory.versions));
 				Assert.Equal(3, inventory.items.userItemInstanceCache.Count);
 				server.Run(inventory.client.EndGachaManagement().Execute(10f));
 
@@ -144,23 +128,19 @@ namespace Program.Tests
 		public void TicketWhoseLootNamesAnUnknownItemIsNotSpent()
 		{
 			Inventory inventory = new Inventory();
-			inventory.Define(new SimKeyDefinition { id = TicketId, name = "ticket", lootValue = 50, useTable = "broken" }, true, 7);
-			inventory.AddLootTable(new SimLootGraphNodeDefinition
-			{
-				id = 2, name = "broken", Operator = SimLootTableOperator.Or,
-				lootTypes = new[] { SimLootType.Talisman }, typeReferenceIds = new[] { TalismanId + 99 }, weights = new[] { 1 }, quantityOverrides = new[] { 1 },
-			});
+			inventory.Define(TicketId, true, 7);
+			inventory.data.GetLootTable("gacha_key").typeReferenceIds = new[] { TalismanId + 99, TalismanId + 99, TalismanId + 99 };
 			ItemInstanceDTO ticket = new ItemInstanceDTO { id = 10, itemDef_id = TicketId, quantity = 1, itemSlot_id = 2001, itemSlotSequence = 10,
 				meta = "{\"" + RollSequenceKey + "\":\"3\"}" };
-			ItemInstanceDTO gold = new ItemInstanceDTO { id = 11, itemDef_id = Inventory.Gold, quantity = 80, itemSlot_id = 2001, itemSlotSequence = 2 };
+			ItemInstanceDTO gold = new ItemInstanceDTO { id = 11, itemDef_id = Inventory.Gold, quantity = 180, itemSlot_id = 2001, itemSlotSequence = 2 };
 			inventory.Start(ticket, gold);
 
 			LootTableEvaluatorOutput output;
-			Assert.False(inventory.client.OpenGacha(ticket, "broken", out output, inventory.versions));
+			Assert.False(inventory.client.OpenGacha(ticket, "gacha_key", out output, inventory.versions));
 
 			Assert.Equal(LootTableEvaluationResult.FailureReferenceNotFound, output.Result);
 			Assert.Equal(1, ticket.quantity);
-			Assert.Equal(80, gold.quantity);
+			Assert.Equal(180, gold.quantity);
 			Assert.Equal(2, inventory.items.userItemInstanceCache.Count);
 		}
 
@@ -176,27 +156,21 @@ namespace Program.Tests
 		[Fact]
 		public void OrTablePicksEachEdgeInProportionToItsWeight()
 		{
-			SimDataManager data = new SimDataManager();
-			SimLootGraphNodeDefinition table = new SimLootGraphNodeDefinition
-			{
-				id = 1, name = "gold_or_gems", Operator = SimLootTableOperator.Or, DataManager = data,
-				lootTypes = new[] { SimLootType.Gold, SimLootType.Premium }, typeReferenceIds = new[] { 0, 0 },
-				weights = new[] { 1, 3 }, quantityOverrides = new[] { 1, 1 },
-			};
+			SimDataManager data = ServerData.Load();
+			SimLootGraphNodeDefinition table = data.GetLootTable("gacha_key");
 
-			long gold = 0, gems = 0;
-			for (int roll = 0; roll < 4; roll++)
+			Dictionary<long, int> picked = new Dictionary<long, int>();
+			for (int roll = 0; roll < table.GetTotalWeightForVersion(1); roll++)
 			{
 				LootTableEvaluatorInput input = new LootTableEvaluatorInput();
 				input.Parameters.Add(new LootTableEvaluatorInput.Parameter { LootTable = table, Value = 1, Version = 1 });
 				LootTableEvaluatorOutput output = BlackcombLootEvaluator.Evaluate(input, data, new FixedRoll { roll = roll });
 				Assert.Equal(LootTableEvaluationResult.Success, output.Result);
-				gold += output.Gold.Quantity;
-				gems += output.Premium.Quantity;
+				long id = Assert.Single(output.Items).ReferenceID;
+				picked[id] = picked.ContainsKey(id) ? picked[id] + 1 : 1;
 			}
 
-			Assert.Equal(1, gold);
-			Assert.Equal(3, gems);
+			Assert.Equal(new Dictionary<long, int> { { 60000002, 50 }, { 60000001, 40 }, { 30000005, 10 } }, picked);
 		}
 	}
 }

@@ -88,8 +88,7 @@ namespace Program.Tests
 			SettingsTests.StartGame();
 			// What GameLoader and the start set up before the home screen.
 			typeof(GameLoader).GetProperty("DebugPopupHelper").SetValue(null, new DebugPopupHelper());
-			Lornetro.SimDataManager data = new Lornetro.SimDataManager();
-			TutorialTests.Place(data, SimDataTypes.World, new Lornetro.SimWorldDefinition { id = 6, name = "world6", nestedSpaceMapId = -1, DataManager = data });
+			Lornetro.SimDataManager data = StandInServer.ServerData.Load();
 			GameLoader.DataManager = data;
 			BlackcombOnlineManager.Instance.Client.PlayerClient.Update(new blackcomb.common.services.players.BlackcombPlayerDTO { progress = "" });
 			BlackcombTutorialManager tutorials = new GameObject("TutorialManager").AddComponent<BlackcombTutorialManager>();

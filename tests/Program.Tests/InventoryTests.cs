@@ -7,14 +7,16 @@ using Lornetro;
 using online.client.cache;
 using online.client.services.itemtx;
 using online.common.services.itemtx;
+using StandInServer;
 using Xunit;
 
 namespace Program.Tests
 {
 	public class InventoryTests
 	{
-		const int FragmentId = SimDataDefinition.fragmentBaseValue + 1;
-		const int HeroId = SimDataDefinition.characterBaseValue + 1;
+		// The shipped chicken fragment: ten of them make a chicken.
+		const int FragmentId = 150000001;
+		const int ChickenId = 30000005;
 
 		// The game's start as the login flow takes it: the player's items into the item cache.
 		static ItemTxClient Started(StandInGame game)
@@ -32,10 +34,7 @@ namespace Program.Tests
 			{
 				ScreenManager.ResetStaticVariables();
 				Singleton<FragmentsManager>.Destroy();
-				SimDataManager data = new SimDataManager();
-				data.UpdateData(new SimFragmentDefinition { id = FragmentId, name = "hero fragment", DataManager = data, itemDefId = HeroId, quantityRequired = 10, itemQuantityRedeemed = 1 });
-				GameLoader.DataManager = data;
-				game.Server.Data = data;
+				GameLoader.DataManager = ServerData.Load();
 				game.Server.Player.Items.Add(new long[] { 2, FragmentId, 25 });
 				ItemTxClient items = Started(game);
 				Assert.Equal(25, items.GetItemDefQuantity(FragmentId));
@@ -51,56 +50,46 @@ namespace Program.Tests
 				Assert.Equal(2, claimed);
 				Assert.Equal(1, refused);
 				Assert.Equal(5, items.GetItemDefQuantity(FragmentId));
-				Assert.Equal(2, items.GetItemDefQuantity(HeroId));
+				Assert.Equal(2, items.GetItemDefQuantity(ChickenId));
 				Assert.IsType<GenericPopupOne>(ScreenManager.Instance.GetTopScreen());
 			}
 		}
 
+		// The characters slot and its expansion item; the shipped expansions of the slot: to 5 for 500 gold, then to 10 for 1000.
 		const long Gold = 3002;
-		const long Backpack = 1;
-		const long BackpackExpansion = 7001;
+		const long Characters = 1;
+		const long CharactersExpansion = 4001;
 
 		[Fact]
 		public void SlotExpansionIsPaidOnTheServerAndUndoneWhenTheServerRefusesIt()
 		{
 			using (StandInGame game = new StandInGame())
 			{
-				SimDataManager data = new SimDataManager();
-				data.SlotExpansionIndex = new Dictionary<long, List<SimSlotExpansionDefinition>>
-				{
-					{ Backpack, new List<SimSlotExpansionDefinition>
-						{
-							new SimSlotExpansionDefinition { id = 1, slotType = (int)Backpack, limitExpansion = 10, item1 = Gold, cost1 = 100 },
-							new SimSlotExpansionDefinition { id = 2, slotType = (int)Backpack, limitExpansion = 20, item1 = Gold, cost1 = 150 },
-						}
-					}
-				};
-				game.Server.Data = data;
-				game.Server.Slots.Add(new ItemSlotDTO { id = Backpack, sequenceLimit = 30, expansionItemDef_id = BackpackExpansion });
-				game.Server.Player.Items.Add(new long[] { 2, Gold, 300 });
-				game.Server.Player.Items.Add(new long[] { 3, BackpackExpansion, 1 });
+				game.Server.Slots.Add(new ItemSlotDTO { id = Characters, sequenceLimit = 30, expansionItemDef_id = CharactersExpansion });
+				game.Server.Player.Items.Add(new long[] { 2, Gold, 1500 });
+				game.Server.Player.Items.Add(new long[] { 3, CharactersExpansion, 1 });
 				ItemTxClient items = Started(game);
 				BlackcombItemTxClient inventory = game.Client.InventoryClient;
-				inventory.SimDataManager = data;
+				inventory.SimDataManager = ServerData.Load();
 
 				inventory.BeginInventoryManagement();
-				Assert.True(inventory.ExpandSlot(Backpack, Gold));
-				Assert.Equal(200, items.GetItemDefQuantity(Gold));
+				Assert.True(inventory.ExpandSlot(Characters, Gold));
+				Assert.Equal(1000, items.GetItemDefQuantity(Gold));
 				BlackcombItemTxUpdateResponse saved = StandInGame.Run(inventory.EndInventoryManagement());
 				Assert.Equal(ItemTxResultCodes.OK, saved.Result);
-				Assert.Equal(200, game.Server.Player.Items.Find(i => i[1] == Gold)[2]);
-				Assert.Equal(10, inventory.GetAddedSlotExpansionLimit(Backpack));
+				Assert.Equal(1000, game.Server.Player.Items.Find(i => i[1] == Gold)[2]);
+				Assert.Equal(5, inventory.GetAddedSlotExpansionLimit(Characters));
 
-				game.Server.Player.Items.Find(i => i[1] == Gold)[2] = 120;
+				game.Server.Player.Items.Find(i => i[1] == Gold)[2] = 600;
 				inventory.BeginInventoryManagement();
-				Assert.True(inventory.ExpandSlot(Backpack, Gold));
-				Assert.Equal(20, inventory.GetAddedSlotExpansionLimit(Backpack));
+				Assert.True(inventory.ExpandSlot(Characters, Gold));
+				Assert.Equal(10, inventory.GetAddedSlotExpansionLimit(Characters));
 				BlackcombItemTxUpdateResponse refused = StandInGame.Run(inventory.EndInventoryManagement());
 				Assert.Equal(ItemTxResultCodes.FAILED_INV__NO_ITEMS, refused.Result);
 				Assert.Contains(ItemTxResultCodes.FAILED_INV__NO_ITEMS, inventory.Error);
-				Assert.Equal(200, items.GetItemDefQuantity(Gold));
-				Assert.Equal(10, inventory.GetAddedSlotExpansionLimit(Backpack));
-				Assert.Equal(120, game.Server.Player.Items.Find(i => i[1] == Gold)[2]);
+				Assert.Equal(1000, items.GetItemDefQuantity(Gold));
+				Assert.Equal(5, inventory.GetAddedSlotExpansionLimit(Characters));
+				Assert.Equal(600, game.Server.Player.Items.Find(i => i[1] == Gold)[2]);
 			}
 		}
 	}

@@ -29,8 +29,8 @@ namespace Program.Tests
 		public OnlineSession()
 		{
 			int port = FreePort();
-			GameLoader.DataManager = new Lornetro.SimDataManager();
 			Server = new GameServer(port);
+			GameLoader.DataManager = ServerData.Load();
 			Server.Start();
 			Server.Player.Login();
 			typeof(ServerSelector).GetProperty("SelectedServerUrl").SetValue(null, "http://127.0.0.1:" + port + GameServer.ServicePath);

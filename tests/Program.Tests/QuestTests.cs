@@ -3,30 +3,21 @@ using blackcomb.client.services;
 using blackcomb.common.services.quest;
 using Lornetro;
 using online.common;
+using StandInServer;
 using Xunit;
 
 namespace Program.Tests
 {
 	public class QuestTests
 	{
-		const int Cleared = SimDataDefinition.questBaseValue + 1;
-		const int Played = SimDataDefinition.questBaseValue + 2;
-		const int Untouched = SimDataDefinition.questBaseValue + 3;
+		// The shipped story quests; their objectives: turns used, 3 perfect hits, 1 special move.
+		const int Cleared = 90000001;
+		const int Played = 90000002;
+		const int Untouched = 90000003;
 
 		static BlackcombQuestClient Quests(StandInGame game)
 		{
-			SimDataManager data = new SimDataManager();
-			foreach (int id in new[] { Cleared, Played, Untouched })
-			{
-				data.UpdateData(new SimQuestDefinition
-				{
-					id = id, name = "quest" + id, DataManager = data, numberofplays = -1,
-					star1Type = SimObjectiveType.TurnsUsed, star1Value = 10,
-					star2Type = SimObjectiveType.PerfectHits, star2Value = 3,
-					star3Type = SimObjectiveType.UsedSpecialMove, star3Value = 2,
-				});
-			}
-			game.Client.InventoryClient.SimDataManager = data;
+			game.Client.InventoryClient.SimDataManager = ServerData.Load();
 			Assert.NotNull(StandInGame.Run(game.Client.HealthcheckClient.CheckServerHealth(ClientType.Android, "1", game.Server.Player.UserId)));
 			BlackcombQuestClient quests = game.Client.QuestClient;
 			quests.DeleteCacheEntriesFromDisk();
@@ -48,7 +39,6 @@ namespace Program.Tests
 				cleared.successCounter = 1;
 				cleared.objective1Met = true;
 				cleared.objective2Counter = 3;
-				cleared.objective3Counter = 1;
 				game.Server.Quests.Add(cleared);
 				BlackcombQuestClient quests = Quests(game);
 
@@ -65,7 +55,7 @@ namespace Program.Tests
 				BlackcombQuestDTO played = Instance(2, Played, 2);
 				played.playsCounter = 3;
 				game.Server.Quests.Add(played);
-				cleared.objective3Counter = 2;
+				cleared.objective3Counter = 1;
 				cleared.changeNumber = 3;
 				Assert.Equal(2, StandInGame.Run(quests.StartSystem()).questInstances.Length);
 				quests.InvalidateCachedSkullCount();

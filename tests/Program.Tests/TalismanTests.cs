@@ -18,8 +18,8 @@ namespace Program.Tests
 		public void EquipThenSwapMovesTalismansBetweenInventoryAndTheCharactersSlot()
 		{
 			Inventory inventory = new Inventory();
-			inventory.Define(new SimTalismanDefinition { id = TalismanA, name = "a" }, false, 3);
-			inventory.Define(new SimTalismanDefinition { id = TalismanB, name = "b" }, false, 3);
+			inventory.Define(TalismanA, false, 3);
+			inventory.Define(TalismanB, false, 3);
 			ItemInstanceDTO hero = new ItemInstanceDTO { id = 1, itemDef_id = CharacterId, quantity = 1, itemSlot_id = 1, itemSlotSequence = 4 };
 			ItemInstanceDTO a = new ItemInstanceDTO { id = 2, itemDef_id = TalismanA, quantity = 1, itemSlot_id = 1003, itemSlotSequence = 1 };
 			ItemInstanceDTO b = new ItemInstanceDTO { id = 3, itemDef_id = TalismanB, quantity = 1, itemSlot_id = 1003, itemSlotSequence = 2 };
@@ -42,8 +42,8 @@ namespace Program.Tests
 		public void EquippingIntoAnOccupiedSlotMovesNothing()
 		{
 			Inventory inventory = new Inventory();
-			inventory.Define(new SimTalismanDefinition { id = TalismanA, name = "a" }, false, 3);
-			inventory.Define(new SimTalismanDefinition { id = TalismanB, name = "b" }, false, 3);
+			inventory.Define(TalismanA, false, 3);
+			inventory.Define(TalismanB, false, 3);
 			ItemInstanceDTO hero = new ItemInstanceDTO { id = 1, itemDef_id = CharacterId, quantity = 1, itemSlot_id = 1, itemSlotSequence = 4 };
 			ItemInstanceDTO a = new ItemInstanceDTO { id = 2, itemDef_id = TalismanA, quantity = 1, itemSlot_id = 101, itemSlotSequence = 4 };
 			ItemInstanceDTO b = new ItemInstanceDTO { id = 3, itemDef_id = TalismanB, quantity = 1, itemSlot_id = 1003, itemSlotSequence = 2 };
@@ -73,8 +73,8 @@ namespace Program.Tests
 			using (OneCall server = new OneCall(200, "{\"Result\":\"BCC5371D2CA6C6118137F6193AC91721\",\"Output\":{\"txInstanceOutputs\":[]}}"))
 			{
 				Inventory inventory = new Inventory(server.Factory());
-				inventory.Define(new SimTalismanDefinition { id = TalismanA, name = "a" }, false, 3);
-				inventory.Define(new SimTalismanDefinition { id = TalismanB, name = "b" }, false, 3);
+				inventory.Define(TalismanA, false, 3);
+				inventory.Define(TalismanB, false, 3);
 				ItemInstanceDTO hero = new ItemInstanceDTO { id = 1, itemDef_id = CharacterId, quantity = 1, itemSlot_id = 1, itemSlotSequence = 4 };
 				ItemInstanceDTO a = new ItemInstanceDTO { id = 2, itemDef_id = TalismanA, quantity = 1, itemSlot_id = 101, itemSlotSequence = 4 };
 				ItemInstanceDTO b = new ItemInstanceDTO { id = 3, itemDef_id = TalismanB, quantity = 1, itemSlot_id = 1003, itemSlotSequence = 2 };

@@ -7,6 +7,7 @@ using online.client.cache;
 using online.common;
 using online.common.services.itemtx;
 using blackcomb.common.services.teamdecks;
+using StandInServer;
 using Xunit;
 
 namespace Program.Tests
@@ -81,13 +82,12 @@ namespace Program.Tests
 		{
 			using (StandInGame game = new StandInGame())
 			{
-				SimDataManager data = new SimDataManager();
-				SimQuestDefinition cheap = new SimQuestDefinition { id = SimDataDefinition.questBaseValue + 1, name = "cheap", DataManager = data, playBattleCost = 6, numberofplays = -1 };
-				SimQuestDefinition dear = new SimQuestDefinition { id = SimDataDefinition.questBaseValue + 2, name = "dear", DataManager = data, playBattleCost = 9, numberofplays = -1 };
-				data.UpdateData(cheap);
-				data.UpdateData(dear);
+				// The first quest costs 3 stamina, the third 5; the player has 4.
+				SimDataManager data = ServerData.Load();
+				SimQuestDefinition cheap = (SimQuestDefinition)data.GetTunableObjectOfType(SimDataTypes.Quest, 90000001);
+				SimQuestDefinition dear = (SimQuestDefinition)data.GetTunableObjectOfType(SimDataTypes.Quest, 90000003);
 				game.Client.InventoryClient.SimDataManager = data;
-				game.Server.Player.Items.Add(new long[] { 2, ItemDefId.LootCurrency_Stamina, 8 });
+				game.Server.Player.Items.Add(new long[] { 2, ItemDefId.LootCurrency_Stamina, 4 });
 				game.Server.Player.Items.Add(new long[] { 3, ItemDefId.Currency_StaminaGenenerater, 1 });
 				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
 				game.Client.ItemTxClient.CacheItemTxData(start.startItemTxResponse);

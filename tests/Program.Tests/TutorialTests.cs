@@ -1,13 +1,9 @@
 using System;
-using System.Collections;
-using System.Reflection;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
 using blackcomb.common.services.players;
 using BTree;
 using Lornetro;
 using online.client.bootstrap;
+using StandInServer;
 using TalviNia.Tags;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -18,62 +14,33 @@ namespace Program.Tests
 	[Collection("FrameLoop")]
 	public class TutorialTests
 	{
-		// A tutorial's tree: wait until the player has the given screen on top.
+		// Stand-ins for the first tutorial's tree: wait until the player has the trooper popup on top; or only its step
+		// that plays the first quest, which a player without characters can't.
 		const string WaitForScreenXml =
 			"<Graph><Data RootId=\"0\">" +
 			"<Node Id=\"0\" Type=\"SequenceNode\" />" +
-			"<Node Id=\"1\" Type=\"TutorialWaitForScreenNode\"><Field Name=\"screenName\" Value=\"{0}\" /></Node>" +
+			"<Node Id=\"1\" Type=\"TutorialWaitForScreenNode\"><Field Name=\"screenName\" Value=\"EmptyTrooperViewPopup\" /></Node>" +
 			"<Connection ParentId=\"0\" ChildId=\"1\" />" +
 			"</Data></Graph>";
-
-		// A tutorial's tree that fails: it needs three lives on its blackboard, which has none.
-		const string NeedsThreeLivesXml =
+		const string PlayQuestXml =
 			"<Graph><Data RootId=\"0\">" +
-			"<Node Id=\"0\" Type=\"SequenceNode\" />" +
-			"<Node Id=\"1\" Type=\"WorldStateTestIntNode\"><Field Name=\"m_TestValue\" Value=\"lives\" /><Field Name=\"testAgainst\" Value=\"3\" /></Node>" +
-			"<Connection ParentId=\"0\" ChildId=\"1\" />" +
+			"<Node Id=\"0\" Type=\"TutorialPlayQuestNode\"><Field Name=\"questId\" Value=\"90000001\" /></Node>" +
 			"</Data></Graph>";
 
-		// The tree files as the asset bundles would hand them over.
 		class TextLoader : BehaviourTreeLoader
 		{
+			readonly string xml;
+			public TextLoader(string xml) { this.xml = xml; }
 			public override void LoadTree(string path, Action<BehaviourTree> onLoaded)
 			{
-				string xml = path.EndsWith("tut_check") ? NeedsThreeLivesXml
-					: string.Format(WaitForScreenXml, path.EndsWith("tut_trooper") ? "EmptyTrooperViewPopup" : "InventoryScreen");
-				GraphEditor graphEditor = new GraphEditor();
-				BehaviourTreeGraph graph = new BehaviourTreeGraph();
-				graphEditor.Graph = graph;
-				using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(xml)))
-				{
-					new BehaviourTreeCodecXml().Decode(graphEditor, stream);
-				}
-				onLoaded(graph.BehaviourTree);
+				Assert.Equal("Data/CSV_AssetBundle/tut_intro", path);
+				onLoaded(Decode(xml));
 			}
 		}
 
-		// A row of the game's data, placed as the data files' loader places it (UpdateData takes only ids in a
-		// type's id range, and tutorials have none).
-		internal static void Place(SimDataManager data, SimDataTypes type, SimTunableObject row)
-		{
-			const BindingFlags Fields = BindingFlags.Instance | BindingFlags.NonPublic;
-			IDictionary wrappers = (IDictionary)typeof(SimDataManager).GetProperty("simTunableObjectDictionaryBySDTByVersion", Fields).GetValue(data);
-			object wrapper = wrappers[type];
-			IDictionary versions = (IDictionary)wrapper.GetType().GetField("SimData", Fields).GetValue(wrapper);
-			((Dictionary<int, SimTunableObject>)versions[1])[row.id] = row;
-		}
-
-		static SimDataManager TutorialData()
-		{
-			SimDataManager data = new SimDataManager();
-			Place(data, SimDataTypes.Tutorial, new SimTutorialDefinition { id = 4, name = "trooper", behaviourName = "tut_trooper", appState = "HOME", triggerName = "HOME", isEnabled = true, nextId = 5, DataManager = data });
-			Place(data, SimDataTypes.Tutorial, new SimTutorialDefinition { id = 6, name = "check", behaviourName = "tut_check", appState = "STORE", triggerName = "STORE", isEnabled = true, DataManager = data });
-			Place(data, SimDataTypes.Tutorial, new SimTutorialDefinition { id = 5, name = "after", behaviourName = "tut_after", appState = "HOME", triggerName = "HOME", isEnabled = true, requireCompletionId = 4, DataManager = data });
-			return data;
-		}
-
-		// The player's session and the tutorial manager, set up as GameLoader does it.
-		static BlackcombTutorialManager Launch(string savedProgress)
+		// The player's session and the tutorial manager on the shipped data, set up as GameLoader does it; the tree
+		// comes from the given loader.
+		static BlackcombTutorialManager Launch(string savedProgress, BehaviourTreeLoader loader = null)
 		{
 			FrameLoop.Reset();
 			ScreenManager.ResetStaticVariables();
@@ -88,8 +55,11 @@ namespace Program.Tests
 			BlackcombTutorialManager tutorials = new GameObject("TutorialManager").AddComponent<BlackcombTutorialManager>();
 			ServiceLocator.Register<BlackcombTutorialManager>(tutorials);
 			tutorials.DailyRewardsManager = new BlackcombDailyRewardsManager();
-			tutorials.Initialize(TutorialData());
-			BehaviourTreeCollection.Instance.SetTreeLoader(new TextLoader());
+			tutorials.Initialize(ServerData.Load());
+			if (loader != null)
+			{
+				BehaviourTreeCollection.Instance.SetTreeLoader(loader);
+			}
 			return tutorials;
 		}
 
@@ -108,51 +78,47 @@ namespace Program.Tests
 		public void TutorialOfTheAppStateRunsItsTreeUntilDoneAndIsRecordedAsCompleted()
 		{
 			PlayerPrefs.DeleteAll();
-			BlackcombTutorialManager tutorials = Launch("");
+			BlackcombTutorialManager tutorials = Launch("", new TextLoader(WaitForScreenXml));
 			MakeTrooperPopup();
 			ScreenManager.Instance.PushScreen<BlockingScreen>();
+			Assert.False(tutorials.AreMandatoryTutorialsCompleted());
 
-			tutorials.OnAppStateChange("HOME");
+			tutorials.OnAppStateChange(AppStateName.TUTORIAL);
 			FrameLoop.RunFrames(5);
 			Assert.True(tutorials.IsTutorialActive);
-			Assert.Equal(4, tutorials.ActiveTutorial.Data.Id);
+			Assert.Equal(1, tutorials.ActiveTutorial.Data.Id);
 
 			ScreenManager.Instance.PushScreen<EmptyTrooperViewPopup>();
-			FrameLoop.RunUntil(() => tutorials.IsTutorialCompleted(4), 10);
+			FrameLoop.RunUntil(() => tutorials.IsTutorialCompleted(1), 10);
 			Assert.Empty(FrameLoop.Exceptions);
-			Assert.True(tutorials.IsTutorialCompleted(4));
-			// The tutorial that needed it done starts in its place.
-			Assert.Equal(5, tutorials.ActiveTutorial.Data.Id);
-			Assert.Equal("4", BlackcombOnlineManager.Instance.Client.PlayerClient.Player.progress);
-			Assert.Equal(new[] { 4 }, tutorials.GetUnsentCompletedTutorials(false));
+			Assert.True(tutorials.AreMandatoryTutorialsCompleted());
+			Assert.Equal("1", BlackcombOnlineManager.Instance.Client.PlayerClient.Player.progress);
+			Assert.Equal(new[] { 1 }, tutorials.GetUnsentCompletedTutorials(false));
 
-			// Next launch: the server has not heard of it yet; the unsent id still counts, and the next tutorial is due.
+			// Next launch: the server has not heard of it yet; the unsent id still counts, and no tutorial follows it.
 			tutorials = Launch("");
-			Assert.True(tutorials.IsTutorialCompleted(4));
-			Assert.Equal(5, tutorials.Progress.uncompletedTutorialId);
-			tutorials.StartCoroutine(tutorials.StartTutorials());
-			FrameLoop.RunFrames(3);
-			Assert.Empty(FrameLoop.Exceptions);
-			Assert.Equal(5, tutorials.ActiveTutorial.Data.Id);
+			Assert.True(tutorials.AreMandatoryTutorialsCompleted());
+			Assert.Equal(0, tutorials.Progress.uncompletedTutorialId);
 		}
-			[Fact]
+
+		[Fact]
 		public void FailedTutorialIsNotRetriedUntilThePlayerComesBackToItsAppState()
 		{
 			PlayerPrefs.DeleteAll();
-			BlackcombTutorialManager tutorials = Launch("");
+			BlackcombTutorialManager tutorials = Launch("", new TextLoader(PlayQuestXml));
 
-			tutorials.OnAppStateChange("STORE");
-			Assert.Equal(6, tutorials.ActiveTutorial.Data.Id);
+			tutorials.OnAppStateChange(AppStateName.TUTORIAL);
+			Assert.Equal(1, tutorials.ActiveTutorial.Data.Id);
 			FrameLoop.RunFrames(3);
 			Assert.Empty(FrameLoop.Exceptions);
 			Assert.False(tutorials.IsTutorialActive);
-			Assert.False(tutorials.IsTutorialCompleted(6));
-			tutorials.OnTrigger("STORE");
+			Assert.False(tutorials.IsTutorialCompleted(1));
+			tutorials.OnTrigger(AppStateName.TUTORIAL);
 			Assert.False(tutorials.IsTutorialActive);
 
-			tutorials.OnAppStateChange("INVENTORY");
-			tutorials.OnAppStateChange("STORE");
-			Assert.Equal(6, tutorials.ActiveTutorial.Data.Id);
+			tutorials.OnAppStateChange("HOME");
+			tutorials.OnAppStateChange(AppStateName.TUTORIAL);
+			Assert.Equal(1, tutorials.ActiveTutorial.Data.Id);
 		}
 	}
 }
