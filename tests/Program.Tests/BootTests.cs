@@ -32,6 +32,8 @@ namespace Program.Tests
 				Assert.Contains("POST /blackcomb-backend-service/accounts/create", log);
 				Assert.Contains("POST /blackcomb-backend-service/blackcombStart", log);
 				Assert.Contains("[start] landing screen ready", log);
+				Assert.Contains("LoadSimData", log);
+				Assert.DoesNotContain("CANNNOT LOAD FILE", log);
 				Assert.DoesNotContain("[Exception]", log);
 			}
 		}
