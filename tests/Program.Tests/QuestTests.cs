@@ -1,7 +1,6 @@
 using System;
 using blackcomb.client.services;
 using blackcomb.common.services.quest;
-using Lornetro;
 using online.common;
 using StandInServer;
 using Xunit;
