@@ -71,7 +71,7 @@ namespace Program.Tests
 			{
 				ScreenManager.ResetStaticVariables();
 				Singleton<ChallengesManager>.Destroy();
-				GameLoader.DataManager = new Lornetro.SimDataManager();
+				GameLoader.DataManager = StandInServer.ServerData.Load();
 				game.Server.Player.Challenges = new FetchChallengeResponse { DailyChallenges = new[]
 				{
 					new DailyChallengeDto { Id = 7, Status = DailyChallengeStatus.COMPLETED, Rewards = "[{\"itemDefId\":5001,\"quantity\":40}]" },
