@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using TalviNia.Tags;
 using UnityEngine.SceneManagement;
@@ -8,8 +9,8 @@ using UnityEngine.StandIn;
 namespace Start
 {
 	/// <summary>
-	/// Does Unity's part of the boot: makes the boot scene's objects and runs the frame loop until the landing screen is
-	/// ready or the boot fails.
+	/// Does Unity's part of the boot: makes the boot scene's objects, answers for the project's prefabs and art (the asset
+	/// hook), and runs the frame loop on the clock until the landing screen is ready or the boot fails.
 	/// </summary>
 	public static class BootScene
 	{
@@ -19,7 +20,7 @@ namespace Start
 			new[] { "GARLETORNativeHelpers", "GARLETORNativeHelpers" },
 			// The reset's own object carries a name that the reset keeps (the game's hidden name, not decoded).
 			new[] { online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("", 9887), "DordaLia.DordaLiaReset" },
-			new[] { "AudioManager", "AudioManager" },
+			new[] { "AudioManager", "PathologicalGames.SpawnPool", "AudioManager" },
 			new[] { "BlackMultiplayer", "BlackMultiplayer" },
 			new[] { "SkyNetManager", "GARLETOR.SkyNet.SkyNetManager" },
 			new[] { "MatchClientManager", "MatchClientManager" },
@@ -43,7 +44,7 @@ namespace Start
 
 		public static Type GameType(string name)
 		{
-			return Type.GetType(name + ", Assembly-CSharp");
+			return Type.GetType(name + ", Assembly-CSharp") ?? Type.GetType(name + ", Stubs");
 		}
 
 		/// <summary>Makes the scene's objects; false (with the missing names printed) where a class isn't built.</summary>
@@ -53,8 +54,9 @@ namespace Start
 			foreach (string[] prefab in Prefabs)
 			{
 				string[] components = prefab;
-				UnityEngine.StandIn.Assets.Register(prefab[0], () => MakePrefab(components));
+				UnityEngine.StandIn.Assets.Register(prefab[0], () => MakePrefab(components[0], Array.ConvertAll(components[1..], GameType)));
 			}
+			UnityEngine.StandIn.Assets.Unlisted = Unlisted;
 			var loaded = new System.Collections.Generic.List<GameObject>();
 			SceneManager.LoadScene(BootSceneName, LoadSceneMode.Single);
 			FrameLoop.Step();
@@ -77,9 +79,10 @@ namespace Start
 						complete = false;
 						continue;
 					}
-					Wire(gameObject.AddComponent(type));
+					Wire(gameObject.AddComponent(type), 0);
 				}
 			}
+			SetUpAudio(loaded.Find(o => o.name == "AudioManager").GetComponent<AudioManager>());
 			foreach (GameObject gameObject in loaded)
 			{
 				gameObject.SetActive(true);
@@ -87,13 +90,27 @@ namespace Start
 			return complete;
 		}
 
-		/// <summary>
-		/// Sets what the scene's file would set on a component: each serialized reference to an object or asset gets a
-		/// child object holding that component, or a blank asset.
-		/// </summary>
-		private static void Wire(Component component)
+		// The scene's AudioManager: two music sources to cross-fade between, and a one-shot prefab that plays a sound.
+		private static void SetUpAudio(AudioManager audio)
 		{
-			for (Type t = component.GetType(); t != null && t.Assembly == component.GetType().Assembly; t = t.BaseType)
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+			var music = (List<AudioSource>)typeof(AudioManager).GetField("musicAudioSourceList", flags).GetValue(audio);
+			music.Add(Child(audio, "Music1", false).AddComponent<AudioSource>());
+			music.Add(Child(audio, "Music2", false).AddComponent<AudioSource>());
+			GameObject oneShot = UnityEngine.StandIn.Assets.NewPrefab("SfxOneShot");
+			oneShot.AddComponent<AudioSource>();
+			typeof(AudioManager).GetField("sfxOneShotPrefab", flags).SetValue(audio, oneShot);
+		}
+
+		/// <summary>
+		/// Sets what the scene's or prefab's file would set on a component of the game: each [RagTag] field and button gets
+		/// its tagged child, each other serialized reference a child object holding that component (set up the same way,
+		/// a few levels down) or a blank asset. Managers (singletons) live in the scene, out of a prefab's reach.
+		/// </summary>
+		private static void Wire(Component component, int depth)
+		{
+			Assembly game = typeof(GameLoader).Assembly;
+			for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
 			{
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
@@ -105,8 +122,8 @@ namespace Start
 					object value = null;
 					if (type == typeof(GameObject))
 						value = Child(component, name, ragTag != null);
-					else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
-						value = Child(component, name, ragTag != null).AddComponent(type);
+					else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !IsSingleton(type))
+						value = Part(Child(component, name, ragTag != null), type, depth);
 					else if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
 						value = Activator.CreateInstance(type);
 					if (value != null)
@@ -115,49 +132,103 @@ namespace Start
 				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					foreach (RagTagButtonAttribute button in method.GetCustomAttributes<RagTagButtonAttribute>())
-					{
-						Child(component, button.Tag, true).AddComponent<UIButton>();
-					}
+						Part(Child(component, button.Tag, true), typeof(UIButton), depth);
+					foreach (RagTagEventAttribute trigger in method.GetCustomAttributes<RagTagEventAttribute>())
+						Part(Child(component, trigger.Tag, true), trigger.ComponentType, depth);
 				}
 			}
 		}
 
-		// A prefab: an inactive object outside the scene, set up as its asset file would set it.
-		private static GameObject MakePrefab(string[] prefab)
+		// The child's component of that type (added and set up if it has none).
+		private static Component Part(GameObject child, Type type, int depth)
 		{
-			GameObject gameObject = new GameObject(prefab[0].Substring(prefab[0].LastIndexOf('/') + 1));
-			gameObject.SetActive(false);
-			UnityEngine.Object.DontDestroyOnLoad(gameObject);
-			for (int i = 1; i < prefab.Length; i++)
+			Component part = child.GetComponent(type);
+			if (part == null)
 			{
-				Wire(gameObject.AddComponent(GameType(prefab[i])));
+				part = child.AddComponent(type);
+				if (depth < 3)
+					Wire(part, depth + 1);
 			}
+			return part;
+		}
+
+		private static bool IsSingleton(Type type)
+		{
+			for (; type != null; type = type.BaseType)
+			{
+				if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Singleton<>))
+					return true;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// The project's asset at a path that nothing lists: a prefab of the game's class that the path's last name names,
+		/// set up as its file would set it; else art (a model, an effect, a texture, a sound) as a blank placeholder. Data
+		/// (text assets, scriptable objects) is not made up.
+		/// </summary>
+		private static UnityEngine.Object Unlisted(string path, Type type)
+		{
+			string name = path.Substring(path.LastIndexOf('/') + 1);
+			if (type.IsAssignableFrom(typeof(GameObject)))
+			{
+				Type component = GameType(name);
+				if (component != null && typeof(MonoBehaviour).IsAssignableFrom(component) && !component.IsAbstract)
+					return MakePrefab(name, component);
+				return type == typeof(GameObject) ? UnityEngine.StandIn.Assets.NewPrefab(name) : null;
+			}
+			if (typeof(TextAsset).IsAssignableFrom(type) || typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null)
+				return null;
+			var blank = (UnityEngine.Object)Activator.CreateInstance(type);
+			blank.name = name;
+			return blank;
+		}
+
+		// A prefab: an object outside the scene, set up as its asset file would set it.
+		private static GameObject MakePrefab(string path, params Type[] components)
+		{
+			GameObject gameObject = UnityEngine.StandIn.Assets.NewPrefab(path.Substring(path.LastIndexOf('/') + 1));
+			foreach (Type type in components)
+				Wire(gameObject.AddComponent(type), 0);
 			return gameObject;
 		}
 
+		// The component's child of that name (made if it has none), tagged with it where a tag finds it.
 		private static GameObject Child(Component parent, string name, bool tagged)
 		{
-			GameObject child = new GameObject(name);
+			Transform found = parent.transform.Find(name);
+			GameObject child = found != null ? found.gameObject : new GameObject(name);
 			child.transform.SetParent(parent.transform, false);
-			if (tagged)
+			if (tagged && child.GetComponent<RagTag>() == null)
 				RagTag.Add(child, name);
 			return child;
+		}
+
+		// Frames keep to the clock, as on a device: downloads and calls run on their own threads meanwhile.
+		private static readonly System.Diagnostics.Stopwatch clock = new System.Diagnostics.Stopwatch();
+		private static int frames;
+
+		/// <summary>Runs one frame once its time on the clock has come.</summary>
+		public static void Frame()
+		{
+			clock.Start();
+			int ahead = (int)(++frames * FrameLoop.FrameTime * 1000 - clock.ElapsedMilliseconds);
+			if (ahead > 0)
+				System.Threading.Thread.Sleep(ahead);
+			FrameLoop.Step();
 		}
 
 		/// <summary>Runs frames until the landing screen is ready to start the game, a script fails, or maxFrames pass.</summary>
 		public static bool Run(int maxFrames)
 		{
 			Type landingScreen = GameType("LandingScreen");
-			// Frames keep to the clock, as on a device: downloads and calls run on their own threads meanwhile.
-			var clock = System.Diagnostics.Stopwatch.StartNew();
-			int frame = 0;
-			return FrameLoop.RunUntil(() =>
+			for (int i = 0; i < maxFrames && !FrameLoop.QuitRequested; i++)
 			{
-				int ahead = (int)(++frame * FrameLoop.FrameTime * 1000 - clock.ElapsedMilliseconds);
-				if (ahead > 0)
-					System.Threading.Thread.Sleep(ahead);
-				return FrameLoop.Exceptions.Count > 0 || IsLandingReady(landingScreen);
-			}, maxFrames) && FrameLoop.Exceptions.Count == 0;
+				if (FrameLoop.Exceptions.Count > 0 || IsLandingReady(landingScreen))
+					break;
+				Frame();
+			}
+			return IsLandingReady(landingScreen) && FrameLoop.Exceptions.Count == 0;
 		}
 
 		// Ready when the landing screen shows its start button: the boot, login and start call are done.

@@ -1,11 +1,13 @@
 using System;
 using StandInServer;
 using UnityEngine;
+using UnityEngine.StandIn;
 
 namespace Start
 {
 	/// <summary>
-	/// The start: runs the server stand-in on this machine (unless --no-server) and boots the game from its boot scene.
+	/// The start: runs the server stand-in on this machine (unless --no-server), boots the game from its boot scene, then
+	/// plays on with the player's commands from the standard input.
 	/// </summary>
 	public static class Program
 	{
@@ -33,7 +35,10 @@ namespace Start
 				bool ready = BootScene.Run(30 * 60 * 2);
 				Debug.Log(ready ? "[start] landing screen ready" : "[start] the boot did not reach the landing screen (it stopped in loading step "
 					+ typeof(AsyncLoader).GetField("s_StepsRun", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null) + ")");
-				return ready ? 0 : 1;
+				if (!ready)
+					return 1;
+				Player.Play(Console.In);
+				return FrameLoop.Exceptions.Count > 0 ? 1 : 0;
 			}
 			finally
 			{

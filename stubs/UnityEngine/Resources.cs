@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Resources: hands out the assets the host registered (StandIn.Assets), loads text assets from the project's resources folder ($UNITY_STANDIN_RESOURCES, else src/Resources found above the program), else null.
+// Stand-in for Unity's UnityEngine.Resources: hands out the assets the host registered (StandIn.Assets), loads text assets from the project's resources folder ($UNITY_STANDIN_RESOURCES, else src/Resources found above the program), else the host's answer (StandIn.Assets.Unlisted) or null.
 using System;
 using System.IO;
 using System.Linq;
@@ -57,7 +57,7 @@ namespace UnityEngine
 				return registered;
 			string file = FindFile(path);
 			if (file == null || !systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
-				return null;
+				return StandIn.Assets.Find(path, systemTypeInstance, true);
 			return new TextAsset(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file));
 		}
 

@@ -1,0 +1,231 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using TalviNia.Tags;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace Start
+{
+	/// <summary>
+	/// The player's side of the host: takes the player's commands from the input, one a line, each at the start of a
+	/// frame while the game runs on the clock: taps reach the UI as NGUI's event camera sends them, touches and swipes
+	/// are raised through EasyTouch as a finger raises them, and `show` prints what the screen shows (the renderer's
+	/// plain stand-in).
+	/// </summary>
+	public static class Player
+	{
+		public const string Commands = "tap NAME | type NAME TEXT | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | quit";
+
+		/// <summary>Runs the game until the input ends, `quit`, or the game quits.</summary>
+		public static void Play(TextReader input)
+		{
+			var lines = new BlockingCollection<string>();
+			var reader = new Thread(() =>
+			{
+				string line;
+				while ((line = input.ReadLine()) != null)
+					lines.Add(line);
+				lines.CompleteAdding();
+			});
+			reader.IsBackground = true;
+			reader.Start();
+			int waitFrames = 0;
+			while (!FrameLoop.QuitRequested)
+			{
+				string line;
+				if (waitFrames > 0)
+					waitFrames--;
+				else if (lines.TryTake(out line))
+					waitFrames = Do(line.Trim());
+				else if (lines.IsCompleted)
+					break;
+				if (!FrameLoop.QuitRequested)
+					BootScene.Frame();
+			}
+		}
+
+		// Carries out one command; the frames it asks the game to run before the next.
+		private static int Do(string line)
+		{
+			if (line.Length == 0)
+				return 0;
+			Debug.Log("[start] > " + line);
+			string[] words = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+			string rest = words.Length > 1 ? words[1].Trim() : "";
+			try
+			{
+				switch (words[0])
+				{
+					case "tap":
+						Tap(rest);
+						return 0;
+					case "type":
+						string[] field = rest.Split(' ', 2);
+						Type(field[0], field.Length > 1 ? field[1] : "");
+						return 0;
+					case "touch":
+						Touch(rest.Length > 0 ? Find(rest) : null, Vector2.zero);
+						return 0;
+					case "swipe":
+						int angle = Array.IndexOf(new[] { "right", "up", "left", "down" }, rest);
+						if (angle < 0)
+							break;
+						Touch(null, new Vector2(Mathf.Cos(angle * Mathf.PI / 2), Mathf.Sin(angle * Mathf.PI / 2)) * Screen.height / 3f);
+						return 0;
+					case "wait":
+						float seconds;
+						if (!float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+							break;
+						return (int)Math.Round(seconds / FrameLoop.FrameTime);
+					case "show":
+						Show();
+						return 0;
+					case "quit":
+						// The OS pauses the app before it ends it.
+						FrameLoop.Pause(true);
+						FrameLoop.Quit();
+						return 0;
+				}
+			}
+			catch (Exception e)
+			{
+				// The event system catches what a script throws, as the frame loop does.
+				FrameLoop.Exceptions.Add(e);
+				Debug.LogException(e);
+				return 0;
+			}
+			Debug.Log("[start] commands: " + Commands);
+			return 0;
+		}
+
+		// The screens shown, bottom to top: the active screens of the stack and the overlays, as the manager orders them.
+		private static List<UIScreen> Shown()
+		{
+			var shown = new List<UIScreen>();
+			if (!Singleton<ScreenManager>.Exists)
+				return shown;
+			Transform manager = ScreenManager.Instance.transform;
+			for (int i = 0; i < manager.childCount; i++)
+			{
+				UIScreen screen = manager.GetChild(i).GetComponent<UIScreen>();
+				if (screen != null && screen.IsPushed && screen.gameObject.activeInHierarchy)
+					shown.Add(screen);
+			}
+			return shown;
+		}
+
+		// An object's name as the game's tags know it.
+		private static string NameOf(Component component)
+		{
+			RagTag tag = component.GetComponent<RagTag>();
+			return tag != null ? tag.m_Tag : component.name;
+		}
+
+		// The active control of that name on the shown screens, the topmost first; else the active object of that name.
+		private static T Control<T>(string name) where T : Component
+		{
+			List<UIScreen> shown = Shown();
+			for (int i = shown.Count - 1; i >= 0; i--)
+			{
+				foreach (T control in shown[i].GetComponentsInChildren<T>())
+				{
+					if (NameOf(control) == name)
+						return control;
+				}
+			}
+			return null;
+		}
+
+		private static GameObject Find(string name)
+		{
+			GameObject found = GameObject.Find(name);
+			if (found == null)
+				Debug.Log("[start] no active object " + name);
+			return found;
+		}
+
+		// A tap on the button, toggle or other clickable object: pressed, released and clicked, as NGUI sends it.
+		private static void Tap(string name)
+		{
+			Component target = (Component)Control<UIButton>(name) ?? (Component)Control<UIToggle>(name) ?? Control<Transform>(name);
+			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick")))
+			{
+				Debug.Log("[start] no active button " + name + " on the screen");
+				return;
+			}
+			UIButton button = target as UIButton;
+			if (button != null && !button.isEnabled)
+			{
+				Debug.Log("[start] " + name + " is disabled");
+				return;
+			}
+			GameObject go = target.gameObject;
+			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			if (UICamera.onClick != null)
+				UICamera.onClick(go);
+		}
+
+		// Text typed into the input field, then sent with the keyboard's done key.
+		private static void Type(string name, string text)
+		{
+			UIInput input = Control<UIInput>(name);
+			if (input == null)
+			{
+				Debug.Log("[start] no active input field " + name + " on the screen");
+				return;
+			}
+			input.value = text;
+			EventDelegate.Execute(input.onSubmit);
+		}
+
+		// A finger down and up at the middle of the screen (on the object picked, if any), moving by the swipe if any.
+		private static void Touch(GameObject picked, Vector2 swipe)
+		{
+			Vector2 middle = new Vector2(Screen.width / 2f, Screen.height / 2f);
+			Gesture down = new Gesture { touchCount = 1, startPosition = middle, position = middle, pickObject = picked, deltaTime = FrameLoop.FrameTime };
+			EasyTouch.RaiseEvent(EasyTouch.EvtType.On_TouchStart, down);
+			EasyTouch.RaiseEvent(EasyTouch.EvtType.On_TouchDown, down);
+			Gesture up = new Gesture { touchCount = 1, startPosition = middle, position = middle + swipe, deltaPosition = swipe, swipeVector = swipe,
+				pickObject = picked, actionTime = 0.1f, deltaTime = FrameLoop.FrameTime };
+			if (swipe != Vector2.zero)
+			{
+				EasyTouch.RaiseEvent(EasyTouch.EvtType.On_Swipe, up);
+				EasyTouch.RaiseEvent(EasyTouch.EvtType.On_SwipeEnd, up);
+			}
+			EasyTouch.RaiseEvent(EasyTouch.EvtType.On_TouchUp, up);
+		}
+
+		// What the screen shows, as text: the screen stack and, for each screen shown, its active labels and controls.
+		private static void Show()
+		{
+			if (!Singleton<ScreenManager>.Exists)
+				return;
+			Debug.Log("[show] stack: " + string.Join(" > ", ScreenManager.Instance.GetScreenStack().ConvertAll(s => s.name)));
+			foreach (UIScreen screen in Shown())
+			{
+				Debug.Log("[show] " + screen.name + (screen.IsOverlay ? " (overlay)" : ""));
+				foreach (Component part in screen.GetComponentsInChildren<Component>())
+				{
+					UILabel label = part as UILabel;
+					UIButton button = part as UIButton;
+					UIToggle toggle = part as UIToggle;
+					UIInput input = part as UIInput;
+					if (label != null && label.enabled && label.text.Length > 0)
+						Debug.Log("  label " + NameOf(label) + ": " + label.text.Replace("\n", "\\n"));
+					else if (button != null)
+						Debug.Log("  button " + NameOf(button) + (button.isEnabled ? "" : " (disabled)"));
+					else if (toggle != null)
+						Debug.Log("  toggle " + NameOf(toggle) + (toggle.value ? ": on" : ": off"));
+					else if (input != null)
+						Debug.Log("  input " + NameOf(input) + ": " + input.value);
+				}
+			}
+		}
+	}
+}
