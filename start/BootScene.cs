@@ -112,6 +112,11 @@ namespace Start
 			Assembly game = typeof(GameLoader).Assembly;
 			for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
 			{
+				foreach (Type part in OwnParts(t))
+				{
+					if (typeof(Component).IsAssignableFrom(part) && !part.IsAbstract && !part.ContainsGenericParameters && !IsSingleton(part))
+						Part(component.gameObject, part, depth);
+				}
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					RagTagAttribute ragTag = field.GetCustomAttribute<RagTagAttribute>();
@@ -136,6 +141,38 @@ namespace Start
 					foreach (RagTagEventAttribute trigger in method.GetCustomAttributes<RagTagEventAttribute>())
 						Part(Child(component, trigger.Tag, true), trigger.ComponentType, depth);
 				}
+			}
+		}
+
+		// The components a script of the game takes from its own object (GetComponent<T>() on itself): its object holds them.
+		private static IEnumerable<Type> OwnParts(Type type)
+		{
+			foreach (MethodInfo method in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				byte[] il = method.GetMethodBody()?.GetILAsByteArray() ?? new byte[0];
+				for (int i = 1; i + 4 < il.Length; i++)
+				{
+					// ldarg.0 (this), maybe .gameObject, then call GetComponent<T>()
+					bool onThis = il[i - 1] == 0x02 || i >= 6 && il[i - 6] == 0x02 && Called(method, il, i - 5) is MethodInfo m && m.Name == "get_gameObject";
+					MethodBase called = onThis ? Called(method, il, i) : null;
+					if (called != null && called.Name == "GetComponent" && called.IsGenericMethod)
+						yield return called.GetGenericArguments()[0];
+				}
+			}
+		}
+
+		// The method a call instruction at that offset calls; null where it is none.
+		private static MethodBase Called(MethodInfo method, byte[] il, int at)
+		{
+			if (il[at] != 0x28 && il[at] != 0x6F)
+				return null;
+			try
+			{
+				return method.Module.ResolveMethod(BitConverter.ToInt32(il, at + 1), method.DeclaringType.GetGenericArguments(), method.GetGenericArguments());
+			}
+			catch (ArgumentException)
+			{
+				return null;
 			}
 		}
 

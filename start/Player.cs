@@ -102,20 +102,30 @@ namespace Start
 			return 0;
 		}
 
-		// The screens shown, bottom to top: the active screens of the stack and the overlays, as the manager orders them.
+		// The screens the player sees and reaches, bottom to top: the overlays, and the stack's screens from the top down
+		// to the first that has something to press (one with nothing, such as a blocking screen, covers nothing).
 		private static List<UIScreen> Shown()
 		{
 			var shown = new List<UIScreen>();
 			if (!Singleton<ScreenManager>.Exists)
 				return shown;
-			Transform manager = ScreenManager.Instance.transform;
-			for (int i = 0; i < manager.childCount; i++)
+			ScreenManager manager = ScreenManager.Instance;
+			List<UIScreen> stack = manager.GetScreenStack();
+			int bottom = stack.Count - 1;
+			while (bottom > 0 && !HasControls(stack[bottom]))
+				bottom--;
+			for (int i = 0; i < manager.transform.childCount; i++)
 			{
-				UIScreen screen = manager.GetChild(i).GetComponent<UIScreen>();
-				if (screen != null && screen.IsPushed && screen.gameObject.activeInHierarchy)
+				UIScreen screen = manager.transform.GetChild(i).GetComponent<UIScreen>();
+				if (screen != null && screen.IsPushed && screen.gameObject.activeInHierarchy && (screen.IsOverlay || stack.IndexOf(screen) >= bottom))
 					shown.Add(screen);
 			}
 			return shown;
+		}
+
+		private static bool HasControls(UIScreen screen)
+		{
+			return screen.GetComponentsInChildren<UIButton>().Length + screen.GetComponentsInChildren<UIToggle>().Length + screen.GetComponentsInChildren<UIInput>().Length > 0;
 		}
 
 		// An object's name as the game's tags know it.

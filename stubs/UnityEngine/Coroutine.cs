@@ -72,7 +72,7 @@ namespace UnityEngine
 				}
 				catch (Exception e)
 				{
-					Debug.LogException(e);
+					StandIn.FrameLoop.Report(e);
 					Stop();
 					return;
 				}

@@ -355,7 +355,10 @@ namespace UnityEngine
 					continue;
 				found.Add(o);
 			}
-			return found.ToArray();
+			// An array of the type asked for, as Unity hands it back (callers cast it to T[]).
+			Object[] typed = (Object[])Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), found.Count);
+			found.CopyTo(typed);
+			return typed;
 		}
 	}
 }
