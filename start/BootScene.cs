@@ -97,9 +97,7 @@ namespace Start
 			var music = (List<AudioSource>)typeof(AudioManager).GetField("musicAudioSourceList", flags).GetValue(audio);
 			music.Add(Child(audio, "Music1", false).AddComponent<AudioSource>());
 			music.Add(Child(audio, "Music2", false).AddComponent<AudioSource>());
-			GameObject oneShot = UnityEngine.StandIn.Assets.NewPrefab("SfxOneShot");
-			oneShot.AddComponent<AudioSource>();
-			typeof(AudioManager).GetField("sfxOneShotPrefab", flags).SetValue(audio, oneShot);
+			((GameObject)typeof(AudioManager).GetField("sfxOneShotPrefab", flags).GetValue(audio)).AddComponent<AudioSource>();
 		}
 
 		/// <summary>
@@ -123,12 +121,14 @@ namespace Start
 					if (field.IsInitOnly || !(ragTag != null || field.IsPublic || field.IsDefined(typeof(SerializeField), true)) || field.GetValue(component) != null)
 						continue;
 					Type type = field.FieldType;
+					// A reference named a prefab points at a prefab asset, not at a child.
+					bool prefab = ragTag == null && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
 					string name = ragTag != null ? ragTag.Tag : field.Name;
 					object value = null;
 					if (type == typeof(GameObject))
-						value = Child(component, name, ragTag != null);
+						value = prefab ? UnityEngine.StandIn.Assets.NewPrefab(name) : Child(component, name, ragTag != null);
 					else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !IsSingleton(type))
-						value = Part(Child(component, name, ragTag != null), type, depth);
+						value = Part(prefab ? UnityEngine.StandIn.Assets.NewPrefab(name) : Child(component, name, ragTag != null), type, depth);
 					else if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
 						value = Activator.CreateInstance(type);
 					if (value != null)

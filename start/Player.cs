@@ -18,7 +18,7 @@ namespace Start
 	/// </summary>
 	public static class Player
 	{
-		public const string Commands = "tap NAME | type NAME TEXT | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | quit";
+		public const string Commands = "tap NAME | type NAME TEXT | back | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | quit";
 
 		/// <summary>Runs the game until the input ends, `quit`, or the game quits.</summary>
 		public static void Play(TextReader input)
@@ -66,6 +66,10 @@ namespace Start
 					case "type":
 						string[] field = rest.Split(' ', 2);
 						Type(field[0], field.Length > 1 ? field[1] : "");
+						return 0;
+					case "back":
+						// The device's back key.
+						Input.PressKey(KeyCode.Escape);
 						return 0;
 					case "touch":
 						Touch(rest.Length > 0 ? Find(rest) : null, Vector2.zero);
