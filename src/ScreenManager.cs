@@ -6,7 +6,8 @@ using UnityEngine;
 //
 // Keeps the game's screens: one instance per screen name, made on first use
 // (a child of the manager with that name, else the prefab of that name in
-// Resources, else a new GameObject with the screen component), a stack of
+// Resources, else the prefab of the screen's class, else a new GameObject
+// with the screen component), a stack of
 // pushed screens, and the overlays shown above them.
 //
 public class ScreenManager : Singleton<ScreenManager>
@@ -166,6 +167,10 @@ public class ScreenManager : Singleton<ScreenManager>
 
         UIScreen screen = null;
         GameObject prefab = Resources.Load<GameObject>(screenName);
+        if ((prefab == null || prefab.GetComponent<UIScreen>() == null) && type != null)
+        {
+            prefab = Resources.Load<GameObject>(type.Name);
+        }
         if (prefab != null && prefab.GetComponent<UIScreen>() != null)
         {
             GameObject go = (GameObject)Instantiate(prefab, transform);

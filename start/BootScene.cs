@@ -39,6 +39,13 @@ namespace Start
 			new[] { "Shared/BentoObjects", "BentoObjectLocator" },
 		};
 
+		// Prefabs whose class is not the one their name names: the game's own sign-in screen (with its e-mail login)
+		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it.
+		private static readonly Dictionary<string, string> PrefabClasses = new Dictionary<string, string>
+		{
+			{ "SocialWrapperLoginScreen", "BlackcombSocialWrapperLoginScreen" },
+		};
+
 		// The scene the game starts in, as BlackcombScreenManager names it.
 		private const string BootSceneName = "InitialLoadBlackcomb";
 
@@ -209,7 +216,8 @@ namespace Start
 			string name = path.Substring(path.LastIndexOf('/') + 1);
 			if (type.IsAssignableFrom(typeof(GameObject)))
 			{
-				Type component = GameType(name);
+				string className;
+				Type component = GameType(PrefabClasses.TryGetValue(name, out className) ? className : name);
 				if (component != null && typeof(MonoBehaviour).IsAssignableFrom(component) && !component.IsAbstract)
 					return MakePrefab(name, component);
 				return type == typeof(GameObject) ? UnityEngine.StandIn.Assets.NewPrefab(name) : null;
