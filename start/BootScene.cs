@@ -108,9 +108,10 @@ namespace Start
 		}
 
 		/// <summary>
-		/// Sets what the scene's or prefab's file would set on a component of the game: each [RagTag] field and button gets
-		/// its tagged child, each other serialized reference a child object holding that component (set up the same way,
-		/// a few levels down) or a blank asset. Managers (singletons) live in the scene, out of a prefab's reach.
+		/// Sets what the scene's or prefab's file would set on a component of the game: its object holds the components
+		/// the script takes from it; each [RagTag] field, button and event gets its tagged child, each other serialized
+		/// reference a child object (a prefab asset where the field names a prefab) holding that component, set up the same
+		/// way a few levels down, or a blank asset. Managers (singletons) live in the scene, out of a prefab's reach.
 		/// </summary>
 		private static void Wire(Component component, int depth)
 		{

@@ -65,14 +65,18 @@ namespace Start
 						return 0;
 					case "type":
 						string[] field = rest.Split(' ', 2);
-						Type(field[0], field.Length > 1 ? field[1] : "");
+						TypeInto(field[0], field.Length > 1 ? field[1] : "");
 						return 0;
 					case "back":
 						// The device's back key.
 						Input.PressKey(KeyCode.Escape);
 						return 0;
 					case "touch":
-						Touch(rest.Length > 0 ? Find(rest) : null, Vector2.zero);
+						GameObject picked = rest.Length > 0 ? GameObject.Find(rest) : null;
+						if (rest.Length > 0 && picked == null)
+							Debug.Log("[start] no active object " + rest);
+						else
+							Touch(picked, Vector2.zero);
 						return 0;
 					case "swipe":
 						int angle = Array.IndexOf(new[] { "right", "up", "left", "down" }, rest);
@@ -139,7 +143,7 @@ namespace Start
 			return tag != null ? tag.m_Tag : component.name;
 		}
 
-		// The active control of that name on the shown screens, the topmost first; else the active object of that name.
+		// The active component of that type and name on the screens shown, the topmost screen first.
 		private static T Control<T>(string name) where T : Component
 		{
 			List<UIScreen> shown = Shown();
@@ -152,14 +156,6 @@ namespace Start
 				}
 			}
 			return null;
-		}
-
-		private static GameObject Find(string name)
-		{
-			GameObject found = GameObject.Find(name);
-			if (found == null)
-				Debug.Log("[start] no active object " + name);
-			return found;
 		}
 
 		// A tap on the button, toggle or other clickable object: pressed, released and clicked, as NGUI sends it.
@@ -186,7 +182,7 @@ namespace Start
 		}
 
 		// Text typed into the input field, then sent with the keyboard's done key.
-		private static void Type(string name, string text)
+		private static void TypeInto(string name, string text)
 		{
 			UIInput input = Control<UIInput>(name);
 			if (input == null)
