@@ -46,6 +46,14 @@ namespace Start
 			{ "SocialWrapperLoginScreen", "BlackcombSocialWrapperLoginScreen" },
 		};
 
+		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
+		// manager cross-fades between two music sources; a list's menu has a button for each sort parameter (three at most).
+		private static readonly Dictionary<string, int> Filled = new Dictionary<string, int>
+		{
+			{ "AudioManager.musicAudioSourceList", 2 },
+			{ "ScrollableListMenuWidget.sortingButtons", 3 },
+		};
+
 		// The scene the game starts in, as BlackcombScreenManager names it.
 		private const string BootSceneName = "InitialLoadBlackcomb";
 
@@ -89,22 +97,11 @@ namespace Start
 					Wire(gameObject.AddComponent(type), 0);
 				}
 			}
-			SetUpAudio(loaded.Find(o => o.name == "AudioManager").GetComponent<AudioManager>());
 			foreach (GameObject gameObject in loaded)
 			{
 				gameObject.SetActive(true);
 			}
 			return complete;
-		}
-
-		// The scene's AudioManager: two music sources to cross-fade between, and a one-shot prefab that plays a sound.
-		private static void SetUpAudio(AudioManager audio)
-		{
-			const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
-			var music = (List<AudioSource>)typeof(AudioManager).GetField("musicAudioSourceList", flags).GetValue(audio);
-			music.Add(Child(audio, "Music1", false).AddComponent<AudioSource>());
-			music.Add(Child(audio, "Music2", false).AddComponent<AudioSource>());
-			((GameObject)typeof(AudioManager).GetField("sfxOneShotPrefab", flags).GetValue(audio)).AddComponent<AudioSource>();
 		}
 
 		/// <summary>
@@ -116,15 +113,15 @@ namespace Start
 		private static void Wire(Component component, int depth)
 		{
 			Assembly game = typeof(GameLoader).Assembly;
+			var parts = new List<KeyValuePair<FieldInfo, Type>>();
 			for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
 			{
-				foreach (Type part in OwnParts(t))
-				{
-					if (typeof(Component).IsAssignableFrom(part) && !part.IsAbstract && !part.ContainsGenericParameters && !IsSingleton(part))
-						Part(component.gameObject, part, depth);
-				}
+				parts.AddRange(PartsTaken(t));
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
+					int count;
+					if (Filled.TryGetValue(t.Name + "." + field.Name, out count))
+						Fill((System.Collections.IList)field.GetValue(component), component, field, count, depth);
 					RagTagAttribute ragTag = field.GetCustomAttribute<RagTagAttribute>();
 					if (field.IsInitOnly || !(ragTag != null || field.IsPublic || field.IsDefined(typeof(SerializeField), true)) || field.GetValue(component) != null)
 						continue;
@@ -150,22 +147,63 @@ namespace Start
 						Part(Child(component, trigger.Tag, true), trigger.ComponentType, depth);
 				}
 			}
+			foreach (KeyValuePair<FieldInfo, Type> part in parts)
+			{
+				Type type = part.Value;
+				object holder = part.Key == null ? component : part.Key.DeclaringType.IsInstanceOfType(component) ? part.Key.GetValue(component) : null;
+				GameObject gameObject = holder is Component ? ((Component)holder).gameObject : holder as GameObject;
+				if (gameObject != null && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters && !IsSingleton(type))
+					Part(gameObject, type, depth);
+			}
 		}
 
-		// The components a script of the game takes from its own object (GetComponent<T>() on itself): its object holds them.
-		private static IEnumerable<Type> OwnParts(Type type)
+		// Fills a serialized array or list with that many children, each holding its element's component.
+		private static void Fill(System.Collections.IList list, Component component, FieldInfo field, int count, int depth)
+		{
+			Type element = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.GetGenericArguments()[0];
+			if (list.IsFixedSize)
+				field.SetValue(component, list = Array.CreateInstance(element, count));
+			for (int i = 0; i < count; i++)
+			{
+				GameObject child = Child(component, field.Name + i, false);
+				object part = element == typeof(GameObject) ? child : Part(child, element, depth);
+				if (list.IsFixedSize)
+					list[i] = part;
+				else
+					list.Add(part);
+			}
+		}
+
+		// The components a script of the game takes (GetComponent<T>()) from its own object (no field) or from the object a
+		// field of its refers to: the prefab's objects hold them.
+		private static IEnumerable<KeyValuePair<FieldInfo, Type>> PartsTaken(Type type)
 		{
 			foreach (MethodInfo method in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
 				byte[] il = method.GetMethodBody()?.GetILAsByteArray() ?? new byte[0];
 				for (int i = 1; i + 4 < il.Length; i++)
 				{
-					// ldarg.0 (this), maybe .gameObject, then call GetComponent<T>()
-					bool onThis = il[i - 1] == 0x02 || i >= 6 && il[i - 6] == 0x02 && Called(method, il, i - 5) is MethodInfo m && m.Name == "get_gameObject";
-					MethodBase called = onThis ? Called(method, il, i) : null;
-					if (called != null && called.Name == "GetComponent" && called.IsGenericMethod)
-						yield return called.GetGenericArguments()[0];
+					MethodBase called = Called(method, il, i);
+					if (called == null || called.Name != "GetComponent" || !called.IsGenericMethod)
+						continue;
+					// The object it is called on: this or this.field (ldarg.0, maybe ldfld), maybe then .gameObject.
+					int at = i >= 6 && Called(method, il, i - 5) is MethodInfo get && get.Name == "get_gameObject" ? i - 5 : i;
+					FieldInfo field = at >= 6 && il[at - 6] == 0x02 && il[at - 5] == 0x7B ? Field(method, BitConverter.ToInt32(il, at - 4)) : null;
+					if (il[at - 1] == 0x02 || field != null)
+						yield return new KeyValuePair<FieldInfo, Type>(field, called.GetGenericArguments()[0]);
 				}
+			}
+		}
+
+		private static FieldInfo Field(MethodInfo method, int token)
+		{
+			try
+			{
+				return method.Module.ResolveField(token, method.DeclaringType.GetGenericArguments(), method.GetGenericArguments());
+			}
+			catch (ArgumentException)
+			{
+				return null;
 			}
 		}
 
