@@ -174,21 +174,34 @@ namespace Start
 			}
 		}
 
-		// The components a script of the game takes (GetComponent<T>()) from its own object (no field) or from the object a
-		// field of its refers to: the prefab's objects hold them.
+		// The components a script of the game takes (GetComponent<T>()) from its own object (no field), from the object a
+		// field of its refers to, or from a copy of it (Instantiate): the prefab's objects hold them.
 		private static IEnumerable<KeyValuePair<FieldInfo, Type>> PartsTaken(Type type)
 		{
 			foreach (MethodInfo method in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
 				byte[] il = method.GetMethodBody()?.GetILAsByteArray() ?? new byte[0];
+				var copies = new Dictionary<int, FieldInfo>();
 				for (int i = 1; i + 4 < il.Length; i++)
 				{
 					MethodBase called = Called(method, il, i);
-					if (called == null || called.Name != "GetComponent" || !called.IsGenericMethod)
-						continue;
-					// The object it is called on: this or this.field (ldarg.0, maybe ldfld), maybe then .gameObject.
+					// this.field, maybe then .gameObject, or a local (ldloc) holding a copy of this.field.
 					int at = i >= 6 && Called(method, il, i - 5) is MethodInfo get && get.Name == "get_gameObject" ? i - 5 : i;
 					FieldInfo field = at >= 6 && il[at - 6] == 0x02 && il[at - 5] == 0x7B ? Field(method, BitConverter.ToInt32(il, at - 4)) : null;
+					if (called != null && called.Name == "Instantiate" && field != null && at == i)
+					{
+						// stloc (maybe after a cast) keeps the copy.
+						int next = i + 5 < il.Length && (il[i + 5] == 0x74 || il[i + 5] == 0x75) ? i + 10 : i + 5;
+						int local = next + 1 >= il.Length ? -1 : il[next] == 0x13 ? il[next + 1] : il[next] >= 0x0A && il[next] <= 0x0D ? il[next] - 0x0A : -1;
+						if (local >= 0)
+							copies[local] = field;
+					}
+					if (called == null || called.Name != "GetComponent" || !called.IsGenericMethod)
+						continue;
+					int loaded = at >= 2 && il[at - 2] == 0x11 ? il[at - 1] : il[at - 1] >= 0x06 && il[at - 1] <= 0x09 ? il[at - 1] - 0x06 : -1;
+					FieldInfo copied;
+					if (field == null && loaded >= 0 && copies.TryGetValue(loaded, out copied))
+						field = copied;
 					if (il[at - 1] == 0x02 || field != null)
 						yield return new KeyValuePair<FieldInfo, Type>(field, called.GetGenericArguments()[0]);
 				}
