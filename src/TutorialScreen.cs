@@ -216,7 +216,14 @@ public class TutorialScreen : UIScreen {
         button.hover = transparentBlockerColor;
         button.pressed = transparentBlockerColor;
         button.defaultColor = transparentBlockerColor;
+        EventDelegate.Add(button.onClick, OnTapButtonClick);
+    }
 
+    // A tap on the tap button is the tap the tutorial waits for.
+    void OnTapButtonClick()
+    {
+        if(tutorialManager != null)
+            tutorialManager.SendTutorialEvent(TutorialEvents.TAP);
     }
 
     /// <summary>

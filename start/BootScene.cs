@@ -126,6 +126,9 @@ namespace Start
 					if (field.IsInitOnly || !(ragTag != null || field.IsPublic || field.IsDefined(typeof(SerializeField), true)) || field.GetValue(component) != null)
 						continue;
 					Type type = field.FieldType;
+					// A screen is the screen manager's to make, not a part of another's prefab.
+					if (typeof(UIScreen).IsAssignableFrom(type))
+						continue;
 					// A reference named a prefab points at a prefab asset, not at a child.
 					bool prefab = ragTag == null && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
 					string name = ragTag != null ? ragTag.Tag : field.Name;

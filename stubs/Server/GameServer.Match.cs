@@ -113,6 +113,7 @@ namespace StandInServer
 
 		private BlackcombMatchStartResponse StartMatch(BlackcombMatchStartRequest req)
 		{
+			CompleteTutorials(req.tutorialDTO);
 			BlackcombMatchStartResponse resp = new BlackcombMatchStartResponse { activeModifiers = new int[0], player = Player.PlayerDto(), challengeResponse = Player.Challenges };
 			IBlackcombQuestDef quest = QuestDef(req.questId);
 			if (quest == null)
@@ -168,6 +169,7 @@ namespace StandInServer
 
 		private BlackcombMatchEndResponse EndMatch(BlackcombMatchEndRequest req)
 		{
+			CompleteTutorials(req.tutorialDTO);
 			BlackcombMatchEndResponse resp = new BlackcombMatchEndResponse { matchId = req.matchId, lootOutput = new LootTableEvaluatorOutput { Result = LootTableEvaluationResult.WarningEmptyLootInput } };
 			PveMatch match;
 			if (!matches.TryGetValue(req.matchId, out match))
