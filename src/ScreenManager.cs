@@ -21,11 +21,13 @@ public class ScreenManager : Singleton<ScreenManager>
     private readonly Dictionary<string, UIScreen> screenInstances = new Dictionary<string, UIScreen>();
 
     private int inputDisableCount;
-    private object screenModelPayload;
+    // The payload outlives the scene's manager: a screen of the next scene reads what one of the last set.
+    private static object screenModelPayload;
 
     public static new void ResetStaticVariables()
     {
         SingletonResetStaticVariables();
+        screenModelPayload = null;
     }
 
     #region Input
