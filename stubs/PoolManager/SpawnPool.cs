@@ -1,6 +1,7 @@
 // Stand-in for Path-o-logical Games' PathologicalGames.SpawnPool: registers itself in PoolManager.Pools under its
 // poolName, spawns instances of its prefabs (reusing despawned ones, else instantiating) and despawns them by
-// deactivating them under the pool. It lists its spawned instances in the order they were spawned.
+// deactivating them under the pool. A prefab it does not hold yet comes from the host's assets by its name, as the
+// pool's scene would hand it over (UnityEngine.StandIn.Assets). It lists its spawned instances in the order they were spawned.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -193,6 +194,9 @@ namespace PathologicalGames
 			Transform prefab;
 			if (!prefabs.TryGetValue(prefabName, out prefab))
 			{
+				GameObject asset = (GameObject)UnityEngine.StandIn.Assets.Find(prefabName, typeof(GameObject), true);
+				if (asset != null)
+					return prefabs[prefabName] = asset.transform;
 				Debug.LogError(string.Format("SpawnPool {0}: no prefab named '{1}'", poolName, prefabName));
 				return null;
 			}
