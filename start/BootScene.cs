@@ -113,10 +113,8 @@ namespace Start
 		private static void Wire(Component component, int depth)
 		{
 			Assembly game = typeof(GameLoader).Assembly;
-			var parts = new List<KeyValuePair<FieldInfo, Type>>();
 			for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
 			{
-				parts.AddRange(PartsTaken(t));
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					int count;
@@ -147,13 +145,18 @@ namespace Start
 						Part(Child(component, trigger.Tag, true), trigger.ComponentType, depth);
 				}
 			}
-			foreach (KeyValuePair<FieldInfo, Type> part in parts)
+			for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
 			{
-				Type type = part.Value;
-				object holder = part.Key == null ? component : part.Key.DeclaringType.IsInstanceOfType(component) ? part.Key.GetValue(component) : null;
-				GameObject gameObject = holder is Component ? ((Component)holder).gameObject : holder as GameObject;
-				if (gameObject != null && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters && !IsSingleton(type))
-					Part(gameObject, type, depth);
+				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					var args = new object[method.GetParameters().Length + 1];
+					args[0] = component;
+					Walk(method, args, (holder, type) =>
+					{
+						GameObject gameObject = holder is Component ? ((Component)holder).gameObject : holder as GameObject;
+						return gameObject != null && Takeable(type) ? Part(gameObject, type, depth) : null;
+					}, 0);
+				}
 			}
 		}
 
@@ -174,65 +177,172 @@ namespace Start
 			}
 		}
 
-		// The components a script of the game takes (GetComponent<T>()) from its own object (no field), from the object a
-		// field of its refers to, or from a copy of it (Instantiate): the prefab's objects hold them.
-		private static IEnumerable<KeyValuePair<FieldInfo, Type>> PartsTaken(Type type)
+		// A delegate made in a method of the game: the object it calls and its method.
+		private class Callback
 		{
-			foreach (MethodInfo method in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				byte[] il = method.GetMethodBody()?.GetILAsByteArray() ?? new byte[0];
-				var copies = new Dictionary<int, FieldInfo>();
-				for (int i = 1; i + 4 < il.Length; i++)
+			public object Target;
+			public MethodInfo Method;
+		}
+
+		// Stands for an instance that a pool spawns by name.
+		private static readonly object Spawned = new object();
+
+		private static readonly Dictionary<short, System.Reflection.Emit.OpCode> OpCodes = new Dictionary<short, System.Reflection.Emit.OpCode>();
+
+		/// <summary>
+		/// Follows what a method of the game does with the objects it is handed (args: this and its parameters, null where
+		/// unknown) and those their fields refer to: each component it takes (GetComponent&lt;T&gt;(), GetComponentInChildren)
+		/// from one of them, from a copy of one (Instantiate, NGUITools.AddChild) or from an instance a pool spawns by name
+		/// goes to take (which hands back the part); a delegate it hands to another method of the game is followed into the
+		/// call that invokes it. Branches are not taken: the code is read in its order, each value kept where it is stored.
+		/// </summary>
+		private static void Walk(MethodInfo method, object[] args, Func<object, Type, object> take, int depth)
+		{
+			MethodBody body = method.GetMethodBody();
+			if (body == null || depth > 3)
+				return;
+			if (OpCodes.Count == 0)
+				foreach (FieldInfo code in typeof(System.Reflection.Emit.OpCodes).GetFields())
 				{
-					MethodBase called = Called(method, il, i);
-					// this.field, maybe then .gameObject, or a local (ldloc) holding a copy of this.field.
-					int at = i >= 6 && Called(method, il, i - 5) is MethodInfo get && get.Name == "get_gameObject" ? i - 5 : i;
-					FieldInfo field = at >= 6 && il[at - 6] == 0x02 && il[at - 5] == 0x7B ? Field(method, BitConverter.ToInt32(il, at - 4)) : null;
-					if (called != null && called.Name == "Instantiate" && field != null && at == i)
-					{
-						// stloc (maybe after a cast) keeps the copy.
-						int next = i + 5 < il.Length && (il[i + 5] == 0x74 || il[i + 5] == 0x75) ? i + 10 : i + 5;
-						int local = next + 1 >= il.Length ? -1 : il[next] == 0x13 ? il[next + 1] : il[next] >= 0x0A && il[next] <= 0x0D ? il[next] - 0x0A : -1;
-						if (local >= 0)
-							copies[local] = field;
-					}
-					if (called == null || called.Name != "GetComponent" || !called.IsGenericMethod)
-						continue;
-					int loaded = at >= 2 && il[at - 2] == 0x11 ? il[at - 1] : il[at - 1] >= 0x06 && il[at - 1] <= 0x09 ? il[at - 1] - 0x06 : -1;
-					FieldInfo copied;
-					if (field == null && loaded >= 0 && copies.TryGetValue(loaded, out copied))
-						field = copied;
-					if (il[at - 1] == 0x02 || field != null)
-						yield return new KeyValuePair<FieldInfo, Type>(field, called.GetGenericArguments()[0]);
+					var op = (System.Reflection.Emit.OpCode)code.GetValue(null);
+					OpCodes[op.Value] = op;
 				}
+			byte[] il = body.GetILAsByteArray();
+			var locals = new object[body.LocalVariables.Count];
+			var stored = new Dictionary<FieldInfo, object>();
+			var atBranch = new Dictionary<int, List<object>>();
+			var stack = new List<object>();
+			Func<object> pop = () =>
+			{
+				object top = stack.Count > 0 ? stack[stack.Count - 1] : null;
+				if (stack.Count > 0)
+					stack.RemoveAt(stack.Count - 1);
+				return top;
+			};
+			for (int at = 0; at < il.Length;)
+			{
+				System.Reflection.Emit.OpCode op;
+				if (!OpCodes.TryGetValue(il[at] == 0xFE ? (short)(0xFE00 | il[at + 1]) : il[at], out op))
+					return;
+				at += op.Size;
+				int operand = op.OperandType == System.Reflection.Emit.OperandType.InlineNone ? 0
+					: op.OperandType == System.Reflection.Emit.OperandType.ShortInlineBrTarget || op.OperandType == System.Reflection.Emit.OperandType.ShortInlineI || op.OperandType == System.Reflection.Emit.OperandType.ShortInlineVar ? 1
+					: op.OperandType == System.Reflection.Emit.OperandType.InlineVar ? 2
+					: op.OperandType == System.Reflection.Emit.OperandType.InlineI8 || op.OperandType == System.Reflection.Emit.OperandType.InlineR ? 8
+					: op.OperandType == System.Reflection.Emit.OperandType.InlineSwitch ? 4 + 4 * BitConverter.ToInt32(il, at) : 4;
+				int token = operand == 4 ? BitConverter.ToInt32(il, at) : operand == 2 ? BitConverter.ToUInt16(il, at) : operand == 1 ? il[at] : 0;
+				int next = at + operand;
+				string name = op.Name;
+				int index = operand > 0 ? token : name[name.Length - 1] - '0';
+				MemberInfo member = null;
+				try
+				{
+					if (op.OperandType == System.Reflection.Emit.OperandType.InlineMethod)
+						member = method.Module.ResolveMethod(token, method.DeclaringType.GetGenericArguments(), method.GetGenericArguments());
+					else if (op.OperandType == System.Reflection.Emit.OperandType.InlineField)
+						member = method.Module.ResolveField(token, method.DeclaringType.GetGenericArguments(), method.GetGenericArguments());
+				}
+				catch (ArgumentException)
+				{
+				}
+				if (name.StartsWith("ldarg") && !name.StartsWith("ldarga"))
+					stack.Add(index < args.Length ? args[index] : null);
+				else if (name.StartsWith("ldloc") && !name.StartsWith("ldloca"))
+					stack.Add(index < locals.Length ? locals[index] : null);
+				else if (name.StartsWith("stloc") && index < locals.Length)
+					locals[index] = pop();
+				else if (name == "dup")
+					stack.Add(stack.Count > 0 ? stack[stack.Count - 1] : null);
+				else if (name == "castclass" || name == "isinst" || name == "nop")
+				{
+				}
+				else if (name == "ldfld" && member is FieldInfo field)
+				{
+					object holder = pop();
+					object value;
+					stack.Add(stored.TryGetValue(field, out value) ? value : field.DeclaringType.IsInstanceOfType(holder) ? field.GetValue(holder) : null);
+				}
+				else if (name == "stfld" && member is FieldInfo storedField)
+				{
+					stored[storedField] = pop();
+					pop();
+				}
+				else if (name == "ldftn" || name == "ldvirtftn")
+				{
+					if (name == "ldvirtftn")
+						pop();
+					stack.Add(new Callback { Method = member as MethodInfo });
+				}
+				else if (member is MethodBase called && (name == "call" || name == "callvirt" || name == "newobj"))
+				{
+					ParameterInfo[] parameters = called.GetParameters();
+					var given = new object[parameters.Length + (called.IsStatic || name == "newobj" ? 0 : 1)];
+					for (int i = given.Length - 1; i >= 0; i--)
+						given[i] = pop();
+					object result = null;
+					MethodInfo calledMethod = called as MethodInfo;
+					if (name == "newobj")
+					{
+						if (typeof(Delegate).IsAssignableFrom(called.DeclaringType) && given.Length == 2 && given[1] is Callback made)
+							result = new Callback { Target = given[0], Method = made.Method };
+					}
+					else if ((called.Name == "GetComponent" || called.Name == "GetComponentInChildren") && calledMethod.IsGenericMethod && given.Length == 1)
+					{
+						Type type = calledMethod.GetGenericArguments()[0];
+						Component component = given[0] as Component;
+						GameObject gameObject = component != null ? component.gameObject : given[0] as GameObject;
+						if (called.Name == "GetComponentInChildren" && gameObject != null)
+							result = gameObject.GetComponentInChildren(type, true);
+						result = result ?? take(given[0], type);
+					}
+					else if (called.Name == "get_gameObject" || called.Name == "get_transform")
+						result = given[0] is Component ? (called.Name == "get_gameObject" ? ((Component)given[0]).gameObject : (object)((Component)given[0]).transform)
+							: given[0] is GameObject ? (called.Name == "get_gameObject" ? given[0] : ((GameObject)given[0]).transform) : given[0] == Spawned ? Spawned : null;
+					else if (called.Name == "Instantiate" && given.Length > 0)
+						result = given[0];
+					else if (called.Name == "AddChild" && called.IsStatic && parameters.Length == 2 && parameters[1].ParameterType == typeof(GameObject))
+						result = given[1];
+					else if (called.Name == "Spawn" && called.DeclaringType == typeof(PathologicalGames.SpawnPool) && parameters[0].ParameterType == typeof(string))
+						result = Spawned;
+					else if (called.Name == "Invoke" && typeof(Delegate).IsAssignableFrom(called.DeclaringType) && given[0] is Callback invoked && invoked.Method != null)
+					{
+						var passed = new object[invoked.Method.GetParameters().Length + (invoked.Method.IsStatic ? 0 : 1)];
+						if (passed.Length > 0)
+							passed[0] = invoked.Target;
+						Array.Copy(given, 1, passed, passed.Length - (given.Length - 1), Math.Min(given.Length - 1, passed.Length));
+						Walk(invoked.Method, passed, take, depth + 1);
+					}
+					else if (calledMethod != null && calledMethod.Module == method.Module && Array.Exists(given, g => g is Callback))
+						Walk(calledMethod, given, take, depth + 1);
+					if (name == "newobj" || (calledMethod != null && calledMethod.ReturnType != typeof(void)))
+						stack.Add(result);
+				}
+				else
+				{
+					string pops = op.StackBehaviourPop.ToString(), pushes = op.StackBehaviourPush.ToString();
+					for (int i = pops == "Pop0" || pops == "Varpop" ? 0 : pops.Split('_').Length; i > 0; i--)
+						pop();
+					for (int i = pushes == "Push0" || pushes == "Varpush" ? 0 : pushes.Split('_').Length; i > 0; i--)
+						stack.Add(null);
+				}
+				if (op.FlowControl == System.Reflection.Emit.FlowControl.Branch || op.FlowControl == System.Reflection.Emit.FlowControl.Cond_Branch)
+				{
+					int target = next + (operand == 1 ? (sbyte)il[at] : operand == 4 ? token : 0);
+					if (operand != 0 && op.OperandType != System.Reflection.Emit.OperandType.InlineSwitch && !atBranch.ContainsKey(target))
+						atBranch[target] = new List<object>(stack);
+				}
+				if (op.FlowControl == System.Reflection.Emit.FlowControl.Branch || op.FlowControl == System.Reflection.Emit.FlowControl.Return || op.FlowControl == System.Reflection.Emit.FlowControl.Throw)
+				{
+					List<object> kept;
+					stack = atBranch.TryGetValue(next, out kept) ? new List<object>(kept) : new List<object>();
+				}
+				at = next;
 			}
 		}
 
-		private static FieldInfo Field(MethodInfo method, int token)
+		private static bool Takeable(Type type)
 		{
-			try
-			{
-				return method.Module.ResolveField(token, method.DeclaringType.GetGenericArguments(), method.GetGenericArguments());
-			}
-			catch (ArgumentException)
-			{
-				return null;
-			}
-		}
-
-		// The method a call instruction at that offset calls; null where it is none.
-		private static MethodBase Called(MethodInfo method, byte[] il, int at)
-		{
-			if (il[at] != 0x28 && il[at] != 0x6F)
-				return null;
-			try
-			{
-				return method.Module.ResolveMethod(BitConverter.ToInt32(il, at + 1), method.DeclaringType.GetGenericArguments(), method.GetGenericArguments());
-			}
-			catch (ArgumentException)
-			{
-				return null;
-			}
+			return typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters && !IsSingleton(type);
 		}
 
 		// The child's component of that type (added and set up if it has none).
