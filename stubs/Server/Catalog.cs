@@ -1,7 +1,7 @@
 // Stand-in for the game's server: the tables its item system holds, made from the game data - an item definition and
 // tag for each item the data defines and for the currencies, the slots, the stamina generator's schedule by player
-// level (the player rank data's stamina), the daily rewards' calendar, the new player's event calendar and the
-// challenges the data defines.
+// level and the stamina's storage by level (the player rank data's stamina), the daily rewards' calendar, the new
+// player's event calendar and the challenges the data defines.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -145,6 +145,8 @@ namespace StandInServer
 					for (int level = 1; level <= perLevel.Length; level++)
 					{
 						schedules.Add(new ItemTxScheduleDefDTO { id = level, itemDef_id = ItemDefIds.STAMINA_GENERATOR, itemTx_id = StaminaItemTx, level = level, intervalSeconds = StaminaSeconds, maxQuantity = perLevel[level - 1], storageMaxCapcity = perLevel[level - 1], version = 1 });
+						// The stamina's own storage by level, as the currency overlay reads it.
+						schedules.Add(new ItemTxScheduleDefDTO { id = perLevel.Length + level, itemDef_id = ItemDefIds.STAMINA, level = level, maxQuantity = perLevel[level - 1], storageMaxCapcity = perLevel[level - 1], version = 1 });
 					}
 				}
 			}
