@@ -11,7 +11,7 @@ using Xunit;
 namespace Program.Tests
 {
 	// Real-time multiplayer: the game's BlackMultiplayer with its matchmaking and gameplay states against an
-	// opponent made of a second SkyNetManager, both over the in-process Photon stand-in (SkyNetPhoton).
+	// opponent made of a second SkyNetManager, both through SkyNetPhoton over the Photon LoadBalancing stand-in.
 	public class MultiplayerTests : IDisposable
 	{
 		public void Dispose()
@@ -65,6 +65,7 @@ namespace Program.Tests
 			host.OnDataReceived += (code, content, sender) => hostReceived.Add(code);
 			host.OnPeerGameReady += peer => readyPeer = peer;
 			host.Connect();
+			FrameLoop.RunFrames(2);
 			host.Host("duel", new HostOptions { isPublic = true, maxPlayers = 2 });
 			Assert.True(FrameLoop.RunUntil(() => host.GetPeerList().Count == 1, 10));
 

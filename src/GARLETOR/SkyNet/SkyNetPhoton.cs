@@ -1,230 +1,121 @@
-using System;
 using System.Collections.Generic;
+using System.Linq;
+using ExitGames.Client.Photon;
+using ExitGames.Client.Photon.LoadBalancing;
 using UnityEngine;
 
 namespace GARLETOR.SkyNet
 {
     /// <summary>
-    /// SkyNet's transport, in the manner of Photon's rooms: connect, list, create, join and leave rooms, and raise
-    /// events to the other players of the room. There is no Photon server to reach: the rooms live in this process,
-    /// so its clients meet each other, and every callback reaches the manager from Update as Photon's service does.
+    /// SkyNet's transport over Photon's rooms (a LoadBalancingClient): connect, list, create, join and leave rooms, and
+    /// raise events to the other players of the room. Photon's callbacks, serviced from Update, reach the manager.
     /// </summary>
     public class SkyNetPhoton : MonoBehaviour
     {
-        class Room
+        readonly LoadBalancingClient client = new LoadBalancingClient();
+        SkyNetManager _manager;
+        bool _connected;
+
+        /// <summary>
+        /// Connected once the client has reached Photon's lobby, where rooms are listed, made and joined.
+        /// </summary>
+        public bool IsConnected
         {
-            public string Name;
-            public bool IsPublic;
-            public int MaxPlayers;
-            public readonly List<SkyNetPhoton> Members = new List<SkyNetPhoton>();
+            get { return _connected; }
         }
 
-        static readonly Dictionary<string, Room> s_Rooms = new Dictionary<string, Room>();
-        static int s_NextActorId = 1;
-        static int s_NextRoomNumber = 1;
+        public string PeerName
+        {
+            get { return client.NickName; }
+            set { client.NickName = value; }
+        }
 
-        readonly Queue<Action> _pending = new Queue<Action>();
-        SkyNetManager _manager;
-        Room _room;
-
-        public bool IsConnected { get; private set; }
-        public int ActorId { get; private set; }
-        public string PeerName { get; set; }
-
+        /// <summary>
+        /// Nothing of the transport is static: the rooms are Photon's.
+        /// </summary>
         public static void ResetStaticVariables()
         {
-            s_Rooms.Clear();
-            s_NextActorId = 1;
-            s_NextRoomNumber = 1;
         }
 
         internal void SetManager(SkyNetManager manager)
         {
             _manager = manager;
-        }
-
-        void Post(Action action)
-        {
-            _pending.Enqueue(action);
+            client.OnStateChangeAction = OnStateChange;
+            client.OnOpResponseAction = OnOpResponse;
+            client.OnEventAction = OnEvent;
         }
 
         void Update()
         {
-            while (_pending.Count > 0)
-            {
-                _pending.Dequeue()();
-            }
+            client.Service();
         }
 
         void OnDestroy()
         {
-            LeaveRoomNow();
+            client.Disconnect();
         }
 
         public void Connect()
         {
-            if (IsConnected)
-            {
-                return;
-            }
-            IsConnected = true;
-            ActorId = s_NextActorId++;
-            Post(() => _manager.OnTransportConnected(ActorId));
+            client.Connect();
         }
 
         public void Disconnect()
         {
-            if (!IsConnected)
-            {
-                return;
-            }
-            LeaveRoomNow();
-            IsConnected = false;
-            Post(() => _manager.OnTransportDisconnected());
+            _connected = false;
+            client.Disconnect();
         }
 
         public SkyNetRoom[] GetRooms()
         {
-            List<SkyNetRoom> rooms = new List<SkyNetRoom>();
-            foreach (Room room in s_Rooms.Values)
-            {
-                if (room.IsPublic)
-                {
-                    rooms.Add(Describe(room));
-                }
-            }
-            return rooms.ToArray();
+            return client.RoomInfoList.Values.Where(room => room.IsVisible).Select(Describe).ToArray();
         }
 
         public SkyNetRoom GetRoom()
         {
-            return _room == null ? null : Describe(_room);
+            return client.CurrentRoom == null ? null : Describe(client.CurrentRoom);
         }
 
-        static SkyNetRoom Describe(Room room)
+        static SkyNetRoom Describe(RoomInfo room)
         {
             SkyNetRoom description = new SkyNetRoom();
             description.Id = room.Name;
-            description.PlayerCount = room.Members.Count;
+            description.PlayerCount = room.PlayerCount;
             description.MaxPlayers = room.MaxPlayers;
-            description.IsPublic = room.IsPublic;
+            description.IsPublic = room.IsVisible;
             return description;
         }
 
         public void CreateRoom(string roomName, HostOptions options)
         {
-            if (!IsConnected || _room != null)
+            RoomOptions roomOptions = new RoomOptions();
+            roomOptions.IsVisible = options == null || options.isPublic;
+            roomOptions.MaxPlayers = options == null ? (byte)0 : (byte)options.maxPlayers;
+            if (!client.OpCreateRoom(string.IsNullOrEmpty(roomName) ? null : roomName, roomOptions))
             {
-                Post(() => _manager.OnTransportRoomCreateFailed());
-                return;
+                _manager.OnTransportRoomCreateFailed();
             }
-
-            if (string.IsNullOrEmpty(roomName))
-            {
-                roomName = "Room" + s_NextRoomNumber++;
-            }
-            if (s_Rooms.ContainsKey(roomName))
-            {
-                Post(() => _manager.OnTransportRoomCreateFailed());
-                return;
-            }
-
-            Room room = new Room();
-            room.Name = roomName;
-            room.IsPublic = options == null || options.isPublic;
-            room.MaxPlayers = options == null ? 0 : options.maxPlayers;
-            s_Rooms[roomName] = room;
-
-            Post(() => _manager.OnTransportRoomCreated());
-            Enter(room);
         }
 
         public void JoinRoom(string roomName)
         {
-            Room room;
-            if (!IsConnected || _room != null || string.IsNullOrEmpty(roomName) || !s_Rooms.TryGetValue(roomName, out room) || IsFull(room))
+            if (string.IsNullOrEmpty(roomName) || !client.OpJoinRoom(roomName))
             {
-                Post(() => _manager.OnTransportJoinFailed());
-                return;
+                _manager.OnTransportJoinFailed();
             }
-            Enter(room);
         }
 
         public void JoinRandomRoom()
         {
-            if (IsConnected && _room == null)
+            if (!client.OpJoinRandomRoom())
             {
-                foreach (Room room in s_Rooms.Values)
-                {
-                    if (room.IsPublic && !IsFull(room))
-                    {
-                        Enter(room);
-                        return;
-                    }
-                }
-            }
-            Post(() => _manager.OnTransportJoinFailed());
-        }
-
-        static bool IsFull(Room room)
-        {
-            return room.MaxPlayers > 0 && room.Members.Count >= room.MaxPlayers;
-        }
-
-        void Enter(Room room)
-        {
-            _room = room;
-            room.Members.Add(this);
-
-            List<Peer> peers = new List<Peer>();
-            foreach (SkyNetPhoton member in room.Members)
-            {
-                peers.Add(new Peer(member.ActorId, member.PeerName));
-            }
-            Post(() => _manager.OnTransportRoomJoined(peers));
-
-            int actorId = ActorId;
-            string peerName = PeerName;
-            foreach (SkyNetPhoton member in room.Members)
-            {
-                if (member != this)
-                {
-                    SkyNetPhoton other = member;
-                    other.Post(() => other._manager.OnTransportPeerEntered(actorId, peerName));
-                }
+                _manager.OnTransportJoinFailed();
             }
         }
 
         public void LeaveRoom()
         {
-            if (_room == null)
-            {
-                return;
-            }
-            LeaveRoomNow();
-            Post(() => _manager.OnTransportRoomLeft());
-        }
-
-        void LeaveRoomNow()
-        {
-            Room room = _room;
-            if (room == null)
-            {
-                return;
-            }
-            _room = null;
-            room.Members.Remove(this);
-            if (room.Members.Count == 0)
-            {
-                s_Rooms.Remove(room.Name);
-            }
-
-            int actorId = ActorId;
-            foreach (SkyNetPhoton member in room.Members)
-            {
-                SkyNetPhoton other = member;
-                other.Post(() => other._manager.OnTransportPeerLeft(actorId));
-            }
+            client.OpLeaveRoom();
         }
 
         /// <summary>
@@ -232,22 +123,81 @@ namespace GARLETOR.SkyNet
         /// </summary>
         public void Send(byte code, Dictionary<object, object> content, int[] targetActorIds)
         {
-            if (_room == null)
-            {
-                return;
-            }
+            RaiseEventOptions options = new RaiseEventOptions();
+            options.TargetActors = targetActorIds;
+            client.OpRaiseEvent(code, content, true, options);
+        }
 
-            int sender = ActorId;
-            foreach (SkyNetPhoton member in _room.Members)
+        void OnStateChange(ClientState state)
+        {
+            if (state == ClientState.JoinedLobby && !_connected)
             {
-                if (member == this || (targetActorIds != null && Array.IndexOf(targetActorIds, member.ActorId) < 0))
-                {
-                    continue;
-                }
-                SkyNetPhoton other = member;
-                Dictionary<object, object> copy = content == null ? null : new Dictionary<object, object>(content);
-                other.Post(() => other._manager.OnTransportData(code, copy, sender));
+                _connected = true;
+                _manager.OnTransportConnected(client.LocalPlayer.ID);
             }
+            else if (state == ClientState.Disconnected)
+            {
+                _connected = false;
+                _manager.OnTransportDisconnected();
+            }
+        }
+
+        void OnOpResponse(OperationResponse response)
+        {
+            bool ok = response.ReturnCode == ErrorCode.Ok;
+            switch (response.OperationCode)
+            {
+                case OperationCode.CreateGame:
+                    if (ok)
+                    {
+                        _manager.OnTransportRoomCreated();
+                    }
+                    else
+                    {
+                        _manager.OnTransportRoomCreateFailed();
+                    }
+                    break;
+
+                case OperationCode.JoinGame:
+                case OperationCode.JoinRandomGame:
+                    if (!ok)
+                    {
+                        _manager.OnTransportJoinFailed();
+                    }
+                    break;
+
+                case OperationCode.Leave:
+                    _manager.OnTransportRoomLeft();
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Photon numbers the actors of each room: the local peer takes its number when it joins.
+        /// </summary>
+        void OnEvent(EventData photonEvent)
+        {
+            int actorNr = (int)photonEvent[ParameterCode.ActorNr];
+            switch (photonEvent.Code)
+            {
+                case EventCode.Join:
+                    if (actorNr == client.LocalPlayer.ID)
+                    {
+                        _manager.Peer.Id = actorNr;
+                        _manager.OnTransportRoomJoined(client.CurrentRoom.Players.Values.OrderBy(player => player.ID)
+                            .Select(player => new Peer(player.ID, player.NickName)).ToList());
+                    }
+                    else
+                    {
+                        _manager.OnTransportPeerEntered(actorNr, client.CurrentRoom.Players[actorNr].NickName);
+                    }
+                    return;
+
+                case EventCode.Leave:
+                    _manager.OnTransportPeerLeft(actorNr);
+                    return;
+            }
+            _manager.OnTransportData(photonEvent.Code, photonEvent[ParameterCode.Data] as Dictionary<object, object>, actorNr);
         }
     }
 }
