@@ -26,10 +26,7 @@ public partial class BlackcombLoginFlow
 
 		yield return StartCoroutine(StartAndWaitForIAPManager(resp));
 
-		// Friends and invitations, for the logged-in player.
-		Singleton<RelationManager>.Instance.StartManager(client.RelationClient);
-		Singleton<InvitationManager>.Instance.StartManager(client.InvitationClient);
-		Singleton<BlackcombSocialFriendsManager>.Instance.Initialize();
+		StartSocial(resp);
 		Singleton<SpecialOffersManager>.Instance.InitializeCache();
 		Singleton<NotificationService>.Instance.Initialize(ServiceLocator.Get<SettingsService>());
 
@@ -38,5 +35,18 @@ public partial class BlackcombLoginFlow
 
 		if (onPlayerStartSucceed != null)
 			onPlayerStartSucceed();
+	}
+
+	// Friends, invitations and gifts, for the logged-in player, from the start response.
+	public void StartSocial(BlackcombStartResponse resp)
+	{
+		var client = BlackcombOnlineManager.Instance.Client;
+		client.RelationClient.Start(resp.relationGetResponse);
+		if (resp.invitationGetResponse != null)
+			client.InvitationClient.Start(resp.invitationGetResponse);
+		BlackcombOnlineManager.Instance.GiftingController.Start(resp.startGiftingSystemResponse);
+		Singleton<RelationManager>.Instance.StartManager(client.RelationClient);
+		Singleton<InvitationManager>.Instance.StartManager(client.InvitationClient);
+		Singleton<BlackcombSocialFriendsManager>.Instance.Initialize();
 	}
 }

@@ -270,6 +270,29 @@ public class BlackcombOnlineManager : GameAccountManager {
 
 		EscrowResults = new List<BlackcombMatchEndResponse>();
 		DataVersionProvider = new BlackDataVersionProvider(string.Empty);
+		onLoginSuccess += resp => ConnectChat(resp.userId, resp.sessionToken);
+	}
+
+	// Photon's id of the game's chat application; the build's key is not shipped with the code.
+	public const string PhotonChatAppId = "PHOTON_CHAT_APP_ID_PLACEHOLDER";
+	private const int ChatServiceTickDelayMs = 15;
+
+	public PhotonChatClient ChatClient { get; private set; }
+
+	// What other players send the player over the chat reaches its handlers here.
+	public PhotonMessageHandler ChatMessageHandler { get; private set; }
+
+	/// <summary>
+	/// Connects the logged-in player to Photon chat, which authenticates the player by the session token.
+	/// </summary>
+	public void ConnectChat(string userId, string sessionToken) {
+		if (ChatClient != null) {
+			ChatClient.Disconnect();
+		}
+		ChatMessageHandler = new PhotonMessageHandler();
+		ChatClient = new PhotonChatClient(PhotonChatAppId, GetThisClientVersion(), new PhotonChatMessageVerifier(ChatMessageHandler),
+		                                  ChatMessageHandler, new PhotonChatUserFilter(), PhotonServiceTickerFactory.MakeServiceTicker(ChatServiceTickDelayMs));
+		ChatClient.Connect(userId, sessionToken);
 	}
 
 	/// <summary>

@@ -51,7 +51,7 @@ namespace StandInServer
 				{ "/accounts/create", Login },
 				{ "/accounts/login", Login },
 				{ "/accounts/loginByEmail", Login },
-				{ "/blackcombStart", Start },
+				{ "/blackcombStart", (route, request, response) => StartSocial(Start(route, request, response)) },
 				{ "/accounts/getUserByEmail", GetUserByEmail },
 				{ "/accounts/linkExternalIdentity", LinkExternalIdentity },
 				{ "/accounts/unlinkExternalIdentity", UnlinkExternalIdentity },
@@ -62,6 +62,13 @@ namespace StandInServer
 				{ "/blackcombFragmentClaim", ClaimFromFragments },
 				{ "/blackcombItemTxUpdate", UpdateItems },
 				{ "/iap/verify", VerifyPurchase },
+				{ "/inviteget", GetInvitations },
+				{ "/invitesend", SendInvitation },
+				{ "/invitesetstatus", SetInvitationStatus },
+				{ "/invitecancel", CancelInvitation },
+				{ "/gifting/start", StartGifting },
+				{ "/gifting/refresh", RefreshGifting },
+				{ "/gifting/batch", GiftingBatch },
 			};
 		}
 

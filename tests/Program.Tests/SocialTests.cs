@@ -25,8 +25,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-	// Social sign-in, friends, invitations and chat: the game's managers over its own clients, against the server
-	// stand-in, and its Photon chat client over the in-process chat stand-in.
+	// Social sign-in, friends and invitations: the game's managers over its own clients, against the server stand-in.
 	public class SocialTests
 	{
 		static bool RunUntil(Func<bool> condition)
@@ -129,56 +128,6 @@ namespace Program.Tests
 				InvitationManager.Instance.CancelInvitation(90, response => seen.Add("success"), () => seen.Add("caller"));
 				Assert.True(RunUntil(() => seen.Count == 2));
 				Assert.Equal(new[] { "event", "caller" }, seen);
-			}
-		}
-
-		class PassingVerifier : IPhotonChatMessageVerifier
-		{
-			public Action<string, PhotonMessageWrapper> MessageVerified { get; set; }
-			public int RejectedMessagesCount { get { return 0; } }
-			public Action<string> LogCallback { get; set; }
-			public void EnqueueMessage(string userId, PhotonMessageWrapper messageWrapper) { MessageVerified(userId, messageWrapper); }
-		}
-
-		class PassingFilter : IPhotonChatUserFilter
-		{
-			public Action<string, PhotonMessageWrapper> UserMessageVerified { get; set; }
-			public int RejectedMessagesCount { get { return 0; } }
-			public Action<string> LogCallback { get; set; }
-			public void RejectMessagesFrom(string userId) { }
-			public void EnqueueUserMessage(string userId, PhotonMessageWrapper messageWrapper) { UserMessageVerified(userId, messageWrapper); }
-		}
-
-		static PhotonChatClient Chat(string userId, PhotonMessageHandler handler)
-		{
-			PhotonChatClient chat = new PhotonChatClient("app", "1", new PassingVerifier(), handler, new PassingFilter(),
-				PhotonServiceTickerFactory.MakeServiceTicker(15));
-			chat.Connect(userId, "token-" + userId);
-			return chat;
-		}
-
-		[Fact]
-		public void ChatTextMessageReachesTheOtherPlayersMessageHandler()
-		{
-			FrameLoop.Reset();
-			PhotonMessageHandler aliceHandler = new PhotonMessageHandler();
-			PhotonMessageHandler bobHandler = new PhotonMessageHandler();
-			List<string> aliceGot = new List<string>(), bobGot = new List<string>();
-			aliceHandler.OnPhotonTextMessage = message => aliceGot.Add(message.Message);
-			bobHandler.OnPhotonTextMessage = message => bobGot.Add(message.Message);
-			PhotonChatClient alice = Chat("101", aliceHandler);
-			PhotonChatClient bob = Chat("102", bobHandler);
-			try
-			{
-				Assert.True(RunUntil(() => alice.ChatReady && bob.ChatReady));
-				Assert.True(alice.SendPrivateMessage("102", "gift sent"));
-				Assert.True(RunUntil(() => bobGot.Count > 0));
-				Assert.Equal(new[] { "gift sent" }, bobGot);
-			}
-			finally
-			{
-				alice.Disconnect();
-				bob.Disconnect();
 			}
 		}
 

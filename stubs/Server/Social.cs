@@ -1,0 +1,253 @@
+// Stand-in for the game's server: the player's friends (relations by type), the pending invitations between the player
+// and the server's other users (the opponents it offers), and the gifts sent to and by the player. What the other
+// users do reaches the server as done from their own devices (Invite, Gift).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using common.x.tinyjson;
+using online.common.services;
+using online.common.services.gifting;
+using online.common.services.invitation;
+using online.common.services.itemtx;
+using online.common.services.relation;
+using online.db;
+
+namespace StandInServer
+{
+	public partial class GameServer
+	{
+		// The relation types (1: friend, 3: trooper); an invitation of a type makes a relation of that type once accepted.
+		public static readonly long[] RelationTypes = { 1, 3 };
+		public const long RelationLimit = 20;
+		public const long InvitationLimit = 5;
+
+		public readonly List<RelationDTO> Relations = new List<RelationDTO>();
+		public readonly List<InvitationDTO> Invitations = new List<InvitationDTO>();
+		public readonly List<GiftInstanceDTO> Gifts = new List<GiftInstanceDTO>();
+
+		// The gifts there are, and the item definition and quantity that each gift's item transaction grants.
+		public readonly List<GiftDefDTO> GiftDefs = new List<GiftDefDTO>();
+		public readonly Dictionary<long, long[]> GiftTxItems = new Dictionary<long, long[]>();
+
+		private long lastSocialId;
+
+		private UserDTO Me()
+		{
+			return new UserDTO { id = Player.UserId, username = "player" + Player.UserId, displayName = "Player " + Player.UserId };
+		}
+
+		private UserDTO OtherUser(long userId)
+		{
+			UserInfo info = Player.Opponents.Select(o => o.userInfo).FirstOrDefault(u => u != null && u.id == userId.ToString());
+			return info == null ? null : new UserDTO { id = info.id, username = info.username, displayName = info.displayName ?? info.username };
+		}
+
+		// Another user invites the player, as done from that user's device.
+		public InvitationDTO Invite(long fromUserId, long invitationType)
+		{
+			InvitationDTO invitation = NewInvitation(OtherUser(fromUserId), Me(), invitationType);
+			Invitations.Add(invitation);
+			return invitation;
+		}
+
+		// Another user sends the player a gift, as done from that user's device.
+		public GiftInstanceDTO Gift(long fromUserId, long giftDefId)
+		{
+			GiftInstanceDTO gift = new GiftInstanceDTO { id = ++lastSocialId, giftDef_id = giftDefId, sender_user_id = fromUserId, receiver_user_id = long.Parse(Player.UserId), sentOn = DateTime.UtcNow };
+			Gifts.Add(gift);
+			return gift;
+		}
+
+		private InvitationDTO NewInvitation(UserDTO from, UserDTO to, long invitationType)
+		{
+			return new InvitationDTO
+			{
+				id = ++lastSocialId,
+				invitationType = invitationType,
+				invitationTypeName = RelationInvitationConsts.TagValue,
+				src_user = from,
+				dest_user = to,
+				sentTime = DateTime.UtcNow,
+				expiryTime = DateTime.UtcNow.AddDays(7),
+				status = InvitationStatus.Pending
+			};
+		}
+
+		// The start's friends, invitations and gifts.
+		private object StartSocial(object response)
+		{
+			blackcomb.common.services.BlackcombStartResponse resp = response as blackcomb.common.services.BlackcombStartResponse;
+			if (resp != null)
+			{
+				resp.relationGetResponse = new RelationGetAllResponse
+				{
+					responseStatus = RelationResponseStatus.OK,
+					relations = Relations.ToArray(),
+					relationLimits = RelationTypes.Select(type => new RelationLimit { relationType = type, max = RelationLimit }).ToArray(),
+					cacheHashes = new Dictionary<string, string>()
+				};
+				resp.invitationGetResponse = (InvitationGetResponse)GetInvitations(null, null, null);
+				resp.startGiftingSystemResponse = (StartGiftingSystemResponse)StartGifting(null, null, null);
+			}
+			return response;
+		}
+
+		private object GetInvitations(Route route, object request, object response)
+		{
+			return new InvitationGetResponse
+			{
+				responseStatus = InvitationResponseStatus.Success,
+				invites = Invitations.ToArray(),
+				invitationLimits = RelationTypes.Select(type => new InvitationLimit { invitationType = type, max = InvitationLimit }).ToArray(),
+				cacheHashes = new Dictionary<string, string>()
+			};
+		}
+
+		// The player invites another user, while the player's pending invitations of the type are under the limit.
+		private object SendInvitation(Route route, object request, object response)
+		{
+			InvitationSendRequest req = (InvitationSendRequest)request;
+			UserDTO to = OtherUser(req.dest_user_id);
+			InvitationSendResponse resp = new InvitationSendResponse();
+			if (to == null)
+			{
+				resp.responseStatus = InvitationResponseStatus.Failure_UserNotFound;
+			}
+			else if (Invitations.Count(i => i.src_user.id == Player.UserId && i.invitationType == req.invitationType_id) >= InvitationLimit)
+			{
+				resp.responseStatus = InvitationResponseStatus.Failure_InvitationOverflow;
+			}
+			else
+			{
+				resp.sentInvite = NewInvitation(Me(), to, req.invitationType_id);
+				Invitations.Add(resp.sentInvite);
+			}
+			return resp;
+		}
+
+		// The player accepts or rejects an invitation sent to the player; an accepted one makes the relation of its type.
+		private object SetInvitationStatus(Route route, object request, object response)
+		{
+			InvitationSetStatusRequest req = (InvitationSetStatusRequest)request;
+			InvitationDTO invitation = Invitations.FirstOrDefault(i => i.id == req.id && i.dest_user.id == Player.UserId);
+			InvitationSetStatusResponse resp = new InvitationSetStatusResponse();
+			if (invitation == null)
+			{
+				resp.responseStatus = InvitationResponseStatus.Failure_InvitationNotFound;
+				return resp;
+			}
+			Invitations.Remove(invitation);
+			invitation.status = req.status;
+			resp.altered = invitation;
+			if (req.status == InvitationStatus.Accepted)
+			{
+				RelationDTO relation = new RelationDTO { id = ++lastSocialId, relationType = invitation.invitationType, src_user = Me(), dest_user = invitation.src_user, createdOn = DateTime.UtcNow };
+				Relations.Add(relation);
+				resp.invitationHandlerOutput = new InvitationHandlerOutput { invitationId = invitation.id, output = JSON.Dump(relation, EncodeOptions.NoTypeHints | EncodeOptions.IncludePublicProperties) };
+			}
+			return resp;
+		}
+
+		private object CancelInvitation(Route route, object request, object response)
+		{
+			InvitationCancelRequest req = (InvitationCancelRequest)request;
+			InvitationDTO invitation = Invitations.FirstOrDefault(i => i.id == req.id && i.src_user.id == Player.UserId);
+			InvitationCancelResponse resp = new InvitationCancelResponse();
+			if (invitation == null)
+			{
+				resp.responseStatus = InvitationResponseStatus.Failure_InvitationNotFound;
+				return resp;
+			}
+			Invitations.Remove(invitation);
+			invitation.status = InvitationStatus.Canceled;
+			resp.canceled = invitation;
+			return resp;
+		}
+
+		private GiftInstanceDTO[] GiftsToPlayer()
+		{
+			return Gifts.Where(g => g.receiver_user_id.ToString() == Player.UserId).ToArray();
+		}
+
+		private UserInfo[] GiftSenders()
+		{
+			return GiftsToPlayer().Select(g => (UserInfo)OtherUser(g.sender_user_id)).Where(u => u != null).ToArray();
+		}
+
+		private object StartGifting(Route route, object request, object response)
+		{
+			return new StartGiftingSystemResponse
+			{
+				giftDefs = GiftDefs.ToArray(),
+				giftDefTags = new GiftDefTagDTO[0],
+				giftInstances = GiftsToPlayer(),
+				giftCards = new GiftCardDTO[0],
+				giftSenders = GiftSenders(),
+				giftBacks = new GiftBackDTO[0]
+			};
+		}
+
+		private object RefreshGifting(Route route, object request, object response)
+		{
+			return new RefreshGiftingSystemResponse { giftInstances = GiftsToPlayer(), giftCards = new GiftCardDTO[0], giftSenders = GiftSenders() };
+		}
+
+		// Sends each gift of a known definition to a user the server has; the player holds no gift cards to use.
+		private SendGiftResponse SendGifts(SendGiftDTO[] gifts, SendGiftCardDTO[] giftCards)
+		{
+			List<GiftResultDTO> results = new List<GiftResultDTO>();
+			foreach (SendGiftDTO gift in gifts ?? new SendGiftDTO[0])
+			{
+				bool sent = GiftDefs.Any(d => d.id == gift.giftDef_id) && OtherUser(gift.to_user_id) != null;
+				if (sent)
+				{
+					Gifts.Add(new GiftInstanceDTO { id = ++lastSocialId, giftDef_id = gift.giftDef_id, sender_user_id = long.Parse(Player.UserId), receiver_user_id = gift.to_user_id, isRequest = gift.isRequest, message = gift.message, meta = gift.meta, sentOn = DateTime.UtcNow });
+				}
+				results.Add(new GiftResultDTO { result = sent ? GiftResult.SUCCESS : GiftResult.FAILURE_NOT_FOUND, giftDef_id = gift.giftDef_id, to_user_id = gift.to_user_id });
+			}
+			GiftResultDTO[] cardResults = (giftCards ?? new SendGiftCardDTO[0]).Select(card => new GiftResultDTO { result = GiftResult.FAILURE_NOT_FOUND, to_user_id = card.user_id }).ToArray();
+			return new SendGiftResponse { giftResults = results.ToArray(), giftCardResults = cardResults };
+		}
+
+		// Takes the player's gifts of the ids out; a collected gift grants what its item transaction grants, a consumed
+		// request nothing.
+		private CollectGiftResponse CollectGifts(long[] giftInstanceIds, bool grant)
+		{
+			GiftInstanceDTO[] collected = GiftsToPlayer().Where(g => giftInstanceIds != null && giftInstanceIds.Contains(g.id)).ToArray();
+			List<ItemDelta> deltas = new List<ItemDelta>();
+			foreach (GiftInstanceDTO gift in collected)
+			{
+				Gifts.Remove(gift);
+				GiftDefDTO def = GiftDefs.FirstOrDefault(d => d.id == gift.giftDef_id);
+				long[] grants;
+				if (grant && def != null && GiftTxItems.TryGetValue(def.itemTx_id, out grants))
+				{
+					ItemInstanceDTO instance = Credit(grants[0], (int)grants[1]);
+					deltas.Add(new ItemDelta { itemInstance_id = instance.id, itemDef_id = instance.itemDef_id, quantityDelta = (int)grants[1], itemInstance = instance });
+				}
+			}
+			return new CollectGiftResponse { collectedGiftInstances = collected.Select(g => g.id).ToArray(), txOutput = TxOutput(deltas) };
+		}
+
+		private object GiftingBatch(Route route, object request, object response)
+		{
+			SendCollectIgnoreRequest req = (SendCollectIgnoreRequest)request;
+			long[] ignore = req.giftInstancesToIgnore ?? new long[0];
+			GiftResult[] ignored = ignore.Select(id => GiftsToPlayer().Any(g => g.id == id) ? GiftResult.SUCCESS : GiftResult.FAILURE_NOT_FOUND).ToArray();
+			Gifts.RemoveAll(g => ignore.Contains(g.id) && g.receiver_user_id.ToString() == Player.UserId);
+			return new SendCollectIgnoreResponse
+			{
+				ignoreGiftResponse = new IgnoreGiftResponse { results = ignored },
+				sendGiftResponse = SendGifts(req.sendGifts, req.sendGiftCards),
+				collectGiftResponse = CollectGifts(req.giftInstancesToCollect, true),
+				collectAndGiftBackResponse = new CollectAndGiftBackResponse
+				{
+					collectionResponse = CollectGifts(req.giftInstancesToCollectAndSendBack, true),
+					sendResponse = SendGifts(req.giftsToSendBack, null)
+				},
+				consumedGiftRequests = CollectGifts(req.giftRequestIdsToConsume, false),
+				giftRequestRepliesResponse = SendGifts(req.giftRequestReplies, null)
+			};
+		}
+	}
+}

@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using System.Linq;
+using blackcomb.client.services;
+using blackcomb.common.services;
+using online.client.cache;
+using online.common.services.gifting;
+using StandInServer;
+using TalviNia.Gifting;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+	// Friends, invitations, gifts and chat: the player logs in and starts against the server stand-in, and the login
+	// flow hands the start's friends, invitations and gifts on to the game's managers; the other players act on the
+	// server as from their own devices, or chat through a chat client made as the game makes its own.
+	public class FriendsTests
+	{
+		static void LogInAndStart(StandInGame game)
+		{
+			RelationManager.ResetStaticVariables();
+			InvitationManager.ResetStaticVariables();
+			BlackcombSocialFriendsManager.ResetStaticVariables();
+			BlackcombLoginFlow.ResetStaticVariables();
+			bool loggedIn = false;
+			game.Manager.Login((userId, created) => loggedIn = true, code => { });
+			StandInGame.RunUntil(() => loggedIn);
+			BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
+			Singleton<BlackcombLoginFlow>.Instance.StartSocial(start);
+		}
+
+		[Fact]
+		public void AnInvitationReceivedIsAcceptedIntoATrooperAndOneSentWaitsForItsAnswer()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				game.Server.Invite(2002, 3);
+				LogInAndStart(game);
+				BlackcombSocialFriendsManager friends = Singleton<BlackcombSocialFriendsManager>.Instance;
+				Assert.True(friends.IsInviteReceived("2002"));
+
+				friends.SendTrooperInvitation("2001");
+				StandInGame.RunUntil(() => friends.IsInviteSent("2001"));
+				friends.AcceptInvitation("2002");
+				StandInGame.RunUntil(() => friends.IsTrooper("2002"));
+
+				Assert.False(friends.IsInviteReceived("2002"));
+				Assert.Equal("2002", Singleton<RelationManager>.Instance.allRelations[3].Values.Single().dest_user.id);
+				Assert.Equal("2002", game.Server.Relations.Single().dest_user.id);
+				Assert.Equal("2001", game.Server.Invitations.Single().dest_user.id);
+			}
+		}
+
+		[Fact]
+		public void AGiftFromAnotherPlayerIsCollectedIntoTheItemsItGrantsAndAGiftSentReachesTheFriend()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				game.Server.GiftDefs.Add(new GiftDefDTO { id = 5, name = "coins", itemTx_id = 50 });
+				game.Server.GiftTxItems[50] = new long[] { GameServer.DailyRewardItemDefId, 25 };
+				game.Server.Gift(2001, 5);
+				LogInAndStart(game);
+				GiftingController gifting = game.Manager.GiftingController;
+				IGiftItem gift = gifting.AllGiftInfo.GiftItems.Values.Single();
+				Assert.Equal("rival1", gift.Sender.username);
+
+				gifting.QueueCollectGift(gift);
+				gifting.QueueSendGift(5, 2001, false, "thanks", null);
+				gifting.ExecutePendingCommands();
+				StandInGame.RunUntil(() => gifting.AllGiftInfo.GiftItems.Count == 0);
+
+				Assert.Equal(25, game.Client.ItemTxClient.GetItemDefQuantity(GameServer.DailyRewardItemDefId));
+				GiftInstanceDTO sent = game.Server.Gifts.Single();
+				Assert.Equal(2001, sent.receiver_user_id);
+				Assert.Equal("thanks", sent.message);
+			}
+		}
+
+		[Fact]
+		public void ChatIsConnectedAtLoginAndTextMessagesReachTheOtherPlayerButNotTheSender()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				LogInAndStart(game);
+				BlackcombOnlineManager other = new GameObject("other player").AddComponent<BlackcombOnlineManager>();
+				other.ConnectChat("2001", "token-2001");
+				List<string> mine = new List<string>(), theirs = new List<string>();
+				game.Manager.ChatMessageHandler.OnPhotonTextMessage = message => mine.Add(message.Message);
+				other.ChatMessageHandler.OnPhotonTextMessage = message => theirs.Add(message.Message);
+				try
+				{
+					StandInGame.RunUntil(() => game.Manager.ChatClient.ChatReady && other.ChatClient.ChatReady);
+					Assert.True(game.Manager.ChatClient.SendPrivateMessage("2001", "gift sent"));
+					StandInGame.RunUntil(() => theirs.Count > 0);
+					Assert.True(other.ChatClient.SendPrivateMessage(game.Server.Player.UserId, "thanks"));
+					StandInGame.RunUntil(() => mine.Count > 0);
+
+					Assert.Equal(new[] { "gift sent" }, theirs);
+					Assert.Equal(new[] { "thanks" }, mine);
+				}
+				finally
+				{
+					game.Manager.ChatClient.Disconnect();
+					other.ChatClient.Disconnect();
+				}
+			}
+		}
+	}
+}
