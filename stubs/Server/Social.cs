@@ -1,5 +1,5 @@
 // Stand-in for the game's server: the player's friends (relations by type), the pending invitations between the player
-// and the server's other users (the opponents it offers), and the gifts sent to and by the player. What the other
+// and the server's other users (its rivals), and the gifts sent to and by the player. What the other
 // users do reaches the server as done from their own devices (Invite, Gift).
 using System;
 using System.Collections.Generic;
@@ -38,8 +38,8 @@ namespace StandInServer
 
 		private UserDTO OtherUser(long userId)
 		{
-			UserInfo info = Player.Opponents.Select(o => o.userInfo).FirstOrDefault(u => u != null && u.id == userId.ToString());
-			return info == null ? null : new UserDTO { id = info.id, username = info.username, displayName = info.displayName ?? info.username };
+			Rival rival = Rivals.FirstOrDefault(r => r.UserId == userId);
+			return rival == null ? null : new UserDTO { id = rival.UserId.ToString(), username = rival.Name, displayName = rival.Name };
 		}
 
 		// Another user invites the player, as done from that user's device.
@@ -222,11 +222,10 @@ namespace StandInServer
 				long[] grants;
 				if (grant && def != null && GiftTxItems.TryGetValue(def.itemTx_id, out grants))
 				{
-					ItemInstanceDTO instance = Credit(grants[0], (int)grants[1]);
-					deltas.Add(new ItemDelta { itemInstance_id = instance.id, itemDef_id = instance.itemDef_id, quantityDelta = (int)grants[1], itemInstance = instance });
+					deltas.Add(Player.Credit(grants[0], (int)grants[1]));
 				}
 			}
-			return new CollectGiftResponse { collectedGiftInstances = collected.Select(g => g.id).ToArray(), txOutput = TxOutput(deltas) };
+			return new CollectGiftResponse { collectedGiftInstances = collected.Select(g => g.id).ToArray(), txOutput = PlayerState.TxOutput(deltas) };
 		}
 
 		private object GiftingBatch(Route route, object request, object response)

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using blackcomb.client.services;
 using blackcomb.common.services;
+using blackcomb.common.services.inventory;
 using online.client.cache;
 using online.common.services.gifting;
 using StandInServer;
@@ -57,19 +58,19 @@ namespace Program.Tests
 			using (StandInGame game = new StandInGame())
 			{
 				game.Server.GiftDefs.Add(new GiftDefDTO { id = 5, name = "coins", itemTx_id = 50 });
-				game.Server.GiftTxItems[50] = new long[] { GameServer.DailyRewardItemDefId, 25 };
+				game.Server.GiftTxItems[50] = new long[] { ItemDefIds.SOCIAL, 25 };
 				game.Server.Gift(2001, 5);
 				LogInAndStart(game);
 				GiftingController gifting = game.Manager.GiftingController;
 				IGiftItem gift = gifting.AllGiftInfo.GiftItems.Values.Single();
-				Assert.Equal("rival1", gift.Sender.username);
+				Assert.Equal(game.Server.Rivals[0].Name, gift.Sender.username);
 
 				gifting.QueueCollectGift(gift);
 				gifting.QueueSendGift(5, 2001, false, "thanks", null);
 				gifting.ExecutePendingCommands();
 				StandInGame.RunUntil(() => gifting.AllGiftInfo.GiftItems.Count == 0);
 
-				Assert.Equal(25, game.Client.ItemTxClient.GetItemDefQuantity(GameServer.DailyRewardItemDefId));
+				Assert.Equal(25, game.Client.ItemTxClient.GetItemDefQuantity(ItemDefIds.SOCIAL));
 				GiftInstanceDTO sent = game.Server.Gifts.Single();
 				Assert.Equal(2001, sent.receiver_user_id);
 				Assert.Equal("thanks", sent.message);

@@ -14,7 +14,7 @@ namespace Program.Tests
 	public class InventoryTests
 	{
 		const int FragmentId = SimDataDefinition.fragmentBaseValue + 1;
-		const int HeroId = SimDataDefinition.characterBaseValue + 1;
+		const int ChickenId = SimDataDefinition.characterBaseValue + 5;
 
 		// The game's start as the login flow takes it: the player's items into the item cache.
 		static ItemTxClient Started(StandInGame game)
@@ -32,11 +32,8 @@ namespace Program.Tests
 			{
 				ScreenManager.ResetStaticVariables();
 				Singleton<FragmentsManager>.Destroy();
-				SimDataManager data = new SimDataManager();
-				data.UpdateData(new SimFragmentDefinition { id = FragmentId, name = "hero fragment", DataManager = data, itemDefId = HeroId, quantityRequired = 10, itemQuantityRedeemed = 1 });
-				GameLoader.DataManager = data;
-				game.Server.Data = data;
-				game.Server.Player.Items.Add(new long[] { 2, FragmentId, 25 });
+				GameLoader.DataManager = game.Server.Data;
+				game.Server.Player.Items.Find(i => i.itemDef_id == FragmentId).quantity = 25;
 				ItemTxClient items = Started(game);
 				Assert.Equal(25, items.GetItemDefQuantity(FragmentId));
 
@@ -51,14 +48,13 @@ namespace Program.Tests
 				Assert.Equal(2, claimed);
 				Assert.Equal(1, refused);
 				Assert.Equal(5, items.GetItemDefQuantity(FragmentId));
-				Assert.Equal(2, items.GetItemDefQuantity(HeroId));
+				Assert.Equal(2, items.GetItemDefQuantity(ChickenId));
 				Assert.IsType<GenericPopupOne>(ScreenManager.Instance.GetTopScreen());
 			}
 		}
 
 		const long Gold = 3002;
 		const long Backpack = 1;
-		const long BackpackExpansion = 7001;
 
 		[Fact]
 		public void SlotExpansionIsPaidOnTheServerAndUndoneWhenTheServerRefusesIt()
@@ -76,9 +72,7 @@ namespace Program.Tests
 					}
 				};
 				game.Server.Data = data;
-				game.Server.Slots.Add(new ItemSlotDTO { id = Backpack, sequenceLimit = 30, expansionItemDef_id = BackpackExpansion });
-				game.Server.Player.Items.Add(new long[] { 2, Gold, 300 });
-				game.Server.Player.Items.Add(new long[] { 3, BackpackExpansion, 1 });
+				game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity = 300;
 				ItemTxClient items = Started(game);
 				BlackcombItemTxClient inventory = game.Client.InventoryClient;
 				inventory.SimDataManager = data;
@@ -88,10 +82,11 @@ namespace Program.Tests
 				Assert.Equal(200, items.GetItemDefQuantity(Gold));
 				BlackcombItemTxUpdateResponse saved = StandInGame.Run(inventory.EndInventoryManagement());
 				Assert.Equal(ItemTxResultCodes.OK, saved.Result);
-				Assert.Equal(200, game.Server.Player.Items.Find(i => i[1] == Gold)[2]);
+				Assert.Equal(200, game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity);
 				Assert.Equal(10, inventory.GetAddedSlotExpansionLimit(Backpack));
+				Assert.Equal(60, items.GetExpandedSequenceLimit(Backpack));
 
-				game.Server.Player.Items.Find(i => i[1] == Gold)[2] = 120;
+				game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity = 120;
 				inventory.BeginInventoryManagement();
 				Assert.True(inventory.ExpandSlot(Backpack, Gold));
 				Assert.Equal(20, inventory.GetAddedSlotExpansionLimit(Backpack));
@@ -100,7 +95,29 @@ namespace Program.Tests
 				Assert.Contains(ItemTxResultCodes.FAILED_INV__NO_ITEMS, inventory.Error);
 				Assert.Equal(200, items.GetItemDefQuantity(Gold));
 				Assert.Equal(10, inventory.GetAddedSlotExpansionLimit(Backpack));
-				Assert.Equal(120, game.Server.Player.Items.Find(i => i[1] == Gold)[2]);
+				Assert.Equal(120, game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity);
+			}
+		}
+
+		[Fact]
+		public void SoldCharacterLeavesAndPaysItsSellLootOnTheServerAsOnTheClient()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				ItemTxClient items = Started(game);
+				BlackcombItemTxClient inventory = game.Client.InventoryClient;
+				inventory.SimDataManager = game.Server.Data;
+				long turtle = items.GetFirstItemInstanceFromItemDefId(SimDataDefinition.characterBaseValue + 4).id;
+				int gold = items.GetItemDefQuantity(Gold);
+
+				inventory.BeginInventoryManagement();
+				Assert.True(inventory.SellItem(turtle, 1, new blackcomb.common.versioning.BlackDataVersionProvider("")));
+				Assert.Equal(ItemTxResultCodes.OK, StandInGame.Run(inventory.EndInventoryManagement()).Result);
+
+				Assert.Null(items.GetItemInstanceByItemId(turtle));
+				Assert.DoesNotContain(game.Server.Player.Items, i => i.id == turtle);
+				Assert.True(items.GetItemDefQuantity(Gold) > gold);
+				Assert.Equal(items.GetItemDefQuantity(Gold), game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity);
 			}
 		}
 	}
