@@ -52,7 +52,7 @@ namespace StandInServer
 				{ "/accounts/create", Login },
 				{ "/accounts/login", Login },
 				{ "/accounts/loginByEmail", Login },
-				{ "/blackcombStart", Start },
+				{ "/blackcombStart", (route, request, response) => StartSocial(Start(route, request, response)) },
 				{ "/accounts/getUserByEmail", GetUserByEmail },
 				{ "/accounts/linkExternalIdentity", LinkExternalIdentity },
 				{ "/accounts/unlinkExternalIdentity", UnlinkExternalIdentity },
@@ -87,6 +87,13 @@ namespace StandInServer
 				{ "/asyncPVPNewHistoryCount", PvpDefenseHistory },
 				{ "/asyncPVPMatchError", PvpMatchError },
 				{ "/itemtx/start", (route, request, response) => Player.ItemTxStart() },
+				{ "/inviteget", GetInvitations },
+				{ "/invitesend", SendInvitation },
+				{ "/invitesetstatus", SetInvitationStatus },
+				{ "/invitecancel", CancelInvitation },
+				{ "/gifting/start", StartGifting },
+				{ "/gifting/refresh", RefreshGifting },
+				{ "/gifting/batch", GiftingBatch },
 			};
 		}
 
