@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using blackcomb.client.services;
 using blackcomb.client.services.inventory;
 using blackcomb.common.services;
@@ -61,41 +60,32 @@ namespace Program.Tests
 		{
 			using (StandInGame game = new StandInGame())
 			{
-				SimDataManager data = new SimDataManager();
-				data.SlotExpansionIndex = new Dictionary<long, List<SimSlotExpansionDefinition>>
-				{
-					{ Backpack, new List<SimSlotExpansionDefinition>
-						{
-							new SimSlotExpansionDefinition { id = 1, slotType = (int)Backpack, limitExpansion = 10, item1 = Gold, cost1 = 100 },
-							new SimSlotExpansionDefinition { id = 2, slotType = (int)Backpack, limitExpansion = 20, item1 = Gold, cost1 = 150 },
-						}
-					}
-				};
-				game.Server.Data = data;
-				game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity = 300;
 				ItemTxClient items = Started(game);
 				BlackcombItemTxClient inventory = game.Client.InventoryClient;
-				inventory.SimDataManager = data;
+				inventory.SimDataManager = game.Server.Data;
+				int limit = items.GetExpandedSequenceLimit(Backpack);
 
+				// The data's first expansion of the characters' slot: five more for 500 gold.
 				inventory.BeginInventoryManagement();
 				Assert.True(inventory.ExpandSlot(Backpack, Gold));
-				Assert.Equal(200, items.GetItemDefQuantity(Gold));
+				Assert.Equal(1500, items.GetItemDefQuantity(Gold));
 				BlackcombItemTxUpdateResponse saved = StandInGame.Run(inventory.EndInventoryManagement());
 				Assert.Equal(ItemTxResultCodes.OK, saved.Result);
-				Assert.Equal(200, game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity);
-				Assert.Equal(10, inventory.GetAddedSlotExpansionLimit(Backpack));
-				Assert.Equal(60, items.GetExpandedSequenceLimit(Backpack));
+				Assert.Equal(1500, game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity);
+				Assert.Equal(5, inventory.GetAddedSlotExpansionLimit(Backpack));
+				Assert.Equal(limit + 5, items.GetExpandedSequenceLimit(Backpack));
 
-				game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity = 120;
+				// The second (to ten, for 1000 gold) with too little gold on the server.
+				game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity = 900;
 				inventory.BeginInventoryManagement();
 				Assert.True(inventory.ExpandSlot(Backpack, Gold));
-				Assert.Equal(20, inventory.GetAddedSlotExpansionLimit(Backpack));
+				Assert.Equal(10, inventory.GetAddedSlotExpansionLimit(Backpack));
 				BlackcombItemTxUpdateResponse refused = StandInGame.Run(inventory.EndInventoryManagement());
 				Assert.Equal(ItemTxResultCodes.FAILED_INV__NO_ITEMS, refused.Result);
 				Assert.Contains(ItemTxResultCodes.FAILED_INV__NO_ITEMS, inventory.Error);
-				Assert.Equal(200, items.GetItemDefQuantity(Gold));
-				Assert.Equal(10, inventory.GetAddedSlotExpansionLimit(Backpack));
-				Assert.Equal(120, game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity);
+				Assert.Equal(1500, items.GetItemDefQuantity(Gold));
+				Assert.Equal(5, inventory.GetAddedSlotExpansionLimit(Backpack));
+				Assert.Equal(900, game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity);
 			}
 		}
 
