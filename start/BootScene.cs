@@ -47,11 +47,19 @@ namespace Start
 		};
 
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
-		// manager cross-fades between two music sources; a list's menu has a button for each sort parameter (three at most).
+		// manager cross-fades between two music sources; a list's menu has a button for each sort parameter (three at most);
+		// a character's basic info has a star for each star level (five at most).
 		private static readonly Dictionary<string, int> Filled = new Dictionary<string, int>
 		{
 			{ "AudioManager.musicAudioSourceList", 2 },
 			{ "ScrollableListMenuWidget.sortingButtons", 3 },
+			{ "PlayerBasicInfo.stars", 5 },
+		};
+
+		// Objects a prefab holds inactive until the code shows them: a character's inventory tabs (none shows at first).
+		private static readonly HashSet<string> Inactive = new HashSet<string>
+		{
+			"InventoryCharacterPanel.characterStatsPanelGO", "InventoryCharacterPanel.skillsPanelGO", "InventoryCharacterPanel.talismanPanelGO", "InventoryCharacterPanel.costumePanelGO",
 		};
 
 		// The scene the game starts in, as BlackcombScreenManager names it.
@@ -138,6 +146,8 @@ namespace Start
 						value = Activator.CreateInstance(type);
 					if (value != null)
 						field.SetValue(component, value);
+					if (value is GameObject && Inactive.Contains(t.Name + "." + field.Name))
+						((GameObject)value).SetActive(false);
 				}
 				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
