@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using blackcomb.client.services.inventory;
+using blackcomb.common.services;
 using blackcomb.common.services.achievementChallenge;
 using blackcomb.common.services.challenges;
 using blackcomb.common.services.dailyChallenges;
@@ -25,11 +26,12 @@ namespace StandInServer
 		public const int SlotSequenceLimit = 50;
 		const long StaminaItemTx = 1;
 
-		// The meta keys of the item rules' roll sequences and of the level the evolve reads, as the client's rules read them.
+		// The meta keys of the item rules' roll sequences and of the experience the evolve checks against the item's rank
+		// data (kept by the server from the experience the power-up writes), as the client's rules read them.
 		public const string PowerUpRollKey = "01f48a8b-26a8-4ab5-8fe8-9f11deb408ed";
 		public const string SellRollKey = "57da9dac-e932-4c88-ac11-1dc0b2b37086";
 		public const string GachaRollKey = "d459bcea-128f-4b24-abfb-37ce29ec2629";
-		public const string EvolveLevelKey = "ebd85248-d072c0-4c85-b276-435e81953cd6";
+		public const string EvolveExperienceKey = "ebd85248-d072c0-4c85-b276-435e81953cd6";
 
 		// The item tag of each data type the client tells apart by tag (BlackcombItemTxClient.GetDataTypeFromId).
 		static readonly Dictionary<SimDataTypes, long> tags = new Dictionary<SimDataTypes, long>
@@ -89,8 +91,9 @@ namespace StandInServer
 			return currency != null ? currency[1] : 0;
 		}
 
-		// A new item's meta: its roll sequences at 0 and, for characters and talismans, its level (none for currencies).
-		public static string NewMeta(long itemDefId, int level)
+		// A new item's meta: its roll sequences at 0, for characters and talismans no experience yet, and for characters
+		// each ability at level 1 (none for currencies).
+		public static string NewMeta(long itemDefId)
 		{
 			if (DefaultSlot(itemDefId) == SlotId.RESOURCES || DefaultSlot(itemDefId) == SlotId.GENERATORS || DefaultSlot(itemDefId) == SlotId.EXPANSION_SLOT)
 			{
@@ -99,7 +102,11 @@ namespace StandInServer
 			Dictionary<string, string> meta = new Dictionary<string, string> { { PowerUpRollKey, "0" }, { SellRollKey, "0" }, { GachaRollKey, "0" } };
 			if (!IsStackable(itemDefId))
 			{
-				meta[EvolveLevelKey] = level.ToString();
+				meta[EvolveExperienceKey] = "0";
+			}
+			for (SimAbilityIndex ability = 0; InRange(itemDefId, SimDataDefinition.characterBaseValue) && ability < SimAbilityIndex.ABILITY_MAX; ability++)
+			{
+				meta[MetaKeys.GetAbilityMetaKey(ability)] = MetaKeys.GetAbilityLevelString(1);
 			}
 			return JSON.Dump(meta, EncodeOptions.NoTypeHints);
 		}

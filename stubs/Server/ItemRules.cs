@@ -8,6 +8,7 @@ using System.Reflection;
 using blackcomb.client;
 using blackcomb.client.services.challenges;
 using blackcomb.client.services.inventory;
+using blackcomb.client.services.match;
 using blackcomb.common.services.inventory;
 using blackcomb.common.services.loot;
 using blackcomb.common.versioning;
@@ -163,11 +164,11 @@ namespace StandInServer
 				Dictionary<string, string> meta = MetaHelper.GetMetaMap(item);
 				if (old == null && item.meta == null)
 				{
-					item.meta = Catalog.NewMeta(item.itemDef_id, item.level);
+					item.meta = Catalog.NewMeta(item.itemDef_id);
 				}
-				else if (meta.ContainsKey(Catalog.EvolveLevelKey) && meta[Catalog.EvolveLevelKey] != item.level.ToString())
+				else if (meta.ContainsKey(Catalog.EvolveExperienceKey) && meta[Catalog.EvolveExperienceKey] != MetaHelper.ReadMetaValue(meta, ExperienceMetaTags.LEVEL_META_CLAZZ, ExperienceMetaTags.LEVEL_META_KEY))
 				{
-					meta[Catalog.EvolveLevelKey] = item.level.ToString();
+					meta[Catalog.EvolveExperienceKey] = MetaHelper.ReadMetaValue(meta, ExperienceMetaTags.LEVEL_META_CLAZZ, ExperienceMetaTags.LEVEL_META_KEY);
 					item.meta = JSON.Dump(meta, EncodeOptions.NoTypeHints);
 				}
 				if (item.quantity > 0)

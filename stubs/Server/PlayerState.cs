@@ -123,7 +123,7 @@ namespace StandInServer
 			}
 			ItemInstanceDTO item = new ItemInstanceDTO
 			{
-				id = NewItemId(), itemDef_id = itemDefId, itemSlot_id = slot, itemSlotSequence = sequence, quantity = quantity, level = slot == SlotId.EXPANSION_SLOT ? 0 : 1, meta = Catalog.NewMeta(itemDefId, 1),
+				id = NewItemId(), itemDef_id = itemDefId, itemSlot_id = slot, itemSlotSequence = sequence, quantity = quantity, level = slot == SlotId.EXPANSION_SLOT ? 0 : 1, meta = Catalog.NewMeta(itemDefId),
 				user_id = UserId == null ? (long?)null : long.Parse(UserId), createdOn = DateTime.UtcNow
 			};
 			Items.Add(item);

@@ -2,6 +2,7 @@ using blackcomb.client.services;
 using blackcomb.client.services.inventory;
 using blackcomb.common.services;
 using blackcomb.common.services.inventory;
+using blackcomb.common.versioning;
 using Lornetro;
 using online.client.cache;
 using online.client.services.itemtx;
@@ -86,6 +87,42 @@ namespace Program.Tests
 				Assert.Equal(1500, items.GetItemDefQuantity(Gold));
 				Assert.Equal(5, inventory.GetAddedSlotExpansionLimit(Backpack));
 				Assert.Equal(900, game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity);
+			}
+		}
+
+		const int RabbitId = SimDataDefinition.characterBaseValue + 2;
+		const int EchoXpId = 110000001, EchoEvolveId = 110000002;
+
+		[Fact]
+		public void RabbitFedToItsTiersTopLevelEvolvesIntoItsRecipesResultOnTheServerAsOnTheClient()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				ItemTxClient items = Started(game);
+				BlackcombItemTxClient inventory = game.Client.InventoryClient;
+				inventory.SimDataManager = game.Server.Data;
+				BlackDataVersionProvider versions = new BlackDataVersionProvider("");
+				ItemInstanceDTO rabbit = items.GetFirstItemInstanceFromItemDefId(RabbitId);
+				ItemTxCommandPowerUp.ItemReference[] echoes = { new ItemTxCommandPowerUp.ItemReference { ReferenceID = EchoXpId, Quantity = 2, ItemInstanceId = items.GetFirstItemInstanceFromItemDefId(EchoXpId).id } };
+
+				// Two echoes of experience are worth 200 xp: the rabbit reaches its tier's top level (4, at 180 xp).
+				inventory.BeginInventoryManagement();
+				Assert.True(inventory.PowerUpCharacter(rabbit.id, 1, echoes, new System.Collections.Generic.Dictionary<SimAbilityIndex, int>(), versions));
+				Assert.Equal(ItemTxResultCodes.OK, StandInGame.Run(inventory.EndInventoryManagement()).Result);
+				rabbit = items.GetItemInstanceByItemId(rabbit.id);
+				Assert.Equal(4, rabbit.level);
+				Assert.Equal(rabbit.level, game.Server.Player.Items.Find(i => i.id == rabbit.id).level);
+				Assert.Equal(1, game.Server.Player.Items.Find(i => i.itemDef_id == EchoXpId).quantity);
+
+				ItemInstanceDTO evolved;
+				inventory.BeginInventoryManagement();
+				Assert.True(inventory.EvolveItem(rabbit.id, out evolved));
+				Assert.Equal(ItemTxResultCodes.OK, StandInGame.Run(inventory.EndInventoryManagement()).Result);
+				Assert.Equal(SimDataDefinition.characterBaseValue + 9, items.GetItemInstanceByItemId(rabbit.id).itemDef_id);
+				Assert.Equal(SimDataDefinition.characterBaseValue + 9, game.Server.Player.Items.Find(i => i.id == rabbit.id).itemDef_id);
+				Assert.Equal(0, items.GetItemDefQuantity(EchoEvolveId));
+				Assert.DoesNotContain(game.Server.Player.Items, i => i.itemDef_id == EchoEvolveId);
+				Assert.Equal(items.GetItemDefQuantity(Gold), game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity);
 			}
 		}
 
