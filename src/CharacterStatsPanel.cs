@@ -6,8 +6,9 @@ using UnityEngine;
 // Class: CharacterStatsPanel
 //
 // A character's stats (HP, ATK, DEF, AP, MR, SP; with the talismans given,
-// their stats added) and, for the player's own character, the notifications
-// that hang on it (evolution, power-up) through onCharacterUpdate.
+// their stats added) and, for the player's own character, its power-up and
+// evolve buttons and the notifications that hang on them through
+// onCharacterUpdate.
 //
 public class CharacterStatsPanel : InventoryBasePanel
 {
@@ -65,6 +66,27 @@ public class CharacterStatsPanel : InventoryBasePanel
 		if (label != null)
 		{
 			label.text = value.ToString();
+		}
+	}
+
+	// The player's own character is powered up and evolved from its stats.
+	[RagTagButton("PowerUp_Btn")]
+	public void OnPowerUpClick()
+	{
+		PlayerCharacterViewModel character = GetPlayerCharacterViewModel();
+		if (character != null)
+		{
+			ScreenManager.Instance.PushScreen<PowerUpScreen>("PowerUpScreen").InitializeScreen(character);
+		}
+	}
+
+	[RagTagButton("Evolve_Btn")]
+	public void OnEvolveClick()
+	{
+		PlayerCharacterViewModel character = GetPlayerCharacterViewModel();
+		if (character != null)
+		{
+			ScreenManager.Instance.PushScreen<EvolveScreen>("EvolveScreen").InitializeScreen(character, RefreshEvolveNotification);
 		}
 	}
 
