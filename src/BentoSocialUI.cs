@@ -50,9 +50,15 @@ public static class BentoSocialUI
 		return PushScreen<GenericPopupFour>();
 	}
 
+	// The player has logged in: Bento's screens close (the sign-in screen and those it opened).
 	public static void SocialLoginComplete(string displayName)
 	{
 		IsLoginComplete = true;
+		UIScreen signIn = ScreenManager.Instance.GetScreenStack().Find(screen => screen is SocialWrapperLoginScreen);
+		if (signIn != null)
+		{
+			ScreenManager.Instance.PopAllScreensAbove(signIn, true);
+		}
 		if (OnSocialLoginComplete != null)
 		{
 			OnSocialLoginComplete();

@@ -386,7 +386,7 @@ public class ScreenManager : Singleton<ScreenManager>
         {
             return;
         }
-        while (stack.Count > 0 && stack[stack.Count - 1] != screen)
+        while (stack.Count > 0 && stack[stack.Count - 1] != screen && stack.Contains(screen))
         {
             Pop(stack[stack.Count - 1]);
         }

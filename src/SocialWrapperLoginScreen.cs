@@ -1,6 +1,7 @@
 using online.common.services.accounts;
 using TalviNia.BentoIdentity;
 using TalviNia.Tags;
+using UnityEngine;
 
 /// <summary>
 /// Bento's sign-in screen: one button per social network, each signing in through the game's identity flow, which
@@ -30,6 +31,20 @@ public class SocialWrapperLoginScreen : UIScreen
 				BentoSocialUI.SocialLoginComplete(GameAccountManager.Instance.LoginUserName);
 			}
 		});
+	}
+
+	[RagTagButton("CloseButton")]
+	public void OnCloseButton()
+	{
+		ScreenManager.Instance.PopScreen<SocialWrapperLoginScreen>();
+	}
+
+	private void Update()
+	{
+		if (IsOnTop && !IsTransitioning && Input.GetKeyDown(KeyCode.Escape))
+		{
+			OnCloseButton();
+		}
 	}
 
 	public virtual void HandleAccountInUse(BentoSocial.WrapperType loginWrapperType, LinkExternalIdentityResult result)
