@@ -14,6 +14,12 @@ namespace Start
 		public static int Main(string[] args)
 		{
 			bool withServer = Array.IndexOf(args, "--no-server") < 0;
+			// --link URL: the app is opened from a link, which the OS hands to the host.
+			int link = Array.IndexOf(args, "--link");
+			if (link >= 0 && link + 1 < args.Length)
+			{
+				Application.absoluteURL = args[link + 1];
+			}
 			GameServer server = withServer ? new GameServer(8080) : null;
 			try
 			{

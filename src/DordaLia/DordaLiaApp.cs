@@ -18,23 +18,26 @@ namespace DordaLia
         }
 
         static Dictionary<string, string> s_LaunchParameters;
+        static string s_Link;
 
         /// <summary>
-        /// The parameters the app was launched with (command-line arguments of the form key=value).
+        /// The parameters of the link the app was opened with (the query of the link the OS hands over, key=value pairs),
+        /// until they are cleared; a new link brings its own.
         /// </summary>
         public static IDictionary<string, string> GetLaunchParameters()
         {
-            if (s_LaunchParameters == null)
+            string link = Application.absoluteURL ?? string.Empty;
+            if (s_LaunchParameters == null || link != s_Link)
             {
+                s_Link = link;
                 s_LaunchParameters = new Dictionary<string, string>();
-                string[] args = Environment.GetCommandLineArgs();
-                for (int i = 1; i < args.Length; i++)
+                int query = link.IndexOf('?');
+                foreach (string pair in query < 0 ? new string[0] : link.Substring(query + 1).Split('&'))
                 {
-                    string arg = args[i].TrimStart('-');
-                    int equals = arg.IndexOf('=');
+                    int equals = pair.IndexOf('=');
                     if (equals > 0)
                     {
-                        s_LaunchParameters[arg.Substring(0, equals)] = arg.Substring(equals + 1);
+                        s_LaunchParameters[Uri.UnescapeDataString(pair.Substring(0, equals))] = Uri.UnescapeDataString(pair.Substring(equals + 1));
                     }
                 }
             }

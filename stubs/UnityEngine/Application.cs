@@ -84,6 +84,9 @@ namespace UnityEngine
 
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
+		// The link the app was opened with, as the OS hands it to the host ("" when none).
+		public static string absoluteURL { get; set; } = string.Empty;
+
 		public static void Quit()
 		{
 			StandIn.FrameLoop.QuitRequested = true;

@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using System.Reflection;
-using DordaLia;
 using TalviNia.Tags;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -10,11 +7,10 @@ namespace Program.Tests
 {
 	public class DeeplinkTests
 	{
-		// The app opened from a link: its launch parameters as the native host hands them over.
+		// The app opened from a link: the link as the OS hands it to the host.
 		static void OpenedWith(string key, string value)
 		{
-			typeof(DordaLiaApp).GetField("s_LaunchParameters", BindingFlags.NonPublic | BindingFlags.Static)
-				.SetValue(null, new Dictionary<string, string> { { key, value } });
+			Application.absoluteURL = "game://open?" + key + "=" + value;
 		}
 
 		// The one-button popup as its prefab would be: title and description labels, tagged, under the screen.
