@@ -898,6 +898,12 @@ public class HomeScreen : BlackcombScreen
         }
     }
 
+	[RagTagButton("Settings_Btn")]
+	public void OnSettingsClick()
+	{
+		ScreenManager.Instance.PushScreen<SettingsScreen>();
+	}
+
 	[RagTagButton("My_Eddie_Btn")]
 	public void OnEddieClick()
 	{

@@ -17,7 +17,7 @@ public class RedeemCodeScreen : UIScreen
 	public void OnRedeemBtn()
 	{
 		string code = codeInput != null ? codeInput.value.Trim() : string.Empty;
-		if (isRedeeming || string.IsNullOrEmpty(code))
+		if (isRedeeming)
 		{
 			return;
 		}

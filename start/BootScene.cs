@@ -65,16 +65,28 @@ namespace Start
 		/// <summary>Makes the scene's objects; false (with the missing names printed) where a class isn't built.</summary>
 		public static bool Load()
 		{
-			bool complete = true;
 			foreach (string[] prefab in Prefabs)
 			{
 				string[] components = prefab;
 				UnityEngine.StandIn.Assets.Register(prefab[0], () => MakePrefab(components[0], Array.ConvertAll(components[1..], GameType)));
 			}
 			UnityEngine.StandIn.Assets.Unlisted = Unlisted;
-			var loaded = new System.Collections.Generic.List<GameObject>();
 			SceneManager.LoadScene(BootSceneName, LoadSceneMode.Single);
 			FrameLoop.Step();
+			bool complete = MakeSceneObjects();
+			// The game loads its first scene (build index 0) again to start over (DordaLiaReset): its objects are made again.
+			SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				if (scene.name == BootSceneName)
+					MakeSceneObjects();
+			};
+			return complete;
+		}
+
+		private static bool MakeSceneObjects()
+		{
+			bool complete = true;
+			var loaded = new System.Collections.Generic.List<GameObject>();
 			foreach (string[] sceneObject in SceneObjects)
 			{
 				// As a scene loads: every object is made and set up first, then woken (Awake) in order.
@@ -101,6 +113,8 @@ namespace Start
 			{
 				gameObject.SetActive(true);
 			}
+			// The reset's object outlives the scenes the game loads after this one, so that a reset can start from any of them.
+			UnityEngine.Object.DontDestroyOnLoad(loaded.Find(o => o.GetComponent<DordaLia.DordaLiaReset>() != null));
 			return complete;
 		}
 

@@ -18,7 +18,7 @@ namespace Start
 	/// </summary>
 	public static class Player
 	{
-		public const string Commands = "tap NAME | type NAME TEXT | back | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | quit";
+		public const string Commands = "tap NAME | type NAME TEXT | set NAME VALUE | back | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | quit";
 
 		/// <summary>Runs the game until the input ends, `quit`, or the game quits.</summary>
 		public static void Play(TextReader input)
@@ -66,6 +66,10 @@ namespace Start
 					case "type":
 						string[] field = rest.Split(' ', 2);
 						TypeInto(field[0], field.Length > 1 ? field[1] : "");
+						return 0;
+					case "set":
+						string[] choice = rest.Split(' ', 2);
+						Set(choice[0], choice.Length > 1 ? choice[1] : "");
 						return 0;
 					case "back":
 						// The device's back key.
@@ -194,6 +198,20 @@ namespace Start
 			EventDelegate.Execute(input.onSubmit);
 		}
 
+		// A slider dragged to the value (0 to 1), or the choice of that text picked in a popup list.
+		private static void Set(string name, string value)
+		{
+			UIProgressBar slider = Control<UIProgressBar>(name);
+			UIPopupList list = Control<UIPopupList>(name);
+			float amount;
+			if (slider != null && float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out amount))
+				slider.value = amount;
+			else if (list != null && list.items.Contains(value))
+				list.value = value;
+			else
+				Debug.Log("[start] no active slider or list " + name + " with " + value);
+		}
+
 		// A finger down and up at the middle of the screen (on the object picked, if any), moving by the swipe if any.
 		private static void Touch(GameObject picked, Vector2 swipe)
 		{
@@ -226,6 +244,8 @@ namespace Start
 					UIButton button = part as UIButton;
 					UIToggle toggle = part as UIToggle;
 					UIInput input = part as UIInput;
+					UIProgressBar slider = part as UIProgressBar;
+					UIPopupList list = part as UIPopupList;
 					if (label != null && label.enabled && label.text.Length > 0)
 						Debug.Log("  label " + NameOf(label) + ": " + label.text.Replace("\n", "\\n"));
 					else if (button != null)
@@ -234,6 +254,10 @@ namespace Start
 						Debug.Log("  toggle " + NameOf(toggle) + (toggle.value ? ": on" : ": off"));
 					else if (input != null)
 						Debug.Log("  input " + NameOf(input) + ": " + input.value);
+					else if (slider != null)
+						Debug.Log("  slider " + NameOf(slider) + ": " + slider.value.ToString(CultureInfo.InvariantCulture));
+					else if (list != null)
+						Debug.Log("  list " + NameOf(list) + ": " + list.value + " (" + string.Join(", ", list.items) + ")");
 				}
 			}
 		}

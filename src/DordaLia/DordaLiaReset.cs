@@ -195,6 +195,7 @@ namespace DordaLia
             PersistenceManager.ResetStaticVariables();
             ShaderManager.ResetStaticVariables();
             ScreenManager.ResetStaticVariables();
+            BlackcombScreenManager.ResetStaticVariables();
             UIScreen.ResetStaticVariables();
             CSVReader.ResetStaticVariables();
             SerializationCatalog.ResetStaticVariables();

@@ -6,7 +6,7 @@ public class UIPopupList : UIWidgetContainer
 {
 	public static UIPopupList current;
 
-	private List<string> items = new List<string>();
+	public List<string> items = new List<string>();
 	private List<object> itemData = new List<object>();
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 

@@ -9,6 +9,7 @@ namespace UnityEngine.SceneManagement
 	{
 		static readonly List<Scene> loaded = new List<Scene> { new Scene("") };
 		static int pendingLoads;
+		static string firstScene;
 
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
@@ -22,10 +23,10 @@ namespace UnityEngine.SceneManagement
 			return loaded[0];
 		}
 
-		// Build index 0 is the scene the program started in (named ""); others are named "Scene" + index.
+		// Build index 0 is the scene the program started in (the first it loaded, else named ""); others are named "Scene" + index.
 		public static void LoadScene(int sceneBuildIndex)
 		{
-			LoadScene(sceneBuildIndex == 0 ? "" : "Scene" + sceneBuildIndex, LoadSceneMode.Single);
+			LoadScene(sceneBuildIndex == 0 ? firstScene ?? "" : "Scene" + sceneBuildIndex, LoadSceneMode.Single);
 		}
 
 		public static void LoadScene(string sceneName, LoadSceneMode mode)
@@ -61,6 +62,7 @@ namespace UnityEngine.SceneManagement
 		static void Load(string sceneName, LoadSceneMode mode, AsyncOperation op)
 		{
 			pendingLoads--;
+			firstScene = firstScene ?? sceneName;
 			Scene scene = new Scene(sceneName);
 			if (mode == LoadSceneMode.Single)
 			{
