@@ -47,11 +47,22 @@ namespace Start
 		};
 
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
-		// manager cross-fades between two music sources; a list's menu has a button for each sort parameter (three at most).
+		// manager cross-fades between two music sources; a list's menu has a button for each sort parameter (three at most);
+		// a character's basic info has a star for each star level.
 		private static readonly Dictionary<string, int> Filled = new Dictionary<string, int>
 		{
 			{ "AudioManager.musicAudioSourceList", 2 },
 			{ "ScrollableListMenuWidget.sortingButtons", 3 },
+			{ "PlayerBasicInfo.stars", InventoryTools.ITEM_MAX_STAR_LEVEL },
+		};
+
+		// Serialized numbers that a prefab sets where the code counts on them: a scrollable list lays out its cells one
+		// row (or column) deep, in cells of a size that shows a few of them at once.
+		private static readonly Dictionary<string, object> Values = new Dictionary<string, object>
+		{
+			{ "ScrollableList.rowColumnCount", 1 },
+			{ "ScrollableList.cellWidth", 200f },
+			{ "ScrollableList.cellHeight", 200f },
 		};
 
 		// The scene the game starts in, as BlackcombScreenManager names it.
@@ -120,6 +131,9 @@ namespace Start
 					int count;
 					if (Filled.TryGetValue(t.Name + "." + field.Name, out count))
 						Fill((System.Collections.IList)field.GetValue(component), component, field, count, depth);
+					object set;
+					if (Values.TryGetValue(t.Name + "." + field.Name, out set))
+						field.SetValue(component, set);
 					RagTagAttribute ragTag = field.GetCustomAttribute<RagTagAttribute>();
 					if (field.IsInitOnly || !(ragTag != null || field.IsPublic || field.IsDefined(typeof(SerializeField), true)) || field.GetValue(component) != null)
 						continue;
@@ -156,6 +170,7 @@ namespace Start
 					args[0] = component;
 					Walk(method, args, (holder, type) =>
 					{
+						holder = holder is Copy ? ((Copy)holder).Of : holder;
 						GameObject gameObject = holder is Component ? ((Component)holder).gameObject : holder as GameObject;
 						return gameObject != null && Takeable(type) ? Part(gameObject, type, depth) : null;
 					}, 0);
@@ -187,15 +202,20 @@ namespace Start
 			public MethodInfo Method;
 		}
 
-		// Stands for an instance that a pool spawns by name.
-		private static readonly object Spawned = new object();
+		// A copy of one of the prefab's objects (Instantiate, NGUITools.AddChild); Spawned: an instance a pool spawns by name.
+		private class Copy
+		{
+			public object Of;
+		}
+
+		private static readonly Copy Spawned = new Copy();
 
 		private static readonly Dictionary<short, System.Reflection.Emit.OpCode> OpCodes = new Dictionary<short, System.Reflection.Emit.OpCode>();
 
 		/// <summary>
 		/// Follows what a method of the game does with the objects it is handed (args: this and its parameters, null where
-		/// unknown) and those their fields refer to: each component it takes (GetComponent&lt;T&gt;(), GetComponentInChildren)
-		/// from one of them, from a copy of one (Instantiate, NGUITools.AddChild) or from an instance a pool spawns by name
+		/// unknown) and those their fields refer to: each component it takes (GetComponent&lt;T&gt;()) from one of them, from a
+		/// copy of one or from an instance a pool spawns by name (also GetComponentInChildren&lt;T&gt;(): the prefab holds it)
 		/// goes to take (which hands back the part); a delegate it hands to another method of the game is followed into the
 		/// call that invokes it. Branches are not taken: the code is read in its order, each value kept where it is stored.
 		/// </summary>
@@ -262,6 +282,7 @@ namespace Start
 				else if (name == "ldfld" && member is FieldInfo field)
 				{
 					object holder = pop();
+					holder = holder is Copy ? ((Copy)holder).Of : holder;
 					object value;
 					stack.Add(stored.TryGetValue(field, out value) ? value : field.DeclaringType.IsInstanceOfType(holder) ? field.GetValue(holder) : null);
 				}
@@ -292,19 +313,24 @@ namespace Start
 					else if ((called.Name == "GetComponent" || called.Name == "GetComponentInChildren") && calledMethod.IsGenericMethod && given.Length == 1)
 					{
 						Type type = calledMethod.GetGenericArguments()[0];
-						Component component = given[0] as Component;
-						GameObject gameObject = component != null ? component.gameObject : given[0] as GameObject;
+						object of = given[0] is Copy ? ((Copy)given[0]).Of : given[0];
+						GameObject gameObject = of is Component ? ((Component)of).gameObject : of as GameObject;
 						if (called.Name == "GetComponentInChildren" && gameObject != null)
 							result = gameObject.GetComponentInChildren(type, true);
-						result = result ?? take(given[0], type);
+						if (called.Name == "GetComponent" || given[0] is Copy)
+							result = result ?? take(given[0], type);
 					}
 					else if (called.Name == "get_gameObject" || called.Name == "get_transform")
-						result = given[0] is Component ? (called.Name == "get_gameObject" ? ((Component)given[0]).gameObject : (object)((Component)given[0]).transform)
-							: given[0] is GameObject ? (called.Name == "get_gameObject" ? given[0] : ((GameObject)given[0]).transform) : given[0] == Spawned ? Spawned : null;
+					{
+						object of = given[0] is Copy ? ((Copy)given[0]).Of : given[0];
+						result = of is Component ? (called.Name == "get_gameObject" ? ((Component)of).gameObject : (object)((Component)of).transform)
+							: of is GameObject ? (called.Name == "get_gameObject" ? of : ((GameObject)of).transform) : null;
+						result = given[0] is Copy && (result != null || given[0] == Spawned) ? (given[0] == Spawned ? Spawned : new Copy { Of = result }) : result;
+					}
 					else if (called.Name == "Instantiate" && given.Length > 0)
-						result = given[0];
+						result = given[0] is Copy ? given[0] : new Copy { Of = given[0] };
 					else if (called.Name == "AddChild" && called.IsStatic && parameters.Length == 2 && parameters[1].ParameterType == typeof(GameObject))
-						result = given[1];
+						result = given[1] is Copy ? given[1] : new Copy { Of = given[1] };
 					else if (called.Name == "Spawn" && called.DeclaringType == typeof(PathologicalGames.SpawnPool) && parameters[0].ParameterType == typeof(string))
 						result = Spawned;
 					else if (called.Name == "Invoke" && typeof(Delegate).IsAssignableFrom(called.DeclaringType) && given[0] is Callback invoked && invoked.Method != null)
@@ -383,8 +409,25 @@ namespace Start
 			{
 				string className;
 				Type component = GameType(PrefabClasses.TryGetValue(name, out className) ? className : name);
+				var components = new List<Type>();
 				if (component != null && typeof(MonoBehaviour).IsAssignableFrom(component) && !component.IsAbstract)
-					return MakePrefab(name, component);
+					components.Add(component);
+				// A prefab that a pool spawns also holds what its spawner takes from the instance.
+				foreach (System.Diagnostics.StackFrame frame in new System.Diagnostics.StackTrace().GetFrames())
+				{
+					if (frame.GetMethod() is MethodInfo spawner && spawner.Module == typeof(GameLoader).Module)
+					{
+						Walk(spawner, new object[spawner.GetParameters().Length + 1], (holder, taken) =>
+						{
+							if (holder == Spawned && Takeable(taken) && !components.Exists(taken.IsAssignableFrom))
+								components.Add(taken);
+							return null;
+						}, 0);
+						break;
+					}
+				}
+				if (components.Count > 0)
+					return MakePrefab(name, components.ToArray());
 				return type == typeof(GameObject) ? UnityEngine.StandIn.Assets.NewPrefab(name) : null;
 			}
 			if (typeof(TextAsset).IsAssignableFrom(type) || typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null)
@@ -441,14 +484,16 @@ namespace Start
 			return IsLandingReady(landingScreen) && FrameLoop.Exceptions.Count == 0;
 		}
 
-		// Ready when the landing screen shows its start button: the boot, login and start call are done.
+		// Ready when the landing screen shows its start button: the boot, login and start call are done; or when it has
+		// started the game itself (a player past the mandatory tutorials goes on without a tap).
 		private static bool IsLandingReady(Type landingScreen)
 		{
 			LandingScreen screen = LandingScreen.Instance;
 			GameObject startButton = screen != null
 				? (GameObject)typeof(LandingScreen).GetField("startBtnGO", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen)
 				: null;
-			return GameLoader.isComplete && startButton != null && startButton.activeInHierarchy;
+			bool started = screen != null && (bool)typeof(LandingScreen).GetField("gameAlreadyStarted", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+			return GameLoader.isComplete && (started || startButton != null && startButton.activeInHierarchy);
 		}
 	}
 }
