@@ -459,6 +459,7 @@ public class HomeScreen : BlackcombScreen
 	{
 		this.ShowProfileBar(true);
 		this.ShowBottomBar(true);
+		this.ShowCurrencyBar(true);
 
 		Singleton<NotificationService>.Instance.UpdateSecretLocations();
 		Singleton<NotificationService>.Instance.UpdateFragments();
