@@ -129,6 +129,8 @@ public class ScreenTransitioner : Singleton<ScreenTransitioner>
         if (mapController != null)
         {
             mapController.gameObject.SetActive(true);
+            mapController.Initialize(worldDef);
+            BlackcombServiceLocator.Get<LocationManager>().Initialize(worldDef);
         }
 
         yield return null;

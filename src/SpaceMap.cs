@@ -29,6 +29,7 @@ public class SpaceMap : MonoBehaviour
 			GameObject go = this.worldPrefab != null
 				? (GameObject)Instantiate(this.worldPrefab.gameObject)
 				: new GameObject(worldDefs[i].name);
+			go.name = worldDefs[i].name;
 			go.transform.parent = this.transform;
 			World world = go.GetComponent<World>() ?? go.AddComponent<World>();
 			world.world = worldDefs[i];

@@ -27,6 +27,12 @@ public class World : MonoBehaviour
 		SetLockedState(false);
 	}
 
+	// A tap on the world (NGUI's event camera sends OnClick to the object it hits) selects it.
+	public void OnClick()
+	{
+		OnSelected();
+	}
+
 	public void OnSelected()
 	{
 		if (!this.IsLocked && BlackcombServiceLocator.IsRegistered<HomeScreen>())

@@ -385,6 +385,9 @@ namespace Start
 				Type component = GameType(PrefabClasses.TryGetValue(name, out className) ? className : name);
 				if (component != null && typeof(MonoBehaviour).IsAssignableFrom(component) && !component.IsAbstract)
 					return MakePrefab(name, component);
+				GameObject map = WorldMap(name);
+				if (map != null)
+					return map;
 				return type == typeof(GameObject) ? UnityEngine.StandIn.Assets.NewPrefab(name) : null;
 			}
 			if (typeof(TextAsset).IsAssignableFrom(type) || typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null)
@@ -392,6 +395,38 @@ namespace Start
 			var blank = (UnityEngine.Object)Activator.CreateInstance(type);
 			blank.name = name;
 			return blank;
+		}
+
+		// A world's map (the world's mapAsset, an engine prefab this project does not hold), as its file would make it: the
+		// map controller with its camera, shaders, time of day and location manager over a node for each of the world's locations,
+		// numbered by its locator and named as the data names it, which a tap reaches (OnClick).
+		private static GameObject WorldMap(string name)
+		{
+			Lornetro.SimWorldDefinition world = GameLoader.DataManager == null ? null : System.Linq.Enumerable.FirstOrDefault(
+				System.Linq.Enumerable.OfType<Lornetro.SimWorldDefinition>(GameLoader.DataManager.GetAllTunableObjectsOfType(Lornetro.SimDataTypes.World).Values), w => w.mapAsset == name);
+			if (world == null)
+				return null;
+			GameObject map = UnityEngine.StandIn.Assets.NewPrefab(name);
+			GameObject camera = new GameObject("MapCamera");
+			camera.transform.SetParent(map.transform, false);
+			camera.AddComponent<UICamera>();
+			Part(camera, typeof(MapCamera), 0);
+			Part(map, typeof(BlackShaderManager), 0);
+			Part(new GameObject("TimePeriod"), typeof(SetVisibleByTimePeriod), 0).transform.SetParent(map.transform, false);
+			foreach (Lornetro.SimWorldDifficultyDefinition difficulty in world.Difficulties)
+			{
+				foreach (Lornetro.SimLocationDefinition location in difficulty.Locations)
+				{
+					GameObject node = new GameObject(location.name);
+					node.transform.SetParent(map.transform, false);
+					node.AddComponent<BoxCollider>();
+					Part(node, typeof(Location), 0);
+					typeof(Location).GetField("locatorNumber", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(node.GetComponent<Location>(), location.locator);
+				}
+			}
+			Part(map, typeof(LocationManager), 0);
+			Part(map, typeof(MapController), 0);
+			return map;
 		}
 
 		// A prefab: an object outside the scene, set up as its asset file would set it.
@@ -441,14 +476,15 @@ namespace Start
 			return IsLandingReady(landingScreen) && FrameLoop.Exceptions.Count == 0;
 		}
 
-		// Ready when the landing screen shows its start button: the boot, login and start call are done.
+		// Ready when the landing screen shows its start button: the boot, login and start call are done; or, for a player
+		// who has done the mandatory tutorials, when the landing screen has gone on by itself to the home screen.
 		private static bool IsLandingReady(Type landingScreen)
 		{
 			LandingScreen screen = LandingScreen.Instance;
 			GameObject startButton = screen != null
 				? (GameObject)typeof(LandingScreen).GetField("startBtnGO", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen)
 				: null;
-			return GameLoader.isComplete && startButton != null && startButton.activeInHierarchy;
+			return GameLoader.isComplete && (startButton != null && startButton.activeInHierarchy || ScreenManager.Instance.StackContains<HomeScreen>());
 		}
 	}
 }

@@ -161,7 +161,8 @@ namespace Start
 		// A tap on the button, toggle or other clickable object: pressed, released and clicked, as NGUI sends it.
 		private static void Tap(string name)
 		{
-			Component target = (Component)Control<UIButton>(name) ?? (Component)Control<UIToggle>(name) ?? Control<Transform>(name);
+			// Else an object of the scene outside the screens (a map's node), as the event camera hits it.
+			Component target = (Component)Control<UIButton>(name) ?? (Component)Control<UIToggle>(name) ?? Control<Transform>(name) ?? GameObject.Find(name)?.transform;
 			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick")))
 			{
 				Debug.Log("[start] no active button " + name + " on the screen");
@@ -211,7 +212,7 @@ namespace Start
 			EasyTouch.RaiseEvent(EasyTouch.EvtType.On_TouchUp, up);
 		}
 
-		// What the screen shows, as text: the screen stack and, for each screen shown, its active labels and controls.
+		// What the screen shows, as text: the screen stack and, for each screen shown, its active labels, controls and bars.
 		private static void Show()
 		{
 			if (!Singleton<ScreenManager>.Exists)
@@ -226,6 +227,7 @@ namespace Start
 					UIButton button = part as UIButton;
 					UIToggle toggle = part as UIToggle;
 					UIInput input = part as UIInput;
+					UIProgressBar bar = part as UIProgressBar;
 					if (label != null && label.enabled && label.text.Length > 0)
 						Debug.Log("  label " + NameOf(label) + ": " + label.text.Replace("\n", "\\n"));
 					else if (button != null)
@@ -234,6 +236,8 @@ namespace Start
 						Debug.Log("  toggle " + NameOf(toggle) + (toggle.value ? ": on" : ": off"));
 					else if (input != null)
 						Debug.Log("  input " + NameOf(input) + ": " + input.value);
+					else if (bar != null)
+						Debug.Log("  bar " + NameOf(bar) + ": " + bar.value.ToString("0.##", CultureInfo.InvariantCulture));
 				}
 			}
 		}
