@@ -47,11 +47,19 @@ namespace Start
 		};
 
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
-		// manager cross-fades between two music sources; a list's menu has a button for each sort parameter (three at most).
+		// manager cross-fades between two music sources; a list's menu has a button for each sort parameter (three at most);
+		// a character's basic info has a star for each star level (five at most).
 		private static readonly Dictionary<string, int> Filled = new Dictionary<string, int>
 		{
 			{ "AudioManager.musicAudioSourceList", 2 },
 			{ "ScrollableListMenuWidget.sortingButtons", 3 },
+			{ "PlayerBasicInfo.stars", 5 },
+		};
+
+		// Objects a prefab holds inactive until the code shows them: a character's inventory tabs (none shows at first).
+		private static readonly HashSet<string> Inactive = new HashSet<string>
+		{
+			"InventoryCharacterPanel.characterStatsPanelGO", "InventoryCharacterPanel.skillsPanelGO", "InventoryCharacterPanel.talismanPanelGO", "InventoryCharacterPanel.costumePanelGO",
 		};
 
 		// The scene the game starts in, as BlackcombScreenManager names it.
@@ -65,16 +73,28 @@ namespace Start
 		/// <summary>Makes the scene's objects; false (with the missing names printed) where a class isn't built.</summary>
 		public static bool Load()
 		{
-			bool complete = true;
 			foreach (string[] prefab in Prefabs)
 			{
 				string[] components = prefab;
 				UnityEngine.StandIn.Assets.Register(prefab[0], () => MakePrefab(components[0], Array.ConvertAll(components[1..], GameType)));
 			}
 			UnityEngine.StandIn.Assets.Unlisted = Unlisted;
-			var loaded = new System.Collections.Generic.List<GameObject>();
 			SceneManager.LoadScene(BootSceneName, LoadSceneMode.Single);
 			FrameLoop.Step();
+			bool complete = MakeSceneObjects();
+			// The game loads its first scene (build index 0) again to start over (DordaLiaReset): its objects are made again.
+			SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				if (scene.name == BootSceneName)
+					MakeSceneObjects();
+			};
+			return complete;
+		}
+
+		private static bool MakeSceneObjects()
+		{
+			bool complete = true;
+			var loaded = new System.Collections.Generic.List<GameObject>();
 			foreach (string[] sceneObject in SceneObjects)
 			{
 				// As a scene loads: every object is made and set up first, then woken (Awake) in order.
@@ -101,6 +121,8 @@ namespace Start
 			{
 				gameObject.SetActive(true);
 			}
+			// The reset's object outlives the scenes the game loads after this one, so that a reset can start from any of them.
+			UnityEngine.Object.DontDestroyOnLoad(loaded.Find(o => o.GetComponent<DordaLia.DordaLiaReset>() != null));
 			return complete;
 		}
 
@@ -139,6 +161,8 @@ namespace Start
 						value = Activator.CreateInstance(type);
 					if (value != null)
 						field.SetValue(component, value);
+					if (value is GameObject && Inactive.Contains(t.Name + "." + field.Name))
+						((GameObject)value).SetActive(false);
 				}
 				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
