@@ -165,7 +165,8 @@ namespace Start
 		// A tap on the button, toggle or other clickable object: pressed, released and clicked, as NGUI sends it.
 		private static void Tap(string name)
 		{
-			Component target = (Component)Control<UIButton>(name) ?? (Component)Control<UIToggle>(name) ?? Control<Transform>(name);
+			// Else an object of the scene outside the screens (a map's node), as the event camera hits it.
+			Component target = (Component)Control<UIButton>(name) ?? (Component)Control<UIToggle>(name) ?? Control<Transform>(name) ?? GameObject.Find(name)?.transform;
 			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick")))
 			{
 				Debug.Log("[start] no active button " + name + " on the screen");
