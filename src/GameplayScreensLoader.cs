@@ -9,6 +9,6 @@ public static class GameplayScreensLoader
             return;
         }
 
-        Singleton<SceneTransitioner>.Instance.LoadScene<SceneLoadingScreen, GameplayScreen>(Loading.SceneLoadingScreen, Loading.GameplayScreen);
+        Singleton<SceneTransitioner>.Instance.LoadScene<SceneLoadingScreen, GameplayScreen>(Loading.SceneLoadingScreen, SceneIDs.GAMEPLAY_SCENE);
     }
 }

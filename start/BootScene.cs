@@ -72,6 +72,7 @@ namespace Start
 				UnityEngine.StandIn.Assets.Register(prefab[0], () => MakePrefab(components[0], Array.ConvertAll(components[1..], GameType)));
 			}
 			UnityEngine.StandIn.Assets.Unlisted = Unlisted;
+			GameplayScene.Register();
 			var loaded = new System.Collections.Generic.List<GameObject>();
 			SceneManager.LoadScene(BootSceneName, LoadSceneMode.Single);
 			FrameLoop.Step();
@@ -110,7 +111,7 @@ namespace Start
 		/// reference a child object (a prefab asset where the field names a prefab) holding that component, set up the same
 		/// way a few levels down, or a blank asset. Managers (singletons) live in the scene, out of a prefab's reach.
 		/// </summary>
-		private static void Wire(Component component, int depth)
+		internal static void Wire(Component component, int depth)
 		{
 			Assembly game = typeof(GameLoader).Assembly;
 			var parts = new List<KeyValuePair<FieldInfo, Type>>();
@@ -282,7 +283,7 @@ namespace Start
 		}
 
 		// A prefab: an object outside the scene, set up as its asset file would set it.
-		private static GameObject MakePrefab(string path, params Type[] components)
+		internal static GameObject MakePrefab(string path, params Type[] components)
 		{
 			GameObject gameObject = UnityEngine.StandIn.Assets.NewPrefab(path.Substring(path.LastIndexOf('/') + 1));
 			foreach (Type type in components)

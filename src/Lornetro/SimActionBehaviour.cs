@@ -96,7 +96,7 @@ namespace Lornetro
         protected void AddEventActionInvoke(BlackSimManager simManager)
         {
             BlackSimEvent simEvent = new BlackSimEvent(BlackSimEvent.Type.ActionInvoke, GetSourceAgent(simManager), GetSourceTargetAgent(simManager), id);
-            simEvent.iData = new int[] { instance.sourceAnimationTriggerId, (int)actionCategory, (int)eventTimePeriod };
+            simEvent.iData = new int[] { id, instance.sourceAnimationTriggerId, (int)actionCategory, (int)eventTimePeriod };
             simManager.AddSimEvent(simEvent);
         }
 

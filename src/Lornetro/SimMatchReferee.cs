@@ -236,6 +236,8 @@ namespace Lornetro
             waveEvent.iData = new int[] { playerTurn, simManager.GetCurrentWave() };
             simManager.AddSimEvent(waveEvent);
             updateState = UpdateStates.StartTurn;
+            // The wave's intro plays before the first turn starts (its playback ticks the sim again).
+            simState.InterruptEvents();
         }
 
         private void StartTurn(BlackSimManager simManager)
@@ -325,10 +327,6 @@ namespace Lornetro
         {
             SimPlayerChallenger current = CurrentChallenger;
             SimPlayerChallenger opponent = OpponentChallenger;
-
-            BlackSimEvent invokeEvent = new BlackSimEvent(BlackSimEvent.Type.ActionInvoke, simManager.GetAgentByID(current.currentAgentId), null, playerTurn);
-            invokeEvent.iData = new int[] { playerTurn, current.currentAgentId };
-            simManager.AddSimEvent(invokeEvent);
 
             if (current.InvokeActions(opponent))
             {

@@ -156,6 +156,7 @@ namespace StandInServer
 				q.firstTimePlayed = q.firstTimePlayed ?? q.lastTimePlayed;
 			});
 			resp.matchDto = new BlackcombMatchStartDto { matchId = match.Id };
+			Player.Party = req.party ?? Player.Party;
 			resp.player = Player.PlayerDto();
 			resp.result = BlackcombMatchStartResponse.Result.SUCCESS;
 			return resp;

@@ -14,6 +14,7 @@ namespace UnityEngine
 		{
 			ScriptableObject o = (ScriptableObject)Activator.CreateInstance(type, true);
 			o.name = "";
+			StandIn.SerializedDefaults.Fill(o);
 			StandIn.Messages.Call(o, "Awake");
 			StandIn.Messages.Call(o, "OnEnable");
 			return o;

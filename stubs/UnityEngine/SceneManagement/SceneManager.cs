@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.SceneManagement.SceneManager: records the loaded scenes and raises sceneLoaded; scenes have no content here. A Single load (next frame, as in Unity) destroys the root objects not kept by DontDestroyOnLoad.
+// Stand-in for Unity's UnityEngine.SceneManagement.SceneManager: records the loaded scenes and raises sceneLoaded; a scene's objects are what the host makes for it (Content). A Single load (next frame, as in Unity) destroys the root objects not kept by DontDestroyOnLoad.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
@@ -11,6 +11,9 @@ namespace UnityEngine.SceneManagement
 		static int pendingLoads;
 
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+
+		/// <summary>The host's part of a scene load: makes the loaded scene's objects (before sceneLoaded, as Unity wakes them).</summary>
+		public static UnityAction<Scene> Content;
 
 		internal static bool Loading
 		{
@@ -72,6 +75,8 @@ namespace UnityEngine.SceneManagement
 				loaded.Clear();
 			}
 			loaded.Add(scene);
+			if (Content != null)
+				Content(scene);
 			if (op != null)
 				op.Finish();
 			if (sceneLoaded != null)
