@@ -173,7 +173,11 @@ public class ScreenManager : Singleton<ScreenManager>
         }
         if (prefab != null && prefab.GetComponent<UIScreen>() != null)
         {
+            // A screen wakes when it is first shown, not when it is made.
+            bool active = prefab.activeSelf;
+            prefab.SetActive(false);
             GameObject go = (GameObject)Instantiate(prefab, transform);
+            prefab.SetActive(active);
             go.name = screenName;
             screen = go.GetComponent<UIScreen>();
         }
