@@ -48,12 +48,23 @@ namespace Start
 
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
 		// manager cross-fades between two music sources; a list's menu has a button for each sort parameter (three at most);
-		// a character's basic info has a star for each star level (five at most).
+		// a character's basic info has a star for each star level (five at most); the evolve panel shows the item and its
+		// evolution side by side, with up to three ingredients.
 		private static readonly Dictionary<string, int> Filled = new Dictionary<string, int>
 		{
 			{ "AudioManager.musicAudioSourceList", 2 },
 			{ "ScrollableListMenuWidget.sortingButtons", 3 },
 			{ "PlayerBasicInfo.stars", 5 },
+			{ "EvolvePanelWidget.characterViewContainer", 2 }, { "EvolvePanelWidget.talismanViewContainer", 2 }, { "EvolvePanelWidget.plusIcons", 2 },
+			{ "EvolvePanelWidget.echoSlots", 3 }, { "EvolvePanelWidget.echoLabel", 3 }, { "EvolvePanelWidget.echoNameLabel", 3 },
+			{ "EvolvePanelWidget.runeSlots", 3 }, { "EvolvePanelWidget.runeLabel", 3 }, { "EvolvePanelWidget.runeNameLabel", 3 },
+		};
+
+		// Serialized arrays that a prefab sizes but leaves empty, for the script to fill: the evolve panel's views, which it
+		// adds under its containers and slots.
+		private static readonly Dictionary<string, int> Sized = new Dictionary<string, int>
+		{
+			{ "EvolvePanelWidget.characterViews", 2 }, { "EvolvePanelWidget.talismanViews", 2 }, { "EvolvePanelWidget.echoesViews", 3 }, { "EvolvePanelWidget.runeViews", 3 },
 		};
 
 		// Objects a prefab holds inactive until the code shows them: a character's inventory tabs (none shows at first).
@@ -128,6 +139,8 @@ namespace Start
 					int count;
 					if (Filled.TryGetValue(t.Name + "." + field.Name, out count))
 						Fill((System.Collections.IList)field.GetValue(component), component, field, count, depth);
+					if (Sized.TryGetValue(t.Name + "." + field.Name, out count))
+						field.SetValue(component, Array.CreateInstance(field.FieldType.GetElementType(), count));
 					RagTagAttribute ragTag = field.GetCustomAttribute<RagTagAttribute>();
 					if (field.IsInitOnly || !(ragTag != null || field.IsPublic || field.IsDefined(typeof(SerializeField), true)) || field.GetValue(component) != null)
 						continue;
