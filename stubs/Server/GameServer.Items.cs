@@ -77,6 +77,7 @@ namespace StandInServer
 				failure = rules.Replay(command);
 				if (failure != null)
 				{
+					Console.WriteLine("[server] " + command.Type + " refused: " + failure);
 					break;
 				}
 			}

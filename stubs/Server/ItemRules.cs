@@ -1,6 +1,6 @@
 // Stand-in for the game's server: the game's own item rules - its client's BlackcombItemTxClient and ItemTxClient, run
-// on the server's copy of the player's items and player - replay what the client did; what they change is kept and
-// answered as item deltas, with the new instances' ids given here.
+// on the server's copy of the player's items and player - replay what the client did; what they change is kept,
+// answered as item deltas (with the new instances' ids given here) and logged.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -192,6 +192,10 @@ namespace StandInServer
 			player.Schedules.Clear();
 			player.Schedules.AddRange(Items.userItemTxScheduleInstanceCache.Select(s => s.Clone()));
 			player.Update(PlayerClient.Player);
+			foreach (ItemDelta delta in deltas)
+			{
+				Console.WriteLine("[server] item " + delta.itemInstance_id + " (" + delta.itemDef_id + "): quantity " + delta.itemInstance.quantity + ", level " + delta.itemInstance.level);
+			}
 			return PlayerState.TxOutput(deltas);
 		}
 
