@@ -145,6 +145,8 @@ namespace StandInServer
 					for (int level = 1; level <= perLevel.Length; level++)
 					{
 						schedules.Add(new ItemTxScheduleDefDTO { id = level, itemDef_id = ItemDefIds.STAMINA_GENERATOR, itemTx_id = StaminaItemTx, level = level, intervalSeconds = StaminaSeconds, maxQuantity = perLevel[level - 1], storageMaxCapcity = perLevel[level - 1], version = 1 });
+						// The stamina's own cap by level, as the currency bar looks it up.
+						schedules.Add(new ItemTxScheduleDefDTO { id = perLevel.Length + level, itemDef_id = ItemDefIds.STAMINA, level = level, maxQuantity = perLevel[level - 1], storageMaxCapcity = perLevel[level - 1], version = 1 });
 					}
 				}
 			}
@@ -198,7 +200,7 @@ namespace StandInServer
 			return DailyRewards.Select((reward, day) => new BlackcombEventRewardDto
 			{
 				id = day + 1, name = "newplayer", version = 1, sequence = day + 1, selection = 0, txProgramFormatVersion = 1,
-				txProgram = JSON.Dump(new List<TxProgramParam> { new TxProgramParam { ItemDefId = reward[0], Quantity = reward[1] } }, EncodeOptions.NoTypeHints),
+				txProgram = JSON.Dump(new List<TxProgramParam> { new TxProgramParam { ItemDefId = reward[0], Quantity = reward[1] } }, EncodeOptions.NoTypeHints | EncodeOptions.IncludePublicProperties),
 				meta = "{}", imagePaths = "{}", popupIcons = "{}"
 			});
 		}

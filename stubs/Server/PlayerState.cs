@@ -257,7 +257,8 @@ namespace StandInServer
 				case "/blackcombEventRewards":
 					((BlackcombEventRewardsDataResponse)response).result = "ok";
 					((BlackcombEventRewardsDataResponse)response).rewardData = EventRewards.ToArray();
-					((BlackcombEventRewardsDataResponse)response).selectedNewPlayerReward = null;
+					BlackcombEventRewardDto end = EventRewards.Where(r => r.name == "newplayer").OrderByDescending(r => r.sequence).ThenBy(r => r.selection).FirstOrDefault();
+					((BlackcombEventRewardsDataResponse)response).selectedNewPlayerReward = end == null ? null : new SelectedReward { Selection = end.selection, Reward = JSON.Load(end.txProgram).Make<List<TxProgramParam>>() };
 					break;
 				case "/blackcombNewPlayerReward":
 					return CollectNewPlayerReward((CollectNewPlayerRewardRequest)request, (CollectNewPlayerRewardResponse)response);
