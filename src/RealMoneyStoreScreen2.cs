@@ -107,6 +107,12 @@ public class RealMoneyStoreScreen2 : BlackcombScreen
 		}
 	}
 
+	public override void OnReturn(UIScreen fromScreen)
+	{
+		base.OnReturn(fromScreen);
+		CurrencyOverlayScreen.UpdateSocialDisplay(true, true);
+	}
+
 	[RagTagButton("Close_Btn")]
 	public void OnCloseButtonClick()
 	{

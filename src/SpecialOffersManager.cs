@@ -68,6 +68,8 @@ public class SpecialOffersManager : Singleton<SpecialOffersManager>
 		// unregister listeners
 		BlackcombPurchaseHandler.OnPurchaseFailure -= OnPurchaseFailure;
 
+		ScreenManager.Instance.PopScreen<WaitingScreen> ();
+
 		// send optional notifications
 		if (onPurchaseFailure != null) {
 			onPurchaseFailure ();

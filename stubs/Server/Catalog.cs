@@ -150,6 +150,8 @@ namespace StandInServer
 					}
 				}
 			}
+			txs.AddRange(GameServer.StoreItemTxDtos());
+			txParams.AddRange(GameServer.StoreItemTxParams());
 			foreach (DRSequenceDTO day in DailyRewardDays())
 			{
 				long[] reward = DailyRewards[day.streakSequence - 1];

@@ -61,6 +61,7 @@ namespace StandInServer
 			{
 				resp.dataSyncResult = new Dictionary<string, string> { { "receipts", JSON.Dump(Receipts, EncodeOptions.NoTypeHints) } };
 			}
+			resp.startIapSystemResponse = StartIap(req == null ? null : req.startIAPRequest);
 			return Player.Start(resp, Quests, NewestQuestChange);
 		}
 
@@ -83,6 +84,7 @@ namespace StandInServer
 			resp.Result = failure ?? ItemTxResultCodes.OK;
 			resp.ErrorString = failure ?? string.Empty;
 			resp.Output = failure == null ? rules.Commit() : PlayerState.TxOutput(new ItemDelta[0]);
+			resp.Output.txInstanceOutputs[0].result = failure == null ? ItemTxResponse.Result.Success : ItemTxResponse.Result.Failure_RequirementsNotMet;
 			foreach (ItemTxCommandDTO command in failure == null ? req.Commands ?? new List<ItemTxCommandDTO>() : new List<ItemTxCommandDTO>())
 			{
 				AdvanceChallenges(command.Type == "PowerUp" ? ChallengeTypes.POWER_UP : command.Type == "ExpandSlot" ? ChallengeTypes.EXPAND_INVENTORY : command.Type == "SetRepChar" ? ChallengeTypes.SET_REP_CHAR : null);

@@ -16,7 +16,7 @@ namespace StandInServer
 		// The public half of the key that the store (the billing stand-in) signs its receipts with.
 		private const string StorePublicKey = "MFkwEwYHKoZIzj0CAQYIKoZIzj0DAQcDQgAEmq3fBWTYsgb53L1W5zomatn+4Y1+rdA0WIg9e/tmgLko+WZ1Prc7anesmOP+TSltgvQrRR0gpctudS6yvDPJMQ==";
 
-		// Real-money products on sale: product id -> item definition id and quantity granted.
+		// Real-money products on sale: product id -> the item definition ids and quantities granted, in pairs.
 		public readonly Dictionary<string, long[]> IapProducts = new Dictionary<string, long[]>();
 		private readonly HashSet<string> redeemedOrders = new HashSet<string>();
 
@@ -58,7 +58,7 @@ namespace StandInServer
 			else
 			{
 				result.result = PurchaseResult.Result.SUCCESS;
-				result.itemTxOutput = Player.Grant(product[0], (int)product[1]);
+				result.itemTxOutput = PlayerState.TxOutput(Enumerable.Range(0, product.Length / 2).Select(i => Player.Credit(product[2 * i], (int)product[2 * i + 1])));
 			}
 			return result;
 		}

@@ -132,6 +132,14 @@ namespace StandInServer
 						done = Items.GetItemInstanceFromSlotSequence(SlotId.CHARACTERS, rep.repCharacterSequence) != null;
 						PlayerClient.Player.repCharacterSequence = done ? rep.repCharacterSequence : PlayerClient.Player.repCharacterSequence;
 						break;
+					case "ProductPurchase":
+						string refused = GameServer.BuyProduct(this, data.Make<ItemTxCommandRefilStamina>());
+						if (refused != null)
+						{
+							return refused;
+						}
+						done = true;
+						break;
 					default:
 						return ItemTxResultCodes.FAILED_BAD_DATA;
 				}

@@ -1,10 +1,12 @@
 using System;
 using online.common.services.iap;
+using TalviNia;
 using TalviNia.Store;
 
 namespace Lornetro.Store
 {
-    // Tells the game's screens how a store purchase ended, once the IAP manager has its answer.
+    // Tells the game's screens how a store purchase ended, once the IAP manager has its answer; a failed one is told
+    // to the player.
     public static class BlackcombPurchaseHandler
     {
         public static event Action OnPurchaseSuccess;
@@ -32,6 +34,9 @@ namespace Lornetro.Store
             {
                 OnPurchaseFailure();
             }
+            bool cancelled = reason == PurchaseResult.CANCELED_TRANSACTION;
+            ScreenManager.Instance.PushScreen<GenericPopupOne>().Fill(cancelled ? Constants.Locale.PURCHASECANCELLED_TITLE_1 : Constants.Locale.ERROR_PURCHASE_FAILED_TITLE,
+                cancelled ? Constants.Locale.PURCHASECANCELLED_SUBTITLE_1 : Constants.Locale.ERROR_PURCHASE_FAILED_DESCRIPTION);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using TalviNia.Tags;
 
 namespace TalviNia.Store
 {
@@ -14,6 +15,12 @@ namespace TalviNia.Store
 		{
 			this.purchaseItem = purchaseItem;
 			this.metaData = Decorate(purchaseItem, decorators);
+		}
+
+		[RagTagButton("Buy Button")]
+		public void OnBuyButtonClick()
+		{
+			IAPManager.Instance.Purchase(purchaseItem);
 		}
 	}
 }

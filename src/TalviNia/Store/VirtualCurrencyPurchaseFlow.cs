@@ -1,11 +1,15 @@
 using System;
+using System.Collections.Generic;
+using JsonFx.Json;
+using online.common.services.photon;
 
 namespace TalviNia.Store
 {
 	// Class: VirtualCurrencyPurchaseFlow
 	//
 	// Buys a store item with virtual currency through a purchase provider: checks the player's funds first,
-	// then lets the provider buy, and hands the result on.
+	// then lets the provider buy, shows the result screen (its decorators read the item's meta data and the
+	// result) and hands the result on.
 	//
 	public class VirtualCurrencyPurchaseFlow : Singleton<VirtualCurrencyPurchaseFlow>
 	{
@@ -63,6 +67,15 @@ namespace TalviNia.Store
 
 		private void Complete(VCPurchaseFlowResult result, Action<VCPurchaseFlowResult> onComplete)
 		{
+			Dictionary<string, object> metaData = (result.purchaseItem == null ? null : JsonReader.Deserialize<Dictionary<string, object>>(result.purchaseItem.metaData)) ?? new Dictionary<string, object>();
+			metaData[PurchaseItem.MetaKey.RESULT] = result;
+			metaData[AuthenticatePhotonClientResponse.MSG_015029] = result;
+			metaData[AuthenticatePhotonClientResponse.MSG_013763] = result;
+			VirtualCurrencyPurchaseResultScreen screen = ScreenManager.Instance.PushScreen<VirtualCurrencyPurchaseResultScreen>();
+			foreach (UIDecorator decorator in screen.GetComponentsInChildren<UIDecorator>(true))
+			{
+				decorator.Decorate(metaData);
+			}
 			if (onComplete != null)
 			{
 				onComplete(result);
