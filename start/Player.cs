@@ -18,7 +18,7 @@ namespace Start
 	/// </summary>
 	public static class Player
 	{
-		public const string Commands = "tap NAME | type NAME TEXT | back | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | quit";
+		public const string Commands = "tap NAME [N] | type NAME TEXT | back | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | quit";
 
 		/// <summary>Runs the game until the input ends, `quit`, or the game quits.</summary>
 		public static void Play(TextReader input)
@@ -143,15 +143,25 @@ namespace Start
 			return tag != null ? tag.m_Tag : component.name;
 		}
 
-		// The active component of that type and name on the screens shown, the topmost screen first.
+		// The active component of that type and name on the screens shown, the topmost screen first; "NAME N" is the Nth
+		// of several of that name, counted from the topmost screen.
 		private static T Control<T>(string name) where T : Component
+		{
+			int space = name.LastIndexOf(' ');
+			int nth;
+			if (space > 0 && int.TryParse(name.Substring(space + 1), out nth) && nth > 0 && Control<T>(name, 1) == null)
+				return Control<T>(name.Substring(0, space), nth);
+			return Control<T>(name, 1);
+		}
+
+		private static T Control<T>(string name, int nth) where T : Component
 		{
 			List<UIScreen> shown = Shown();
 			for (int i = shown.Count - 1; i >= 0; i--)
 			{
 				foreach (T control in shown[i].GetComponentsInChildren<T>())
 				{
-					if (NameOf(control) == name)
+					if (NameOf(control) == name && --nth == 0)
 						return control;
 				}
 			}
