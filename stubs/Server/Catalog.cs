@@ -157,6 +157,8 @@ namespace StandInServer
 					}
 				}
 			}
+			txs.AddRange(GameServer.StoreItemTxDtos());
+			txParams.AddRange(GameServer.StoreItemTxParams());
 			foreach (DRSequenceDTO day in DailyRewardDays())
 			{
 				long[] reward = DailyRewards[day.streakSequence - 1];
@@ -207,7 +209,7 @@ namespace StandInServer
 			return DailyRewards.Select((reward, day) => new BlackcombEventRewardDto
 			{
 				id = day + 1, name = "newplayer", version = 1, sequence = day + 1, selection = 0, txProgramFormatVersion = 1,
-				txProgram = JSON.Dump(new List<TxProgramParam> { new TxProgramParam { ItemDefId = reward[0], Quantity = reward[1] } }, EncodeOptions.NoTypeHints),
+				txProgram = JSON.Dump(new List<TxProgramParam> { new TxProgramParam { ItemDefId = reward[0], Quantity = reward[1] } }, EncodeOptions.NoTypeHints | EncodeOptions.IncludePublicProperties),
 				meta = "{}", imagePaths = "{}", popupIcons = "{}"
 			});
 		}
