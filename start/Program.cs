@@ -6,14 +6,20 @@ using UnityEngine.StandIn;
 namespace Start
 {
 	/// <summary>
-	/// The start: runs the server stand-in on this machine (unless --no-server), boots the game from its boot scene, then
-	/// plays on with the player's commands from the standard input.
+	/// The start: runs the server stand-in on this machine (unless --no-server), boots the game from its boot scene (a
+	/// development build with --development, on a device in the language --language=NAME names), then plays on with the
+	/// player's commands from the standard input.
 	/// </summary>
 	public static class Program
 	{
 		public static int Main(string[] args)
 		{
 			bool withServer = Array.IndexOf(args, "--no-server") < 0;
+			// The build and the device: --development makes a development build; --language=NAME is the device's language.
+			Debug.isDebugBuild = Array.IndexOf(args, "--development") >= 0;
+			string language = Array.Find(args, a => a.StartsWith("--language="));
+			if (language != null)
+				Application.systemLanguage = Enum.Parse<SystemLanguage>(language.Substring("--language=".Length), true);
 			GameServer server = withServer ? new GameServer(8080) : null;
 			try
 			{

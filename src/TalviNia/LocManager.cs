@@ -37,7 +37,7 @@ namespace TalviNia
 
 		public void Initialize()
 		{
-			string saved = PlayerPrefs.GetString(LANGUAGE_PREF_KEY, LanguageCode.EN.ToString());
+			string saved = PlayerPrefs.GetString(LANGUAGE_PREF_KEY, DeviceLanguage().ToString());
 			LanguageCode code;
 			if (!Enum.TryParse(saved, out code))
 			{
@@ -226,6 +226,20 @@ namespace TalviNia
 				string value = line.Substring(split + 1).Replace("\\n", "\n");
 				table[key] = value;
 			}
+		}
+
+		// The device's language where the game has a file for it, else English.
+		private static LanguageCode DeviceLanguage()
+		{
+			foreach (LanguageCode code in Enum.GetValues(typeof(LanguageCode)))
+			{
+				if (GetFileLanguageName(code) == Application.systemLanguage.ToString().ToLowerInvariant()
+					&& Resources.Load<TextAsset>(FILE_PREFIX + GetFileLanguageName(code)) != null)
+				{
+					return code;
+				}
+			}
+			return LanguageCode.EN;
 		}
 
 		private static string GetFileLanguageName(LanguageCode code)

@@ -5,6 +5,9 @@ namespace UnityEngine
 {
 	public class Debug
 	{
+		/// <summary>A development build (Unity's build setting); the host sets it, a release build by default.</summary>
+		public static bool isDebugBuild { get; set; }
+
 		static void Write(LogType type, object message, Object context)
 		{
 			string text = message == null ? "Null" : message.ToString();

@@ -9,6 +9,7 @@ namespace UnityEngine
 		Italian = 21,
 		Japanese = 22,
 		Portuguese = 28,
+		Russian = 30,
 		Spanish = 34,
 		Unknown = 42
 	}

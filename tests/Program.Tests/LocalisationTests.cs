@@ -72,11 +72,25 @@ namespace Program.Tests
 			RunMiniLocStep();
 			Assert.True(LocManager.Instance.isReady());
 			Assert.Equal(LanguageCode.FR, LocManager.Instance.currentLanguageCode);
+
 			LocManager.Instance.ProcessLocFileOnLoad("mini_localization_english", Asset("mini_localization_english", English));
 			LocManager.Instance.ProcessLocFileOnLoad("localization_french", Asset("localization_french", French));
 			Assert.Equal("Français", LocManager.Instance.GetLocString("language.FR"));
 			Assert.Equal("Player ID: 77", LocManager.Instance.GetSubstitutedLocString("screen.settings.facebookconnectedid", new string[] { "id" }, new object[] { 77 }, true));
 			Assert.Equal("screen.unknown", LocManager.Instance.GetLocString("screen.unknown"));
+
+			// A new install takes the device's language where a file exists for it, else English.
+			PlayerPrefs.DeleteAll();
+			UnityEngine.StandIn.Assets.Register("localization_german", () => Asset("localization_german", "language.FR\tFranzösisch\n"));
+			foreach (SystemLanguage device in new[] { SystemLanguage.German, SystemLanguage.Japanese })
+			{
+				Application.systemLanguage = device;
+				LocManager.ResetStaticVariables();
+				RunMiniLocStep();
+				Assert.Equal(device == SystemLanguage.German ? LanguageCode.DE : LanguageCode.EN, LocManager.Instance.currentLanguageCode);
+				Assert.Equal(device == SystemLanguage.German ? "Französisch" : "Français", LocManager.Instance.GetLocString("language.FR"));
+			}
+			Application.systemLanguage = SystemLanguage.English;
 		}
 	}
 }
