@@ -13,7 +13,8 @@ namespace Prime31
 		{
 			int id = ++lastNotificationId;
 			scheduled[id] = config;
-			Console.WriteLine("[EtceteraAndroid] scheduleNotification {0} in {1} s: {2}", id, config.secondsFromNow, config.title);
+			Console.WriteLine("[EtceteraAndroid] scheduleNotification {0} in {1} s (at {2:u}): {3} / {4} / {5}", id, config.secondsFromNow,
+				DateTime.UtcNow.AddSeconds(config.secondsFromNow), config.title, config.subtitle, config.tickerText);
 			return id;
 		}
 

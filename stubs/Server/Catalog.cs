@@ -145,6 +145,8 @@ namespace StandInServer
 					for (int level = 1; level <= perLevel.Length; level++)
 					{
 						schedules.Add(new ItemTxScheduleDefDTO { id = level, itemDef_id = ItemDefIds.STAMINA_GENERATOR, itemTx_id = StaminaItemTx, level = level, intervalSeconds = StaminaSeconds, maxQuantity = perLevel[level - 1], storageMaxCapcity = perLevel[level - 1], version = 1 });
+						// The client looks the player's stamina storage up by the stamina item too (InventoryTools).
+						schedules.Add(new ItemTxScheduleDefDTO { id = perLevel.Length + level, itemDef_id = ItemDefIds.STAMINA, itemTx_id = StaminaItemTx, level = level, intervalSeconds = StaminaSeconds, maxQuantity = perLevel[level - 1], storageMaxCapcity = perLevel[level - 1], version = 1 });
 					}
 				}
 			}
