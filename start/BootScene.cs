@@ -54,6 +54,15 @@ namespace Start
 			{ "ScrollableListMenuWidget.sortingButtons", 3 },
 		};
 
+		// The audio manager's table of the screens' music (its prefab's list): the landing screen's first; the clips are blank
+		// placeholders of those names in the music bundle's folder.
+		private static readonly string[][] ScreenMusic =
+		{
+			new[] { Loading.InitialLoadScreen, "Music_Landing" },
+			new[] { Loading.HomeScreen, "Music_Home" },
+			new[] { "GachaScreen", "Music_Gacha" },
+		};
+
 		// The scene the game starts in, as BlackcombScreenManager names it.
 		private const string BootSceneName = "InitialLoadBlackcomb";
 
@@ -71,6 +80,11 @@ namespace Start
 				UnityEngine.StandIn.Assets.Register(prefab[0], () => MakePrefab(components[0], Array.ConvertAll(components[1..], GameType)));
 			}
 			UnityEngine.StandIn.Assets.Unlisted = Unlisted;
+			foreach (string[] music in ScreenMusic)
+			{
+				string clip = music[1];
+				UnityEngine.StandIn.Assets.Register("Music_PerFile_AssetBundle/" + clip, () => new AudioClip { name = clip, length = 180f });
+			}
 			SceneManager.LoadScene(BootSceneName, LoadSceneMode.Single);
 			FrameLoop.Step();
 			bool complete = MakeSceneObjects();
@@ -109,12 +123,26 @@ namespace Start
 					Wire(gameObject.AddComponent(type), 0);
 				}
 			}
+			var table = (System.Collections.IList)typeof(AudioManager).GetField("screenMusic", BindingFlags.Instance | BindingFlags.NonPublic)
+				.GetValue(loaded.Find(o => o.name == "AudioManager").GetComponent<AudioManager>());
+			Type info = table.GetType().GetGenericArguments()[0];
+			foreach (string[] music in ScreenMusic)
+			{
+				object entry = Activator.CreateInstance(info);
+				info.GetField("screenName").SetValue(entry, music[0]);
+				info.GetField("musicClip").SetValue(entry, music[1]);
+				info.GetField("initial").SetValue(entry, table.Count == 0);
+				info.GetField("fadeTime").SetValue(entry, 1f);
+				table.Add(entry);
+			}
 			foreach (GameObject gameObject in loaded)
 			{
 				gameObject.SetActive(true);
 			}
-			// The reset's object outlives the scenes the game loads after this one, so that a reset can start from any of them.
+			// The reset's object and the screen manager outlive the scenes the game loads after this one: a reset can start from
+			// any of them, and the screens of every scene go on the one stack whose pushes the audio manager and analytics follow.
 			UnityEngine.Object.DontDestroyOnLoad(loaded.Find(o => o.GetComponent<DordaLia.DordaLiaReset>() != null));
+			UnityEngine.Object.DontDestroyOnLoad(loaded.Find(o => o.GetComponent<ScreenManager>() != null));
 			return complete;
 		}
 

@@ -1,14 +1,25 @@
-// Stand-in for Unity's UnityEngine.AudioSource: holds its clip and settings; "playing" lasts the clip's length in game time; no sound.
+// Stand-in for Unity's UnityEngine.AudioSource: holds its clip and settings; "playing" lasts the clip's length in game time; no
+// sound: it prints what starts, what stops and what fades out (its volume down to 0).
 namespace UnityEngine
 {
 	public class AudioSource : Behaviour
 	{
 		float startedAt = -1f;
 		bool paused;
+		float level = 1f;
 
 		public AudioClip clip { get; set; }
 
-		public float volume { get; set; } = 1f;
+		public float volume
+		{
+			get { return level; }
+			set
+			{
+				if (level > 0f && value <= 0f && isPlaying)
+					Print("fades out");
+				level = value;
+			}
+		}
 
 		public float pitch { get; set; } = 1f;
 
@@ -42,6 +53,12 @@ namespace UnityEngine
 		{
 			startedAt = Time.time;
 			paused = false;
+			Print("plays");
+		}
+
+		void Print(string what)
+		{
+			System.Console.WriteLine("[audio] {0} {1} {2}", name, what, clip != null ? clip.name : "no clip");
 		}
 
 		public void Play(ulong delay)
@@ -51,6 +68,8 @@ namespace UnityEngine
 
 		public void Stop()
 		{
+			if (isPlaying)
+				Print("stops");
 			startedAt = -1f;
 			paused = false;
 		}

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Audio.AudioMixer: keeps the exposed float values set on it.
+// Stand-in for Unity's UnityEngine.Audio.AudioMixer: keeps the exposed float values set on it, printing each change.
 using System.Collections.Generic;
 
 namespace UnityEngine.Audio
@@ -9,6 +9,9 @@ namespace UnityEngine.Audio
 
 		public bool SetFloat(string name, float value)
 		{
+			float before;
+			if (!values.TryGetValue(name, out before) || before != value)
+				System.Console.WriteLine("[audio] mixer {0} = {1} dB", name, value);
 			values[name] = value;
 			return true;
 		}
