@@ -27,10 +27,16 @@ public partial class BlackcombAnalytics : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Lets the component start: Start() registers the listeners and marks it initialized.
+	/// Hands the events to Leanplum and the navigator analytics, starts the other analytics services, and lets the
+	/// component start: Start() registers the listeners and marks it initialized.
 	/// </summary>
 	public void InitializeAnalytics()
 	{
+		analyticsProvider = Singleton<LeanplumManager>.Instance;
+		navAnlyticsProvider = Singleton<NavigatorAnalytics>.Instance;
+		LornetroGoogleAnalytics.Create(LornetroAnalyticsSettings.GoogleAnalyticsAndroidTrackingCode, LornetroAnalyticsSettings.GoogleAnalyticsiOSTrackingCode, PlatformInfo.GetVersion());
+		LornetroAppsFlyer.Init(LornetroAnalyticsSettings.AppsFlyerAppId, LornetroAnalyticsSettings.AppsFlyerKey);
+		LornetroFacebookAnalytics.Init();
 		enabled = true;
 	}
 }

@@ -64,6 +64,27 @@ namespace LeanplumSDK
 			}
 		}
 
+		// Events, user attributes and funnel states are accepted and printed.
+		public static void Track(string eventName, double value, string info, IDictionary<string, object> parameters)
+		{
+			Console.WriteLine("[Leanplum] Track {0} {1} {2}{3}", eventName, value, info, Describe(parameters));
+		}
+
+		public static void SetUserAttributes(IDictionary<string, object> attributes)
+		{
+			Console.WriteLine("[Leanplum] SetUserAttributes{0}", Describe(attributes));
+		}
+
+		public static void AdvanceTo(string state, string info, IDictionary<string, object> parameters)
+		{
+			Console.WriteLine("[Leanplum] AdvanceTo {0} {1}{2}", state, info, Describe(parameters));
+		}
+
+		static string Describe(IDictionary<string, object> values)
+		{
+			return values == null ? "" : " " + JsonConvert.SerializeObject(values);
+		}
+
 		// The variables' values: with no component, all of them by name; else the value under that path.
 		public static object ObjectForKeyPath(params object[] components)
 		{

@@ -11,7 +11,7 @@ namespace TalviNia.Analytics
 	// (AddVariable) before Initialize, and read by name. Initialize starts the
 	// Leanplum SDK for the user; the values it fetches replace the defaults.
 	//
-	public class LeanplumManager : Singleton<LeanplumManager>
+	public class LeanplumManager : Singleton<LeanplumManager>, IAnalyticsProvider
 	{
 		public enum LeanplumMode
 		{
@@ -111,6 +111,26 @@ namespace TalviNia.Analytics
 		public void FlushEvents()
 		{
 			Leanplum.ForceContentUpdate(SetFetchedVariables);
+		}
+
+		public void ForceFlushEvents()
+		{
+			FlushEvents();
+		}
+
+		public void TrackEvent(string eventName, double value, string info, IDictionary<string, object> parameters)
+		{
+			Leanplum.Track(eventName, value, info, parameters);
+		}
+
+		public void SetUserAttributes(IDictionary<string, object> attributes)
+		{
+			Leanplum.SetUserAttributes(attributes);
+		}
+
+		public void AdvanceTo(string state, string info, IDictionary<string, object> parameters)
+		{
+			Leanplum.AdvanceTo(state, info, parameters);
 		}
 
 		private void SetFetchedVariables()
