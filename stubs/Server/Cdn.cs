@@ -2,6 +2,8 @@
 // bundle and the onboarding bundles that the game asks for, and those bundles, each sent with the header, block hashes and
 // checksum that the client's AssetBundleManager checks. The game's data files (DataScripts beside the program) are the
 // assets of the core onboarding bundle, packed as a zip (the AssetBundle stand-in's layout); the other bundles are blank.
+// The first send of the base bundle arrives with a corrupted block, as a bad transfer would: its block hash fails the
+// client's check and the client fetches it again.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,6 +27,8 @@ namespace StandInServer
 
 		public const string DataBundleName = "bundle_ui_core";
 		public const string DataAssetFolder = "WaterBoatResources/DataScripts/";
+
+		private static bool corruptedOnce;
 
 		static Cdn()
 		{
@@ -87,7 +91,14 @@ namespace StandInServer
 			byte[] content;
 			if (parts.Length == 2 && parts[1] == AssetBundleManager.BUNDLES_VERSION && bundles.TryGetValue(parts[0], out content))
 			{
-				GameServer.Write(response, 200, "application/octet-stream", Packed(content));
+				byte[] packed = Packed(content);
+				if (names[parts[0]] == BACaseAssets.BASE_BUNDLE_NAME && !corruptedOnce)
+				{
+					corruptedOnce = true;
+					packed[packed.Length - 1] ^= 0xff;
+					Console.WriteLine("[cdn] bundle " + names[parts[0]] + " sent with a corrupted block");
+				}
+				GameServer.Write(response, 200, "application/octet-stream", packed);
 				return;
 			}
 			GameServer.Write(response, 404, "text/plain", "not found");
