@@ -42,7 +42,8 @@ namespace Program.Tests
 			return packed.ToArray();
 		}
 
-		static HttpListener Cdn(int port, Dictionary<string, byte[]> files, List<string> asked)
+		// Each request of a path gets the next of its answers, the last one again once they run out.
+		static HttpListener Cdn(int port, Dictionary<string, byte[][]> files, List<string> asked)
 		{
 			HttpListener listener = new HttpListener();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
@@ -61,12 +62,15 @@ namespace Program.Tests
 						return;
 					}
 					string path = context.Request.Url.AbsolutePath;
+					int times;
 					lock (asked)
 					{
 						asked.Add(path);
+						times = asked.Count(p => p == path);
 					}
-					byte[] file;
-					context.Response.StatusCode = files.TryGetValue(path, out file) ? 200 : 404;
+					byte[][] answers;
+					byte[] file = files.TryGetValue(path, out answers) ? answers[Math.Min(times, answers.Length) - 1] : null;
+					context.Response.StatusCode = file != null ? 200 : 404;
 					file = file ?? new byte[0];
 					context.Response.ContentLength64 = file.Length;
 					context.Response.OutputStream.Write(file, 0, file.Length);
@@ -89,7 +93,7 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void BundleWhoseHeaderAndBlocksCheckOutIsWrittenToTheCacheAndFetchedOnce()
+		public void BundleCorruptedOnTheWayIsFetchedAgainThenWrittenToTheCacheAndNotFetchedAgain()
 		{
 			FrameLoop.Reset();
 			AssetBundleManager.Destroy();
@@ -98,7 +102,7 @@ namespace Program.Tests
 			byte[] bundle = Enumerable.Range(0, AssetBundleManager.BLOCK_HASH_BLOCKSIZE + 1000).Select(i => (byte)(i * 7)).ToArray();
 			int port = OnlineSession.FreePort();
 			List<string> asked = new List<string>();
-			HttpListener cdn = Cdn(port, new Dictionary<string, byte[]> { { "/bundles/aa11/v5", Packed(bundle, false, false) } }, asked);
+			HttpListener cdn = Cdn(port, new Dictionary<string, byte[][]> { { "/bundles/aa11/v5", new[] { Packed(bundle, false, true), Packed(bundle, false, false) } } }, asked);
 			try
 			{
 				string[] urls = { "http://127.0.0.1:" + port + "/bundles" };
@@ -111,7 +115,7 @@ namespace Program.Tests
 				Assert.Equal(bundle, File.ReadAllBytes(manager.GetBundlePath("aa11")));
 
 				Assert.True(Download(urls, bundles));
-				Assert.Equal(new[] { "/bundles/aa11/v5" }, asked);
+				Assert.Equal(new[] { "/bundles/aa11/v5", "/bundles/aa11/v5" }, asked);
 			}
 			finally
 			{
@@ -131,10 +135,10 @@ namespace Program.Tests
 			byte[] bundle = Enumerable.Range(0, 5000).Select(i => (byte)i).ToArray();
 			int port = OnlineSession.FreePort();
 			List<string> asked = new List<string>();
-			HttpListener cdn = Cdn(port, new Dictionary<string, byte[]>
+			HttpListener cdn = Cdn(port, new Dictionary<string, byte[][]>
 			{
-				{ "/b/head/v5", Packed(bundle, true, false) },
-				{ "/b/block/v5", Packed(bundle, false, true) }
+				{ "/b/head/v5", new[] { Packed(bundle, true, false) } },
+				{ "/b/block/v5", new[] { Packed(bundle, false, true) } }
 			}, asked);
 			try
 			{
