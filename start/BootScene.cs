@@ -40,20 +40,30 @@ namespace Start
 		};
 
 		// Prefabs whose class is not the one their name names: the game's own sign-in screen (with its e-mail login)
-		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it.
+		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it; the quest and team selection screens' list elements.
 		private static readonly Dictionary<string, string> PrefabClasses = new Dictionary<string, string>
 		{
 			{ "SocialWrapperLoginScreen", "BlackcombSocialWrapperLoginScreen" },
+			{ "ScrollableListItemLayout", "QuestListElement" },
+			{ "TeamSelectCharacterListElement", "CharacterListElement" }, { "TeamSelectTrooperListElement", "TrooperListElement" },
 		};
 
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
 		// manager cross-fades between two music sources; a list's menu has a button for each sort parameter (three at most);
-		// a character's basic info has a star for each star level (five at most).
+		// a character's basic info has a star for each star level (five at most); a quest's three objectives.
 		private static readonly Dictionary<string, int> Filled = new Dictionary<string, int>
 		{
 			{ "AudioManager.musicAudioSourceList", 2 },
 			{ "ScrollableListMenuWidget.sortingButtons", 3 },
 			{ "PlayerBasicInfo.stars", 5 },
+			{ "ObjectivesInfo.objectiveLabels", 3 }, { "ObjectivesInfo.objectiveStars", 3 },
+		};
+
+		// Serialized numbers a prefab sets where the code divides or multiplies by them: a scrollable list's cells, rows and
+		// the cells it keeps beyond the view.
+		private static readonly Dictionary<string, object> Values = new Dictionary<string, object>
+		{
+			{ "ScrollableList.cellWidth", 200f }, { "ScrollableList.cellHeight", 200f }, { "ScrollableList.rowColumnCount", 1 }, { "ScrollableList.listCacheElements", 1 },
 		};
 
 		// Objects a prefab holds inactive until the code shows them: a character's inventory tabs (none shows at first).
@@ -79,6 +89,12 @@ namespace Start
 				UnityEngine.StandIn.Assets.Register(prefab[0], () => MakePrefab(components[0], Array.ConvertAll(components[1..], GameType)));
 			}
 			UnityEngine.StandIn.Assets.Unlisted = Unlisted;
+			// Each scene the game loads holds its UI's root (NGUI's UIRoot).
+			SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				if (UIRoot.list.Count == 0)
+					new GameObject("UI Root").AddComponent<UIRoot>();
+			};
 			SceneManager.LoadScene(BootSceneName, LoadSceneMode.Single);
 			FrameLoop.Step();
 			bool complete = MakeSceneObjects();
@@ -135,6 +151,13 @@ namespace Start
 		private static void Wire(Component component, int depth)
 		{
 			Assembly game = typeof(GameLoader).Assembly;
+			// A team panel holds its six slots, in the team deck's order: three for Eddies, then three for allies.
+			for (int i = 0; component is TeamPanel && i < 6; i++)
+			{
+				Component slot = Part(Child(component, "TeamSlot" + i, false), typeof(TeamSlot), depth);
+				if (i < 3)
+					typeof(TeamSlot).GetField("slotType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(slot, Lornetro.SimAgentTypes.Eddie);
+			}
 			for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
 			{
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -142,6 +165,9 @@ namespace Start
 					int count;
 					if (Filled.TryGetValue(t.Name + "." + field.Name, out count))
 						Fill((System.Collections.IList)field.GetValue(component), component, field, count, depth);
+					object number;
+					if (Values.TryGetValue(t.Name + "." + field.Name, out number))
+						field.SetValue(component, Convert.ChangeType(number, field.FieldType));
 					RagTagAttribute ragTag = field.GetCustomAttribute<RagTagAttribute>();
 					if (field.IsInitOnly || !(ragTag != null || field.IsPublic || field.IsDefined(typeof(SerializeField), true)) || field.GetValue(component) != null)
 						continue;

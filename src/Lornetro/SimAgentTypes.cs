@@ -14,7 +14,7 @@ namespace Lornetro
         Eddie,
         Assassin,
         Conjuror,
-        Player = Primary,
-        Player1 = Primary,
+        Player = Eddie,
+        Player1 = Eddie,
     }
 }
