@@ -40,21 +40,24 @@ namespace Start
 		};
 
 		// Prefabs whose class is not the one their name names: the game's own sign-in screen (with its e-mail login)
-		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it.
+		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it; the quest and team selection screens' list elements.
 		private static readonly Dictionary<string, string> PrefabClasses = new Dictionary<string, string>
 		{
 			{ "SocialWrapperLoginScreen", "BlackcombSocialWrapperLoginScreen" },
+			{ "ScrollableListItemLayout", "QuestListElement" },
+			{ "TeamSelectCharacterListElement", "CharacterListElement" }, { "TeamSelectTrooperListElement", "TrooperListElement" },
 		};
 
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
 		// manager cross-fades between two music sources; a list's menu has a button for each sort parameter (three at most);
 		// a character's basic info has a star for each star level (five at most); the evolve panel shows the item and its
-		// evolution side by side, with up to three ingredients.
+		// evolution side by side, with up to three ingredients; a quest's three objectives.
 		private static readonly Dictionary<string, int> Filled = new Dictionary<string, int>
 		{
 			{ "AudioManager.musicAudioSourceList", 2 },
 			{ "ScrollableListMenuWidget.sortingButtons", 3 },
 			{ "PlayerBasicInfo.stars", InventoryTools.ITEM_MAX_STAR_LEVEL },
+			{ "ObjectivesInfo.objectiveLabels", 3 }, { "ObjectivesInfo.objectiveStars", 3 },
 			{ "EvolvePanelWidget.characterViewContainer", 2 }, { "EvolvePanelWidget.talismanViewContainer", 2 }, { "EvolvePanelWidget.plusIcons", 2 },
 			{ "EvolvePanelWidget.echoSlots", 3 }, { "EvolvePanelWidget.echoLabel", 3 }, { "EvolvePanelWidget.echoNameLabel", 3 },
 			{ "EvolvePanelWidget.runeSlots", 3 }, { "EvolvePanelWidget.runeLabel", 3 }, { "EvolvePanelWidget.runeNameLabel", 3 },
@@ -80,6 +83,7 @@ namespace Start
 			{ "ScrollableList.rowColumnCount", 1 },
 			{ "ScrollableList.cellWidth", 200f },
 			{ "ScrollableList.cellHeight", 200f },
+			{ "ScrollableList.listCacheElements", 1 },
 		};
 
 		// The audio manager's table of the screens' music (its prefab's list): the landing screen's first; the clips are blank
@@ -114,6 +118,12 @@ namespace Start
 				string clip = music[1];
 				UnityEngine.StandIn.Assets.Register("Music_PerFile_AssetBundle/" + clip, () => new AudioClip { name = clip, length = 180f });
 			}
+			// Each scene the game loads holds its UI's root (NGUI's UIRoot).
+			SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				if (UIRoot.list.Count == 0)
+					new GameObject("UI Root").AddComponent<UIRoot>();
+			};
 			SceneManager.LoadScene(BootSceneName, LoadSceneMode.Single);
 			FrameLoop.Step();
 			bool complete = MakeSceneObjects();
@@ -184,6 +194,13 @@ namespace Start
 		internal static void Wire(Component component, int depth)
 		{
 			Assembly game = typeof(GameLoader).Assembly;
+			// A team panel holds its six slots, in the team deck's order: three for Eddies, then three for allies.
+			for (int i = 0; component is TeamPanel && i < 6; i++)
+			{
+				Component slot = Part(Child(component, "TeamSlot" + i, false), typeof(TeamSlot), depth);
+				if (i < 3)
+					typeof(TeamSlot).GetField("slotType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(slot, Lornetro.SimAgentTypes.Eddie);
+			}
 			for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
 			{
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -191,9 +208,9 @@ namespace Start
 					int count;
 					if (Filled.TryGetValue(t.Name + "." + field.Name, out count))
 						Fill((System.Collections.IList)field.GetValue(component), component, field, count, depth);
-					object set;
-					if (Values.TryGetValue(t.Name + "." + field.Name, out set))
-						field.SetValue(component, set);
+					object number;
+					if (Values.TryGetValue(t.Name + "." + field.Name, out number))
+						field.SetValue(component, Convert.ChangeType(number, field.FieldType));
 					if (Sized.TryGetValue(t.Name + "." + field.Name, out count))
 						field.SetValue(component, Array.CreateInstance(field.FieldType.GetElementType(), count));
 					RagTagAttribute ragTag = field.GetCustomAttribute<RagTagAttribute>();
