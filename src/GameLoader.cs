@@ -331,9 +331,11 @@ public partial class GameLoader : AsyncLoader
             Enqueue(InvokeLoginFlow(), 15);
             Enqueue(InitializeBlackcombAnalytics(), 16);
             Enqueue(LoadTuningData(), 20);
+            ScriptableObjectDatabase.Instance.Initialize(TunableScriptableObjectDatabase.Instance);
+            ScriptableObjectDatabase.RegisterForPreloading(true);
             Enqueue(ScriptableObjectDatabase.Instance.BuildDatabase(), 22);
             Enqueue(LoadAllTunableScriptableObjects(), 24);
-            Enqueue(LoadSimData(), 25);
+            Enqueue(LoadSimData(), 21);
             Enqueue(BlackcombLoginFlow.Instance.BlackcombStart(), 26);
             Enqueue(ResetSleepSetting(), 29);
             Enqueue(WaitForOnboardinbBundleDownloadToFinish(), 30);
@@ -871,6 +873,7 @@ public partial class GameLoader : AsyncLoader
                 // Load all character scriptable objects
                 Singleton<CharacterActionVisualDataManager>.Create();
             }
+            TunableScriptableObjectDatabase.Instance.RegisterScriptableObjectManifest(ScriptableObjectDatabase.Instance, DataManager);
 
             yield break;
         }

@@ -48,12 +48,14 @@ namespace Start
 
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
 		// manager cross-fades between two music sources; a list's menu has a button for each sort parameter (three at most);
-		// a character's basic info has a star for each star level (five at most).
+		// a character's basic info has a star for each star level (five at most); the battle's swapper has an avatar for each
+		// of the team's three heroes.
 		private static readonly Dictionary<string, int> Filled = new Dictionary<string, int>
 		{
 			{ "AudioManager.musicAudioSourceList", 2 },
 			{ "ScrollableListMenuWidget.sortingButtons", 3 },
 			{ "PlayerBasicInfo.stars", 5 },
+			{ "PlayerSwapper.playerSwapperElements", 3 },
 		};
 
 		// Objects a prefab holds inactive until the code shows them: a character's inventory tabs (none shows at first).
@@ -382,6 +384,13 @@ namespace Start
 				part = child.AddComponent(type);
 				if (depth < 3)
 					Wire(part, depth + 1);
+				// A progress bar (or slider) in a prefab lays its fill sprite on its background sprite.
+				UIProgressBar bar = part as UIProgressBar;
+				if (bar != null)
+				{
+					bar.foregroundWidget = (UIWidget)Part(Child(bar, "Foreground", false), typeof(UISprite), depth);
+					bar.backgroundWidget = (UIWidget)Part(Child(bar, "Background", false), typeof(UISprite), depth);
+				}
 			}
 			return part;
 		}

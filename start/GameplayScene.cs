@@ -20,7 +20,7 @@ namespace Start
 			new[] { "ScenarioManager", "ScenarioManager" },
 			new[] { "BlackUnitySim", "BlackUnitySim" },
 			new[] { "GameplayInputManager", "GameplayInputManager", "TargetPicker" },
-			new[] { "InteractionManager", "InteractionManager" },
+			new[] { "InteractionManager", "InteractionManager", "InteractionHintSystem" },
 			new[] { "TimeShifter", "TimeShifter" },
 			new[] { "VFXManager", "PathologicalGames.SpawnPool", "VFXManager" },
 			new[] { "AutoplayManager", "AutoplayManager" },
@@ -31,6 +31,8 @@ namespace Start
 		public static void Register()
 		{
 			SceneManager.Content = Make;
+			Func<string, Type, UnityEngine.Object> unlisted = UnityEngine.StandIn.Assets.Unlisted;
+			UnityEngine.StandIn.Assets.Unlisted = (path, type) => path.StartsWith(ScriptableObjects) ? ScriptableObjectAsset(path) : unlisted(path, type);
 			// The battle screen's interaction visualisation, which it takes by the game's hidden name.
 			UnityEngine.StandIn.Assets.Register(online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("", 9415),
 				() => BootScene.MakePrefab("InteractionVisualisation", typeof(InteractionVisualisation)));
@@ -39,14 +41,77 @@ namespace Start
 				// The special bars fill a sprite that pulses (a tween) once the bar is full.
 				GameObject prefab = BootScene.MakePrefab("GameplayScreen", typeof(GameplayScreen));
 				foreach (UIProgressBar bar in prefab.GetComponentsInChildren<UIProgressBar>(true))
+					bar.foregroundWidget.gameObject.AddComponent<TweenAlpha>().enabled = false;
+				// Each agent's info panel (health bar) is the default world panel.
+				InfoPanelController infoPanels = prefab.GetComponent<GameplayScreen>().InfoPanelController;
+				var panels = (List<InfoPanelController.PanelDef>)typeof(InfoPanelController).GetField("panelDefinitions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(infoPanels);
+				panels.Add(new InfoPanelController.PanelDef { panelPrefab = BootScene.MakePrefab("AgentInfoPanelWorld", typeof(AgentInfoPanelWorld)) });
+				// The battle's kickers: labels that rise and fade (the damage's counts up to its value).
+				TextKickers kickers = prefab.GetComponentInChildren<TextKickers>(true);
+				foreach (FieldInfo field in typeof(TextKickers).GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
 				{
-					GameObject foreground = new GameObject("Foreground");
-					foreground.transform.SetParent(bar.transform, false);
-					bar.foregroundWidget = foreground.AddComponent<UISprite>();
-					foreground.AddComponent<TweenAlpha>().enabled = false;
+					if (field.FieldType == typeof(Transform) && field.Name.EndsWith("Prefab") || field.Name.Contains("Prefab_"))
+						field.SetValue(kickers, Kicker(field.Name, field.Name == "damageLabelPrefab"));
 				}
+				// The screen fades in from black as the battle starts (FadeFromBlack).
+				prefab.transform.Find("BackgroundFade").gameObject.AddComponent<TweenAlpha>().enabled = false;
 				return prefab;
 			});
+		}
+
+		// Where the game's asset manifest lists the scriptable objects that the data names.
+		private const string ScriptableObjects = "Assets/ScriptableObjects/";
+
+		/// <summary>
+		/// A battle's scriptable object, blank art as the data names it: an ability's or effect's object of the class the
+		/// data gives, holding its data and, for an interaction, its interaction's blank data (its timing's defaults); a
+		/// character's object with a blank model, whose animator plays nothing.
+		/// </summary>
+		private static UnityEngine.Object ScriptableObjectAsset(string path)
+		{
+			string name = path.Substring(path.LastIndexOf('/') + 1);
+			if (path.Contains("/Characters/"))
+			{
+				CharacterScriptableObject character = ScriptableObject.CreateInstance<CharacterScriptableObject>();
+				character.name = name;
+				character.modelPrefab = UnityEngine.StandIn.Assets.NewPrefab(name);
+				character.modelPrefab.AddComponent<Animator>().runtimeAnimatorController = new AnimatorOverrideController();
+				character.modelPrefab.AddComponent<CharacterAnimator>();
+				return character;
+			}
+			foreach (Lornetro.SimDataTypes type in new[] { Lornetro.SimDataTypes.Actions, Lornetro.SimDataTypes.Effects })
+			{
+				foreach (Lornetro.SimTunableObject tunable in GameLoader.DataManager.GetAllTunableObjectsOfType(type).Values)
+				{
+					if (tunable.tunableScriptableObject != name)
+						continue;
+					TunableScriptableObject asset = (TunableScriptableObject)ScriptableObject.CreateInstance(BootScene.GameType(tunable.scriptableObjectType));
+					asset.name = name;
+					asset.SetTunableObject(tunable);
+					InteractionEventScriptableObject interaction = asset as InteractionEventScriptableObject;
+					if (interaction != null)
+						interaction.interactionData = (InteractionData)ScriptableObject.CreateInstance(InteractionManager.GetInteractionInfoFromEnumType(interaction.interactionType).dataType);
+					return asset;
+				}
+			}
+			return null;
+		}
+
+		// A kicker's prefab: a label that rises and fades; a damage kicker's label counts up to the one it shows.
+		private static Transform Kicker(string name, bool counting)
+		{
+			GameObject kicker = UnityEngine.StandIn.Assets.NewPrefab(name);
+			kicker.AddComponent<UILabel>();
+			kicker.AddComponent<TweenPosition>();
+			kicker.AddComponent<TweenAlpha>();
+			if (counting)
+			{
+				GameObject count = new GameObject("Count");
+				count.transform.SetParent(kicker.transform, false);
+				count.AddComponent<UILabel>();
+				count.AddComponent<BlackCountingLabel>().targetLabel = kicker.GetComponent<UILabel>();
+			}
+			return kicker.transform;
 		}
 
 		private static void Make(Scene scene)
@@ -67,6 +132,17 @@ namespace Start
 			ScenarioManager scenario = (ScenarioManager)components.Find(c => c is ScenarioManager);
 			scenario.camerasPrefab = BootScene.MakePrefab("Cameras", typeof(Lornetro.CameraManager));
 			scenario.slotsPrefab = BootScene.MakePrefab("Slots", typeof(Lornetro.SlotsContainer));
+			// The target picker's markers for the selected ally and enemy.
+			Component picker = components.Find(c => c is TargetPicker);
+			foreach (string marker in new[] { "selectedTargetAllyPrefab", "selectedTargetEnemyPrefab", "selectedXLTargetEnemyPrefab" })
+				typeof(TargetPicker).GetField(marker).SetValue(picker, BootScene.MakePrefab(marker, typeof(SelectorIndicator)));
+			// Each agent's interaction has its hint (a blank one for a single tap).
+			((InteractionHintSystem)components.Find(c => c is InteractionHintSystem)).hintData = new[] { new InteractionHintData { interactionType = InteractionType.TAP_SINGLE } };
+			// The screens sit under the UI's root.
+			if (ScreenManager.Instance.GetComponent<UIRoot>() == null)
+				ScreenManager.Instance.gameObject.AddComponent<UIRoot>();
+			// A player's build: the interactions' debug timeline stays hidden.
+			((InteractionManager)components.Find(c => c is InteractionManager)).showDebug = false;
 			foreach (Lornetro.SimTunableObject battle in GameLoader.DataManager.GetAllTunableObjectsOfType(Lornetro.SimDataTypes.QuestBattle).Values)
 			{
 				string arena = ((Lornetro.SimQuestBattleDefinition)battle).battleArena;

@@ -166,7 +166,7 @@ namespace Start
 		private static void Tap(string name)
 		{
 			Component target = (Component)Control<UIButton>(name) ?? (Component)Control<UIToggle>(name) ?? Control<Transform>(name);
-			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick")))
+			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick") || Messages.Has(script, "OnPress", 1)))
 			{
 				Debug.Log("[start] no active button " + name + " on the screen");
 				return;
@@ -254,6 +254,8 @@ namespace Start
 						Debug.Log("  toggle " + NameOf(toggle) + (toggle.value ? ": on" : ": off"));
 					else if (input != null)
 						Debug.Log("  input " + NameOf(input) + ": " + input.value);
+					else if (part is PressAndHoldButton)
+						Debug.Log("  button " + NameOf(part));
 					else if (slider != null)
 						Debug.Log("  slider " + NameOf(slider) + ": " + slider.value.ToString(CultureInfo.InvariantCulture));
 					else if (list != null)

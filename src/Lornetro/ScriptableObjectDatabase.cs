@@ -76,7 +76,7 @@ namespace Lornetro
                             //don't load src or tables as scriptable objects
                             if (!path.Contains("src/") && !path.Contains("tables/"))
                             {
-                                hashId = path.ToLower().GetHashCode();
+                                hashId = Path.GetFileNameWithoutExtension(path).ToLower().GetHashCode();
                                 if (!soByNameHash.ContainsKey(hashId))
                                 {
                                     soByNameHash.Add(hashId, new ScriptableObjectInfo(path, so));

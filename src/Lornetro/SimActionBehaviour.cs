@@ -95,7 +95,7 @@ namespace Lornetro
 
         protected void AddEventActionInvoke(BlackSimManager simManager)
         {
-            BlackSimEvent simEvent = new BlackSimEvent(BlackSimEvent.Type.ActionInvoke, GetSourceAgent(simManager), GetSourceTargetAgent(simManager), id);
+            BlackSimEvent simEvent = new BlackSimEvent(BlackSimEvent.Type.ActionInvoke, GetAffectedAgent(simManager), GetAffectedTargetAgent(simManager), id);
             simEvent.iData = new int[] { id, instance.sourceAnimationTriggerId, (int)actionCategory, (int)eventTimePeriod };
             simManager.AddSimEvent(simEvent);
         }
@@ -103,7 +103,8 @@ namespace Lornetro
         public override void OnExpire(BlackSimManager simManager)
         {
             base.OnExpire(simManager);
-            BlackSimEvent simEvent = new BlackSimEvent(BlackSimEvent.Type.ActionExpire, GetSourceAgent(simManager), GetSourceTargetAgent(simManager), id);
+            BlackSimEvent simEvent = new BlackSimEvent(BlackSimEvent.Type.ActionExpire, GetAffectedAgent(simManager), GetAffectedAgent(simManager), id);
+            simEvent.iData = new int[] { instanceId };
             simManager.AddSimEvent(simEvent);
         }
     }

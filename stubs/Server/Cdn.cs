@@ -1,7 +1,8 @@
 // Stand-in for the game's server: the CDN files that the client downloads - the asset bundle manifest, listing the base
 // bundle and the onboarding bundles that the game asks for, and those bundles, each sent with the header, block hashes and
 // checksum that the client's AssetBundleManager checks. The game's data files (DataScripts beside the program) are the
-// assets of the core onboarding bundle, packed as a zip (the AssetBundle stand-in's layout); the other bundles are blank.
+// assets of the core onboarding bundle, packed as a zip (the AssetBundle stand-in's layout); the other bundles are blank
+// (the base bundle lists the scriptable objects that the data names: blank art, which the host answers for).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,6 +15,7 @@ using System.Security.Cryptography;
 using System.Text;
 using blackcomb.common.services.hash;
 using JalleMex;
+using Lornetro;
 
 namespace StandInServer
 {
@@ -25,6 +27,7 @@ namespace StandInServer
 
 		public const string DataBundleName = "bundle_ui_core";
 		public const string DataAssetFolder = "WaterBoatResources/DataScripts/";
+		public const string ScriptableObjectFolder = "Assets/ScriptableObjects/";
 
 		static Cdn()
 		{
@@ -35,10 +38,31 @@ namespace StandInServer
 			{
 				var paths = new List<string>();
 				byte[] content = name == DataBundleName ? DataBundle(paths) : Encoding.UTF8.GetBytes("blank placeholder bundle " + name);
+				if (name == BACaseAssets.BASE_BUNDLE_NAME)
+					paths.AddRange(ScriptableObjects());
 				string sha1 = Convert.ToHexString(SHA1.HashData(content)).ToLowerInvariant();
 				bundles[sha1] = content;
 				names[sha1] = name;
 				assets[sha1] = paths;
+			}
+		}
+
+		// The scriptable objects the data names (the abilities' and effects', the characters'), blank art in the base bundle.
+		private static IEnumerable<string> ScriptableObjects()
+		{
+			SimDataManager data = ServerData.Load();
+			foreach (SimDataTypes type in new[] { SimDataTypes.Actions, SimDataTypes.Effects })
+			{
+				foreach (SimTunableObject tunable in data.GetAllTunableObjectsOfType(type).Values)
+				{
+					if (!string.IsNullOrEmpty(tunable.tunableScriptableObject))
+						yield return ScriptableObjectFolder + "Abilities/" + tunable.tunableScriptableObject + ".asset";
+				}
+			}
+			foreach (SimCharacterDefinition character in data.GetAllTunableObjectsOfType(SimDataTypes.Characters).Values)
+			{
+				if (!string.IsNullOrEmpty(character.characterScriptableObject))
+					yield return ScriptableObjectFolder + "Characters/" + character.characterScriptableObject + ".asset";
 			}
 		}
 
@@ -76,7 +100,7 @@ namespace StandInServer
 					xml.Append("<Bundle name=\"" + names[bundle.Key] + "\" sha1=\"" + bundle.Key + "\" size=\"" + (bundle.Value.Length + 1023) / 1024 + "\">");
 					foreach (string path in assets[bundle.Key])
 					{
-						xml.Append("<Asset path=\"" + SecurityElement.Escape(path) + "\" type=\"TextAsset\" />");
+						xml.Append("<Asset path=\"" + SecurityElement.Escape(path) + "\" type=\"" + (path.StartsWith(ScriptableObjectFolder) ? "ScriptableObject" : "TextAsset") + "\" />");
 					}
 					xml.Append("</Bundle>");
 				}

@@ -31,9 +31,9 @@ namespace UnityEngine.StandIn
 			return found;
 		}
 
-		public static bool Has(MonoBehaviour target, string name)
+		public static bool Has(MonoBehaviour target, string name, int argCount = 0)
 		{
-			return Find(target.GetType(), name, 0) != null;
+			return Find(target.GetType(), name, argCount) != null;
 		}
 
 		// Calls the message if the script has it; exceptions are logged as Unity does.
