@@ -51,13 +51,15 @@ namespace Start
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
 		// manager cross-fades between two music sources; a list's menu has a button for each sort parameter (three at most);
 		// a character's basic info has a star for each star level (five at most); the evolve panel shows the item and its
-		// evolution side by side, with up to three ingredients; a quest's three objectives.
+		// evolution side by side, with up to three ingredients; a quest's three objectives; the battle's swapper has an
+		// avatar for each of the team's three heroes.
 		private static readonly Dictionary<string, int> Filled = new Dictionary<string, int>
 		{
 			{ "AudioManager.musicAudioSourceList", 2 },
 			{ "ScrollableListMenuWidget.sortingButtons", 3 },
 			{ "PlayerBasicInfo.stars", InventoryTools.ITEM_MAX_STAR_LEVEL },
 			{ "ObjectivesInfo.objectiveLabels", 3 }, { "ObjectivesInfo.objectiveStars", 3 },
+			{ "PlayerSwapper.playerSwapperElements", 3 },
 			{ "EvolvePanelWidget.characterViewContainer", 2 }, { "EvolvePanelWidget.talismanViewContainer", 2 }, { "EvolvePanelWidget.plusIcons", 2 },
 			{ "EvolvePanelWidget.echoSlots", 3 }, { "EvolvePanelWidget.echoLabel", 3 }, { "EvolvePanelWidget.echoNameLabel", 3 },
 			{ "EvolvePanelWidget.runeSlots", 3 }, { "EvolvePanelWidget.runeLabel", 3 }, { "EvolvePanelWidget.runeNameLabel", 3 },
@@ -464,6 +466,13 @@ namespace Start
 				part = child.AddComponent(type);
 				if (depth < 3)
 					Wire(part, depth + 1);
+				// A progress bar (or slider) in a prefab lays its fill sprite on its background sprite.
+				UIProgressBar bar = part as UIProgressBar;
+				if (bar != null)
+				{
+					bar.foregroundWidget = (UIWidget)Part(Child(bar, "Foreground", false), typeof(UISprite), depth);
+					bar.backgroundWidget = (UIWidget)Part(Child(bar, "Background", false), typeof(UISprite), depth);
+				}
 			}
 			return part;
 		}

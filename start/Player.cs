@@ -177,7 +177,7 @@ namespace Start
 		{
 			// Else an object of the scene outside the screens (a map's node), as the event camera hits it.
 			Component target = (Component)Control<UIButton>(name) ?? (Component)Control<UIToggle>(name) ?? Control<Transform>(name) ?? GameObject.Find(name)?.transform;
-			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick")))
+			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick") || Messages.Has(script, "OnPress", 1)))
 			{
 				Debug.Log("[start] no active button " + name + " on the screen");
 				return;
@@ -265,6 +265,8 @@ namespace Start
 						Debug.Log("  toggle " + NameOf(toggle) + (toggle.value ? ": on" : ": off"));
 					else if (input != null)
 						Debug.Log("  input " + NameOf(input) + ": " + input.value);
+					else if (part is PressAndHoldButton)
+						Debug.Log("  button " + NameOf(part));
 					else if (slider != null)
 						Debug.Log("  slider " + NameOf(slider) + ": " + slider.value.ToString(CultureInfo.InvariantCulture));
 					else if (list != null)
