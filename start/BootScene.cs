@@ -40,10 +40,12 @@ namespace Start
 		};
 
 		// Prefabs whose class is not the one their name names: the game's own sign-in screen (with its e-mail login)
-		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it.
+		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it. The sell list's element is an
+		// item element under the name the sell list spawns it by.
 		private static readonly Dictionary<string, string> PrefabClasses = new Dictionary<string, string>
 		{
 			{ "SocialWrapperLoginScreen", "BlackcombSocialWrapperLoginScreen" },
+			{ "이마탁＂", "ItemListElement" },
 		};
 
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio

@@ -18,7 +18,7 @@ namespace Start
 	/// </summary>
 	public static class Player
 	{
-		public const string Commands = "tap NAME | type NAME TEXT | back | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | quit";
+		public const string Commands = "tap NAME [N] | type NAME TEXT | back | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | quit";
 
 		/// <summary>Runs the game until the input ends, `quit`, or the game quits.</summary>
 		public static void Play(TextReader input)
@@ -143,15 +143,21 @@ namespace Start
 			return tag != null ? tag.m_Tag : component.name;
 		}
 
-		// The active component of that type and name on the screens shown, the topmost screen first.
+		// The active component of that type and name on the screens shown, the topmost screen first; "NAME N" is the Nth
+		// of them (a list's elements share a name).
 		private static T Control<T>(string name) where T : Component
 		{
+			int nth = 1, space = name.LastIndexOf(' ');
+			if (space > 0 && int.TryParse(name.Substring(space + 1), out nth))
+				name = name.Substring(0, space);
+			else
+				nth = 1;
 			List<UIScreen> shown = Shown();
 			for (int i = shown.Count - 1; i >= 0; i--)
 			{
 				foreach (T control in shown[i].GetComponentsInChildren<T>())
 				{
-					if (NameOf(control) == name)
+					if (NameOf(control) == name && --nth == 0)
 						return control;
 				}
 			}
