@@ -41,11 +41,13 @@ namespace Start
 
 		// Prefabs whose class is not the one their name names: the game's own sign-in screen (with its e-mail login)
 		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it; the quest and team selection screens' list elements.
+		// The sell list's element is an item element under the name the sell list spawns it by.
 		private static readonly Dictionary<string, string> PrefabClasses = new Dictionary<string, string>
 		{
 			{ "SocialWrapperLoginScreen", "BlackcombSocialWrapperLoginScreen" },
 			{ "ScrollableListItemLayout", "QuestListElement" },
 			{ "TeamSelectCharacterListElement", "CharacterListElement" }, { "TeamSelectTrooperListElement", "TrooperListElement" },
+			{ "이마탁＂", "ItemListElement" },
 		};
 
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
