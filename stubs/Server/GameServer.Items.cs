@@ -56,7 +56,7 @@ namespace StandInServer
 				resp.teamDecksResponse.defaultTabsByGameplayMode[decks.Key] = defaultDecks[decks.Key];
 			}
 			resp.sacrificeData = SacrificeData;
-			resp.startDailyRewardsResponse = new StartDailyRewardsResponse { cacheUpdateData = Catalog.DailyRewardCalendar(), userState = DailyRewardState(0, false, lastLoginLocalDay), txOutputs = new ItemTxResponse.TxOutputDTO[0] };
+			resp.startDailyRewardsResponse = CollectDailyReward(req != null && req.startDailyRewardRequest != null ? req.startDailyRewardRequest.loginLocalTime : DateTime.Now);
 			if (req != null && req.dataSync)
 			{
 				resp.dataSyncResult = new Dictionary<string, string> { { "receipts", JSON.Dump(Receipts, EncodeOptions.NoTypeHints) } };
@@ -295,27 +295,13 @@ namespace StandInServer
 			return new DRUserStateDTO { policy_id = Catalog.DailyRewardPolicy, loginSequence = loginSequence, missedDays = missedDays, streakBroken = streakBroken, meta = "{}", lastLoginLocalTime = lastLogin };
 		}
 
-		// The first login of each local day collects the calendar's reward for the streak's day; a missed day starts the
-		// streak again, and a finished calendar starts over.
+		// The tutorials the client reports done, then the day's reward where the player may collect it (Daily.cs).
 		private object DailyRewards(Route route, object request, object response)
 		{
 			BlackcombDailyRewardsRequest req = (BlackcombDailyRewardsRequest)request;
 			BlackcombDailyRewardsResponse resp = (BlackcombDailyRewardsResponse)response;
-			StartDailyRewardsResponse rewards = resp.dailyRewardsResponse;
-			DateTime today = req.dailyRewardsRequest.loginLocalTime.Date;
-			int missedDays = lastLoginLocalDay.HasValue ? Math.Max(0, (int)(today - lastLoginLocalDay.Value).TotalDays - 1) : 0;
-			bool collect = !lastLoginLocalDay.HasValue || today > lastLoginLocalDay.Value;
-			rewards.txOutputs = new ItemTxResponse.TxOutputDTO[0];
-			if (collect)
-			{
-				loginSequence = missedDays > 0 || loginSequence >= Catalog.DailyRewards.Length ? 1 : loginSequence + 1;
-				lastLoginLocalDay = today;
-				long[] reward = Catalog.DailyRewards[loginSequence - 1];
-				rewards.txOutputs = new[] { Player.Grant(reward[0], (int)reward[1]) };
-				AdvanceChallenges(ChallengeTypes.COLLECT_DAILY_REWARD);
-			}
-			rewards.cacheUpdateData = Catalog.DailyRewardCalendar();
-			rewards.userState = DailyRewardState(missedDays, collect && missedDays > 0, req.dailyRewardsRequest.loginLocalTime);
+			CompleteTutorials(req.tutorialDTO);
+			resp.dailyRewardsResponse = CollectDailyReward(req.dailyRewardsRequest.loginLocalTime);
 			resp.player = Player.PlayerDto();
 			return resp;
 		}

@@ -204,6 +204,7 @@ namespace StandInServer
 				repCharacterSequence = RepCharacterSequence,
 				activeQuestId = ActiveQuestId,
 				versions = string.Empty,
+				canCollectDailyRewards = BlackcombPlayerHelper.AreMandatoryTutorialsCompleted(Progress),
 				newPlayerRewardVersion = 1,
 				newPlayerRewardCollectionSeq = NewPlayerRewardSeq,
 				newPlayerFirstCollection = NewPlayerFirstCollection,

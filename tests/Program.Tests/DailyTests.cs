@@ -7,54 +7,69 @@ using blackcomb.common.services.tutorial;
 using blackcomb.client.services;
 using blackcomb.common.services;
 using online.client.cache;
+using online.client.services.dailyrewards;
+using online.common.services.dailyrewards;
+using online.common.services.itemtx;
+using Lornetro;
 using online.common.services.photon;
 using TalviNia.Analytics;
 using UnityEngine;
-using StandInServer;
 using Xunit;
 
 namespace Program.Tests
 {
 	public class DailyTests
 	{
+		// The daily rewards as the login flow and the tutorials' end ask for them: nothing before the mandatory tutorials;
+		// after them the day's first start lands the day's reward of the server's calendar, once.
 		[Fact]
-		public void DailyRewardsManagerCollectsTheDaysRewardOnce()
+		public void AfterTheMandatoryTutorialsTheDaysRewardLandsOnceADay()
 		{
 			using (StandInGame game = new StandInGame())
 			{
 				ScreenManager.ResetStaticVariables();
 				LeanplumManager.ResetStaticVariables();
-				Singleton<LeanplumManager>.Instance.AddVariable(AuthenticatePhotonClientResponse.StopAllConnections("", 7623), "true", null);
-				Singleton<LeanplumManager>.Instance.Initialize("app", "key", "1", LeanplumManager.LeanplumMode.Development, game.Server.Player.UserId, false);
+				Singleton<LeanplumManager>.Instance.Initialize("app", "key", "1", LeanplumManager.LeanplumMode.Development, game.Server.Player.UserId, true);
 				ServiceLocator.Unregister<BlackcombTutorialManager>();
 				ServiceLocator.Register(new GameObject("tutorial").AddComponent<BlackcombTutorialManager>());
-				BlackcombInputManager input = new BlackcombInputManager();
 				ServiceLocator.Unregister<BlackcombInputManager>();
-				ServiceLocator.Register(input);
+				ServiceLocator.Register(new BlackcombInputManager());
+				DailyRewardsCache cache = game.Client.DailyRewardsClient.cache;
+				Func<BlackcombStartResponse> start = () =>
+				{
+					BlackcombStartResponse resp = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
+					game.Client.PlayerClient.Update(resp.player);
+					game.Client.ItemTxClient.CacheItemTxData(resp.startItemTxResponse);
+					game.Client.DailyRewardsClient.Start(resp.startDailyRewardsResponse);
+					game.Manager.SetDailyRewardsResponse(resp.startDailyRewardsResponse);
+					return resp;
+				};
 				try
 				{
-					BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
-					game.Client.PlayerClient.Update(start.player);
-
-					online.common.services.itemtx.ItemInstanceDTO gold = game.Server.Player.Items.Single(i => i.itemDef_id == Catalog.DailyRewards[0][0]);
-					int before = gold.quantity;
+					start();
 					BlackcombDailyRewardsManager rewards = new BlackcombDailyRewardsManager();
 					Assert.True(rewards.IsBlackcombDailyRewardsAvailable);
 					rewards.TryStartDailyRewards();
-					Assert.True(rewards.IsWaitingForResponse);
-					Assert.False(input.IsEnabled);
 					StandInGame.RunUntil(() => !rewards.IsWaitingForResponse);
-					Assert.True(input.IsEnabled);
-					Assert.Null(ScreenManager.Instance.GetTopScreen());
-					Assert.Same(game.Client.DailyRewardsClient.cache.UserState, game.Manager.LatestDailyRewardsResponse.userState);
-					Assert.True(game.Client.DailyRewardsClient.cache.rewardWasCollected);
-					Assert.Equal(1, game.Client.DailyRewardsClient.cache.UserState.loginSequence);
-					Assert.Equal(before + Catalog.DailyRewards[0][1], gold.quantity);
+					Assert.False(cache.rewardWasCollected);
 
+					// The mandatory tutorials done, as their match reported them.
+					game.Server.Player.Progress = GlobalVars.MandatoryTutorialIndex.ToString();
+					Func<long, int> held = itemDefId => game.Server.Player.Items.Where(i => i.itemDef_id == itemDefId).Sum(i => i.quantity);
+					var before = game.Server.Player.Items.ToDictionary(i => i.itemDef_id, i => held(i.itemDef_id));
+					start();
+					Assert.True(game.Client.PlayerClient.Player.canCollectDailyRewards);
+					Assert.True(cache.rewardWasCollected);
+					DRSequenceDTO today = cache.GetAllSequencesForPolicy(cache.UserState.policy_id).Single(s => s.streakSequence == cache.UserState.loginSequence);
+					ItemTxParamDTO reward = game.Client.ItemTxClient.GetItemTxParamsFromItemTxId(today.reward_itemTx_id.Value).Single();
+					Assert.Equal(before[reward.in_ItemDef_id] + reward.outChangeQuantity, held(reward.in_ItemDef_id));
+					Assert.Equal(held(reward.in_ItemDef_id), game.Client.ItemTxClient.GetItemDefQuantity(reward.in_ItemDef_id));
+
+					start();
 					rewards.TryStartDailyRewards();
-					StandInGame.RunUntil(() => !rewards.IsWaitingForResponse);
-					Assert.False(game.Client.DailyRewardsClient.cache.rewardWasCollected);
-					Assert.Equal(before + Catalog.DailyRewards[0][1], gold.quantity);
+					Assert.False(rewards.IsWaitingForResponse);
+					Assert.False(cache.rewardWasCollected);
+					Assert.Equal(before[reward.in_ItemDef_id] + reward.outChangeQuantity, held(reward.in_ItemDef_id));
 				}
 				finally
 				{
