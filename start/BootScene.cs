@@ -91,6 +91,23 @@ namespace Start
 			new[] { "GachaScreen", "Music_Gacha" },
 		};
 
+		// Prefabs that a field names and whose scripts the code picks by type (not GetComponent<T>): the store's tiles, each
+		// with the standard decorator that shows its item (its decorators) and the tile's script.
+		private static readonly Dictionary<string, string[]> PrefabParts = new Dictionary<string, string[]>
+		{
+			{ "StoreScreenPopulator.storeTileStamina", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemStamina" } },
+			{ "StoreScreenPopulator.storeTileIAP", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemIAP" } },
+			{ "StoreScreenPopulator.storeTileVC", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemVirtualCurrency" } },
+			{ "StoreScreenPopulator.storeTileIAPTimed", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemIAPTimed" } },
+		};
+
+		// Tab bars whose tabs the prefab holds (TabsItems.UpdateItems reads them), with as many tabs as the screen has
+		// panels: the challenges screen's daily challenges, missions and achievements.
+		private static readonly Dictionary<string, int> Tabs = new Dictionary<string, int>
+		{
+			{ "DailyChallengesScreen.tabsItems", Enum.GetValues(typeof(TabTypeIndex)).Length },
+		};
+
 		// The scene the game starts in, as BlackcombScreenManager names it.
 		private const string BootSceneName = "InitialLoadBlackcomb";
 
@@ -207,7 +224,10 @@ namespace Start
 					bool prefab = ragTag == null && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
 					string name = ragTag != null ? ragTag.Tag : field.Name;
 					object value = null;
-					if (type == typeof(GameObject))
+					string[] parts;
+					if (type == typeof(GameObject) && PrefabParts.TryGetValue(t.Name + "." + field.Name, out parts))
+						value = MakePrefab(name, Array.ConvertAll(parts, GameType));
+					else if (type == typeof(GameObject))
 						value = prefab ? UnityEngine.StandIn.Assets.NewPrefab(name) : Child(component, name, ragTag != null);
 					else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !IsSingleton(type))
 						value = Part(prefab ? UnityEngine.StandIn.Assets.NewPrefab(name) : Child(component, name, ragTag != null), type, depth);
@@ -217,6 +237,16 @@ namespace Start
 						field.SetValue(component, value);
 					if (value is GameObject && Inactive.Contains(t.Name + "." + field.Name))
 						((GameObject)value).SetActive(false);
+					if (value is TabsItems && Tabs.TryGetValue(t.Name + "." + field.Name, out count))
+					{
+						Component grid = (Component)typeof(TabsItems).GetField("tabGrid", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(value);
+						for (int i = 0; i < count; i++)
+						{
+							GameObject tab = Child(grid, "Tab" + i, false);
+							tab.AddComponent<UIWidget>();
+							Part(tab, typeof(TabItem), depth);
+						}
+					}
 				}
 				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
@@ -444,7 +474,16 @@ namespace Start
 			Component part = child.GetComponent(type);
 			if (part == null)
 			{
+				// A prefab's root that is no screen binds its scripts' tags when a copy wakes, as the game's prefabs do.
+				if (child.transform.parent != null && child.transform.parent.name == "Prefabs" && child.GetComponent<UIScreen>() == null && !typeof(UIScreen).IsAssignableFrom(type)
+					&& child.GetComponent<RagTagCollection>() == null && Array.Exists(type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic), m => m.IsDefined(typeof(RagTagButtonAttribute), true)))
+					child.AddComponent<RagTagAssembler>();
+				Component[] before = child.GetComponents<Component>();
 				part = child.AddComponent(type);
+				// The components it requires come with it, set up the same way.
+				foreach (MonoBehaviour added in child.GetComponents<MonoBehaviour>())
+					if (added != part && depth < 3 && Array.IndexOf(before, added) < 0)
+						Wire(added, depth + 1);
 				if (depth < 3)
 					Wire(part, depth + 1);
 			}
@@ -472,7 +511,8 @@ namespace Start
 			if (type.IsAssignableFrom(typeof(GameObject)))
 			{
 				string className;
-				Type component = GameType(PrefabClasses.TryGetValue(name, out className) ? className : name);
+				Type component = GameType(PrefabClasses.TryGetValue(name, out className) ? className : name)
+					?? Array.Find(typeof(GameLoader).Assembly.GetTypes(), t => t.Name == name && typeof(UIScreen).IsAssignableFrom(t));
 				var components = new List<Type>();
 				if (component != null && typeof(MonoBehaviour).IsAssignableFrom(component) && !component.IsAbstract)
 					components.Add(component);
@@ -541,7 +581,14 @@ namespace Start
 		{
 			GameObject gameObject = UnityEngine.StandIn.Assets.NewPrefab(path.Substring(path.LastIndexOf('/') + 1));
 			foreach (Type type in components)
-				Wire(gameObject.AddComponent(type), 0);
+				Part(gameObject, type, -1);
+			// A script's decorators are those its object holds.
+			foreach (MonoBehaviour script in gameObject.GetComponents<MonoBehaviour>())
+			{
+				FieldInfo decorators = script.GetType().GetField("decorators");
+				if (decorators != null && decorators.FieldType == typeof(List<UIDecorator>))
+					decorators.SetValue(script, new List<UIDecorator>(gameObject.GetComponents<UIDecorator>()));
+			}
 			return gameObject;
 		}
 
