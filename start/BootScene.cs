@@ -30,6 +30,11 @@ namespace Start
 			new[] { "ScreenManager", "ScreenManager" },
 			// The landing screen waits, inactive, under the screen manager until the boot pushes it.
 			new[] { "ScreenManager/" + Loading.InitialLoadScreen, "LandingScreen" },
+			// The UI's event camera, which the debug console turns off while it is open.
+			new[] { "ScreenManager/UICamera", "UnityEngine.Camera", "UICamera" },
+			// The debug console: its handler, with the console device it takes from its object (closed), kept in a development
+			// build only.
+			new[] { "DebugConsole", "UnityEngine.Camera", "GARLETOR.DebugConsole.BlackDebugConsoleHandler" },
 			new[] { "GameLoader", "ServerSelector", "GameLoader" },
 		};
 
@@ -139,10 +144,12 @@ namespace Start
 			{
 				gameObject.SetActive(true);
 			}
-			// The reset's object and the screen manager outlive the scenes the game loads after this one: a reset can start from
-			// any of them, and the screens of every scene go on the one stack whose pushes the audio manager and analytics follow.
-			UnityEngine.Object.DontDestroyOnLoad(loaded.Find(o => o.GetComponent<DordaLia.DordaLiaReset>() != null));
-			UnityEngine.Object.DontDestroyOnLoad(loaded.Find(o => o.GetComponent<ScreenManager>() != null));
+			// The reset's object, the screen manager and the debug console outlive the scenes the game loads after this one: a
+			// reset can start from any of them, the screens of every scene go on the one stack whose pushes the audio manager
+			// and analytics follow, and the console is there in every scene.
+			foreach (GameObject kept in loaded.FindAll(o => o.GetComponent<DordaLia.DordaLiaReset>() != null || o.GetComponent<ScreenManager>() != null
+				|| o.GetComponent<GARLETOR.DebugConsole.GARLETORDebugConsoleDevice>() != null))
+				UnityEngine.Object.DontDestroyOnLoad(kept);
 			return complete;
 		}
 

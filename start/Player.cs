@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using TalviNia.Tags;
 using UnityEngine;
@@ -18,7 +19,7 @@ namespace Start
 	/// </summary>
 	public static class Player
 	{
-		public const string Commands = "tap NAME | type NAME TEXT | set NAME VALUE | back | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | quit";
+		public const string Commands = "tap NAME | type NAME TEXT | set NAME VALUE | back | fingers N | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | quit";
 
 		/// <summary>Runs the game until the input ends, `quit`, or the game quits.</summary>
 		public static void Play(TextReader input)
@@ -70,6 +71,13 @@ namespace Start
 					case "set":
 						string[] choice = rest.Split(' ', 2);
 						Set(choice[0], choice.Length > 1 ? choice[1] : "");
+						return 0;
+					case "fingers":
+						// Fingers held on the screen for a frame (the debug console opens and closes with four).
+						int count;
+						if (!int.TryParse(rest, out count))
+							break;
+						Input.Touch(Enumerable.Repeat(new UnityEngine.Touch { position = new Vector2(Screen.width / 2f, Screen.height / 2f), phase = TouchPhase.Stationary }, count).ToArray());
 						return 0;
 					case "back":
 						// The device's back key.
@@ -166,6 +174,14 @@ namespace Start
 		private static void Tap(string name)
 		{
 			Component target = (Component)Control<UIButton>(name) ?? (Component)Control<UIToggle>(name) ?? Control<Transform>(name);
+			int drawn = GUI.Drawn.FindLastIndex(label => label.Value == name);
+			if (target == null && drawn >= 0)
+			{
+				// A label the immediate-mode GUI drew (the debug console's buttons): a finger lifted from its middle.
+				Rect area = GUI.Drawn[drawn].Key;
+				Input.Touch(new UnityEngine.Touch { position = new Vector2(area.center.x, Screen.height - area.center.y), phase = TouchPhase.Ended });
+				return;
+			}
 			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick")))
 			{
 				Debug.Log("[start] no active button " + name + " on the screen");
@@ -232,6 +248,8 @@ namespace Start
 		// What the screen shows, as text: the screen stack and, for each screen shown, its active labels and controls.
 		private static void Show()
 		{
+			if (GUI.Drawn.Count > 0)
+				Debug.Log("[show] GUI\n" + string.Join("\n", GUI.Drawn.ConvertAll(label => "  label " + label.Value.Replace("\n", "\\n"))));
 			if (!Singleton<ScreenManager>.Exists)
 				return;
 			Debug.Log("[show] stack: " + string.Join(" > ", ScreenManager.Instance.GetScreenStack().ConvertAll(s => s.name)));

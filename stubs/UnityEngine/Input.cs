@@ -1,11 +1,14 @@
-// Stand-in for Unity's UnityEngine.Input: there is no keyboard, mouse, touch screen or motion sensor here: no touch, no
-// tilt, and a key is down only for the frame after the host presses it (PressKey: the device's back key).
+// Stand-in for Unity's UnityEngine.Input: there is no keyboard, mouse, touch screen or motion sensor here: no tilt, a key
+// is down only for the frame after the host presses it (PressKey: the device's back key), and fingers touch the screen
+// only during the frame after the host puts them there (Touch).
 namespace UnityEngine
 {
 	public class Input
 	{
 		static KeyCode pressed;
 		static int pressedFrame = -1;
+		static Touch[] fingers = new Touch[0];
+		static int touchedFrame = -1;
 
 		public static bool GetKeyDown(KeyCode key)
 		{
@@ -19,6 +22,13 @@ namespace UnityEngine
 			pressedFrame = Time.frameCount + 1;
 		}
 
+		/// <summary>Puts the fingers on the screen: they are there during the next frame.</summary>
+		public static void Touch(params Touch[] touches)
+		{
+			fingers = touches;
+			touchedFrame = Time.frameCount + 1;
+		}
+
 		public static bool GetMouseButtonDown(int button)
 		{
 			return false;
@@ -26,12 +36,12 @@ namespace UnityEngine
 
 		public static int touchCount
 		{
-			get { return 0; }
+			get { return touches.Length; }
 		}
 
 		public static Touch[] touches
 		{
-			get { return new Touch[0]; }
+			get { return Time.frameCount == touchedFrame ? fingers : new Touch[0]; }
 		}
 
 		public static Vector3 acceleration

@@ -22,7 +22,10 @@ namespace GARLETOR.DebugConsole
 			{
 				blackDebugConsole.enabled = false;
 			}
-			Object.Destroy(base.gameObject);
+			if (!Debug.isDebugBuild)
+			{
+				Object.Destroy(base.gameObject);
+			}
 		}
 
 		private void Update()

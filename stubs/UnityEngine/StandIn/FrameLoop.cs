@@ -56,7 +56,7 @@ namespace UnityEngine.StandIn
 			pendingActions.Add(action);
 		}
 
-		/// <summary>Runs one frame: Start, FixedUpdate, Update, coroutines, LateUpdate, end-of-frame coroutines, deferred Destroy.</summary>
+		/// <summary>Runs one frame: Start, FixedUpdate, Update, coroutines, LateUpdate, OnGUI, end-of-frame coroutines, deferred Destroy.</summary>
 		public static void Step()
 		{
 			Time.Advance(FrameTime);
@@ -87,6 +87,8 @@ namespace UnityEngine.StandIn
 			}
 
 			Each(list, "LateUpdate");
+			GUI.Drawn.Clear();
+			Each(list, "OnGUI");
 
 			foreach (Coroutine c in Coroutines.ToArray())
 			{
