@@ -1,6 +1,6 @@
 // Stand-in for the game's server: the game's own item rules - its client's BlackcombItemTxClient and ItemTxClient, run
-// on the server's copy of the player's items and player - replay what the client did; what they change is kept and
-// answered as item deltas, with the new instances' ids given here.
+// on the server's copy of the player's items and player - replay what the client did; what they change is kept,
+// answered as item deltas (with the new instances' ids given here) and logged.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,6 +8,7 @@ using System.Reflection;
 using blackcomb.client;
 using blackcomb.client.services.challenges;
 using blackcomb.client.services.inventory;
+using blackcomb.client.services.match;
 using blackcomb.common.services.inventory;
 using blackcomb.common.services.loot;
 using blackcomb.common.versioning;
@@ -132,6 +133,14 @@ namespace StandInServer
 						done = Items.GetItemInstanceFromSlotSequence(SlotId.CHARACTERS, rep.repCharacterSequence) != null;
 						PlayerClient.Player.repCharacterSequence = done ? rep.repCharacterSequence : PlayerClient.Player.repCharacterSequence;
 						break;
+					case "ProductPurchase":
+						string refused = GameServer.BuyProduct(this, data.Make<ItemTxCommandRefilStamina>());
+						if (refused != null)
+						{
+							return refused;
+						}
+						done = true;
+						break;
 					default:
 						return ItemTxResultCodes.FAILED_BAD_DATA;
 				}
@@ -163,11 +172,11 @@ namespace StandInServer
 				Dictionary<string, string> meta = MetaHelper.GetMetaMap(item);
 				if (old == null && item.meta == null)
 				{
-					item.meta = Catalog.NewMeta(item.itemDef_id, item.level);
+					item.meta = Catalog.NewMeta(item.itemDef_id);
 				}
-				else if (meta.ContainsKey(Catalog.EvolveLevelKey) && meta[Catalog.EvolveLevelKey] != item.level.ToString())
+				else if (meta.ContainsKey(Catalog.EvolveExperienceKey) && meta[Catalog.EvolveExperienceKey] != MetaHelper.ReadMetaValue(meta, ExperienceMetaTags.LEVEL_META_CLAZZ, ExperienceMetaTags.LEVEL_META_KEY))
 				{
-					meta[Catalog.EvolveLevelKey] = item.level.ToString();
+					meta[Catalog.EvolveExperienceKey] = MetaHelper.ReadMetaValue(meta, ExperienceMetaTags.LEVEL_META_CLAZZ, ExperienceMetaTags.LEVEL_META_KEY);
 					item.meta = JSON.Dump(meta, EncodeOptions.NoTypeHints);
 				}
 				if (item.quantity > 0)
@@ -191,6 +200,10 @@ namespace StandInServer
 			player.Schedules.Clear();
 			player.Schedules.AddRange(Items.userItemTxScheduleInstanceCache.Select(s => s.Clone()));
 			player.Update(PlayerClient.Player);
+			foreach (ItemDelta delta in deltas)
+			{
+				Console.WriteLine("[server] item " + delta.itemInstance_id + " (" + delta.itemDef_id + "): quantity " + delta.itemInstance.quantity + ", level " + delta.itemInstance.level);
+			}
 			return PlayerState.TxOutput(deltas);
 		}
 

@@ -123,7 +123,7 @@ namespace StandInServer
 			}
 			ItemInstanceDTO item = new ItemInstanceDTO
 			{
-				id = NewItemId(), itemDef_id = itemDefId, itemSlot_id = slot, itemSlotSequence = sequence, quantity = quantity, level = 1, meta = Catalog.NewMeta(itemDefId, 1),
+				id = NewItemId(), itemDef_id = itemDefId, itemSlot_id = slot, itemSlotSequence = sequence, quantity = quantity, level = slot == SlotId.EXPANSION_SLOT ? 0 : 1, meta = Catalog.NewMeta(itemDefId),
 				user_id = UserId == null ? (long?)null : long.Parse(UserId), createdOn = DateTime.UtcNow
 			};
 			Items.Add(item);
@@ -257,7 +257,8 @@ namespace StandInServer
 				case "/blackcombEventRewards":
 					((BlackcombEventRewardsDataResponse)response).result = "ok";
 					((BlackcombEventRewardsDataResponse)response).rewardData = EventRewards.ToArray();
-					((BlackcombEventRewardsDataResponse)response).selectedNewPlayerReward = null;
+					BlackcombEventRewardDto end = EventRewards.Where(r => r.name == "newplayer").OrderByDescending(r => r.sequence).ThenBy(r => r.selection).FirstOrDefault();
+					((BlackcombEventRewardsDataResponse)response).selectedNewPlayerReward = end == null ? null : new SelectedReward { Selection = end.selection, Reward = JSON.Load(end.txProgram).Make<List<TxProgramParam>>() };
 					break;
 				case "/blackcombNewPlayerReward":
 					return CollectNewPlayerReward((CollectNewPlayerRewardRequest)request, (CollectNewPlayerRewardResponse)response);
