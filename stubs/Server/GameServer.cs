@@ -94,6 +94,9 @@ namespace StandInServer
 				{ "/gifting/start", StartGifting },
 				{ "/gifting/refresh", RefreshGifting },
 				{ "/gifting/batch", GiftingBatch },
+				{ "/blackcombRemoveRelation", RemoveRelations },
+				{ "/blackcombRecommendedFriends", RecommendedFriends },
+				{ "/social/reportFriends", ReportFriends },
 			};
 		}
 

@@ -52,6 +52,7 @@ namespace StandInServer
 		public readonly Dictionary<string, string> Meta = new Dictionary<string, string>();
 		public BlackcombPartyDTO Party = new BlackcombPartyDTO();
 		public long RepCharacterSequence;
+		public int TrooperDeletes;
 		public long? ActiveQuestId;
 
 		// The player's items, the slots where they differ from the catalog's, and the generators' schedules.
@@ -100,6 +101,8 @@ namespace StandInServer
 					Add(item[0], (int)item[1]);
 				}
 				ProductKeys["WELCOME1"] = new long[] { ItemDefIds.GOLD, 500 };
+				// The first character (slot sequence 1) stands for the new player.
+				RepCharacterSequence = 1;
 				EventRewards.AddRange(Catalog.NewPlayerCalendar());
 				Challenges = Catalog.Challenges(Data);
 			}
@@ -202,6 +205,7 @@ namespace StandInServer
 				meta = MetaJson(),
 				partyDTO = new BlackcombPartyDTO(Party),
 				repCharacterSequence = RepCharacterSequence,
+				trooperDeletes = TrooperDeletes,
 				activeQuestId = ActiveQuestId,
 				versions = string.Empty,
 				newPlayerRewardVersion = 1,

@@ -1,11 +1,18 @@
 // Stand-in for the game's server: the player's friends (relations by type), the pending invitations between the player
-// and the server's other users (its rivals), and the gifts sent to and by the player. What the other
-// users do reaches the server as done from their own devices (Invite, Gift).
+// and the server's other users (its rivals), and the gifts sent to and by the player; the users it recommends and finds.
+// What the other users do reaches the server as done from their own devices (Invite, Answer, Gift).
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using blackcomb.common.services.inventory;
+using blackcomb.common.services.players;
+using blackcomb.common.services.relation;
 using common.x.tinyjson;
+using Lornetro.Inventory;
 using online.common.services;
+using online.common.services.accounts;
+using online.common.services.photon;
+using online.common.services.social;
 using online.common.services.gifting;
 using online.common.services.invitation;
 using online.common.services.itemtx;
@@ -20,6 +27,9 @@ namespace StandInServer
 		public static readonly long[] RelationTypes = { 1, 3 };
 		public const long RelationLimit = 20;
 		public const long InvitationLimit = 5;
+		public const long TrooperRelationType = 3;
+		// What the game reads in a removal's result when a trooper was let go.
+		public const string TrooperFree = "Trooper Free";
 
 		public readonly List<RelationDTO> Relations = new List<RelationDTO>();
 		public readonly List<InvitationDTO> Invitations = new List<InvitationDTO>();
@@ -36,10 +46,29 @@ namespace StandInServer
 			return new UserDTO { id = Player.UserId, username = "player" + Player.UserId, displayName = "Player " + Player.UserId };
 		}
 
+		// Another user as the player sees them: names, and the meta the game reads of a user (last played, level, and the
+		// representative character's summary under the character slot's key, which the friends list checks under its own).
 		private UserDTO OtherUser(long userId)
 		{
 			Rival rival = Rivals.FirstOrDefault(r => r.UserId == userId);
-			return rival == null ? null : new UserDTO { id = rival.UserId.ToString(), username = rival.Name, displayName = rival.Name };
+			if (rival == null)
+			{
+				return null;
+			}
+			string repCharacter = JSON.Dump(rival.Team.assignedEddies.Take(1).Select(eddie => new InventoryItemSummaryDto
+			{
+				itemInstance_id = rival.UserId + "01", itemDef_id = eddie.characterDefId.ToString(), quantity = "1", level = eddie.level.ToString(),
+				itemSlot_id = SlotId.CHARACTERS.ToString(), itemSlotSequence = "1", meta = "{}"
+			}).ToArray(), EncodeOptions.NoTypeHints | EncodeOptions.IncludePublicProperties);
+			return new UserDTO
+			{
+				id = rival.UserId.ToString(), username = rival.Name, displayName = rival.Name,
+				meta = new Dictionary<string, string>
+				{
+					{ UserMetaKeys.PLAYER_LASTPLAYED, DateTime.UtcNow.ToString("o") }, { UserMetaKeys.PLAYER_LEVEL, rival.Level.ToString() },
+					{ SlotTypeDefinitions.CHARACTER_SLOT, repCharacter }, { AuthenticatePhotonClientResponse.StopAllConnections("", 5777), repCharacter }
+				}
+			};
 		}
 
 		// Another user invites the player, as done from that user's device.
@@ -56,6 +85,29 @@ namespace StandInServer
 			GiftInstanceDTO gift = new GiftInstanceDTO { id = ++lastSocialId, giftDef_id = giftDefId, sender_user_id = fromUserId, receiver_user_id = long.Parse(Player.UserId), sentOn = DateTime.UtcNow };
 			Gifts.Add(gift);
 			return gift;
+		}
+
+		// Another user answers the player's invitation, as done from that user's device; an accepted one makes the relation.
+		public InvitationDTO Answer(long fromUserId, InvitationStatus status)
+		{
+			InvitationDTO invitation = Invitations.FirstOrDefault(i => i.src_user.id == Player.UserId && i.dest_user.id == fromUserId.ToString());
+			if (invitation != null)
+			{
+				Invitations.Remove(invitation);
+				invitation.status = status;
+				if (status == InvitationStatus.Accepted)
+				{
+					NewRelation(invitation.invitationType, invitation.dest_user);
+				}
+			}
+			return invitation;
+		}
+
+		private RelationDTO NewRelation(long relationType, UserDTO with)
+		{
+			RelationDTO relation = new RelationDTO { id = ++lastSocialId, relationType = relationType, src_user = Me(), dest_user = with, createdOn = DateTime.UtcNow };
+			Relations.Add(relation);
+			return relation;
 		}
 
 		private InvitationDTO NewInvitation(UserDTO from, UserDTO to, long invitationType)
@@ -141,8 +193,7 @@ namespace StandInServer
 			resp.altered = invitation;
 			if (req.status == InvitationStatus.Accepted)
 			{
-				RelationDTO relation = new RelationDTO { id = ++lastSocialId, relationType = invitation.invitationType, src_user = Me(), dest_user = invitation.src_user, createdOn = DateTime.UtcNow };
-				Relations.Add(relation);
+				RelationDTO relation = NewRelation(invitation.invitationType, invitation.src_user);
 				resp.invitationHandlerOutput = new InvitationHandlerOutput { invitationId = invitation.id, output = JSON.Dump(relation, EncodeOptions.NoTypeHints | EncodeOptions.IncludePublicProperties) };
 			}
 			return resp;
@@ -162,6 +213,51 @@ namespace StandInServer
 			invitation.status = InvitationStatus.Canceled;
 			resp.canceled = invitation;
 			return resp;
+		}
+
+		// The player lets relations go; a trooper let go counts against the player's trooper deletes.
+		private object RemoveRelations(Route route, object request, object response)
+		{
+			RelationRemoveRequest[] removes = ((BlackcombRemoveRelationRequest)request).removeRequests ?? new RelationRemoveRequest[0];
+			RelationDTO[] removed = removes.Select(remove => Relations.FirstOrDefault(r => r.id == remove.id)).ToArray();
+			foreach (RelationDTO relation in removed.Where(r => r != null))
+			{
+				Relations.Remove(relation);
+				Player.TrooperDeletes += relation.relationType == TrooperRelationType ? 1 : 0;
+			}
+			return new BlackcombRemoveRelationResponse
+			{
+				removeResponses = removed.Select(r => new RelationRemoveResponse { responseStatus = r != null ? RelationRemoveResponse.ResponseStatus.OK : RelationRemoveResponse.ResponseStatus.Failure_RelationNotFound, deletedRelation = r }).ToArray(),
+				results = removed.Select(r => r != null && r.relationType == TrooperRelationType ? TrooperFree : null).ToArray(),
+				player = Player.PlayerDto()
+			};
+		}
+
+		// The users the player has no relation with yet, for the game to pick its recommendations from.
+		private object RecommendedFriends(Route route, object request, object response)
+		{
+			return new BlackcombRecommendedFriendsResponse
+			{
+				recommendedUserList = Rivals.Where(r => !Relations.Any(relation => relation.dest_user.id == r.UserId.ToString())).Select(r => (UserInfo)OtherUser(r.UserId)).ToList()
+			};
+		}
+
+		// The friends search: users by id, by username (a part of it, in any case) or by e-mail (the player's own account
+		// is the one with an e-mail here).
+		private object ReportFriends(Route route, object request, object response)
+		{
+			UserDTO me = Me();
+			ExternalAuthentication email = identities.FirstOrDefault(i => i.provider == ExternalIdentityProvider.Email.ToString() || i.provider == ExternalIdentityProvider.Roadhouse.ToString());
+			UserDTO[] users = new[] { me }.Concat(Rivals.Select(r => OtherUser(r.UserId))).ToArray();
+			ExternalIdentityLookup[] lookups = ((ReportFriendsRequest)request).friends ?? new ExternalIdentityLookup[0];
+			return new UserInfoByExternalIdentityResponse
+			{
+				externalIdentities = lookups.SelectMany(lookup => users.Where(user =>
+					lookup.provider == ExternalIdentityProvider.Roadhouse ? user.id == lookup.id
+					: lookup.provider == ExternalIdentityProvider.Username ? lookup.id != null && user.username.IndexOf(lookup.id, StringComparison.OrdinalIgnoreCase) >= 0
+					: lookup.provider == ExternalIdentityProvider.Email && user == me && email != null && string.Equals(email.uid, lookup.id, StringComparison.OrdinalIgnoreCase))
+					.Select(user => new ExternalIdentityDTO { provider = lookup.provider.ToString(), id = lookup.id, displayName = user.displayName, userInfo = user })).ToArray()
+			};
 		}
 
 		private GiftInstanceDTO[] GiftsToPlayer()

@@ -5,6 +5,7 @@ using blackcomb.common.services;
 using blackcomb.common.services.inventory;
 using online.client.cache;
 using online.common.services.gifting;
+using online.common.services.invitation;
 using StandInServer;
 using TalviNia.Gifting;
 using UnityEngine;
@@ -27,28 +28,44 @@ namespace Program.Tests
 			game.Manager.Login((userId, created) => loggedIn = true, code => { });
 			StandInGame.RunUntil(() => loggedIn);
 			BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
+			game.Client.ItemTxClient.CacheItemTxData(start.startItemTxResponse);
+			game.Client.PlayerClient.Update(start.player);
 			Singleton<BlackcombLoginFlow>.Instance.StartSocial(start);
 		}
 
 		[Fact]
-		public void AnInvitationReceivedIsAcceptedIntoATrooperAndOneSentWaitsForItsAnswer()
+		public void InvitationsAnsweredOnBothSidesMakeTroopersAndTheFriendsListRecommendsSearchesAndLetsATrooperGo()
 		{
 			using (StandInGame game = new StandInGame())
 			{
-				game.Server.Invite(2002, 3);
+				GameLoader.DataManager = game.Server.Data;
 				LogInAndStart(game);
 				BlackcombSocialFriendsManager friends = Singleton<BlackcombSocialFriendsManager>.Instance;
-				Assert.True(friends.IsInviteReceived("2002"));
-
 				friends.SendTrooperInvitation("2001");
 				StandInGame.RunUntil(() => friends.IsInviteSent("2001"));
+				game.Server.Answer(2001, InvitationStatus.Accepted);
+				game.Server.Invite(2002, 3);
+
+				LogInAndStart(game);
+				friends = Singleton<BlackcombSocialFriendsManager>.Instance;
+				Assert.True(friends.IsTrooper("2001"));
 				friends.AcceptInvitation("2002");
 				StandInGame.RunUntil(() => friends.IsTrooper("2002"));
-
 				Assert.False(friends.IsInviteReceived("2002"));
-				Assert.Equal("2002", Singleton<RelationManager>.Instance.allRelations[3].Values.Single().dest_user.id);
+				friends.RemoveTrooper(2001);
+				StandInGame.RunUntil(() => !friends.IsTrooper("2001"));
+				Assert.Equal(1, game.Client.PlayerClient.Player.trooperDeletes);
 				Assert.Equal("2002", game.Server.Relations.Single().dest_user.id);
-				Assert.Equal("2001", game.Server.Invitations.Single().dest_user.id);
+
+				// Recommended: the users who played lately and are no troopers.
+				friends.RecommendFriendsFromLeaderboard();
+				StandInGame.RunUntil(() => friends.GetRecommendedFriends().Length > 0);
+				Assert.Equal(game.Server.Rivals.Select(r => r.UserId.ToString()).Where(id => id != "2002"), friends.GetRecommendedFriends().Select(u => u.id).OrderBy(id => id));
+				bool searched = false;
+				friends.onSearchComplete += () => searched = true;
+				friends.SearchFriendByText(game.Server.Rivals[3].Name);
+				StandInGame.RunUntil(() => searched);
+				Assert.Equal("2004", friends.searchResults.Single().id);
 			}
 		}
 
