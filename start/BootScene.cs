@@ -48,18 +48,47 @@ namespace Start
 
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
 		// manager cross-fades between two music sources; a list's menu has a button for each sort parameter (three at most);
-		// a character's basic info has a star for each star level (five at most).
+		// a character's basic info has a star for each star level (five at most); the evolve panel shows the item and its
+		// evolution side by side, with up to three ingredients.
 		private static readonly Dictionary<string, int> Filled = new Dictionary<string, int>
 		{
 			{ "AudioManager.musicAudioSourceList", 2 },
 			{ "ScrollableListMenuWidget.sortingButtons", 3 },
-			{ "PlayerBasicInfo.stars", 5 },
+			{ "PlayerBasicInfo.stars", InventoryTools.ITEM_MAX_STAR_LEVEL },
+			{ "EvolvePanelWidget.characterViewContainer", 2 }, { "EvolvePanelWidget.talismanViewContainer", 2 }, { "EvolvePanelWidget.plusIcons", 2 },
+			{ "EvolvePanelWidget.echoSlots", 3 }, { "EvolvePanelWidget.echoLabel", 3 }, { "EvolvePanelWidget.echoNameLabel", 3 },
+			{ "EvolvePanelWidget.runeSlots", 3 }, { "EvolvePanelWidget.runeLabel", 3 }, { "EvolvePanelWidget.runeNameLabel", 3 },
+		};
+
+		// Serialized arrays that a prefab sizes but leaves empty, for the script to fill: the evolve panel's views, which it
+		// adds under its containers and slots.
+		private static readonly Dictionary<string, int> Sized = new Dictionary<string, int>
+		{
+			{ "EvolvePanelWidget.characterViews", 2 }, { "EvolvePanelWidget.talismanViews", 2 }, { "EvolvePanelWidget.echoesViews", 3 }, { "EvolvePanelWidget.runeViews", 3 },
 		};
 
 		// Objects a prefab holds inactive until the code shows them: a character's inventory tabs (none shows at first).
 		private static readonly HashSet<string> Inactive = new HashSet<string>
 		{
 			"InventoryCharacterPanel.characterStatsPanelGO", "InventoryCharacterPanel.skillsPanelGO", "InventoryCharacterPanel.talismanPanelGO", "InventoryCharacterPanel.costumePanelGO",
+		};
+
+		// Serialized numbers that a prefab sets where the code counts on them: a scrollable list lays out its cells one
+		// row (or column) deep, in cells of a size that shows a few of them at once.
+		private static readonly Dictionary<string, object> Values = new Dictionary<string, object>
+		{
+			{ "ScrollableList.rowColumnCount", 1 },
+			{ "ScrollableList.cellWidth", 200f },
+			{ "ScrollableList.cellHeight", 200f },
+		};
+
+		// The audio manager's table of the screens' music (its prefab's list): the landing screen's first; the clips are blank
+		// placeholders of those names in the music bundle's folder.
+		private static readonly string[][] ScreenMusic =
+		{
+			new[] { Loading.InitialLoadScreen, "Music_Landing" },
+			new[] { Loading.HomeScreen, "Music_Home" },
+			new[] { "GachaScreen", "Music_Gacha" },
 		};
 
 		// The scene the game starts in, as BlackcombScreenManager names it.
@@ -79,6 +108,12 @@ namespace Start
 				UnityEngine.StandIn.Assets.Register(prefab[0], () => MakePrefab(components[0], Array.ConvertAll(components[1..], GameType)));
 			}
 			UnityEngine.StandIn.Assets.Unlisted = Unlisted;
+			GameplayScene.Register();
+			foreach (string[] music in ScreenMusic)
+			{
+				string clip = music[1];
+				UnityEngine.StandIn.Assets.Register("Music_PerFile_AssetBundle/" + clip, () => new AudioClip { name = clip, length = 180f });
+			}
 			SceneManager.LoadScene(BootSceneName, LoadSceneMode.Single);
 			FrameLoop.Step();
 			bool complete = MakeSceneObjects();
@@ -117,12 +152,26 @@ namespace Start
 					Wire(gameObject.AddComponent(type), 0);
 				}
 			}
+			var table = (System.Collections.IList)typeof(AudioManager).GetField("screenMusic", BindingFlags.Instance | BindingFlags.NonPublic)
+				.GetValue(loaded.Find(o => o.name == "AudioManager").GetComponent<AudioManager>());
+			Type info = table.GetType().GetGenericArguments()[0];
+			foreach (string[] music in ScreenMusic)
+			{
+				object entry = Activator.CreateInstance(info);
+				info.GetField("screenName").SetValue(entry, music[0]);
+				info.GetField("musicClip").SetValue(entry, music[1]);
+				info.GetField("initial").SetValue(entry, table.Count == 0);
+				info.GetField("fadeTime").SetValue(entry, 1f);
+				table.Add(entry);
+			}
 			foreach (GameObject gameObject in loaded)
 			{
 				gameObject.SetActive(true);
 			}
-			// The reset's object outlives the scenes the game loads after this one, so that a reset can start from any of them.
+			// The reset's object and the screen manager outlive the scenes the game loads after this one: a reset can start from
+			// any of them, and the screens of every scene go on the one stack whose pushes the audio manager and analytics follow.
 			UnityEngine.Object.DontDestroyOnLoad(loaded.Find(o => o.GetComponent<DordaLia.DordaLiaReset>() != null));
+			UnityEngine.Object.DontDestroyOnLoad(loaded.Find(o => o.GetComponent<ScreenManager>() != null));
 			return complete;
 		}
 
@@ -132,7 +181,7 @@ namespace Start
 		/// reference a child object (a prefab asset where the field names a prefab) holding that component, set up the same
 		/// way a few levels down, or a blank asset. Managers (singletons) live in the scene, out of a prefab's reach.
 		/// </summary>
-		private static void Wire(Component component, int depth)
+		internal static void Wire(Component component, int depth)
 		{
 			Assembly game = typeof(GameLoader).Assembly;
 			for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
@@ -142,6 +191,11 @@ namespace Start
 					int count;
 					if (Filled.TryGetValue(t.Name + "." + field.Name, out count))
 						Fill((System.Collections.IList)field.GetValue(component), component, field, count, depth);
+					object set;
+					if (Values.TryGetValue(t.Name + "." + field.Name, out set))
+						field.SetValue(component, set);
+					if (Sized.TryGetValue(t.Name + "." + field.Name, out count))
+						field.SetValue(component, Array.CreateInstance(field.FieldType.GetElementType(), count));
 					RagTagAttribute ragTag = field.GetCustomAttribute<RagTagAttribute>();
 					if (field.IsInitOnly || !(ragTag != null || field.IsPublic || field.IsDefined(typeof(SerializeField), true)) || field.GetValue(component) != null)
 						continue;
@@ -180,6 +234,7 @@ namespace Start
 					args[0] = component;
 					Walk(method, args, (holder, type) =>
 					{
+						holder = holder is Copy ? ((Copy)holder).Of : holder;
 						GameObject gameObject = holder is Component ? ((Component)holder).gameObject : holder as GameObject;
 						return gameObject != null && Takeable(type) ? Part(gameObject, type, depth) : null;
 					}, 0);
@@ -211,15 +266,20 @@ namespace Start
 			public MethodInfo Method;
 		}
 
-		// Stands for an instance that a pool spawns by name.
-		private static readonly object Spawned = new object();
+		// A copy of one of the prefab's objects (Instantiate, NGUITools.AddChild); Spawned: an instance a pool spawns by name.
+		private class Copy
+		{
+			public object Of;
+		}
+
+		private static readonly Copy Spawned = new Copy();
 
 		private static readonly Dictionary<short, System.Reflection.Emit.OpCode> OpCodes = new Dictionary<short, System.Reflection.Emit.OpCode>();
 
 		/// <summary>
 		/// Follows what a method of the game does with the objects it is handed (args: this and its parameters, null where
-		/// unknown) and those their fields refer to: each component it takes (GetComponent&lt;T&gt;(), GetComponentInChildren)
-		/// from one of them, from a copy of one (Instantiate, NGUITools.AddChild) or from an instance a pool spawns by name
+		/// unknown) and those their fields refer to: each component it takes (GetComponent&lt;T&gt;()) from one of them, from a
+		/// copy of one or from an instance a pool spawns by name (also GetComponentInChildren&lt;T&gt;(): the prefab holds it)
 		/// goes to take (which hands back the part); a delegate it hands to another method of the game is followed into the
 		/// call that invokes it. Branches are not taken: the code is read in its order, each value kept where it is stored.
 		/// </summary>
@@ -286,6 +346,7 @@ namespace Start
 				else if (name == "ldfld" && member is FieldInfo field)
 				{
 					object holder = pop();
+					holder = holder is Copy ? ((Copy)holder).Of : holder;
 					object value;
 					stack.Add(stored.TryGetValue(field, out value) ? value : field.DeclaringType.IsInstanceOfType(holder) ? field.GetValue(holder) : null);
 				}
@@ -316,19 +377,24 @@ namespace Start
 					else if ((called.Name == "GetComponent" || called.Name == "GetComponentInChildren") && calledMethod.IsGenericMethod && given.Length == 1)
 					{
 						Type type = calledMethod.GetGenericArguments()[0];
-						Component component = given[0] as Component;
-						GameObject gameObject = component != null ? component.gameObject : given[0] as GameObject;
+						object of = given[0] is Copy ? ((Copy)given[0]).Of : given[0];
+						GameObject gameObject = of is Component ? ((Component)of).gameObject : of as GameObject;
 						if (called.Name == "GetComponentInChildren" && gameObject != null)
 							result = gameObject.GetComponentInChildren(type, true);
-						result = result ?? take(given[0], type);
+						if (called.Name == "GetComponent" || given[0] is Copy)
+							result = result ?? take(given[0], type);
 					}
 					else if (called.Name == "get_gameObject" || called.Name == "get_transform")
-						result = given[0] is Component ? (called.Name == "get_gameObject" ? ((Component)given[0]).gameObject : (object)((Component)given[0]).transform)
-							: given[0] is GameObject ? (called.Name == "get_gameObject" ? given[0] : ((GameObject)given[0]).transform) : given[0] == Spawned ? Spawned : null;
+					{
+						object of = given[0] is Copy ? ((Copy)given[0]).Of : given[0];
+						result = of is Component ? (called.Name == "get_gameObject" ? ((Component)of).gameObject : (object)((Component)of).transform)
+							: of is GameObject ? (called.Name == "get_gameObject" ? of : ((GameObject)of).transform) : null;
+						result = given[0] is Copy && (result != null || given[0] == Spawned) ? (given[0] == Spawned ? Spawned : new Copy { Of = result }) : result;
+					}
 					else if (called.Name == "Instantiate" && given.Length > 0)
-						result = given[0];
+						result = given[0] is Copy ? given[0] : new Copy { Of = given[0] };
 					else if (called.Name == "AddChild" && called.IsStatic && parameters.Length == 2 && parameters[1].ParameterType == typeof(GameObject))
-						result = given[1];
+						result = given[1] is Copy ? given[1] : new Copy { Of = given[1] };
 					else if (called.Name == "Spawn" && called.DeclaringType == typeof(PathologicalGames.SpawnPool) && parameters[0].ParameterType == typeof(string))
 						result = Spawned;
 					else if (called.Name == "Invoke" && typeof(Delegate).IsAssignableFrom(called.DeclaringType) && given[0] is Callback invoked && invoked.Method != null)
@@ -407,8 +473,28 @@ namespace Start
 			{
 				string className;
 				Type component = GameType(PrefabClasses.TryGetValue(name, out className) ? className : name);
+				var components = new List<Type>();
 				if (component != null && typeof(MonoBehaviour).IsAssignableFrom(component) && !component.IsAbstract)
-					return MakePrefab(name, component);
+					components.Add(component);
+				// A prefab that a pool spawns also holds what its spawner takes from the instance.
+				foreach (System.Diagnostics.StackFrame frame in new System.Diagnostics.StackTrace().GetFrames())
+				{
+					if (frame.GetMethod() is MethodInfo spawner && spawner.Module == typeof(GameLoader).Module)
+					{
+						Walk(spawner, new object[spawner.GetParameters().Length + 1], (holder, taken) =>
+						{
+							if (holder == Spawned && Takeable(taken) && !components.Exists(taken.IsAssignableFrom))
+								components.Add(taken);
+							return null;
+						}, 0);
+						break;
+					}
+				}
+				if (components.Count > 0)
+					return MakePrefab(name, components.ToArray());
+				GameObject map = WorldMap(name);
+				if (map != null)
+					return map;
 				return type == typeof(GameObject) ? UnityEngine.StandIn.Assets.NewPrefab(name) : null;
 			}
 			if (typeof(TextAsset).IsAssignableFrom(type) || typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null)
@@ -418,8 +504,40 @@ namespace Start
 			return blank;
 		}
 
+		// A world's map (the world's mapAsset, an engine prefab this project does not hold), as its file would make it: the
+		// map controller with its camera, shaders, time of day and location manager over a node for each of the world's locations,
+		// numbered by its locator and named as the data names it, which a tap reaches (OnClick).
+		private static GameObject WorldMap(string name)
+		{
+			Lornetro.SimWorldDefinition world = GameLoader.DataManager == null ? null : System.Linq.Enumerable.FirstOrDefault(
+				System.Linq.Enumerable.OfType<Lornetro.SimWorldDefinition>(GameLoader.DataManager.GetAllTunableObjectsOfType(Lornetro.SimDataTypes.World).Values), w => w.mapAsset == name);
+			if (world == null)
+				return null;
+			GameObject map = UnityEngine.StandIn.Assets.NewPrefab(name);
+			GameObject camera = new GameObject("MapCamera");
+			camera.transform.SetParent(map.transform, false);
+			camera.AddComponent<UICamera>();
+			Part(camera, typeof(MapCamera), 0);
+			Part(map, typeof(BlackShaderManager), 0);
+			Part(new GameObject("TimePeriod"), typeof(SetVisibleByTimePeriod), 0).transform.SetParent(map.transform, false);
+			foreach (Lornetro.SimWorldDifficultyDefinition difficulty in world.Difficulties)
+			{
+				foreach (Lornetro.SimLocationDefinition location in difficulty.Locations)
+				{
+					GameObject node = new GameObject(location.name);
+					node.transform.SetParent(map.transform, false);
+					node.AddComponent<BoxCollider>();
+					Part(node, typeof(Location), 0);
+					typeof(Location).GetField("locatorNumber", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(node.GetComponent<Location>(), location.locator);
+				}
+			}
+			Part(map, typeof(LocationManager), 0);
+			Part(map, typeof(MapController), 0);
+			return map;
+		}
+
 		// A prefab: an object outside the scene, set up as its asset file would set it.
-		private static GameObject MakePrefab(string path, params Type[] components)
+		internal static GameObject MakePrefab(string path, params Type[] components)
 		{
 			GameObject gameObject = UnityEngine.StandIn.Assets.NewPrefab(path.Substring(path.LastIndexOf('/') + 1));
 			foreach (Type type in components)
@@ -465,14 +583,16 @@ namespace Start
 			return IsLandingReady(landingScreen) && FrameLoop.Exceptions.Count == 0;
 		}
 
-		// Ready when the landing screen shows its start button: the boot, login and start call are done.
+		// Ready when the landing screen shows its start button: the boot, login and start call are done; or when it has
+		// started the game itself (a player past the mandatory tutorials goes on without a tap).
 		private static bool IsLandingReady(Type landingScreen)
 		{
 			LandingScreen screen = LandingScreen.Instance;
 			GameObject startButton = screen != null
 				? (GameObject)typeof(LandingScreen).GetField("startBtnGO", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen)
 				: null;
-			return GameLoader.isComplete && startButton != null && startButton.activeInHierarchy;
+			bool started = screen != null && (bool)typeof(LandingScreen).GetField("gameAlreadyStarted", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+			return GameLoader.isComplete && (started || startButton != null && startButton.activeInHierarchy);
 		}
 	}
 }
