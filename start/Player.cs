@@ -18,7 +18,7 @@ namespace Start
 	/// </summary>
 	public static class Player
 	{
-		public const string Commands = "tap NAME [N] | type NAME TEXT | set NAME VALUE | back | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | quit";
+		public const string Commands = "tap NAME [N] | type NAME TEXT | set NAME VALUE | back | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | " + OtherPlayer.Commands + " | quit";
 
 		/// <summary>Runs the game until the input ends, `quit`, or the game quits.</summary>
 		public static void Play(TextReader input)
@@ -95,6 +95,10 @@ namespace Start
 						return (int)Math.Round(seconds / FrameLoop.FrameTime);
 					case "show":
 						Show();
+						return 0;
+					case "as":
+						if (!OtherPlayer.Do(rest))
+							break;
 						return 0;
 					case "quit":
 						// The OS pauses the app before it ends it.

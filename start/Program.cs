@@ -27,6 +27,7 @@ namespace Start
 			if (language != null)
 				Application.systemLanguage = Enum.Parse<SystemLanguage>(language.Substring("--language=".Length), true);
 			GameServer server = withServer ? new GameServer(8080) : null;
+			OtherPlayer.Server = server;
 			try
 			{
 				if (server != null)

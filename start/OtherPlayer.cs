@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using online.common.services.invitation;
+using StandInServer;
+using UnityEngine;
+
+namespace Start
+{
+	/// <summary>
+	/// Another player of the game on their own device: one of the server stand-in's other users (by user id), whose
+	/// actions reach the server as done from that device (an invitation to the player, the answer to the player's
+	/// invitation), and who chats through a chat client made as the game makes its own. The player's game learns
+	/// of the server's side at its next start call, and gets chat messages as they come.
+	/// </summary>
+	public static class OtherPlayer
+	{
+		public const string Commands = "as USERID invite | accept | reject | say TEXT";
+
+		public static GameServer Server;
+
+		private static readonly Dictionary<string, BlackcombOnlineManager> devices = new Dictionary<string, BlackcombOnlineManager>();
+		private static online.common.services.photon.PhotonMessageHandler heard;
+
+		/// <summary>Carries out "USERID ACTION [TEXT]"; false where the line names no action.</summary>
+		public static bool Do(string line)
+		{
+			string[] words = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+			long userId;
+			if (Server == null || words.Length < 2 || !long.TryParse(words[0], out userId))
+				return false;
+			string text = words.Length > 2 ? words[2] : "";
+			switch (words[1])
+			{
+				case "invite":
+					Report(words[0], "invites the player", Server.Invite(userId, GameServer.TrooperRelationType) != null);
+					return true;
+				case "accept":
+				case "reject":
+					Report(words[0], words[1] + "s the player's invitation", Server.Answer(userId, words[1] == "accept" ? InvitationStatus.Accepted : InvitationStatus.Rejected) != null);
+					return true;
+				case "say":
+					Say(words[0], text);
+					return true;
+			}
+			return false;
+		}
+
+		private static void Report(string userId, string what, bool done)
+		{
+			Debug.Log("[start] " + userId + " " + what + (done ? "" : ": not done"));
+		}
+
+		// The message goes out once the device's chat client is connected; the player's chat client prints what it gets.
+		private static void Say(string userId, string text)
+		{
+			BlackcombOnlineManager device;
+			if (!devices.TryGetValue(userId, out device))
+			{
+				device = new GameObject(userId + "'s device").AddComponent<BlackcombOnlineManager>();
+				device.ConnectChat(userId, Guid.NewGuid().ToString("N"));
+				devices[userId] = device;
+			}
+			BlackcombOnlineManager player = BlackcombOnlineManager.Instance;
+			if (player != null && player.ChatMessageHandler != null && player.ChatMessageHandler != heard)
+			{
+				heard = player.ChatMessageHandler;
+				heard.OnPhotonTextMessage += message => Debug.Log("[start] the player's chat gets: " + message.Message);
+			}
+			Action send = () => Report(userId, "says " + text, device.ChatClient.SendPrivateMessage(Server.Player.UserId, text));
+			if (device.ChatClient.ChatReady)
+				send();
+			else
+				device.ChatClient.OnChatReady += send;
+		}
+	}
+}
