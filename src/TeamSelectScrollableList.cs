@@ -20,10 +20,6 @@ public class TeamSelectScrollableList : SelectableItemsScrollableList
             if (teamSelectionScreen == null)
             {
                 teamSelectionScreen = GetComponentInParent<TeamSelectionScreen>();
-                if (teamSelectionScreen != null && teamSelectionScreen.PlayerTeamPanel != null)
-                {
-                    teamSelectionScreen.PlayerTeamPanel.onCharacterRemoved += UnMarkSelected;
-                }
             }
             return teamSelectionScreen;
         }
@@ -103,6 +99,11 @@ public class TeamSelectScrollableList : SelectableItemsScrollableList
             currentElements.Remove(model);
         }
         UpdateListElements();
+        // The team changed: its party cost and whether it can battle.
+        if (Screen != null)
+        {
+            Screen.CheckAbilityToEnterBattle();
+        }
     }
 
     private static PlayerCharacterViewModel GetCharacter(SelectableListElementModel model)

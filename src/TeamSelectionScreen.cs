@@ -601,6 +601,7 @@ public class TeamSelectionScreen : BlackcombScreen
 		isTeamDeckSetUp = false;
 		teamDeckTabs.onChangeSelectedIndex = null;
 		playerTeamPanel.onCharacterAdded = null;
+		playerTeamPanel.onCharacterRemoved = this.TeamSelectScrollableList.UnMarkSelected;
 		onEnterTween.ResetToBeginning();
 
 		TeamSelectionScreenModelPayload payload = ScreenTransitioner.Instance.GetScreenModelPayload() as TeamSelectionScreenModelPayload;

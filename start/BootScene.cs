@@ -404,11 +404,21 @@ namespace Start
 			Component part = child.GetComponent(type);
 			if (part == null)
 			{
+				// A part with tagged members of its own binds them in its own object, as the assembler of its prefab does.
+				if (child.GetComponent<UIScreen>() == null && child.GetComponent<RagTagCollection>() == null && Tagged(type))
+					child.AddComponent<RagTagAssembler>();
 				part = child.AddComponent(type);
 				if (depth < 3)
 					Wire(part, depth + 1);
 			}
 			return part;
+		}
+
+		private static bool Tagged(Type type)
+		{
+			const BindingFlags members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+			return Array.Exists(type.GetFields(members), f => f.IsDefined(typeof(RagTagAttribute), true))
+				|| Array.Exists(type.GetMethods(members), m => m.IsDefined(typeof(RagTagButtonAttribute), true) || m.IsDefined(typeof(RagTagEventAttribute), true));
 		}
 
 		private static bool IsSingleton(Type type)

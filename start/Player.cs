@@ -165,8 +165,9 @@ namespace Start
 		// A tap on the button, toggle or other clickable object: pressed, released and clicked, as NGUI sends it.
 		private static void Tap(string name)
 		{
-			// Else an object of the scene outside the screens (a map's node), as the event camera hits it.
-			Component target = (Component)Control<UIButton>(name) ?? (Component)Control<UIToggle>(name) ?? Control<Transform>(name) ?? GameObject.Find(name)?.transform;
+			// Else the clickable object that shows a label of that text (a list's element), else an object of the scene outside
+			// the screens (a map's node), as the event camera hits it.
+			Component target = (Component)Control<UIButton>(name) ?? (Component)Control<UIToggle>(name) ?? Control<Transform>(name) ?? Labelled(name) ?? GameObject.Find(name)?.transform;
 			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick")))
 			{
 				Debug.Log("[start] no active button " + name + " on the screen");
@@ -184,6 +185,24 @@ namespace Start
 			go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			if (UICamera.onClick != null)
 				UICamera.onClick(go);
+		}
+
+		// The nearest clickable object above the active label of that text on the screens shown, the topmost first.
+		private static Component Labelled(string text)
+		{
+			List<UIScreen> shown = Shown();
+			for (int i = shown.Count - 1; i >= 0; i--)
+			{
+				foreach (UILabel label in shown[i].GetComponentsInChildren<UILabel>())
+				{
+					for (Transform t = label.transform; label.text == text && t != shown[i].transform; t = t.parent)
+					{
+						if (Array.Exists(t.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick")))
+							return t;
+					}
+				}
+			}
+			return null;
 		}
 
 		// Text typed into the input field, then sent with the keyboard's done key.
