@@ -502,9 +502,8 @@ namespace Start
 			Component part = child.GetComponent(type);
 			if (part == null)
 			{
-				// A prefab's root that is no screen binds its scripts' tags when a copy wakes, as the game's prefabs do.
-				if (child.transform.parent != null && child.transform.parent.name == "Prefabs" && child.GetComponent<UIScreen>() == null && !typeof(UIScreen).IsAssignableFrom(type)
-					&& child.GetComponent<RagTagCollection>() == null && Array.Exists(type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic), m => m.IsDefined(typeof(RagTagButtonAttribute), true)))
+				// A part with tagged members of its own binds them in its own object, as the assembler of its prefab does.
+				if (child.GetComponent<UIScreen>() == null && child.GetComponent<RagTagCollection>() == null && Tagged(type))
 					child.AddComponent<RagTagAssembler>();
 				Component[] before = child.GetComponents<Component>();
 				part = child.AddComponent(type);
@@ -523,6 +522,13 @@ namespace Start
 				}
 			}
 			return part;
+		}
+
+		private static bool Tagged(Type type)
+		{
+			const BindingFlags members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+			return Array.Exists(type.GetFields(members), f => f.IsDefined(typeof(RagTagAttribute), true))
+				|| Array.Exists(type.GetMethods(members), m => m.IsDefined(typeof(RagTagButtonAttribute), true) || m.IsDefined(typeof(RagTagEventAttribute), true));
 		}
 
 		private static bool IsSingleton(Type type)

@@ -196,8 +196,9 @@ namespace Start
 				Input.Touch(new UnityEngine.Touch { position = new Vector2(area.center.x, Screen.height - area.center.y), phase = TouchPhase.Ended });
 				return;
 			}
-			// Else an object of the scene outside the screens (a map's node), as the event camera hits it.
-			target = target ?? GameObject.Find(name)?.transform;
+			// Else the clickable object that shows a label of that text (a list's element), else an object of the scene outside
+			// the screens (a map's node), as the event camera hits it.
+			target = target ?? Labelled(name) ?? GameObject.Find(name)?.transform;
 			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick") || Messages.Has(script, "OnPress", 1)))
 			{
 				Debug.Log("[start] no active button " + name + " on the screen");
@@ -215,6 +216,24 @@ namespace Start
 			go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			if (UICamera.onClick != null)
 				UICamera.onClick(go);
+		}
+
+		// The nearest clickable object above the active label of that text on the screens shown, the topmost first.
+		private static Component Labelled(string text)
+		{
+			List<UIScreen> shown = Shown();
+			for (int i = shown.Count - 1; i >= 0; i--)
+			{
+				foreach (UILabel label in shown[i].GetComponentsInChildren<UILabel>())
+				{
+					for (Transform t = label.transform; label.text == text && t != shown[i].transform; t = t.parent)
+					{
+						if (Array.Exists(t.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick")))
+							return t;
+					}
+				}
+			}
+			return null;
 		}
 
 		// Text typed into the input field, then sent with the keyboard's done key.
