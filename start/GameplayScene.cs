@@ -31,6 +31,21 @@ namespace Start
 		public static void Register()
 		{
 			SceneManager.Content = Make;
+			// The battle's results go on as the player taps them: a button of each screen's prefab sends it the message.
+			foreach (string[] screen in new[] { new[] { "GameRewardsScreen", "Progress" }, new[] { "BoxReceivedScreen", "Proceed" } })
+			{
+				UnityEngine.StandIn.Assets.Register(screen[0], () =>
+				{
+					GameObject prefab = BootScene.MakePrefab(screen[0], BootScene.GameType(screen[0]));
+					GameObject button = new GameObject(screen[1] + "_Btn");
+					button.transform.SetParent(prefab.transform, false);
+					button.AddComponent<UIButton>();
+					UIButtonMessage message = button.AddComponent<UIButtonMessage>();
+					message.target = prefab;
+					message.functionName = screen[1];
+					return prefab;
+				});
+			}
 			Func<string, Type, UnityEngine.Object> unlisted = UnityEngine.StandIn.Assets.Unlisted;
 			UnityEngine.StandIn.Assets.Unlisted = (path, type) => path.StartsWith(ScriptableObjects) ? ScriptableObjectAsset(path) : unlisted(path, type);
 			// The battle screen's interaction visualisation, which it takes by the game's hidden name.
