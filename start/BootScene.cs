@@ -30,6 +30,11 @@ namespace Start
 			new[] { "ScreenManager", "ScreenManager" },
 			// The landing screen waits, inactive, under the screen manager until the boot pushes it.
 			new[] { "ScreenManager/" + Loading.InitialLoadScreen, "LandingScreen" },
+			// The UI's event camera, which the debug console turns off while it is open.
+			new[] { "ScreenManager/UICamera", "UnityEngine.Camera", "UICamera" },
+			// The debug console: its handler, with the console device it takes from its object (closed), kept in a development
+			// build only.
+			new[] { "DebugConsole", "UnityEngine.Camera", "GARLETOR.DebugConsole.BlackDebugConsoleHandler" },
 			new[] { "GameLoader", "ServerSelector", "GameLoader" },
 		};
 
@@ -40,28 +45,80 @@ namespace Start
 		};
 
 		// Prefabs whose class is not the one their name names: the game's own sign-in screen (with its e-mail login)
-		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it.
+		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it; the quest and team selection screens' list elements.
+		// The sell list's element is an item element under the name the sell list spawns it by.
 		private static readonly Dictionary<string, string> PrefabClasses = new Dictionary<string, string>
 		{
 			{ "SocialWrapperLoginScreen", "BlackcombSocialWrapperLoginScreen" },
+			{ "ScrollableListItemLayout", "QuestListElement" },
+			{ "TeamSelectCharacterListElement", "CharacterListElement" }, { "TeamSelectTrooperListElement", "TrooperListElement" },
+			{ "이마탁＂", "ItemListElement" },
 		};
 
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
 		// manager cross-fades between two music sources; a list's menu has a button for each sort parameter (three at most);
-		// a character's basic info has a star for each star level (five at most); the battle's swapper has an avatar for each
-		// of the team's three heroes.
+		// a character's basic info has a star for each star level (five at most); the evolve panel shows the item and its
+		// evolution side by side, with up to three ingredients; a quest's three objectives; the battle's swapper has an
+		// avatar for each of the team's three heroes.
 		private static readonly Dictionary<string, int> Filled = new Dictionary<string, int>
 		{
 			{ "AudioManager.musicAudioSourceList", 2 },
 			{ "ScrollableListMenuWidget.sortingButtons", 3 },
-			{ "PlayerBasicInfo.stars", 5 },
+			{ "PlayerBasicInfo.stars", InventoryTools.ITEM_MAX_STAR_LEVEL },
+			{ "ObjectivesInfo.objectiveLabels", 3 }, { "ObjectivesInfo.objectiveStars", 3 },
 			{ "PlayerSwapper.playerSwapperElements", 3 },
+			{ "EvolvePanelWidget.characterViewContainer", 2 }, { "EvolvePanelWidget.talismanViewContainer", 2 }, { "EvolvePanelWidget.plusIcons", 2 },
+			{ "EvolvePanelWidget.echoSlots", 3 }, { "EvolvePanelWidget.echoLabel", 3 }, { "EvolvePanelWidget.echoNameLabel", 3 },
+			{ "EvolvePanelWidget.runeSlots", 3 }, { "EvolvePanelWidget.runeLabel", 3 }, { "EvolvePanelWidget.runeNameLabel", 3 },
+		};
+
+		// Serialized arrays that a prefab sizes but leaves empty, for the script to fill: the evolve panel's views, which it
+		// adds under its containers and slots.
+		private static readonly Dictionary<string, int> Sized = new Dictionary<string, int>
+		{
+			{ "EvolvePanelWidget.characterViews", 2 }, { "EvolvePanelWidget.talismanViews", 2 }, { "EvolvePanelWidget.echoesViews", 3 }, { "EvolvePanelWidget.runeViews", 3 },
 		};
 
 		// Objects a prefab holds inactive until the code shows them: a character's inventory tabs (none shows at first).
 		private static readonly HashSet<string> Inactive = new HashSet<string>
 		{
 			"InventoryCharacterPanel.characterStatsPanelGO", "InventoryCharacterPanel.skillsPanelGO", "InventoryCharacterPanel.talismanPanelGO", "InventoryCharacterPanel.costumePanelGO",
+		};
+
+		// Serialized numbers that a prefab sets where the code counts on them: a scrollable list lays out its cells one
+		// row (or column) deep, in cells of a size that shows a few of them at once.
+		private static readonly Dictionary<string, object> Values = new Dictionary<string, object>
+		{
+			{ "ScrollableList.rowColumnCount", 1 },
+			{ "ScrollableList.cellWidth", 200f },
+			{ "ScrollableList.cellHeight", 200f },
+			{ "ScrollableList.listCacheElements", 1 },
+		};
+
+		// The audio manager's table of the screens' music (its prefab's list): the landing screen's first; the clips are blank
+		// placeholders of those names in the music bundle's folder.
+		private static readonly string[][] ScreenMusic =
+		{
+			new[] { Loading.InitialLoadScreen, "Music_Landing" },
+			new[] { Loading.HomeScreen, "Music_Home" },
+			new[] { "GachaScreen", "Music_Gacha" },
+		};
+
+		// Prefabs that a field names and whose scripts the code picks by type (not GetComponent<T>): the store's tiles, each
+		// with the standard decorator that shows its item (its decorators) and the tile's script.
+		private static readonly Dictionary<string, string[]> PrefabParts = new Dictionary<string, string[]>
+		{
+			{ "StoreScreenPopulator.storeTileStamina", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemStamina" } },
+			{ "StoreScreenPopulator.storeTileIAP", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemIAP" } },
+			{ "StoreScreenPopulator.storeTileVC", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemVirtualCurrency" } },
+			{ "StoreScreenPopulator.storeTileIAPTimed", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemIAPTimed" } },
+		};
+
+		// Tab bars whose tabs the prefab holds (TabsItems.UpdateItems reads them), with as many tabs as the screen has
+		// panels: the challenges screen's daily challenges, missions and achievements.
+		private static readonly Dictionary<string, int> Tabs = new Dictionary<string, int>
+		{
+			{ "DailyChallengesScreen.tabsItems", Enum.GetValues(typeof(TabTypeIndex)).Length },
 		};
 
 		// The scene the game starts in, as BlackcombScreenManager names it.
@@ -82,6 +139,17 @@ namespace Start
 			}
 			UnityEngine.StandIn.Assets.Unlisted = Unlisted;
 			GameplayScene.Register();
+			foreach (string[] music in ScreenMusic)
+			{
+				string clip = music[1];
+				UnityEngine.StandIn.Assets.Register("Music_PerFile_AssetBundle/" + clip, () => new AudioClip { name = clip, length = 180f });
+			}
+			// Each scene the game loads holds its UI's root (NGUI's UIRoot).
+			SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				if (UIRoot.list.Count == 0)
+					new GameObject("UI Root").AddComponent<UIRoot>();
+			};
 			SceneManager.LoadScene(BootSceneName, LoadSceneMode.Single);
 			FrameLoop.Step();
 			bool complete = MakeSceneObjects();
@@ -120,12 +188,28 @@ namespace Start
 					Wire(gameObject.AddComponent(type), 0);
 				}
 			}
+			var table = (System.Collections.IList)typeof(AudioManager).GetField("screenMusic", BindingFlags.Instance | BindingFlags.NonPublic)
+				.GetValue(loaded.Find(o => o.name == "AudioManager").GetComponent<AudioManager>());
+			Type info = table.GetType().GetGenericArguments()[0];
+			foreach (string[] music in ScreenMusic)
+			{
+				object entry = Activator.CreateInstance(info);
+				info.GetField("screenName").SetValue(entry, music[0]);
+				info.GetField("musicClip").SetValue(entry, music[1]);
+				info.GetField("initial").SetValue(entry, table.Count == 0);
+				info.GetField("fadeTime").SetValue(entry, 1f);
+				table.Add(entry);
+			}
 			foreach (GameObject gameObject in loaded)
 			{
 				gameObject.SetActive(true);
 			}
-			// The reset's object outlives the scenes the game loads after this one, so that a reset can start from any of them.
-			UnityEngine.Object.DontDestroyOnLoad(loaded.Find(o => o.GetComponent<DordaLia.DordaLiaReset>() != null));
+			// The reset's object, the screen manager and the debug console outlive the scenes the game loads after this one: a
+			// reset can start from any of them, the screens of every scene go on the one stack whose pushes the audio manager
+			// and analytics follow, and the console is there in every scene.
+			foreach (GameObject kept in loaded.FindAll(o => o.GetComponent<DordaLia.DordaLiaReset>() != null || o.GetComponent<ScreenManager>() != null
+				|| o.GetComponent<GARLETOR.DebugConsole.GARLETORDebugConsoleDevice>() != null))
+				UnityEngine.Object.DontDestroyOnLoad(kept);
 			return complete;
 		}
 
@@ -138,6 +222,13 @@ namespace Start
 		internal static void Wire(Component component, int depth)
 		{
 			Assembly game = typeof(GameLoader).Assembly;
+			// A team panel holds its six slots, in the team deck's order: three for Eddies, then three for allies.
+			for (int i = 0; component is TeamPanel && i < 6; i++)
+			{
+				Component slot = Part(Child(component, "TeamSlot" + i, false), typeof(TeamSlot), depth);
+				if (i < 3)
+					typeof(TeamSlot).GetField("slotType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(slot, Lornetro.SimAgentTypes.Eddie);
+			}
 			for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
 			{
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -145,6 +236,11 @@ namespace Start
 					int count;
 					if (Filled.TryGetValue(t.Name + "." + field.Name, out count))
 						Fill((System.Collections.IList)field.GetValue(component), component, field, count, depth);
+					object number;
+					if (Values.TryGetValue(t.Name + "." + field.Name, out number))
+						field.SetValue(component, Convert.ChangeType(number, field.FieldType));
+					if (Sized.TryGetValue(t.Name + "." + field.Name, out count))
+						field.SetValue(component, Array.CreateInstance(field.FieldType.GetElementType(), count));
 					RagTagAttribute ragTag = field.GetCustomAttribute<RagTagAttribute>();
 					if (field.IsInitOnly || !(ragTag != null || field.IsPublic || field.IsDefined(typeof(SerializeField), true)) || field.GetValue(component) != null)
 						continue;
@@ -156,7 +252,10 @@ namespace Start
 					bool prefab = ragTag == null && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
 					string name = ragTag != null ? ragTag.Tag : field.Name;
 					object value = null;
-					if (type == typeof(GameObject))
+					string[] parts;
+					if (type == typeof(GameObject) && PrefabParts.TryGetValue(t.Name + "." + field.Name, out parts))
+						value = MakePrefab(name, Array.ConvertAll(parts, GameType));
+					else if (type == typeof(GameObject))
 						value = prefab ? UnityEngine.StandIn.Assets.NewPrefab(name) : Child(component, name, ragTag != null);
 					else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !IsSingleton(type))
 						value = Part(prefab ? UnityEngine.StandIn.Assets.NewPrefab(name) : Child(component, name, ragTag != null), type, depth);
@@ -166,6 +265,16 @@ namespace Start
 						field.SetValue(component, value);
 					if (value is GameObject && Inactive.Contains(t.Name + "." + field.Name))
 						((GameObject)value).SetActive(false);
+					if (value is TabsItems && Tabs.TryGetValue(t.Name + "." + field.Name, out count))
+					{
+						Component grid = (Component)typeof(TabsItems).GetField("tabGrid", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(value);
+						for (int i = 0; i < count; i++)
+						{
+							GameObject tab = Child(grid, "Tab" + i, false);
+							tab.AddComponent<UIWidget>();
+							Part(tab, typeof(TabItem), depth);
+						}
+					}
 				}
 				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
@@ -183,6 +292,7 @@ namespace Start
 					args[0] = component;
 					Walk(method, args, (holder, type) =>
 					{
+						holder = holder is Copy ? ((Copy)holder).Of : holder;
 						GameObject gameObject = holder is Component ? ((Component)holder).gameObject : holder as GameObject;
 						return gameObject != null && Takeable(type) ? Part(gameObject, type, depth) : null;
 					}, 0);
@@ -214,15 +324,20 @@ namespace Start
 			public MethodInfo Method;
 		}
 
-		// Stands for an instance that a pool spawns by name.
-		private static readonly object Spawned = new object();
+		// A copy of one of the prefab's objects (Instantiate, NGUITools.AddChild); Spawned: an instance a pool spawns by name.
+		private class Copy
+		{
+			public object Of;
+		}
+
+		private static readonly Copy Spawned = new Copy();
 
 		private static readonly Dictionary<short, System.Reflection.Emit.OpCode> OpCodes = new Dictionary<short, System.Reflection.Emit.OpCode>();
 
 		/// <summary>
 		/// Follows what a method of the game does with the objects it is handed (args: this and its parameters, null where
-		/// unknown) and those their fields refer to: each component it takes (GetComponent&lt;T&gt;(), GetComponentInChildren)
-		/// from one of them, from a copy of one (Instantiate, NGUITools.AddChild) or from an instance a pool spawns by name
+		/// unknown) and those their fields refer to: each component it takes (GetComponent&lt;T&gt;()) from one of them, from a
+		/// copy of one or from an instance a pool spawns by name (also GetComponentInChildren&lt;T&gt;(): the prefab holds it)
 		/// goes to take (which hands back the part); a delegate it hands to another method of the game is followed into the
 		/// call that invokes it. Branches are not taken: the code is read in its order, each value kept where it is stored.
 		/// </summary>
@@ -289,6 +404,7 @@ namespace Start
 				else if (name == "ldfld" && member is FieldInfo field)
 				{
 					object holder = pop();
+					holder = holder is Copy ? ((Copy)holder).Of : holder;
 					object value;
 					stack.Add(stored.TryGetValue(field, out value) ? value : field.DeclaringType.IsInstanceOfType(holder) ? field.GetValue(holder) : null);
 				}
@@ -319,19 +435,24 @@ namespace Start
 					else if ((called.Name == "GetComponent" || called.Name == "GetComponentInChildren") && calledMethod.IsGenericMethod && given.Length == 1)
 					{
 						Type type = calledMethod.GetGenericArguments()[0];
-						Component component = given[0] as Component;
-						GameObject gameObject = component != null ? component.gameObject : given[0] as GameObject;
+						object of = given[0] is Copy ? ((Copy)given[0]).Of : given[0];
+						GameObject gameObject = of is Component ? ((Component)of).gameObject : of as GameObject;
 						if (called.Name == "GetComponentInChildren" && gameObject != null)
 							result = gameObject.GetComponentInChildren(type, true);
-						result = result ?? take(given[0], type);
+						if (called.Name == "GetComponent" || given[0] is Copy)
+							result = result ?? take(given[0], type);
 					}
 					else if (called.Name == "get_gameObject" || called.Name == "get_transform")
-						result = given[0] is Component ? (called.Name == "get_gameObject" ? ((Component)given[0]).gameObject : (object)((Component)given[0]).transform)
-							: given[0] is GameObject ? (called.Name == "get_gameObject" ? given[0] : ((GameObject)given[0]).transform) : given[0] == Spawned ? Spawned : null;
+					{
+						object of = given[0] is Copy ? ((Copy)given[0]).Of : given[0];
+						result = of is Component ? (called.Name == "get_gameObject" ? ((Component)of).gameObject : (object)((Component)of).transform)
+							: of is GameObject ? (called.Name == "get_gameObject" ? of : ((GameObject)of).transform) : null;
+						result = given[0] is Copy && (result != null || given[0] == Spawned) ? (given[0] == Spawned ? Spawned : new Copy { Of = result }) : result;
+					}
 					else if (called.Name == "Instantiate" && given.Length > 0)
-						result = given[0];
+						result = given[0] is Copy ? given[0] : new Copy { Of = given[0] };
 					else if (called.Name == "AddChild" && called.IsStatic && parameters.Length == 2 && parameters[1].ParameterType == typeof(GameObject))
-						result = given[1];
+						result = given[1] is Copy ? given[1] : new Copy { Of = given[1] };
 					else if (called.Name == "Spawn" && called.DeclaringType == typeof(PathologicalGames.SpawnPool) && parameters[0].ParameterType == typeof(string))
 						result = Spawned;
 					else if (called.Name == "Invoke" && typeof(Delegate).IsAssignableFrom(called.DeclaringType) && given[0] is Callback invoked && invoked.Method != null)
@@ -381,7 +502,16 @@ namespace Start
 			Component part = child.GetComponent(type);
 			if (part == null)
 			{
+				// A prefab's root that is no screen binds its scripts' tags when a copy wakes, as the game's prefabs do.
+				if (child.transform.parent != null && child.transform.parent.name == "Prefabs" && child.GetComponent<UIScreen>() == null && !typeof(UIScreen).IsAssignableFrom(type)
+					&& child.GetComponent<RagTagCollection>() == null && Array.Exists(type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic), m => m.IsDefined(typeof(RagTagButtonAttribute), true)))
+					child.AddComponent<RagTagAssembler>();
+				Component[] before = child.GetComponents<Component>();
 				part = child.AddComponent(type);
+				// The components it requires come with it, set up the same way.
+				foreach (MonoBehaviour added in child.GetComponents<MonoBehaviour>())
+					if (added != part && depth < 3 && Array.IndexOf(before, added) < 0)
+						Wire(added, depth + 1);
 				if (depth < 3)
 					Wire(part, depth + 1);
 				// A progress bar (or slider) in a prefab lays its fill sprite on its background sprite.
@@ -416,9 +546,30 @@ namespace Start
 			if (type.IsAssignableFrom(typeof(GameObject)))
 			{
 				string className;
-				Type component = GameType(PrefabClasses.TryGetValue(name, out className) ? className : name);
+				Type component = GameType(PrefabClasses.TryGetValue(name, out className) ? className : name)
+					?? Array.Find(typeof(GameLoader).Assembly.GetTypes(), t => t.Name == name && typeof(UIScreen).IsAssignableFrom(t));
+				var components = new List<Type>();
 				if (component != null && typeof(MonoBehaviour).IsAssignableFrom(component) && !component.IsAbstract)
-					return MakePrefab(name, component);
+					components.Add(component);
+				// A prefab that a pool spawns also holds what its spawner takes from the instance.
+				foreach (System.Diagnostics.StackFrame frame in new System.Diagnostics.StackTrace().GetFrames())
+				{
+					if (frame.GetMethod() is MethodInfo spawner && spawner.Module == typeof(GameLoader).Module)
+					{
+						Walk(spawner, new object[spawner.GetParameters().Length + 1], (holder, taken) =>
+						{
+							if (holder == Spawned && Takeable(taken) && !components.Exists(taken.IsAssignableFrom))
+								components.Add(taken);
+							return null;
+						}, 0);
+						break;
+					}
+				}
+				if (components.Count > 0)
+					return MakePrefab(name, components.ToArray());
+				GameObject map = WorldMap(name);
+				if (map != null)
+					return map;
 				return type == typeof(GameObject) ? UnityEngine.StandIn.Assets.NewPrefab(name) : null;
 			}
 			if (typeof(TextAsset).IsAssignableFrom(type) || typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null)
@@ -428,12 +579,51 @@ namespace Start
 			return blank;
 		}
 
+		// A world's map (the world's mapAsset, an engine prefab this project does not hold), as its file would make it: the
+		// map controller with its camera, shaders, time of day and location manager over a node for each of the world's locations,
+		// numbered by its locator and named as the data names it, which a tap reaches (OnClick).
+		private static GameObject WorldMap(string name)
+		{
+			Lornetro.SimWorldDefinition world = GameLoader.DataManager == null ? null : System.Linq.Enumerable.FirstOrDefault(
+				System.Linq.Enumerable.OfType<Lornetro.SimWorldDefinition>(GameLoader.DataManager.GetAllTunableObjectsOfType(Lornetro.SimDataTypes.World).Values), w => w.mapAsset == name);
+			if (world == null)
+				return null;
+			GameObject map = UnityEngine.StandIn.Assets.NewPrefab(name);
+			GameObject camera = new GameObject("MapCamera");
+			camera.transform.SetParent(map.transform, false);
+			camera.AddComponent<UICamera>();
+			Part(camera, typeof(MapCamera), 0);
+			Part(map, typeof(BlackShaderManager), 0);
+			Part(new GameObject("TimePeriod"), typeof(SetVisibleByTimePeriod), 0).transform.SetParent(map.transform, false);
+			foreach (Lornetro.SimWorldDifficultyDefinition difficulty in world.Difficulties)
+			{
+				foreach (Lornetro.SimLocationDefinition location in difficulty.Locations)
+				{
+					GameObject node = new GameObject(location.name);
+					node.transform.SetParent(map.transform, false);
+					node.AddComponent<BoxCollider>();
+					Part(node, typeof(Location), 0);
+					typeof(Location).GetField("locatorNumber", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(node.GetComponent<Location>(), location.locator);
+				}
+			}
+			Part(map, typeof(LocationManager), 0);
+			Part(map, typeof(MapController), 0);
+			return map;
+		}
+
 		// A prefab: an object outside the scene, set up as its asset file would set it.
 		internal static GameObject MakePrefab(string path, params Type[] components)
 		{
 			GameObject gameObject = UnityEngine.StandIn.Assets.NewPrefab(path.Substring(path.LastIndexOf('/') + 1));
 			foreach (Type type in components)
-				Wire(gameObject.AddComponent(type), 0);
+				Part(gameObject, type, -1);
+			// A script's decorators are those its object holds.
+			foreach (MonoBehaviour script in gameObject.GetComponents<MonoBehaviour>())
+			{
+				FieldInfo decorators = script.GetType().GetField("decorators");
+				if (decorators != null && decorators.FieldType == typeof(List<UIDecorator>))
+					decorators.SetValue(script, new List<UIDecorator>(gameObject.GetComponents<UIDecorator>()));
+			}
 			return gameObject;
 		}
 
@@ -475,14 +665,16 @@ namespace Start
 			return IsLandingReady(landingScreen) && FrameLoop.Exceptions.Count == 0;
 		}
 
-		// Ready when the landing screen shows its start button: the boot, login and start call are done.
+		// Ready when the landing screen shows its start button: the boot, login and start call are done; or when it has
+		// started the game itself (a player past the mandatory tutorials goes on without a tap).
 		private static bool IsLandingReady(Type landingScreen)
 		{
 			LandingScreen screen = LandingScreen.Instance;
 			GameObject startButton = screen != null
 				? (GameObject)typeof(LandingScreen).GetField("startBtnGO", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen)
 				: null;
-			return GameLoader.isComplete && startButton != null && startButton.activeInHierarchy;
+			bool started = screen != null && (bool)typeof(LandingScreen).GetField("gameAlreadyStarted", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+			return GameLoader.isComplete && (started || startButton != null && startButton.activeInHierarchy);
 		}
 	}
 }
