@@ -50,13 +50,15 @@ namespace Start
 
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
 		// manager cross-fades between two music sources; a list's menu has a button for each sort parameter (three at most);
-		// a character's basic info has a star for each star level (five at most); the evolve panel shows the item and its
-		// evolution side by side, with up to three ingredients.
+		// a character's basic info has a star for each star level (five at most) and its talisman panel a slot for each of
+		// its six talisman slots and one for each set effect they can make (three sets of two); the evolve panel shows the
+		// item and its evolution side by side, with up to three ingredients.
 		private static readonly Dictionary<string, int> Filled = new Dictionary<string, int>
 		{
 			{ "AudioManager.musicAudioSourceList", 2 },
 			{ "ScrollableListMenuWidget.sortingButtons", 3 },
 			{ "PlayerBasicInfo.stars", 5 },
+			{ "TalismanPanel.talismanSlots", 6 }, { "TalismanEffectPanel.talismanEffectSlot", 3 },
 			{ "EvolvePanelWidget.characterViewContainer", 2 }, { "EvolvePanelWidget.talismanViewContainer", 2 }, { "EvolvePanelWidget.plusIcons", 2 },
 			{ "EvolvePanelWidget.echoSlots", 3 }, { "EvolvePanelWidget.echoLabel", 3 }, { "EvolvePanelWidget.echoNameLabel", 3 },
 			{ "EvolvePanelWidget.runeSlots", 3 }, { "EvolvePanelWidget.runeLabel", 3 }, { "EvolvePanelWidget.runeNameLabel", 3 },
@@ -67,6 +69,19 @@ namespace Start
 		private static readonly Dictionary<string, int> Sized = new Dictionary<string, int>
 		{
 			{ "EvolvePanelWidget.characterViews", 2 }, { "EvolvePanelWidget.talismanViews", 2 }, { "EvolvePanelWidget.echoesViews", 3 }, { "EvolvePanelWidget.runeViews", 3 },
+		};
+
+		// The components a prefab's object holds that no script names (a panel finds them by what they do), and the values
+		// set on them: a talisman's info panel is made of decorators, one for each part of it; the one of an equipped
+		// talisman offers to remove it, the other to equip or swap it.
+		private static readonly Dictionary<string, string[]> Holds = new Dictionary<string, string[]>
+		{
+			{ "TalismanPanel.equippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "EquippedTalismanButtonDecorator" } },
+			{ "TalismanPanel.unEquippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "UnequippedTalismanButtonDecorator" } },
+		};
+		private static readonly Dictionary<string, object[]> Values = new Dictionary<string, object[]>
+		{
+			{ "TalismanPanel.equippedTalismanPanel", new object[] { "PanelForEquipped", true } },
 		};
 
 		// Objects a prefab holds inactive until the code shows them: a character's inventory tabs (none shows at first).
@@ -164,6 +179,13 @@ namespace Start
 						field.SetValue(component, value);
 					if (value is GameObject && Inactive.Contains(t.Name + "." + field.Name))
 						((GameObject)value).SetActive(false);
+					string[] held;
+					if (value is Component && Holds.TryGetValue(t.Name + "." + field.Name, out held))
+						foreach (string part in held)
+							Part(((Component)value).gameObject, GameType(part), depth);
+					object[] set;
+					if (value != null && Values.TryGetValue(t.Name + "." + field.Name, out set))
+						value.GetType().GetField((string)set[0]).SetValue(value, set[1]);
 				}
 				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
@@ -314,7 +336,7 @@ namespace Start
 						if (typeof(Delegate).IsAssignableFrom(called.DeclaringType) && given.Length == 2 && given[1] is Callback made)
 							result = new Callback { Target = given[0], Method = made.Method };
 					}
-					else if ((called.Name == "GetComponent" || called.Name == "GetComponentInChildren") && calledMethod.IsGenericMethod && given.Length == 1)
+					else if ((called.Name == "GetComponent" || called.Name == "GetComponentInChildren") && calledMethod.IsGenericMethod && given.Length >= 1)
 					{
 						Type type = calledMethod.GetGenericArguments()[0];
 						Component component = given[0] as Component;
@@ -380,7 +402,7 @@ namespace Start
 			if (part == null)
 			{
 				part = child.AddComponent(type);
-				if (depth < 3)
+				if (depth < 5)
 					Wire(part, depth + 1);
 			}
 			return part;
