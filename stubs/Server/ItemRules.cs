@@ -194,7 +194,8 @@ namespace StandInServer
 			player.Update(PlayerClient.Player);
 			foreach (ItemDelta delta in deltas)
 			{
-				Console.WriteLine("[server] item " + delta.itemInstance_id + " (" + delta.itemDef_id + "): quantity " + delta.itemInstance.quantity + ", level " + delta.itemInstance.level);
+				Console.WriteLine("[server] item " + delta.itemInstance_id + " (" + delta.itemDef_id + "): quantity " + delta.itemInstance.quantity + ", level " + delta.itemInstance.level
+					+ ", slot " + delta.itemInstance.itemSlot_id + " #" + delta.itemInstance.itemSlotSequence);
 			}
 			return PlayerState.TxOutput(deltas);
 		}
