@@ -18,7 +18,7 @@ namespace Start
 	/// </summary>
 	public static class Player
 	{
-		public const string Commands = "tap NAME [N] | type NAME TEXT | back | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | quit";
+		public const string Commands = "tap NAME [N] | drag NAME [N] onto TARGET | type NAME TEXT | back | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | quit";
 
 		/// <summary>Runs the game until the input ends, `quit`, or the game quits.</summary>
 		public static void Play(TextReader input)
@@ -62,6 +62,12 @@ namespace Start
 				{
 					case "tap":
 						Tap(rest);
+						return 0;
+					case "drag":
+						int onto = rest.IndexOf(" onto ", StringComparison.Ordinal);
+						if (onto < 0)
+							break;
+						Drag(rest.Substring(0, onto).Trim(), rest.Substring(onto + 6).Trim());
 						return 0;
 					case "type":
 						string[] field = rest.Split(' ', 2);
@@ -185,6 +191,26 @@ namespace Start
 			go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			if (UICamera.onClick != null)
 				UICamera.onClick(go);
+		}
+
+		// A finger pressing the object, dragging it onto the target and letting go there, as NGUI's event camera sends it:
+		// the target is under the finger when the drag ends, then it gets the drop.
+		private static void Drag(string name, string target)
+		{
+			Transform dragged = Control<Transform>(name), surface = Control<Transform>(target);
+			if (dragged == null || surface == null)
+			{
+				Debug.Log("[start] no active object " + (dragged == null ? name : target) + " on the screen");
+				return;
+			}
+			GameObject go = dragged.gameObject;
+			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+			UICamera.hoveredObject = surface.gameObject;
+			go.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			surface.gameObject.SendMessage("OnDrop", go, SendMessageOptions.DontRequireReceiver);
+			UICamera.hoveredObject = null;
 		}
 
 		// Text typed into the input field, then sent with the keyboard's done key.
