@@ -149,6 +149,10 @@ namespace Start
 		private static void Wire(Component component, int depth)
 		{
 			Assembly game = typeof(GameLoader).Assembly;
+			// A compound tween plays its tweens over time: the prefab's holds one (of NGUI's default second).
+			CompoundTween compound = component as CompoundTween;
+			if (compound != null && compound.segments.Count == 0)
+				compound.segments.Add(new CompoundTween.Segment { tweens = new UITweener[] { (UITweener)Part(Child(component, "segment0", false), typeof(TweenPosition), depth) } });
 			for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
 			{
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
