@@ -159,6 +159,7 @@ namespace StandInServer
 					item.id = player.NewItemId();
 					item.user_id = long.Parse(player.UserId);
 					item.createdOn = DateTime.UtcNow;
+					item.level = Math.Max(item.level, item.itemSlot_id == SlotId.EXPANSION_SLOT ? 0 : 1);
 				}
 				item.isDestroyed = false;
 				Dictionary<string, string> meta = MetaHelper.GetMetaMap(item);
