@@ -167,6 +167,7 @@ namespace StandInServer
 					item.id = player.NewItemId();
 					item.user_id = long.Parse(player.UserId);
 					item.createdOn = DateTime.UtcNow;
+					item.level = Math.Max(item.level, item.itemSlot_id == SlotId.EXPANSION_SLOT ? 0 : 1);
 				}
 				item.isDestroyed = false;
 				Dictionary<string, string> meta = MetaHelper.GetMetaMap(item);
@@ -202,7 +203,8 @@ namespace StandInServer
 			player.Update(PlayerClient.Player);
 			foreach (ItemDelta delta in deltas)
 			{
-				Console.WriteLine("[server] item " + delta.itemInstance_id + " (" + delta.itemDef_id + "): quantity " + delta.itemInstance.quantity + ", level " + delta.itemInstance.level);
+				Console.WriteLine("[server] item " + delta.itemInstance_id + " (" + delta.itemDef_id + "): quantity " + delta.itemInstance.quantity + ", level " + delta.itemInstance.level
+					+ ", slot " + delta.itemInstance.itemSlot_id + " #" + delta.itemInstance.itemSlotSequence);
 			}
 			return PlayerState.TxOutput(deltas);
 		}
