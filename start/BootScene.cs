@@ -92,13 +92,16 @@ namespace Start
 		};
 
 		// Prefabs that a field names and whose scripts the code picks by type (not GetComponent<T>): the store's tiles, each
-		// with the standard decorator that shows its item (its decorators) and the tile's script.
+		// with the standard decorator that shows its item (its decorators) and the tile's script; a starter pack's items,
+		// whose decorators (the standard one) show what the pack holds.
 		private static readonly Dictionary<string, string[]> PrefabParts = new Dictionary<string, string[]>
 		{
 			{ "StoreScreenPopulator.storeTileStamina", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemStamina" } },
 			{ "StoreScreenPopulator.storeTileIAP", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemIAP" } },
 			{ "StoreScreenPopulator.storeTileVC", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemVirtualCurrency" } },
 			{ "StoreScreenPopulator.storeTileIAPTimed", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemIAPTimed" } },
+			{ "MoreInfoStarterPackScreen.bundleItemPrefab", new[] { "DecoratorCollection", "TalviNia.Store.StandardDecorator" } },
+			{ "MoreInfoLStarterPackScreen.bundleItemPrefab", new[] { "DecoratorCollection", "TalviNia.Store.StandardDecorator" } },
 		};
 
 		// Tab bars whose tabs the prefab holds (TabsItems.UpdateItems reads them), with as many tabs as the screen has
@@ -106,6 +109,14 @@ namespace Start
 		private static readonly Dictionary<string, int> Tabs = new Dictionary<string, int>
 		{
 			{ "DailyChallengesScreen.tabsItems", Enum.GetValues(typeof(TabTypeIndex)).Length },
+		};
+
+		// Objects that a prefab holds and that no script of it names (placed there by the prefab's maker), each with the
+		// components its children hold: the home screen's widgets for the new player's event calendar (a button with its
+		// label and picture) and for the interval reward.
+		private static readonly Dictionary<string, string[][]> Placed = new Dictionary<string, string[][]>
+		{
+			{ "HomeScreenWidgetTable", new[] { new[] { "EventRewardButton", "UILabel", "UITexture" }, new[] { "IntervalRewardButton" } } },
 		};
 
 		// The scene the game starts in, as BlackcombScreenManager names it.
@@ -254,6 +265,17 @@ namespace Start
 						Part(Child(component, button.Tag, true), typeof(UIButton), depth);
 					foreach (RagTagEventAttribute trigger in method.GetCustomAttributes<RagTagEventAttribute>())
 						Part(Child(component, trigger.Tag, true), trigger.ComponentType, depth);
+				}
+			}
+			string[][] placed;
+			if (Placed.TryGetValue(component.GetType().Name, out placed))
+			{
+				foreach (string[] widget in placed)
+				{
+					GameObject child = Child(component, widget[0], false);
+					for (int i = 1; i < widget.Length; i++)
+						Part(Child(child.transform, widget[i], false), GameType(widget[i]), depth);
+					Part(child, GameType(widget[0]), depth);
 				}
 			}
 			for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)

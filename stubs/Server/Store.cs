@@ -70,7 +70,7 @@ namespace StandInServer
 		private static PurchaseItemTxDTO Pack(string sku, long itemTx, float price, string title, int premium, int gold)
 		{
 			PurchaseItemTxDTO pack = Paid(sku, itemTx, price, title);
-			pack.meta = "{\"Title\":\"" + title + "\",\"validPurchases\":[{\"Title\":\"CURRENCY_PREMIUM\",\"Quantity\":\"" + premium + "\"},{\"Title\":\"CURRENCY_GOLD\",\"Quantity\":\"" + gold + "\"}]}";
+			pack.meta = "{\"Title\":\"" + title + "\",\"validPurchases\":[{\"Title\":\"" + title + "_GEMS\",\"Quantity\":\"" + premium + "\"},{\"Title\":\"" + title + "_GOLD\",\"Quantity\":\"" + gold + "\"}]}";
 			return pack;
 		}
 
