@@ -203,13 +203,21 @@ namespace StandInServer
 			};
 		}
 
-		// The new player's event calendar: one reward a day for a week.
+		// The new player's event calendar: one reward a day for a week, the last a character (the calendar screen shows the
+		// final reward's stars): item definition id and quantity.
+		public static readonly long[][] NewPlayerRewards =
+		{
+			new long[] { ItemDefIds.GOLD, 100 }, new long[] { ItemDefIds.STAMINA, 10 }, new long[] { ItemDefIds.GOLD, 300 }, new long[] { ItemDefIds.PREMIUM, 10 },
+			new long[] { 120000001, 1 }, new long[] { ItemDefIds.PREMIUM, 20 }, new long[] { 30000005, 1 },
+		};
+
 		public static IEnumerable<BlackcombEventRewardDto> NewPlayerCalendar()
 		{
-			return DailyRewards.Select((reward, day) => new BlackcombEventRewardDto
+			return NewPlayerRewards.Select((reward, day) => new BlackcombEventRewardDto
 			{
 				id = day + 1, name = "newplayer", version = 1, sequence = day + 1, selection = 0, txProgramFormatVersion = 1,
 				txProgram = JSON.Dump(new List<TxProgramParam> { new TxProgramParam { ItemDefId = reward[0], Quantity = reward[1] } }, EncodeOptions.NoTypeHints | EncodeOptions.IncludePublicProperties),
+				title = "EVENT_NEW_PLAYER_REWARD_TITLE", description = "EVENT_NEW_PLAYER_REWARD_DESC", highlightCountdown = "EVENT_NEW_PLAYER_COUNTDOWN",
 				meta = "{}", imagePaths = "{}", popupIcons = "{}"
 			});
 		}
