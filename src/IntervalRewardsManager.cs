@@ -295,6 +295,7 @@ public class IntervalRewardsManager
         {
             onRewardsShown();
             onRewardsShown = null;
+            CurrencyOverlayScreen.UpdateSocialDisplay();
         }
     }
 
