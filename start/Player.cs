@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using TalviNia.Tags;
 using UnityEngine;
@@ -18,7 +19,7 @@ namespace Start
 	/// </summary>
 	public static class Player
 	{
-		public const string Commands = "tap NAME [N] | type NAME TEXT | set NAME VALUE | back | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | quit";
+		public const string Commands = "tap NAME [N] | type NAME TEXT | set NAME VALUE | back | fingers N | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | " + OtherPlayer.Commands + " | quit";
 
 		/// <summary>Runs the game until the input ends, `quit`, or the game quits.</summary>
 		public static void Play(TextReader input)
@@ -71,6 +72,13 @@ namespace Start
 						string[] choice = rest.Split(' ', 2);
 						Set(choice[0], choice.Length > 1 ? choice[1] : "");
 						return 0;
+					case "fingers":
+						// Fingers held on the screen for a frame (the debug console opens and closes with four).
+						int count;
+						if (!int.TryParse(rest, out count))
+							break;
+						Input.Touch(Enumerable.Repeat(new UnityEngine.Touch { position = new Vector2(Screen.width / 2f, Screen.height / 2f), phase = TouchPhase.Stationary }, count).ToArray());
+						return 0;
 					case "back":
 						// The device's back key.
 						Input.PressKey(KeyCode.Escape);
@@ -95,6 +103,10 @@ namespace Start
 						return (int)Math.Round(seconds / FrameLoop.FrameTime);
 					case "show":
 						Show();
+						return 0;
+					case "as":
+						if (!OtherPlayer.Do(rest))
+							break;
 						return 0;
 					case "quit":
 						// The OS pauses the app before it ends it.
@@ -175,9 +187,18 @@ namespace Start
 		// A tap on the button, toggle or other clickable object: pressed, released and clicked, as NGUI sends it.
 		private static void Tap(string name)
 		{
+			Component target = (Component)Control<UIButton>(name) ?? (Component)Control<UIToggle>(name) ?? Control<Transform>(name);
+			int drawn = GUI.Drawn.FindLastIndex(label => label.Value == name);
+			if (target == null && drawn >= 0)
+			{
+				// A label the immediate-mode GUI drew (the debug console's buttons): a finger lifted from its middle.
+				Rect area = GUI.Drawn[drawn].Key;
+				Input.Touch(new UnityEngine.Touch { position = new Vector2(area.center.x, Screen.height - area.center.y), phase = TouchPhase.Ended });
+				return;
+			}
 			// Else an object of the scene outside the screens (a map's node), as the event camera hits it.
-			Component target = (Component)Control<UIButton>(name) ?? (Component)Control<UIToggle>(name) ?? Control<Transform>(name) ?? GameObject.Find(name)?.transform;
-			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick")))
+			target = target ?? GameObject.Find(name)?.transform;
+			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick") || Messages.Has(script, "OnPress", 1)))
 			{
 				Debug.Log("[start] no active button " + name + " on the screen");
 				return;
@@ -243,6 +264,8 @@ namespace Start
 		// What the screen shows, as text: the screen stack and, for each screen shown, its active labels and controls.
 		private static void Show()
 		{
+			if (GUI.Drawn.Count > 0)
+				Debug.Log("[show] GUI\n" + string.Join("\n", GUI.Drawn.ConvertAll(label => "  label " + label.Value.Replace("\n", "\\n"))));
 			if (!Singleton<ScreenManager>.Exists)
 				return;
 			Debug.Log("[show] stack: " + string.Join(" > ", ScreenManager.Instance.GetScreenStack().ConvertAll(s => s.name)));
@@ -265,6 +288,8 @@ namespace Start
 						Debug.Log("  toggle " + NameOf(toggle) + (toggle.value ? ": on" : ": off"));
 					else if (input != null)
 						Debug.Log("  input " + NameOf(input) + ": " + input.value);
+					else if (part is PressAndHoldButton)
+						Debug.Log("  button " + NameOf(part));
 					else if (slider != null)
 						Debug.Log("  slider " + NameOf(slider) + ": " + slider.value.ToString(CultureInfo.InvariantCulture));
 					else if (list != null)
