@@ -1,6 +1,10 @@
 using System.Collections.Generic;
 using blackcomb.common.services.challenges;
 using blackcomb.common.services.dailyChallenges;
+using blackcomb.common.services.inventory;
+using blackcomb.client.services;
+using blackcomb.common.services;
+using online.client.cache;
 using online.client.bootstrap;
 using TalviNia;
 using UnityEngine;
@@ -12,17 +16,20 @@ namespace Program.Tests
 	[Collection("FrameLoop")]
 	public class NotificationTests
 	{
-		// A launch of the game on this device: the online client, the settings and the notification
-		// service set up from what the last launch saved.
-		static NotificationService Launch()
+		// A launch of the game on this device: the online client (unless a test's game has it), the settings and the
+		// notification service set up from what the last launch saved.
+		static NotificationService Launch(bool online = false)
 		{
-			FrameLoop.Reset();
+			if (!online)
+			{
+				FrameLoop.Reset();
+				BlackcombOnlineManager.ResetStaticVariables();
+				BlackcombOnlineManager.Create(new GameObject("http").AddComponent<UnityHttpProvider>()).Initialize();
+			}
 			ServiceLocator.Clear();
-			BlackcombOnlineManager.ResetStaticVariables();
 			NotificationService.ResetStaticVariables();
 			AudioManager.ResetStaticVariables();
 			LocManager.ResetStaticVariables();
-			BlackcombOnlineManager.Create(new GameObject("http").AddComponent<UnityHttpProvider>()).Initialize();
 			new GameObject("AudioManager").AddComponent<AudioManager>();
 			typeof(AudioManager).GetField("masterMixer", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
 				.SetValue(AudioManager.Instance, new UnityEngine.Audio.AudioMixer());
@@ -45,18 +52,27 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void LeavingTheAppSchedulesThePvpReminderAndComingBackCancelsIt()
+		public void LeavingTheAppSchedulesTheStaminaAndPvpRemindersAndComingBackCancelsThem()
 		{
-			FreshDevice();
-			NotificationService notifications = Launch();
-			Assert.True(notifications.LocalNotificationsEnabled);
+			using (StandInGame game = new StandInGame())
+			{
+				GameLoader.DataManager = game.Server.Data;
+				game.Server.Player.Items.Find(i => i.itemDef_id == ItemDefIds.STAMINA).quantity = 10;
+				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
+				game.Client.PlayerClient.Update(start.player);
+				game.Client.ItemTxClient.CacheItemTxData(start.startItemTxResponse);
+				PlayerPrefs.SetString("GameAccountManager.userId", game.Server.Player.UserId);
+				NotificationService notifications = Launch(true);
+				Assert.True(notifications.LocalNotificationsEnabled);
 
-			FrameLoop.Pause(true);
-			Assert.Single(SavedPushIds());
+				FrameLoop.Pause(true);
+				Assert.Equal(2, SavedPushIds().Count);
+				Assert.Empty(FrameLoop.Exceptions);
 
-			FrameLoop.Pause(false);
-			notifications.SaveNotifications();
-			Assert.Empty(SavedPushIds());
+				FrameLoop.Pause(false);
+				notifications.SaveNotifications();
+				Assert.Empty(SavedPushIds());
+			}
 		}
 
 		[Fact]
