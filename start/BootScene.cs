@@ -45,21 +45,28 @@ namespace Start
 		};
 
 		// Prefabs whose class is not the one their name names: the game's own sign-in screen (with its e-mail login)
-		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it.
+		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it; the quest and team selection screens' list elements.
+		// The sell list's element is an item element under the name the sell list spawns it by.
 		private static readonly Dictionary<string, string> PrefabClasses = new Dictionary<string, string>
 		{
 			{ "SocialWrapperLoginScreen", "BlackcombSocialWrapperLoginScreen" },
+			{ "ScrollableListItemLayout", "QuestListElement" },
+			{ "TeamSelectCharacterListElement", "CharacterListElement" }, { "TeamSelectTrooperListElement", "TrooperListElement" },
+			{ "이마탁＂", "ItemListElement" },
 		};
 
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
 		// manager cross-fades between two music sources; a list's menu has a button for each sort parameter (three at most);
 		// a character's basic info has a star for each star level (five at most); the evolve panel shows the item and its
-		// evolution side by side, with up to three ingredients.
+		// evolution side by side, with up to three ingredients; a quest's three objectives; the battle's swapper has an
+		// avatar for each of the team's three heroes.
 		private static readonly Dictionary<string, int> Filled = new Dictionary<string, int>
 		{
 			{ "AudioManager.musicAudioSourceList", 2 },
 			{ "ScrollableListMenuWidget.sortingButtons", 3 },
 			{ "PlayerBasicInfo.stars", InventoryTools.ITEM_MAX_STAR_LEVEL },
+			{ "ObjectivesInfo.objectiveLabels", 3 }, { "ObjectivesInfo.objectiveStars", 3 },
+			{ "PlayerSwapper.playerSwapperElements", 3 },
 			{ "EvolvePanelWidget.characterViewContainer", 2 }, { "EvolvePanelWidget.talismanViewContainer", 2 }, { "EvolvePanelWidget.plusIcons", 2 },
 			{ "EvolvePanelWidget.echoSlots", 3 }, { "EvolvePanelWidget.echoLabel", 3 }, { "EvolvePanelWidget.echoNameLabel", 3 },
 			{ "EvolvePanelWidget.runeSlots", 3 }, { "EvolvePanelWidget.runeLabel", 3 }, { "EvolvePanelWidget.runeNameLabel", 3 },
@@ -85,6 +92,7 @@ namespace Start
 			{ "ScrollableList.rowColumnCount", 1 },
 			{ "ScrollableList.cellWidth", 200f },
 			{ "ScrollableList.cellHeight", 200f },
+			{ "ScrollableList.listCacheElements", 1 },
 		};
 
 		// The audio manager's table of the screens' music (its prefab's list): the landing screen's first; the clips are blank
@@ -94,6 +102,23 @@ namespace Start
 			new[] { Loading.InitialLoadScreen, "Music_Landing" },
 			new[] { Loading.HomeScreen, "Music_Home" },
 			new[] { "GachaScreen", "Music_Gacha" },
+		};
+
+		// Prefabs that a field names and whose scripts the code picks by type (not GetComponent<T>): the store's tiles, each
+		// with the standard decorator that shows its item (its decorators) and the tile's script.
+		private static readonly Dictionary<string, string[]> PrefabParts = new Dictionary<string, string[]>
+		{
+			{ "StoreScreenPopulator.storeTileStamina", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemStamina" } },
+			{ "StoreScreenPopulator.storeTileIAP", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemIAP" } },
+			{ "StoreScreenPopulator.storeTileVC", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemVirtualCurrency" } },
+			{ "StoreScreenPopulator.storeTileIAPTimed", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemIAPTimed" } },
+		};
+
+		// Tab bars whose tabs the prefab holds (TabsItems.UpdateItems reads them), with as many tabs as the screen has
+		// panels: the challenges screen's daily challenges, missions and achievements.
+		private static readonly Dictionary<string, int> Tabs = new Dictionary<string, int>
+		{
+			{ "DailyChallengesScreen.tabsItems", Enum.GetValues(typeof(TabTypeIndex)).Length },
 		};
 
 		// The scene the game starts in, as BlackcombScreenManager names it.
@@ -119,6 +144,12 @@ namespace Start
 				string clip = music[1];
 				UnityEngine.StandIn.Assets.Register("Music_PerFile_AssetBundle/" + clip, () => new AudioClip { name = clip, length = 180f });
 			}
+			// Each scene the game loads holds its UI's root (NGUI's UIRoot).
+			SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				if (UIRoot.list.Count == 0)
+					new GameObject("UI Root").AddComponent<UIRoot>();
+			};
 			SceneManager.LoadScene(BootSceneName, LoadSceneMode.Single);
 			FrameLoop.Step();
 			bool complete = MakeSceneObjects();
@@ -191,6 +222,13 @@ namespace Start
 		internal static void Wire(Component component, int depth)
 		{
 			Assembly game = typeof(GameLoader).Assembly;
+			// A team panel holds its six slots, in the team deck's order: three for Eddies, then three for allies.
+			for (int i = 0; component is TeamPanel && i < 6; i++)
+			{
+				Component slot = Part(Child(component, "TeamSlot" + i, false), typeof(TeamSlot), depth);
+				if (i < 3)
+					typeof(TeamSlot).GetField("slotType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(slot, Lornetro.SimAgentTypes.Eddie);
+			}
 			for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
 			{
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -198,9 +236,9 @@ namespace Start
 					int count;
 					if (Filled.TryGetValue(t.Name + "." + field.Name, out count))
 						Fill((System.Collections.IList)field.GetValue(component), component, field, count, depth);
-					object set;
-					if (Values.TryGetValue(t.Name + "." + field.Name, out set))
-						field.SetValue(component, set);
+					object number;
+					if (Values.TryGetValue(t.Name + "." + field.Name, out number))
+						field.SetValue(component, Convert.ChangeType(number, field.FieldType));
 					if (Sized.TryGetValue(t.Name + "." + field.Name, out count))
 						field.SetValue(component, Array.CreateInstance(field.FieldType.GetElementType(), count));
 					RagTagAttribute ragTag = field.GetCustomAttribute<RagTagAttribute>();
@@ -214,7 +252,10 @@ namespace Start
 					bool prefab = ragTag == null && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
 					string name = ragTag != null ? ragTag.Tag : field.Name;
 					object value = null;
-					if (type == typeof(GameObject))
+					string[] parts;
+					if (type == typeof(GameObject) && PrefabParts.TryGetValue(t.Name + "." + field.Name, out parts))
+						value = MakePrefab(name, Array.ConvertAll(parts, GameType));
+					else if (type == typeof(GameObject))
 						value = prefab ? UnityEngine.StandIn.Assets.NewPrefab(name) : Child(component, name, ragTag != null);
 					else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !IsSingleton(type))
 						value = Part(prefab ? UnityEngine.StandIn.Assets.NewPrefab(name) : Child(component, name, ragTag != null), type, depth);
@@ -224,6 +265,16 @@ namespace Start
 						field.SetValue(component, value);
 					if (value is GameObject && Inactive.Contains(t.Name + "." + field.Name))
 						((GameObject)value).SetActive(false);
+					if (value is TabsItems && Tabs.TryGetValue(t.Name + "." + field.Name, out count))
+					{
+						Component grid = (Component)typeof(TabsItems).GetField("tabGrid", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(value);
+						for (int i = 0; i < count; i++)
+						{
+							GameObject tab = Child(grid, "Tab" + i, false);
+							tab.AddComponent<UIWidget>();
+							Part(tab, typeof(TabItem), depth);
+						}
+					}
 				}
 				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
@@ -451,9 +502,25 @@ namespace Start
 			Component part = child.GetComponent(type);
 			if (part == null)
 			{
+				// A prefab's root that is no screen binds its scripts' tags when a copy wakes, as the game's prefabs do.
+				if (child.transform.parent != null && child.transform.parent.name == "Prefabs" && child.GetComponent<UIScreen>() == null && !typeof(UIScreen).IsAssignableFrom(type)
+					&& child.GetComponent<RagTagCollection>() == null && Array.Exists(type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic), m => m.IsDefined(typeof(RagTagButtonAttribute), true)))
+					child.AddComponent<RagTagAssembler>();
+				Component[] before = child.GetComponents<Component>();
 				part = child.AddComponent(type);
+				// The components it requires come with it, set up the same way.
+				foreach (MonoBehaviour added in child.GetComponents<MonoBehaviour>())
+					if (added != part && depth < 3 && Array.IndexOf(before, added) < 0)
+						Wire(added, depth + 1);
 				if (depth < 3)
 					Wire(part, depth + 1);
+				// A progress bar (or slider) in a prefab lays its fill sprite on its background sprite.
+				UIProgressBar bar = part as UIProgressBar;
+				if (bar != null)
+				{
+					bar.foregroundWidget = (UIWidget)Part(Child(bar, "Foreground", false), typeof(UISprite), depth);
+					bar.backgroundWidget = (UIWidget)Part(Child(bar, "Background", false), typeof(UISprite), depth);
+				}
 			}
 			return part;
 		}
@@ -479,7 +546,8 @@ namespace Start
 			if (type.IsAssignableFrom(typeof(GameObject)))
 			{
 				string className;
-				Type component = GameType(PrefabClasses.TryGetValue(name, out className) ? className : name);
+				Type component = GameType(PrefabClasses.TryGetValue(name, out className) ? className : name)
+					?? Array.Find(typeof(GameLoader).Assembly.GetTypes(), t => t.Name == name && typeof(UIScreen).IsAssignableFrom(t));
 				var components = new List<Type>();
 				if (component != null && typeof(MonoBehaviour).IsAssignableFrom(component) && !component.IsAbstract)
 					components.Add(component);
@@ -548,7 +616,14 @@ namespace Start
 		{
 			GameObject gameObject = UnityEngine.StandIn.Assets.NewPrefab(path.Substring(path.LastIndexOf('/') + 1));
 			foreach (Type type in components)
-				Wire(gameObject.AddComponent(type), 0);
+				Part(gameObject, type, -1);
+			// A script's decorators are those its object holds.
+			foreach (MonoBehaviour script in gameObject.GetComponents<MonoBehaviour>())
+			{
+				FieldInfo decorators = script.GetType().GetField("decorators");
+				if (decorators != null && decorators.FieldType == typeof(List<UIDecorator>))
+					decorators.SetValue(script, new List<UIDecorator>(gameObject.GetComponents<UIDecorator>()));
+			}
 			return gameObject;
 		}
 

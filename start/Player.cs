@@ -19,7 +19,7 @@ namespace Start
 	/// </summary>
 	public static class Player
 	{
-		public const string Commands = "tap NAME [N] | type NAME TEXT | set NAME VALUE | back | fingers N | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | quit";
+		public const string Commands = "tap NAME [N] | type NAME TEXT | set NAME VALUE | back | fingers N | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | " + OtherPlayer.Commands + " | quit";
 
 		/// <summary>Runs the game until the input ends, `quit`, or the game quits.</summary>
 		public static void Play(TextReader input)
@@ -103,6 +103,10 @@ namespace Start
 						return (int)Math.Round(seconds / FrameLoop.FrameTime);
 					case "show":
 						Show();
+						return 0;
+					case "as":
+						if (!OtherPlayer.Do(rest))
+							break;
 						return 0;
 					case "quit":
 						// The OS pauses the app before it ends it.
@@ -194,7 +198,7 @@ namespace Start
 			}
 			// Else an object of the scene outside the screens (a map's node), as the event camera hits it.
 			target = target ?? GameObject.Find(name)?.transform;
-			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick")))
+			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick") || Messages.Has(script, "OnPress", 1)))
 			{
 				Debug.Log("[start] no active button " + name + " on the screen");
 				return;
@@ -284,6 +288,8 @@ namespace Start
 						Debug.Log("  toggle " + NameOf(toggle) + (toggle.value ? ": on" : ": off"));
 					else if (input != null)
 						Debug.Log("  input " + NameOf(input) + ": " + input.value);
+					else if (part is PressAndHoldButton)
+						Debug.Log("  button " + NameOf(part));
 					else if (slider != null)
 						Debug.Log("  slider " + NameOf(slider) + ": " + slider.value.ToString(CultureInfo.InvariantCulture));
 					else if (list != null)
