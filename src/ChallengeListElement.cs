@@ -8,7 +8,8 @@ using UnityEngine;
 // Class: ChallengeListElement
 //
 // A challenge in a challenge list: its name, description, progress and
-// rewards, and the claim button once it is complete.
+// rewards, and the claim button once it is complete, which marks it for its
+// rewards (the challenges screen collects those marked as the player leaves it).
 //
 public class ChallengeListElement : MonoBehaviour
 {
@@ -91,11 +92,15 @@ public class ChallengeListElement : MonoBehaviour
 		if (viewModel == null || !viewModel.IsComplete || viewModel.IsRewarded)
 			return;
 
-		Singleton<ChallengesManager>.Instance.CollectRewards(() =>
-		{
-			UpdateClaimState();
-			if (onClaim != null)
-				onClaim();
-		});
+		blackcomb.client.services.challenges.ChallengesClient challenges = BlackcombOnlineManager.Instance.Client.ChallengesClient;
+		if (viewModel is DailyChallengeViewModel)
+			challenges.DailyChallengesClient.MarkQuestForRewardCollection(viewModel.ChallengeId);
+		else if (viewModel is MissionChallengeViewModel)
+			challenges.MissionChallengeClient.MarkQuestForRewardCollection(viewModel.ChallengeId);
+		else if (viewModel is AchievementChallengeViewModel)
+			challenges.AchievementsClient.MarkQuestForRewardCollection(viewModel.ChallengeId);
+		UpdateClaimState();
+		if (onClaim != null)
+			onClaim();
 	}
 }

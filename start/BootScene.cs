@@ -25,6 +25,8 @@ namespace Start
 			new[] { "SkyNetManager", "GARLETOR.SkyNet.SkyNetManager" },
 			new[] { "MatchClientManager", "MatchClientManager" },
 			new[] { "APVPMatchManager", "APVPMatchManager" },
+			// The challenges screen hooks onto the challenges manager as it opens, so the manager is there before it.
+			new[] { "ChallengesManager", "ChallengesManager" },
 			new[] { "BlackcombTutorialManager", "BlackcombTutorialManager" },
 			new[] { "BlackcombScreenManager", "BlackcombScreenManager" },
 			new[] { "ScreenManager", "ScreenManager" },
