@@ -247,15 +247,12 @@ namespace StandInServer
 		private static readonly string IntervalRewardSeenKey = AuthenticatePhotonClientResponse.StopAllConnections("", 8759);
 		private static readonly string IntervalRewardClaimKey = AuthenticatePhotonClientResponse.StopAllConnections("", 8856);
 
-		// The first look at an interval reward starts its clock.
+		// The first look at an interval reward is kept (its button asks once); its rewards accrue from the last claim, none
+		// made yet counting as long ago, as the button reckons them (its claim and its first look may arrive in either order).
 		private object FirstIntervalRewardInteraction(Route route, object request, object response)
 		{
 			IntervalRewardFirstInteractResponse resp = (IntervalRewardFirstInteractResponse)response;
 			Player.Meta[IntervalRewardSeenKey] = "1";
-			if (!Player.Meta.ContainsKey(IntervalRewardClaimKey))
-			{
-				Player.Meta[IntervalRewardClaimKey] = ((long)(DateTime.UtcNow - DateTimeEx.Epoch).TotalSeconds).ToString();
-			}
 			resp.result = AuthenticatePhotonClientResponse.StopAllConnections("", 7487);
 			resp.updatedPlayer = Player.PlayerDto();
 			return resp;
