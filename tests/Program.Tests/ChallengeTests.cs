@@ -4,6 +4,17 @@ using blackcomb.client.services.asyncpvp;
 using blackcomb.common.services.achievementChallenge;
 using blackcomb.common.services.challenges;
 using blackcomb.common.services.missionChallenge;
+using blackcomb.client.services;
+using blackcomb.client.services.match;
+using blackcomb.client.services.missionChallenge;
+using online.common.services;
+using blackcomb.common.services;
+using blackcomb.common.services.match;
+using blackcomb.common.services.players;
+using blackcomb.common.services.teamdecks;
+using Lornetro;
+using online.client.cache;
+using System.Linq;
 using UnityEngine;
 using online.common.services.matches;
 using UnityEngine.StandIn;
@@ -64,63 +75,54 @@ namespace Program.Tests
 				Assert.Empty(FrameLoop.Exceptions);
 			}
 		}
-	
-		// A mission as the server sends it: its sim definition serialized, with the data cells' escapes.
-		static MissionChallengeDto Mission(long id, string group, int order, int goal, int progress, int status)
-		{
-			string challenge = "{\"id\":" + id + ",\"name\":\"MISSION_" + id + "\",\"group\":\"" + group + "\",\"order\":" + order +
-				",\"challengeGoal\":\"" + goal + "\",\"challengeType\":\"{&quot;type&quot;:&quot;win&quot;}\"" +
-				",\"reward\":\"[{&quot;itemDefId&quot;:900&comma;&quot;quantity&quot;:" + id + "}]\"}";
-			return new MissionChallengeDto { Id = id, Challenge = challenge, Progress = progress.ToString(), Rewards = "[{\"itemDefId\":900,\"quantity\":1}]", Status = status };
-		}
 
+		// The server's missions as the start sends them; won battles advance them, and a completed one claimed from its list
+		// element is paid as the challenges screen is left (ChallengesManager.CollectRewards).
 		[Fact]
-		public void MissionsAreListedMostAdvancedFirstAndACompletedOneIsCollected()
+		public void WonBattlesCompleteTheServersMissionAndItsClaimIsPaidAsTheScreenIsLeft()
 		{
 			FrameLoop.Reset();
 			ScreenManager.ResetStaticVariables();
-			using (OnlineSession session = new OnlineSession())
+			using (StandInGame game = new StandInGame())
 			{
-				session.Server.Player.Challenges = new FetchChallengeResponse
+				GameLoader.DataManager = game.Client.MatchClient.SimDataManager = game.Client.InventoryClient.SimDataManager = game.Server.Data;
+				NotificationService.ResetStaticVariables();
+				Singleton<NotificationService>.Instance.Initialize(null);
+				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
+				game.Client.ItemTxClient.CacheItemTxData(start.startItemTxResponse);
+				game.Client.PlayerClient.Update(start.player);
+				game.Client.ChallengesClient.UpdateChallengeData(start.challengeResponse);
+				game.Client.QuestClient.DeleteCacheEntriesFromDisk();
+				game.Client.QuestClient.Start(start.startQuestSystemResponse);
+				MissionChallengeClient missions = game.Client.ChallengesClient.MissionChallengeClient;
+				MissionChallengeDto mission = Assert.Single(missions.OpenChallenges.Values);
+				SimMissionChallengesDefinition def = ChallengeHelpers.GetMissionChallengeSimDef(mission.Challenge);
+				BlackcombUpdateTeamDecksRequest deck = new BlackcombUpdateTeamDecksRequest { gameplayMode = BlackcombGameplayMode.CAMPAIGN,
+					updatedTeamDecks = new[] { start.teamDecksResponse.teamDecksByGameplayMode[BlackcombGameplayMode.CAMPAIGN][0] } };
+				for (int won = 0; won < int.Parse(def.challengeGoal); won++)
 				{
-					MissionChallenges = new[]
-					{
-						Mission(21, "A", 1, 4, 2, MissionStatus.OPEN),
-						Mission(22, "B", 2, 3, 3, MissionStatus.COMPLETED),
-						Mission(23, "C", 0, 5, 0, MissionStatus.OPEN)
-					}
-				};
-				EndAMatch(session);
-
-				MissionPanel panel = new GameObject("missions").AddComponent<MissionPanel>();
-				// Unity does not serialize a list of delegates, so it stays null on a new panel; the stand-in makes it empty.
-				panel.challengeSortFuncs = null;
-				List<MissionChallengeViewModel> missions = new List<MissionChallengeViewModel>();
-				foreach (MissionChallengeDto dto in session.Client.ChallengesClient.MissionChallengeClient.OpenChallenges.Values)
-				{
-					missions.Add(new MissionChallengeViewModel(ChallengeHelpers.GetMissionChallengeSimDef(dto.Challenge)));
+					BlackcombMatchStartResponse started = StandInGame.Run(game.Client.MatchClient.StartMatch(SimDataDefinition.questBaseValue + 1, new BlackcombPartyDTO(), null, deck));
+					StandInGame.Run(game.Client.MatchClient.EndMatch(new MatchEndParameters { userId = game.Server.Player.UserId, matchId = started.matchDto.matchId,
+						matchOutcome = MatchOutcome.Win, commandLogData = new byte[0], battleReport = new SimBattleReport(), stats = new Stat[0], trooperUserIds = new string[0] }));
 				}
-				foreach (MissionChallengeDto dto in session.Client.ChallengesClient.MissionChallengeClient.CompletedChallenges.Values)
-				{
-					missions.Add(new MissionChallengeViewModel(ChallengeHelpers.GetMissionChallengeSimDef(dto.Challenge)));
-				}
-				missions.Sort(panel.ChallengeSortFunc);
+				Assert.Empty(missions.OpenChallenges);
+				ChallengeListElement element = new GameObject("mission").AddComponent<ChallengeListElement>();
+				element.viewModel = new MissionChallengeViewModel(def);
+				Assert.True(element.viewModel.IsComplete);
+				ChallengeItem reward = Assert.Single(element.viewModel.Rewards);
+				long before = game.Server.Player.Items.Where(i => i.itemDef_id == reward.itemDefId).Sum(i => i.quantity);
 
-				Assert.Equal(new long[] { 22, 21, 23 }, missions.ConvertAll(m => m.ChallengeId));
-				Assert.True(missions[0].IsComplete);
-				Assert.False(missions[1].IsComplete);
-				Assert.Equal(0.5f, missions[1].NormalizedProgress);
-				Assert.Equal(900, missions[0].RewardItemDefId);
-				Assert.Equal(22, missions[0].RewardQuantity);
-
-				session.Client.ChallengesClient.MissionChallengeClient.MarkQuestForRewardCollection(22);
+				element.OnClaimClick();
+				Assert.DoesNotContain("POST /blackcomb-backend-service/blackcombChallenge/collectRewards", game.Server.Requests);
 				bool done = false;
 				Singleton<ChallengesManager>.Instance.CollectRewards(() => done = true);
-				Assert.True(OnlineSession.RunFramesUntil(() => done));
+				StandInGame.RunUntil(() => done);
 
-				Assert.Contains("POST /blackcomb-backend-service/blackcombChallenge/collectRewards", session.Server.Requests);
-				Assert.Empty(session.Client.ChallengesClient.MissionChallengeClient.RewardedChallenges);
-				Assert.Equal(2, session.Client.ChallengesClient.MissionChallengeClient.MissionChallengesCount);
+				Assert.Equal(MissionStatus.REWARDED, game.Server.Player.Challenges.MissionChallenges.Single().Status);
+				Assert.Equal(before + reward.quantity, game.Server.Player.Items.Where(i => i.itemDef_id == reward.itemDefId).Sum(i => i.quantity));
+				Assert.Equal(before + reward.quantity, game.Client.ItemTxClient.GetItemDefQuantity(reward.itemDefId));
+				Assert.Empty(missions.RewardedChallenges);
+				Assert.Empty(FrameLoop.Exceptions);
 			}
 		}
 	}

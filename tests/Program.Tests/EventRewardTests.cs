@@ -1,5 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using blackcomb.common.services.inventory;
+using blackcomb.common.services.loot;
+using Lornetro;
+using TalviNia.Analytics;
+using UnityEngine;
 using blackcomb.common.services.eventRewards;
 using Lornetro.Events;
 using UnityEngine.StandIn;
@@ -26,14 +32,18 @@ namespace Program.Tests
 			return session;
 		}
 
+		// The new player calendar, then the interval reward as its button claims it: each lands its reward when due; a claim
+		// made early is refused.
 		[Fact]
-		public void NewPlayerCalendarIsClaimedDayByDayUntilItEnds()
+		public void CalendarAndIntervalRewardLandWhenDueAndEarlyClaimsAreRefused()
 		{
 			FrameLoop.Reset();
 			EventBus.ResetStaticVariables();
 			using (OnlineSession session = Calendar())
 			{
 				session.Server.Player.NewPlayerFirstCollection = DateTime.UtcNow.AddDays(-2);
+				GameLoader.DataManager = session.Server.Data;
+				int goldBefore = session.Server.Player.Items.Where(i => i.itemDef_id == ItemDefIds.GOLD).Sum(i => i.quantity);
 				EventRewardManager events = new EventRewardManager();
 				List<string> failures = new List<string>();
 				events.RequestEventRewardData(failures.Add);
@@ -59,6 +69,33 @@ namespace Program.Tests
 				Assert.Equal(60, session.Client.ItemTxClient.GetItemDefQuantity(3004));
 				Assert.True(session.Client.PlayerClient.Player.newPlayerRewardsCompleted);
 				Assert.True(events.HasRewardBeenCollected(EventRewardType.NEW_PLAYER, 3));
+
+				// The interval reward, switched on by the operators.
+				ScreenManager.ResetStaticVariables();
+				LeanplumManager.ResetStaticVariables();
+				Singleton<LeanplumManager>.Instance.Initialize("app", "key", "1", LeanplumManager.LeanplumMode.Production, session.Server.Player.UserId, true);
+				ServiceLocator.Unregister<BlackcombTutorialManager>();
+				ServiceLocator.Register(new GameObject("tutorial").AddComponent<BlackcombTutorialManager>());
+				session.Client.ItemTxClient.CacheItemTxData(session.Server.Player.ItemTxStart());
+				Singleton<SpecialOffersManager>.Instance.InitializeCache();
+				IntervalRewardsManager interval = Singleton<SpecialOffersManager>.Instance.IntervalRewardsManager;
+				interval.CalculateRewardsAccrued(IntervalRewardType.reward_A);
+				int accrued = interval.RewardsAccrued;
+				Assert.True(accrued > 0);
+				List<LootTableEvaluatorOutput> loot = new List<LootTableEvaluatorOutput>();
+				for (int claim = 0; claim <= accrued; claim++)
+				{
+					interval.ClaimRewards(IntervalRewardType.reward_A, loot.Add, (description, error) => failures.Add(error));
+					Assert.True(OnlineSession.RunFramesUntil(() => !interval.IsWaitingForServerResponse));
+					interval.OnRewardsShown();
+				}
+				Assert.Equal(accrued, loot.Count);
+				Assert.Equal(2, failures.Count);
+				int gold = (int)loot.Sum(l => l.Gold.Quantity);
+				Assert.True(gold > 0);
+				Assert.Equal(gold, session.Server.Player.Items.Where(i => i.itemDef_id == ItemDefIds.GOLD).Sum(i => i.quantity) - goldBefore);
+				Assert.Equal(gold, session.Client.ItemTxClient.GetItemDefQuantity(ItemDefIds.GOLD) - goldBefore);
+				ServiceLocator.Unregister<BlackcombTutorialManager>();
 			}
 		}
 	}
