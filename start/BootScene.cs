@@ -27,7 +27,8 @@ namespace Start
 			new[] { "APVPMatchManager", "APVPMatchManager" },
 			new[] { "BlackcombTutorialManager", "BlackcombTutorialManager" },
 			new[] { "BlackcombScreenManager", "BlackcombScreenManager" },
-			new[] { "ScreenManager", "ScreenManager" },
+			// The screens live under the UI's root.
+			new[] { "ScreenManager", "UIRoot", "ScreenManager" },
 			// The landing screen waits, inactive, under the screen manager until the boot pushes it.
 			new[] { "ScreenManager/" + Loading.InitialLoadScreen, "LandingScreen" },
 			new[] { "GameLoader", "ServerSelector", "GameLoader" },
@@ -40,10 +41,12 @@ namespace Start
 		};
 
 		// Prefabs whose class is not the one their name names: the game's own sign-in screen (with its e-mail login)
-		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it.
+		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it. The quest screen's list
+		// spawns its quests (QuestItemsScrollableList's elements) from a layout prefab.
 		private static readonly Dictionary<string, string> PrefabClasses = new Dictionary<string, string>
 		{
 			{ "SocialWrapperLoginScreen", "BlackcombSocialWrapperLoginScreen" },
+			{ "ScrollableListItemLayout", "QuestListElement" },
 		};
 
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
@@ -57,12 +60,27 @@ namespace Start
 		};
 
 		// Serialized numbers that a prefab sets where the code counts on them: a scrollable list lays out its cells one
-		// row (or column) deep, in cells of a size that shows a few of them at once.
+		// row (or column) deep, in cells of a size that shows a few of them at once, keeping one cell beyond its view.
 		private static readonly Dictionary<string, object> Values = new Dictionary<string, object>
 		{
 			{ "ScrollableList.rowColumnCount", 1 },
+			{ "ScrollableList.listCacheElements", 1 },
 			{ "ScrollableList.cellWidth", 200f },
 			{ "ScrollableList.cellHeight", 200f },
+		};
+
+		// Children a prefab lays out under a field's object where the code counts on them: the daily challenges' tab grid
+		// holds its three tabs (TabTypeIndex), each holding what the code takes from the grid's children.
+		private static readonly Dictionary<string, int> Laid = new Dictionary<string, int>
+		{
+			{ "TabsItems.tabGrid", 3 },
+		};
+
+		// Objects a prefab saves hidden where the code counts on it: the inventory's talisman panel wakes when its tab is
+		// picked, once the inventory screen is up.
+		private static readonly HashSet<string> Hidden = new HashSet<string>
+		{
+			"InventoryCharacterPanel.talismanPanel",
 		};
 
 		// The scene the game starts in, as BlackcombScreenManager names it.
@@ -153,6 +171,12 @@ namespace Start
 						value = Activator.CreateInstance(type);
 					if (value != null)
 						field.SetValue(component, value);
+					GameObject made = value is Component ? ((Component)value).gameObject : value as GameObject;
+					if (made != null && Laid.TryGetValue(t.Name + "." + field.Name, out count))
+						for (int i = 0; i < count; i++)
+							new GameObject(field.Name + i).transform.SetParent(made.transform, false);
+					if (made != null && Hidden.Contains(t.Name + "." + field.Name))
+						made.SetActive(false);
 				}
 				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
@@ -170,21 +194,46 @@ namespace Start
 					args[0] = component;
 					Walk(method, args, (holder, type) =>
 					{
+						if (holder is Children && Takeable(type))
+						{
+							foreach (Transform child in ((Children)holder).Of)
+								Part(child.gameObject, type, depth);
+							return null;
+						}
 						holder = holder is Copy ? ((Copy)holder).Of : holder;
 						GameObject gameObject = holder is Component ? ((Component)holder).gameObject : holder as GameObject;
 						return gameObject != null && Takeable(type) ? Part(gameObject, type, depth) : null;
+					}, original =>
+					{
+						// An object the script copies is a prefab of its own, not a part of this one (where it would show).
+						GameObject template = original is Component ? ((Component)original).gameObject : original as GameObject;
+						if (template != null && template.transform.parent == component.transform && template.GetComponent<RagTag>() == null)
+							UnityEngine.StandIn.Assets.NewPrefab(template);
+					}, (list, index) =>
+					{
+						// A serialized array or list the script reads at a fixed index holds that many.
+						foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+							if (field.GetValue(component) == list && index >= 0 && index < 10 && (field.IsPublic || field.IsDefined(typeof(SerializeField), true))
+								&& (list.GetType().IsArray ? list.GetType().GetElementType() : list.GetType().GetGenericArguments()[0]) is Type element
+								&& (element == typeof(GameObject) || Takeable(element)))
+								Fill((System.Collections.IList)list, component, field, index + 1, depth);
 					}, 0);
 				}
 			}
 		}
 
-		// Fills a serialized array or list with that many children, each holding its element's component.
+		// Fills a serialized array or list up to that many children, each holding its element's component.
 		private static void Fill(System.Collections.IList list, Component component, FieldInfo field, int count, int depth)
 		{
 			Type element = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.GetGenericArguments()[0];
-			if (list.IsFixedSize)
-				field.SetValue(component, list = Array.CreateInstance(element, count));
-			for (int i = 0; i < count; i++)
+			int had = list.Count;
+			if (list.IsFixedSize && had < count)
+			{
+				Array grown = Array.CreateInstance(element, count);
+				((Array)list).CopyTo(grown, 0);
+				field.SetValue(component, list = grown);
+			}
+			for (int i = had; i < count; i++)
 			{
 				GameObject child = Child(component, field.Name + i, false);
 				object part = element == typeof(GameObject) ? child : Part(child, element, depth);
@@ -210,6 +259,12 @@ namespace Start
 
 		private static readonly Copy Spawned = new Copy();
 
+		// Any of a transform's children (GetChild, foreach).
+		private class Children
+		{
+			public Transform Of;
+		}
+
 		private static readonly Dictionary<short, System.Reflection.Emit.OpCode> OpCodes = new Dictionary<short, System.Reflection.Emit.OpCode>();
 
 		/// <summary>
@@ -219,7 +274,7 @@ namespace Start
 		/// goes to take (which hands back the part); a delegate it hands to another method of the game is followed into the
 		/// call that invokes it. Branches are not taken: the code is read in its order, each value kept where it is stored.
 		/// </summary>
-		private static void Walk(MethodInfo method, object[] args, Func<object, Type, object> take, int depth)
+		private static void Walk(MethodInfo method, object[] args, Func<object, Type, object> take, Action<object> copied, Action<object, int> indexed, int depth)
 		{
 			MethodBody body = method.GetMethodBody();
 			if (body == null || depth > 3)
@@ -276,6 +331,15 @@ namespace Start
 					locals[index] = pop();
 				else if (name == "dup")
 					stack.Add(stack.Count > 0 ? stack[stack.Count - 1] : null);
+				else if (name.StartsWith("ldc.i4"))
+					stack.Add(name == "ldc.i4.m1" ? -1 : operand == 1 ? (sbyte)il[at] : index);
+				else if (name == "ldelem.ref")
+				{
+					object position = pop(), list = pop();
+					if (indexed != null && list is System.Collections.IList && position is int)
+						indexed(list, (int)position);
+					stack.Add(null);
+				}
 				else if (name == "castclass" || name == "isinst" || name == "nop")
 				{
 				}
@@ -317,9 +381,15 @@ namespace Start
 						GameObject gameObject = of is Component ? ((Component)of).gameObject : of as GameObject;
 						if (called.Name == "GetComponentInChildren" && gameObject != null)
 							result = gameObject.GetComponentInChildren(type, true);
-						if (called.Name == "GetComponent" || given[0] is Copy)
+						if (called.Name == "GetComponent" || given[0] is Copy || given[0] is Children)
 							result = result ?? take(given[0], type);
 					}
+					else if (called.Name == "get_Item" && given.Length == 2 && given[0] is System.Collections.IList && given[1] is int && indexed != null)
+						indexed(given[0], (int)given[1]);
+					else if ((called.Name == "GetEnumerator" || called.Name == "GetChild") && given[0] is Transform)
+						result = new Children { Of = (Transform)given[0] };
+					else if ((called.Name == "get_Current" || called.Name == "get_gameObject" || called.Name == "get_transform") && given[0] is Children)
+						result = given[0];
 					else if (called.Name == "get_gameObject" || called.Name == "get_transform")
 					{
 						object of = given[0] is Copy ? ((Copy)given[0]).Of : given[0];
@@ -327,10 +397,13 @@ namespace Start
 							: of is GameObject ? (called.Name == "get_gameObject" ? of : ((GameObject)of).transform) : null;
 						result = given[0] is Copy && (result != null || given[0] == Spawned) ? (given[0] == Spawned ? Spawned : new Copy { Of = result }) : result;
 					}
-					else if (called.Name == "Instantiate" && given.Length > 0)
-						result = given[0] is Copy ? given[0] : new Copy { Of = given[0] };
-					else if (called.Name == "AddChild" && called.IsStatic && parameters.Length == 2 && parameters[1].ParameterType == typeof(GameObject))
-						result = given[1] is Copy ? given[1] : new Copy { Of = given[1] };
+					else if ((called.Name == "Instantiate" && given.Length > 0) || (called.Name == "AddChild" && called.IsStatic && parameters.Length == 2 && parameters[1].ParameterType == typeof(GameObject)))
+					{
+						object original = given[called.Name == "Instantiate" ? 0 : 1];
+						if (copied != null && !(original is Copy))
+							copied(original);
+						result = original is Copy ? original : new Copy { Of = original };
+					}
 					else if (called.Name == "Spawn" && called.DeclaringType == typeof(PathologicalGames.SpawnPool) && parameters[0].ParameterType == typeof(string))
 						result = Spawned;
 					else if (called.Name == "Invoke" && typeof(Delegate).IsAssignableFrom(called.DeclaringType) && given[0] is Callback invoked && invoked.Method != null)
@@ -339,10 +412,10 @@ namespace Start
 						if (passed.Length > 0)
 							passed[0] = invoked.Target;
 						Array.Copy(given, 1, passed, passed.Length - (given.Length - 1), Math.Min(given.Length - 1, passed.Length));
-						Walk(invoked.Method, passed, take, depth + 1);
+						Walk(invoked.Method, passed, take, copied, indexed, depth + 1);
 					}
 					else if (calledMethod != null && calledMethod.Module == method.Module && Array.Exists(given, g => g is Callback))
-						Walk(calledMethod, given, take, depth + 1);
+						Walk(calledMethod, given, take, copied, indexed, depth + 1);
 					if (name == "newobj" || (calledMethod != null && calledMethod.ReturnType != typeof(void)))
 						stack.Add(result);
 				}
@@ -380,6 +453,9 @@ namespace Start
 			Component part = child.GetComponent(type);
 			if (part == null)
 			{
+				// A part with tagged members of its own binds them in its own scope, as its prefab's RagTagAssembler does.
+				if (!typeof(UIScreen).IsAssignableFrom(type) && Tagged(type) && child.GetComponent<RagTagCollection>() == null)
+					child.AddComponent<RagTagAssembler>();
 				part = child.AddComponent(type);
 				if (depth < 3)
 					Wire(part, depth + 1);
@@ -422,7 +498,7 @@ namespace Start
 							if (holder == Spawned && Takeable(taken) && !components.Exists(taken.IsAssignableFrom))
 								components.Add(taken);
 							return null;
-						}, 0);
+						}, null, null, 0);
 						break;
 					}
 				}
@@ -442,8 +518,17 @@ namespace Start
 		{
 			GameObject gameObject = UnityEngine.StandIn.Assets.NewPrefab(path.Substring(path.LastIndexOf('/') + 1));
 			foreach (Type type in components)
-				Wire(gameObject.AddComponent(type), 0);
+				Part(gameObject, type, -1);
 			return gameObject;
+		}
+
+		private static bool Tagged(Type type)
+		{
+			for (; type != null && type.Assembly == typeof(GameLoader).Assembly; type = type.BaseType)
+				foreach (MemberInfo member in type.GetMembers(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (member.IsDefined(typeof(RagTagAttribute)) || member.IsDefined(typeof(RagTagButtonAttribute)) || member.IsDefined(typeof(RagTagEventAttribute)))
+						return true;
+			return false;
 		}
 
 		// The component's child of that name (made if it has none), tagged with it where a tag finds it.

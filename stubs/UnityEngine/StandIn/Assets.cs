@@ -24,13 +24,18 @@ namespace UnityEngine.StandIn
 		/// <summary>A new prefab's root: an asset outside the scene (it wakes no scripts), whose copies are made active.</summary>
 		public static GameObject NewPrefab(string name)
 		{
+			return NewPrefab(new GameObject(name));
+		}
+
+		/// <summary>Makes an object a prefab's root, out of the scene or prefab that held it.</summary>
+		public static GameObject NewPrefab(GameObject prefab)
+		{
 			if (prefabs == null)
 			{
 				prefabs = new GameObject("Prefabs");
 				prefabs.SetActive(false);
 				Object.DontDestroyOnLoad(prefabs);
 			}
-			GameObject prefab = new GameObject(name);
 			prefab.transform.SetParent(prefabs.transform, false);
 			return prefab;
 		}
