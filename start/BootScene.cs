@@ -42,11 +42,12 @@ namespace Start
 
 		// Prefabs whose class is not the one their name names: the game's own sign-in screen (with its e-mail login)
 		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it. The quest screen's list
-		// spawns its quests (QuestItemsScrollableList's elements) from a layout prefab.
+		// spawns its quests (QuestItemsScrollableList's elements) from a layout prefab; the sell list its items.
 		private static readonly Dictionary<string, string> PrefabClasses = new Dictionary<string, string>
 		{
 			{ "SocialWrapperLoginScreen", "BlackcombSocialWrapperLoginScreen" },
 			{ "ScrollableListItemLayout", "QuestListElement" },
+			{ "이마탁＂", "ItemListElement" },
 		};
 
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
@@ -164,9 +165,9 @@ namespace Start
 					string name = ragTag != null ? ragTag.Tag : field.Name;
 					object value = null;
 					if (type == typeof(GameObject))
-						value = prefab ? UnityEngine.StandIn.Assets.NewPrefab(name) : Child(component, name, ragTag != null);
+						value = prefab ? FieldPrefab(field, name) : Child(component, name, ragTag != null);
 					else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !IsSingleton(type))
-						value = Part(prefab ? UnityEngine.StandIn.Assets.NewPrefab(name) : Child(component, name, ragTag != null), type, depth);
+						value = prefab ? Part(FieldPrefab(field, name), type, -1) : Part(Child(component, name, ragTag != null), type, depth);
 					else if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
 						value = Activator.CreateInstance(type);
 					if (value != null)
@@ -186,40 +187,50 @@ namespace Start
 						Part(Child(component, trigger.Tag, true), trigger.ComponentType, depth);
 				}
 			}
-			for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
+			var reader = new Reader
 			{
-				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				Take = (holder, type) =>
 				{
-					var args = new object[method.GetParameters().Length + 1];
-					args[0] = component;
-					Walk(method, args, (holder, type) =>
+					if (holder is Children && Takeable(type))
 					{
-						if (holder is Children && Takeable(type))
-						{
-							foreach (Transform child in ((Children)holder).Of)
-								Part(child.gameObject, type, depth);
-							return null;
-						}
-						holder = holder is Copy ? ((Copy)holder).Of : holder;
-						GameObject gameObject = holder is Component ? ((Component)holder).gameObject : holder as GameObject;
-						return gameObject != null && Takeable(type) ? Part(gameObject, type, depth) : null;
-					}, original =>
-					{
-						// An object the script copies is a prefab of its own, not a part of this one (where it would show).
-						GameObject template = original is Component ? ((Component)original).gameObject : original as GameObject;
-						if (template != null && template.transform.parent == component.transform && template.GetComponent<RagTag>() == null)
-							UnityEngine.StandIn.Assets.NewPrefab(template);
-					}, (list, index) =>
-					{
-						// A serialized array or list the script reads at a fixed index holds that many.
-						foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						foreach (Transform child in ((Children)holder).Of)
+							Part(child.gameObject, type, depth);
+						return null;
+					}
+					holder = holder is Copy ? ((Copy)holder).Of : holder;
+					GameObject gameObject = holder is Component ? ((Component)holder).gameObject : holder as GameObject;
+					// A prefab that a field names is a prefab of its own, set up afresh.
+					return gameObject != null && Takeable(type) ? Part(gameObject, type, FieldPrefabs.ContainsValue(gameObject) ? -1 : depth) : null;
+				},
+				Copied = original =>
+				{
+					// An object the script copies is a prefab of its own, not a part of this one (where it would show).
+					GameObject template = original is Component ? ((Component)original).gameObject : original as GameObject;
+					if (template != null && template.transform.parent == component.transform && template.GetComponent<RagTag>() == null)
+						UnityEngine.StandIn.Assets.NewPrefab(template);
+				},
+				Indexed = (list, index) =>
+				{
+					// A serialized array or list the script reads at a fixed index holds that many.
+					for (Type owner = component.GetType(); owner != null && owner.Assembly == game; owner = owner.BaseType)
+						foreach (FieldInfo field in owner.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 							if (field.GetValue(component) == list && index >= 0 && index < 10 && (field.IsPublic || field.IsDefined(typeof(SerializeField), true))
 								&& (list.GetType().IsArray ? list.GetType().GetElementType() : list.GetType().GetGenericArguments()[0]) is Type element
 								&& (element == typeof(GameObject) || Takeable(element)))
 								Fill((System.Collections.IList)list, component, field, index + 1, depth);
-					}, 0);
+				},
+			};
+			// Twice: a field one method stores is known to the methods read before it.
+			for (int pass = 0; pass < 2; pass++)
+				for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
+				{
+					foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						var args = new object[method.GetParameters().Length + 1];
+						args[0] = component;
+						Walk(method, args, reader, 0);
+					}
 				}
-			}
 		}
 
 		// Fills a serialized array or list up to that many children, each holding its element's component.
@@ -242,6 +253,16 @@ namespace Start
 				else
 					list.Add(part);
 			}
+		}
+
+		// What a walk reports: each part taken (Take hands back the part), each object copied, each serialized list read at a
+		// fixed index; and the fields the walked methods store, kept from one method to the next.
+		private class Reader
+		{
+			public Func<object, Type, object> Take;
+			public Action<object> Copied = copy => { };
+			public Action<object, int> Indexed = (list, index) => { };
+			public readonly Dictionary<FieldInfo, object> Stored = new Dictionary<FieldInfo, object>();
 		}
 
 		// A delegate made in a method of the game: the object it calls and its method.
@@ -271,10 +292,10 @@ namespace Start
 		/// Follows what a method of the game does with the objects it is handed (args: this and its parameters, null where
 		/// unknown) and those their fields refer to: each component it takes (GetComponent&lt;T&gt;()) from one of them, from a
 		/// copy of one or from an instance a pool spawns by name (also GetComponentInChildren&lt;T&gt;(): the prefab holds it)
-		/// goes to take (which hands back the part); a delegate it hands to another method of the game is followed into the
-		/// call that invokes it. Branches are not taken: the code is read in its order, each value kept where it is stored.
+		/// goes to the reader (which hands back the part); a delegate or object it hands to another method of the game is
+		/// followed into that method (and a delegate into the call that invokes it). Branches are not taken: the code is read in its order, each value kept where it is stored.
 		/// </summary>
-		private static void Walk(MethodInfo method, object[] args, Func<object, Type, object> take, Action<object> copied, Action<object, int> indexed, int depth)
+		private static void Walk(MethodInfo method, object[] args, Reader reader, int depth)
 		{
 			MethodBody body = method.GetMethodBody();
 			if (body == null || depth > 3)
@@ -287,7 +308,6 @@ namespace Start
 				}
 			byte[] il = body.GetILAsByteArray();
 			var locals = new object[body.LocalVariables.Count];
-			var stored = new Dictionary<FieldInfo, object>();
 			var atBranch = new Dictionary<int, List<object>>();
 			var stack = new List<object>();
 			Func<object> pop = () =>
@@ -336,8 +356,8 @@ namespace Start
 				else if (name == "ldelem.ref")
 				{
 					object position = pop(), list = pop();
-					if (indexed != null && list is System.Collections.IList && position is int)
-						indexed(list, (int)position);
+					if (list is System.Collections.IList && position is int)
+						reader.Indexed(list, (int)position);
 					stack.Add(null);
 				}
 				else if (name == "castclass" || name == "isinst" || name == "nop")
@@ -348,11 +368,11 @@ namespace Start
 					object holder = pop();
 					holder = holder is Copy ? ((Copy)holder).Of : holder;
 					object value;
-					stack.Add(stored.TryGetValue(field, out value) ? value : field.DeclaringType.IsInstanceOfType(holder) ? field.GetValue(holder) : null);
+					stack.Add(reader.Stored.TryGetValue(field, out value) ? value : field.DeclaringType.IsInstanceOfType(holder) ? field.GetValue(holder) : null);
 				}
 				else if (name == "stfld" && member is FieldInfo storedField)
 				{
-					stored[storedField] = pop();
+					reader.Stored[storedField] = pop();
 					pop();
 				}
 				else if (name == "ldftn" || name == "ldvirtftn")
@@ -382,10 +402,10 @@ namespace Start
 						if (called.Name == "GetComponentInChildren" && gameObject != null)
 							result = gameObject.GetComponentInChildren(type, true);
 						if (called.Name == "GetComponent" || given[0] is Copy || given[0] is Children)
-							result = result ?? take(given[0], type);
+							result = result ?? reader.Take(given[0], type);
 					}
-					else if (called.Name == "get_Item" && given.Length == 2 && given[0] is System.Collections.IList && given[1] is int && indexed != null)
-						indexed(given[0], (int)given[1]);
+					else if (called.Name == "get_Item" && given.Length == 2 && given[0] is System.Collections.IList && given[1] is int)
+						reader.Indexed(given[0], (int)given[1]);
 					else if ((called.Name == "GetEnumerator" || called.Name == "GetChild") && given[0] is Transform)
 						result = new Children { Of = (Transform)given[0] };
 					else if ((called.Name == "get_Current" || called.Name == "get_gameObject" || called.Name == "get_transform") && given[0] is Children)
@@ -400,8 +420,8 @@ namespace Start
 					else if ((called.Name == "Instantiate" && given.Length > 0) || (called.Name == "AddChild" && called.IsStatic && parameters.Length == 2 && parameters[1].ParameterType == typeof(GameObject)))
 					{
 						object original = given[called.Name == "Instantiate" ? 0 : 1];
-						if (copied != null && !(original is Copy))
-							copied(original);
+						if (!(original is Copy))
+							reader.Copied(original);
 						result = original is Copy ? original : new Copy { Of = original };
 					}
 					else if (called.Name == "Spawn" && called.DeclaringType == typeof(PathologicalGames.SpawnPool) && parameters[0].ParameterType == typeof(string))
@@ -412,10 +432,11 @@ namespace Start
 						if (passed.Length > 0)
 							passed[0] = invoked.Target;
 						Array.Copy(given, 1, passed, passed.Length - (given.Length - 1), Math.Min(given.Length - 1, passed.Length));
-						Walk(invoked.Method, passed, take, copied, indexed, depth + 1);
+						Walk(invoked.Method, passed, reader, depth + 1);
 					}
-					else if (calledMethod != null && calledMethod.Module == method.Module && Array.Exists(given, g => g is Callback))
-						Walk(calledMethod, given, take, copied, indexed, depth + 1);
+					else if (calledMethod != null && calledMethod.Module == method.Module
+						&& Array.FindLastIndex(given, g => g is Callback || g is Component || g is GameObject || g is Copy) >= (called.IsStatic ? 0 : 1))
+						Walk(calledMethod, given, reader, depth + 1);
 					if (name == "newobj" || (calledMethod != null && calledMethod.ReturnType != typeof(void)))
 						stack.Add(result);
 				}
@@ -457,7 +478,7 @@ namespace Start
 				if (!typeof(UIScreen).IsAssignableFrom(type) && Tagged(type) && child.GetComponent<RagTagCollection>() == null)
 					child.AddComponent<RagTagAssembler>();
 				part = child.AddComponent(type);
-				if (depth < 3)
+				if (depth < 5)
 					Wire(part, depth + 1);
 			}
 			return part;
@@ -493,12 +514,15 @@ namespace Start
 				{
 					if (frame.GetMethod() is MethodInfo spawner && spawner.Module == typeof(GameLoader).Module)
 					{
-						Walk(spawner, new object[spawner.GetParameters().Length + 1], (holder, taken) =>
+						Walk(spawner, new object[spawner.GetParameters().Length + 1], new Reader
 						{
-							if (holder == Spawned && Takeable(taken) && !components.Exists(taken.IsAssignableFrom))
-								components.Add(taken);
-							return null;
-						}, null, null, 0);
+							Take = (holder, taken) =>
+							{
+								if (holder == Spawned && Takeable(taken) && !components.Exists(taken.IsAssignableFrom))
+									components.Add(taken);
+								return null;
+							}
+						}, 0);
 						break;
 					}
 				}
@@ -520,6 +544,17 @@ namespace Start
 			foreach (Type type in components)
 				Part(gameObject, type, -1);
 			return gameObject;
+		}
+
+		// The prefab a field names: one asset for the field (its scripts' prefabs share it), set up as a prefab of its own.
+		private static readonly Dictionary<FieldInfo, GameObject> FieldPrefabs = new Dictionary<FieldInfo, GameObject>();
+
+		private static GameObject FieldPrefab(FieldInfo field, string name)
+		{
+			GameObject prefab;
+			if (!FieldPrefabs.TryGetValue(field, out prefab) || prefab == null)
+				FieldPrefabs[field] = prefab = UnityEngine.StandIn.Assets.NewPrefab(name);
+			return prefab;
 		}
 
 		private static bool Tagged(Type type)
