@@ -23,6 +23,8 @@ namespace Start
 			}
 			// The build and the device: --development makes a development build; --language=NAME is the device's language.
 			Debug.isDebugBuild = Array.IndexOf(args, "--development") >= 0;
+			// The debug console's broadcast stays on this machine.
+			GARLETOR.DebugConsole.BlackDebugConsoleDevice.BroadcastAddressSetting = System.Net.IPAddress.Loopback;
 			string language = Array.Find(args, a => a.StartsWith("--language="));
 			if (language != null)
 				Application.systemLanguage = Enum.Parse<SystemLanguage>(language.Substring("--language=".Length), true);

@@ -11,13 +11,16 @@ namespace GARLETOR.DebugConsole
 
 		public const byte SUBNET_BIT_COUNT = 24;
 
+		// Where the user id is broadcast when set (the start points it at this machine), else the local network's broadcast address.
+		public static IPAddress BroadcastAddressSetting;
+
 		public static void BroadcastMessageToNetwork(string message)
 		{
 			IPAddress[] iPAddresses = InternetExtensions.GetIPAddresses();
 			if (iPAddresses.Length != 0)
 			{
 				IPAddress subnetMask = InternetExtensions.GetSubnetMask(iPAddresses[0], 24);
-				IPAddress broadcastAddress = InternetExtensions.GetBroadcastAddress(iPAddresses[0], subnetMask);
+				IPAddress broadcastAddress = BroadcastAddressSetting ?? InternetExtensions.GetBroadcastAddress(iPAddresses[0], subnetMask);
 				byte[] array = Encoding.ASCII.GetBytes(message);
 				IPEndPoint ipEndpoint = new IPEndPoint(broadcastAddress, 44445);
 				Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
