@@ -21,11 +21,13 @@ public class ScreenManager : Singleton<ScreenManager>
     private readonly Dictionary<string, UIScreen> screenInstances = new Dictionary<string, UIScreen>();
 
     private int inputDisableCount;
-    private object screenModelPayload;
+    // The payload outlives the scene's manager: a screen of the next scene reads what one of the last set.
+    private static object screenModelPayload;
 
     public static new void ResetStaticVariables()
     {
         SingletonResetStaticVariables();
+        screenModelPayload = null;
     }
 
     #region Input
@@ -173,7 +175,11 @@ public class ScreenManager : Singleton<ScreenManager>
         }
         if (prefab != null && prefab.GetComponent<UIScreen>() != null)
         {
+            // A screen wakes when it is first shown, not when it is made.
+            bool active = prefab.activeSelf;
+            prefab.SetActive(false);
             GameObject go = (GameObject)Instantiate(prefab, transform);
+            prefab.SetActive(active);
             go.name = screenName;
             screen = go.GetComponent<UIScreen>();
         }
@@ -386,7 +392,7 @@ public class ScreenManager : Singleton<ScreenManager>
         {
             return;
         }
-        while (stack.Count > 0 && stack[stack.Count - 1] != screen)
+        while (stack.Count > 0 && stack[stack.Count - 1] != screen && stack.Contains(screen))
         {
             Pop(stack[stack.Count - 1]);
         }

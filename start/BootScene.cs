@@ -31,6 +31,11 @@ namespace Start
 			new[] { "ScreenManager", "UIRoot", "ScreenManager" },
 			// The landing screen waits, inactive, under the screen manager until the boot pushes it.
 			new[] { "ScreenManager/" + Loading.InitialLoadScreen, "LandingScreen" },
+			// The UI's event camera, which the debug console turns off while it is open.
+			new[] { "ScreenManager/UICamera", "UnityEngine.Camera", "UICamera" },
+			// The debug console: its handler, with the console device it takes from its object (closed), kept in a development
+			// build only.
+			new[] { "DebugConsole", "UnityEngine.Camera", "GARLETOR.DebugConsole.BlackDebugConsoleHandler" },
 			new[] { "GameLoader", "ServerSelector", "GameLoader" },
 		};
 
@@ -41,23 +46,59 @@ namespace Start
 		};
 
 		// Prefabs whose class is not the one their name names: the game's own sign-in screen (with its e-mail login)
-		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it. The quest screen's list
-		// spawns its quests (QuestItemsScrollableList's elements) from a layout prefab; the sell list its items.
+		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it; the quest and team selection screens' list elements.
+		// The sell list's element is an item element under the name the sell list spawns it by.
 		private static readonly Dictionary<string, string> PrefabClasses = new Dictionary<string, string>
 		{
 			{ "SocialWrapperLoginScreen", "BlackcombSocialWrapperLoginScreen" },
 			{ "ScrollableListItemLayout", "QuestListElement" },
+			{ "TeamSelectCharacterListElement", "CharacterListElement" }, { "TeamSelectTrooperListElement", "TrooperListElement" },
 			{ "이마탁＂", "ItemListElement" },
 		};
 
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
 		// manager cross-fades between two music sources; a list's menu has a button for each sort parameter (three at most);
-		// a character's basic info has a star for each star level.
+		// a character's basic info has a star for each star level (five at most) and its talisman panel a slot for each of
+		// its six talisman slots and one for each set effect they can make (three sets of two); the evolve panel shows the
+		// item and its evolution side by side, with up to three ingredients; a quest's three objectives; the battle's
+		// swapper has an avatar for each of the team's three heroes.
 		private static readonly Dictionary<string, int> Filled = new Dictionary<string, int>
 		{
 			{ "AudioManager.musicAudioSourceList", 2 },
 			{ "ScrollableListMenuWidget.sortingButtons", 3 },
 			{ "PlayerBasicInfo.stars", InventoryTools.ITEM_MAX_STAR_LEVEL },
+			{ "ObjectivesInfo.objectiveLabels", 3 }, { "ObjectivesInfo.objectiveStars", 3 },
+			{ "PlayerSwapper.playerSwapperElements", 3 },
+			{ "TalismanPanel.talismanSlots", 6 }, { "TalismanEffectPanel.talismanEffectSlot", 3 },
+			{ "EvolvePanelWidget.characterViewContainer", 2 }, { "EvolvePanelWidget.talismanViewContainer", 2 }, { "EvolvePanelWidget.plusIcons", 2 },
+			{ "EvolvePanelWidget.echoSlots", 3 }, { "EvolvePanelWidget.echoLabel", 3 }, { "EvolvePanelWidget.echoNameLabel", 3 },
+			{ "EvolvePanelWidget.runeSlots", 3 }, { "EvolvePanelWidget.runeLabel", 3 }, { "EvolvePanelWidget.runeNameLabel", 3 },
+		};
+
+		// Serialized arrays that a prefab sizes but leaves empty, for the script to fill: the evolve panel's views, which it
+		// adds under its containers and slots.
+		private static readonly Dictionary<string, int> Sized = new Dictionary<string, int>
+		{
+			{ "EvolvePanelWidget.characterViews", 2 }, { "EvolvePanelWidget.talismanViews", 2 }, { "EvolvePanelWidget.echoesViews", 3 }, { "EvolvePanelWidget.runeViews", 3 },
+		};
+
+		// The components a prefab's object holds that no script names (a panel finds them by what they do), and the values
+		// set on them: a talisman's info panel is made of decorators, one for each part of it; the one of an equipped
+		// talisman offers to remove it, the other to equip or swap it.
+		private static readonly Dictionary<string, string[]> Holds = new Dictionary<string, string[]>
+		{
+			{ "TalismanPanel.equippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "EquippedTalismanButtonDecorator" } },
+			{ "TalismanPanel.unEquippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "UnequippedTalismanButtonDecorator" } },
+		};
+		private static readonly Dictionary<string, object[]> HeldValues = new Dictionary<string, object[]>
+		{
+			{ "TalismanPanel.equippedTalismanPanel", new object[] { "PanelForEquipped", true } },
+		};
+
+		// Objects a prefab holds inactive until the code shows them: a character's inventory tabs (none shows at first).
+		private static readonly HashSet<string> Inactive = new HashSet<string>
+		{
+			"InventoryCharacterPanel.characterStatsPanelGO", "InventoryCharacterPanel.skillsPanelGO", "InventoryCharacterPanel.talismanPanelGO", "InventoryCharacterPanel.costumePanelGO",
 		};
 
 		// Serialized numbers that a prefab sets where the code counts on them: a scrollable list lays out its cells one
@@ -65,23 +106,46 @@ namespace Start
 		private static readonly Dictionary<string, object> Values = new Dictionary<string, object>
 		{
 			{ "ScrollableList.rowColumnCount", 1 },
-			{ "ScrollableList.listCacheElements", 1 },
 			{ "ScrollableList.cellWidth", 200f },
 			{ "ScrollableList.cellHeight", 200f },
+			{ "ScrollableList.listCacheElements", 1 },
 		};
 
-		// Children a prefab lays out under a field's object where the code counts on them: the daily challenges' tab grid
-		// holds its three tabs (TabTypeIndex), each holding what the code takes from the grid's children.
-		private static readonly Dictionary<string, int> Laid = new Dictionary<string, int>
+		// The audio manager's table of the screens' music (its prefab's list): the landing screen's first; the clips are blank
+		// placeholders of those names in the music bundle's folder.
+		private static readonly string[][] ScreenMusic =
 		{
-			{ "TabsItems.tabGrid", 3 },
+			new[] { Loading.InitialLoadScreen, "Music_Landing" },
+			new[] { Loading.HomeScreen, "Music_Home" },
+			new[] { "GachaScreen", "Music_Gacha" },
 		};
 
-		// Objects a prefab saves hidden where the code counts on it: the inventory's talisman panel wakes when its tab is
-		// picked, once the inventory screen is up.
-		private static readonly HashSet<string> Hidden = new HashSet<string>
+		// Prefabs that a field names and whose scripts the code picks by type (not GetComponent<T>): the store's tiles, each
+		// with the standard decorator that shows its item (its decorators) and the tile's script; a starter pack's items,
+		// whose decorators (the standard one) show what the pack holds.
+		private static readonly Dictionary<string, string[]> PrefabParts = new Dictionary<string, string[]>
 		{
-			"InventoryCharacterPanel.talismanPanel",
+			{ "StoreScreenPopulator.storeTileStamina", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemStamina" } },
+			{ "StoreScreenPopulator.storeTileIAP", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemIAP" } },
+			{ "StoreScreenPopulator.storeTileVC", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemVirtualCurrency" } },
+			{ "StoreScreenPopulator.storeTileIAPTimed", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemIAPTimed" } },
+			{ "MoreInfoStarterPackScreen.bundleItemPrefab", new[] { "DecoratorCollection", "TalviNia.Store.StandardDecorator" } },
+			{ "MoreInfoLStarterPackScreen.bundleItemPrefab", new[] { "DecoratorCollection", "TalviNia.Store.StandardDecorator" } },
+		};
+
+		// Tab bars whose tabs the prefab holds (TabsItems.UpdateItems reads them), with as many tabs as the screen has
+		// panels: the challenges screen's daily challenges, missions and achievements.
+		private static readonly Dictionary<string, int> Tabs = new Dictionary<string, int>
+		{
+			{ "DailyChallengesScreen.tabsItems", Enum.GetValues(typeof(TabTypeIndex)).Length },
+		};
+
+		// Objects that a prefab holds and that no script of it names (placed there by the prefab's maker), each with the
+		// components its children hold: the home screen's widgets for the new player's event calendar (a button with its
+		// label and picture) and for the interval reward.
+		private static readonly Dictionary<string, string[][]> Placed = new Dictionary<string, string[][]>
+		{
+			{ "HomeScreenWidgetTable", new[] { new[] { "EventRewardButton", "UILabel", "UITexture" }, new[] { "IntervalRewardButton" } } },
 		};
 
 		// The scene the game starts in, as BlackcombScreenManager names it.
@@ -95,16 +159,40 @@ namespace Start
 		/// <summary>Makes the scene's objects; false (with the missing names printed) where a class isn't built.</summary>
 		public static bool Load()
 		{
-			bool complete = true;
 			foreach (string[] prefab in Prefabs)
 			{
 				string[] components = prefab;
 				UnityEngine.StandIn.Assets.Register(prefab[0], () => MakePrefab(components[0], Array.ConvertAll(components[1..], GameType)));
 			}
 			UnityEngine.StandIn.Assets.Unlisted = Unlisted;
-			var loaded = new System.Collections.Generic.List<GameObject>();
+			GameplayScene.Register();
+			foreach (string[] music in ScreenMusic)
+			{
+				string clip = music[1];
+				UnityEngine.StandIn.Assets.Register("Music_PerFile_AssetBundle/" + clip, () => new AudioClip { name = clip, length = 180f });
+			}
+			// Each scene the game loads holds its UI's root (NGUI's UIRoot).
+			SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				if (UIRoot.list.Count == 0)
+					new GameObject("UI Root").AddComponent<UIRoot>();
+			};
 			SceneManager.LoadScene(BootSceneName, LoadSceneMode.Single);
 			FrameLoop.Step();
+			bool complete = MakeSceneObjects();
+			// The game loads its first scene (build index 0) again to start over (DordaLiaReset): its objects are made again.
+			SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				if (scene.name == BootSceneName)
+					MakeSceneObjects();
+			};
+			return complete;
+		}
+
+		private static bool MakeSceneObjects()
+		{
+			bool complete = true;
+			var loaded = new System.Collections.Generic.List<GameObject>();
 			foreach (string[] sceneObject in SceneObjects)
 			{
 				// As a scene loads: every object is made and set up first, then woken (Awake) in order.
@@ -127,10 +215,28 @@ namespace Start
 					Wire(gameObject.AddComponent(type), 0);
 				}
 			}
+			var table = (System.Collections.IList)typeof(AudioManager).GetField("screenMusic", BindingFlags.Instance | BindingFlags.NonPublic)
+				.GetValue(loaded.Find(o => o.name == "AudioManager").GetComponent<AudioManager>());
+			Type info = table.GetType().GetGenericArguments()[0];
+			foreach (string[] music in ScreenMusic)
+			{
+				object entry = Activator.CreateInstance(info);
+				info.GetField("screenName").SetValue(entry, music[0]);
+				info.GetField("musicClip").SetValue(entry, music[1]);
+				info.GetField("initial").SetValue(entry, table.Count == 0);
+				info.GetField("fadeTime").SetValue(entry, 1f);
+				table.Add(entry);
+			}
 			foreach (GameObject gameObject in loaded)
 			{
 				gameObject.SetActive(true);
 			}
+			// The reset's object, the screen manager and the debug console outlive the scenes the game loads after this one: a
+			// reset can start from any of them, the screens of every scene go on the one stack whose pushes the audio manager
+			// and analytics follow, and the console is there in every scene.
+			foreach (GameObject kept in loaded.FindAll(o => o.GetComponent<DordaLia.DordaLiaReset>() != null || o.GetComponent<ScreenManager>() != null
+				|| o.GetComponent<GARLETOR.DebugConsole.GARLETORDebugConsoleDevice>() != null))
+				UnityEngine.Object.DontDestroyOnLoad(kept);
 			return complete;
 		}
 
@@ -140,9 +246,20 @@ namespace Start
 		/// reference a child object (a prefab asset where the field names a prefab) holding that component, set up the same
 		/// way a few levels down, or a blank asset. Managers (singletons) live in the scene, out of a prefab's reach.
 		/// </summary>
-		private static void Wire(Component component, int depth)
+		internal static void Wire(Component component, int depth)
 		{
 			Assembly game = typeof(GameLoader).Assembly;
+			// A team panel holds its six slots, in the team deck's order: three for Eddies, then three for allies.
+			for (int i = 0; component is TeamPanel && i < 6; i++)
+			{
+				Component slot = Part(Child(component, "TeamSlot" + i, false), typeof(TeamSlot), depth);
+				if (i < 3)
+					typeof(TeamSlot).GetField("slotType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(slot, Lornetro.SimAgentTypes.Eddie);
+			}
+			// A compound tween plays its tweens over time: the prefab's holds one (of NGUI's default second).
+			CompoundTween compound = component as CompoundTween;
+			if (compound != null && compound.segments.Count == 0)
+				compound.segments.Add(new CompoundTween.Segment { tweens = new UITweener[] { (UITweener)Part(Child(component, "segment0", false), typeof(TweenPosition), depth) } });
 			for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
 			{
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -150,9 +267,11 @@ namespace Start
 					int count;
 					if (Filled.TryGetValue(t.Name + "." + field.Name, out count))
 						Fill((System.Collections.IList)field.GetValue(component), component, field, count, depth);
-					object set;
-					if (Values.TryGetValue(t.Name + "." + field.Name, out set))
-						field.SetValue(component, set);
+					object number;
+					if (Values.TryGetValue(t.Name + "." + field.Name, out number))
+						field.SetValue(component, Convert.ChangeType(number, field.FieldType));
+					if (Sized.TryGetValue(t.Name + "." + field.Name, out count))
+						field.SetValue(component, Array.CreateInstance(field.FieldType.GetElementType(), count));
 					RagTagAttribute ragTag = field.GetCustomAttribute<RagTagAttribute>();
 					if (field.IsInitOnly || !(ragTag != null || field.IsPublic || field.IsDefined(typeof(SerializeField), true)) || field.GetValue(component) != null)
 						continue;
@@ -164,7 +283,10 @@ namespace Start
 					bool prefab = ragTag == null && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
 					string name = ragTag != null ? ragTag.Tag : field.Name;
 					object value = null;
-					if (type == typeof(GameObject))
+					string[] parts;
+					if (type == typeof(GameObject) && PrefabParts.TryGetValue(t.Name + "." + field.Name, out parts))
+						value = MakePrefab(name, Array.ConvertAll(parts, GameType));
+					else if (type == typeof(GameObject))
 						value = prefab ? FieldPrefab(field, name) : Child(component, name, ragTag != null);
 					else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !IsSingleton(type))
 						value = prefab ? Part(FieldPrefab(field, name), type, -1) : Part(Child(component, name, ragTag != null), type, depth);
@@ -172,12 +294,25 @@ namespace Start
 						value = Activator.CreateInstance(type);
 					if (value != null)
 						field.SetValue(component, value);
-					GameObject made = value is Component ? ((Component)value).gameObject : value as GameObject;
-					if (made != null && Laid.TryGetValue(t.Name + "." + field.Name, out count))
+					if (value is GameObject && Inactive.Contains(t.Name + "." + field.Name))
+						((GameObject)value).SetActive(false);
+					if (value is TabsItems && Tabs.TryGetValue(t.Name + "." + field.Name, out count))
+					{
+						Component grid = (Component)typeof(TabsItems).GetField("tabGrid", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(value);
 						for (int i = 0; i < count; i++)
-							new GameObject(field.Name + i).transform.SetParent(made.transform, false);
-					if (made != null && Hidden.Contains(t.Name + "." + field.Name))
-						made.SetActive(false);
+						{
+							GameObject tab = Child(grid, "Tab" + i, false);
+							tab.AddComponent<UIWidget>();
+							Part(tab, typeof(TabItem), depth);
+						}
+					}
+					string[] held;
+					if (value is Component && Holds.TryGetValue(t.Name + "." + field.Name, out held))
+						foreach (string part in held)
+							Part(((Component)value).gameObject, GameType(part), depth);
+					object[] set;
+					if (value != null && HeldValues.TryGetValue(t.Name + "." + field.Name, out set))
+						value.GetType().GetField((string)set[0]).SetValue(value, set[1]);
 				}
 				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
@@ -185,6 +320,17 @@ namespace Start
 						Part(Child(component, button.Tag, true), typeof(UIButton), depth);
 					foreach (RagTagEventAttribute trigger in method.GetCustomAttributes<RagTagEventAttribute>())
 						Part(Child(component, trigger.Tag, true), trigger.ComponentType, depth);
+				}
+			}
+			string[][] placed;
+			if (Placed.TryGetValue(component.GetType().Name, out placed))
+			{
+				foreach (string[] widget in placed)
+				{
+					GameObject child = Child(component, widget[0], false);
+					for (int i = 1; i < widget.Length; i++)
+						Part(Child(child.transform, widget[i], false), GameType(widget[i]), depth);
+					Part(child, GameType(widget[0]), depth);
 				}
 			}
 			var reader = new Reader
@@ -394,7 +540,7 @@ namespace Start
 						if (typeof(Delegate).IsAssignableFrom(called.DeclaringType) && given.Length == 2 && given[1] is Callback made)
 							result = new Callback { Target = given[0], Method = made.Method };
 					}
-					else if ((called.Name == "GetComponent" || called.Name == "GetComponentInChildren") && calledMethod.IsGenericMethod && given.Length == 1)
+					else if ((called.Name == "GetComponent" || called.Name == "GetComponentInChildren") && calledMethod.IsGenericMethod && given.Length >= 1)
 					{
 						Type type = calledMethod.GetGenericArguments()[0];
 						object of = given[0] is Copy ? ((Copy)given[0]).Of : given[0];
@@ -474,12 +620,24 @@ namespace Start
 			Component part = child.GetComponent(type);
 			if (part == null)
 			{
-				// A part with tagged members of its own binds them in its own scope, as its prefab's RagTagAssembler does.
-				if (!typeof(UIScreen).IsAssignableFrom(type) && Tagged(type) && child.GetComponent<RagTagCollection>() == null)
+				// A part with tagged members of its own binds them in its own object, as the assembler of its prefab does.
+				if (child.GetComponent<UIScreen>() == null && child.GetComponent<RagTagCollection>() == null && Tagged(type))
 					child.AddComponent<RagTagAssembler>();
+				Component[] before = child.GetComponents<Component>();
 				part = child.AddComponent(type);
+				// The components it requires come with it, set up the same way.
+				foreach (MonoBehaviour added in child.GetComponents<MonoBehaviour>())
+					if (added != part && depth < 5 && Array.IndexOf(before, added) < 0)
+						Wire(added, depth + 1);
 				if (depth < 5)
 					Wire(part, depth + 1);
+				// A progress bar (or slider) in a prefab lays its fill sprite on its background sprite.
+				UIProgressBar bar = part as UIProgressBar;
+				if (bar != null)
+				{
+					bar.foregroundWidget = (UIWidget)Part(Child(bar, "Foreground", false), typeof(UISprite), depth);
+					bar.backgroundWidget = (UIWidget)Part(Child(bar, "Background", false), typeof(UISprite), depth);
+				}
 			}
 			return part;
 		}
@@ -505,7 +663,8 @@ namespace Start
 			if (type.IsAssignableFrom(typeof(GameObject)))
 			{
 				string className;
-				Type component = GameType(PrefabClasses.TryGetValue(name, out className) ? className : name);
+				Type component = GameType(PrefabClasses.TryGetValue(name, out className) ? className : name)
+					?? Array.Find(typeof(GameLoader).Assembly.GetTypes(), t => t.Name == name && typeof(UIScreen).IsAssignableFrom(t));
 				var components = new List<Type>();
 				if (component != null && typeof(MonoBehaviour).IsAssignableFrom(component) && !component.IsAbstract)
 					components.Add(component);
@@ -528,6 +687,9 @@ namespace Start
 				}
 				if (components.Count > 0)
 					return MakePrefab(name, components.ToArray());
+				GameObject map = WorldMap(name);
+				if (map != null)
+					return map;
 				return type == typeof(GameObject) ? UnityEngine.StandIn.Assets.NewPrefab(name) : null;
 			}
 			if (typeof(TextAsset).IsAssignableFrom(type) || typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null)
@@ -537,12 +699,51 @@ namespace Start
 			return blank;
 		}
 
+		// A world's map (the world's mapAsset, an engine prefab this project does not hold), as its file would make it: the
+		// map controller with its camera, shaders, time of day and location manager over a node for each of the world's locations,
+		// numbered by its locator and named as the data names it, which a tap reaches (OnClick).
+		private static GameObject WorldMap(string name)
+		{
+			Lornetro.SimWorldDefinition world = GameLoader.DataManager == null ? null : System.Linq.Enumerable.FirstOrDefault(
+				System.Linq.Enumerable.OfType<Lornetro.SimWorldDefinition>(GameLoader.DataManager.GetAllTunableObjectsOfType(Lornetro.SimDataTypes.World).Values), w => w.mapAsset == name);
+			if (world == null)
+				return null;
+			GameObject map = UnityEngine.StandIn.Assets.NewPrefab(name);
+			GameObject camera = new GameObject("MapCamera");
+			camera.transform.SetParent(map.transform, false);
+			camera.AddComponent<UICamera>();
+			Part(camera, typeof(MapCamera), 0);
+			Part(map, typeof(BlackShaderManager), 0);
+			Part(new GameObject("TimePeriod"), typeof(SetVisibleByTimePeriod), 0).transform.SetParent(map.transform, false);
+			foreach (Lornetro.SimWorldDifficultyDefinition difficulty in world.Difficulties)
+			{
+				foreach (Lornetro.SimLocationDefinition location in difficulty.Locations)
+				{
+					GameObject node = new GameObject(location.name);
+					node.transform.SetParent(map.transform, false);
+					node.AddComponent<BoxCollider>();
+					Part(node, typeof(Location), 0);
+					typeof(Location).GetField("locatorNumber", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(node.GetComponent<Location>(), location.locator);
+				}
+			}
+			Part(map, typeof(LocationManager), 0);
+			Part(map, typeof(MapController), 0);
+			return map;
+		}
+
 		// A prefab: an object outside the scene, set up as its asset file would set it.
-		private static GameObject MakePrefab(string path, params Type[] components)
+		internal static GameObject MakePrefab(string path, params Type[] components)
 		{
 			GameObject gameObject = UnityEngine.StandIn.Assets.NewPrefab(path.Substring(path.LastIndexOf('/') + 1));
 			foreach (Type type in components)
 				Part(gameObject, type, -1);
+			// A script's decorators are those its object holds.
+			foreach (MonoBehaviour script in gameObject.GetComponents<MonoBehaviour>())
+			{
+				FieldInfo decorators = script.GetType().GetField("decorators");
+				if (decorators != null && decorators.FieldType == typeof(List<UIDecorator>))
+					decorators.SetValue(script, new List<UIDecorator>(gameObject.GetComponents<UIDecorator>()));
+			}
 			return gameObject;
 		}
 

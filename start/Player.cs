@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using TalviNia.Tags;
 using UnityEngine;
@@ -18,7 +19,7 @@ namespace Start
 	/// </summary>
 	public static class Player
 	{
-		public const string Commands = "tap NAME | type NAME TEXT | back | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | quit";
+		public const string Commands = "tap NAME [N] | drag NAME [N] onto TARGET | type NAME TEXT | set NAME VALUE | back | fingers N | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | " + OtherPlayer.Commands + " | quit";
 
 		/// <summary>Runs the game until the input ends, `quit`, or the game quits.</summary>
 		public static void Play(TextReader input)
@@ -63,9 +64,26 @@ namespace Start
 					case "tap":
 						Tap(rest);
 						return 0;
+					case "drag":
+						int onto = rest.IndexOf(" onto ", StringComparison.Ordinal);
+						if (onto < 0)
+							break;
+						Drag(rest.Substring(0, onto).Trim(), rest.Substring(onto + 6).Trim());
+						return 0;
 					case "type":
 						string[] field = rest.Split(' ', 2);
 						TypeInto(field[0], field.Length > 1 ? field[1] : "");
+						return 0;
+					case "set":
+						string[] choice = rest.Split(' ', 2);
+						Set(choice[0], choice.Length > 1 ? choice[1] : "");
+						return 0;
+					case "fingers":
+						// Fingers held on the screen for a frame (the debug console opens and closes with four).
+						int count;
+						if (!int.TryParse(rest, out count))
+							break;
+						Input.Touch(Enumerable.Repeat(new UnityEngine.Touch { position = new Vector2(Screen.width / 2f, Screen.height / 2f), phase = TouchPhase.Stationary }, count).ToArray());
 						return 0;
 					case "back":
 						// The device's back key.
@@ -91,6 +109,10 @@ namespace Start
 						return (int)Math.Round(seconds / FrameLoop.FrameTime);
 					case "show":
 						Show();
+						return 0;
+					case "as":
+						if (!OtherPlayer.Do(rest))
+							break;
 						return 0;
 					case "quit":
 						// The OS pauses the app before it ends it.
@@ -143,15 +165,25 @@ namespace Start
 			return tag != null ? tag.m_Tag : component.name;
 		}
 
-		// The active component of that type and name on the screens shown, the topmost screen first.
+		// The active component of that type and name on the screens shown, the topmost screen first; "NAME N" is the Nth
+		// of several of that name, counted from the topmost screen.
 		private static T Control<T>(string name) where T : Component
+		{
+			int space = name.LastIndexOf(' ');
+			int nth;
+			if (space > 0 && int.TryParse(name.Substring(space + 1), out nth) && nth > 0 && Control<T>(name, 1) == null)
+				return Control<T>(name.Substring(0, space), nth);
+			return Control<T>(name, 1);
+		}
+
+		private static T Control<T>(string name, int nth) where T : Component
 		{
 			List<UIScreen> shown = Shown();
 			for (int i = shown.Count - 1; i >= 0; i--)
 			{
 				foreach (T control in shown[i].GetComponentsInChildren<T>())
 				{
-					if (NameOf(control) == name)
+					if (NameOf(control) == name && --nth == 0)
 						return control;
 				}
 			}
@@ -162,7 +194,18 @@ namespace Start
 		private static void Tap(string name)
 		{
 			Component target = (Component)Control<UIButton>(name) ?? (Component)Control<UIToggle>(name) ?? Control<Transform>(name);
-			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick")))
+			int drawn = GUI.Drawn.FindLastIndex(label => label.Value == name);
+			if (target == null && drawn >= 0)
+			{
+				// A label the immediate-mode GUI drew (the debug console's buttons): a finger lifted from its middle.
+				Rect area = GUI.Drawn[drawn].Key;
+				Input.Touch(new UnityEngine.Touch { position = new Vector2(area.center.x, Screen.height - area.center.y), phase = TouchPhase.Ended });
+				return;
+			}
+			// Else the clickable object that shows a label of that text (a list's element), else an object of the scene outside
+			// the screens (a map's node), as the event camera hits it.
+			target = target ?? Labelled(name) ?? GameObject.Find(name)?.transform;
+			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick") || Messages.Has(script, "OnPress", 1)))
 			{
 				Debug.Log("[start] no active button " + name + " on the screen");
 				return;
@@ -181,6 +224,44 @@ namespace Start
 				UICamera.onClick(go);
 		}
 
+		// The nearest clickable object above the active label of that text on the screens shown, the topmost first.
+		private static Component Labelled(string text)
+		{
+			List<UIScreen> shown = Shown();
+			for (int i = shown.Count - 1; i >= 0; i--)
+			{
+				foreach (UILabel label in shown[i].GetComponentsInChildren<UILabel>())
+				{
+					for (Transform t = label.transform; label.text == text && t != shown[i].transform; t = t.parent)
+					{
+						if (Array.Exists(t.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick")))
+							return t;
+					}
+				}
+			}
+			return null;
+		}
+
+		// A finger pressing the object, dragging it onto the target and letting go there, as NGUI's event camera sends it:
+		// the target is under the finger when the drag ends, then it gets the drop.
+		private static void Drag(string name, string target)
+		{
+			Transform dragged = Control<Transform>(name), surface = Control<Transform>(target);
+			if (dragged == null || surface == null)
+			{
+				Debug.Log("[start] no active object " + (dragged == null ? name : target) + " on the screen");
+				return;
+			}
+			GameObject go = dragged.gameObject;
+			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+			UICamera.hoveredObject = surface.gameObject;
+			go.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			surface.gameObject.SendMessage("OnDrop", go, SendMessageOptions.DontRequireReceiver);
+			UICamera.hoveredObject = null;
+		}
+
 		// Text typed into the input field, then sent with the keyboard's done key.
 		private static void TypeInto(string name, string text)
 		{
@@ -192,6 +273,20 @@ namespace Start
 			}
 			input.value = text;
 			EventDelegate.Execute(input.onSubmit);
+		}
+
+		// A slider dragged to the value (0 to 1), or the choice of that text picked in a popup list.
+		private static void Set(string name, string value)
+		{
+			UIProgressBar slider = Control<UIProgressBar>(name);
+			UIPopupList list = Control<UIPopupList>(name);
+			float amount;
+			if (slider != null && float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out amount))
+				slider.value = amount;
+			else if (list != null && list.items.Contains(value))
+				list.value = value;
+			else
+				Debug.Log("[start] no active slider or list " + name + " with " + value);
 		}
 
 		// A finger down and up at the middle of the screen (on the object picked, if any), moving by the swipe if any.
@@ -214,6 +309,8 @@ namespace Start
 		// What the screen shows, as text: the screen stack and, for each screen shown, its active labels and controls.
 		private static void Show()
 		{
+			if (GUI.Drawn.Count > 0)
+				Debug.Log("[show] GUI\n" + string.Join("\n", GUI.Drawn.ConvertAll(label => "  label " + label.Value.Replace("\n", "\\n"))));
 			if (!Singleton<ScreenManager>.Exists)
 				return;
 			Debug.Log("[show] stack: " + string.Join(" > ", ScreenManager.Instance.GetScreenStack().ConvertAll(s => s.name)));
@@ -226,6 +323,8 @@ namespace Start
 					UIButton button = part as UIButton;
 					UIToggle toggle = part as UIToggle;
 					UIInput input = part as UIInput;
+					UIProgressBar slider = part as UIProgressBar;
+					UIPopupList list = part as UIPopupList;
 					if (label != null && label.enabled && label.text.Length > 0)
 						Debug.Log("  label " + NameOf(label) + ": " + label.text.Replace("\n", "\\n"));
 					else if (button != null)
@@ -234,6 +333,12 @@ namespace Start
 						Debug.Log("  toggle " + NameOf(toggle) + (toggle.value ? ": on" : ": off"));
 					else if (input != null)
 						Debug.Log("  input " + NameOf(input) + ": " + input.value);
+					else if (part is PressAndHoldButton)
+						Debug.Log("  button " + NameOf(part));
+					else if (slider != null)
+						Debug.Log("  slider " + NameOf(slider) + ": " + slider.value.ToString(CultureInfo.InvariantCulture));
+					else if (list != null)
+						Debug.Log("  list " + NameOf(list) + ": " + list.value + " (" + string.Join(", ", list.items) + ")");
 				}
 			}
 		}
