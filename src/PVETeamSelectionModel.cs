@@ -27,7 +27,7 @@ public class PVETeamSelectionModel : TeamSelectionScreen.IModel
     /// <param name="teamSelectionScreen">Referencia a la pantalla actual, para controlar sus elementos.</param>
     public override void SetTeamModels(TeamSelectionScreen teamSelectionScreen)
     {
-        string gameplayContextType = BlackcombQuestValidator.IsSecretLocation(questDef) ? GameplayMode.Id : CampaignContext.Id;
+        string gameplayContextType = Singleton<TeamDecksManager>.Instance.GetGameplayModeFrom(questDef);
         blackcomb.common.services.players.BlackcombPartyDTO party = Singleton<TeamDecksManager>.Instance.GetTeamDeckParty(gameplayContextType);
         homeTeamModel = new PlayerTeamPanelModel(party, teamSelectionScreen);
         awayTeamModel = new EnemyTeamPanelModel(questDef, teamSelectionScreen);

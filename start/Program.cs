@@ -25,6 +25,8 @@ namespace Start
 			{
 				if (server != null)
 				{
+					// The server keeps the player's state beside the player's saved data, for a restart on the same data.
+					server.StateFile = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Application.persistentDataPath), "server.json");
 					server.Start();
 					Debug.Log("[start] server stand-in on " + server.BaseUrl);
 				}

@@ -111,6 +111,7 @@ namespace StandInServer
 
 		public void Start()
 		{
+			LoadState();
 			listener.Start();
 			thread = new Thread(Serve) { IsBackground = true, Name = "server stand-in" };
 			thread.Start();
@@ -222,6 +223,7 @@ namespace StandInServer
 			}
 			context.Response.AddHeader(Headers.XServerVersion, PlayerState.ServerVersion);
 			Write(context.Response, 200, "application/json", response != null ? JSON.Dump(response, EncodeOptions.NoTypeHints | EncodeOptions.IncludePublicProperties) : "{}");
+			SaveState();
 		}
 
 		private object HealthCheck(Route route, object request, object response)

@@ -41,6 +41,9 @@ namespace StandInServer
 
 		private static long nextUserId = 1000;
 
+		// The story quests' gameplay mode, under the name the client's TeamDecksManager gives it.
+		public static readonly string CampaignMode = online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("", 7952);
+
 		public string UserId;
 		public string SessionToken;
 		public string AccountSecret;
@@ -348,11 +351,11 @@ namespace StandInServer
 				errorRecovery = true
 			};
 			response.challengeResponse = Challenges;
-			if (!response.teamDecksResponse.teamDecksByGameplayMode.ContainsKey(BlackcombGameplayMode.CAMPAIGN))
+			if (!response.teamDecksResponse.teamDecksByGameplayMode.ContainsKey(CampaignMode))
 			{
 				long[] team = Items.Where(i => i.itemSlot_id == SlotId.CHARACTERS).OrderBy(i => i.itemSlotSequence).Select(i => i.id).Concat(new long[3]).Take(3).ToArray();
-				response.teamDecksResponse.teamDecksByGameplayMode[BlackcombGameplayMode.CAMPAIGN] = new[] { new BlackcombTeamDeckDto { e1 = team[0], a1 = team[1], a2 = team[2] } };
-				response.teamDecksResponse.defaultTabsByGameplayMode[BlackcombGameplayMode.CAMPAIGN] = 0;
+				response.teamDecksResponse.teamDecksByGameplayMode[CampaignMode] = new[] { new BlackcombTeamDeckDto { e1 = team[0], a1 = team[1], a2 = team[2] } };
+				response.teamDecksResponse.defaultTabsByGameplayMode[CampaignMode] = 0;
 			}
 			return response;
 		}

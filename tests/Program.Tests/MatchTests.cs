@@ -34,8 +34,8 @@ namespace Program.Tests
 				game.Client.PlayerClient.Update(start.player);
 				game.Client.QuestClient.DeleteCacheEntriesFromDisk();
 				game.Client.QuestClient.Start(start.startQuestSystemResponse);
-				BlackcombTeamDeckDto team = start.teamDecksResponse.teamDecksByGameplayMode[BlackcombGameplayMode.CAMPAIGN][0];
-				BlackcombUpdateTeamDecksRequest deck = new BlackcombUpdateTeamDecksRequest { gameplayMode = BlackcombGameplayMode.CAMPAIGN, updatedTeamDecks = new[] { team } };
+				BlackcombTeamDeckDto team = start.teamDecksResponse.teamDecksByGameplayMode[StandInServer.PlayerState.CampaignMode][0];
+				BlackcombUpdateTeamDecksRequest deck = new BlackcombUpdateTeamDecksRequest { gameplayMode = StandInServer.PlayerState.CampaignMode, updatedTeamDecks = new[] { team } };
 				int gold = items.GetItemDefQuantity(ItemDefIds.GOLD), stamina = items.GetItemDefQuantity(ItemDefIds.STAMINA);
 				BlackcombMatchEndResponse Play(MatchOutcome outcome)
 				{
