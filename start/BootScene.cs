@@ -30,6 +30,11 @@ namespace Start
 			new[] { "ScreenManager", "ScreenManager" },
 			// The landing screen waits, inactive, under the screen manager until the boot pushes it.
 			new[] { "ScreenManager/" + Loading.InitialLoadScreen, "LandingScreen" },
+			// The UI's event camera, which the debug console turns off while it is open.
+			new[] { "ScreenManager/UICamera", "UnityEngine.Camera", "UICamera" },
+			// The debug console: its handler, with the console device it takes from its object (closed), kept in a development
+			// build only.
+			new[] { "DebugConsole", "UnityEngine.Camera", "GARLETOR.DebugConsole.BlackDebugConsoleHandler" },
 			new[] { "GameLoader", "ServerSelector", "GameLoader" },
 		};
 
@@ -41,35 +46,79 @@ namespace Start
 
 		// Prefabs whose class is not the one their name names: the game's own sign-in screen (with its e-mail login)
 		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it; the quest and team selection screens' list elements.
+		// The sell list's element is an item element under the name the sell list spawns it by.
 		private static readonly Dictionary<string, string> PrefabClasses = new Dictionary<string, string>
 		{
 			{ "SocialWrapperLoginScreen", "BlackcombSocialWrapperLoginScreen" },
 			{ "ScrollableListItemLayout", "QuestListElement" },
 			{ "TeamSelectCharacterListElement", "CharacterListElement" }, { "TeamSelectTrooperListElement", "TrooperListElement" },
+			{ "이마탁＂", "ItemListElement" },
 		};
 
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
 		// manager cross-fades between two music sources; a list's menu has a button for each sort parameter (three at most);
-		// a character's basic info has a star for each star level (five at most); a quest's three objectives.
+		// a character's basic info has a star for each star level (five at most); the evolve panel shows the item and its
+		// evolution side by side, with up to three ingredients; a quest's three objectives; the battle's swapper has an
+		// avatar for each of the team's three heroes.
 		private static readonly Dictionary<string, int> Filled = new Dictionary<string, int>
 		{
 			{ "AudioManager.musicAudioSourceList", 2 },
 			{ "ScrollableListMenuWidget.sortingButtons", 3 },
-			{ "PlayerBasicInfo.stars", 5 },
+			{ "PlayerBasicInfo.stars", InventoryTools.ITEM_MAX_STAR_LEVEL },
 			{ "ObjectivesInfo.objectiveLabels", 3 }, { "ObjectivesInfo.objectiveStars", 3 },
+			{ "PlayerSwapper.playerSwapperElements", 3 },
+			{ "EvolvePanelWidget.characterViewContainer", 2 }, { "EvolvePanelWidget.talismanViewContainer", 2 }, { "EvolvePanelWidget.plusIcons", 2 },
+			{ "EvolvePanelWidget.echoSlots", 3 }, { "EvolvePanelWidget.echoLabel", 3 }, { "EvolvePanelWidget.echoNameLabel", 3 },
+			{ "EvolvePanelWidget.runeSlots", 3 }, { "EvolvePanelWidget.runeLabel", 3 }, { "EvolvePanelWidget.runeNameLabel", 3 },
 		};
 
-		// Serialized numbers a prefab sets where the code divides or multiplies by them: a scrollable list's cells, rows and
-		// the cells it keeps beyond the view.
-		private static readonly Dictionary<string, object> Values = new Dictionary<string, object>
+		// Serialized arrays that a prefab sizes but leaves empty, for the script to fill: the evolve panel's views, which it
+		// adds under its containers and slots.
+		private static readonly Dictionary<string, int> Sized = new Dictionary<string, int>
 		{
-			{ "ScrollableList.cellWidth", 200f }, { "ScrollableList.cellHeight", 200f }, { "ScrollableList.rowColumnCount", 1 }, { "ScrollableList.listCacheElements", 1 },
+			{ "EvolvePanelWidget.characterViews", 2 }, { "EvolvePanelWidget.talismanViews", 2 }, { "EvolvePanelWidget.echoesViews", 3 }, { "EvolvePanelWidget.runeViews", 3 },
 		};
 
 		// Objects a prefab holds inactive until the code shows them: a character's inventory tabs (none shows at first).
 		private static readonly HashSet<string> Inactive = new HashSet<string>
 		{
 			"InventoryCharacterPanel.characterStatsPanelGO", "InventoryCharacterPanel.skillsPanelGO", "InventoryCharacterPanel.talismanPanelGO", "InventoryCharacterPanel.costumePanelGO",
+		};
+
+		// Serialized numbers that a prefab sets where the code counts on them: a scrollable list lays out its cells one
+		// row (or column) deep, in cells of a size that shows a few of them at once.
+		private static readonly Dictionary<string, object> Values = new Dictionary<string, object>
+		{
+			{ "ScrollableList.rowColumnCount", 1 },
+			{ "ScrollableList.cellWidth", 200f },
+			{ "ScrollableList.cellHeight", 200f },
+			{ "ScrollableList.listCacheElements", 1 },
+		};
+
+		// The audio manager's table of the screens' music (its prefab's list): the landing screen's first; the clips are blank
+		// placeholders of those names in the music bundle's folder.
+		private static readonly string[][] ScreenMusic =
+		{
+			new[] { Loading.InitialLoadScreen, "Music_Landing" },
+			new[] { Loading.HomeScreen, "Music_Home" },
+			new[] { "GachaScreen", "Music_Gacha" },
+		};
+
+		// Prefabs that a field names and whose scripts the code picks by type (not GetComponent<T>): the store's tiles, each
+		// with the standard decorator that shows its item (its decorators) and the tile's script.
+		private static readonly Dictionary<string, string[]> PrefabParts = new Dictionary<string, string[]>
+		{
+			{ "StoreScreenPopulator.storeTileStamina", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemStamina" } },
+			{ "StoreScreenPopulator.storeTileIAP", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemIAP" } },
+			{ "StoreScreenPopulator.storeTileVC", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemVirtualCurrency" } },
+			{ "StoreScreenPopulator.storeTileIAPTimed", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemIAPTimed" } },
+		};
+
+		// Tab bars whose tabs the prefab holds (TabsItems.UpdateItems reads them), with as many tabs as the screen has
+		// panels: the challenges screen's daily challenges, missions and achievements.
+		private static readonly Dictionary<string, int> Tabs = new Dictionary<string, int>
+		{
+			{ "DailyChallengesScreen.tabsItems", Enum.GetValues(typeof(TabTypeIndex)).Length },
 		};
 
 		// The scene the game starts in, as BlackcombScreenManager names it.
@@ -89,6 +138,12 @@ namespace Start
 				UnityEngine.StandIn.Assets.Register(prefab[0], () => MakePrefab(components[0], Array.ConvertAll(components[1..], GameType)));
 			}
 			UnityEngine.StandIn.Assets.Unlisted = Unlisted;
+			GameplayScene.Register();
+			foreach (string[] music in ScreenMusic)
+			{
+				string clip = music[1];
+				UnityEngine.StandIn.Assets.Register("Music_PerFile_AssetBundle/" + clip, () => new AudioClip { name = clip, length = 180f });
+			}
 			// Each scene the game loads holds its UI's root (NGUI's UIRoot).
 			SceneManager.sceneLoaded += (scene, mode) =>
 			{
@@ -133,12 +188,28 @@ namespace Start
 					Wire(gameObject.AddComponent(type), 0);
 				}
 			}
+			var table = (System.Collections.IList)typeof(AudioManager).GetField("screenMusic", BindingFlags.Instance | BindingFlags.NonPublic)
+				.GetValue(loaded.Find(o => o.name == "AudioManager").GetComponent<AudioManager>());
+			Type info = table.GetType().GetGenericArguments()[0];
+			foreach (string[] music in ScreenMusic)
+			{
+				object entry = Activator.CreateInstance(info);
+				info.GetField("screenName").SetValue(entry, music[0]);
+				info.GetField("musicClip").SetValue(entry, music[1]);
+				info.GetField("initial").SetValue(entry, table.Count == 0);
+				info.GetField("fadeTime").SetValue(entry, 1f);
+				table.Add(entry);
+			}
 			foreach (GameObject gameObject in loaded)
 			{
 				gameObject.SetActive(true);
 			}
-			// The reset's object outlives the scenes the game loads after this one, so that a reset can start from any of them.
-			UnityEngine.Object.DontDestroyOnLoad(loaded.Find(o => o.GetComponent<DordaLia.DordaLiaReset>() != null));
+			// The reset's object, the screen manager and the debug console outlive the scenes the game loads after this one: a
+			// reset can start from any of them, the screens of every scene go on the one stack whose pushes the audio manager
+			// and analytics follow, and the console is there in every scene.
+			foreach (GameObject kept in loaded.FindAll(o => o.GetComponent<DordaLia.DordaLiaReset>() != null || o.GetComponent<ScreenManager>() != null
+				|| o.GetComponent<GARLETOR.DebugConsole.GARLETORDebugConsoleDevice>() != null))
+				UnityEngine.Object.DontDestroyOnLoad(kept);
 			return complete;
 		}
 
@@ -148,7 +219,7 @@ namespace Start
 		/// reference a child object (a prefab asset where the field names a prefab) holding that component, set up the same
 		/// way a few levels down, or a blank asset. Managers (singletons) live in the scene, out of a prefab's reach.
 		/// </summary>
-		private static void Wire(Component component, int depth)
+		internal static void Wire(Component component, int depth)
 		{
 			Assembly game = typeof(GameLoader).Assembly;
 			// A team panel holds its six slots, in the team deck's order: three for Eddies, then three for allies.
@@ -168,6 +239,8 @@ namespace Start
 					object number;
 					if (Values.TryGetValue(t.Name + "." + field.Name, out number))
 						field.SetValue(component, Convert.ChangeType(number, field.FieldType));
+					if (Sized.TryGetValue(t.Name + "." + field.Name, out count))
+						field.SetValue(component, Array.CreateInstance(field.FieldType.GetElementType(), count));
 					RagTagAttribute ragTag = field.GetCustomAttribute<RagTagAttribute>();
 					if (field.IsInitOnly || !(ragTag != null || field.IsPublic || field.IsDefined(typeof(SerializeField), true)) || field.GetValue(component) != null)
 						continue;
@@ -179,7 +252,10 @@ namespace Start
 					bool prefab = ragTag == null && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
 					string name = ragTag != null ? ragTag.Tag : field.Name;
 					object value = null;
-					if (type == typeof(GameObject))
+					string[] parts;
+					if (type == typeof(GameObject) && PrefabParts.TryGetValue(t.Name + "." + field.Name, out parts))
+						value = MakePrefab(name, Array.ConvertAll(parts, GameType));
+					else if (type == typeof(GameObject))
 						value = prefab ? UnityEngine.StandIn.Assets.NewPrefab(name) : Child(component, name, ragTag != null);
 					else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !IsSingleton(type))
 						value = Part(prefab ? UnityEngine.StandIn.Assets.NewPrefab(name) : Child(component, name, ragTag != null), type, depth);
@@ -189,6 +265,16 @@ namespace Start
 						field.SetValue(component, value);
 					if (value is GameObject && Inactive.Contains(t.Name + "." + field.Name))
 						((GameObject)value).SetActive(false);
+					if (value is TabsItems && Tabs.TryGetValue(t.Name + "." + field.Name, out count))
+					{
+						Component grid = (Component)typeof(TabsItems).GetField("tabGrid", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(value);
+						for (int i = 0; i < count; i++)
+						{
+							GameObject tab = Child(grid, "Tab" + i, false);
+							tab.AddComponent<UIWidget>();
+							Part(tab, typeof(TabItem), depth);
+						}
+					}
 				}
 				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
@@ -206,6 +292,7 @@ namespace Start
 					args[0] = component;
 					Walk(method, args, (holder, type) =>
 					{
+						holder = holder is Copy ? ((Copy)holder).Of : holder;
 						GameObject gameObject = holder is Component ? ((Component)holder).gameObject : holder as GameObject;
 						return gameObject != null && Takeable(type) ? Part(gameObject, type, depth) : null;
 					}, 0);
@@ -237,15 +324,20 @@ namespace Start
 			public MethodInfo Method;
 		}
 
-		// Stands for an instance that a pool spawns by name.
-		private static readonly object Spawned = new object();
+		// A copy of one of the prefab's objects (Instantiate, NGUITools.AddChild); Spawned: an instance a pool spawns by name.
+		private class Copy
+		{
+			public object Of;
+		}
+
+		private static readonly Copy Spawned = new Copy();
 
 		private static readonly Dictionary<short, System.Reflection.Emit.OpCode> OpCodes = new Dictionary<short, System.Reflection.Emit.OpCode>();
 
 		/// <summary>
 		/// Follows what a method of the game does with the objects it is handed (args: this and its parameters, null where
-		/// unknown) and those their fields refer to: each component it takes (GetComponent&lt;T&gt;(), GetComponentInChildren)
-		/// from one of them, from a copy of one (Instantiate, NGUITools.AddChild) or from an instance a pool spawns by name
+		/// unknown) and those their fields refer to: each component it takes (GetComponent&lt;T&gt;()) from one of them, from a
+		/// copy of one or from an instance a pool spawns by name (also GetComponentInChildren&lt;T&gt;(): the prefab holds it)
 		/// goes to take (which hands back the part); a delegate it hands to another method of the game is followed into the
 		/// call that invokes it. Branches are not taken: the code is read in its order, each value kept where it is stored.
 		/// </summary>
@@ -312,6 +404,7 @@ namespace Start
 				else if (name == "ldfld" && member is FieldInfo field)
 				{
 					object holder = pop();
+					holder = holder is Copy ? ((Copy)holder).Of : holder;
 					object value;
 					stack.Add(stored.TryGetValue(field, out value) ? value : field.DeclaringType.IsInstanceOfType(holder) ? field.GetValue(holder) : null);
 				}
@@ -342,19 +435,24 @@ namespace Start
 					else if ((called.Name == "GetComponent" || called.Name == "GetComponentInChildren") && calledMethod.IsGenericMethod && given.Length == 1)
 					{
 						Type type = calledMethod.GetGenericArguments()[0];
-						Component component = given[0] as Component;
-						GameObject gameObject = component != null ? component.gameObject : given[0] as GameObject;
+						object of = given[0] is Copy ? ((Copy)given[0]).Of : given[0];
+						GameObject gameObject = of is Component ? ((Component)of).gameObject : of as GameObject;
 						if (called.Name == "GetComponentInChildren" && gameObject != null)
 							result = gameObject.GetComponentInChildren(type, true);
-						result = result ?? take(given[0], type);
+						if (called.Name == "GetComponent" || given[0] is Copy)
+							result = result ?? take(given[0], type);
 					}
 					else if (called.Name == "get_gameObject" || called.Name == "get_transform")
-						result = given[0] is Component ? (called.Name == "get_gameObject" ? ((Component)given[0]).gameObject : (object)((Component)given[0]).transform)
-							: given[0] is GameObject ? (called.Name == "get_gameObject" ? given[0] : ((GameObject)given[0]).transform) : given[0] == Spawned ? Spawned : null;
+					{
+						object of = given[0] is Copy ? ((Copy)given[0]).Of : given[0];
+						result = of is Component ? (called.Name == "get_gameObject" ? ((Component)of).gameObject : (object)((Component)of).transform)
+							: of is GameObject ? (called.Name == "get_gameObject" ? of : ((GameObject)of).transform) : null;
+						result = given[0] is Copy && (result != null || given[0] == Spawned) ? (given[0] == Spawned ? Spawned : new Copy { Of = result }) : result;
+					}
 					else if (called.Name == "Instantiate" && given.Length > 0)
-						result = given[0];
+						result = given[0] is Copy ? given[0] : new Copy { Of = given[0] };
 					else if (called.Name == "AddChild" && called.IsStatic && parameters.Length == 2 && parameters[1].ParameterType == typeof(GameObject))
-						result = given[1];
+						result = given[1] is Copy ? given[1] : new Copy { Of = given[1] };
 					else if (called.Name == "Spawn" && called.DeclaringType == typeof(PathologicalGames.SpawnPool) && parameters[0].ParameterType == typeof(string))
 						result = Spawned;
 					else if (called.Name == "Invoke" && typeof(Delegate).IsAssignableFrom(called.DeclaringType) && given[0] is Callback invoked && invoked.Method != null)
@@ -407,9 +505,21 @@ namespace Start
 				// A part with tagged members of its own binds them in its own object, as the assembler of its prefab does.
 				if (child.GetComponent<UIScreen>() == null && child.GetComponent<RagTagCollection>() == null && Tagged(type))
 					child.AddComponent<RagTagAssembler>();
+				Component[] before = child.GetComponents<Component>();
 				part = child.AddComponent(type);
+				// The components it requires come with it, set up the same way.
+				foreach (MonoBehaviour added in child.GetComponents<MonoBehaviour>())
+					if (added != part && depth < 3 && Array.IndexOf(before, added) < 0)
+						Wire(added, depth + 1);
 				if (depth < 3)
 					Wire(part, depth + 1);
+				// A progress bar (or slider) in a prefab lays its fill sprite on its background sprite.
+				UIProgressBar bar = part as UIProgressBar;
+				if (bar != null)
+				{
+					bar.foregroundWidget = (UIWidget)Part(Child(bar, "Foreground", false), typeof(UISprite), depth);
+					bar.backgroundWidget = (UIWidget)Part(Child(bar, "Background", false), typeof(UISprite), depth);
+				}
 			}
 			return part;
 		}
@@ -442,9 +552,27 @@ namespace Start
 			if (type.IsAssignableFrom(typeof(GameObject)))
 			{
 				string className;
-				Type component = GameType(PrefabClasses.TryGetValue(name, out className) ? className : name);
+				Type component = GameType(PrefabClasses.TryGetValue(name, out className) ? className : name)
+					?? Array.Find(typeof(GameLoader).Assembly.GetTypes(), t => t.Name == name && typeof(UIScreen).IsAssignableFrom(t));
+				var components = new List<Type>();
 				if (component != null && typeof(MonoBehaviour).IsAssignableFrom(component) && !component.IsAbstract)
-					return MakePrefab(name, component);
+					components.Add(component);
+				// A prefab that a pool spawns also holds what its spawner takes from the instance.
+				foreach (System.Diagnostics.StackFrame frame in new System.Diagnostics.StackTrace().GetFrames())
+				{
+					if (frame.GetMethod() is MethodInfo spawner && spawner.Module == typeof(GameLoader).Module)
+					{
+						Walk(spawner, new object[spawner.GetParameters().Length + 1], (holder, taken) =>
+						{
+							if (holder == Spawned && Takeable(taken) && !components.Exists(taken.IsAssignableFrom))
+								components.Add(taken);
+							return null;
+						}, 0);
+						break;
+					}
+				}
+				if (components.Count > 0)
+					return MakePrefab(name, components.ToArray());
 				GameObject map = WorldMap(name);
 				if (map != null)
 					return map;
@@ -490,11 +618,18 @@ namespace Start
 		}
 
 		// A prefab: an object outside the scene, set up as its asset file would set it.
-		private static GameObject MakePrefab(string path, params Type[] components)
+		internal static GameObject MakePrefab(string path, params Type[] components)
 		{
 			GameObject gameObject = UnityEngine.StandIn.Assets.NewPrefab(path.Substring(path.LastIndexOf('/') + 1));
 			foreach (Type type in components)
-				Wire(gameObject.AddComponent(type), 0);
+				Part(gameObject, type, -1);
+			// A script's decorators are those its object holds.
+			foreach (MonoBehaviour script in gameObject.GetComponents<MonoBehaviour>())
+			{
+				FieldInfo decorators = script.GetType().GetField("decorators");
+				if (decorators != null && decorators.FieldType == typeof(List<UIDecorator>))
+					decorators.SetValue(script, new List<UIDecorator>(gameObject.GetComponents<UIDecorator>()));
+			}
 			return gameObject;
 		}
 
@@ -536,15 +671,16 @@ namespace Start
 			return IsLandingReady(landingScreen) && FrameLoop.Exceptions.Count == 0;
 		}
 
-		// Ready when the landing screen shows its start button: the boot, login and start call are done; or, for a player
-		// who has done the mandatory tutorials, when the landing screen has gone on by itself to the home screen.
+		// Ready when the landing screen shows its start button: the boot, login and start call are done; or when it has
+		// started the game itself (a player past the mandatory tutorials goes on without a tap).
 		private static bool IsLandingReady(Type landingScreen)
 		{
 			LandingScreen screen = LandingScreen.Instance;
 			GameObject startButton = screen != null
 				? (GameObject)typeof(LandingScreen).GetField("startBtnGO", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen)
 				: null;
-			return GameLoader.isComplete && (startButton != null && startButton.activeInHierarchy || ScreenManager.Instance.StackContains<HomeScreen>());
+			bool started = screen != null && (bool)typeof(LandingScreen).GetField("gameAlreadyStarted", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+			return GameLoader.isComplete && (started || startButton != null && startButton.activeInHierarchy);
 		}
 	}
 }

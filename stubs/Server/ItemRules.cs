@@ -1,6 +1,6 @@
 // Stand-in for the game's server: the game's own item rules - its client's BlackcombItemTxClient and ItemTxClient, run
-// on the server's copy of the player's items and player - replay what the client did; what they change is kept and
-// answered as item deltas, with the new instances' ids given here.
+// on the server's copy of the player's items and player - replay what the client did; what they change is kept,
+// answered as item deltas (with the new instances' ids given here) and logged.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -133,6 +133,14 @@ namespace StandInServer
 						done = Items.GetItemInstanceFromSlotSequence(SlotId.CHARACTERS, rep.repCharacterSequence) != null;
 						PlayerClient.Player.repCharacterSequence = done ? rep.repCharacterSequence : PlayerClient.Player.repCharacterSequence;
 						break;
+					case "ProductPurchase":
+						string refused = GameServer.BuyProduct(this, data.Make<ItemTxCommandRefilStamina>());
+						if (refused != null)
+						{
+							return refused;
+						}
+						done = true;
+						break;
 					default:
 						return ItemTxResultCodes.FAILED_BAD_DATA;
 				}
@@ -192,6 +200,10 @@ namespace StandInServer
 			player.Schedules.Clear();
 			player.Schedules.AddRange(Items.userItemTxScheduleInstanceCache.Select(s => s.Clone()));
 			player.Update(PlayerClient.Player);
+			foreach (ItemDelta delta in deltas)
+			{
+				Console.WriteLine("[server] item " + delta.itemInstance_id + " (" + delta.itemDef_id + "): quantity " + delta.itemInstance.quantity + ", level " + delta.itemInstance.level);
+			}
 			return PlayerState.TxOutput(deltas);
 		}
 
