@@ -57,9 +57,10 @@ namespace Start
 
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
 		// manager cross-fades between two music sources; a list's menu has a button for each sort parameter (three at most);
-		// a character's basic info has a star for each star level (five at most); the evolve panel shows the item and its
-		// evolution side by side, with up to three ingredients; a quest's three objectives; the battle's swapper has an
-		// avatar for each of the team's three heroes.
+		// a character's basic info has a star for each star level (five at most) and its talisman panel a slot for each of
+		// its six talisman slots and one for each set effect they can make (three sets of two); the evolve panel shows the
+		// item and its evolution side by side, with up to three ingredients; a quest's three objectives; the battle's
+		// swapper has an avatar for each of the team's three heroes.
 		private static readonly Dictionary<string, int> Filled = new Dictionary<string, int>
 		{
 			{ "AudioManager.musicAudioSourceList", 2 },
@@ -67,6 +68,7 @@ namespace Start
 			{ "PlayerBasicInfo.stars", InventoryTools.ITEM_MAX_STAR_LEVEL },
 			{ "ObjectivesInfo.objectiveLabels", 3 }, { "ObjectivesInfo.objectiveStars", 3 },
 			{ "PlayerSwapper.playerSwapperElements", 3 },
+			{ "TalismanPanel.talismanSlots", 6 }, { "TalismanEffectPanel.talismanEffectSlot", 3 },
 			{ "EvolvePanelWidget.characterViewContainer", 2 }, { "EvolvePanelWidget.talismanViewContainer", 2 }, { "EvolvePanelWidget.plusIcons", 2 },
 			{ "EvolvePanelWidget.echoSlots", 3 }, { "EvolvePanelWidget.echoLabel", 3 }, { "EvolvePanelWidget.echoNameLabel", 3 },
 			{ "EvolvePanelWidget.runeSlots", 3 }, { "EvolvePanelWidget.runeLabel", 3 }, { "EvolvePanelWidget.runeNameLabel", 3 },
@@ -77,6 +79,19 @@ namespace Start
 		private static readonly Dictionary<string, int> Sized = new Dictionary<string, int>
 		{
 			{ "EvolvePanelWidget.characterViews", 2 }, { "EvolvePanelWidget.talismanViews", 2 }, { "EvolvePanelWidget.echoesViews", 3 }, { "EvolvePanelWidget.runeViews", 3 },
+		};
+
+		// The components a prefab's object holds that no script names (a panel finds them by what they do), and the values
+		// set on them: a talisman's info panel is made of decorators, one for each part of it; the one of an equipped
+		// talisman offers to remove it, the other to equip or swap it.
+		private static readonly Dictionary<string, string[]> Holds = new Dictionary<string, string[]>
+		{
+			{ "TalismanPanel.equippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "EquippedTalismanButtonDecorator" } },
+			{ "TalismanPanel.unEquippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "UnequippedTalismanButtonDecorator" } },
+		};
+		private static readonly Dictionary<string, object[]> HeldValues = new Dictionary<string, object[]>
+		{
+			{ "TalismanPanel.equippedTalismanPanel", new object[] { "PanelForEquipped", true } },
 		};
 
 		// Objects a prefab holds inactive until the code shows them: a character's inventory tabs (none shows at first).
@@ -105,13 +120,16 @@ namespace Start
 		};
 
 		// Prefabs that a field names and whose scripts the code picks by type (not GetComponent<T>): the store's tiles, each
-		// with the standard decorator that shows its item (its decorators) and the tile's script.
+		// with the standard decorator that shows its item (its decorators) and the tile's script; a starter pack's items,
+		// whose decorators (the standard one) show what the pack holds.
 		private static readonly Dictionary<string, string[]> PrefabParts = new Dictionary<string, string[]>
 		{
 			{ "StoreScreenPopulator.storeTileStamina", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemStamina" } },
 			{ "StoreScreenPopulator.storeTileIAP", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemIAP" } },
 			{ "StoreScreenPopulator.storeTileVC", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemVirtualCurrency" } },
 			{ "StoreScreenPopulator.storeTileIAPTimed", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemIAPTimed" } },
+			{ "MoreInfoStarterPackScreen.bundleItemPrefab", new[] { "DecoratorCollection", "TalviNia.Store.StandardDecorator" } },
+			{ "MoreInfoLStarterPackScreen.bundleItemPrefab", new[] { "DecoratorCollection", "TalviNia.Store.StandardDecorator" } },
 		};
 
 		// Tab bars whose tabs the prefab holds (TabsItems.UpdateItems reads them), with as many tabs as the screen has
@@ -119,6 +137,14 @@ namespace Start
 		private static readonly Dictionary<string, int> Tabs = new Dictionary<string, int>
 		{
 			{ "DailyChallengesScreen.tabsItems", Enum.GetValues(typeof(TabTypeIndex)).Length },
+		};
+
+		// Objects that a prefab holds and that no script of it names (placed there by the prefab's maker), each with the
+		// components its children hold: the home screen's widgets for the new player's event calendar (a button with its
+		// label and picture) and for the interval reward.
+		private static readonly Dictionary<string, string[][]> Placed = new Dictionary<string, string[][]>
+		{
+			{ "HomeScreenWidgetTable", new[] { new[] { "EventRewardButton", "UILabel", "UITexture" }, new[] { "IntervalRewardButton" } } },
 		};
 
 		// The scene the game starts in, as BlackcombScreenManager names it.
@@ -229,6 +255,10 @@ namespace Start
 				if (i < 3)
 					typeof(TeamSlot).GetField("slotType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(slot, Lornetro.SimAgentTypes.Eddie);
 			}
+			// A compound tween plays its tweens over time: the prefab's holds one (of NGUI's default second).
+			CompoundTween compound = component as CompoundTween;
+			if (compound != null && compound.segments.Count == 0)
+				compound.segments.Add(new CompoundTween.Segment { tweens = new UITweener[] { (UITweener)Part(Child(component, "segment0", false), typeof(TweenPosition), depth) } });
 			for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
 			{
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -275,6 +305,13 @@ namespace Start
 							Part(tab, typeof(TabItem), depth);
 						}
 					}
+					string[] held;
+					if (value is Component && Holds.TryGetValue(t.Name + "." + field.Name, out held))
+						foreach (string part in held)
+							Part(((Component)value).gameObject, GameType(part), depth);
+					object[] set;
+					if (value != null && HeldValues.TryGetValue(t.Name + "." + field.Name, out set))
+						value.GetType().GetField((string)set[0]).SetValue(value, set[1]);
 				}
 				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
@@ -282,6 +319,17 @@ namespace Start
 						Part(Child(component, button.Tag, true), typeof(UIButton), depth);
 					foreach (RagTagEventAttribute trigger in method.GetCustomAttributes<RagTagEventAttribute>())
 						Part(Child(component, trigger.Tag, true), trigger.ComponentType, depth);
+				}
+			}
+			string[][] placed;
+			if (Placed.TryGetValue(component.GetType().Name, out placed))
+			{
+				foreach (string[] widget in placed)
+				{
+					GameObject child = Child(component, widget[0], false);
+					for (int i = 1; i < widget.Length; i++)
+						Part(Child(child.transform, widget[i], false), GameType(widget[i]), depth);
+					Part(child, GameType(widget[0]), depth);
 				}
 			}
 			for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
@@ -432,7 +480,7 @@ namespace Start
 						if (typeof(Delegate).IsAssignableFrom(called.DeclaringType) && given.Length == 2 && given[1] is Callback made)
 							result = new Callback { Target = given[0], Method = made.Method };
 					}
-					else if ((called.Name == "GetComponent" || called.Name == "GetComponentInChildren") && calledMethod.IsGenericMethod && given.Length == 1)
+					else if ((called.Name == "GetComponent" || called.Name == "GetComponentInChildren") && calledMethod.IsGenericMethod && given.Length >= 1)
 					{
 						Type type = calledMethod.GetGenericArguments()[0];
 						object of = given[0] is Copy ? ((Copy)given[0]).Of : given[0];
@@ -509,9 +557,9 @@ namespace Start
 				part = child.AddComponent(type);
 				// The components it requires come with it, set up the same way.
 				foreach (MonoBehaviour added in child.GetComponents<MonoBehaviour>())
-					if (added != part && depth < 3 && Array.IndexOf(before, added) < 0)
+					if (added != part && depth < 5 && Array.IndexOf(before, added) < 0)
 						Wire(added, depth + 1);
-				if (depth < 3)
+				if (depth < 5)
 					Wire(part, depth + 1);
 				// A progress bar (or slider) in a prefab lays its fill sprite on its background sprite.
 				UIProgressBar bar = part as UIProgressBar;

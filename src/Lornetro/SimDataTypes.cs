@@ -2,9 +2,10 @@ namespace Lornetro
 {
     public enum SimDataTypes
     {
+        // The item types and loot tables have the numbers of their loot types (SimLootType): a loot item's type is read
+        // as its data's type.
         Actions,
-        Effects,
-        // The item types stand at the values of their loot types (SimLootType), which the loot screens cast.
+        LootTable,
         Characters,
         Talisman,
         Runes,
@@ -12,6 +13,7 @@ namespace Lornetro
         Echoes,
         Keys,
         Fragments,
+        Effects,
         Modifier,
         Quest,
         BattleDialogueSequence,
@@ -35,7 +37,6 @@ namespace Lornetro
         BehaviourTree,
         StoryQuest,
         SpaceMap,
-        LootTable,
         LocationEvent,
         World,
         Location,

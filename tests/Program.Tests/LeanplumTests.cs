@@ -10,6 +10,7 @@ namespace Program.Tests
 		[Fact]
 		public void VariablesFetchedAtStartSwitchOnTheDailyRewardsAndChallenges()
 		{
+			Singleton<LeanplumManager>.Destroy();
 			LeanplumManager.ResetStaticVariables();
 			BlackcombDailyRewardsManager rewards = new BlackcombDailyRewardsManager();
 			string changedTo = null;
