@@ -72,12 +72,14 @@ namespace Start
 		};
 
 		// The components a prefab's object holds that no script names (a panel finds them by what they do), and the values
-		// set on them: a talisman's info panel is made of decorators, one for each part of it; the one of an equipped
-		// talisman offers to remove it, the other to equip or swap it.
+		// set on them (by the field or the button's tag): a talisman's info panel is made of decorators, one for each part
+		// of it; the one of an equipped talisman offers to remove it, the other to equip or swap it; the slot expansion's
+		// two price buttons show their prices.
 		private static readonly Dictionary<string, string[]> Holds = new Dictionary<string, string[]>
 		{
 			{ "TalismanPanel.equippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "EquippedTalismanButtonDecorator" } },
 			{ "TalismanPanel.unEquippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "UnequippedTalismanButtonDecorator" } },
+			{ "ExpandSlotScreen.Price_1", new[] { "SlotExpansionPriceButton" } }, { "ExpandSlotScreen.Price_2", new[] { "SlotExpansionPriceButton" } },
 		};
 		private static readonly Dictionary<string, object[]> Values = new Dictionary<string, object[]>
 		{
@@ -194,7 +196,13 @@ namespace Start
 				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					foreach (RagTagButtonAttribute button in method.GetCustomAttributes<RagTagButtonAttribute>())
-						Part(Child(component, button.Tag, true), typeof(UIButton), depth);
+					{
+						GameObject pressed = Part(Child(component, button.Tag, true), typeof(UIButton), depth).gameObject;
+						string[] held;
+						if (Holds.TryGetValue(t.Name + "." + button.Tag, out held))
+							foreach (string part in held)
+								Part(pressed, GameType(part), depth);
+					}
 					foreach (RagTagEventAttribute trigger in method.GetCustomAttributes<RagTagEventAttribute>())
 						Part(Child(component, trigger.Tag, true), trigger.ComponentType, depth);
 				}
