@@ -459,6 +459,7 @@ public class HomeScreen : BlackcombScreen
 	{
 		this.ShowProfileBar(true);
 		this.ShowBottomBar(true);
+		this.ShowCurrencyBar(true);
 
 		Singleton<NotificationService>.Instance.UpdateSecretLocations();
 		Singleton<NotificationService>.Instance.UpdateFragments();
@@ -897,6 +898,12 @@ public class HomeScreen : BlackcombScreen
 			BlackcombScreenManager.GoToCharactersScreen(false);
         }
     }
+
+	[RagTagButton("Settings_Btn")]
+	public void OnSettingsClick()
+	{
+		ScreenManager.Instance.PushScreen<SettingsScreen>();
+	}
 
 	[RagTagButton("My_Eddie_Btn")]
 	public void OnEddieClick()

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.SceneManagement.SceneManager: records the loaded scenes and raises sceneLoaded; scenes have no content here. A Single load (next frame, as in Unity) destroys the root objects not kept by DontDestroyOnLoad.
+// Stand-in for Unity's UnityEngine.SceneManagement.SceneManager: records the loaded scenes and raises sceneLoaded; a scene's objects are what the host makes for it (Content). A Single load (next frame, as in Unity) destroys the root objects not kept by DontDestroyOnLoad.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
@@ -9,8 +9,12 @@ namespace UnityEngine.SceneManagement
 	{
 		static readonly List<Scene> loaded = new List<Scene> { new Scene("") };
 		static int pendingLoads;
+		static string firstScene;
 
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+
+		/// <summary>The host's part of a scene load: makes the loaded scene's objects (before sceneLoaded, as Unity wakes them).</summary>
+		public static UnityAction<Scene> Content;
 
 		internal static bool Loading
 		{
@@ -22,10 +26,10 @@ namespace UnityEngine.SceneManagement
 			return loaded[0];
 		}
 
-		// Build index 0 is the scene the program started in (named ""); others are named "Scene" + index.
+		// Build index 0 is the scene the program started in (the first it loaded, else named ""); others are named "Scene" + index.
 		public static void LoadScene(int sceneBuildIndex)
 		{
-			LoadScene(sceneBuildIndex == 0 ? "" : "Scene" + sceneBuildIndex, LoadSceneMode.Single);
+			LoadScene(sceneBuildIndex == 0 ? firstScene ?? "" : "Scene" + sceneBuildIndex, LoadSceneMode.Single);
 		}
 
 		public static void LoadScene(string sceneName, LoadSceneMode mode)
@@ -61,6 +65,7 @@ namespace UnityEngine.SceneManagement
 		static void Load(string sceneName, LoadSceneMode mode, AsyncOperation op)
 		{
 			pendingLoads--;
+			firstScene = firstScene ?? sceneName;
 			Scene scene = new Scene(sceneName);
 			if (mode == LoadSceneMode.Single)
 			{
@@ -72,6 +77,8 @@ namespace UnityEngine.SceneManagement
 				loaded.Clear();
 			}
 			loaded.Add(scene);
+			if (Content != null)
+				Content(scene);
 			if (op != null)
 				op.Finish();
 			if (sceneLoaded != null)
