@@ -229,7 +229,7 @@ public partial class GameplayScreen : UIScreen
     this.initializeComponents = true;
     base.Initialize();
     GameplayServiceLocatorHelper.Register<GameplayScreen>(this);
-    this.kickers = this.GetComponentInChildren<TextKickers>();
+    this.kickers = this.GetComponentInChildren<TextKickers>(true);
     this.IsEnabledCharacterTooltip = true;
     GameObject gameObject = Singleton<BlackLoadingAirLocks>.Instance.InstantiateIntoMainActiveAirlock(AuthenticatePhotonClientResponse.StopAllConnections("", 9415), (Transform) null) as GameObject;
     gameObject.transform.parent = this.interactionsDebug.transform;

@@ -50,6 +50,8 @@ public class ScenarioManager : MonoBehaviour
         CurrentBattleArena = arena;
         StartCoroutine(arena.Initialize());
         arena.Activated(camerasPrefab, slotsPrefab);
+        // The agents stand on the arena's slots.
+        GameplayServiceLocatorHelper.Get<VisualManager>().slotsContainer = arena.iSlotsPrefab != null ? arena.iSlotsPrefab.GetComponentInChildren<SlotsContainer>() : null;
     }
 
     private static string GetArenaName(BlackUnitySim unitySim, int wave)

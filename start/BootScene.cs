@@ -86,13 +86,14 @@ namespace Start
 		};
 
 		// Serialized numbers that a prefab sets where the code counts on them: a scrollable list lays out its cells one
-		// row (or column) deep, in cells of a size that shows a few of them at once.
+		// row (or column) deep, in cells of a size that shows a few of them at once; the level-up overlay hides itself.
 		private static readonly Dictionary<string, object> Values = new Dictionary<string, object>
 		{
 			{ "ScrollableList.rowColumnCount", 1 },
 			{ "ScrollableList.cellWidth", 200f },
 			{ "ScrollableList.cellHeight", 200f },
 			{ "ScrollableList.listCacheElements", 1 },
+			{ "GameLevelUpScreen.timeToAutoHide", 3f },
 		};
 
 		// The audio manager's table of the screens' music (its prefab's list): the landing screen's first; the clips are blank

@@ -63,10 +63,22 @@ namespace Start
 				panels.Add(new InfoPanelController.PanelDef { panelPrefab = BootScene.MakePrefab("AgentInfoPanelWorld", typeof(AgentInfoPanelWorld)) });
 				// The battle's kickers: labels that rise and fade (the damage's counts up to its value).
 				TextKickers kickers = prefab.GetComponentInChildren<TextKickers>(true);
+				if (kickers == null)
+				{
+					GameObject holder = new GameObject("Kickers");
+					holder.transform.SetParent(prefab.transform, false);
+					BootScene.Wire(kickers = holder.AddComponent<TextKickers>(), 0);
+				}
 				foreach (FieldInfo field in typeof(TextKickers).GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
 				{
 					if (field.FieldType == typeof(Transform) && field.Name.EndsWith("Prefab") || field.Name.Contains("Prefab_"))
 						field.SetValue(kickers, Kicker(field.Name, field.Name == "damageLabelPrefab"));
+				}
+				// Each ability button shows its ability.
+				foreach (BaseBattleHudButton button in prefab.GetComponentsInChildren<BaseBattleHudButton>(true))
+				{
+					if (button.GetComponentInChildren<AbilityView>(true) == null)
+						BootScene.Wire(button.gameObject.AddComponent<AbilityView>(), 0);
 				}
 				// The screen fades in from black as the battle starts (FadeFromBlack).
 				prefab.transform.Find("BackgroundFade").gameObject.AddComponent<TweenAlpha>().enabled = false;
@@ -172,7 +184,9 @@ namespace Start
 					if (linked != null && (field.IsPublic || field.IsDefined(typeof(SerializeField), true)) && field.GetValue(component) == null)
 						field.SetValue(component, linked);
 				}
-				BootScene.Wire(component, 0);
+				// The visual manager's slots are the arena's, set as the arena loads.
+				if (!(component is VisualManager))
+					BootScene.Wire(component, 0);
 			}
 			foreach (GameObject gameObject in objects)
 				gameObject.SetActive(true);
