@@ -169,7 +169,9 @@ namespace StandInServer
 					item.createdOn = DateTime.UtcNow;
 					item.level = Math.Max(item.level, item.itemSlot_id == SlotId.EXPANSION_SLOT ? 0 : 1);
 				}
-				item.isDestroyed = false;
+				// A currency's stack stays, empty, as the client's rules credit a currency only to its stack; other items go.
+				bool currency = Catalog.CurrencySequence(item.itemDef_id) != 0;
+				item.isDestroyed = item.quantity <= 0 && !currency;
 				Dictionary<string, string> meta = MetaHelper.GetMetaMap(item);
 				if (old == null && item.meta == null)
 				{
@@ -180,7 +182,7 @@ namespace StandInServer
 					meta[Catalog.EvolveExperienceKey] = MetaHelper.ReadMetaValue(meta, ExperienceMetaTags.LEVEL_META_CLAZZ, ExperienceMetaTags.LEVEL_META_KEY);
 					item.meta = JSON.Dump(meta, EncodeOptions.NoTypeHints);
 				}
-				if (item.quantity > 0)
+				if (!item.isDestroyed)
 				{
 					kept.Add(item);
 				}
@@ -194,6 +196,7 @@ namespace StandInServer
 			{
 				ItemInstanceDTO gone = old.Clone();
 				gone.quantity = 0;
+				gone.isDestroyed = true;
 				deltas.Add(Delta(old, gone));
 			}
 			player.Items.Clear();

@@ -168,7 +168,7 @@ namespace online.client.services.itemtx
 			}
 			if (delta.itemInstance != null)
 			{
-				if (delta.itemInstance.quantity <= 0 && delta.quantityDelta < 0)
+				if (delta.itemInstance.isDestroyed)
 				{
 					userItemInstanceCache.Remove(delta.itemInstance.id);
 				}
