@@ -87,7 +87,7 @@ namespace Start
 		// The components a prefab's object holds that no script names (a panel finds them by what they do), and the values
 		// set on them (by the field or the button's tag): a talisman's info panel is made of decorators, one for each part
 		// of it; the one of an equipped talisman offers to remove it, the other to equip or swap it; the slot expansion's
-		// two price buttons show their prices.
+		// two price buttons show their prices; the home screen's legendary starter pack button shows the large pack.
 		private static readonly Dictionary<string, string[]> Holds = new Dictionary<string, string[]>
 		{
 			{ "TalismanPanel.equippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "EquippedTalismanButtonDecorator" } },
@@ -97,6 +97,7 @@ namespace Start
 		private static readonly Dictionary<string, object[]> HeldValues = new Dictionary<string, object[]>
 		{
 			{ "TalismanPanel.equippedTalismanPanel", new object[] { "PanelForEquipped", true } },
+			{ "HomeScreenWidgetTable.legendaryStarterPackBtn", new object[] { "offerType", StarterPackOfferButton.OfferType.LARGE_STARTER_PACK } },
 		};
 
 		// Objects a prefab holds inactive until the code shows them: a character's inventory tabs (none shows at first).
@@ -632,8 +633,9 @@ namespace Start
 			Component part = child.GetComponent(type);
 			if (part == null)
 			{
-				// A part with tagged members of its own binds them in its own object, as the assembler of its prefab does.
-				if (child.GetComponent<UIScreen>() == null && child.GetComponent<RagTagCollection>() == null && Tagged(type))
+				// A part with tagged members of its own binds them in its own object, as the assembler of its prefab does (a
+				// screen binds its own).
+				if (child.GetComponent<UIScreen>() == null && !typeof(UIScreen).IsAssignableFrom(type) && child.GetComponent<RagTagCollection>() == null && Tagged(type))
 					child.AddComponent<RagTagAssembler>();
 				Component[] before = child.GetComponents<Component>();
 				part = child.AddComponent(type);
