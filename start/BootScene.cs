@@ -550,8 +550,9 @@ namespace Start
 			Component part = child.GetComponent(type);
 			if (part == null)
 			{
-				// A part with tagged members of its own binds them in its own object, as the assembler of its prefab does.
-				if (child.GetComponent<UIScreen>() == null && child.GetComponent<RagTagCollection>() == null && Tagged(type))
+				// The first script of an object below a prefab's own binds its tagged members in its own object, as the
+				// assembler of its prefab does.
+				if (depth >= 0 && child.GetComponent<MonoBehaviour>() == null && Tagged(type))
 					child.AddComponent<RagTagAssembler>();
 				Component[] before = child.GetComponents<Component>();
 				part = child.AddComponent(type);
@@ -656,6 +657,7 @@ namespace Start
 					GameObject node = new GameObject(location.name);
 					node.transform.SetParent(map.transform, false);
 					node.AddComponent<BoxCollider>();
+					node.AddComponent<Animator>();
 					Part(node, typeof(Location), 0);
 					typeof(Location).GetField("locatorNumber", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(node.GetComponent<Location>(), location.locator);
 				}
