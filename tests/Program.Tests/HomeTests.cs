@@ -13,6 +13,18 @@ namespace Program.Tests
 	[Collection("FrameLoop")]
 	public class HomeTests
 	{
+		// Job: a player back after the first tutorial lands on the home screen; its start-up popup (the new player calendar)
+		// comes first; then the home screen shows the player's level, xp and currencies as the server keeps them, and a
+		// locked feature's button explains itself.
+		[Fact]
+		public void HomeShowsThePlayersLevelXpAndCurrenciesAfterItsPopupsAndALockedFeatureExplainsItself()
+		{
+			string log = StartRun.Play(StartRun.PlayerPastTheTutorial(), "wait 4;show;tap claimBtn;wait 4;tap Ok_Btn;wait 3;show;tap PVP_Btn;wait 1;show");
+			StartRun.Shows(log, "[show] stack: HomeScreen > EventRewardCalendarScreen", "[show] stack: HomeScreen\n",
+				"label LevelName_Lbl: 1", "slider LevelProgress: 0", "label premiumLabel: 50", "label staminaLabel: 30/30",
+				"[show] stack: HomeScreen > GenericPopupOne", "The arena opens at level 5.");
+		}
+
 		[Fact]
 		public void SceneChangeShowsTheTargetScreenOnceTheLoadingScreenTimeIsOver()
 		{

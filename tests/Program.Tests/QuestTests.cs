@@ -29,6 +29,18 @@ namespace Program.Tests
 			return new BlackcombQuestDTO { id = id, questDefId = questDefId, questDefVersion = 1, changeNumber = changeNumber, playsCounter = 1, lastTimePlayed = now, firstTimePlayed = now };
 		}
 
+		// Job: the globe's world leads to its map; a location still locked by the player's progress says so, an open one
+		// lists the quests the data gives it, with their stamina and objectives.
+		[Fact]
+		public void GlobeWorldLeadsToItsLocationsAndTheirQuestsOpenOrLockedAsThePlayersProgressSays()
+		{
+			string log = StartRun.Play(StartRun.PlayerPastTheTutorial(),
+				"wait 4;tap claimBtn;wait 4;tap Ok_Btn;wait 3;tap world_1;wait 8;show;tap location_2;wait 2;show;tap Button;wait 1;tap location_1;wait 3;show");
+			StartRun.Shows(log, "[show] stack: WorldScreen", "label Location_Label: The Meadow",
+				"[show] stack: WorldScreen > GenericPopupOne", "label TitleLabel: Location locked",
+				"[show] stack: QuestScreen", "label Name_Lbl: Forest Gate", "label Stamina_Lbl: 3", "button Enter_Btn\n", "Win within 15 turns");
+		}
+
 		[Fact]
 		public void QuestProgressComesFromTheServerAndLaterStartsAddOnlyWhatChanged()
 		{

@@ -74,6 +74,17 @@ namespace Program.Tests
 			screen.AddComponent<EmptyTrooperViewPopup>();
 		}
 
+		// Job: a new player's tap on Start_Btn plays the intro movie, then the first tutorial as its shipped tree has it: its
+		// dialog asks for a tap, and the tap starts its quest with the new player's team at the server.
+		[Fact]
+		public void NewPlayerGoesFromStartThroughTheIntroMovieAndTheTutorialsTapIntoItsQuest()
+		{
+			string log = StartRun.Play(StartRun.NewData(), "tap Start_Btn;wait 4;show;tap blocker;wait 3");
+			StartRun.Shows(log, "[start] landing screen ready", "Handheld.PlayFullScreenMovie: Tutorial01", "[show] stack: ScenePlayMovieScreen",
+				"[show] TutorialScreen (overlay)", "label label: Tap anywhere to begin your first quest.", "> tap blocker",
+				"POST /blackcomb-backend-service/blackcombMatchStart", "(3000): quantity 27", "TutorialPlayQuestNode - Have Result");
+		}
+
 		[Fact]
 		public void TutorialOfTheAppStateRunsItsTreeUntilDoneAndIsRecordedAsCompleted()
 		{
