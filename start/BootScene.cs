@@ -27,7 +27,8 @@ namespace Start
 			new[] { "APVPMatchManager", "APVPMatchManager" },
 			new[] { "BlackcombTutorialManager", "BlackcombTutorialManager" },
 			new[] { "BlackcombScreenManager", "BlackcombScreenManager" },
-			new[] { "ScreenManager", "ScreenManager" },
+			// The screens live under the UI's root.
+			new[] { "ScreenManager", "UIRoot", "ScreenManager" },
 			// The landing screen waits, inactive, under the screen manager until the boot pushes it.
 			new[] { "ScreenManager/" + Loading.InitialLoadScreen, "LandingScreen" },
 			// The UI's event camera, which the debug console turns off while it is open.
@@ -82,12 +83,14 @@ namespace Start
 		};
 
 		// The components a prefab's object holds that no script names (a panel finds them by what they do), and the values
-		// set on them: a talisman's info panel is made of decorators, one for each part of it; the one of an equipped
-		// talisman offers to remove it, the other to equip or swap it.
+		// set on them (by the field or the button's tag): a talisman's info panel is made of decorators, one for each part
+		// of it; the one of an equipped talisman offers to remove it, the other to equip or swap it; the slot expansion's
+		// two price buttons show their prices.
 		private static readonly Dictionary<string, string[]> Holds = new Dictionary<string, string[]>
 		{
 			{ "TalismanPanel.equippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "EquippedTalismanButtonDecorator" } },
 			{ "TalismanPanel.unEquippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "UnequippedTalismanButtonDecorator" } },
+			{ "ExpandSlotScreen.Price_1", new[] { "SlotExpansionPriceButton" } }, { "ExpandSlotScreen.Price_2", new[] { "SlotExpansionPriceButton" } },
 		};
 		private static readonly Dictionary<string, object[]> HeldValues = new Dictionary<string, object[]>
 		{
@@ -101,13 +104,15 @@ namespace Start
 		};
 
 		// Serialized numbers that a prefab sets where the code counts on them: a scrollable list lays out its cells one
-		// row (or column) deep, in cells of a size that shows a few of them at once.
+		// row (or column) deep, in cells of a size that shows a few of them at once, keeping one cell beyond its view; the
+		// level-up overlay hides itself.
 		private static readonly Dictionary<string, object> Values = new Dictionary<string, object>
 		{
 			{ "ScrollableList.rowColumnCount", 1 },
 			{ "ScrollableList.cellWidth", 200f },
 			{ "ScrollableList.cellHeight", 200f },
 			{ "ScrollableList.listCacheElements", 1 },
+			{ "GameLevelUpScreen.timeToAutoHide", 3f },
 		};
 
 		// The audio manager's table of the screens' music (its prefab's list): the landing screen's first; the clips are blank
@@ -286,9 +291,9 @@ namespace Start
 					if (type == typeof(GameObject) && PrefabParts.TryGetValue(t.Name + "." + field.Name, out parts))
 						value = MakePrefab(name, Array.ConvertAll(parts, GameType));
 					else if (type == typeof(GameObject))
-						value = prefab ? UnityEngine.StandIn.Assets.NewPrefab(name) : Child(component, name, ragTag != null);
+						value = prefab ? FieldPrefab(field, name) : Child(component, name, ragTag != null);
 					else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !IsSingleton(type))
-						value = Part(prefab ? UnityEngine.StandIn.Assets.NewPrefab(name) : Child(component, name, ragTag != null), type, depth);
+						value = prefab ? Part(FieldPrefab(field, name), type, -1) : Part(Child(component, name, ragTag != null), type, depth);
 					else if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
 						value = Activator.CreateInstance(type);
 					if (value != null)
@@ -316,7 +321,13 @@ namespace Start
 				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					foreach (RagTagButtonAttribute button in method.GetCustomAttributes<RagTagButtonAttribute>())
-						Part(Child(component, button.Tag, true), typeof(UIButton), depth);
+					{
+						GameObject pressed = Part(Child(component, button.Tag, true), typeof(UIButton), depth).gameObject;
+						string[] held;
+						if (Holds.TryGetValue(t.Name + "." + button.Tag, out held))
+							foreach (string part in held)
+								Part(pressed, GameType(part), depth);
+					}
 					foreach (RagTagEventAttribute trigger in method.GetCustomAttributes<RagTagEventAttribute>())
 						Part(Child(component, trigger.Tag, true), trigger.ComponentType, depth);
 				}
@@ -332,29 +343,64 @@ namespace Start
 					Part(child, GameType(widget[0]), depth);
 				}
 			}
-			for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
+			var reader = new Reader
 			{
-				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				Take = (holder, type) =>
 				{
-					var args = new object[method.GetParameters().Length + 1];
-					args[0] = component;
-					Walk(method, args, (holder, type) =>
+					if (holder is Children && Takeable(type))
 					{
-						holder = holder is Copy ? ((Copy)holder).Of : holder;
-						GameObject gameObject = holder is Component ? ((Component)holder).gameObject : holder as GameObject;
-						return gameObject != null && Takeable(type) ? Part(gameObject, type, depth) : null;
-					}, 0);
+						foreach (Transform child in ((Children)holder).Of)
+							Part(child.gameObject, type, depth);
+						return null;
+					}
+					holder = holder is Copy ? ((Copy)holder).Of : holder;
+					GameObject gameObject = holder is Component ? ((Component)holder).gameObject : holder as GameObject;
+					// A prefab that a field names is a prefab of its own, set up afresh.
+					return gameObject != null && Takeable(type) ? Part(gameObject, type, FieldPrefabs.ContainsValue(gameObject) ? -1 : depth) : null;
+				},
+				Copied = original =>
+				{
+					// An object the script copies is a prefab of its own, not a part of this one (where it would show).
+					GameObject template = original is Component ? ((Component)original).gameObject : original as GameObject;
+					if (template != null && template.transform.parent == component.transform && template.GetComponent<RagTag>() == null)
+						UnityEngine.StandIn.Assets.NewPrefab(template);
+				},
+				Indexed = (list, index) =>
+				{
+					// A serialized array or list the script reads at a fixed index holds that many.
+					for (Type owner = component.GetType(); owner != null && owner.Assembly == game; owner = owner.BaseType)
+						foreach (FieldInfo field in owner.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+							if (field.GetValue(component) == list && index >= 0 && index < 10 && (field.IsPublic || field.IsDefined(typeof(SerializeField), true))
+								&& (list.GetType().IsArray ? list.GetType().GetElementType() : list.GetType().GetGenericArguments()[0]) is Type element
+								&& (element == typeof(GameObject) || Takeable(element)))
+								Fill((System.Collections.IList)list, component, field, index + 1, depth);
+				},
+			};
+			// Twice: a field one method stores is known to the methods read before it.
+			for (int pass = 0; pass < 2; pass++)
+				for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
+				{
+					foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						var args = new object[method.GetParameters().Length + 1];
+						args[0] = component;
+						Walk(method, args, reader, 0);
+					}
 				}
-			}
 		}
 
-		// Fills a serialized array or list with that many children, each holding its element's component.
+		// Fills a serialized array or list up to that many children, each holding its element's component.
 		private static void Fill(System.Collections.IList list, Component component, FieldInfo field, int count, int depth)
 		{
 			Type element = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.GetGenericArguments()[0];
-			if (list.IsFixedSize)
-				field.SetValue(component, list = Array.CreateInstance(element, count));
-			for (int i = 0; i < count; i++)
+			int had = list.Count;
+			if (list.IsFixedSize && had < count)
+			{
+				Array grown = Array.CreateInstance(element, count);
+				((Array)list).CopyTo(grown, 0);
+				field.SetValue(component, list = grown);
+			}
+			for (int i = had; i < count; i++)
 			{
 				GameObject child = Child(component, field.Name + i, false);
 				object part = element == typeof(GameObject) ? child : Part(child, element, depth);
@@ -363,6 +409,16 @@ namespace Start
 				else
 					list.Add(part);
 			}
+		}
+
+		// What a walk reports: each part taken (Take hands back the part), each object copied, each serialized list read at a
+		// fixed index; and the fields the walked methods store, kept from one method to the next.
+		private class Reader
+		{
+			public Func<object, Type, object> Take;
+			public Action<object> Copied = copy => { };
+			public Action<object, int> Indexed = (list, index) => { };
+			public readonly Dictionary<FieldInfo, object> Stored = new Dictionary<FieldInfo, object>();
 		}
 
 		// A delegate made in a method of the game: the object it calls and its method.
@@ -380,16 +436,22 @@ namespace Start
 
 		private static readonly Copy Spawned = new Copy();
 
+		// Any of a transform's children (GetChild, foreach).
+		private class Children
+		{
+			public Transform Of;
+		}
+
 		private static readonly Dictionary<short, System.Reflection.Emit.OpCode> OpCodes = new Dictionary<short, System.Reflection.Emit.OpCode>();
 
 		/// <summary>
 		/// Follows what a method of the game does with the objects it is handed (args: this and its parameters, null where
 		/// unknown) and those their fields refer to: each component it takes (GetComponent&lt;T&gt;()) from one of them, from a
 		/// copy of one or from an instance a pool spawns by name (also GetComponentInChildren&lt;T&gt;(): the prefab holds it)
-		/// goes to take (which hands back the part); a delegate it hands to another method of the game is followed into the
-		/// call that invokes it. Branches are not taken: the code is read in its order, each value kept where it is stored.
+		/// goes to the reader (which hands back the part); a delegate or object it hands to another method of the game is
+		/// followed into that method (and a delegate into the call that invokes it). Branches are not taken: the code is read in its order, each value kept where it is stored.
 		/// </summary>
-		private static void Walk(MethodInfo method, object[] args, Func<object, Type, object> take, int depth)
+		private static void Walk(MethodInfo method, object[] args, Reader reader, int depth)
 		{
 			MethodBody body = method.GetMethodBody();
 			if (body == null || depth > 3)
@@ -402,7 +464,6 @@ namespace Start
 				}
 			byte[] il = body.GetILAsByteArray();
 			var locals = new object[body.LocalVariables.Count];
-			var stored = new Dictionary<FieldInfo, object>();
 			var atBranch = new Dictionary<int, List<object>>();
 			var stack = new List<object>();
 			Func<object> pop = () =>
@@ -446,6 +507,15 @@ namespace Start
 					locals[index] = pop();
 				else if (name == "dup")
 					stack.Add(stack.Count > 0 ? stack[stack.Count - 1] : null);
+				else if (name.StartsWith("ldc.i4"))
+					stack.Add(name == "ldc.i4.m1" ? -1 : operand == 1 ? (sbyte)il[at] : index);
+				else if (name == "ldelem.ref")
+				{
+					object position = pop(), list = pop();
+					if (list is System.Collections.IList && position is int)
+						reader.Indexed(list, (int)position);
+					stack.Add(null);
+				}
 				else if (name == "castclass" || name == "isinst" || name == "nop")
 				{
 				}
@@ -454,11 +524,11 @@ namespace Start
 					object holder = pop();
 					holder = holder is Copy ? ((Copy)holder).Of : holder;
 					object value;
-					stack.Add(stored.TryGetValue(field, out value) ? value : field.DeclaringType.IsInstanceOfType(holder) ? field.GetValue(holder) : null);
+					stack.Add(reader.Stored.TryGetValue(field, out value) ? value : field.DeclaringType.IsInstanceOfType(holder) ? field.GetValue(holder) : null);
 				}
 				else if (name == "stfld" && member is FieldInfo storedField)
 				{
-					stored[storedField] = pop();
+					reader.Stored[storedField] = pop();
 					pop();
 				}
 				else if (name == "ldftn" || name == "ldvirtftn")
@@ -487,9 +557,15 @@ namespace Start
 						GameObject gameObject = of is Component ? ((Component)of).gameObject : of as GameObject;
 						if (called.Name == "GetComponentInChildren" && gameObject != null)
 							result = gameObject.GetComponentInChildren(type, true);
-						if (called.Name == "GetComponent" || given[0] is Copy)
-							result = result ?? take(given[0], type);
+						if (called.Name == "GetComponent" || given[0] is Copy || given[0] is Children)
+							result = result ?? reader.Take(given[0], type);
 					}
+					else if (called.Name == "get_Item" && given.Length == 2 && given[0] is System.Collections.IList && given[1] is int)
+						reader.Indexed(given[0], (int)given[1]);
+					else if ((called.Name == "GetEnumerator" || called.Name == "GetChild") && given[0] is Transform)
+						result = new Children { Of = (Transform)given[0] };
+					else if ((called.Name == "get_Current" || called.Name == "get_gameObject" || called.Name == "get_transform") && given[0] is Children)
+						result = given[0];
 					else if (called.Name == "get_gameObject" || called.Name == "get_transform")
 					{
 						object of = given[0] is Copy ? ((Copy)given[0]).Of : given[0];
@@ -497,10 +573,13 @@ namespace Start
 							: of is GameObject ? (called.Name == "get_gameObject" ? of : ((GameObject)of).transform) : null;
 						result = given[0] is Copy && (result != null || given[0] == Spawned) ? (given[0] == Spawned ? Spawned : new Copy { Of = result }) : result;
 					}
-					else if (called.Name == "Instantiate" && given.Length > 0)
-						result = given[0] is Copy ? given[0] : new Copy { Of = given[0] };
-					else if (called.Name == "AddChild" && called.IsStatic && parameters.Length == 2 && parameters[1].ParameterType == typeof(GameObject))
-						result = given[1] is Copy ? given[1] : new Copy { Of = given[1] };
+					else if ((called.Name == "Instantiate" && given.Length > 0) || (called.Name == "AddChild" && called.IsStatic && parameters.Length == 2 && parameters[1].ParameterType == typeof(GameObject)))
+					{
+						object original = given[called.Name == "Instantiate" ? 0 : 1];
+						if (!(original is Copy))
+							reader.Copied(original);
+						result = original is Copy ? original : new Copy { Of = original };
+					}
 					else if (called.Name == "Spawn" && called.DeclaringType == typeof(PathologicalGames.SpawnPool) && parameters[0].ParameterType == typeof(string))
 						result = Spawned;
 					else if (called.Name == "Invoke" && typeof(Delegate).IsAssignableFrom(called.DeclaringType) && given[0] is Callback invoked && invoked.Method != null)
@@ -509,10 +588,11 @@ namespace Start
 						if (passed.Length > 0)
 							passed[0] = invoked.Target;
 						Array.Copy(given, 1, passed, passed.Length - (given.Length - 1), Math.Min(given.Length - 1, passed.Length));
-						Walk(invoked.Method, passed, take, depth + 1);
+						Walk(invoked.Method, passed, reader, depth + 1);
 					}
-					else if (calledMethod != null && calledMethod.Module == method.Module && Array.Exists(given, g => g is Callback))
-						Walk(calledMethod, given, take, depth + 1);
+					else if (calledMethod != null && calledMethod.Module == method.Module
+						&& Array.FindLastIndex(given, g => g is Callback || g is Component || g is GameObject || g is Copy) >= (called.IsStatic ? 0 : 1))
+						Walk(calledMethod, given, reader, depth + 1);
 					if (name == "newobj" || (calledMethod != null && calledMethod.ReturnType != typeof(void)))
 						stack.Add(result);
 				}
@@ -573,13 +653,6 @@ namespace Start
 			return part;
 		}
 
-		private static bool Tagged(Type type)
-		{
-			const BindingFlags members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-			return Array.Exists(type.GetFields(members), f => f.IsDefined(typeof(RagTagAttribute), true))
-				|| Array.Exists(type.GetMethods(members), m => m.IsDefined(typeof(RagTagButtonAttribute), true) || m.IsDefined(typeof(RagTagEventAttribute), true));
-		}
-
 		private static bool IsSingleton(Type type)
 		{
 			for (; type != null; type = type.BaseType)
@@ -611,11 +684,14 @@ namespace Start
 				{
 					if (frame.GetMethod() is MethodInfo spawner && spawner.Module == typeof(GameLoader).Module)
 					{
-						Walk(spawner, new object[spawner.GetParameters().Length + 1], (holder, taken) =>
+						Walk(spawner, new object[spawner.GetParameters().Length + 1], new Reader
 						{
-							if (holder == Spawned && Takeable(taken) && !components.Exists(taken.IsAssignableFrom))
-								components.Add(taken);
-							return null;
+							Take = (holder, taken) =>
+							{
+								if (holder == Spawned && Takeable(taken) && !components.Exists(taken.IsAssignableFrom))
+									components.Add(taken);
+								return null;
+							}
 						}, 0);
 						break;
 					}
@@ -681,6 +757,26 @@ namespace Start
 					decorators.SetValue(script, new List<UIDecorator>(gameObject.GetComponents<UIDecorator>()));
 			}
 			return gameObject;
+		}
+
+		// The prefab a field names: one asset for the field (its scripts' prefabs share it), set up as a prefab of its own.
+		private static readonly Dictionary<FieldInfo, GameObject> FieldPrefabs = new Dictionary<FieldInfo, GameObject>();
+
+		private static GameObject FieldPrefab(FieldInfo field, string name)
+		{
+			GameObject prefab;
+			if (!FieldPrefabs.TryGetValue(field, out prefab) || prefab == null)
+				FieldPrefabs[field] = prefab = UnityEngine.StandIn.Assets.NewPrefab(name);
+			return prefab;
+		}
+
+		private static bool Tagged(Type type)
+		{
+			for (; type != null && type.Assembly == typeof(GameLoader).Assembly; type = type.BaseType)
+				foreach (MemberInfo member in type.GetMembers(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (member.IsDefined(typeof(RagTagAttribute)) || member.IsDefined(typeof(RagTagButtonAttribute)) || member.IsDefined(typeof(RagTagEventAttribute)))
+						return true;
+			return false;
 		}
 
 		// The component's child of that name (made if it has none), tagged with it where a tag finds it.
