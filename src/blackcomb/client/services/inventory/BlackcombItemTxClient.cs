@@ -1150,7 +1150,7 @@ namespace blackcomb.client.services.inventory
 				};
 				BlackcombItemTxUpdateResponse resp = new BlackcombItemTxUpdateResponse
 				{
-					Result = "00CD325927858DFA705BC0ED52BE7AD3",
+					Result = ItemTxResultCodes.OK,
 					Output = txP,
 					ErrorString = String.Empty
 				};
