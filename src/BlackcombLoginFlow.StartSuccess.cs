@@ -14,6 +14,8 @@ public partial class BlackcombLoginFlow
 			Singleton<TeamDecksManager>.Instance.UpdateTeamDecks(resp.teamDecksResponse);
 		if (resp.challengeResponse != null)
 			client.ChallengesClient.UpdateChallengeData(resp.challengeResponse);
+		if (resp.sacrificeData != null)
+			Singleton<SacrificeManager>.Instance.UpdateSacrificeData(resp.sacrificeData);
 		if (resp.startDailyRewardsResponse != null)
 		{
 			client.DailyRewardsClient.Start(resp.startDailyRewardsResponse);
