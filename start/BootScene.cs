@@ -60,7 +60,8 @@ namespace Start
 		// a character's basic info has a star for each star level (five at most) and its talisman panel a slot for each of
 		// its six talisman slots and one for each set effect they can make (three sets of two); the evolve panel shows the
 		// item and its evolution side by side, with up to three ingredients; a quest's three objectives; the battle's
-		// swapper has an avatar for each of the team's three heroes.
+		// swapper has an avatar for each of the team's three heroes; the sacrifice's confirmation shows the characters of
+		// its five slots.
 		private static readonly Dictionary<string, int> Filled = new Dictionary<string, int>
 		{
 			{ "AudioManager.musicAudioSourceList", 2 },
@@ -69,6 +70,7 @@ namespace Start
 			{ "ObjectivesInfo.objectiveLabels", 3 }, { "ObjectivesInfo.objectiveStars", 3 },
 			{ "PlayerSwapper.playerSwapperElements", 3 },
 			{ "TalismanPanel.talismanSlots", 6 }, { "TalismanEffectPanel.talismanEffectSlot", 3 },
+			{ "ConfirmSacrificePopup.views", 5 }, { "ConfirmSacrificePopup.shardSprites", 5 },
 			{ "EvolvePanelWidget.characterViewContainer", 2 }, { "EvolvePanelWidget.talismanViewContainer", 2 }, { "EvolvePanelWidget.plusIcons", 2 },
 			{ "EvolvePanelWidget.echoSlots", 3 }, { "EvolvePanelWidget.echoLabel", 3 }, { "EvolvePanelWidget.echoNameLabel", 3 },
 			{ "EvolvePanelWidget.runeSlots", 3 }, { "EvolvePanelWidget.runeLabel", 3 }, { "EvolvePanelWidget.runeNameLabel", 3 },
@@ -84,12 +86,13 @@ namespace Start
 		// The components a prefab's object holds that no script names (a panel finds them by what they do), and the values
 		// set on them (by the field or the button's tag): a talisman's info panel is made of decorators, one for each part
 		// of it; the one of an equipped talisman offers to remove it, the other to equip or swap it; the slot expansion's
-		// two price buttons show their prices.
+		// two price buttons show their prices; the sacrifice's button is on only for a sacrifice worth its lowest tier.
 		private static readonly Dictionary<string, string[]> Holds = new Dictionary<string, string[]>
 		{
 			{ "TalismanPanel.equippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "EquippedTalismanButtonDecorator" } },
 			{ "TalismanPanel.unEquippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "UnequippedTalismanButtonDecorator" } },
 			{ "ExpandSlotScreen.Price_1", new[] { "SlotExpansionPriceButton" } }, { "ExpandSlotScreen.Price_2", new[] { "SlotExpansionPriceButton" } },
+			{ "SacrificeScreen.Sacrifice_Btn", new[] { "SetButtonStateFromSacrificeValue" } },
 		};
 		private static readonly Dictionary<string, object[]> HeldValues = new Dictionary<string, object[]>
 		{
