@@ -25,6 +25,10 @@ namespace StandInServer
 		public const int StaminaSeconds = 300;
 		public const int SlotSequenceLimit = 50;
 		const long StaminaItemTx = 1;
+		// The arena tickets' generator: one ticket an hour, up to a new player's five.
+		const long TicketItemTx = 2;
+		public const long TicketScheduleDef = 1000;
+		public const int TicketSeconds = 3600, TicketMax = 5;
 
 		// The meta keys of the item rules' roll sequences and of the experience the evolve checks against the item's rank
 		// data (kept by the server from the experience the power-up writes), as the client's rules read them.
@@ -123,8 +127,10 @@ namespace StandInServer
 				slots.Add(new ItemSlotDTO { id = slot, slotType = slot, sequenceLimit = expands ? SlotSequenceLimit : 0, expansionItemDef_id = expands ? expansion : (long?)null });
 			}
 			List<ItemTxScheduleDefDTO> schedules = new List<ItemTxScheduleDefDTO>();
-			List<ItemTxDTO> txs = new List<ItemTxDTO> { new ItemTxDTO { id = StaminaItemTx, name = "stamina" } };
-			List<ItemTxParamDTO> txParams = new List<ItemTxParamDTO> { new ItemTxParamDTO { id = StaminaItemTx, itemTx_id = StaminaItemTx, in_ItemDef_id = ItemDefIds.STAMINA, in_ItemSlot_id = SlotId.RESOURCES, outChangeQuantity = GlobalVars.StaminaValue } };
+			List<ItemTxDTO> txs = new List<ItemTxDTO> { new ItemTxDTO { id = StaminaItemTx, name = "stamina" }, new ItemTxDTO { id = TicketItemTx, name = "arena ticket" } };
+			List<ItemTxParamDTO> txParams = new List<ItemTxParamDTO> { new ItemTxParamDTO { id = StaminaItemTx, itemTx_id = StaminaItemTx, in_ItemDef_id = ItemDefIds.STAMINA, in_ItemSlot_id = SlotId.RESOURCES, outChangeQuantity = GlobalVars.StaminaValue },
+				new ItemTxParamDTO { id = TicketItemTx, itemTx_id = TicketItemTx, in_ItemDef_id = ItemDefIds.ASYNCPVPTICKET, in_ItemSlot_id = SlotId.RESOURCES, outChangeQuantity = 1 } };
+			schedules.Add(new ItemTxScheduleDefDTO { id = TicketScheduleDef, itemDef_id = ItemDefIds.ASYNCPVPTICKET_GENERATOR, itemTx_id = TicketItemTx, level = 1, intervalSeconds = TicketSeconds, maxQuantity = TicketMax, storageMaxCapcity = TicketMax, version = 1 });
 			if (data != null)
 			{
 				foreach (KeyValuePair<SimDataTypes, long> tag in tags)

@@ -1,7 +1,9 @@
 // Stand-in for the game's server: async PvP against the other players the stand-in holds (rivals, named and teamed from
 // the game data). Opponents are the rivals nearest the player's victory points, lowered by the defeats the client
-// counts, kept until a refresh (which costs the data's refresh price); a match start spends the arena ticket; a match
-// end moves victory points by the outcome (APVPVars) and pays a win the division's coins (the period reward data).
+// counts, kept until a refresh (which costs the data's refresh price) or until they refresh themselves; a match start
+// spends the arena ticket; a match end moves victory points by the outcome (APVPVars) and pays a win the division's
+// coins (the period reward data). The defense and offense teams are kept as the PvP modes' team decks. Results the
+// game's PvP manager reads under hidden names are those names, as StopAllConnections hands them back.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,6 +17,7 @@ using Lornetro;
 using online.common.services;
 using online.common.services.itemtx;
 using online.common.services.matches;
+using online.common.services.photon;
 
 namespace StandInServer
 {
@@ -34,6 +37,15 @@ namespace StandInServer
 		private List<Rival> rivals;
 		public readonly List<Rival> Offered = new List<Rival>();
 		private readonly Dictionary<long, Rival> pvpMatches = new Dictionary<long, Rival>();
+		private DateTime offeredOn, refreshedOn;
+
+		// The results the game's PvP manager reads under hidden names, as the game names them.
+		private static readonly string OpponentsOffered = AuthenticatePhotonClientResponse.StopAllConnections(GARLETORDebug.Concatenate("op", "n_he", "ad"), 22);
+		private static readonly string PlayerDataFound = AuthenticatePhotonClientResponse.StopAllConnections(GARLETORDebug.Concatenate("o", "K"), 23);
+		private static readonly string DefenseTeamFound = AuthenticatePhotonClientResponse.StopAllConnections(GARLETORDebug.Concatenate("okie_come", "back"), 13);
+		private static readonly string DefenseTeamSaved = AuthenticatePhotonClientResponse.StopAllConnections(GARLETORDebug.Concatenate("up", "df", "l", "t"), 17);
+		private static readonly string MatchStarted = AuthenticatePhotonClientResponse.StopAllConnections(GARLETORDebug.Concatenate("c", "ommunityfac", "ts"), 16);
+		private static readonly string NotEnoughTickets = AuthenticatePhotonClientResponse.StopAllConnections(GARLETORDebug.Concatenate("plo_", "not_en", "oug", "h"), 16);
 
 		// The rivals, made on first need: names from the data's fake names, teams of the data's characters.
 		public List<Rival> Rivals
@@ -75,9 +87,21 @@ namespace StandInServer
 				.Where(t => victoryPoints >= t.victoryPointReq).OrderBy(t => t.victoryPointReq).LastOrDefault();
 		}
 
+		// The place (from 0) of a number of victory points among the rivals' and the player's.
 		private int Rank(int victoryPoints)
 		{
-			return 1 + Rivals.Count(r => r.VictoryPoints > victoryPoints) + (PlayerVictoryPoints > victoryPoints ? 1 : 0);
+			return Rivals.Count(r => r.VictoryPoints > victoryPoints) + (PlayerVictoryPoints > victoryPoints ? 1 : 0);
+		}
+
+		// A rival as the other players see it: its name and, in its meta, the summary of the character it shows (its eddie).
+		private static UserInfo RivalInfo(Rival rival)
+		{
+			InventoryItemSummaryDto[] shown = rival.Team.assignedEddies.Select(e => new InventoryItemSummaryDto
+			{
+				itemInstance_id = rival.UserId.ToString(), itemDef_id = e.characterDefId.ToString(), quantity = "1", level = e.level.ToString(),
+				itemSlot_id = SlotId.CHARACTERS.ToString(), itemSlotSequence = "1", meta = Catalog.NewMeta(e.characterDefId)
+			}).ToArray();
+			return new UserInfo { id = rival.UserId.ToString(), username = rival.Name, displayName = rival.Name, meta = new Dictionary<string, string> { { "010001", JsonFx.Json.JsonWriter.Serialize(shown) } } };
 		}
 
 		private AsyncPVPDefenderDTO Defender(Rival rival)
@@ -86,7 +110,7 @@ namespace StandInServer
 			return new AsyncPVPDefenderDTO
 			{
 				userId = rival.UserId, playerLevel = rival.Level, vp = rival.VictoryPoints, division = division != null ? division.id : 0, rank = Rank(rival.VictoryPoints),
-				userInfo = new UserInfo { id = rival.UserId.ToString(), username = rival.Name, displayName = rival.Name },
+				userInfo = RivalInfo(rival),
 				assignedEddie = rival.Team.assignedEddies.FirstOrDefault()
 			};
 		}
@@ -95,9 +119,10 @@ namespace StandInServer
 		{
 			AsyncPVPOpponentsRequest req = (AsyncPVPOpponentsRequest)request;
 			AsyncPVPOpponentsResponse resp = (AsyncPVPOpponentsResponse)response;
-			if (Offered.Count == 0 || req.forceRefresh)
+			bool expired = Offered.Count > 0 && (DateTime.UtcNow - offeredOn).TotalSeconds >= APVPVars.OpponentListAutoRefreshTime;
+			if (Offered.Count == 0 || req.forceRefresh || expired)
 			{
-				if (Offered.Count > 0 && APVPVars.OpponentListRefreshCost > 0)
+				if (req.forceRefresh && !expired && Offered.Count > 0 && APVPVars.OpponentListRefreshCost > 0)
 				{
 					if (Player.Items.Where(i => i.itemDef_id == ItemDefIds.PREMIUM).Sum(i => i.quantity) < APVPVars.OpponentListRefreshCost)
 					{
@@ -110,8 +135,15 @@ namespace StandInServer
 				List<Rival> fresh = Rivals.Where(r => !Offered.Contains(r)).OrderBy(r => Math.Abs(r.VictoryPoints - target)).ThenBy(r => r.UserId).Take(OpponentCount).ToList();
 				Offered.Clear();
 				Offered.AddRange(fresh);
+				offeredOn = DateTime.UtcNow;
+				if (req.forceRefresh)
+				{
+					refreshedOn = offeredOn;
+				}
 			}
-			resp.result = AsyncPVPOpponentsResponse.Result.Success;
+			resp.result = OpponentsOffered;
+			resp.remainingSeconds = Math.Max(0, APVPVars.OpponentListRefreshTime - (DateTime.UtcNow - refreshedOn).TotalSeconds);
+			resp.remainingTimeForAutoRefresh = Math.Max(0, APVPVars.OpponentListAutoRefreshTime - (DateTime.UtcNow - offeredOn).TotalSeconds);
 			resp.opponents = Offered.Select(Defender).ToList();
 			resp.streakCount = Player.Streak;
 			resp.activeModifiers = new int[0];
@@ -131,11 +163,13 @@ namespace StandInServer
 			}
 			if (Player.Items.Where(i => i.itemDef_id == ItemDefIds.ASYNCPVPTICKET).Sum(i => i.quantity) < APVPVars.ArenaTicketCost)
 			{
-				resp.result = AsyncPVPMatchStartResponse.Result.NotEnoughCurrency;
+				resp.result = NotEnoughTickets;
 				return resp;
 			}
 			if (req.teamDeckReq != null && req.teamDeckReq.updatedTeamDecks != null)
 			{
+				// The client names one PvP mode for both; the route tells which decks these are.
+				req.teamDeckReq.gameplayMode = BlackcombGameplayMode.PVP_OFFENSE;
 				resp.teamDeckResp = SaveTeamDecks(req.teamDeckReq);
 			}
 			resp.itemTxOutput = APVPVars.ArenaTicketCost > 0 ? Player.Grant(ItemDefIds.ASYNCPVPTICKET, -APVPVars.ArenaTicketCost) : null;
@@ -143,7 +177,7 @@ namespace StandInServer
 			pvpMatches[matchId] = opponent;
 			resp.matchDto = new BlackcombMatchStartDto { matchId = matchId };
 			resp.challengeResponse = Player.Challenges;
-			resp.result = AsyncPVPMatchStartResponse.Result.Success;
+			resp.result = MatchStarted;
 			return resp;
 		}
 
@@ -207,10 +241,11 @@ namespace StandInServer
 			Player.DefenseParty = req.party;
 			if (req.teamDeckReq != null && req.teamDeckReq.updatedTeamDecks != null)
 			{
+				req.teamDeckReq.gameplayMode = BlackcombGameplayMode.PVP_DEFENSE;
 				resp.teamDeckResp = SaveTeamDecks(req.teamDeckReq);
 			}
 			resp.result = req.party == null || (resp.teamDeckResp != null && resp.teamDeckResp.result != BlackcombUpdateTeamDecksReponse.Result.SUCCESS)
-				? AsyncPVPTeamUpdateResponse.Result.FailureTeamInvalid : AsyncPVPTeamUpdateResponse.Result.Success;
+				? AsyncPVPTeamUpdateResponse.Result.FailureTeamInvalid : DefenseTeamSaved;
 			return resp;
 		}
 
@@ -219,7 +254,7 @@ namespace StandInServer
 		{
 			AsyncPVPGetDefenseTeamResponse resp = (AsyncPVPGetDefenseTeamResponse)response;
 			Rival rival = Rivals.FirstOrDefault(r => r.UserId == ((AsyncPVPGetDefenseTeamRequest)request).userId);
-			resp.result = rival != null ? AsyncPVPGetDefenseTeamResponse.Result.Success : AsyncPVPGetDefenseTeamResponse.Result.NoAPVPStateFound;
+			resp.result = rival != null ? DefenseTeamFound : AsyncPVPGetDefenseTeamResponse.Result.NoAPVPStateFound;
 			resp.defenseTeam = rival != null ? rival.Team : null;
 			return resp;
 		}
@@ -232,10 +267,10 @@ namespace StandInServer
 			resp.player = new AsyncPVPPlayerDTO
 			{
 				playerLevel = Player.Level, vp = PlayerVictoryPoints, division = division != null ? division.id : 0, rank = Rank(PlayerVictoryPoints),
-				userInfo = new UserInfo { id = Player.UserId, username = "player" + Player.UserId },
+				userInfo = new UserInfo { id = Player.UserId, username = "player" + Player.UserId, displayName = "Player " + Player.UserId },
 				attackWin = Player.Attacks.Count(a => a.Value == MatchOutcome.Win), attackTotal = Player.Attacks.Count
 			};
-			resp.result = AsyncPVPGetPlayerDataResponse.Result.Success;
+			resp.result = PlayerDataFound;
 			return resp;
 		}
 
@@ -254,8 +289,8 @@ namespace StandInServer
 		private object PvpRanking(Route route, object request, object response)
 		{
 			AsyncPVPRankingResponse resp = (AsyncPVPRankingResponse)response;
-			resp.opponents = Rivals.Select(r => new AsyncPVPRankingPlayerDTO { userId = r.UserId, playerLevel = r.Level, vp = r.VictoryPoints, userInfo = new UserInfo { id = r.UserId.ToString(), username = r.Name } })
-				.Concat(new[] { new AsyncPVPRankingPlayerDTO { userId = long.Parse(Player.UserId), playerLevel = Player.Level, vp = PlayerVictoryPoints, userInfo = new UserInfo { id = Player.UserId, username = "player" + Player.UserId } } })
+			resp.opponents = Rivals.Select(r => new AsyncPVPRankingPlayerDTO { userId = r.UserId, playerLevel = r.Level, vp = r.VictoryPoints, userInfo = RivalInfo(r) })
+				.Concat(new[] { new AsyncPVPRankingPlayerDTO { userId = long.Parse(Player.UserId), playerLevel = Player.Level, vp = PlayerVictoryPoints, userInfo = new UserInfo { id = Player.UserId, username = "player" + Player.UserId, displayName = "Player " + Player.UserId } } })
 				.OrderByDescending(p => p.vp).ToList();
 			foreach (AsyncPVPRankingPlayerDTO ranked in resp.opponents)
 			{

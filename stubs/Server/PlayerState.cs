@@ -35,7 +35,7 @@ namespace StandInServer
 			new long[] { 60000001, 1 }, new long[] { 60000002, 1 }, new long[] { 110000001, 3 }, new long[] { 110000002, 3 },
 			new long[] { 50000001, 1 }, new long[] { 120000001, 1 }, new long[] { 150000001, 10 },
 			new long[] { ItemDefIds.GOLD, 2000 }, new long[] { ItemDefIds.PREMIUM, 50 }, new long[] { ItemDefIds.STAMINA, 30 },
-			new long[] { ItemDefIds.STAMINA_GENERATOR, 1 }, new long[] { ItemDefIds.ASYNCPVPTICKET, 5 },
+			new long[] { ItemDefIds.STAMINA_GENERATOR, 1 }, new long[] { ItemDefIds.ASYNCPVPTICKET, 5 }, new long[] { ItemDefIds.ASYNCPVPTICKET_GENERATOR, 1 },
 			new long[] { ItemDefIds.SLOT_EXPANSION_CHARACTERS, 1 }, new long[] { ItemDefIds.SLOT_EXPANSION_TALISMAN, 1 },
 		};
 
@@ -130,6 +130,10 @@ namespace StandInServer
 			if (itemDefId == ItemDefIds.STAMINA_GENERATOR)
 			{
 				Schedules.Add(new ItemTxScheduleInstanceDTO { id = item.id, itemTxScheduleDef_id = Level, itemInstance_id = item.id, lastRunOn = DateTime.UtcNow, nextRunOn = DateTime.UtcNow.AddSeconds(Catalog.StaminaSeconds) });
+			}
+			else if (itemDefId == ItemDefIds.ASYNCPVPTICKET_GENERATOR)
+			{
+				Schedules.Add(new ItemTxScheduleInstanceDTO { id = item.id, itemTxScheduleDef_id = Catalog.TicketScheduleDef, itemInstance_id = item.id, lastRunOn = DateTime.UtcNow, nextRunOn = DateTime.UtcNow.AddSeconds(Catalog.TicketSeconds) });
 			}
 			return item;
 		}
@@ -348,11 +352,16 @@ namespace StandInServer
 				errorRecovery = true
 			};
 			response.challengeResponse = Challenges;
-			if (!response.teamDecksResponse.teamDecksByGameplayMode.ContainsKey(BlackcombGameplayMode.CAMPAIGN))
+			// A mode's decks until the player saves them: the new player's team first, then empty decks.
+			foreach (string mode in new[] { BlackcombGameplayMode.CAMPAIGN, BlackcombGameplayMode.PVP_OFFENSE, BlackcombGameplayMode.PVP_DEFENSE })
 			{
-				long[] team = Items.Where(i => i.itemSlot_id == SlotId.CHARACTERS).OrderBy(i => i.itemSlotSequence).Select(i => i.id).Concat(new long[3]).Take(3).ToArray();
-				response.teamDecksResponse.teamDecksByGameplayMode[BlackcombGameplayMode.CAMPAIGN] = new[] { new BlackcombTeamDeckDto { e1 = team[0], a1 = team[1], a2 = team[2] } };
-				response.teamDecksResponse.defaultTabsByGameplayMode[BlackcombGameplayMode.CAMPAIGN] = 0;
+				if (!response.teamDecksResponse.teamDecksByGameplayMode.ContainsKey(mode))
+				{
+					long[] team = Items.Where(i => i.itemSlot_id == SlotId.CHARACTERS).OrderBy(i => i.itemSlotSequence).Select(i => i.id).Concat(new long[3]).Take(3).ToArray();
+					response.teamDecksResponse.teamDecksByGameplayMode[mode] = new[] { new BlackcombTeamDeckDto { e1 = team[0], a1 = team[1], a2 = team[2] } }
+						.Concat(Enumerable.Range(1, Math.Max(0, GlobalVars.TeamDeckCount - 1)).Select(i => new BlackcombTeamDeckDto())).ToArray();
+					response.teamDecksResponse.defaultTabsByGameplayMode[mode] = 0;
+				}
 			}
 			return response;
 		}

@@ -5,9 +5,13 @@ using blackcomb.client.services;
 using blackcomb.client.services.asyncpvp;
 using blackcomb.common.services.asyncpvp;
 using blackcomb.common.services.inventory;
+using blackcomb.common.services;
 using blackcomb.common.services.players;
+using blackcomb.common.services.teamdecks;
 using Lornetro;
 using StandInServer;
+using online.client.cache;
+using online.common.services.itemtx;
 using online.common.services.matches;
 using UnityEngine.StandIn;
 using Xunit;
@@ -24,26 +28,61 @@ namespace Program.Tests
 			}
 		}
 
+		// The arena as the PvP screen opens it (APVPMatchManager on the game's client): the player's standing, the rivals
+		// nearest the player's victory points (fewer after defeats, others after a paid refresh), the defense team saved
+		// as the team's deck and an opponent's team to fight.
 		[Fact]
-		public void OpponentsAreTheNearestRivalsKeptUntilARefreshAndLoweredByDefeats()
+		public void ArenaOffersTheNearestRivalsSavesTheDefenseTeamAndHandsOverAnOpponentsTeam()
 		{
 			FrameLoop.Reset();
+			APVPMatchManager.ResetStaticVariables();
+			TeamDecksManager.ResetStaticVariables();
 			using (OnlineSession session = new OnlineSession())
 			{
-				BlackcombAPVPClient pvp = session.Client.APVPClient;
-				session.Server.Player.VictoryPoints = session.Server.Rivals.Max(r => r.VictoryPoints);
-				List<GameServer.Rival> byStrength = session.Server.Rivals.OrderBy(r => Math.Abs(r.VictoryPoints - session.Server.Player.VictoryPoints)).ThenBy(r => r.UserId).ToList();
+				session.Manager.Login(null, null);
+				Assert.True(OnlineSession.RunFramesUntil(() => session.Manager.AccountsClient.loginResponse != null));
+				BlackcombStartResponse start = OnlineSession.Run(session.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
+				session.Client.ItemTxClient.CacheItemTxData(start.startItemTxResponse);
+				Singleton<TeamDecksManager>.Instance.UpdateTeamDecks(start.teamDecksResponse);
+				APVPMatchManager arena = Singleton<APVPMatchManager>.Instance;
+				arena.Initialize();
+				UserDefinition me = null;
+				arena.GetCurrentUserData(user => me = user).Execute();
+				Assert.True(OnlineSession.RunFramesUntil(() => me != null));
+				Assert.Equal(APVPVars.DefaultVP, me.cup);
+				Assert.Equal(session.Server.Rivals.Count(r => r.VictoryPoints > APVPVars.DefaultVP), me.rank);
 
-				AsyncPVPOpponentsResponse first = OnlineSession.Run(pvp.GetOpponents(0));
+				AsyncPVPOpponentsResponse Offer(int defeats, bool refresh)
+				{
+					AsyncPVPOpponentsResponse offer = null;
+					arena.GetOpponents(defeats, refresh, true).WithSuccessHandler(resp => offer = resp).Execute();
+					Assert.True(OnlineSession.RunFramesUntil(() => offer != null));
+					return offer;
+				}
+				List<GameServer.Rival> byStrength = session.Server.Rivals.OrderBy(r => Math.Abs(r.VictoryPoints - APVPVars.DefaultVP)).ThenBy(r => r.UserId).ToList();
+				AsyncPVPOpponentsResponse first = Offer(0, false);
 				Assert.Equal(byStrength.Take(3).Select(r => r.UserId), first.opponents.Select(o => o.userId));
-				Assert.Equal(byStrength[0].Name, first.opponents[0].userInfo.username);
-				OnlineSession.Run(pvp.GetOpponents(0));
-				Assert.Equal(1, Calls(session, "/asyncPVPOpponents"));
-
-				AsyncPVPOpponentsResponse refreshed = OnlineSession.Run(pvp.GetOpponents(0, true));
+				Assert.Equal(byStrength[0].Name, first.opponents[0].userInfo.displayName);
+				Assert.Equal(byStrength[0].Team.assignedEddies[0].characterDefId, RemoteInventoryTools.GetRepCharItemDataProvider(first.opponents[0].userInfo).ItemDef_Id);
+				Assert.Equal(first.opponents.Select(o => o.userId), Offer(4, false).opponents.Select(o => o.userId));
+				long premium = session.Client.ItemTxClient.GetItemDefQuantity(ItemDefIds.PREMIUM);
+				AsyncPVPOpponentsResponse refreshed = Offer(4, true);
 				Assert.Empty(refreshed.opponents.Select(o => o.userId).Intersect(first.opponents.Select(o => o.userId)));
-				AsyncPVPOpponentsResponse weaker = OnlineSession.Run(pvp.GetOpponents(4, true));
-				Assert.True(weaker.opponents.Average(o => o.vp) < first.opponents.Average(o => o.vp));
+				Assert.True(refreshed.opponents.Average(o => o.vp) < first.opponents.Average(o => o.vp));
+				Assert.Equal(premium - APVPVars.OpponentListRefreshCost, session.Server.Player.Items.Where(i => i.itemDef_id == ItemDefIds.PREMIUM).Sum(i => i.quantity));
+
+				ItemInstanceDTO[] characters = session.Server.Player.Items.Where(i => i.itemSlot_id == SlotId.CHARACTERS).OrderBy(i => i.itemSlotSequence).ToArray();
+				BlackcombPartyDTO defense = new BlackcombPartyDTO { eddie1SlotSequence = characters[0].itemSlotSequence, ally1SlotSequence = characters[2].itemSlotSequence };
+				Singleton<TeamDecksManager>.Instance.UpdateLocalCachedTeamDeck(TeamDeckBehaviorTypes.Defense, 0, new[] { characters[0].id, 0, 0, characters[2].id, 0, 0 });
+				bool saved = false;
+				arena.UpdateDefenseTeam(defense, () => saved = true);
+				Assert.True(OnlineSession.RunFramesUntil(() => saved));
+				Assert.Same(defense, arena.DefenseTeam);
+				Assert.Equal(characters[2].itemSlotSequence, session.Server.Player.DefenseParty.ally1SlotSequence);
+				Assert.Equal(characters[2].id, Singleton<TeamDecksManager>.Instance.GetTeamDeck(TeamDeckBehaviorTypes.Defense).a1);
+
+				AsyncPVPGetDefenseTeamResponse opponent = OnlineSession.Run(session.Client.APVPClient.GetDefenseTeam(first.opponents[0].userId, null));
+				Assert.Equal(byStrength[0].Team.assignedEddies[0].characterDefId, opponent.defenseTeam.assignedEddies[0].characterDefId);
 			}
 		}
 
@@ -63,10 +102,10 @@ namespace Program.Tests
 				long rival = session.Server.Rivals[0].UserId;
 				AsyncPVPMatchEndResponse Fight(MatchOutcome outcome)
 				{
-					Assert.Equal(ResponseResult.Ok, OnlineSession.Run(pvp.StartMatch(rival, new BlackcombPartyDTO(), null)).result);
+					long matchId = OnlineSession.Run(pvp.StartMatch(rival, new BlackcombPartyDTO(), null)).matchDto.matchId;
 					return OnlineSession.Run(pvp.EndMatch(new APVPMatchEndParameters
 					{
-						attackerUserID = long.Parse(session.Server.Player.UserId), defenderUserID = rival, matchId = pvp.MatchStartDTO.matchId, matchOutcome = outcome,
+						attackerUserID = long.Parse(session.Server.Player.UserId), defenderUserID = rival, matchId = matchId, matchOutcome = outcome,
 						commandLogData = new byte[0], killedCharacterDefIds = new List<long>(), usedSkills = new Dictionary<string, string>(), updateAttackCache = true
 					}));
 				}

@@ -16,11 +16,11 @@ namespace Program.Tests
 		static void EndAMatch(OnlineSession session)
 		{
 			session.Client.APVPClient.SimDataManager = new Lornetro.SimDataManager();
-			OnlineSession.Run(session.Client.APVPClient.StartMatch(2001, new blackcomb.common.services.players.BlackcombPartyDTO(), null));
+			long matchId = OnlineSession.Run(session.Client.APVPClient.StartMatch(2001, new blackcomb.common.services.players.BlackcombPartyDTO(), null)).matchDto.matchId;
 			OnlineSession.Run(session.Client.APVPClient.EndMatch(new APVPMatchEndParameters
 			{
 				defenderUserID = 2001,
-				matchId = session.Client.APVPClient.MatchStartDTO.matchId,
+				matchId = matchId,
 				matchOutcome = MatchOutcome.Win,
 				commandLogData = new byte[0],
 				killedCharacterDefIds = new List<long>(),
