@@ -38,6 +38,8 @@ public partial class GameLoader
             Singleton<BlackcombDeeplinkingManager>.Create();
             NFDontDestroyOnLoadObjects.AddObject(BlackcombDeeplinkingManager.Instance);
             BlackcombDeeplinkingManager.Instance.Initialize();
+
+            Singleton<APVPMatchManager>.Instance.Initialize();
         }
     }
 }

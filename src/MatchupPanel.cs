@@ -28,7 +28,7 @@ public class MatchupPanel : UILoadingPanel
 		{
 			Singleton<APVPMatchManager>.Instance.GetOpponents(BlackcombOnlineManager.Instance.Client.APVPClient.GetNumberOfDefeats(1), false, bypassCache).WithSuccessHandler((AsyncPVPOpponentsResponse resp) =>
 			{
-				if (resp.result == AsyncPVPOpponentsResponse.Result.Success)
+				if (resp.opponents != null)
 				{
 					LoadOpponents(resp.opponents);
 				}
