@@ -40,10 +40,12 @@ namespace Start
 		};
 
 		// Prefabs whose class is not the one their name names: the game's own sign-in screen (with its e-mail login)
-		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it.
+		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it. The team selections' character
+		// element is a character list element.
 		private static readonly Dictionary<string, string> PrefabClasses = new Dictionary<string, string>
 		{
 			{ "SocialWrapperLoginScreen", "BlackcombSocialWrapperLoginScreen" },
+			{ "TeamSelectCharacterListElement", "CharacterListElement" },
 		};
 
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
@@ -60,6 +62,30 @@ namespace Start
 		private static readonly HashSet<string> Inactive = new HashSet<string>
 		{
 			"InventoryCharacterPanel.characterStatsPanelGO", "InventoryCharacterPanel.skillsPanelGO", "InventoryCharacterPanel.talismanPanelGO", "InventoryCharacterPanel.costumePanelGO",
+		};
+
+		// Values a prefab sets otherwise than the script's default (Class.field, or Class.field.field for the part a field
+		// holds): a scrollable list shows each of its elements (with no view size from a renderer, recycling them would show
+		// none); the PvP rewards list holds the division rewards.
+		private static readonly Dictionary<string, object> Values = new Dictionary<string, object>
+		{
+			{ "ScrollableList.recycleElements", false },
+			{ "RewardsPanel.scrollableList.poolName", "UI_Pool" },
+			{ "RewardsPanel.scrollableList.prefabName", "PvpRewardsListElement" },
+		};
+
+		// The children a script's object holds in its prefab (name, the class of the component it holds or "", and
+		// "field=value" set on that component or ""); where the object shows states (a StateCollection), they are its
+		// states, inactive until set: the PvP screen's tabs, the PvP lists' elements' states; a PvP team's slots, in the
+		// party's order (three eddies, three allies).
+		private static readonly Dictionary<string, string[]> Children = new Dictionary<string, string[]>
+		{
+			{ "PvpScreen", new[] { "Matchup", "MatchupPanel", "", "Defense", "DefensePanel", "", "Ranking", "RankingPanel", "", "Rewards", "RewardsPanel", "" } },
+			{ "PvpMatchupListElement", new[] { "active", "", "", "nobattles", "", "", "attacked", "", "" } },
+			{ "PvpRankingListElement", new[] { "rank_mode_special", "", "", "rank_mode_normal", "", "" } },
+			{ "PvpRewardsListElement", new[] { "highlighted", "", "" } },
+			{ "PvpTeamView", new[] { "Eddie1", "PvpTeamSlot", "slotType=Eddie", "Eddie2", "PvpTeamSlot", "slotType=Eddie", "Eddie3", "PvpTeamSlot", "slotType=Eddie",
+				"Ally1", "PvpTeamSlot", "", "Ally2", "PvpTeamSlot", "", "Ally3", "PvpTeamSlot", "" } },
 		};
 
 		// The scene the game starts in, as BlackcombScreenManager names it.
@@ -142,6 +168,9 @@ namespace Start
 					int count;
 					if (Filled.TryGetValue(t.Name + "." + field.Name, out count))
 						Fill((System.Collections.IList)field.GetValue(component), component, field, count, depth);
+					object set;
+					if (Values.TryGetValue(t.Name + "." + field.Name, out set))
+						field.SetValue(component, set);
 					RagTagAttribute ragTag = field.GetCustomAttribute<RagTagAttribute>();
 					if (field.IsInitOnly || !(ragTag != null || field.IsPublic || field.IsDefined(typeof(SerializeField), true)) || field.GetValue(component) != null)
 						continue;
@@ -161,6 +190,9 @@ namespace Start
 						value = Activator.CreateInstance(type);
 					if (value != null)
 						field.SetValue(component, value);
+					foreach (KeyValuePair<string, object> preset in Values)
+						if (value is Component && preset.Key.StartsWith(t.Name + "." + field.Name + "."))
+							value.GetType().GetField(preset.Key.Substring(t.Name.Length + field.Name.Length + 2), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(value, preset.Value);
 					if (value is GameObject && Inactive.Contains(t.Name + "." + field.Name))
 						((GameObject)value).SetActive(false);
 				}
@@ -185,6 +217,25 @@ namespace Start
 					}, 0);
 				}
 			}
+			string[] children;
+			if (Children.TryGetValue(component.GetType().Name, out children))
+				for (int i = 0; i < children.Length; i += 3)
+				{
+					GameObject child = Child(component, children[i], false);
+					StateCollection states = component.GetComponent<StateCollection>();
+					if (states != null)
+					{
+						child.SetActive(false);
+						states.states.Add(child);
+					}
+					Component part = children[i + 1].Length > 0 ? Part(child, GameType(children[i + 1]), depth) : null;
+					string[] set = children[i + 2].Split('=');
+					if (set.Length == 2)
+					{
+						FieldInfo field = part.GetType().GetField(set[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+						field.SetValue(part, Enum.Parse(field.FieldType, set[1]));
+					}
+				}
 		}
 
 		// Fills a serialized array or list with that many children, each holding its element's component.
@@ -424,6 +475,26 @@ namespace Start
 			GameObject gameObject = UnityEngine.StandIn.Assets.NewPrefab(path.Substring(path.LastIndexOf('/') + 1));
 			foreach (Type type in components)
 				Wire(gameObject.AddComponent(type), 0);
+			// A prefab whose script answers tagged buttons binds them when it wakes, as the game's list elements do (a screen
+			// binds its own).
+			if (Array.Exists(components, type => !typeof(UIScreen).IsAssignableFrom(type) && Array.Exists(type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic),
+				method => method.IsDefined(typeof(RagTagButtonAttribute), true))) && gameObject.GetComponent<RagTagAssembler>() == null)
+				gameObject.AddComponent<RagTagAssembler>();
+			// A prefab's data context (UserDefContext...) shows its data in labels, one for each thing its label setter
+			// (SetLabelFromUserDef...) shows.
+			foreach (MonoBehaviour context in gameObject.GetComponents<MonoBehaviour>())
+			{
+				string data = context.GetType().Name;
+				Type setter = data.EndsWith("Context") ? GameType("SetLabelFrom" + data.Substring(0, data.Length - "Context".Length)) : null;
+				FieldInfo shown = setter == null ? null : Array.Find(setter.GetFields(), f => f.FieldType.IsEnum && f.DeclaringType == setter);
+				if (shown != null)
+					foreach (object value in Enum.GetValues(shown.FieldType))
+					{
+						GameObject label = Child(gameObject.transform, data.Substring(0, data.Length - "Context".Length) + "_" + value, false);
+						label.AddComponent<UILabel>();
+						shown.SetValue(label.AddComponent(setter), value);
+					}
+			}
 			return gameObject;
 		}
 

@@ -162,10 +162,26 @@ namespace Start
 			return null;
 		}
 
+		// The clickable object (a list's element...) that shows a label with that text, the topmost screen first.
+		private static Component Showing(string text)
+		{
+			List<UIScreen> shown = Shown();
+			for (int i = shown.Count - 1; i >= 0; i--)
+			{
+				UILabel label = Array.Find(shown[i].GetComponentsInChildren<UILabel>(), l => l.text == text);
+				for (Transform t = label != null ? label.transform : null; t != null; t = t.parent)
+				{
+					if (Array.Exists(t.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick")))
+						return t;
+				}
+			}
+			return null;
+		}
+
 		// A tap on the button, toggle or other clickable object: pressed, released and clicked, as NGUI sends it.
 		private static void Tap(string name)
 		{
-			Component target = (Component)Control<UIButton>(name) ?? (Component)Control<UIToggle>(name) ?? Control<Transform>(name);
+			Component target = (Component)Control<UIButton>(name) ?? (Component)Control<UIToggle>(name) ?? Control<Transform>(name) ?? Showing(name);
 			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick")))
 			{
 				Debug.Log("[start] no active button " + name + " on the screen");
