@@ -169,6 +169,11 @@ namespace StandInServer
 				txs.Add(new ItemTxDTO { id = day.reward_itemTx_id.Value, name = "daily reward " + day.streakSequence });
 				txParams.Add(new ItemTxParamDTO { id = day.reward_itemTx_id.Value, itemTx_id = day.reward_itemTx_id.Value, in_ItemDef_id = reward[0], outChangeQuantity = (int)reward[1] });
 			}
+			foreach (KeyValuePair<long, int> reward in PeriodRewardCoins)
+			{
+				txs.Add(new ItemTxDTO { id = reward.Key, name = "pvp period reward" });
+				txParams.Add(new ItemTxParamDTO { id = reward.Key, itemTx_id = reward.Key, in_ItemDef_id = ItemDefIds.ASYNCPVPCOIN, outChangeQuantity = reward.Value });
+			}
 			return new StartItemTxSystemResponse
 			{
 				itemDefs = defs.ToArray(),
@@ -189,6 +194,9 @@ namespace StandInServer
 			new long[] { ItemDefIds.PREMIUM, 5 }, new long[] { ItemDefIds.GOLD, 500 }, new long[] { ItemDefIds.PREMIUM, 20 },
 		};
 		public const long DailyRewardPolicy = 1;
+
+		// The PvP divisions' period rewards: the arena coins of each reward transaction the period reward data names.
+		public static readonly Dictionary<long, int> PeriodRewardCoins = new Dictionary<long, int> { { 5001, 100 }, { 5002, 250 } };
 
 		public static IEnumerable<DRSequenceDTO> DailyRewardDays()
 		{

@@ -38,6 +38,8 @@ namespace StandInServer
 		public readonly List<Rival> Offered = new List<Rival>();
 		private readonly Dictionary<long, Rival> pvpMatches = new Dictionary<long, Rival>();
 		private DateTime offeredOn, refreshedOn;
+		// The PvP period (a week from the game's PvP epoch) of the player's standing; -1 before the player's first claim.
+		public int PvpPeriod = -1;
 
 		// The results the game's PvP manager reads under hidden names, as the game names them.
 		private static readonly string OpponentsOffered = AuthenticatePhotonClientResponse.StopAllConnections(GARLETORDebug.Concatenate("op", "n_he", "ad"), 22);
@@ -45,6 +47,7 @@ namespace StandInServer
 		private static readonly string DefenseTeamFound = AuthenticatePhotonClientResponse.StopAllConnections(GARLETORDebug.Concatenate("okie_come", "back"), 13);
 		private static readonly string DefenseTeamSaved = AuthenticatePhotonClientResponse.StopAllConnections(GARLETORDebug.Concatenate("up", "df", "l", "t"), 17);
 		private static readonly string MatchStarted = AuthenticatePhotonClientResponse.StopAllConnections(GARLETORDebug.Concatenate("c", "ommunityfac", "ts"), 16);
+		private static readonly string PeriodKnown = AuthenticatePhotonClientResponse.StopAllConnections(GARLETORDebug.Concatenate("p", "vp", "mat", "chs", "tar", "ing"), 22);
 		private static readonly string NotEnoughTickets = AuthenticatePhotonClientResponse.StopAllConnections(GARLETORDebug.Concatenate("plo_", "not_en", "oug", "h"), 16);
 
 		// The rivals, made on first need: names from the data's fake names, teams of the data's characters.
@@ -270,6 +273,7 @@ namespace StandInServer
 				userInfo = new UserInfo { id = Player.UserId, username = "player" + Player.UserId, displayName = "Player " + Player.UserId },
 				attackWin = Player.Attacks.Count(a => a.Value == MatchOutcome.Win), attackTotal = Player.Attacks.Count
 			};
+			resp.rewardResp = new AsyncPVPPeriodRewardResponse { result = PeriodKnown, periodEndDateInTicks = PeriodEnd(AsyncPVPUtil.CalculatePeriodFromTime(DateTime.UtcNow)).Ticks };
 			resp.result = PlayerDataFound;
 			return resp;
 		}
@@ -306,6 +310,31 @@ namespace StandInServer
 		{
 			Dtos.Set(response, "result", AsyncPVPDefHistoryResponse.Result.Success);
 			return response;
+		}
+
+		private static DateTime PeriodEnd(int period)
+		{
+			return AsyncPVPUtil.AsyncPVPEpoch.AddDays(7 * (period + 1));
+		}
+
+		// Once a period has ended, the reward of the division the player's victory points reached in it (its reward
+		// transaction), once; the answer names the end of the current period.
+		private object PvpPeriodReward(Route route, object request, object response)
+		{
+			AsyncPVPPeriodRewardResponse resp = (AsyncPVPPeriodRewardResponse)response;
+			int now = AsyncPVPUtil.CalculatePeriodFromTime(DateTime.UtcNow);
+			AsyncPVPPeriodRewardData division = Division(PlayerVictoryPoints);
+			int coins;
+			resp.itemTxOutput = null;
+			if (PvpPeriod >= 0 && PvpPeriod < now && Player.VictoryPoints >= 0 && division != null && Catalog.PeriodRewardCoins.TryGetValue(division.reward_itemTx_id, out coins))
+			{
+				resp.rewardTierId = division.id;
+				resp.itemTxOutput = Player.Grant(ItemDefIds.ASYNCPVPCOIN, coins);
+			}
+			PvpPeriod = now;
+			resp.periodEndDateInTicks = PeriodEnd(now).Ticks;
+			resp.result = AsyncPVPPeriodRewardResponse.Result.Success;
+			return resp;
 		}
 
 		private object PvpMatchError(Route route, object request, object response)

@@ -86,6 +86,7 @@ namespace StandInServer
 				{ "/asyncPVPDefHistory", PvpDefenseHistory },
 				{ "/asyncPVPNewHistoryCount", PvpDefenseHistory },
 				{ "/asyncPVPMatchError", PvpMatchError },
+				{ "/asyncPVPPeriodReward", PvpPeriodReward },
 				{ "/itemtx/start", (route, request, response) => Player.ItemTxStart() },
 				{ "/inviteget", GetInvitations },
 				{ "/invitesend", SendInvitation },

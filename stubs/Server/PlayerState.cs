@@ -69,9 +69,6 @@ namespace StandInServer
 		public BlackcombPartyDTO DefenseParty;
 		public readonly List<KeyValuePair<long, MatchOutcome>> Attacks = new List<KeyValuePair<long, MatchOutcome>>();
 
-		// The reward of the last finished PvP period, not yet claimed: reward tier, item definition id and quantity.
-		public long[] PeriodReward;
-
 		// The challenges (daily, missions, achievements) as they stand, sent with the start and each match end.
 		public FetchChallengeResponse Challenges;
 
@@ -247,17 +244,6 @@ namespace StandInServer
 		{
 			switch (route.Path)
 			{
-				case "/asyncPVPPeriodReward":
-					AsyncPVPPeriodRewardResponse period = (AsyncPVPPeriodRewardResponse)response;
-					period.result = AsyncPVPPeriodRewardResponse.Result.Success;
-					period.itemTxOutput = null;
-					if (PeriodReward != null)
-					{
-						period.rewardTierId = (int)PeriodReward[0];
-						period.itemTxOutput = Grant(PeriodReward[1], (int)PeriodReward[2]);
-						PeriodReward = null;
-					}
-					break;
 				case "/blackcombEventRewards":
 					((BlackcombEventRewardsDataResponse)response).result = "ok";
 					((BlackcombEventRewardsDataResponse)response).rewardData = EventRewards.ToArray();

@@ -92,11 +92,9 @@ namespace Program.Tests
 			FrameLoop.Reset();
 			using (OnlineSession session = new OnlineSession())
 			{
-				SimDataManager data = new SimDataManager();
-				data.GetAllTunableObjectsOfType(SimDataTypes.AsyncPVPPeriodRewardData)[1] = new AsyncPVPPeriodRewardData { id = 1, divisionName = "bronze", perBattlePVPCoin = 15 };
-				session.Server.Data = data;
+				int coins = ((AsyncPVPPeriodRewardData)session.Server.Data.GetAllTunableObjectsOfType(SimDataTypes.AsyncPVPPeriodRewardData)[0]).perBattlePVPCoin;
 				BlackcombAPVPClient pvp = session.Client.APVPClient;
-				pvp.SimDataManager = data;
+				pvp.SimDataManager = session.Server.Data;
 				pvp.ClearAttackHistoryCache();
 				session.Client.ItemTxClient.CacheItemTxData(session.Server.Player.ItemTxStart());
 				long rival = session.Server.Rivals[0].UserId;
@@ -112,11 +110,11 @@ namespace Program.Tests
 
 				AsyncPVPMatchEndResponse won = Fight(MatchOutcome.Win);
 				Assert.True(won.newVP >= won.oldVP && won.newVPOpponent <= won.oldVPOpponent);
-				Assert.Equal(15, session.Client.ItemTxClient.GetItemDefQuantity(ItemDefIds.ASYNCPVPCOIN));
+				Assert.Equal(coins, session.Client.ItemTxClient.GetItemDefQuantity(ItemDefIds.ASYNCPVPCOIN));
 				Assert.Equal(1, won.streakCount);
 				AsyncPVPMatchEndResponse lost = Fight(MatchOutcome.Lose);
 				Assert.True(lost.newVP <= lost.oldVP && lost.oldVP == won.newVP);
-				Assert.Equal(15, session.Client.ItemTxClient.GetItemDefQuantity(ItemDefIds.ASYNCPVPCOIN));
+				Assert.Equal(coins, session.Client.ItemTxClient.GetItemDefQuantity(ItemDefIds.ASYNCPVPCOIN));
 				Assert.Equal(1, pvp.GetAttackCountForOpponent(rival));
 				Assert.Equal(new[] { MatchOutcome.Win, MatchOutcome.Lose }, session.Server.Player.Attacks.Select(a => a.Value));
 				Assert.Equal(AsyncPVPMatchEndResponse.Result.FailureMatchNotFound, OnlineSession.Run(pvp.EndMatch(new APVPMatchEndParameters
@@ -126,6 +124,8 @@ namespace Program.Tests
 			}
 		}
 	
+		// A PvP period's end, claimed as the home screen claims it: the reward of the division reached is held for its
+		// popup and lands once claimed, once a period; the answer names the period's end.
 		[Fact]
 		public void PeriodRewardIsHeldForItsPopupAndLandsOnceClaimed()
 		{
@@ -133,20 +133,22 @@ namespace Program.Tests
 			using (OnlineSession session = new OnlineSession())
 			{
 				BlackcombAPVPClient pvp = session.Client.APVPClient;
-				OnlineSession.Run(pvp.ClaimPeriodReward());
+				int period = AsyncPVPUtil.CalculatePeriodFromTime(DateTime.UtcNow);
+				Assert.Equal(AsyncPVPUtil.AsyncPVPEpoch.AddDays(7 * (period + 1)).Ticks, OnlineSession.Run(pvp.ClaimPeriodReward()).periodEndDateInTicks);
 				Assert.False(pvp.ShowPeriodRewardPopup);
 
-				session.Server.Player.PeriodReward = new long[] { 3, ItemDefIds.ASYNCPVPCOIN, 250 };
+				session.Server.Player.VictoryPoints = 200;
+				session.Server.PvpPeriod = period - 1;
 				OnlineSession.Run(pvp.ClaimPeriodReward());
 				Assert.True(pvp.ShowPeriodRewardPopup);
-				Assert.Equal(3, pvp.RewardTierId);
+				Assert.Equal(1, pvp.RewardTierId);
 				Assert.Equal(0, session.Client.ItemTxClient.GetItemDefQuantity(ItemDefIds.ASYNCPVPCOIN));
 
 				pvp.ClaimAPVPPeriodRewards();
 				Assert.False(pvp.ShowPeriodRewardPopup);
-				Assert.Equal(250, session.Client.ItemTxClient.GetItemDefQuantity(ItemDefIds.ASYNCPVPCOIN));
-				pvp.ClaimAPVPPeriodRewards();
-				Assert.Equal(250, session.Client.ItemTxClient.GetItemDefQuantity(ItemDefIds.ASYNCPVPCOIN));
+				Assert.Equal(Catalog.PeriodRewardCoins[5002], session.Client.ItemTxClient.GetItemDefQuantity(ItemDefIds.ASYNCPVPCOIN));
+				OnlineSession.Run(pvp.ClaimPeriodReward());
+				Assert.False(pvp.ShowPeriodRewardPopup);
 			}
 		}
 	}
