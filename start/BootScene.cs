@@ -77,13 +77,14 @@ namespace Start
 		// The children a script's object holds in its prefab (name, the class of the component it holds or "", and
 		// "field=value" set on that component or ""); where the object shows states (a StateCollection), they are its
 		// states, inactive until set: the PvP screen's tabs, the PvP lists' elements' states; a PvP team's slots, in the
-		// party's order (three eddies, three allies).
+		// party's order (three eddies, three allies); a PvP reward's item (its second child).
 		private static readonly Dictionary<string, string[]> Children = new Dictionary<string, string[]>
 		{
 			{ "PvpScreen", new[] { "Matchup", "MatchupPanel", "", "Defense", "DefensePanel", "", "Ranking", "RankingPanel", "", "Rewards", "RewardsPanel", "" } },
 			{ "PvpMatchupListElement", new[] { "active", "", "", "nobattles", "", "", "attacked", "", "" } },
 			{ "PvpRankingListElement", new[] { "rank_mode_special", "", "", "rank_mode_normal", "", "" } },
 			{ "PvpRewardsListElement", new[] { "highlighted", "", "" } },
+			{ "PvpRewardViewElement", new[] { "Background", "", "", "ItemView", "ItemView", "" } },
 			{ "PvpTeamView", new[] { "Eddie1", "PvpTeamSlot", "slotType=Eddie", "Eddie2", "PvpTeamSlot", "slotType=Eddie", "Eddie3", "PvpTeamSlot", "slotType=Eddie",
 				"Ally1", "PvpTeamSlot", "", "Ally2", "PvpTeamSlot", "", "Ally3", "PvpTeamSlot", "" } },
 		};
@@ -217,12 +218,17 @@ namespace Start
 					}, 0);
 				}
 			}
+			AddChildren(component, component.GetType().Name, depth);
+		}
+
+		private static void AddChildren(Component holder, string key, int depth)
+		{
 			string[] children;
-			if (Children.TryGetValue(component.GetType().Name, out children))
+			if (Children.TryGetValue(key, out children))
 				for (int i = 0; i < children.Length; i += 3)
 				{
-					GameObject child = Child(component, children[i], false);
-					StateCollection states = component.GetComponent<StateCollection>();
+					GameObject child = Child(holder, children[i], false);
+					StateCollection states = holder.GetComponent<StateCollection>();
 					if (states != null)
 					{
 						child.SetActive(false);
@@ -460,7 +466,11 @@ namespace Start
 				Type component = GameType(PrefabClasses.TryGetValue(name, out className) ? className : name);
 				if (component != null && typeof(MonoBehaviour).IsAssignableFrom(component) && !component.IsAbstract)
 					return MakePrefab(name, component);
-				return type == typeof(GameObject) ? UnityEngine.StandIn.Assets.NewPrefab(name) : null;
+				if (type != typeof(GameObject))
+					return null;
+				GameObject plain = UnityEngine.StandIn.Assets.NewPrefab(name);
+				AddChildren(plain.transform, name, 0);
+				return plain;
 			}
 			if (typeof(TextAsset).IsAssignableFrom(type) || typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null)
 				return null;
@@ -492,7 +502,7 @@ namespace Start
 					{
 						GameObject label = Child(gameObject.transform, data.Substring(0, data.Length - "Context".Length) + "_" + value, false);
 						label.AddComponent<UILabel>();
-						shown.SetValue(label.AddComponent(setter), value);
+						shown.SetValue(Part(label, setter, 1), value);
 					}
 			}
 			return gameObject;
