@@ -2,7 +2,9 @@
 // the game data). Opponents are the rivals nearest the player's victory points, lowered by the defeats the client
 // counts, kept until a refresh (which costs the data's refresh price) or until they refresh themselves; a match start
 // spends the arena ticket; a match end moves victory points by the outcome (APVPVars) and pays a win the division's
-// coins (the period reward data). The defense and offense teams are kept as the PvP modes' team decks. Results the
+// coins (the period reward data). The defense and offense teams are kept as the PvP modes' team decks; the rivals'
+// attacks on the player's defense team (Attack, as from their devices) make the defense history, each open to one
+// revenge. Results the
 // game's PvP manager reads under hidden names are those names, as StopAllConnections hands them back.
 using System;
 using System.Collections.Generic;
@@ -33,7 +35,21 @@ namespace StandInServer
 			public PlayerPartyRecord Team;
 		}
 
+		// A rival's attack on the player's defense team: the defense's outcome (the player's side), when it was, its report
+		// and the outcome of the player's revenge (Undefined until then).
+		public class Defense
+		{
+			public Rival Attacker;
+			public MatchOutcome Outcome;
+			public DateTime On;
+			public long ReportId;
+			public MatchOutcome Revenge;
+		}
+
 		public const int RivalCount = 10, OpponentCount = 3, VictoryPointsPerDefeat = 50;
+		public readonly List<Defense> Defenses = new List<Defense>();
+		private int defensesSeen;
+		private readonly Dictionary<long, Defense> pvpRevenges = new Dictionary<long, Defense>();
 		private List<Rival> rivals;
 		public readonly List<Rival> Offered = new List<Rival>();
 		private readonly Dictionary<long, Rival> pvpMatches = new Dictionary<long, Rival>();
@@ -118,6 +134,22 @@ namespace StandInServer
 			};
 		}
 
+		// A rival attacks the player's defense team, as done from its own device: a lost defense costs the player the
+		// victory points the rival wins, less the data's defense loss reduction.
+		public Defense Attack(long rivalId, MatchOutcome defenseOutcome)
+		{
+			Rival rival = Rivals.First(r => r.UserId == rivalId);
+			if (defenseOutcome == MatchOutcome.Lose)
+			{
+				int won = VictoryPointsWon(rival.VictoryPoints, PlayerVictoryPoints);
+				Player.VictoryPoints = Math.Max(0, PlayerVictoryPoints - won * (100 - APVPVars.VPDefenseLossReduction) / 100);
+				rival.VictoryPoints += won;
+			}
+			Defense defense = new Defense { Attacker = rival, Outcome = defenseOutcome, On = DateTime.UtcNow, ReportId = ++lastMatchId };
+			Defenses.Add(defense);
+			return defense;
+		}
+
 		private object PvpOpponents(Route route, object request, object response)
 		{
 			AsyncPVPOpponentsRequest req = (AsyncPVPOpponentsRequest)request;
@@ -178,6 +210,11 @@ namespace StandInServer
 			resp.itemTxOutput = APVPVars.ArenaTicketCost > 0 ? Player.Grant(ItemDefIds.ASYNCPVPTICKET, -APVPVars.ArenaTicketCost) : null;
 			long matchId = ++lastMatchId;
 			pvpMatches[matchId] = opponent;
+			Defense revenged = Defenses.FirstOrDefault(d => d.ReportId == req.revengeMatchzReportId && d.Revenge == MatchOutcome.Undefined);
+			if (revenged != null)
+			{
+				pvpRevenges[matchId] = revenged;
+			}
 			resp.matchDto = new BlackcombMatchStartDto { matchId = matchId };
 			resp.challengeResponse = Player.Challenges;
 			resp.result = MatchStarted;
@@ -202,6 +239,12 @@ namespace StandInServer
 				return resp;
 			}
 			pvpMatches.Remove(req.matchId);
+			Defense revenge;
+			if (pvpRevenges.TryGetValue(req.matchId, out revenge))
+			{
+				revenge.Revenge = req.matchOutcome;
+				pvpRevenges.Remove(req.matchId);
+			}
 			Player.Attacks.Add(new KeyValuePair<long, MatchOutcome>(opponent.UserId, req.matchOutcome));
 			resp.oldVP = PlayerVictoryPoints;
 			resp.oldVPOpponent = opponent.VictoryPoints;
@@ -305,11 +348,29 @@ namespace StandInServer
 			return resp;
 		}
 
-		// No rival attacks on its own: the defense history stays empty.
+		// The rivals' attacks on the player's defense team, the latest first, each with the attacker's team; the history
+		// counts as seen once shown.
 		private object PvpDefenseHistory(Route route, object request, object response)
 		{
-			Dtos.Set(response, "result", AsyncPVPDefHistoryResponse.Result.Success);
-			return response;
+			AsyncPVPDefHistoryResponse resp = (AsyncPVPDefHistoryResponse)response;
+			defensesSeen = Defenses.Count;
+			resp.Opponents = Defenses.AsEnumerable().Reverse().Select(d => new AsyncPVPAttackerDTO
+			{
+				userId = d.Attacker.UserId, playerLevel = d.Attacker.Level, vp = d.Attacker.VictoryPoints, division = Division(d.Attacker.VictoryPoints) != null ? Division(d.Attacker.VictoryPoints).id : 0,
+				userInfo = RivalInfo(d.Attacker), lastAttackedTimeInSeconds = (int)(DateTime.UtcNow - d.On).TotalSeconds, matchzReportInstanceID = d.ReportId, replayOutdated = true,
+				revengeAvailability = d.Revenge == MatchOutcome.Undefined, attackParty = d.Attacker.Team, defenseMatchOutcome = d.Outcome, revengeMatchOutcome = d.Revenge
+			}).ToList();
+			resp.result = AsyncPVPDefHistoryResponse.Result.Success;
+			return resp;
+		}
+
+		// The attacks on the player's defense team since the history was last shown.
+		private object PvpNewHistoryCount(Route route, object request, object response)
+		{
+			AsyncPVPNewHistoryCountResponse resp = (AsyncPVPNewHistoryCountResponse)response;
+			resp.newHistoryCount = Defenses.Count - defensesSeen;
+			resp.result = AsyncPVPNewHistoryCountResponse.Result.Success;
+			return resp;
 		}
 
 		private static DateTime PeriodEnd(int period)

@@ -84,7 +84,7 @@ namespace StandInServer
 				{ "/asyncPVPGetUIDefenseTeam", PvpOwnDefenseTeam },
 				{ "/asyncPVPRanking", PvpRanking },
 				{ "/asyncPVPDefHistory", PvpDefenseHistory },
-				{ "/asyncPVPNewHistoryCount", PvpDefenseHistory },
+				{ "/asyncPVPNewHistoryCount", PvpNewHistoryCount },
 				{ "/asyncPVPMatchError", PvpMatchError },
 				{ "/asyncPVPPeriodReward", PvpPeriodReward },
 				{ "/itemtx/start", (route, request, response) => Player.ItemTxStart() },

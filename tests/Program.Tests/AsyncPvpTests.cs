@@ -86,6 +86,8 @@ namespace Program.Tests
 			}
 		}
 
+		// Fights as the PvP client reports them: victory points move by the outcome, a win pays the division's coins; a
+		// rival's attack on the defense team shows in the history, open to one revenge.
 		[Fact]
 		public void MatchEndMovesVictoryPointsByTheOutcomeAndPaysAWinTheDivisionsCoins()
 		{
@@ -98,9 +100,9 @@ namespace Program.Tests
 				pvp.ClearAttackHistoryCache();
 				session.Client.ItemTxClient.CacheItemTxData(session.Server.Player.ItemTxStart());
 				long rival = session.Server.Rivals[0].UserId;
-				AsyncPVPMatchEndResponse Fight(MatchOutcome outcome)
+				AsyncPVPMatchEndResponse Fight(MatchOutcome outcome, long? revenge = null)
 				{
-					long matchId = OnlineSession.Run(pvp.StartMatch(rival, new BlackcombPartyDTO(), null)).matchDto.matchId;
+					long matchId = OnlineSession.Run(pvp.StartMatch(rival, new BlackcombPartyDTO(), revenge)).matchDto.matchId;
 					return OnlineSession.Run(pvp.EndMatch(new APVPMatchEndParameters
 					{
 						attackerUserID = long.Parse(session.Server.Player.UserId), defenderUserID = rival, matchId = matchId, matchOutcome = outcome,
@@ -117,6 +119,14 @@ namespace Program.Tests
 				Assert.Equal(coins, session.Client.ItemTxClient.GetItemDefQuantity(ItemDefIds.ASYNCPVPCOIN));
 				Assert.Equal(1, pvp.GetAttackCountForOpponent(rival));
 				Assert.Equal(new[] { MatchOutcome.Win, MatchOutcome.Lose }, session.Server.Player.Attacks.Select(a => a.Value));
+
+				GameServer.Defense defense = session.Server.Attack(rival, MatchOutcome.Lose);
+				Assert.True(session.Server.Player.VictoryPoints < lost.newVP);
+				Assert.Equal(1, OnlineSession.Run(pvp.GetNewHistoryCount()).newHistoryCount);
+				AsyncPVPAttackerDTO attacker = Assert.Single(OnlineSession.Run(pvp.GetDefenseHistory(null)).Opponents);
+				Assert.Equal((rival, MatchOutcome.Lose, true), (attacker.userId, attacker.defenseMatchOutcome, attacker.revengeAvailability));
+				Fight(MatchOutcome.Win, attacker.matchzReportInstanceID);
+				Assert.Equal(MatchOutcome.Win, defense.Revenge);
 				Assert.Equal(AsyncPVPMatchEndResponse.Result.FailureMatchNotFound, OnlineSession.Run(pvp.EndMatch(new APVPMatchEndParameters
 				{
 					matchId = 999, commandLogData = new byte[0], killedCharacterDefIds = new List<long>(), usedSkills = new Dictionary<string, string>()
