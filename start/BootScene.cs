@@ -30,6 +30,11 @@ namespace Start
 			new[] { "ScreenManager", "ScreenManager" },
 			// The landing screen waits, inactive, under the screen manager until the boot pushes it.
 			new[] { "ScreenManager/" + Loading.InitialLoadScreen, "LandingScreen" },
+			// The UI's event camera, which the debug console turns off while it is open.
+			new[] { "ScreenManager/UICamera", "UnityEngine.Camera", "UICamera" },
+			// The debug console: its handler, with the console device it takes from its object (closed), kept in a development
+			// build only.
+			new[] { "DebugConsole", "UnityEngine.Camera", "GARLETOR.DebugConsole.BlackDebugConsoleHandler" },
 			new[] { "GameLoader", "ServerSelector", "GameLoader" },
 		};
 
@@ -40,22 +45,53 @@ namespace Start
 		};
 
 		// Prefabs whose class is not the one their name names: the game's own sign-in screen (with its e-mail login)
-		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it. The team selections' character
-		// element is a character list element.
+		// stands on the prefab of Bento's, which BentoSocialUI pushes; nothing else names it; the quest and team selection screens' list elements.
+		// The sell list's element is an item element under the name the sell list spawns it by.
 		private static readonly Dictionary<string, string> PrefabClasses = new Dictionary<string, string>
 		{
 			{ "SocialWrapperLoginScreen", "BlackcombSocialWrapperLoginScreen" },
-			{ "TeamSelectCharacterListElement", "CharacterListElement" },
+			{ "ScrollableListItemLayout", "QuestListElement" },
+			{ "TeamSelectCharacterListElement", "CharacterListElement" }, { "TeamSelectTrooperListElement", "TrooperListElement" },
+			{ "이마탁＂", "ItemListElement" },
 		};
 
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
 		// manager cross-fades between two music sources; a list's menu has a button for each sort parameter (three at most);
-		// a character's basic info has a star for each star level (five at most).
+		// a character's basic info has a star for each star level (five at most) and its talisman panel a slot for each of
+		// its six talisman slots and one for each set effect they can make (three sets of two); the evolve panel shows the
+		// item and its evolution side by side, with up to three ingredients; a quest's three objectives; the battle's
+		// swapper has an avatar for each of the team's three heroes.
 		private static readonly Dictionary<string, int> Filled = new Dictionary<string, int>
 		{
 			{ "AudioManager.musicAudioSourceList", 2 },
 			{ "ScrollableListMenuWidget.sortingButtons", 3 },
-			{ "PlayerBasicInfo.stars", 5 },
+			{ "PlayerBasicInfo.stars", InventoryTools.ITEM_MAX_STAR_LEVEL },
+			{ "ObjectivesInfo.objectiveLabels", 3 }, { "ObjectivesInfo.objectiveStars", 3 },
+			{ "PlayerSwapper.playerSwapperElements", 3 },
+			{ "TalismanPanel.talismanSlots", 6 }, { "TalismanEffectPanel.talismanEffectSlot", 3 },
+			{ "EvolvePanelWidget.characterViewContainer", 2 }, { "EvolvePanelWidget.talismanViewContainer", 2 }, { "EvolvePanelWidget.plusIcons", 2 },
+			{ "EvolvePanelWidget.echoSlots", 3 }, { "EvolvePanelWidget.echoLabel", 3 }, { "EvolvePanelWidget.echoNameLabel", 3 },
+			{ "EvolvePanelWidget.runeSlots", 3 }, { "EvolvePanelWidget.runeLabel", 3 }, { "EvolvePanelWidget.runeNameLabel", 3 },
+		};
+
+		// Serialized arrays that a prefab sizes but leaves empty, for the script to fill: the evolve panel's views, which it
+		// adds under its containers and slots.
+		private static readonly Dictionary<string, int> Sized = new Dictionary<string, int>
+		{
+			{ "EvolvePanelWidget.characterViews", 2 }, { "EvolvePanelWidget.talismanViews", 2 }, { "EvolvePanelWidget.echoesViews", 3 }, { "EvolvePanelWidget.runeViews", 3 },
+		};
+
+		// The components a prefab's object holds that no script names (a panel finds them by what they do), and the values
+		// set on them: a talisman's info panel is made of decorators, one for each part of it; the one of an equipped
+		// talisman offers to remove it, the other to equip or swap it.
+		private static readonly Dictionary<string, string[]> Holds = new Dictionary<string, string[]>
+		{
+			{ "TalismanPanel.equippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "EquippedTalismanButtonDecorator" } },
+			{ "TalismanPanel.unEquippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "UnequippedTalismanButtonDecorator" } },
+		};
+		private static readonly Dictionary<string, object[]> HeldValues = new Dictionary<string, object[]>
+		{
+			{ "TalismanPanel.equippedTalismanPanel", new object[] { "PanelForEquipped", true } },
 		};
 
 		// Objects a prefab holds inactive until the code shows them: a character's inventory tabs (none shows at first).
@@ -64,12 +100,19 @@ namespace Start
 			"InventoryCharacterPanel.characterStatsPanelGO", "InventoryCharacterPanel.skillsPanelGO", "InventoryCharacterPanel.talismanPanelGO", "InventoryCharacterPanel.costumePanelGO",
 		};
 
-		// Values a prefab sets otherwise than the script's default (Class.field, or Class.field.field for the part a field
-		// holds): a scrollable list shows each of its elements (with no view size from a renderer, recycling them would show
-		// none); the PvP rewards list holds the division rewards.
+		// Serialized numbers that a prefab sets where the code counts on them: a scrollable list lays out its cells one
+		// row (or column) deep, in cells of a size that shows a few of them at once.
 		private static readonly Dictionary<string, object> Values = new Dictionary<string, object>
 		{
-			{ "ScrollableList.recycleElements", false },
+			{ "ScrollableList.rowColumnCount", 1 },
+			{ "ScrollableList.cellWidth", 200f },
+			{ "ScrollableList.cellHeight", 200f },
+			{ "ScrollableList.listCacheElements", 1 },
+		};
+
+		// Values a prefab sets on the part a field holds (Class.field.field): the PvP rewards list holds the division rewards.
+		private static readonly Dictionary<string, object> PartValues = new Dictionary<string, object>
+		{
 			{ "RewardsPanel.scrollableList.poolName", "UI_Pool" },
 			{ "RewardsPanel.scrollableList.prefabName", "PvpRewardsListElement" },
 		};
@@ -89,6 +132,43 @@ namespace Start
 				"Ally1", "PvpTeamSlot", "", "Ally2", "PvpTeamSlot", "", "Ally3", "PvpTeamSlot", "" } },
 		};
 
+		// The audio manager's table of the screens' music (its prefab's list): the landing screen's first; the clips are blank
+		// placeholders of those names in the music bundle's folder.
+		private static readonly string[][] ScreenMusic =
+		{
+			new[] { Loading.InitialLoadScreen, "Music_Landing" },
+			new[] { Loading.HomeScreen, "Music_Home" },
+			new[] { "GachaScreen", "Music_Gacha" },
+		};
+
+		// Prefabs that a field names and whose scripts the code picks by type (not GetComponent<T>): the store's tiles, each
+		// with the standard decorator that shows its item (its decorators) and the tile's script; a starter pack's items,
+		// whose decorators (the standard one) show what the pack holds.
+		private static readonly Dictionary<string, string[]> PrefabParts = new Dictionary<string, string[]>
+		{
+			{ "StoreScreenPopulator.storeTileStamina", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemStamina" } },
+			{ "StoreScreenPopulator.storeTileIAP", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemIAP" } },
+			{ "StoreScreenPopulator.storeTileVC", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemVirtualCurrency" } },
+			{ "StoreScreenPopulator.storeTileIAPTimed", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemIAPTimed" } },
+			{ "MoreInfoStarterPackScreen.bundleItemPrefab", new[] { "DecoratorCollection", "TalviNia.Store.StandardDecorator" } },
+			{ "MoreInfoLStarterPackScreen.bundleItemPrefab", new[] { "DecoratorCollection", "TalviNia.Store.StandardDecorator" } },
+		};
+
+		// Tab bars whose tabs the prefab holds (TabsItems.UpdateItems reads them), with as many tabs as the screen has
+		// panels: the challenges screen's daily challenges, missions and achievements.
+		private static readonly Dictionary<string, int> Tabs = new Dictionary<string, int>
+		{
+			{ "DailyChallengesScreen.tabsItems", Enum.GetValues(typeof(TabTypeIndex)).Length },
+		};
+
+		// Objects that a prefab holds and that no script of it names (placed there by the prefab's maker), each with the
+		// components its children hold: the home screen's widgets for the new player's event calendar (a button with its
+		// label and picture) and for the interval reward.
+		private static readonly Dictionary<string, string[][]> Placed = new Dictionary<string, string[][]>
+		{
+			{ "HomeScreenWidgetTable", new[] { new[] { "EventRewardButton", "UILabel", "UITexture" }, new[] { "IntervalRewardButton" } } },
+		};
+
 		// The scene the game starts in, as BlackcombScreenManager names it.
 		private const string BootSceneName = "InitialLoadBlackcomb";
 
@@ -106,6 +186,18 @@ namespace Start
 				UnityEngine.StandIn.Assets.Register(prefab[0], () => MakePrefab(components[0], Array.ConvertAll(components[1..], GameType)));
 			}
 			UnityEngine.StandIn.Assets.Unlisted = Unlisted;
+			GameplayScene.Register();
+			foreach (string[] music in ScreenMusic)
+			{
+				string clip = music[1];
+				UnityEngine.StandIn.Assets.Register("Music_PerFile_AssetBundle/" + clip, () => new AudioClip { name = clip, length = 180f });
+			}
+			// Each scene the game loads holds its UI's root (NGUI's UIRoot).
+			SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				if (UIRoot.list.Count == 0)
+					new GameObject("UI Root").AddComponent<UIRoot>();
+			};
 			SceneManager.LoadScene(BootSceneName, LoadSceneMode.Single);
 			FrameLoop.Step();
 			bool complete = MakeSceneObjects();
@@ -144,12 +236,28 @@ namespace Start
 					Wire(gameObject.AddComponent(type), 0);
 				}
 			}
+			var table = (System.Collections.IList)typeof(AudioManager).GetField("screenMusic", BindingFlags.Instance | BindingFlags.NonPublic)
+				.GetValue(loaded.Find(o => o.name == "AudioManager").GetComponent<AudioManager>());
+			Type info = table.GetType().GetGenericArguments()[0];
+			foreach (string[] music in ScreenMusic)
+			{
+				object entry = Activator.CreateInstance(info);
+				info.GetField("screenName").SetValue(entry, music[0]);
+				info.GetField("musicClip").SetValue(entry, music[1]);
+				info.GetField("initial").SetValue(entry, table.Count == 0);
+				info.GetField("fadeTime").SetValue(entry, 1f);
+				table.Add(entry);
+			}
 			foreach (GameObject gameObject in loaded)
 			{
 				gameObject.SetActive(true);
 			}
-			// The reset's object outlives the scenes the game loads after this one, so that a reset can start from any of them.
-			UnityEngine.Object.DontDestroyOnLoad(loaded.Find(o => o.GetComponent<DordaLia.DordaLiaReset>() != null));
+			// The reset's object, the screen manager and the debug console outlive the scenes the game loads after this one: a
+			// reset can start from any of them, the screens of every scene go on the one stack whose pushes the audio manager
+			// and analytics follow, and the console is there in every scene.
+			foreach (GameObject kept in loaded.FindAll(o => o.GetComponent<DordaLia.DordaLiaReset>() != null || o.GetComponent<ScreenManager>() != null
+				|| o.GetComponent<GARLETOR.DebugConsole.GARLETORDebugConsoleDevice>() != null))
+				UnityEngine.Object.DontDestroyOnLoad(kept);
 			return complete;
 		}
 
@@ -159,9 +267,20 @@ namespace Start
 		/// reference a child object (a prefab asset where the field names a prefab) holding that component, set up the same
 		/// way a few levels down, or a blank asset. Managers (singletons) live in the scene, out of a prefab's reach.
 		/// </summary>
-		private static void Wire(Component component, int depth)
+		internal static void Wire(Component component, int depth)
 		{
 			Assembly game = typeof(GameLoader).Assembly;
+			// A team panel holds its six slots, in the team deck's order: three for Eddies, then three for allies.
+			for (int i = 0; component is TeamPanel && i < 6; i++)
+			{
+				Component slot = Part(Child(component, "TeamSlot" + i, false), typeof(TeamSlot), depth);
+				if (i < 3)
+					typeof(TeamSlot).GetField("slotType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(slot, Lornetro.SimAgentTypes.Eddie);
+			}
+			// A compound tween plays its tweens over time: the prefab's holds one (of NGUI's default second).
+			CompoundTween compound = component as CompoundTween;
+			if (compound != null && compound.segments.Count == 0)
+				compound.segments.Add(new CompoundTween.Segment { tweens = new UITweener[] { (UITweener)Part(Child(component, "segment0", false), typeof(TweenPosition), depth) } });
 			for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
 			{
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -169,9 +288,11 @@ namespace Start
 					int count;
 					if (Filled.TryGetValue(t.Name + "." + field.Name, out count))
 						Fill((System.Collections.IList)field.GetValue(component), component, field, count, depth);
-					object set;
-					if (Values.TryGetValue(t.Name + "." + field.Name, out set))
-						field.SetValue(component, set);
+					object number;
+					if (Values.TryGetValue(t.Name + "." + field.Name, out number))
+						field.SetValue(component, Convert.ChangeType(number, field.FieldType));
+					if (Sized.TryGetValue(t.Name + "." + field.Name, out count))
+						field.SetValue(component, Array.CreateInstance(field.FieldType.GetElementType(), count));
 					RagTagAttribute ragTag = field.GetCustomAttribute<RagTagAttribute>();
 					if (field.IsInitOnly || !(ragTag != null || field.IsPublic || field.IsDefined(typeof(SerializeField), true)) || field.GetValue(component) != null)
 						continue;
@@ -183,7 +304,10 @@ namespace Start
 					bool prefab = ragTag == null && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
 					string name = ragTag != null ? ragTag.Tag : field.Name;
 					object value = null;
-					if (type == typeof(GameObject))
+					string[] parts;
+					if (type == typeof(GameObject) && PrefabParts.TryGetValue(t.Name + "." + field.Name, out parts))
+						value = MakePrefab(name, Array.ConvertAll(parts, GameType));
+					else if (type == typeof(GameObject))
 						value = prefab ? UnityEngine.StandIn.Assets.NewPrefab(name) : Child(component, name, ragTag != null);
 					else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !IsSingleton(type))
 						value = Part(prefab ? UnityEngine.StandIn.Assets.NewPrefab(name) : Child(component, name, ragTag != null), type, depth);
@@ -191,11 +315,28 @@ namespace Start
 						value = Activator.CreateInstance(type);
 					if (value != null)
 						field.SetValue(component, value);
-					foreach (KeyValuePair<string, object> preset in Values)
+					foreach (KeyValuePair<string, object> preset in PartValues)
 						if (value is Component && preset.Key.StartsWith(t.Name + "." + field.Name + "."))
 							value.GetType().GetField(preset.Key.Substring(t.Name.Length + field.Name.Length + 2), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(value, preset.Value);
 					if (value is GameObject && Inactive.Contains(t.Name + "." + field.Name))
 						((GameObject)value).SetActive(false);
+					if (value is TabsItems && Tabs.TryGetValue(t.Name + "." + field.Name, out count))
+					{
+						Component grid = (Component)typeof(TabsItems).GetField("tabGrid", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(value);
+						for (int i = 0; i < count; i++)
+						{
+							GameObject tab = Child(grid, "Tab" + i, false);
+							tab.AddComponent<UIWidget>();
+							Part(tab, typeof(TabItem), depth);
+						}
+					}
+					string[] held;
+					if (value is Component && Holds.TryGetValue(t.Name + "." + field.Name, out held))
+						foreach (string part in held)
+							Part(((Component)value).gameObject, GameType(part), depth);
+					object[] set;
+					if (value != null && HeldValues.TryGetValue(t.Name + "." + field.Name, out set))
+						value.GetType().GetField((string)set[0]).SetValue(value, set[1]);
 				}
 				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
@@ -203,6 +344,17 @@ namespace Start
 						Part(Child(component, button.Tag, true), typeof(UIButton), depth);
 					foreach (RagTagEventAttribute trigger in method.GetCustomAttributes<RagTagEventAttribute>())
 						Part(Child(component, trigger.Tag, true), trigger.ComponentType, depth);
+				}
+			}
+			string[][] placed;
+			if (Placed.TryGetValue(component.GetType().Name, out placed))
+			{
+				foreach (string[] widget in placed)
+				{
+					GameObject child = Child(component, widget[0], false);
+					for (int i = 1; i < widget.Length; i++)
+						Part(Child(child.transform, widget[i], false), GameType(widget[i]), depth);
+					Part(child, GameType(widget[0]), depth);
 				}
 			}
 			for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
@@ -213,6 +365,7 @@ namespace Start
 					args[0] = component;
 					Walk(method, args, (holder, type) =>
 					{
+						holder = holder is Copy ? ((Copy)holder).Of : holder;
 						GameObject gameObject = holder is Component ? ((Component)holder).gameObject : holder as GameObject;
 						return gameObject != null && Takeable(type) ? Part(gameObject, type, depth) : null;
 					}, 0);
@@ -268,15 +421,20 @@ namespace Start
 			public MethodInfo Method;
 		}
 
-		// Stands for an instance that a pool spawns by name.
-		private static readonly object Spawned = new object();
+		// A copy of one of the prefab's objects (Instantiate, NGUITools.AddChild); Spawned: an instance a pool spawns by name.
+		private class Copy
+		{
+			public object Of;
+		}
+
+		private static readonly Copy Spawned = new Copy();
 
 		private static readonly Dictionary<short, System.Reflection.Emit.OpCode> OpCodes = new Dictionary<short, System.Reflection.Emit.OpCode>();
 
 		/// <summary>
 		/// Follows what a method of the game does with the objects it is handed (args: this and its parameters, null where
-		/// unknown) and those their fields refer to: each component it takes (GetComponent&lt;T&gt;(), GetComponentInChildren)
-		/// from one of them, from a copy of one (Instantiate, NGUITools.AddChild) or from an instance a pool spawns by name
+		/// unknown) and those their fields refer to: each component it takes (GetComponent&lt;T&gt;()) from one of them, from a
+		/// copy of one or from an instance a pool spawns by name (also GetComponentInChildren&lt;T&gt;(): the prefab holds it)
 		/// goes to take (which hands back the part); a delegate it hands to another method of the game is followed into the
 		/// call that invokes it. Branches are not taken: the code is read in its order, each value kept where it is stored.
 		/// </summary>
@@ -343,6 +501,7 @@ namespace Start
 				else if (name == "ldfld" && member is FieldInfo field)
 				{
 					object holder = pop();
+					holder = holder is Copy ? ((Copy)holder).Of : holder;
 					object value;
 					stack.Add(stored.TryGetValue(field, out value) ? value : field.DeclaringType.IsInstanceOfType(holder) ? field.GetValue(holder) : null);
 				}
@@ -370,22 +529,27 @@ namespace Start
 						if (typeof(Delegate).IsAssignableFrom(called.DeclaringType) && given.Length == 2 && given[1] is Callback made)
 							result = new Callback { Target = given[0], Method = made.Method };
 					}
-					else if ((called.Name == "GetComponent" || called.Name == "GetComponentInChildren") && calledMethod.IsGenericMethod && given.Length == 1)
+					else if ((called.Name == "GetComponent" || called.Name == "GetComponentInChildren") && calledMethod.IsGenericMethod && given.Length >= 1)
 					{
 						Type type = calledMethod.GetGenericArguments()[0];
-						Component component = given[0] as Component;
-						GameObject gameObject = component != null ? component.gameObject : given[0] as GameObject;
+						object of = given[0] is Copy ? ((Copy)given[0]).Of : given[0];
+						GameObject gameObject = of is Component ? ((Component)of).gameObject : of as GameObject;
 						if (called.Name == "GetComponentInChildren" && gameObject != null)
 							result = gameObject.GetComponentInChildren(type, true);
-						result = result ?? take(given[0], type);
+						if (called.Name == "GetComponent" || given[0] is Copy)
+							result = result ?? take(given[0], type);
 					}
 					else if (called.Name == "get_gameObject" || called.Name == "get_transform")
-						result = given[0] is Component ? (called.Name == "get_gameObject" ? ((Component)given[0]).gameObject : (object)((Component)given[0]).transform)
-							: given[0] is GameObject ? (called.Name == "get_gameObject" ? given[0] : ((GameObject)given[0]).transform) : given[0] == Spawned ? Spawned : null;
+					{
+						object of = given[0] is Copy ? ((Copy)given[0]).Of : given[0];
+						result = of is Component ? (called.Name == "get_gameObject" ? ((Component)of).gameObject : (object)((Component)of).transform)
+							: of is GameObject ? (called.Name == "get_gameObject" ? of : ((GameObject)of).transform) : null;
+						result = given[0] is Copy && (result != null || given[0] == Spawned) ? (given[0] == Spawned ? Spawned : new Copy { Of = result }) : result;
+					}
 					else if (called.Name == "Instantiate" && given.Length > 0)
-						result = given[0];
+						result = given[0] is Copy ? given[0] : new Copy { Of = given[0] };
 					else if (called.Name == "AddChild" && called.IsStatic && parameters.Length == 2 && parameters[1].ParameterType == typeof(GameObject))
-						result = given[1];
+						result = given[1] is Copy ? given[1] : new Copy { Of = given[1] };
 					else if (called.Name == "Spawn" && called.DeclaringType == typeof(PathologicalGames.SpawnPool) && parameters[0].ParameterType == typeof(string))
 						result = Spawned;
 					else if (called.Name == "Invoke" && typeof(Delegate).IsAssignableFrom(called.DeclaringType) && given[0] is Callback invoked && invoked.Method != null)
@@ -435,11 +599,33 @@ namespace Start
 			Component part = child.GetComponent(type);
 			if (part == null)
 			{
+				// A part with tagged members of its own binds them in its own object, as the assembler of its prefab does.
+				if (child.GetComponent<UIScreen>() == null && !typeof(UIScreen).IsAssignableFrom(type) && child.GetComponent<RagTagCollection>() == null && Tagged(type))
+					child.AddComponent<RagTagAssembler>();
+				Component[] before = child.GetComponents<Component>();
 				part = child.AddComponent(type);
-				if (depth < 3)
+				// The components it requires come with it, set up the same way.
+				foreach (MonoBehaviour added in child.GetComponents<MonoBehaviour>())
+					if (added != part && depth < 5 && Array.IndexOf(before, added) < 0)
+						Wire(added, depth + 1);
+				if (depth < 5)
 					Wire(part, depth + 1);
+				// A progress bar (or slider) in a prefab lays its fill sprite on its background sprite.
+				UIProgressBar bar = part as UIProgressBar;
+				if (bar != null)
+				{
+					bar.foregroundWidget = (UIWidget)Part(Child(bar, "Foreground", false), typeof(UISprite), depth);
+					bar.backgroundWidget = (UIWidget)Part(Child(bar, "Background", false), typeof(UISprite), depth);
+				}
 			}
 			return part;
+		}
+
+		private static bool Tagged(Type type)
+		{
+			const BindingFlags members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+			return Array.Exists(type.GetFields(members), f => f.IsDefined(typeof(RagTagAttribute), true))
+				|| Array.Exists(type.GetMethods(members), m => m.IsDefined(typeof(RagTagButtonAttribute), true) || m.IsDefined(typeof(RagTagEventAttribute), true));
 		}
 
 		private static bool IsSingleton(Type type)
@@ -463,9 +649,30 @@ namespace Start
 			if (type.IsAssignableFrom(typeof(GameObject)))
 			{
 				string className;
-				Type component = GameType(PrefabClasses.TryGetValue(name, out className) ? className : name);
+				Type component = GameType(PrefabClasses.TryGetValue(name, out className) ? className : name)
+					?? Array.Find(typeof(GameLoader).Assembly.GetTypes(), t => t.Name == name && typeof(UIScreen).IsAssignableFrom(t));
+				var components = new List<Type>();
 				if (component != null && typeof(MonoBehaviour).IsAssignableFrom(component) && !component.IsAbstract)
-					return MakePrefab(name, component);
+					components.Add(component);
+				// A prefab that a pool spawns also holds what its spawner takes from the instance.
+				foreach (System.Diagnostics.StackFrame frame in new System.Diagnostics.StackTrace().GetFrames())
+				{
+					if (frame.GetMethod() is MethodInfo spawner && spawner.Module == typeof(GameLoader).Module)
+					{
+						Walk(spawner, new object[spawner.GetParameters().Length + 1], (holder, taken) =>
+						{
+							if (holder == Spawned && Takeable(taken) && !components.Exists(taken.IsAssignableFrom))
+								components.Add(taken);
+							return null;
+						}, 0);
+						break;
+					}
+				}
+				if (components.Count > 0)
+					return MakePrefab(name, components.ToArray());
+				GameObject map = WorldMap(name);
+				if (map != null)
+					return map;
 				if (type != typeof(GameObject))
 					return null;
 				GameObject plain = UnityEngine.StandIn.Assets.NewPrefab(name);
@@ -479,17 +686,51 @@ namespace Start
 			return blank;
 		}
 
+		// A world's map (the world's mapAsset, an engine prefab this project does not hold), as its file would make it: the
+		// map controller with its camera, shaders, time of day and location manager over a node for each of the world's locations,
+		// numbered by its locator and named as the data names it, which a tap reaches (OnClick).
+		private static GameObject WorldMap(string name)
+		{
+			Lornetro.SimWorldDefinition world = GameLoader.DataManager == null ? null : System.Linq.Enumerable.FirstOrDefault(
+				System.Linq.Enumerable.OfType<Lornetro.SimWorldDefinition>(GameLoader.DataManager.GetAllTunableObjectsOfType(Lornetro.SimDataTypes.World).Values), w => w.mapAsset == name);
+			if (world == null)
+				return null;
+			GameObject map = UnityEngine.StandIn.Assets.NewPrefab(name);
+			GameObject camera = new GameObject("MapCamera");
+			camera.transform.SetParent(map.transform, false);
+			camera.AddComponent<UICamera>();
+			Part(camera, typeof(MapCamera), 0);
+			Part(map, typeof(BlackShaderManager), 0);
+			Part(new GameObject("TimePeriod"), typeof(SetVisibleByTimePeriod), 0).transform.SetParent(map.transform, false);
+			foreach (Lornetro.SimWorldDifficultyDefinition difficulty in world.Difficulties)
+			{
+				foreach (Lornetro.SimLocationDefinition location in difficulty.Locations)
+				{
+					GameObject node = new GameObject(location.name);
+					node.transform.SetParent(map.transform, false);
+					node.AddComponent<BoxCollider>();
+					Part(node, typeof(Location), 0);
+					typeof(Location).GetField("locatorNumber", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(node.GetComponent<Location>(), location.locator);
+				}
+			}
+			Part(map, typeof(LocationManager), 0);
+			Part(map, typeof(MapController), 0);
+			return map;
+		}
+
 		// A prefab: an object outside the scene, set up as its asset file would set it.
-		private static GameObject MakePrefab(string path, params Type[] components)
+		internal static GameObject MakePrefab(string path, params Type[] components)
 		{
 			GameObject gameObject = UnityEngine.StandIn.Assets.NewPrefab(path.Substring(path.LastIndexOf('/') + 1));
 			foreach (Type type in components)
-				Wire(gameObject.AddComponent(type), 0);
-			// A prefab whose script answers tagged buttons binds them when it wakes, as the game's list elements do (a screen
-			// binds its own).
-			if (Array.Exists(components, type => !typeof(UIScreen).IsAssignableFrom(type) && Array.Exists(type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic),
-				method => method.IsDefined(typeof(RagTagButtonAttribute), true))) && gameObject.GetComponent<RagTagAssembler>() == null)
-				gameObject.AddComponent<RagTagAssembler>();
+				Part(gameObject, type, -1);
+			// A script's decorators are those its object holds.
+			foreach (MonoBehaviour script in gameObject.GetComponents<MonoBehaviour>())
+			{
+				FieldInfo decorators = script.GetType().GetField("decorators");
+				if (decorators != null && decorators.FieldType == typeof(List<UIDecorator>))
+					decorators.SetValue(script, new List<UIDecorator>(gameObject.GetComponents<UIDecorator>()));
+			}
 			// A prefab's data context (UserDefContext...) shows its data in labels, one for each thing its label setter
 			// (SetLabelFromUserDef...) shows.
 			foreach (MonoBehaviour context in gameObject.GetComponents<MonoBehaviour>())
@@ -546,14 +787,16 @@ namespace Start
 			return IsLandingReady(landingScreen) && FrameLoop.Exceptions.Count == 0;
 		}
 
-		// Ready when the landing screen shows its start button: the boot, login and start call are done.
+		// Ready when the landing screen shows its start button: the boot, login and start call are done; or when it has
+		// started the game itself (a player past the mandatory tutorials goes on without a tap).
 		private static bool IsLandingReady(Type landingScreen)
 		{
 			LandingScreen screen = LandingScreen.Instance;
 			GameObject startButton = screen != null
 				? (GameObject)typeof(LandingScreen).GetField("startBtnGO", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen)
 				: null;
-			return GameLoader.isComplete && startButton != null && startButton.activeInHierarchy;
+			bool started = screen != null && (bool)typeof(LandingScreen).GetField("gameAlreadyStarted", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+			return GameLoader.isComplete && (started || startButton != null && startButton.activeInHierarchy);
 		}
 	}
 }

@@ -95,15 +95,16 @@ namespace Lornetro
 
         protected void AddEventActionInvoke(BlackSimManager simManager)
         {
-            BlackSimEvent simEvent = new BlackSimEvent(BlackSimEvent.Type.ActionInvoke, GetSourceAgent(simManager), GetSourceTargetAgent(simManager), id);
-            simEvent.iData = new int[] { instance.sourceAnimationTriggerId, (int)actionCategory, (int)eventTimePeriod };
+            BlackSimEvent simEvent = new BlackSimEvent(BlackSimEvent.Type.ActionInvoke, GetAffectedAgent(simManager), GetAffectedTargetAgent(simManager), id);
+            simEvent.iData = new int[] { id, instance.sourceAnimationTriggerId, (int)actionCategory, (int)eventTimePeriod };
             simManager.AddSimEvent(simEvent);
         }
 
         public override void OnExpire(BlackSimManager simManager)
         {
             base.OnExpire(simManager);
-            BlackSimEvent simEvent = new BlackSimEvent(BlackSimEvent.Type.ActionExpire, GetSourceAgent(simManager), GetSourceTargetAgent(simManager), id);
+            BlackSimEvent simEvent = new BlackSimEvent(BlackSimEvent.Type.ActionExpire, GetAffectedAgent(simManager), GetAffectedAgent(simManager), id);
+            simEvent.iData = new int[] { instanceId };
             simManager.AddSimEvent(simEvent);
         }
     }
