@@ -120,6 +120,28 @@ namespace Start
 			{ "GameLevelUpScreen.timeToAutoHide", 3f },
 		};
 
+		// Values a prefab sets on the part a field holds (Class.field.field): the PvP rewards list holds the division rewards.
+		private static readonly Dictionary<string, object> PartValues = new Dictionary<string, object>
+		{
+			{ "RewardsPanel.scrollableList.poolName", "UI_Pool" },
+			{ "RewardsPanel.scrollableList.prefabName", "PvpRewardsListElement" },
+		};
+
+		// The children a script's object holds in its prefab (name, the class of the component it holds or "", and
+		// "field=value" set on that component or ""); where the object shows states (a StateCollection), they are its
+		// states, inactive until set: the PvP screen's tabs, the PvP lists' elements' states; a PvP team's slots, in the
+		// party's order (three eddies, three allies); a PvP reward's item (its second child).
+		private static readonly Dictionary<string, string[]> PrefabChildren = new Dictionary<string, string[]>
+		{
+			{ "PvpScreen", new[] { "Matchup", "MatchupPanel", "", "Defense", "DefensePanel", "", "Ranking", "RankingPanel", "", "Rewards", "RewardsPanel", "" } },
+			{ "PvpMatchupListElement", new[] { "active", "", "", "nobattles", "", "", "attacked", "", "" } },
+			{ "PvpRankingListElement", new[] { "rank_mode_special", "", "", "rank_mode_normal", "", "" } },
+			{ "PvpRewardsListElement", new[] { "highlighted", "", "" } },
+			{ "PvpRewardViewElement", new[] { "Background", "", "", "ItemView", "ItemView", "" } },
+			{ "PvpTeamView", new[] { "Eddie1", "PvpTeamSlot", "slotType=Eddie", "Eddie2", "PvpTeamSlot", "slotType=Eddie", "Eddie3", "PvpTeamSlot", "slotType=Eddie",
+				"Ally1", "PvpTeamSlot", "", "Ally2", "PvpTeamSlot", "", "Ally3", "PvpTeamSlot", "" } },
+		};
+
 		// The audio manager's table of the screens' music (its prefab's list): the landing screen's first; the clips are blank
 		// placeholders of those names in the music bundle's folder.
 		private static readonly string[][] ScreenMusic =
@@ -303,6 +325,9 @@ namespace Start
 						value = Activator.CreateInstance(type);
 					if (value != null)
 						field.SetValue(component, value);
+					foreach (KeyValuePair<string, object> preset in PartValues)
+						if (value is Component && preset.Key.StartsWith(t.Name + "." + field.Name + "."))
+							value.GetType().GetField(preset.Key.Substring(t.Name.Length + field.Name.Length + 2), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(value, preset.Value);
 					if (value is GameObject && Inactive.Contains(t.Name + "." + field.Name))
 						((GameObject)value).SetActive(false);
 					if (value is TabsItems && Tabs.TryGetValue(t.Name + "." + field.Name, out count))
@@ -390,6 +415,30 @@ namespace Start
 						var args = new object[method.GetParameters().Length + 1];
 						args[0] = component;
 						Walk(method, args, reader, 0);
+					}
+				}
+			AddChildren(component, component.GetType().Name, depth);
+		}
+
+		private static void AddChildren(Component holder, string key, int depth)
+		{
+			string[] children;
+			if (PrefabChildren.TryGetValue(key, out children))
+				for (int i = 0; i < children.Length; i += 3)
+				{
+					GameObject child = Child(holder, children[i], false);
+					StateCollection states = holder.GetComponent<StateCollection>();
+					if (states != null)
+					{
+						child.SetActive(false);
+						states.states.Add(child);
+					}
+					Component part = children[i + 1].Length > 0 ? Part(child, GameType(children[i + 1]), depth) : null;
+					string[] set = children[i + 2].Split('=');
+					if (set.Length == 2)
+					{
+						FieldInfo field = part.GetType().GetField(set[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+						field.SetValue(part, Enum.Parse(field.FieldType, set[1]));
 					}
 				}
 		}
@@ -706,7 +755,11 @@ namespace Start
 				GameObject map = WorldMap(name);
 				if (map != null)
 					return map;
-				return type == typeof(GameObject) ? UnityEngine.StandIn.Assets.NewPrefab(name) : null;
+				if (type != typeof(GameObject))
+					return null;
+				GameObject plain = UnityEngine.StandIn.Assets.NewPrefab(name);
+				AddChildren(plain.transform, name, 0);
+				return plain;
 			}
 			if (typeof(TextAsset).IsAssignableFrom(type) || typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null)
 				return null;
@@ -760,6 +813,21 @@ namespace Start
 				FieldInfo decorators = script.GetType().GetField("decorators");
 				if (decorators != null && decorators.FieldType == typeof(List<UIDecorator>))
 					decorators.SetValue(script, new List<UIDecorator>(gameObject.GetComponents<UIDecorator>()));
+			}
+			// A prefab's data context (UserDefContext...) shows its data in labels, one for each thing its label setter
+			// (SetLabelFromUserDef...) shows.
+			foreach (MonoBehaviour context in gameObject.GetComponents<MonoBehaviour>())
+			{
+				string data = context.GetType().Name;
+				Type setter = data.EndsWith("Context") ? GameType("SetLabelFrom" + data.Substring(0, data.Length - "Context".Length)) : null;
+				FieldInfo shown = setter == null ? null : Array.Find(setter.GetFields(), f => f.FieldType.IsEnum && f.DeclaringType == setter);
+				if (shown != null)
+					foreach (object value in Enum.GetValues(shown.FieldType))
+					{
+						GameObject label = Child(gameObject.transform, data.Substring(0, data.Length - "Context".Length) + "_" + value, false);
+						label.AddComponent<UILabel>();
+						shown.SetValue(Part(label, setter, 1), value);
+					}
 			}
 			return gameObject;
 		}
