@@ -348,7 +348,7 @@ namespace StandInServer
 			};
 			response.challengeResponse = Challenges;
 			// A mode's decks until the player saves them: the new player's team first, then empty decks.
-			foreach (string mode in new[] { BlackcombGameplayMode.CAMPAIGN, BlackcombGameplayMode.PVP_OFFENSE, BlackcombGameplayMode.PVP_DEFENSE })
+			foreach (string mode in new[] { CampaignMode, BlackcombGameplayMode.PVP_OFFENSE, BlackcombGameplayMode.PVP_DEFENSE })
 			{
 				if (!response.teamDecksResponse.teamDecksByGameplayMode.ContainsKey(mode))
 				{
