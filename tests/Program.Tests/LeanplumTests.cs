@@ -10,8 +10,8 @@ namespace Program.Tests
 		[Fact]
 		public void VariablesFetchedAtStartSwitchOnTheDailyRewardsAndChallenges()
 		{
-			Singleton<LeanplumManager>.Destroy();
 			LeanplumManager.ResetStaticVariables();
+			Singleton<LeanplumManager>.Register(new UnityEngine.GameObject("leanplum").AddComponent<LeanplumManager>());
 			BlackcombDailyRewardsManager rewards = new BlackcombDailyRewardsManager();
 			string changedTo = null;
 			Singleton<LeanplumManager>.Instance.AddVariable(AuthenticatePhotonClientResponse.StopAllConnections("", 7623), "false", value => changedTo = value);
