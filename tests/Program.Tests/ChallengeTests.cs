@@ -97,8 +97,8 @@ namespace Program.Tests
 				MissionChallengeClient missions = game.Client.ChallengesClient.MissionChallengeClient;
 				MissionChallengeDto mission = Assert.Single(missions.OpenChallenges.Values);
 				SimMissionChallengesDefinition def = ChallengeHelpers.GetMissionChallengeSimDef(mission.Challenge);
-				BlackcombUpdateTeamDecksRequest deck = new BlackcombUpdateTeamDecksRequest { gameplayMode = BlackcombGameplayMode.CAMPAIGN,
-					updatedTeamDecks = new[] { start.teamDecksResponse.teamDecksByGameplayMode[BlackcombGameplayMode.CAMPAIGN][0] } };
+				BlackcombUpdateTeamDecksRequest deck = new BlackcombUpdateTeamDecksRequest { gameplayMode = StandInServer.PlayerState.CampaignMode,
+					updatedTeamDecks = new[] { start.teamDecksResponse.teamDecksByGameplayMode[StandInServer.PlayerState.CampaignMode][0] } };
 				for (int won = 0; won < int.Parse(def.challengeGoal); won++)
 				{
 					BlackcombMatchStartResponse started = StandInGame.Run(game.Client.MatchClient.StartMatch(SimDataDefinition.questBaseValue + 1, new BlackcombPartyDTO(), null, deck));
