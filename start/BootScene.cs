@@ -686,9 +686,9 @@ namespace Start
 			Component part = child.GetComponent(type);
 			if (part == null)
 			{
-				// The first script of an object below a prefab's own binds its tagged members in its own object, as the
-				// assembler of its prefab does.
-				if (depth >= 0 && child.GetComponent<MonoBehaviour>() == null && Tagged(type))
+				// The first script of an object below a prefab's own (a tagged one too: a screen's panel) binds its tagged
+				// members in its own object, as the assembler of its prefab does.
+				if (depth >= 0 && Array.TrueForAll(child.GetComponents<MonoBehaviour>(), script => script is RagTag) && Tagged(type))
 					child.AddComponent<RagTagAssembler>();
 				Component[] before = child.GetComponents<Component>();
 				part = child.AddComponent(type);
