@@ -276,6 +276,13 @@ namespace Start
 					if (field.IsInitOnly || !(ragTag != null || field.IsPublic || field.IsDefined(typeof(SerializeField), true)) || field.GetValue(component) != null)
 						continue;
 					Type type = field.FieldType;
+					// An abstract widget or tween of NGUI's is one of its kinds (a sprite, a tween of alpha...).
+					if (type.IsAbstract && typeof(Component).IsAssignableFrom(type) && type.Assembly != game)
+					{
+						Type[] kinds = Array.FindAll(type.Assembly.GetTypes(), kind => type.IsAssignableFrom(kind) && !kind.IsAbstract);
+						Array.Sort(kinds, (a, b) => string.CompareOrdinal(a.Name, b.Name));
+						type = kinds.Length > 0 ? kinds[0] : type;
+					}
 					// A screen is the screen manager's to make, not a part of another's prefab.
 					if (typeof(UIScreen).IsAssignableFrom(type))
 						continue;
@@ -357,10 +364,11 @@ namespace Start
 				},
 				Indexed = (list, index) =>
 				{
-					// A serialized array or list the script reads at a fixed index holds that many.
+					// A serialized array or list the script reads at a fixed index holds that many (a public one may be the
+					// script's own, filled as it runs).
 					for (Type owner = component.GetType(); owner != null && owner.Assembly == game; owner = owner.BaseType)
 						foreach (FieldInfo field in owner.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-							if (field.GetValue(component) == list && index >= 0 && index < 10 && (field.IsPublic || field.IsDefined(typeof(SerializeField), true))
+							if (field.GetValue(component) == list && index >= 0 && index < 10 && field.IsDefined(typeof(SerializeField), true)
 								&& (list.GetType().IsArray ? list.GetType().GetElementType() : list.GetType().GetGenericArguments()[0]) is Type element
 								&& (element == typeof(GameObject) || Takeable(element)))
 								Fill((System.Collections.IList)list, component, field, index + 1, depth);
@@ -426,6 +434,15 @@ namespace Start
 
 		private static readonly Copy Spawned = new Copy();
 
+		// A component a script takes from the children of one of the prefab's objects: the prefab holds it unless the script
+		// checks it for null (a part that may not be there).
+		private class Maybe
+		{
+			public object Holder;
+			public Type Type;
+			public bool Checked;
+		}
+
 		// Any of a transform's children (GetChild, foreach).
 		private class Children
 		{
@@ -463,6 +480,7 @@ namespace Start
 					stack.RemoveAt(stack.Count - 1);
 				return top;
 			};
+			var maybes = new List<Maybe>();
 			for (int at = 0; at < il.Length;)
 			{
 				System.Reflection.Emit.OpCode op;
@@ -549,7 +567,11 @@ namespace Start
 							result = gameObject.GetComponentInChildren(type, true);
 						if (called.Name == "GetComponent" || given[0] is Copy || given[0] is Children)
 							result = result ?? reader.Take(given[0], type);
+						else if (result == null && gameObject != null)
+							maybes.Add((Maybe)(result = new Maybe { Holder = given[0], Type = type }));
 					}
+					else if ((called.Name == "op_Equality" || called.Name == "op_Inequality" || called.Name == "op_Implicit") && Array.Exists(given, g => g is Maybe))
+						Array.ForEach(given, g => { if (g is Maybe) ((Maybe)g).Checked = true; });
 					else if (called.Name == "get_Item" && given.Length == 2 && given[0] is System.Collections.IList && given[1] is int)
 						reader.Indexed(given[0], (int)given[1]);
 					else if ((called.Name == "GetEnumerator" || called.Name == "GetChild") && given[0] is Transform)
@@ -590,7 +612,8 @@ namespace Start
 				{
 					string pops = op.StackBehaviourPop.ToString(), pushes = op.StackBehaviourPush.ToString();
 					for (int i = pops == "Pop0" || pops == "Varpop" ? 0 : pops.Split('_').Length; i > 0; i--)
-						pop();
+						if (pop() is Maybe tested && op.FlowControl == System.Reflection.Emit.FlowControl.Cond_Branch)
+							tested.Checked = true;
 					for (int i = pushes == "Push0" || pushes == "Varpush" ? 0 : pushes.Split('_').Length; i > 0; i--)
 						stack.Add(null);
 				}
@@ -607,6 +630,9 @@ namespace Start
 				}
 				at = next;
 			}
+			foreach (Maybe maybe in maybes)
+				if (!maybe.Checked)
+					reader.Take(maybe.Holder, maybe.Type);
 		}
 
 		private static bool Takeable(Type type)
