@@ -647,7 +647,7 @@ namespace Start
 			if (part == null)
 			{
 				// A part with tagged members of its own binds them in its own object, as the assembler of its prefab does.
-				if (child.GetComponent<UIScreen>() == null && child.GetComponent<RagTagCollection>() == null && Tagged(type))
+				if (!typeof(UIScreen).IsAssignableFrom(type) && child.GetComponent<UIScreen>() == null && child.GetComponent<RagTagCollection>() == null && Tagged(type))
 					child.AddComponent<RagTagAssembler>();
 				Component[] before = child.GetComponents<Component>();
 				part = child.AddComponent(type);
