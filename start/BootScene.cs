@@ -739,7 +739,8 @@ namespace Start
 				}
 			}
 			Part(map, typeof(LocationManager), 0);
-			Part(map, typeof(MapController), 0);
+			// Its controller finds its camera among the map's objects.
+			map.AddComponent<MapController>();
 			return map;
 		}
 
