@@ -121,7 +121,7 @@ public class ScreenTransitioner : Singleton<ScreenTransitioner>
                 mapController = map.GetComponent<MapController>();
                 if (mapController != null)
                 {
-                    mapController.worldDef = worldDef;
+                    mapController.Initialize(worldDef);
                 }
             }
         }
@@ -129,7 +129,6 @@ public class ScreenTransitioner : Singleton<ScreenTransitioner>
         if (mapController != null)
         {
             mapController.gameObject.SetActive(true);
-            mapController.Initialize(worldDef);
             BlackcombServiceLocator.Get<LocationManager>().Initialize(worldDef);
         }
 
