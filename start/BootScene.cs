@@ -129,8 +129,8 @@ namespace Start
 
 		// The children a script's object holds in its prefab (name, the class of the component it holds or "", and
 		// "field=value" set on that component or ""); where the object shows states (a StateCollection), they are its
-		// states, inactive until set: the PvP screen's tabs, the PvP lists' elements' states; a PvP team's slots, in the
-		// party's order (three eddies, three allies); a PvP reward's item (its second child).
+		// states, inactive until set: the PvP screen's tabs, the PvP lists' elements' states; a PvP team's and a team panel's
+		// slots, in the party's order (three eddies, three allies); a PvP reward's item (its second child).
 		private static readonly Dictionary<string, string[]> PrefabChildren = new Dictionary<string, string[]>
 		{
 			{ "PvpScreen", new[] { "Matchup", "MatchupPanel", "", "Defense", "DefensePanel", "", "Ranking", "RankingPanel", "", "Rewards", "RewardsPanel", "" } },
@@ -140,6 +140,8 @@ namespace Start
 			{ "PvpRewardViewElement", new[] { "Background", "", "", "ItemView", "ItemView", "" } },
 			{ "PvpTeamView", new[] { "Eddie1", "PvpTeamSlot", "slotType=Eddie", "Eddie2", "PvpTeamSlot", "slotType=Eddie", "Eddie3", "PvpTeamSlot", "slotType=Eddie",
 				"Ally1", "PvpTeamSlot", "", "Ally2", "PvpTeamSlot", "", "Ally3", "PvpTeamSlot", "" } },
+			{ "TeamPanel", new[] { "TeamSlot0", "TeamSlot", "slotType=Eddie", "TeamSlot1", "TeamSlot", "slotType=Eddie", "TeamSlot2", "TeamSlot", "slotType=Eddie",
+				"TeamSlot3", "TeamSlot", "", "TeamSlot4", "TeamSlot", "", "TeamSlot5", "TeamSlot", "" } },
 		};
 
 		// The audio manager's table of the screens' music (its prefab's list): the landing screen's first; the clips are blank
@@ -280,13 +282,6 @@ namespace Start
 		internal static void Wire(Component component, int depth)
 		{
 			Assembly game = typeof(GameLoader).Assembly;
-			// A team panel holds its six slots, in the team deck's order: three for Eddies, then three for allies.
-			for (int i = 0; component is TeamPanel && i < 6; i++)
-			{
-				Component slot = Part(Child(component, "TeamSlot" + i, false), typeof(TeamSlot), depth);
-				if (i < 3)
-					typeof(TeamSlot).GetField("slotType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(slot, Lornetro.SimAgentTypes.Eddie);
-			}
 			// A compound tween plays its tweens over time: the prefab's holds one (of NGUI's default second).
 			CompoundTween compound = component as CompoundTween;
 			if (compound != null && compound.segments.Count == 0)
