@@ -86,13 +86,16 @@ namespace Start
 		// The components a prefab's object holds that no script names (a panel finds them by what they do), and the values
 		// set on them (by the field or the button's tag): a talisman's info panel is made of decorators, one for each part
 		// of it; the one of an equipped talisman offers to remove it, the other to equip or swap it; the slot expansion's
-		// two price buttons show their prices; the sacrifice's button is on only for a sacrifice worth its lowest tier.
+		// two price buttons show their prices; the sacrifice's button is on only for a sacrifice worth its lowest tier; a
+		// fragment's element shows a fragment's view, and the fragments' claim and convert buttons show their states.
 		private static readonly Dictionary<string, string[]> Holds = new Dictionary<string, string[]>
 		{
 			{ "TalismanPanel.equippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "EquippedTalismanButtonDecorator" } },
 			{ "TalismanPanel.unEquippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "UnequippedTalismanButtonDecorator" } },
 			{ "ExpandSlotScreen.Price_1", new[] { "SlotExpansionPriceButton" } }, { "ExpandSlotScreen.Price_2", new[] { "SlotExpansionPriceButton" } },
 			{ "SacrificeScreen.Sacrifice_Btn", new[] { "SetButtonStateFromSacrificeValue" } },
+			{ "FragmentListElement.viewPrefab", new[] { "FragmentView" } },
+			{ "FragmentInventoryScreen.claimButton", new[] { "StateCollection" } }, { "FragmentInventoryScreen.convertButton", new[] { "StateCollection" } },
 		};
 		private static readonly Dictionary<string, object[]> HeldValues = new Dictionary<string, object[]>
 		{
@@ -311,9 +314,9 @@ namespace Start
 						}
 					}
 					string[] held;
-					if (value is Component && Holds.TryGetValue(t.Name + "." + field.Name, out held))
+					if ((value is Component || value is GameObject) && Holds.TryGetValue(t.Name + "." + field.Name, out held))
 						foreach (string part in held)
-							Part(((Component)value).gameObject, GameType(part), depth);
+							Part(value is Component ? ((Component)value).gameObject : (GameObject)value, GameType(part), depth);
 					object[] set;
 					if (value != null && HeldValues.TryGetValue(t.Name + "." + field.Name, out set))
 						value.GetType().GetField((string)set[0]).SetValue(value, set[1]);
