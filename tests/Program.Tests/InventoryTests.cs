@@ -87,6 +87,10 @@ namespace Program.Tests
 				Assert.Equal(1500, items.GetItemDefQuantity(Gold));
 				Assert.Equal(5, inventory.GetAddedSlotExpansionLimit(Backpack));
 				Assert.Equal(900, game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity);
+
+				// Leaving with nothing to send is answered OK without the server.
+				inventory.BeginInventoryManagement();
+				Assert.Equal(ItemTxResultCodes.OK, StandInGame.Run(inventory.EndInventoryManagement()).Result);
 			}
 		}
 

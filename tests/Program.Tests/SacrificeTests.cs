@@ -6,12 +6,13 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using blackcomb.client.services;
 using blackcomb.common.services;
 using blackcomb.common.services.inventory;
-using common.x.tinyjson;
 using Lornetro;
 using online.client.bootstrap;
 using online.common;
+using online.client.services.itemtx;
 using online.common.services.itemtx;
 using online.common.services.photon;
 using UnityEngine;
@@ -79,35 +80,36 @@ namespace Program.Tests
 
 	public class SacrificeTests
 	{
-		const int CharacterId = SimDataDefinition.characterBaseValue + 1;
+		const int TurtleId = SimDataDefinition.characterBaseValue + 4, FoxId = SimDataDefinition.characterBaseValue + 3;
+		const int EchoSkillId = 110000003, KeyId = 120000001;
 
 		[Fact]
-		public void SacrificedCharactersAreSentBySlotAndLeaveTheInventoryOnSuccess()
+		public void CharactersWorthTheLowestTierLeaveAndItsLootAndTheVortexsLandOnTheServerAsOnTheClient()
 		{
-			using (OneCall server = new OneCall(200, "{\"sacrificeResult\":\"" + AuthenticatePhotonClientResponse.StopAllConnections("触", 9702) + "\"," +
-				"\"loot\":{\"txInstanceOutputs\":[]},\"invMngOutput\":{\"txInstanceOutputs\":[]}}"))
+			using (StandInGame game = new StandInGame())
 			{
-				Inventory inventory = new Inventory(server.Factory());
-				ItemInstanceDTO fodder = new ItemInstanceDTO { id = 5, itemDef_id = CharacterId, quantity = 1, itemSlot_id = 1, itemSlotSequence = 7 };
-				ItemInstanceDTO kept = new ItemInstanceDTO { id = 6, itemDef_id = CharacterId, quantity = 1, itemSlot_id = 1, itemSlotSequence = 8 };
-				inventory.Start(fodder, kept);
+				GameLoader.DataManager = game.Server.Data;
+				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new online.client.cache.DateTimeProvider() }));
+				ItemTxClient items = game.Client.ItemTxClient;
+				items.CacheItemTxData(start.startItemTxResponse);
+				Singleton<SacrificeManager>.Instance.UpdateSacrificeData(start.sacrificeData);
+				List<ItemInstanceDTO> fodder = new List<ItemInstanceDTO> { items.GetFirstItemInstanceFromItemDefId(TurtleId), items.GetFirstItemInstanceFromItemDefId(FoxId) };
 
-				BlackcombSacrificeResponse received = null;
-				server.Run(inventory.client
-					.SacrificeCharacters(new List<ItemInstanceDTO> { fodder }, 99)
-					.WithSuccessHandler(resp => received = resp)
-					.Execute(10f));
+				// Two one-star characters are worth 10 points each: the lowest tier's 20, the vortex's first 3.
+				Assert.Equal(20, Singleton<SacrificeManager>.Instance.GetLowestTier().sacrificeValue);
+				BlackcombSacrificeResponse sacrificed = StandInGame.Run(game.Client.InventoryClient.SacrificeCharacters(fodder, 99));
 
-				Assert.Equal("/blackcomb-backend-service/blackcombSacrifice", server.path);
-				BlackcombSacrificeRequest sent = JSON.Load(server.body).Make<BlackcombSacrificeRequest>();
-				Assert.Equal(99UL, sent.requestHash);
-				SacrificeItemRequest item = Assert.Single(sent.sacrificeItems);
-				Assert.Equal(1, item.itemSlotId);
-				Assert.Equal(7, item.itemSequenceId);
-
-				Assert.NotNull(received);
-				Assert.Null(inventory.items.GetItemInstanceByItemId(fodder.id));
-				Assert.Same(kept, inventory.items.GetItemInstanceByItemId(kept.id));
+				Assert.Equal(AuthenticatePhotonClientResponse.StopAllConnections("触", 9702), sacrificed.sacrificeResult);
+				Assert.Equal(20, sacrificed.sacrificeData.vortexPoints);
+				foreach (ItemInstanceDTO character in fodder)
+				{
+					Assert.Null(items.GetItemInstanceByItemId(character.id));
+					Assert.DoesNotContain(game.Server.Player.Items, i => i.id == character.id);
+				}
+				Assert.Equal(1, items.GetItemDefQuantity(EchoSkillId));
+				Assert.Equal(2, items.GetItemDefQuantity(KeyId));
+				Assert.Equal(1, game.Server.Player.Items.Find(i => i.itemDef_id == EchoSkillId).quantity);
+				Assert.Equal(2, game.Server.Player.Items.Find(i => i.itemDef_id == KeyId).quantity);
 			}
 		}
 
