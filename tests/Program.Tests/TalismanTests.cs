@@ -1,9 +1,9 @@
-using System.Collections.Generic;
+using blackcomb.client.services;
+using blackcomb.common.services;
 using blackcomb.common.services.inventory;
-using common.x.tinyjson;
 using Lornetro;
+using online.client.services.itemtx;
 using online.common.services.itemtx;
-using online.common.services.itemtx.client;
 using Xunit;
 
 namespace Program.Tests
@@ -68,35 +68,27 @@ namespace Program.Tests
 		}
 	
 		[Fact]
-		public void TheSwapReachesTheServerAsMovesThatEndInTheSwappedPlaces()
+		public void EquipAndSwapOnTheNewPlayersRabbitEndOnTheServerInTheSwappedPlaces()
 		{
-			using (OneCall server = new OneCall(200, "{\"Result\":\"BCC5371D2CA6C6118137F6193AC91721\",\"Output\":{\"txInstanceOutputs\":[]}}"))
+			using (StandInGame game = new StandInGame())
 			{
-				Inventory inventory = new Inventory(server.Factory());
-				inventory.Define(TalismanA, false, 3);
-				inventory.Define(TalismanB, false, 3);
-				ItemInstanceDTO hero = new ItemInstanceDTO { id = 1, itemDef_id = CharacterId, quantity = 1, itemSlot_id = 1, itemSlotSequence = 4 };
-				ItemInstanceDTO a = new ItemInstanceDTO { id = 2, itemDef_id = TalismanA, quantity = 1, itemSlot_id = 101, itemSlotSequence = 4 };
-				ItemInstanceDTO b = new ItemInstanceDTO { id = 3, itemDef_id = TalismanB, quantity = 1, itemSlot_id = 1003, itemSlotSequence = 2 };
-				inventory.Start(hero, a, b);
+				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new online.client.cache.DateTimeProvider() }));
+				ItemTxClient items = game.Client.ItemTxClient;
+				items.CacheItemTxData(start.startItemTxResponse);
+				game.Client.PlayerClient.Update(start.player);
+				ItemInstanceDTO rabbit = items.GetFirstItemInstanceFromItemDefId(SimDataDefinition.characterBaseValue + 2);
+				ItemInstanceDTO sword = items.GetFirstItemInstanceFromItemDefId(TalismanA), shield = items.GetFirstItemInstanceFromItemDefId(TalismanB);
 
-				inventory.client.BeginInventoryManagement();
-				Assert.True(inventory.client.SwapTalismans(hero.id, a.id, b.id, 101));
-				server.Run(inventory.client.EndInventoryManagement().Execute(10f));
+				game.Client.InventoryClient.SimDataManager = game.Server.Data;
+				game.Client.InventoryClient.BeginInventoryManagement();
+				Assert.True(game.Client.InventoryClient.EquipTalisman(rabbit.id, sword.id, 101));
+				Assert.True(game.Client.InventoryClient.SwapTalismans(rabbit.id, sword.id, shield.id, 101));
+				Assert.Equal(ItemTxResultCodes.OK, StandInGame.Run(game.Client.InventoryClient.EndInventoryManagement()).Result);
 
-				Assert.Equal("/blackcomb-backend-service/blackcombItemTxUpdate", server.path);
-				BlackcombItemTxUpdateRequest sent = JSON.Load(server.body).Make<BlackcombItemTxUpdateRequest>();
-				Dictionary<long, long[]> places = new Dictionary<long, long[]>();
-				foreach (ItemTxCommandDTO command in sent.Commands)
-				{
-					Assert.Equal("MoveItemToSlotAndSequence", command.Type);
-					ItemTxCommandMoveItemToSlotAndSequence move = JSON.Load(command.Data).Make<ItemTxCommandMoveItemToSlotAndSequence>();
-					places[move.ItemInstanceId] = new[] { move.SlotId, move.SlotSequence };
-				}
-				Assert.Equal(new long[] { 101, 4 }, places[b.id]);
-				Assert.Equal(1003, places[a.id][0]);
-				Assert.True(string.IsNullOrEmpty(inventory.client.Error));
-				Assert.Same(b, inventory.items.GetItemInstanceFromSlotSequence(101, 4));
+				ItemInstanceDTO kept = game.Server.Player.Items.Find(i => i.id == shield.id), back = game.Server.Player.Items.Find(i => i.id == sword.id);
+				Assert.Equal(new long[] { 101, rabbit.itemSlotSequence }, new[] { kept.itemSlot_id.Value, kept.itemSlotSequence });
+				Assert.Equal(1003, back.itemSlot_id);
+				Assert.Same(items.GetItemInstanceByItemId(shield.id), items.GetItemInstanceFromSlotSequence(101, rabbit.itemSlotSequence));
 			}
 		}
 	}
