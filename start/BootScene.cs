@@ -90,7 +90,8 @@ namespace Start
 		// set on them (by the field or the button's tag): a talisman's info panel is made of decorators, one for each part
 		// of it; the one of an equipped talisman offers to remove it, the other to equip or swap it; the slot expansion's
 		// two price buttons show their prices; the sacrifice's button is on only for a sacrifice worth its lowest tier; a
-		// fragment's element shows a fragment's view, and the fragments' claim and convert buttons show their states.
+		// fragment's element shows a fragment's view, and the fragments' claim and convert buttons show their states; the
+		// home screen's legendary starter pack button shows the large pack.
 		private static readonly Dictionary<string, string[]> Holds = new Dictionary<string, string[]>
 		{
 			{ "TalismanPanel.equippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "EquippedTalismanButtonDecorator" } },
@@ -103,6 +104,7 @@ namespace Start
 		private static readonly Dictionary<string, object[]> HeldValues = new Dictionary<string, object[]>
 		{
 			{ "TalismanPanel.equippedTalismanPanel", new object[] { "PanelForEquipped", true } },
+			{ "HomeScreenWidgetTable.legendaryStarterPackBtn", new object[] { "offerType", StarterPackOfferButton.OfferType.LARGE_STARTER_PACK } },
 		};
 
 		// Objects a prefab holds inactive until the code shows them: a character's inventory tabs (none shows at first).
