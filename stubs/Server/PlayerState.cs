@@ -41,6 +41,9 @@ namespace StandInServer
 
 		private static long nextUserId = 1000;
 
+		// The story quests' gameplay mode, under the name the client's TeamDecksManager gives it.
+		public static readonly string CampaignMode = online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("", 7952);
+
 		public string UserId;
 		public string SessionToken;
 		public string AccountSecret;
@@ -345,7 +348,7 @@ namespace StandInServer
 			};
 			response.challengeResponse = Challenges;
 			// A mode's decks until the player saves them: the new player's team first, then empty decks.
-			foreach (string mode in new[] { BlackcombGameplayMode.CAMPAIGN, BlackcombGameplayMode.PVP_OFFENSE, BlackcombGameplayMode.PVP_DEFENSE })
+			foreach (string mode in new[] { CampaignMode, BlackcombGameplayMode.PVP_OFFENSE, BlackcombGameplayMode.PVP_DEFENSE })
 			{
 				if (!response.teamDecksResponse.teamDecksByGameplayMode.ContainsKey(mode))
 				{
