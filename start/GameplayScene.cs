@@ -143,7 +143,8 @@ namespace Start
 
 		private static void Make(Scene scene)
 		{
-			if (scene.name != SceneIDs.GAMEPLAY_SCENE)
+			// The battle's scene, and the async PvP battle's (the game names it so).
+			if (scene.name != SceneIDs.GAMEPLAY_SCENE && scene.name != GARLETORDebug.Concatenate("re", "leaseec", "hos"))
 				return;
 			var objects = new List<GameObject>();
 			var components = new List<Component>();
