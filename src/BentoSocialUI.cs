@@ -32,22 +32,32 @@ public static class BentoSocialUI
 
 	public static GenericPopupOne PopupOneButton()
 	{
-		return PushScreen<GenericPopupOne>();
+		return Popup<GenericPopupOne>();
 	}
 
 	public static GenericPopupTwo PopupTwoButton()
 	{
-		return PushScreen<GenericPopupTwo>();
+		return Popup<GenericPopupTwo>();
 	}
 
 	public static GenericPopupThree PopupOneButtonWithTitle()
 	{
-		return PushScreen<GenericPopupThree>();
+		return Popup<GenericPopupThree>();
 	}
 
 	public static GenericPopupFour PopupOneButtonWithPicture()
 	{
-		return PushScreen<GenericPopupFour>();
+		return Popup<GenericPopupFour>();
+	}
+
+	// A popup answers the call the loading screen covered: the loading screen closes first (as the login flow's dialogs do).
+	private static T Popup<T>() where T : UIScreen
+	{
+		if (ScreenManager.Instance.GetTopScreen() is BentoLoadingScreen)
+		{
+			ScreenManager.Instance.PopScreen<BentoLoadingScreen>();
+		}
+		return PushScreen<T>();
 	}
 
 	// The player has logged in: Bento's screens close (the sign-in screen and those it opened).

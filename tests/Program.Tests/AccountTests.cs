@@ -146,7 +146,8 @@ namespace Program.Tests
 
 				Login(screen, email, password, "ana@example.com", "Wrong1234", () => ScreenManager.Instance.GetTopScreen() is GenericPopupThree);
 				Assert.Null(accounts.LoginUserId);
-				ScreenManager.Instance.PopAllScreensAbove(screen);
+				ScreenManager.Instance.PopScreen();
+				Assert.Same(screen, ScreenManager.Instance.GetTopScreen());
 
 				Login(screen, email, password, "ana@example.com", "Secret123", () => accounts.LoginUserId != null);
 				Assert.Equal(game.Server.Player.UserId, accounts.LoginUserId);
