@@ -21,7 +21,8 @@ namespace Start
 			// The reset's own object carries a name that the reset keeps (the game's hidden name, not decoded).
 			new[] { online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("", 9887), "DordaLia.DordaLiaReset" },
 			new[] { "AudioManager", "PathologicalGames.SpawnPool", "AudioManager" },
-			new[] { "BlackMultiplayer", "BlackMultiplayer" },
+			// The multiplayer with the real-time transport it takes (GetComponentInChildren).
+			new[] { "BlackMultiplayer", "BlackMultiplayer", "GARLETOR.SkyNet.SkyNetPhoton" },
 			new[] { "SkyNetManager", "GARLETOR.SkyNet.SkyNetManager" },
 			new[] { "MatchClientManager", "MatchClientManager" },
 			new[] { "APVPMatchManager", "APVPMatchManager" },
@@ -347,6 +348,13 @@ namespace Start
 			{
 				Take = (holder, type) =>
 				{
+					// A child the script copies is a list's template item: the prefab holds one.
+					if (holder is Copy && ((Copy)holder).Of is Children)
+					{
+						holder = ((Copy)holder).Of;
+						if (((Children)holder).Of.childCount == 0)
+							Child(((Children)holder).Of, "Item", false);
+					}
 					if (holder is Children && Takeable(type))
 					{
 						foreach (Transform child in ((Children)holder).Of)

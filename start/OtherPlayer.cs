@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using GARLETOR.SkyNet;
 using online.common.services.invitation;
 using StandInServer;
 using UnityEngine;
@@ -9,12 +10,13 @@ namespace Start
 	/// <summary>
 	/// Another player of the game on their own device: one of the server stand-in's other users (by user id), whose
 	/// actions reach the server as done from that device (an invitation to the player, the answer to the player's
-	/// invitation), and who chats through a chat client made as the game makes its own. The player's game learns
-	/// of the server's side at its next start call, and gets chat messages as they come.
+	/// invitation), who chats through a chat client made as the game makes its own, and who joins the player's
+	/// real-time match through a SkyNet manager and Photon transport of its own. The player's game learns of the server's
+	/// side at its next start call, and gets chat messages and the match's messages as they come.
 	/// </summary>
 	public static class OtherPlayer
 	{
-		public const string Commands = "as USERID invite | accept | reject | say TEXT";
+		public const string Commands = "as USERID invite | accept | reject | say TEXT | join [ROOM]";
 
 		public static GameServer Server;
 
@@ -40,6 +42,12 @@ namespace Start
 					return true;
 				case "say":
 					Say(words[0], text);
+					return true;
+				case "join":
+					GameServer.Rival rival = Server.Rivals.Find(r => r.UserId == userId);
+					if (rival == null)
+						return false;
+					Join(rival, text);
 					return true;
 			}
 			return false;
@@ -71,6 +79,32 @@ namespace Start
 				send();
 			else
 				device.ChatClient.OnChatReady += send;
+		}
+	
+		// The device joins the player's room (the one named, else any) and plays the guest's part of the game's matchmaking:
+		// it acknowledges the host's seed and answers the host's party with its own team (as the server holds it).
+		private static void Join(GameServer.Rival rival, string room)
+		{
+			string userId = rival.UserId.ToString();
+			GameObject device = new GameObject(userId + "'s SkyNetManager");
+			SkyNetManager skyNet = device.AddComponent<SkyNetManager>();
+			SkyNetPhoton photon = device.AddComponent<SkyNetPhoton>();
+			photon.PeerName = rival.Name;
+			skyNet.Init(photon);
+			MatchmakeMessageSender sender = new MatchmakeMessageSender(skyNet);
+			skyNet.OnConnected += () => skyNet.Join(room.Length > 0 ? room : null);
+			skyNet.OnRoomJoined += () => Report(userId, "joins the room " + skyNet.GetRoom().Id, true);
+			skyNet.OnRoomJoinedFailure += () => Report(userId, "joins a room", false);
+			skyNet.OnDataReceived += (code, content, peerId) =>
+			{
+				if (code == (byte)MatchmakeMessageHandler.MatchmakeCode.SeedSet)
+					sender.SendSeedAck();
+				else if (code == (byte)MatchmakeMessageHandler.MatchmakeCode.SetPlayerFormation)
+					sender.SendCharacter(rival.Team);
+				else if (code == (byte)MatchmakeMessageHandler.MatchmakeCode.StartRound)
+					Report(userId, "is told to prepare the game", true);
+			};
+			skyNet.Connect();
 		}
 	}
 }
