@@ -97,6 +97,7 @@ namespace StandInServer
 				{ "/blackcombRemoveRelation", RemoveRelations },
 				{ "/blackcombRecommendedFriends", RecommendedFriends },
 				{ "/social/reportFriends", ReportFriends },
+				{ "/blackcombRemoteInspect", RemoteInspect },
 			};
 		}
 

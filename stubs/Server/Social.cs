@@ -1,9 +1,11 @@
 // Stand-in for the game's server: the player's friends (relations by type), the pending invitations between the player
-// and the server's other users (its rivals), and the gifts sent to and by the player; the users it recommends and finds.
+// and the server's other users (its rivals), and the gifts sent to and by the player; the users it recommends and finds,
+// and their characters for the player to inspect.
 // What the other users do reaches the server as done from their own devices (Invite, Answer, Gift).
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using blackcomb.common.services.inspect;
 using blackcomb.common.services.inventory;
 using blackcomb.common.services.players;
 using blackcomb.common.services.relation;
@@ -55,11 +57,7 @@ namespace StandInServer
 			{
 				return null;
 			}
-			string repCharacter = JSON.Dump(rival.Team.assignedEddies.Take(1).Select(eddie => new InventoryItemSummaryDto
-			{
-				itemInstance_id = rival.UserId + "01", itemDef_id = eddie.characterDefId.ToString(), quantity = "1", level = eddie.level.ToString(),
-				itemSlot_id = SlotId.CHARACTERS.ToString(), itemSlotSequence = "1", meta = "{}"
-			}).ToArray(), EncodeOptions.NoTypeHints | EncodeOptions.IncludePublicProperties);
+			string repCharacter = JSON.Dump(Characters(rival).Take(1).ToArray(), EncodeOptions.NoTypeHints | EncodeOptions.IncludePublicProperties);
 			return new UserDTO
 			{
 				id = rival.UserId.ToString(), username = rival.Name, displayName = rival.Name,
@@ -68,6 +66,31 @@ namespace StandInServer
 					{ UserMetaKeys.PLAYER_LASTPLAYED, DateTime.UtcNow.ToString("o") }, { UserMetaKeys.PLAYER_LEVEL, rival.Level.ToString() },
 					{ SlotTypeDefinitions.CHARACTER_SLOT, repCharacter }, { AuthenticatePhotonClientResponse.StopAllConnections("", 5777), repCharacter }
 				}
+			};
+		}
+
+		// Another user's characters, as others see them: the team's characters in the character slot, the first standing for
+		// the user.
+		private static IEnumerable<InventoryItemSummaryDto> Characters(Rival rival)
+		{
+			return rival.Team.assignedEddies.Concat(rival.Team.assignedAllies).Select((character, i) => new InventoryItemSummaryDto
+			{
+				itemInstance_id = rival.UserId + (i + 1).ToString("00"), itemDef_id = character.characterDefId.ToString(), quantity = "1", level = character.level.ToString(),
+				itemSlot_id = SlotId.CHARACTERS.ToString(), itemSlotSequence = (i + 1).ToString(), meta = "{}"
+			});
+		}
+
+		// The player inspects another user: that user's characters.
+		private object RemoteInspect(Route route, object request, object response)
+		{
+			long userId = ((BlackcombRemoteInspectRequest)request).remoteUserId;
+			Rival rival = Rivals.FirstOrDefault(r => r.UserId == userId);
+			return new BlackcombRemoteInspectResponse
+			{
+				result = rival != null ? BlackcombRemoteInspectResponse.Result.SUCCESS : BlackcombRemoteInspectResponse.Result.FAILURE_REMOTE_INSPECT_NO_INSTANCES_FOUND,
+				remoteUserId = userId,
+				remoteItemSummaries = rival != null ? Characters(rival).ToArray() : new InventoryItemSummaryDto[0],
+				remoteUserInfo = OtherUser(userId)
 			};
 		}
 

@@ -34,7 +34,7 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void InvitationsAnsweredOnBothSidesMakeTroopersAndTheFriendsListRecommendsSearchesAndLetsATrooperGo()
+		public void InvitationsAnsweredOnBothSidesMakeTroopersAndTheFriendsListRecommendsFindsInspectsAndLetsATrooperGo()
 		{
 			using (StandInGame game = new StandInGame())
 			{
@@ -66,6 +66,8 @@ namespace Program.Tests
 				friends.SearchFriendByText(game.Server.Rivals[3].Name);
 				StandInGame.RunUntil(() => searched);
 				Assert.Equal("2004", friends.searchResults.Single().id);
+				StandInGame.Run(game.Client.RemoteInspectClient.RequestRemoteInspect(2004));
+				Assert.Equal(game.Server.Rivals[3].Team.assignedEddies[0].characterDefId, game.Client.RemoteInspectClient.GetRemotePlayerWithId(2004).characters[0].characterData.ItemDef_Id);
 			}
 		}
 
