@@ -21,7 +21,8 @@ namespace Start
 			// The reset's own object carries a name that the reset keeps (the game's hidden name, not decoded).
 			new[] { online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("", 9887), "DordaLia.DordaLiaReset" },
 			new[] { "AudioManager", "PathologicalGames.SpawnPool", "AudioManager" },
-			new[] { "BlackMultiplayer", "BlackMultiplayer" },
+			// The multiplayer with the real-time transport it takes (GetComponentInChildren).
+			new[] { "BlackMultiplayer", "BlackMultiplayer", "GARLETOR.SkyNet.SkyNetPhoton" },
 			new[] { "SkyNetManager", "GARLETOR.SkyNet.SkyNetManager" },
 			new[] { "MatchClientManager", "MatchClientManager" },
 			new[] { "APVPMatchManager", "APVPMatchManager" },
@@ -89,7 +90,8 @@ namespace Start
 		// The components a prefab's object holds that no script names (a panel finds them by what they do), and the values
 		// set on them (by the field or the button's tag): a talisman's info panel is made of decorators, one for each part
 		// of it; the one of an equipped talisman offers to remove it, the other to equip or swap it; the slot expansion's
-		// two price buttons show their prices; the sacrifice's button is on only for a sacrifice worth its lowest tier; the
+		// two price buttons show their prices; the sacrifice's button is on only for a sacrifice worth its lowest tier; a
+		// fragment's element shows a fragment's view, and the fragments' claim and convert buttons show their states; the
 		// home screen's legendary starter pack button shows the large pack.
 		private static readonly Dictionary<string, string[]> Holds = new Dictionary<string, string[]>
 		{
@@ -97,6 +99,8 @@ namespace Start
 			{ "TalismanPanel.unEquippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "UnequippedTalismanButtonDecorator" } },
 			{ "ExpandSlotScreen.Price_1", new[] { "SlotExpansionPriceButton" } }, { "ExpandSlotScreen.Price_2", new[] { "SlotExpansionPriceButton" } },
 			{ "SacrificeScreen.Sacrifice_Btn", new[] { "SetButtonStateFromSacrificeValue" } },
+			{ "FragmentListElement.viewPrefab", new[] { "FragmentView" } },
+			{ "FragmentInventoryScreen.claimButton", new[] { "StateCollection" } }, { "FragmentInventoryScreen.convertButton", new[] { "StateCollection" } },
 		};
 		private static readonly Dictionary<string, object[]> HeldValues = new Dictionary<string, object[]>
 		{
@@ -131,8 +135,8 @@ namespace Start
 
 		// The children a script's object holds in its prefab (name, the class of the component it holds or "", and
 		// "field=value" set on that component or ""); where the object shows states (a StateCollection), they are its
-		// states, inactive until set: the PvP screen's tabs, the PvP lists' elements' states; a PvP team's slots, in the
-		// party's order (three eddies, three allies); a PvP reward's item (its second child).
+		// states, inactive until set: the PvP screen's tabs, the PvP lists' elements' states; a PvP team's and a team panel's
+		// slots, in the party's order (three eddies, three allies); a PvP reward's item (its second child).
 		private static readonly Dictionary<string, string[]> PrefabChildren = new Dictionary<string, string[]>
 		{
 			{ "PvpScreen", new[] { "Matchup", "MatchupPanel", "", "Defense", "DefensePanel", "", "Ranking", "RankingPanel", "", "Rewards", "RewardsPanel", "" } },
@@ -142,6 +146,8 @@ namespace Start
 			{ "PvpRewardViewElement", new[] { "Background", "", "", "ItemView", "ItemView", "" } },
 			{ "PvpTeamView", new[] { "Eddie1", "PvpTeamSlot", "slotType=Eddie", "Eddie2", "PvpTeamSlot", "slotType=Eddie", "Eddie3", "PvpTeamSlot", "slotType=Eddie",
 				"Ally1", "PvpTeamSlot", "", "Ally2", "PvpTeamSlot", "", "Ally3", "PvpTeamSlot", "" } },
+			{ "TeamPanel", new[] { "TeamSlot0", "TeamSlot", "slotType=Eddie", "TeamSlot1", "TeamSlot", "slotType=Eddie", "TeamSlot2", "TeamSlot", "slotType=Eddie",
+				"TeamSlot3", "TeamSlot", "", "TeamSlot4", "TeamSlot", "", "TeamSlot5", "TeamSlot", "" } },
 		};
 
 		// The audio manager's table of the screens' music (its prefab's list): the landing screen's first; the clips are blank
@@ -282,13 +288,6 @@ namespace Start
 		internal static void Wire(Component component, int depth)
 		{
 			Assembly game = typeof(GameLoader).Assembly;
-			// A team panel holds its six slots, in the team deck's order: three for Eddies, then three for allies.
-			for (int i = 0; component is TeamPanel && i < 6; i++)
-			{
-				Component slot = Part(Child(component, "TeamSlot" + i, false), typeof(TeamSlot), depth);
-				if (i < 3)
-					typeof(TeamSlot).GetField("slotType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(slot, Lornetro.SimAgentTypes.Eddie);
-			}
 			// A compound tween plays its tweens over time: the prefab's holds one (of NGUI's default second).
 			CompoundTween compound = component as CompoundTween;
 			if (compound != null && compound.segments.Count == 0)
@@ -309,6 +308,13 @@ namespace Start
 					if (field.IsInitOnly || !(ragTag != null || field.IsPublic || field.IsDefined(typeof(SerializeField), true)) || field.GetValue(component) != null)
 						continue;
 					Type type = field.FieldType;
+					// An abstract widget or tween of NGUI's is one of its kinds (a sprite, a tween of alpha...).
+					if (type.IsAbstract && typeof(Component).IsAssignableFrom(type) && type.Assembly != game)
+					{
+						Type[] kinds = Array.FindAll(type.Assembly.GetTypes(), kind => type.IsAssignableFrom(kind) && !kind.IsAbstract);
+						Array.Sort(kinds, (a, b) => string.CompareOrdinal(a.Name, b.Name));
+						type = kinds.Length > 0 ? kinds[0] : type;
+					}
 					// A screen is the screen manager's to make, not a part of another's prefab.
 					if (typeof(UIScreen).IsAssignableFrom(type))
 						continue;
@@ -343,9 +349,9 @@ namespace Start
 						}
 					}
 					string[] held;
-					if (value is Component && Holds.TryGetValue(t.Name + "." + field.Name, out held))
+					if ((value is Component || value is GameObject) && Holds.TryGetValue(t.Name + "." + field.Name, out held))
 						foreach (string part in held)
-							Part(((Component)value).gameObject, GameType(part), depth);
+							Part(value is Component ? ((Component)value).gameObject : (GameObject)value, GameType(part), depth);
 					object[] set;
 					if (value != null && HeldValues.TryGetValue(t.Name + "." + field.Name, out set))
 						value.GetType().GetField((string)set[0]).SetValue(value, set[1]);
@@ -379,6 +385,13 @@ namespace Start
 			{
 				Take = (holder, type) =>
 				{
+					// A child the script copies is a list's template item: the prefab holds one.
+					if (holder is Copy && ((Copy)holder).Of is Children)
+					{
+						holder = ((Copy)holder).Of;
+						if (((Children)holder).Of.childCount == 0)
+							Child(((Children)holder).Of, "Item", false);
+					}
 					if (holder is Children && Takeable(type))
 					{
 						foreach (Transform child in ((Children)holder).Of)
@@ -399,10 +412,11 @@ namespace Start
 				},
 				Indexed = (list, index) =>
 				{
-					// A serialized array or list the script reads at a fixed index holds that many.
+					// A serialized array or list the script reads at a fixed index holds that many (a public one may be the
+					// script's own, filled as it runs).
 					for (Type owner = component.GetType(); owner != null && owner.Assembly == game; owner = owner.BaseType)
 						foreach (FieldInfo field in owner.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-							if (field.GetValue(component) == list && index >= 0 && index < 10 && (field.IsPublic || field.IsDefined(typeof(SerializeField), true))
+							if (field.GetValue(component) == list && index >= 0 && index < 10 && field.IsDefined(typeof(SerializeField), true)
 								&& (list.GetType().IsArray ? list.GetType().GetElementType() : list.GetType().GetGenericArguments()[0]) is Type element
 								&& (element == typeof(GameObject) || Takeable(element)))
 								Fill((System.Collections.IList)list, component, field, index + 1, depth);
@@ -492,6 +506,15 @@ namespace Start
 
 		private static readonly Copy Spawned = new Copy();
 
+		// A component a script takes from the children of one of the prefab's objects: the prefab holds it unless the script
+		// checks it for null (a part that may not be there).
+		private class Maybe
+		{
+			public object Holder;
+			public Type Type;
+			public bool Checked;
+		}
+
 		// Any of a transform's children (GetChild, foreach).
 		private class Children
 		{
@@ -529,6 +552,7 @@ namespace Start
 					stack.RemoveAt(stack.Count - 1);
 				return top;
 			};
+			var maybes = new List<Maybe>();
 			for (int at = 0; at < il.Length;)
 			{
 				System.Reflection.Emit.OpCode op;
@@ -615,7 +639,11 @@ namespace Start
 							result = gameObject.GetComponentInChildren(type, true);
 						if (called.Name == "GetComponent" || given[0] is Copy || given[0] is Children)
 							result = result ?? reader.Take(given[0], type);
+						else if (result == null && gameObject != null)
+							maybes.Add((Maybe)(result = new Maybe { Holder = given[0], Type = type }));
 					}
+					else if ((called.Name == "op_Equality" || called.Name == "op_Inequality" || called.Name == "op_Implicit") && Array.Exists(given, g => g is Maybe))
+						Array.ForEach(given, g => { if (g is Maybe) ((Maybe)g).Checked = true; });
 					else if (called.Name == "get_Item" && given.Length == 2 && given[0] is System.Collections.IList && given[1] is int)
 						reader.Indexed(given[0], (int)given[1]);
 					else if ((called.Name == "GetEnumerator" || called.Name == "GetChild") && given[0] is Transform)
@@ -656,7 +684,8 @@ namespace Start
 				{
 					string pops = op.StackBehaviourPop.ToString(), pushes = op.StackBehaviourPush.ToString();
 					for (int i = pops == "Pop0" || pops == "Varpop" ? 0 : pops.Split('_').Length; i > 0; i--)
-						pop();
+						if (pop() is Maybe tested && op.FlowControl == System.Reflection.Emit.FlowControl.Cond_Branch)
+							tested.Checked = true;
 					for (int i = pushes == "Push0" || pushes == "Varpush" ? 0 : pushes.Split('_').Length; i > 0; i--)
 						stack.Add(null);
 				}
@@ -673,6 +702,9 @@ namespace Start
 				}
 				at = next;
 			}
+			foreach (Maybe maybe in maybes)
+				if (!maybe.Checked)
+					reader.Take(maybe.Holder, maybe.Type);
 		}
 
 		private static bool Takeable(Type type)
@@ -686,9 +718,9 @@ namespace Start
 			Component part = child.GetComponent(type);
 			if (part == null)
 			{
-				// The first script of an object below a prefab's own (a tagged one too: a screen's panel) binds its tagged
-				// members in its own object, as the assembler of its prefab does.
-				if (depth >= 0 && Array.TrueForAll(child.GetComponents<MonoBehaviour>(), script => script is RagTag) && Tagged(type))
+				// The first script of an object below a prefab's own (its tag aside: a screen's tagged panel) binds its tagged
+				// members in its own object, as the assembler of its prefab does (a screen binds its own when it initialises).
+				if (depth >= 0 && !typeof(UIScreen).IsAssignableFrom(type) && Array.TrueForAll(child.GetComponents<MonoBehaviour>(), script => script is RagTag) && Tagged(type))
 					child.AddComponent<RagTagAssembler>();
 				Component[] before = child.GetComponents<Component>();
 				part = child.AddComponent(type);
@@ -799,7 +831,8 @@ namespace Start
 				}
 			}
 			Part(map, typeof(LocationManager), 0);
-			Part(map, typeof(MapController), 0);
+			// Its controller finds its camera among the map's objects.
+			map.AddComponent<MapController>();
 			return map;
 		}
 

@@ -98,6 +98,7 @@ namespace StandInServer
 				{ "/blackcombRemoveRelation", RemoveRelations },
 				{ "/blackcombRecommendedFriends", RecommendedFriends },
 				{ "/social/reportFriends", ReportFriends },
+				{ "/blackcombRemoteInspect", RemoteInspect },
 			};
 		}
 
