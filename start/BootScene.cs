@@ -25,6 +25,8 @@ namespace Start
 			new[] { "SkyNetManager", "GARLETOR.SkyNet.SkyNetManager" },
 			new[] { "MatchClientManager", "MatchClientManager" },
 			new[] { "APVPMatchManager", "APVPMatchManager" },
+			// The challenges screen hooks onto the challenges manager as it opens, so the manager is there before it.
+			new[] { "ChallengesManager", "ChallengesManager" },
 			new[] { "BlackcombTutorialManager", "BlackcombTutorialManager" },
 			new[] { "BlackcombScreenManager", "BlackcombScreenManager" },
 			// The screens live under the UI's root.
@@ -61,7 +63,8 @@ namespace Start
 		// a character's basic info has a star for each star level (five at most) and its talisman panel a slot for each of
 		// its six talisman slots and one for each set effect they can make (three sets of two); the evolve panel shows the
 		// item and its evolution side by side, with up to three ingredients; a quest's three objectives; the battle's
-		// swapper has an avatar for each of the team's three heroes.
+		// swapper has an avatar for each of the team's three heroes; the sacrifice's confirmation shows the characters of
+		// its five slots.
 		private static readonly Dictionary<string, int> Filled = new Dictionary<string, int>
 		{
 			{ "AudioManager.musicAudioSourceList", 2 },
@@ -70,6 +73,7 @@ namespace Start
 			{ "ObjectivesInfo.objectiveLabels", 3 }, { "ObjectivesInfo.objectiveStars", 3 },
 			{ "PlayerSwapper.playerSwapperElements", 3 },
 			{ "TalismanPanel.talismanSlots", 6 }, { "TalismanEffectPanel.talismanEffectSlot", 3 },
+			{ "ConfirmSacrificePopup.views", 5 }, { "ConfirmSacrificePopup.shardSprites", 5 },
 			{ "EvolvePanelWidget.characterViewContainer", 2 }, { "EvolvePanelWidget.talismanViewContainer", 2 }, { "EvolvePanelWidget.plusIcons", 2 },
 			{ "EvolvePanelWidget.echoSlots", 3 }, { "EvolvePanelWidget.echoLabel", 3 }, { "EvolvePanelWidget.echoNameLabel", 3 },
 			{ "EvolvePanelWidget.runeSlots", 3 }, { "EvolvePanelWidget.runeLabel", 3 }, { "EvolvePanelWidget.runeNameLabel", 3 },
@@ -83,12 +87,15 @@ namespace Start
 		};
 
 		// The components a prefab's object holds that no script names (a panel finds them by what they do), and the values
-		// set on them: a talisman's info panel is made of decorators, one for each part of it; the one of an equipped
-		// talisman offers to remove it, the other to equip or swap it.
+		// set on them (by the field or the button's tag): a talisman's info panel is made of decorators, one for each part
+		// of it; the one of an equipped talisman offers to remove it, the other to equip or swap it; the slot expansion's
+		// two price buttons show their prices; the sacrifice's button is on only for a sacrifice worth its lowest tier.
 		private static readonly Dictionary<string, string[]> Holds = new Dictionary<string, string[]>
 		{
 			{ "TalismanPanel.equippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "EquippedTalismanButtonDecorator" } },
 			{ "TalismanPanel.unEquippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "UnequippedTalismanButtonDecorator" } },
+			{ "ExpandSlotScreen.Price_1", new[] { "SlotExpansionPriceButton" } }, { "ExpandSlotScreen.Price_2", new[] { "SlotExpansionPriceButton" } },
+			{ "SacrificeScreen.Sacrifice_Btn", new[] { "SetButtonStateFromSacrificeValue" } },
 		};
 		private static readonly Dictionary<string, object[]> HeldValues = new Dictionary<string, object[]>
 		{
@@ -102,13 +109,37 @@ namespace Start
 		};
 
 		// Serialized numbers that a prefab sets where the code counts on them: a scrollable list lays out its cells one
-		// row (or column) deep, in cells of a size that shows a few of them at once, keeping one cell beyond its view.
+		// row (or column) deep, in cells of a size that shows a few of them at once, keeping one cell beyond its view; the
+		// level-up overlay hides itself.
 		private static readonly Dictionary<string, object> Values = new Dictionary<string, object>
 		{
 			{ "ScrollableList.rowColumnCount", 1 },
 			{ "ScrollableList.cellWidth", 200f },
 			{ "ScrollableList.cellHeight", 200f },
 			{ "ScrollableList.listCacheElements", 1 },
+			{ "GameLevelUpScreen.timeToAutoHide", 3f },
+		};
+
+		// Values a prefab sets on the part a field holds (Class.field.field): the PvP rewards list holds the division rewards.
+		private static readonly Dictionary<string, object> PartValues = new Dictionary<string, object>
+		{
+			{ "RewardsPanel.scrollableList.poolName", "UI_Pool" },
+			{ "RewardsPanel.scrollableList.prefabName", "PvpRewardsListElement" },
+		};
+
+		// The children a script's object holds in its prefab (name, the class of the component it holds or "", and
+		// "field=value" set on that component or ""); where the object shows states (a StateCollection), they are its
+		// states, inactive until set: the PvP screen's tabs, the PvP lists' elements' states; a PvP team's slots, in the
+		// party's order (three eddies, three allies); a PvP reward's item (its second child).
+		private static readonly Dictionary<string, string[]> PrefabChildren = new Dictionary<string, string[]>
+		{
+			{ "PvpScreen", new[] { "Matchup", "MatchupPanel", "", "Defense", "DefensePanel", "", "Ranking", "RankingPanel", "", "Rewards", "RewardsPanel", "" } },
+			{ "PvpMatchupListElement", new[] { "active", "", "", "nobattles", "", "", "attacked", "", "" } },
+			{ "PvpRankingListElement", new[] { "rank_mode_special", "", "", "rank_mode_normal", "", "" } },
+			{ "PvpRewardsListElement", new[] { "highlighted", "", "" } },
+			{ "PvpRewardViewElement", new[] { "Background", "", "", "ItemView", "ItemView", "" } },
+			{ "PvpTeamView", new[] { "Eddie1", "PvpTeamSlot", "slotType=Eddie", "Eddie2", "PvpTeamSlot", "slotType=Eddie", "Eddie3", "PvpTeamSlot", "slotType=Eddie",
+				"Ally1", "PvpTeamSlot", "", "Ally2", "PvpTeamSlot", "", "Ally3", "PvpTeamSlot", "" } },
 		};
 
 		// The audio manager's table of the screens' music (its prefab's list): the landing screen's first; the clips are blank
@@ -301,6 +332,9 @@ namespace Start
 						value = Activator.CreateInstance(type);
 					if (value != null)
 						field.SetValue(component, value);
+					foreach (KeyValuePair<string, object> preset in PartValues)
+						if (value is Component && preset.Key.StartsWith(t.Name + "." + field.Name + "."))
+							value.GetType().GetField(preset.Key.Substring(t.Name.Length + field.Name.Length + 2), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(value, preset.Value);
 					if (value is GameObject && Inactive.Contains(t.Name + "." + field.Name))
 						((GameObject)value).SetActive(false);
 					if (value is TabsItems && Tabs.TryGetValue(t.Name + "." + field.Name, out count))
@@ -324,7 +358,13 @@ namespace Start
 				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					foreach (RagTagButtonAttribute button in method.GetCustomAttributes<RagTagButtonAttribute>())
-						Part(Child(component, button.Tag, true), typeof(UIButton), depth);
+					{
+						GameObject pressed = Part(Child(component, button.Tag, true), typeof(UIButton), depth).gameObject;
+						string[] held;
+						if (Holds.TryGetValue(t.Name + "." + button.Tag, out held))
+							foreach (string part in held)
+								Part(pressed, GameType(part), depth);
+					}
 					foreach (RagTagEventAttribute trigger in method.GetCustomAttributes<RagTagEventAttribute>())
 						Part(Child(component, trigger.Tag, true), trigger.ComponentType, depth);
 				}
@@ -383,6 +423,30 @@ namespace Start
 						var args = new object[method.GetParameters().Length + 1];
 						args[0] = component;
 						Walk(method, args, reader, 0);
+					}
+				}
+			AddChildren(component, component.GetType().Name, depth);
+		}
+
+		private static void AddChildren(Component holder, string key, int depth)
+		{
+			string[] children;
+			if (PrefabChildren.TryGetValue(key, out children))
+				for (int i = 0; i < children.Length; i += 3)
+				{
+					GameObject child = Child(holder, children[i], false);
+					StateCollection states = holder.GetComponent<StateCollection>();
+					if (states != null)
+					{
+						child.SetActive(false);
+						states.states.Add(child);
+					}
+					Component part = children[i + 1].Length > 0 ? Part(child, GameType(children[i + 1]), depth) : null;
+					string[] set = children[i + 2].Split('=');
+					if (set.Length == 2)
+					{
+						FieldInfo field = part.GetType().GetField(set[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+						field.SetValue(part, Enum.Parse(field.FieldType, set[1]));
 					}
 				}
 		}
@@ -716,7 +780,11 @@ namespace Start
 				GameObject map = WorldMap(name);
 				if (map != null)
 					return map;
-				return type == typeof(GameObject) ? UnityEngine.StandIn.Assets.NewPrefab(name) : null;
+				if (type != typeof(GameObject))
+					return null;
+				GameObject plain = UnityEngine.StandIn.Assets.NewPrefab(name);
+				AddChildren(plain.transform, name, 0);
+				return plain;
 			}
 			if (typeof(TextAsset).IsAssignableFrom(type) || typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null)
 				return null;
@@ -748,6 +816,7 @@ namespace Start
 					GameObject node = new GameObject(location.name);
 					node.transform.SetParent(map.transform, false);
 					node.AddComponent<BoxCollider>();
+					node.AddComponent<Animator>();
 					Part(node, typeof(Location), 0);
 					typeof(Location).GetField("locatorNumber", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(node.GetComponent<Location>(), location.locator);
 				}
@@ -769,6 +838,21 @@ namespace Start
 				FieldInfo decorators = script.GetType().GetField("decorators");
 				if (decorators != null && decorators.FieldType == typeof(List<UIDecorator>))
 					decorators.SetValue(script, new List<UIDecorator>(gameObject.GetComponents<UIDecorator>()));
+			}
+			// A prefab's data context (UserDefContext...) shows its data in labels, one for each thing its label setter
+			// (SetLabelFromUserDef...) shows.
+			foreach (MonoBehaviour context in gameObject.GetComponents<MonoBehaviour>())
+			{
+				string data = context.GetType().Name;
+				Type setter = data.EndsWith("Context") ? GameType("SetLabelFrom" + data.Substring(0, data.Length - "Context".Length)) : null;
+				FieldInfo shown = setter == null ? null : Array.Find(setter.GetFields(), f => f.FieldType.IsEnum && f.DeclaringType == setter);
+				if (shown != null)
+					foreach (object value in Enum.GetValues(shown.FieldType))
+					{
+						GameObject label = Child(gameObject.transform, data.Substring(0, data.Length - "Context".Length) + "_" + value, false);
+						label.AddComponent<UILabel>();
+						shown.SetValue(Part(label, setter, 1), value);
+					}
 			}
 			return gameObject;
 		}
