@@ -718,9 +718,8 @@ namespace Start
 			Component part = child.GetComponent(type);
 			if (part == null)
 			{
-				// The first script of an object below a prefab's own (its tag aside: a screen's tagged panel) binds its tagged
-				// members in its own object, as the assembler of its prefab does (a screen binds its own when it initialises).
-				if (depth >= 0 && !typeof(UIScreen).IsAssignableFrom(type) && Array.TrueForAll(child.GetComponents<MonoBehaviour>(), script => script is RagTag) && Tagged(type))
+				// A part with tagged members of its own binds them in its own object, as the assembler of its prefab does.
+				if (!typeof(UIScreen).IsAssignableFrom(type) && child.GetComponent<UIScreen>() == null && child.GetComponent<RagTagCollection>() == null && Tagged(type))
 					child.AddComponent<RagTagAssembler>();
 				Component[] before = child.GetComponents<Component>();
 				part = child.AddComponent(type);
