@@ -46,5 +46,7 @@ public class GameplayInitializationManager : InitializationController
 	private void OnDestroy()
 	{
 		BlackcombServiceLocator.Unregister<BattleDialogManager>();
+		// The dialog manager also registered itself as the base class (the next battle registers its own).
+		BlackcombServiceLocator.Unregister<BaseDialogManager>();
 	}
 }

@@ -31,18 +31,26 @@ namespace Start
 		public static void Register()
 		{
 			SceneManager.Content = Make;
-			// The battle's results go on as the player taps them: a button of each screen's prefab sends it the message.
-			foreach (string[] screen in new[] { new[] { "GameRewardsScreen", "Progress" }, new[] { "BoxReceivedScreen", "Proceed" } })
+			// The battle's end and results go on as the player taps them: a button of each screen's prefab sends it its message
+			// (the killed screen's revive button is its retry button).
+			foreach (string[] screen in new[] { new[] { "GameRewardsScreen", "Progress_Btn", "Progress" }, new[] { "BoxReceivedScreen", "Proceed_Btn", "Proceed" },
+				new[] { "GameKilledScreen", "Revive_Btn", "OnReviveClicked", "Exit_Btn", "OnExitClicked" } })
 			{
 				UnityEngine.StandIn.Assets.Register(screen[0], () =>
 				{
 					GameObject prefab = BootScene.MakePrefab(screen[0], BootScene.GameType(screen[0]));
-					GameObject button = new GameObject(screen[1] + "_Btn");
-					button.transform.SetParent(prefab.transform, false);
-					button.AddComponent<UIButton>();
-					UIButtonMessage message = button.AddComponent<UIButtonMessage>();
-					message.target = prefab;
-					message.functionName = screen[1];
+					for (int i = 1; i < screen.Length; i += 2)
+					{
+						Transform retry = screen[i] == "Revive_Btn" ? prefab.transform.Find("retryButton") : null;
+						GameObject button = retry != null ? retry.gameObject : new GameObject();
+						button.name = screen[i];
+						button.transform.SetParent(prefab.transform, false);
+						if (button.GetComponent<UIButton>() == null)
+							button.AddComponent<UIButton>();
+						UIButtonMessage message = button.AddComponent<UIButtonMessage>();
+						message.target = prefab;
+						message.functionName = screen[i + 1];
+					}
 					return prefab;
 				});
 			}
