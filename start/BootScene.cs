@@ -21,13 +21,17 @@ namespace Start
 			// The reset's own object carries a name that the reset keeps (the game's hidden name, not decoded).
 			new[] { online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("", 9887), "DordaLia.DordaLiaReset" },
 			new[] { "AudioManager", "PathologicalGames.SpawnPool", "AudioManager" },
-			new[] { "BlackMultiplayer", "BlackMultiplayer" },
+			// The multiplayer with the real-time transport it takes (GetComponentInChildren).
+			new[] { "BlackMultiplayer", "BlackMultiplayer", "GARLETOR.SkyNet.SkyNetPhoton" },
 			new[] { "SkyNetManager", "GARLETOR.SkyNet.SkyNetManager" },
 			new[] { "MatchClientManager", "MatchClientManager" },
 			new[] { "APVPMatchManager", "APVPMatchManager" },
+			// The challenges screen hooks onto the challenges manager as it opens, so the manager is there before it.
+			new[] { "ChallengesManager", "ChallengesManager" },
 			new[] { "BlackcombTutorialManager", "BlackcombTutorialManager" },
 			new[] { "BlackcombScreenManager", "BlackcombScreenManager" },
-			new[] { "ScreenManager", "ScreenManager" },
+			// The screens live under the UI's root.
+			new[] { "ScreenManager", "UIRoot", "ScreenManager" },
 			// The landing screen waits, inactive, under the screen manager until the boot pushes it.
 			new[] { "ScreenManager/" + Loading.InitialLoadScreen, "LandingScreen" },
 			// The UI's event camera, which the debug console turns off while it is open.
@@ -57,9 +61,11 @@ namespace Start
 
 		// Serialized arrays and lists that the scene or a prefab fills, with as many parts as the code uses: the audio
 		// manager cross-fades between two music sources; a list's menu has a button for each sort parameter (three at most);
-		// a character's basic info has a star for each star level (five at most); the evolve panel shows the item and its
-		// evolution side by side, with up to three ingredients; a quest's three objectives; the battle's swapper has an
-		// avatar for each of the team's three heroes.
+		// a character's basic info has a star for each star level (five at most) and its talisman panel a slot for each of
+		// its six talisman slots and one for each set effect they can make (three sets of two); the evolve panel shows the
+		// item and its evolution side by side, with up to three ingredients; a quest's three objectives; the battle's
+		// swapper has an avatar for each of the team's three heroes; the sacrifice's confirmation shows the characters of
+		// its five slots.
 		private static readonly Dictionary<string, int> Filled = new Dictionary<string, int>
 		{
 			{ "AudioManager.musicAudioSourceList", 2 },
@@ -67,6 +73,8 @@ namespace Start
 			{ "PlayerBasicInfo.stars", InventoryTools.ITEM_MAX_STAR_LEVEL },
 			{ "ObjectivesInfo.objectiveLabels", 3 }, { "ObjectivesInfo.objectiveStars", 3 },
 			{ "PlayerSwapper.playerSwapperElements", 3 },
+			{ "TalismanPanel.talismanSlots", 6 }, { "TalismanEffectPanel.talismanEffectSlot", 3 },
+			{ "ConfirmSacrificePopup.views", 5 }, { "ConfirmSacrificePopup.shardSprites", 5 },
 			{ "EvolvePanelWidget.characterViewContainer", 2 }, { "EvolvePanelWidget.talismanViewContainer", 2 }, { "EvolvePanelWidget.plusIcons", 2 },
 			{ "EvolvePanelWidget.echoSlots", 3 }, { "EvolvePanelWidget.echoLabel", 3 }, { "EvolvePanelWidget.echoNameLabel", 3 },
 			{ "EvolvePanelWidget.runeSlots", 3 }, { "EvolvePanelWidget.runeLabel", 3 }, { "EvolvePanelWidget.runeNameLabel", 3 },
@@ -79,6 +87,27 @@ namespace Start
 			{ "EvolvePanelWidget.characterViews", 2 }, { "EvolvePanelWidget.talismanViews", 2 }, { "EvolvePanelWidget.echoesViews", 3 }, { "EvolvePanelWidget.runeViews", 3 },
 		};
 
+		// The components a prefab's object holds that no script names (a panel finds them by what they do), and the values
+		// set on them (by the field or the button's tag): a talisman's info panel is made of decorators, one for each part
+		// of it; the one of an equipped talisman offers to remove it, the other to equip or swap it; the slot expansion's
+		// two price buttons show their prices; the sacrifice's button is on only for a sacrifice worth its lowest tier; a
+		// fragment's element shows a fragment's view, and the fragments' claim and convert buttons show their states; the
+		// home screen's legendary starter pack button shows the large pack.
+		private static readonly Dictionary<string, string[]> Holds = new Dictionary<string, string[]>
+		{
+			{ "TalismanPanel.equippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "EquippedTalismanButtonDecorator" } },
+			{ "TalismanPanel.unEquippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "UnequippedTalismanButtonDecorator" } },
+			{ "ExpandSlotScreen.Price_1", new[] { "SlotExpansionPriceButton" } }, { "ExpandSlotScreen.Price_2", new[] { "SlotExpansionPriceButton" } },
+			{ "SacrificeScreen.Sacrifice_Btn", new[] { "SetButtonStateFromSacrificeValue" } },
+			{ "FragmentListElement.viewPrefab", new[] { "FragmentView" } },
+			{ "FragmentInventoryScreen.claimButton", new[] { "StateCollection" } }, { "FragmentInventoryScreen.convertButton", new[] { "StateCollection" } },
+		};
+		private static readonly Dictionary<string, object[]> HeldValues = new Dictionary<string, object[]>
+		{
+			{ "TalismanPanel.equippedTalismanPanel", new object[] { "PanelForEquipped", true } },
+			{ "HomeScreenWidgetTable.legendaryStarterPackBtn", new object[] { "offerType", StarterPackOfferButton.OfferType.LARGE_STARTER_PACK } },
+		};
+
 		// Objects a prefab holds inactive until the code shows them: a character's inventory tabs (none shows at first).
 		private static readonly HashSet<string> Inactive = new HashSet<string>
 		{
@@ -86,7 +115,8 @@ namespace Start
 		};
 
 		// Serialized numbers that a prefab sets where the code counts on them: a scrollable list lays out its cells one
-		// row (or column) deep, in cells of a size that shows a few of them at once; the level-up overlay hides itself.
+		// row (or column) deep, in cells of a size that shows a few of them at once, keeping one cell beyond its view; the
+		// level-up overlay hides itself.
 		private static readonly Dictionary<string, object> Values = new Dictionary<string, object>
 		{
 			{ "ScrollableList.rowColumnCount", 1 },
@@ -94,6 +124,30 @@ namespace Start
 			{ "ScrollableList.cellHeight", 200f },
 			{ "ScrollableList.listCacheElements", 1 },
 			{ "GameLevelUpScreen.timeToAutoHide", 3f },
+		};
+
+		// Values a prefab sets on the part a field holds (Class.field.field): the PvP rewards list holds the division rewards.
+		private static readonly Dictionary<string, object> PartValues = new Dictionary<string, object>
+		{
+			{ "RewardsPanel.scrollableList.poolName", "UI_Pool" },
+			{ "RewardsPanel.scrollableList.prefabName", "PvpRewardsListElement" },
+		};
+
+		// The children a script's object holds in its prefab (name, the class of the component it holds or "", and
+		// "field=value" set on that component or ""); where the object shows states (a StateCollection), they are its
+		// states, inactive until set: the PvP screen's tabs, the PvP lists' elements' states; a PvP team's and a team panel's
+		// slots, in the party's order (three eddies, three allies); a PvP reward's item (its second child).
+		private static readonly Dictionary<string, string[]> PrefabChildren = new Dictionary<string, string[]>
+		{
+			{ "PvpScreen", new[] { "Matchup", "MatchupPanel", "", "Defense", "DefensePanel", "", "Ranking", "RankingPanel", "", "Rewards", "RewardsPanel", "" } },
+			{ "PvpMatchupListElement", new[] { "active", "", "", "nobattles", "", "", "attacked", "", "" } },
+			{ "PvpRankingListElement", new[] { "rank_mode_special", "", "", "rank_mode_normal", "", "" } },
+			{ "PvpRewardsListElement", new[] { "highlighted", "", "" } },
+			{ "PvpRewardViewElement", new[] { "Background", "", "", "ItemView", "ItemView", "" } },
+			{ "PvpTeamView", new[] { "Eddie1", "PvpTeamSlot", "slotType=Eddie", "Eddie2", "PvpTeamSlot", "slotType=Eddie", "Eddie3", "PvpTeamSlot", "slotType=Eddie",
+				"Ally1", "PvpTeamSlot", "", "Ally2", "PvpTeamSlot", "", "Ally3", "PvpTeamSlot", "" } },
+			{ "TeamPanel", new[] { "TeamSlot0", "TeamSlot", "slotType=Eddie", "TeamSlot1", "TeamSlot", "slotType=Eddie", "TeamSlot2", "TeamSlot", "slotType=Eddie",
+				"TeamSlot3", "TeamSlot", "", "TeamSlot4", "TeamSlot", "", "TeamSlot5", "TeamSlot", "" } },
 		};
 
 		// The audio manager's table of the screens' music (its prefab's list): the landing screen's first; the clips are blank
@@ -106,13 +160,16 @@ namespace Start
 		};
 
 		// Prefabs that a field names and whose scripts the code picks by type (not GetComponent<T>): the store's tiles, each
-		// with the standard decorator that shows its item (its decorators) and the tile's script.
+		// with the standard decorator that shows its item (its decorators) and the tile's script; a starter pack's items,
+		// whose decorators (the standard one) show what the pack holds.
 		private static readonly Dictionary<string, string[]> PrefabParts = new Dictionary<string, string[]>
 		{
 			{ "StoreScreenPopulator.storeTileStamina", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemStamina" } },
 			{ "StoreScreenPopulator.storeTileIAP", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemIAP" } },
 			{ "StoreScreenPopulator.storeTileVC", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemVirtualCurrency" } },
 			{ "StoreScreenPopulator.storeTileIAPTimed", new[] { "TalviNia.Store.StandardDecorator", "TalviNia.Store.StoreItemIAPTimed" } },
+			{ "MoreInfoStarterPackScreen.bundleItemPrefab", new[] { "DecoratorCollection", "TalviNia.Store.StandardDecorator" } },
+			{ "MoreInfoLStarterPackScreen.bundleItemPrefab", new[] { "DecoratorCollection", "TalviNia.Store.StandardDecorator" } },
 		};
 
 		// Tab bars whose tabs the prefab holds (TabsItems.UpdateItems reads them), with as many tabs as the screen has
@@ -120,6 +177,14 @@ namespace Start
 		private static readonly Dictionary<string, int> Tabs = new Dictionary<string, int>
 		{
 			{ "DailyChallengesScreen.tabsItems", Enum.GetValues(typeof(TabTypeIndex)).Length },
+		};
+
+		// Objects that a prefab holds and that no script of it names (placed there by the prefab's maker), each with the
+		// components its children hold: the home screen's widgets for the new player's event calendar (a button with its
+		// label and picture) and for the interval reward.
+		private static readonly Dictionary<string, string[][]> Placed = new Dictionary<string, string[][]>
+		{
+			{ "HomeScreenWidgetTable", new[] { new[] { "EventRewardButton", "UILabel", "UITexture" }, new[] { "IntervalRewardButton" } } },
 		};
 
 		// The scene the game starts in, as BlackcombScreenManager names it.
@@ -223,13 +288,10 @@ namespace Start
 		internal static void Wire(Component component, int depth)
 		{
 			Assembly game = typeof(GameLoader).Assembly;
-			// A team panel holds its six slots, in the team deck's order: three for Eddies, then three for allies.
-			for (int i = 0; component is TeamPanel && i < 6; i++)
-			{
-				Component slot = Part(Child(component, "TeamSlot" + i, false), typeof(TeamSlot), depth);
-				if (i < 3)
-					typeof(TeamSlot).GetField("slotType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(slot, Lornetro.SimAgentTypes.Eddie);
-			}
+			// A compound tween plays its tweens over time: the prefab's holds one (of NGUI's default second).
+			CompoundTween compound = component as CompoundTween;
+			if (compound != null && compound.segments.Count == 0)
+				compound.segments.Add(new CompoundTween.Segment { tweens = new UITweener[] { (UITweener)Part(Child(component, "segment0", false), typeof(TweenPosition), depth) } });
 			for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
 			{
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -246,6 +308,13 @@ namespace Start
 					if (field.IsInitOnly || !(ragTag != null || field.IsPublic || field.IsDefined(typeof(SerializeField), true)) || field.GetValue(component) != null)
 						continue;
 					Type type = field.FieldType;
+					// An abstract widget or tween of NGUI's is one of its kinds (a sprite, a tween of alpha...).
+					if (type.IsAbstract && typeof(Component).IsAssignableFrom(type) && type.Assembly != game)
+					{
+						Type[] kinds = Array.FindAll(type.Assembly.GetTypes(), kind => type.IsAssignableFrom(kind) && !kind.IsAbstract);
+						Array.Sort(kinds, (a, b) => string.CompareOrdinal(a.Name, b.Name));
+						type = kinds.Length > 0 ? kinds[0] : type;
+					}
 					// A screen is the screen manager's to make, not a part of another's prefab.
 					if (typeof(UIScreen).IsAssignableFrom(type))
 						continue;
@@ -257,13 +326,16 @@ namespace Start
 					if (type == typeof(GameObject) && PrefabParts.TryGetValue(t.Name + "." + field.Name, out parts))
 						value = MakePrefab(name, Array.ConvertAll(parts, GameType));
 					else if (type == typeof(GameObject))
-						value = prefab ? UnityEngine.StandIn.Assets.NewPrefab(name) : Child(component, name, ragTag != null);
+						value = prefab ? FieldPrefab(field, name) : Child(component, name, ragTag != null);
 					else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !IsSingleton(type))
-						value = Part(prefab ? UnityEngine.StandIn.Assets.NewPrefab(name) : Child(component, name, ragTag != null), type, depth);
+						value = prefab ? Part(FieldPrefab(field, name), type, -1) : Part(Child(component, name, ragTag != null), type, depth);
 					else if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
 						value = Activator.CreateInstance(type);
 					if (value != null)
 						field.SetValue(component, value);
+					foreach (KeyValuePair<string, object> preset in PartValues)
+						if (value is Component && preset.Key.StartsWith(t.Name + "." + field.Name + "."))
+							value.GetType().GetField(preset.Key.Substring(t.Name.Length + field.Name.Length + 2), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(value, preset.Value);
 					if (value is GameObject && Inactive.Contains(t.Name + "." + field.Name))
 						((GameObject)value).SetActive(false);
 					if (value is TabsItems && Tabs.TryGetValue(t.Name + "." + field.Name, out count))
@@ -276,38 +348,129 @@ namespace Start
 							Part(tab, typeof(TabItem), depth);
 						}
 					}
+					string[] held;
+					if ((value is Component || value is GameObject) && Holds.TryGetValue(t.Name + "." + field.Name, out held))
+						foreach (string part in held)
+							Part(value is Component ? ((Component)value).gameObject : (GameObject)value, GameType(part), depth);
+					object[] set;
+					if (value != null && HeldValues.TryGetValue(t.Name + "." + field.Name, out set))
+						value.GetType().GetField((string)set[0]).SetValue(value, set[1]);
 				}
 				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					foreach (RagTagButtonAttribute button in method.GetCustomAttributes<RagTagButtonAttribute>())
-						Part(Child(component, button.Tag, true), typeof(UIButton), depth);
+					{
+						GameObject pressed = Part(Child(component, button.Tag, true), typeof(UIButton), depth).gameObject;
+						string[] held;
+						if (Holds.TryGetValue(t.Name + "." + button.Tag, out held))
+							foreach (string part in held)
+								Part(pressed, GameType(part), depth);
+					}
 					foreach (RagTagEventAttribute trigger in method.GetCustomAttributes<RagTagEventAttribute>())
 						Part(Child(component, trigger.Tag, true), trigger.ComponentType, depth);
 				}
 			}
-			for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
+			string[][] placed;
+			if (Placed.TryGetValue(component.GetType().Name, out placed))
 			{
-				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				foreach (string[] widget in placed)
 				{
-					var args = new object[method.GetParameters().Length + 1];
-					args[0] = component;
-					Walk(method, args, (holder, type) =>
-					{
-						holder = holder is Copy ? ((Copy)holder).Of : holder;
-						GameObject gameObject = holder is Component ? ((Component)holder).gameObject : holder as GameObject;
-						return gameObject != null && Takeable(type) ? Part(gameObject, type, depth) : null;
-					}, 0);
+					GameObject child = Child(component, widget[0], false);
+					for (int i = 1; i < widget.Length; i++)
+						Part(Child(child.transform, widget[i], false), GameType(widget[i]), depth);
+					Part(child, GameType(widget[0]), depth);
 				}
 			}
+			var reader = new Reader
+			{
+				Take = (holder, type) =>
+				{
+					// A child the script copies is a list's template item: the prefab holds one.
+					if (holder is Copy && ((Copy)holder).Of is Children)
+					{
+						holder = ((Copy)holder).Of;
+						if (((Children)holder).Of.childCount == 0)
+							Child(((Children)holder).Of, "Item", false);
+					}
+					if (holder is Children && Takeable(type))
+					{
+						foreach (Transform child in ((Children)holder).Of)
+							Part(child.gameObject, type, depth);
+						return null;
+					}
+					holder = holder is Copy ? ((Copy)holder).Of : holder;
+					GameObject gameObject = holder is Component ? ((Component)holder).gameObject : holder as GameObject;
+					// A prefab that a field names is a prefab of its own, set up afresh.
+					return gameObject != null && Takeable(type) ? Part(gameObject, type, FieldPrefabs.ContainsValue(gameObject) ? -1 : depth) : null;
+				},
+				Copied = original =>
+				{
+					// An object the script copies is a prefab of its own, not a part of this one (where it would show).
+					GameObject template = original is Component ? ((Component)original).gameObject : original as GameObject;
+					if (template != null && template.transform.parent == component.transform && template.GetComponent<RagTag>() == null)
+						UnityEngine.StandIn.Assets.NewPrefab(template);
+				},
+				Indexed = (list, index) =>
+				{
+					// A serialized array or list the script reads at a fixed index holds that many (a public one may be the
+					// script's own, filled as it runs).
+					for (Type owner = component.GetType(); owner != null && owner.Assembly == game; owner = owner.BaseType)
+						foreach (FieldInfo field in owner.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+							if (field.GetValue(component) == list && index >= 0 && index < 10 && field.IsDefined(typeof(SerializeField), true)
+								&& (list.GetType().IsArray ? list.GetType().GetElementType() : list.GetType().GetGenericArguments()[0]) is Type element
+								&& (element == typeof(GameObject) || Takeable(element)))
+								Fill((System.Collections.IList)list, component, field, index + 1, depth);
+				},
+			};
+			// Twice: a field one method stores is known to the methods read before it.
+			for (int pass = 0; pass < 2; pass++)
+				for (Type t = component.GetType(); t != null && t.Assembly == game; t = t.BaseType)
+				{
+					foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						var args = new object[method.GetParameters().Length + 1];
+						args[0] = component;
+						Walk(method, args, reader, 0);
+					}
+				}
+			AddChildren(component, component.GetType().Name, depth);
 		}
 
-		// Fills a serialized array or list with that many children, each holding its element's component.
+		private static void AddChildren(Component holder, string key, int depth)
+		{
+			string[] children;
+			if (PrefabChildren.TryGetValue(key, out children))
+				for (int i = 0; i < children.Length; i += 3)
+				{
+					GameObject child = Child(holder, children[i], false);
+					StateCollection states = holder.GetComponent<StateCollection>();
+					if (states != null)
+					{
+						child.SetActive(false);
+						states.states.Add(child);
+					}
+					Component part = children[i + 1].Length > 0 ? Part(child, GameType(children[i + 1]), depth) : null;
+					string[] set = children[i + 2].Split('=');
+					if (set.Length == 2)
+					{
+						FieldInfo field = part.GetType().GetField(set[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+						field.SetValue(part, Enum.Parse(field.FieldType, set[1]));
+					}
+				}
+		}
+
+		// Fills a serialized array or list up to that many children, each holding its element's component.
 		private static void Fill(System.Collections.IList list, Component component, FieldInfo field, int count, int depth)
 		{
 			Type element = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.GetGenericArguments()[0];
-			if (list.IsFixedSize)
-				field.SetValue(component, list = Array.CreateInstance(element, count));
-			for (int i = 0; i < count; i++)
+			int had = list.Count;
+			if (list.IsFixedSize && had < count)
+			{
+				Array grown = Array.CreateInstance(element, count);
+				((Array)list).CopyTo(grown, 0);
+				field.SetValue(component, list = grown);
+			}
+			for (int i = had; i < count; i++)
 			{
 				GameObject child = Child(component, field.Name + i, false);
 				object part = element == typeof(GameObject) ? child : Part(child, element, depth);
@@ -316,6 +479,16 @@ namespace Start
 				else
 					list.Add(part);
 			}
+		}
+
+		// What a walk reports: each part taken (Take hands back the part), each object copied, each serialized list read at a
+		// fixed index; and the fields the walked methods store, kept from one method to the next.
+		private class Reader
+		{
+			public Func<object, Type, object> Take;
+			public Action<object> Copied = copy => { };
+			public Action<object, int> Indexed = (list, index) => { };
+			public readonly Dictionary<FieldInfo, object> Stored = new Dictionary<FieldInfo, object>();
 		}
 
 		// A delegate made in a method of the game: the object it calls and its method.
@@ -333,16 +506,31 @@ namespace Start
 
 		private static readonly Copy Spawned = new Copy();
 
+		// A component a script takes from the children of one of the prefab's objects: the prefab holds it unless the script
+		// checks it for null (a part that may not be there).
+		private class Maybe
+		{
+			public object Holder;
+			public Type Type;
+			public bool Checked;
+		}
+
+		// Any of a transform's children (GetChild, foreach).
+		private class Children
+		{
+			public Transform Of;
+		}
+
 		private static readonly Dictionary<short, System.Reflection.Emit.OpCode> OpCodes = new Dictionary<short, System.Reflection.Emit.OpCode>();
 
 		/// <summary>
 		/// Follows what a method of the game does with the objects it is handed (args: this and its parameters, null where
 		/// unknown) and those their fields refer to: each component it takes (GetComponent&lt;T&gt;()) from one of them, from a
 		/// copy of one or from an instance a pool spawns by name (also GetComponentInChildren&lt;T&gt;(): the prefab holds it)
-		/// goes to take (which hands back the part); a delegate it hands to another method of the game is followed into the
-		/// call that invokes it. Branches are not taken: the code is read in its order, each value kept where it is stored.
+		/// goes to the reader (which hands back the part); a delegate or object it hands to another method of the game is
+		/// followed into that method (and a delegate into the call that invokes it). Branches are not taken: the code is read in its order, each value kept where it is stored.
 		/// </summary>
-		private static void Walk(MethodInfo method, object[] args, Func<object, Type, object> take, int depth)
+		private static void Walk(MethodInfo method, object[] args, Reader reader, int depth)
 		{
 			MethodBody body = method.GetMethodBody();
 			if (body == null || depth > 3)
@@ -355,7 +543,6 @@ namespace Start
 				}
 			byte[] il = body.GetILAsByteArray();
 			var locals = new object[body.LocalVariables.Count];
-			var stored = new Dictionary<FieldInfo, object>();
 			var atBranch = new Dictionary<int, List<object>>();
 			var stack = new List<object>();
 			Func<object> pop = () =>
@@ -365,6 +552,7 @@ namespace Start
 					stack.RemoveAt(stack.Count - 1);
 				return top;
 			};
+			var maybes = new List<Maybe>();
 			for (int at = 0; at < il.Length;)
 			{
 				System.Reflection.Emit.OpCode op;
@@ -399,6 +587,15 @@ namespace Start
 					locals[index] = pop();
 				else if (name == "dup")
 					stack.Add(stack.Count > 0 ? stack[stack.Count - 1] : null);
+				else if (name.StartsWith("ldc.i4"))
+					stack.Add(name == "ldc.i4.m1" ? -1 : operand == 1 ? (sbyte)il[at] : index);
+				else if (name == "ldelem.ref")
+				{
+					object position = pop(), list = pop();
+					if (list is System.Collections.IList && position is int)
+						reader.Indexed(list, (int)position);
+					stack.Add(null);
+				}
 				else if (name == "castclass" || name == "isinst" || name == "nop")
 				{
 				}
@@ -407,11 +604,11 @@ namespace Start
 					object holder = pop();
 					holder = holder is Copy ? ((Copy)holder).Of : holder;
 					object value;
-					stack.Add(stored.TryGetValue(field, out value) ? value : field.DeclaringType.IsInstanceOfType(holder) ? field.GetValue(holder) : null);
+					stack.Add(reader.Stored.TryGetValue(field, out value) ? value : field.DeclaringType.IsInstanceOfType(holder) ? field.GetValue(holder) : null);
 				}
 				else if (name == "stfld" && member is FieldInfo storedField)
 				{
-					stored[storedField] = pop();
+					reader.Stored[storedField] = pop();
 					pop();
 				}
 				else if (name == "ldftn" || name == "ldvirtftn")
@@ -433,16 +630,26 @@ namespace Start
 						if (typeof(Delegate).IsAssignableFrom(called.DeclaringType) && given.Length == 2 && given[1] is Callback made)
 							result = new Callback { Target = given[0], Method = made.Method };
 					}
-					else if ((called.Name == "GetComponent" || called.Name == "GetComponentInChildren") && calledMethod.IsGenericMethod && given.Length == 1)
+					else if ((called.Name == "GetComponent" || called.Name == "GetComponentInChildren") && calledMethod.IsGenericMethod && given.Length >= 1)
 					{
 						Type type = calledMethod.GetGenericArguments()[0];
 						object of = given[0] is Copy ? ((Copy)given[0]).Of : given[0];
 						GameObject gameObject = of is Component ? ((Component)of).gameObject : of as GameObject;
 						if (called.Name == "GetComponentInChildren" && gameObject != null)
 							result = gameObject.GetComponentInChildren(type, true);
-						if (called.Name == "GetComponent" || given[0] is Copy)
-							result = result ?? take(given[0], type);
+						if (called.Name == "GetComponent" || given[0] is Copy || given[0] is Children)
+							result = result ?? reader.Take(given[0], type);
+						else if (result == null && gameObject != null)
+							maybes.Add((Maybe)(result = new Maybe { Holder = given[0], Type = type }));
 					}
+					else if ((called.Name == "op_Equality" || called.Name == "op_Inequality" || called.Name == "op_Implicit") && Array.Exists(given, g => g is Maybe))
+						Array.ForEach(given, g => { if (g is Maybe) ((Maybe)g).Checked = true; });
+					else if (called.Name == "get_Item" && given.Length == 2 && given[0] is System.Collections.IList && given[1] is int)
+						reader.Indexed(given[0], (int)given[1]);
+					else if ((called.Name == "GetEnumerator" || called.Name == "GetChild") && given[0] is Transform)
+						result = new Children { Of = (Transform)given[0] };
+					else if ((called.Name == "get_Current" || called.Name == "get_gameObject" || called.Name == "get_transform") && given[0] is Children)
+						result = given[0];
 					else if (called.Name == "get_gameObject" || called.Name == "get_transform")
 					{
 						object of = given[0] is Copy ? ((Copy)given[0]).Of : given[0];
@@ -450,10 +657,13 @@ namespace Start
 							: of is GameObject ? (called.Name == "get_gameObject" ? of : ((GameObject)of).transform) : null;
 						result = given[0] is Copy && (result != null || given[0] == Spawned) ? (given[0] == Spawned ? Spawned : new Copy { Of = result }) : result;
 					}
-					else if (called.Name == "Instantiate" && given.Length > 0)
-						result = given[0] is Copy ? given[0] : new Copy { Of = given[0] };
-					else if (called.Name == "AddChild" && called.IsStatic && parameters.Length == 2 && parameters[1].ParameterType == typeof(GameObject))
-						result = given[1] is Copy ? given[1] : new Copy { Of = given[1] };
+					else if ((called.Name == "Instantiate" && given.Length > 0) || (called.Name == "AddChild" && called.IsStatic && parameters.Length == 2 && parameters[1].ParameterType == typeof(GameObject)))
+					{
+						object original = given[called.Name == "Instantiate" ? 0 : 1];
+						if (!(original is Copy))
+							reader.Copied(original);
+						result = original is Copy ? original : new Copy { Of = original };
+					}
 					else if (called.Name == "Spawn" && called.DeclaringType == typeof(PathologicalGames.SpawnPool) && parameters[0].ParameterType == typeof(string))
 						result = Spawned;
 					else if (called.Name == "Invoke" && typeof(Delegate).IsAssignableFrom(called.DeclaringType) && given[0] is Callback invoked && invoked.Method != null)
@@ -462,10 +672,11 @@ namespace Start
 						if (passed.Length > 0)
 							passed[0] = invoked.Target;
 						Array.Copy(given, 1, passed, passed.Length - (given.Length - 1), Math.Min(given.Length - 1, passed.Length));
-						Walk(invoked.Method, passed, take, depth + 1);
+						Walk(invoked.Method, passed, reader, depth + 1);
 					}
-					else if (calledMethod != null && calledMethod.Module == method.Module && Array.Exists(given, g => g is Callback))
-						Walk(calledMethod, given, take, depth + 1);
+					else if (calledMethod != null && calledMethod.Module == method.Module
+						&& Array.FindLastIndex(given, g => g is Callback || g is Component || g is GameObject || g is Copy) >= (called.IsStatic ? 0 : 1))
+						Walk(calledMethod, given, reader, depth + 1);
 					if (name == "newobj" || (calledMethod != null && calledMethod.ReturnType != typeof(void)))
 						stack.Add(result);
 				}
@@ -473,7 +684,8 @@ namespace Start
 				{
 					string pops = op.StackBehaviourPop.ToString(), pushes = op.StackBehaviourPush.ToString();
 					for (int i = pops == "Pop0" || pops == "Varpop" ? 0 : pops.Split('_').Length; i > 0; i--)
-						pop();
+						if (pop() is Maybe tested && op.FlowControl == System.Reflection.Emit.FlowControl.Cond_Branch)
+							tested.Checked = true;
 					for (int i = pushes == "Push0" || pushes == "Varpush" ? 0 : pushes.Split('_').Length; i > 0; i--)
 						stack.Add(null);
 				}
@@ -490,6 +702,9 @@ namespace Start
 				}
 				at = next;
 			}
+			foreach (Maybe maybe in maybes)
+				if (!maybe.Checked)
+					reader.Take(maybe.Holder, maybe.Type);
 		}
 
 		private static bool Takeable(Type type)
@@ -503,17 +718,17 @@ namespace Start
 			Component part = child.GetComponent(type);
 			if (part == null)
 			{
-				// A prefab's root that is no screen binds its scripts' tags when a copy wakes, as the game's prefabs do.
-				if (child.transform.parent != null && child.transform.parent.name == "Prefabs" && child.GetComponent<UIScreen>() == null && !typeof(UIScreen).IsAssignableFrom(type)
-					&& child.GetComponent<RagTagCollection>() == null && Array.Exists(type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic), m => m.IsDefined(typeof(RagTagButtonAttribute), true)))
+				// The first script of an object below a prefab's own binds its tagged members in its own object, as the
+				// assembler of its prefab does (a screen binds its own when it initialises).
+				if (depth >= 0 && !typeof(UIScreen).IsAssignableFrom(type) && child.GetComponent<MonoBehaviour>() == null && Tagged(type))
 					child.AddComponent<RagTagAssembler>();
 				Component[] before = child.GetComponents<Component>();
 				part = child.AddComponent(type);
 				// The components it requires come with it, set up the same way.
 				foreach (MonoBehaviour added in child.GetComponents<MonoBehaviour>())
-					if (added != part && depth < 3 && Array.IndexOf(before, added) < 0)
+					if (added != part && depth < 5 && Array.IndexOf(before, added) < 0)
 						Wire(added, depth + 1);
-				if (depth < 3)
+				if (depth < 5)
 					Wire(part, depth + 1);
 				// A progress bar (or slider) in a prefab lays its fill sprite on its background sprite.
 				UIProgressBar bar = part as UIProgressBar;
@@ -557,11 +772,14 @@ namespace Start
 				{
 					if (frame.GetMethod() is MethodInfo spawner && spawner.Module == typeof(GameLoader).Module)
 					{
-						Walk(spawner, new object[spawner.GetParameters().Length + 1], (holder, taken) =>
+						Walk(spawner, new object[spawner.GetParameters().Length + 1], new Reader
 						{
-							if (holder == Spawned && Takeable(taken) && !components.Exists(taken.IsAssignableFrom))
-								components.Add(taken);
-							return null;
+							Take = (holder, taken) =>
+							{
+								if (holder == Spawned && Takeable(taken) && !components.Exists(taken.IsAssignableFrom))
+									components.Add(taken);
+								return null;
+							}
 						}, 0);
 						break;
 					}
@@ -571,7 +789,11 @@ namespace Start
 				GameObject map = WorldMap(name);
 				if (map != null)
 					return map;
-				return type == typeof(GameObject) ? UnityEngine.StandIn.Assets.NewPrefab(name) : null;
+				if (type != typeof(GameObject))
+					return null;
+				GameObject plain = UnityEngine.StandIn.Assets.NewPrefab(name);
+				AddChildren(plain.transform, name, 0);
+				return plain;
 			}
 			if (typeof(TextAsset).IsAssignableFrom(type) || typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null)
 				return null;
@@ -603,12 +825,14 @@ namespace Start
 					GameObject node = new GameObject(location.name);
 					node.transform.SetParent(map.transform, false);
 					node.AddComponent<BoxCollider>();
+					node.AddComponent<Animator>();
 					Part(node, typeof(Location), 0);
 					typeof(Location).GetField("locatorNumber", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(node.GetComponent<Location>(), location.locator);
 				}
 			}
 			Part(map, typeof(LocationManager), 0);
-			Part(map, typeof(MapController), 0);
+			// Its controller finds its camera among the map's objects.
+			map.AddComponent<MapController>();
 			return map;
 		}
 
@@ -625,7 +849,42 @@ namespace Start
 				if (decorators != null && decorators.FieldType == typeof(List<UIDecorator>))
 					decorators.SetValue(script, new List<UIDecorator>(gameObject.GetComponents<UIDecorator>()));
 			}
+			// A prefab's data context (UserDefContext...) shows its data in labels, one for each thing its label setter
+			// (SetLabelFromUserDef...) shows.
+			foreach (MonoBehaviour context in gameObject.GetComponents<MonoBehaviour>())
+			{
+				string data = context.GetType().Name;
+				Type setter = data.EndsWith("Context") ? GameType("SetLabelFrom" + data.Substring(0, data.Length - "Context".Length)) : null;
+				FieldInfo shown = setter == null ? null : Array.Find(setter.GetFields(), f => f.FieldType.IsEnum && f.DeclaringType == setter);
+				if (shown != null)
+					foreach (object value in Enum.GetValues(shown.FieldType))
+					{
+						GameObject label = Child(gameObject.transform, data.Substring(0, data.Length - "Context".Length) + "_" + value, false);
+						label.AddComponent<UILabel>();
+						shown.SetValue(Part(label, setter, 1), value);
+					}
+			}
 			return gameObject;
+		}
+
+		// The prefab a field names: one asset for the field (its scripts' prefabs share it), set up as a prefab of its own.
+		private static readonly Dictionary<FieldInfo, GameObject> FieldPrefabs = new Dictionary<FieldInfo, GameObject>();
+
+		private static GameObject FieldPrefab(FieldInfo field, string name)
+		{
+			GameObject prefab;
+			if (!FieldPrefabs.TryGetValue(field, out prefab) || prefab == null)
+				FieldPrefabs[field] = prefab = UnityEngine.StandIn.Assets.NewPrefab(name);
+			return prefab;
+		}
+
+		private static bool Tagged(Type type)
+		{
+			for (; type != null && type.Assembly == typeof(GameLoader).Assembly; type = type.BaseType)
+				foreach (MemberInfo member in type.GetMembers(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (member.IsDefined(typeof(RagTagAttribute)) || member.IsDefined(typeof(RagTagButtonAttribute)) || member.IsDefined(typeof(RagTagEventAttribute)))
+						return true;
+			return false;
 		}
 
 		// The component's child of that name (made if it has none), tagged with it where a tag finds it.

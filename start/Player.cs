@@ -19,7 +19,7 @@ namespace Start
 	/// </summary>
 	public static class Player
 	{
-		public const string Commands = "tap NAME [N] | type NAME TEXT | set NAME VALUE | back | fingers N | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | " + OtherPlayer.Commands + " | quit";
+		public const string Commands = "tap NAME [N] | drag NAME [N] onto TARGET | type NAME TEXT | set NAME VALUE | back | fingers N | touch [NAME] | swipe left|right|up|down | wait SECONDS | show | " + OtherPlayer.Commands + " | quit";
 
 		/// <summary>Runs the game until the input ends, `quit`, or the game quits.</summary>
 		public static void Play(TextReader input)
@@ -63,6 +63,12 @@ namespace Start
 				{
 					case "tap":
 						Tap(rest);
+						return 0;
+					case "drag":
+						int onto = rest.IndexOf(" onto ", StringComparison.Ordinal);
+						if (onto < 0)
+							break;
+						Drag(rest.Substring(0, onto).Trim(), rest.Substring(onto + 6).Trim());
 						return 0;
 					case "type":
 						string[] field = rest.Split(' ', 2);
@@ -196,8 +202,9 @@ namespace Start
 				Input.Touch(new UnityEngine.Touch { position = new Vector2(area.center.x, Screen.height - area.center.y), phase = TouchPhase.Ended });
 				return;
 			}
-			// Else an object of the scene outside the screens (a map's node), as the event camera hits it.
-			target = target ?? GameObject.Find(name)?.transform;
+			// Else the clickable object that shows a label of that text (a list's element), else an object of the scene outside
+			// the screens (a map's node), as the event camera hits it.
+			target = target ?? Labelled(name) ?? GameObject.Find(name)?.transform;
 			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick") || Messages.Has(script, "OnPress", 1)))
 			{
 				Debug.Log("[start] no active button " + name + " on the screen");
@@ -215,6 +222,44 @@ namespace Start
 			go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			if (UICamera.onClick != null)
 				UICamera.onClick(go);
+		}
+
+		// The nearest clickable object above the active label of that text on the screens shown, the topmost first.
+		private static Component Labelled(string text)
+		{
+			List<UIScreen> shown = Shown();
+			for (int i = shown.Count - 1; i >= 0; i--)
+			{
+				foreach (UILabel label in shown[i].GetComponentsInChildren<UILabel>())
+				{
+					for (Transform t = label.transform; label.text == text && t != shown[i].transform; t = t.parent)
+					{
+						if (Array.Exists(t.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick")))
+							return t;
+					}
+				}
+			}
+			return null;
+		}
+
+		// A finger pressing the object, dragging it onto the target and letting go there, as NGUI's event camera sends it:
+		// the target is under the finger when the drag ends, then it gets the drop.
+		private static void Drag(string name, string target)
+		{
+			Transform dragged = Control<Transform>(name), surface = Control<Transform>(target);
+			if (dragged == null || surface == null)
+			{
+				Debug.Log("[start] no active object " + (dragged == null ? name : target) + " on the screen");
+				return;
+			}
+			GameObject go = dragged.gameObject;
+			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+			UICamera.hoveredObject = surface.gameObject;
+			go.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			surface.gameObject.SendMessage("OnDrop", go, SendMessageOptions.DontRequireReceiver);
+			UICamera.hoveredObject = null;
 		}
 
 		// Text typed into the input field, then sent with the keyboard's done key.

@@ -25,6 +25,10 @@ namespace StandInServer
 		public const int StaminaSeconds = 300;
 		public const int SlotSequenceLimit = 50;
 		const long StaminaItemTx = 1;
+		// The arena tickets' generator: one ticket an hour, up to a new player's five.
+		const long TicketItemTx = 2;
+		public const long TicketScheduleDef = 1000;
+		public const int TicketSeconds = 3600, TicketMax = 5;
 
 		// The meta keys of the item rules' roll sequences and of the experience the evolve checks against the item's rank
 		// data (kept by the server from the experience the power-up writes), as the client's rules read them.
@@ -123,8 +127,10 @@ namespace StandInServer
 				slots.Add(new ItemSlotDTO { id = slot, slotType = slot, sequenceLimit = expands ? SlotSequenceLimit : 0, expansionItemDef_id = expands ? expansion : (long?)null });
 			}
 			List<ItemTxScheduleDefDTO> schedules = new List<ItemTxScheduleDefDTO>();
-			List<ItemTxDTO> txs = new List<ItemTxDTO> { new ItemTxDTO { id = StaminaItemTx, name = "stamina" } };
-			List<ItemTxParamDTO> txParams = new List<ItemTxParamDTO> { new ItemTxParamDTO { id = StaminaItemTx, itemTx_id = StaminaItemTx, in_ItemDef_id = ItemDefIds.STAMINA, in_ItemSlot_id = SlotId.RESOURCES, outChangeQuantity = GlobalVars.StaminaValue } };
+			List<ItemTxDTO> txs = new List<ItemTxDTO> { new ItemTxDTO { id = StaminaItemTx, name = "stamina" }, new ItemTxDTO { id = TicketItemTx, name = "arena ticket" } };
+			List<ItemTxParamDTO> txParams = new List<ItemTxParamDTO> { new ItemTxParamDTO { id = StaminaItemTx, itemTx_id = StaminaItemTx, in_ItemDef_id = ItemDefIds.STAMINA, in_ItemSlot_id = SlotId.RESOURCES, outChangeQuantity = GlobalVars.StaminaValue },
+				new ItemTxParamDTO { id = TicketItemTx, itemTx_id = TicketItemTx, in_ItemDef_id = ItemDefIds.ASYNCPVPTICKET, in_ItemSlot_id = SlotId.RESOURCES, outChangeQuantity = 1 } };
+			schedules.Add(new ItemTxScheduleDefDTO { id = TicketScheduleDef, itemDef_id = ItemDefIds.ASYNCPVPTICKET_GENERATOR, itemTx_id = TicketItemTx, level = 1, intervalSeconds = TicketSeconds, maxQuantity = TicketMax, storageMaxCapcity = TicketMax, version = 1 });
 			if (data != null)
 			{
 				foreach (KeyValuePair<SimDataTypes, long> tag in tags)
@@ -165,6 +171,11 @@ namespace StandInServer
 				txs.Add(new ItemTxDTO { id = day.reward_itemTx_id.Value, name = "daily reward " + day.streakSequence });
 				txParams.Add(new ItemTxParamDTO { id = day.reward_itemTx_id.Value, itemTx_id = day.reward_itemTx_id.Value, in_ItemDef_id = reward[0], outChangeQuantity = (int)reward[1] });
 			}
+			foreach (KeyValuePair<long, int> reward in PeriodRewardCoins)
+			{
+				txs.Add(new ItemTxDTO { id = reward.Key, name = "pvp period reward" });
+				txParams.Add(new ItemTxParamDTO { id = reward.Key, itemTx_id = reward.Key, in_ItemDef_id = ItemDefIds.ASYNCPVPCOIN, outChangeQuantity = reward.Value });
+			}
 			return new StartItemTxSystemResponse
 			{
 				itemDefs = defs.ToArray(),
@@ -186,6 +197,9 @@ namespace StandInServer
 		};
 		public const long DailyRewardPolicy = 1;
 
+		// The PvP divisions' period rewards: the arena coins of each reward transaction the period reward data names.
+		public static readonly Dictionary<long, int> PeriodRewardCoins = new Dictionary<long, int> { { 5001, 100 }, { 5002, 250 } };
+
 		public static IEnumerable<DRSequenceDTO> DailyRewardDays()
 		{
 			return DailyRewards.Select((reward, day) => new DRSequenceDTO { id = day + 1, policy_id = DailyRewardPolicy, streakSequence = day + 1, rewardNumber = 1, version = 1, reward_itemTx_id = 100 + day + 1 });
@@ -203,13 +217,21 @@ namespace StandInServer
 			};
 		}
 
-		// The new player's event calendar: one reward a day for a week.
+		// The new player's event calendar: one reward a day for a week, the last a character (the calendar screen shows the
+		// final reward's stars): item definition id and quantity.
+		public static readonly long[][] NewPlayerRewards =
+		{
+			new long[] { ItemDefIds.GOLD, 100 }, new long[] { ItemDefIds.STAMINA, 10 }, new long[] { ItemDefIds.GOLD, 300 }, new long[] { ItemDefIds.PREMIUM, 10 },
+			new long[] { 120000001, 1 }, new long[] { ItemDefIds.PREMIUM, 20 }, new long[] { 30000005, 1 },
+		};
+
 		public static IEnumerable<BlackcombEventRewardDto> NewPlayerCalendar()
 		{
-			return DailyRewards.Select((reward, day) => new BlackcombEventRewardDto
+			return NewPlayerRewards.Select((reward, day) => new BlackcombEventRewardDto
 			{
 				id = day + 1, name = "newplayer", version = 1, sequence = day + 1, selection = 0, txProgramFormatVersion = 1,
 				txProgram = JSON.Dump(new List<TxProgramParam> { new TxProgramParam { ItemDefId = reward[0], Quantity = reward[1] } }, EncodeOptions.NoTypeHints | EncodeOptions.IncludePublicProperties),
+				title = "EVENT_NEW_PLAYER_REWARD_TITLE", description = "EVENT_NEW_PLAYER_REWARD_DESC", highlightCountdown = "EVENT_NEW_PLAYER_COUNTDOWN",
 				meta = "{}", imagePaths = "{}", popupIcons = "{}"
 			});
 		}

@@ -84,8 +84,9 @@ namespace StandInServer
 				{ "/asyncPVPGetUIDefenseTeam", PvpOwnDefenseTeam },
 				{ "/asyncPVPRanking", PvpRanking },
 				{ "/asyncPVPDefHistory", PvpDefenseHistory },
-				{ "/asyncPVPNewHistoryCount", PvpDefenseHistory },
+				{ "/asyncPVPNewHistoryCount", PvpNewHistoryCount },
 				{ "/asyncPVPMatchError", PvpMatchError },
+				{ "/asyncPVPPeriodReward", PvpPeriodReward },
 				{ "/itemtx/start", (route, request, response) => Player.ItemTxStart() },
 				{ "/inviteget", GetInvitations },
 				{ "/invitesend", SendInvitation },
@@ -97,6 +98,7 @@ namespace StandInServer
 				{ "/blackcombRemoveRelation", RemoveRelations },
 				{ "/blackcombRecommendedFriends", RecommendedFriends },
 				{ "/social/reportFriends", ReportFriends },
+				{ "/blackcombRemoteInspect", RemoteInspect },
 			};
 		}
 
@@ -114,6 +116,7 @@ namespace StandInServer
 
 		public void Start()
 		{
+			LoadState();
 			listener.Start();
 			thread = new Thread(Serve) { IsBackground = true, Name = "server stand-in" };
 			thread.Start();
@@ -225,6 +228,7 @@ namespace StandInServer
 			}
 			context.Response.AddHeader(Headers.XServerVersion, PlayerState.ServerVersion);
 			Write(context.Response, 200, "application/json", response != null ? JSON.Dump(response, EncodeOptions.NoTypeHints | EncodeOptions.IncludePublicProperties) : "{}");
+			SaveState();
 		}
 
 		private object HealthCheck(Route route, object request, object response)

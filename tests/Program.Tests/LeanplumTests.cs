@@ -11,6 +11,7 @@ namespace Program.Tests
 		public void VariablesFetchedAtStartSwitchOnTheDailyRewardsAndChallenges()
 		{
 			LeanplumManager.ResetStaticVariables();
+			Singleton<LeanplumManager>.Register(new UnityEngine.GameObject("leanplum").AddComponent<LeanplumManager>());
 			BlackcombDailyRewardsManager rewards = new BlackcombDailyRewardsManager();
 			string changedTo = null;
 			Singleton<LeanplumManager>.Instance.AddVariable(AuthenticatePhotonClientResponse.StopAllConnections("", 7623), "false", value => changedTo = value);
