@@ -82,14 +82,10 @@ public class TeamPanel : MonoBehaviour
 
     public void RemoveLastSlot()
     {
-        for (int i = TeamSlots.Count - 1; i >= 0; i--)
+        if (TeamSlots.Count > 0)
         {
-            if (TeamSlots[i].gameObject.activeSelf)
-            {
-                TeamSlots[i].Clear();
-                TeamSlots[i].gameObject.SetActive(false);
-                return;
-            }
+            TeamSlots[TeamSlots.Count - 1].Clear();
+            TeamSlots[TeamSlots.Count - 1].gameObject.SetActive(false);
         }
     }
 

@@ -1,3 +1,4 @@
+using System.IO;
 using JalleMex;
 using TalviNia;
 using TalviNia.Analytics;
@@ -13,16 +14,19 @@ namespace Program.Tests
 	[Collection("FrameLoop")]
 	public class HomeTests
 	{
-		// Job: a player back after the first tutorial lands on the home screen; its start-up popup (the new player calendar)
-		// comes first; then the home screen shows the player's level, xp and currencies as the server keeps them, and a
-		// locked feature's button explains itself.
+		// Job: a player back after the first tutorial lands on the home screen; its start-up popups (sacrifice open at the
+		// server's level 3, the new player calendar) come first; then the home screen shows the player's level, xp (half way
+		// to level 4 by the player rank data) and currencies as the server keeps them, and a locked feature's button
+		// explains itself in a popup that closes.
 		[Fact]
 		public void HomeShowsThePlayersLevelXpAndCurrenciesAfterItsPopupsAndALockedFeatureExplainsItself()
 		{
-			string log = StartRun.Play(StartRun.PlayerPastTheTutorial(), "wait 4;show;tap claimBtn;wait 4;tap Ok_Btn;wait 3;show;tap PVP_Btn;wait 1;show");
+			string data = StartRun.PlayerPastTheTutorial();
+			File.WriteAllText(Path.Combine(data, "server.json"), "{\"Player\":{\"Level\":3,\"Experience\":350}}");
+			string log = StartRun.Play(data, "wait 4;tap Button;wait 2;show;tap claimBtn;wait 4;tap Ok_Btn;wait 3;show;tap PVP_Btn;wait 1;show;tap Button;wait 1;show");
 			StartRun.Shows(log, "[show] stack: HomeScreen > EventRewardCalendarScreen", "[show] stack: HomeScreen\n",
-				"label LevelName_Lbl: 1", "slider LevelProgress: 0", "label premiumLabel: 50", "label staminaLabel: 30/30",
-				"[show] stack: HomeScreen > GenericPopupOne", "The arena opens at level 5.");
+				"label LevelName_Lbl: 3", "slider LevelProgress: 0.5", "label premiumLabel: 50", "label staminaLabel: 30/34",
+				"[show] stack: HomeScreen > GenericPopupOne", "The arena opens at level 5.", "[show] stack: HomeScreen\n");
 		}
 
 		[Fact]

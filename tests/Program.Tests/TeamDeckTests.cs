@@ -22,7 +22,7 @@ namespace Program.Tests
 			const string ToTeam = "wait 4;tap claimBtn;wait 4;tap Ok_Btn;wait 3;tap world_1;wait 8;tap location_1;wait 3;tap Enter_Btn;wait 3;";
 			string log = StartRun.Play(data, ToTeam + "show;tap TeamSlot4;tap Turtle;wait 1;show;tap Back_Btn;wait 2");
 			StartRun.Shows(log, "[show] stack: TeamSelectionScreen", "label PlayerPartyCost_Value: 7/8", "label Label: Hero", "label Label: Rabbit", "label Label: Fox",
-				"label StaminaCost_Label: 3", "label Label: Turtle", "POST /blackcomb-backend-service/blackcombUpdateTeamDecks");
+				"label Name_Label: Mushroom", "label StaminaCost_Label: 3", "label Label: Turtle", "POST /blackcomb-backend-service/blackcombUpdateTeamDecks");
 
 			log = StartRun.Play(data, ToTeam + "show;tap Battle_Btn;wait 3");
 			StartRun.Shows(log, "label Label: Hero", "label Label: Rabbit", "label Label: Turtle", "button Battle_Btn",
