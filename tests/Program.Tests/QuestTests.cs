@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using blackcomb.client.services;
 using blackcomb.common.services.quest;
 using online.common;
@@ -29,16 +30,19 @@ namespace Program.Tests
 			return new BlackcombQuestDTO { id = id, questDefId = questDefId, questDefVersion = 1, changeNumber = changeNumber, playsCounter = 1, lastTimePlayed = now, firstTimePlayed = now };
 		}
 
-		// Job: the globe's world leads to its map; a location still locked by the player's progress says so, an open one
-		// lists the quests the data gives it, with their stamina and objectives.
+		// Job: the globe's world leads to its map; the server's saved progress (the first quest cleared, one objective met)
+		// opens the second location, with the quests the data gives it, their stamina and objectives; the third location
+		// and the difficulties past the world's last quest are still locked and say so.
 		[Fact]
 		public void GlobeWorldLeadsToItsLocationsAndTheirQuestsOpenOrLockedAsThePlayersProgressSays()
 		{
-			string log = StartRun.Play(StartRun.PlayerPastTheTutorial(),
-				"wait 4;tap claimBtn;wait 4;tap Ok_Btn;wait 3;tap world_1;wait 8;show;tap location_2;wait 2;show;tap Button;wait 1;tap location_1;wait 3;show");
-			StartRun.Shows(log, "[show] stack: WorldScreen", "label Location_Label: The Meadow",
-				"[show] stack: WorldScreen > GenericPopupOne", "label TitleLabel: Location locked",
-				"[show] stack: QuestScreen", "label Name_Lbl: Forest Gate", "label Stamina_Lbl: 3", "button Enter_Btn\n", "Win within 15 turns");
+			string data = StartRun.PlayerPastTheTutorial();
+			File.WriteAllText(Path.Combine(data, "server.json"), "{\"Quests\":[{\"id\":1,\"questDefId\":" + Cleared + ",\"questDefVersion\":1,\"changeNumber\":1,\"playsCounter\":1,\"successCounter\":1,\"objective1Met\":true}]}");
+			string log = StartRun.Play(data, "wait 4;tap claimBtn;wait 4;tap Ok_Btn;wait 3;tap world_1;wait 8;show;set Difficulty_Btn Medium;wait 1;show;tap Button;wait 1;" +
+				"tap location_3;wait 2;show;tap Button;wait 1;tap location_2;wait 3;show");
+			StartRun.Shows(log, "[show] stack: WorldScreen", "label Location_Label: The Meadow", "label Progress_Label: 1 / 12",
+				"label TitleLabel: Difficulty locked", "[show] stack: WorldScreen > GenericPopupOne", "label TitleLabel: Location locked",
+				"[show] stack: QuestScreen", "label Name_Lbl: Mushroom Hollow", "label Stamina_Lbl: 4", "button Enter_Btn\n", "Win within 15 turns");
 		}
 
 		[Fact]
