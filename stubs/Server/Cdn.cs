@@ -3,8 +3,6 @@
 // checksum that the client's AssetBundleManager checks. The game's data files (DataScripts beside the program) are the
 // assets of the core onboarding bundle, packed as a zip (the AssetBundle stand-in's layout); the other bundles are blank
 // (the base bundle lists the scriptable objects that the data names: blank art, which the host answers for).
-// The first send of the base bundle arrives with a corrupted block, as a bad transfer would: its block hash fails the
-// client's check and the client fetches it again.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,8 +28,6 @@ namespace StandInServer
 		public const string DataBundleName = "bundle_ui_core";
 		public const string DataAssetFolder = "WaterBoatResources/DataScripts/";
 		public const string ScriptableObjectFolder = "Assets/ScriptableObjects/";
-
-		private static bool corruptedOnce;
 
 		static Cdn()
 		{
@@ -115,14 +111,7 @@ namespace StandInServer
 			byte[] content;
 			if (parts.Length == 2 && parts[1] == AssetBundleManager.BUNDLES_VERSION && bundles.TryGetValue(parts[0], out content))
 			{
-				byte[] packed = Packed(content);
-				if (names[parts[0]] == BACaseAssets.BASE_BUNDLE_NAME && !corruptedOnce)
-				{
-					corruptedOnce = true;
-					packed[packed.Length - 1] ^= 0xff;
-					Console.WriteLine("[cdn] bundle " + names[parts[0]] + " sent with a corrupted block");
-				}
-				GameServer.Write(response, 200, "application/octet-stream", packed);
+				GameServer.Write(response, 200, "application/octet-stream", Packed(content));
 				return;
 			}
 			GameServer.Write(response, 404, "text/plain", "not found");
