@@ -167,6 +167,7 @@ namespace Start
 			// The scene's arena parts: the cameras (a main camera) and the agents' slots; each arena the quests' battles name.
 			ScenarioManager scenario = (ScenarioManager)components.Find(c => c is ScenarioManager);
 			scenario.camerasPrefab = BootScene.MakePrefab("Cameras", typeof(Lornetro.CameraManager));
+			scenario.camerasPrefab.GetComponent<Lornetro.CameraManager>().currentCamera.gameObject.AddComponent<Lornetro.CameraDefinition>();
 			scenario.slotsPrefab = BootScene.MakePrefab("Slots", typeof(Lornetro.SlotsContainer));
 			// The target picker's markers for the selected ally and enemy.
 			Component picker = components.Find(c => c is TargetPicker);
