@@ -100,7 +100,7 @@ namespace Start
 		/// <summary>
 		/// A battle's scriptable object, blank art as the data names it: an ability's or effect's object of the class the
 		/// data gives, holding its data and, for an interaction, its interaction's blank data (its timing's defaults); a
-		/// character's object with a blank model, whose animator plays nothing.
+		/// character's object with a blank model, whose animator plays nothing, and the default info panel (health bar).
 		/// </summary>
 		private static UnityEngine.Object ScriptableObjectAsset(string path)
 		{
@@ -109,6 +109,7 @@ namespace Start
 			{
 				CharacterScriptableObject character = ScriptableObject.CreateInstance<CharacterScriptableObject>();
 				character.name = name;
+				character.agentInfoPanelType = AgentInfoPanelType.Default;
 				character.modelPrefab = UnityEngine.StandIn.Assets.NewPrefab(name);
 				character.modelPrefab.AddComponent<Animator>().runtimeAnimatorController = new AnimatorOverrideController();
 				character.modelPrefab.AddComponent<CharacterAnimator>();
