@@ -17,12 +17,6 @@ namespace UnityEngine
 			Debug.Log("AndroidJavaObject " + className + "." + methodName + " (no Java VM)");
 		}
 
-		public ReturnType Call<ReturnType>(string methodName, params object[] args)
-		{
-			Call(methodName, args);
-			return default(ReturnType);
-		}
-
 		public void CallStatic(string methodName, params object[] args)
 		{
 			Call(methodName, args);

@@ -18,10 +18,5 @@ namespace UnityEngine
 				clipEvents.AddRange(value);
 			}
 		}
-
-		public void AddEvent(AnimationEvent evt)
-		{
-			clipEvents.Add(evt);
-		}
 	}
 }

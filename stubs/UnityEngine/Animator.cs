@@ -22,27 +22,11 @@ namespace UnityEngine
 		}
 
 		public void SetFloat(string name, float value) { floats[name] = value; }
-		public void SetFloat(int id, float value) { SetFloat(StringToHashName(id), value); }
 		public float GetFloat(string name) { float v; return floats.TryGetValue(name, out v) ? v : 0f; }
-		public float GetFloat(int id) { return GetFloat(StringToHashName(id)); }
 		public void SetInteger(string name, int value) { ints[name] = value; }
-		public void SetInteger(int id, int value) { SetInteger(StringToHashName(id), value); }
 		public void SetBool(string name, bool value) { bools[name] = value; }
-		public void SetBool(int id, bool value) { SetBool(StringToHashName(id), value); }
 		public void SetTrigger(string name) { bools[name] = true; }
-		public void SetTrigger(int id) { SetTrigger(StringToHashName(id)); }
 		public void ResetTrigger(string name) { bools[name] = false; }
-		public void ResetTrigger(int id) { ResetTrigger(StringToHashName(id)); }
-
-		static string StringToHashName(int id)
-		{
-			return "#" + id;
-		}
-
-		public void Play(string stateName)
-		{
-			Play(stateName, -1, 0f);
-		}
 
 		public void Play(string stateName, int layer)
 		{
@@ -52,16 +36,6 @@ namespace UnityEngine
 		public void Play(string stateName, int layer, float normalizedTime)
 		{
 			this.stateName = StripLayer(stateName);
-		}
-
-		public void Play(int stateNameHash)
-		{
-			stateName = StringToHashName(stateNameHash);
-		}
-
-		public void Play(int stateNameHash, int layer, float normalizedTime)
-		{
-			stateName = StringToHashName(stateNameHash);
 		}
 
 		static string StripLayer(string name)

@@ -4,7 +4,5 @@ namespace UnityEngine
 	public struct AnimatorClipInfo
 	{
 		public AnimationClip clip { get; set; }
-
-		public float weight { get; set; }
 	}
 }

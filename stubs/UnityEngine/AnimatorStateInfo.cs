@@ -53,10 +53,5 @@ namespace UnityEngine
 		{
 			get { return stateSpeed; }
 		}
-
-		public bool loop
-		{
-			get { return false; }
-		}
 	}
 }

@@ -63,24 +63,9 @@ namespace UnityEngine
 
 		public static string identifier { get; set; } = "com.standin.game";
 
-		public static string bundleIdentifier
-		{
-			get { return identifier; }
-		}
-
 		public static string productName { get; set; } = "Game";
 
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-
-		public static bool isPlaying
-		{
-			get { return true; }
-		}
-
-		public static bool isFocused
-		{
-			get { return true; }
-		}
 
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 

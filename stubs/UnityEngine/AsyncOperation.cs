@@ -25,11 +25,6 @@ namespace UnityEngine
 			get { return finished; }
 		}
 
-		public float progress
-		{
-			get { return finished ? 1f : (loaded ? 0.9f : 0f); }
-		}
-
 		public bool allowSceneActivation { get; set; }
 
 		public int priority { get; set; }

@@ -27,15 +27,7 @@ namespace UnityEngine
 
 		public bool playOnAwake { get; set; } = true;
 
-		public int priority { get; set; } = 128;
-
 		public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
-
-		public float time
-		{
-			get { return isPlaying ? Time.time - startedAt : 0f; }
-			set { startedAt = Time.time - value; }
-		}
 
 		public bool isPlaying
 		{
@@ -61,22 +53,12 @@ namespace UnityEngine
 			System.Console.WriteLine("[audio] {0} {1} {2}", name, what, clip != null ? clip.name : "no clip");
 		}
 
-		public void Play(ulong delay)
-		{
-			Play();
-		}
-
 		public void Stop()
 		{
 			if (isPlaying)
 				Print("stops");
 			startedAt = -1f;
 			paused = false;
-		}
-
-		public void Pause()
-		{
-			paused = true;
 		}
 	}
 }

@@ -16,11 +16,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Camera current
-		{
-			get { return main; }
-		}
-
 		public static Camera[] allCameras
 		{
 			get { return FindObjectsOfType<Camera>(); }

@@ -24,19 +24,9 @@ namespace UnityEngine
 			Write(LogType.Log, message, null);
 		}
 
-		public static void Log(object message, Object context)
-		{
-			Write(LogType.Log, message, context);
-		}
-
 		public static void LogWarning(object message)
 		{
 			Write(LogType.Warning, message, null);
-		}
-
-		public static void LogWarning(object message, Object context)
-		{
-			Write(LogType.Warning, message, context);
 		}
 
 		public static void LogError(object message)
@@ -44,31 +34,9 @@ namespace UnityEngine
 			Write(LogType.Error, message, null);
 		}
 
-		public static void LogError(object message, Object context)
-		{
-			Write(LogType.Error, message, context);
-		}
-
 		public static void LogException(Exception exception)
 		{
 			Write(LogType.Exception, exception, null);
-		}
-
-		public static void LogException(Exception exception, Object context)
-		{
-			Write(LogType.Exception, exception, context);
-		}
-
-		public static void Assert(bool condition)
-		{
-			if (!condition)
-				Write(LogType.Assert, "Assertion failed", null);
-		}
-
-		public static void Assert(bool condition, object message)
-		{
-			if (!condition)
-				Write(LogType.Assert, message, null);
 		}
 	}
 }

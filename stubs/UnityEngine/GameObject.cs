@@ -153,12 +153,6 @@ namespace UnityEngine
 			return GetComponents(typeof(T)).Cast<T>().ToArray();
 		}
 
-		public void GetComponents<T>(List<T> results)
-		{
-			results.Clear();
-			results.AddRange(GetComponents<T>());
-		}
-
 		public Component[] GetComponents(Type type)
 		{
 			return components.Where(c => Alive(c) && type.IsInstanceOfType(c)).ToArray();
@@ -194,22 +188,6 @@ namespace UnityEngine
 			return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
 		}
 
-		public void GetComponentsInChildren<T>(List<T> results)
-		{
-			GetComponentsInChildren(false, results);
-		}
-
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
-			results.Clear();
-			results.AddRange(GetComponentsInChildren<T>(includeInactive));
-		}
-
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			return GetComponentsInChildren(type, false);
-		}
-
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			List<Component> found = new List<Component>();
@@ -234,16 +212,6 @@ namespace UnityEngine
 		public Component GetComponentInParent(Type type)
 		{
 			return GetComponentsInParent(type, false).FirstOrDefault();
-		}
-
-		public T[] GetComponentsInParent<T>()
-		{
-			return GetComponentsInParent<T>(false);
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			return GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
 		}
 
 		public Component[] GetComponentsInParent(Type type, bool includeInactive)

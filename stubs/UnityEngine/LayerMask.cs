@@ -7,12 +7,6 @@ namespace UnityEngine
 
 		int mask;
 
-		public int value
-		{
-			get { return mask; }
-			set { mask = value; }
-		}
-
 		public static implicit operator int(LayerMask m)
 		{
 			return m.mask;

@@ -56,30 +56,14 @@ namespace UnityEngine
 			return properties.ContainsKey(propertyName);
 		}
 
-		public bool HasProperty(int nameID)
-		{
-			return HasProperty(Key(nameID));
-		}
-
 		public void SetFloat(string propertyName, float value) { properties[propertyName] = value; }
-		public void SetFloat(int nameID, float value) { SetFloat(Key(nameID), value); }
-		public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
-		public float GetFloat(int nameID) { return GetFloat(Key(nameID)); }
 		public void SetInt(string propertyName, int value) { SetFloat(propertyName, value); }
-		public void SetInt(int nameID, int value) { SetFloat(Key(nameID), value); }
-		public int GetInt(string propertyName) { return (int)GetFloat(propertyName); }
 		public void SetColor(string propertyName, Color value) { properties[propertyName] = value; }
-		public void SetColor(int nameID, Color value) { SetColor(Key(nameID), value); }
 		public Color GetColor(string propertyName) { return Get(propertyName, Color.white); }
-		public Color GetColor(int nameID) { return GetColor(Key(nameID)); }
 		public void SetVector(string propertyName, Vector4 value) { properties[propertyName] = value; }
 		public void SetVector(int nameID, Vector4 value) { SetVector(Key(nameID), value); }
-		public Vector4 GetVector(string propertyName) { return Get(propertyName, Vector4.zero); }
-		public Vector4 GetVector(int nameID) { return GetVector(Key(nameID)); }
 		public void SetTexture(string propertyName, Texture value) { properties[propertyName] = value; }
-		public void SetTexture(int nameID, Texture value) { SetTexture(Key(nameID), value); }
 		public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }
-		public Texture GetTexture(int nameID) { return GetTexture(Key(nameID)); }
 		public void SetTextureScale(string propertyName, Vector2 scale) { properties[propertyName + "_ST_scale"] = scale; }
 	}
 }

@@ -138,11 +138,6 @@ namespace UnityEngine
 			StandIn.FrameLoop.Timers.RemoveAll(t => t.owner == this && t.methodName == methodName);
 		}
 
-		public bool IsInvoking()
-		{
-			return StandIn.FrameLoop.Timers.Any(t => t.owner == this);
-		}
-
 		public bool IsInvoking(string methodName)
 		{
 			return StandIn.FrameLoop.Timers.Any(t => t.owner == this && t.methodName == methodName);

@@ -74,27 +74,12 @@ namespace UnityEngine
 			ForChildren(withChildren, p => p.Stop(false));
 		}
 
-		public void Pause()
-		{
-			Pause(true);
-		}
-
-		public void Pause(bool withChildren)
-		{
-			paused = playing;
-			ForChildren(withChildren, p => p.Pause(false));
-		}
-
 		public void Clear()
 		{
 			Clear(true);
 		}
 
 		public void Clear(bool withChildren)
-		{
-		}
-
-		public void Simulate(float t)
 		{
 		}
 
@@ -105,16 +90,6 @@ namespace UnityEngine
 
 		public void SetParticles(Particle[] particles, int size)
 		{
-		}
-
-		public bool IsAlive()
-		{
-			return isPlaying;
-		}
-
-		public bool IsAlive(bool withChildren)
-		{
-			return isPlaying;
 		}
 
 		void ForChildren(bool withChildren, System.Action<ParticleSystem> action)
@@ -229,11 +204,6 @@ namespace UnityEngine
 			public float constantMin { get; set; }
 
 			public float constantMax { get; set; }
-
-			public float Evaluate(float time)
-			{
-				return constant;
-			}
 
 			public static implicit operator MinMaxCurve(float constant)
 			{

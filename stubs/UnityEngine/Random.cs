@@ -5,16 +5,6 @@ namespace UnityEngine
 	{
 		static System.Random source = new System.Random();
 
-		public static void InitState(int seed)
-		{
-			source = new System.Random(seed);
-		}
-
-		public static int seed
-		{
-			set { InitState(value); }
-		}
-
 		public static float value
 		{
 			get { return (float)source.NextDouble(); }
@@ -56,11 +46,6 @@ namespace UnityEngine
 		public static Vector3 insideUnitSphere
 		{
 			get { return onUnitSphere * Mathf.Pow(value, 1f / 3f); }
-		}
-
-		public static Quaternion rotation
-		{
-			get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); }
 		}
 	}
 }

@@ -26,8 +26,6 @@ namespace UnityEngine
 		{
 		}
 
-		public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
-
 		public float x { get { return xMinValue; } set { xMinValue = value; } }
 		public float y { get { return yMinValue; } set { yMinValue = value; } }
 		public float width { get { return widthValue; } set { widthValue = value; } }
@@ -39,28 +37,10 @@ namespace UnityEngine
 			set { xMinValue = value.x; yMinValue = value.y; }
 		}
 
-		public Vector2 size
-		{
-			get { return new Vector2(widthValue, heightValue); }
-			set { widthValue = value.x; heightValue = value.y; }
-		}
-
 		public Vector2 center
 		{
 			get { return new Vector2(x + widthValue / 2f, y + heightValue / 2f); }
 			set { xMinValue = value.x - widthValue / 2f; yMinValue = value.y - heightValue / 2f; }
-		}
-
-		public Vector2 min
-		{
-			get { return new Vector2(xMin, yMin); }
-			set { xMin = value.x; yMin = value.y; }
-		}
-
-		public Vector2 max
-		{
-			get { return new Vector2(xMax, yMax); }
-			set { xMax = value.x; yMax = value.y; }
 		}
 
 		public float xMin
@@ -90,19 +70,6 @@ namespace UnityEngine
 		public bool Contains(Vector2 point)
 		{
 			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}
-
-		public bool Contains(Vector3 point)
-		{
-			return Contains(new Vector2(point.x, point.y));
-		}
-
-		public void Set(float x, float y, float width, float height)
-		{
-			xMinValue = x;
-			yMinValue = y;
-			widthValue = width;
-			heightValue = height;
 		}
 
 		public static bool operator ==(Rect a, Rect b) { return a.Equals(b); }

@@ -8,11 +8,6 @@ namespace UnityEngine
 
 		public bool enabled { get; set; } = true;
 
-		public bool isVisible
-		{
-			get { return enabled && gameObject != null && gameObject.activeInHierarchy; }
-		}
-
 		// As in Unity, material/materials give this renderer its own copies of the shared materials on first use.
 		public Material material
 		{
@@ -60,8 +55,6 @@ namespace UnityEngine
 			materialList = (Material[])materialList.Clone();
 			instanced = false;
 		}
-
-		public Bounds bounds { get; set; }
 
 		public Rendering.ShadowCastingMode shadowCastingMode { get; set; }
 	}

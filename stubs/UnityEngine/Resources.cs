@@ -61,35 +61,9 @@ namespace UnityEngine
 			return new TextAsset(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file));
 		}
 
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			return LoadAll(path, typeof(T)).Cast<T>().ToArray();
-		}
-
-		public static Object[] LoadAll(string path)
-		{
-			return LoadAll(path, typeof(Object));
-		}
-
-		public static Object[] LoadAll(string path, Type systemTypeInstance)
-		{
-			if (Folder.Length == 0 || !systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
-				return new Object[0];
-			string dir = Path.Combine(Folder, path.Replace('/', Path.DirectorySeparatorChar));
-			if (!Directory.Exists(dir))
-				return new Object[0];
-			return Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta")).OrderBy(f => f, StringComparer.Ordinal)
-				.Select(f => (Object)new TextAsset(Path.GetFileNameWithoutExtension(f), File.ReadAllBytes(f))).ToArray();
-		}
-
 		public static ResourceRequest LoadAsync(string path)
 		{
 			return LoadAsync(path, typeof(Object));
-		}
-
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object
-		{
-			return LoadAsync(path, typeof(T));
 		}
 
 		public static ResourceRequest LoadAsync(string path, Type type)

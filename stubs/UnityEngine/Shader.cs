@@ -16,8 +16,6 @@ namespace UnityEngine
 
 		public static int globalMaximumLOD { get; set; } = int.MaxValue;
 
-		public int renderQueue { get; set; } = 2000;
-
 		public static Shader Find(string name)
 		{
 			Shader s;

@@ -75,10 +75,6 @@ namespace UnityEngine
 		{
 		}
 
-		public void Apply(bool updateMipmaps)
-		{
-		}
-
 		public bool LoadImage(byte[] data)
 		{
 			return data != null && data.Length > 0;

@@ -90,16 +90,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Texture2D texture
-		{
-			get
-			{
-				Texture2D t = new Texture2D(2, 2);
-				t.LoadImage(bytes);
-				return t;
-			}
-		}
-
 		static bool Loopback(Uri uri)
 		{
 			if (uri.IsLoopback)

@@ -14,11 +14,6 @@ namespace UnityEngine
 			fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
 		}
 
-		public void AddField(string fieldName, int i)
-		{
-			AddField(fieldName, i.ToString());
-		}
-
 		public byte[] data
 		{
 			get
