@@ -29,11 +29,6 @@ namespace JsonFx.Json
 			return (T)Deserialize(typeof(T));
 		}
 
-		public object Deserialize()
-		{
-			return Deserialize(typeof(object));
-		}
-
 		public object Deserialize(Type type)
 		{
 			string text = input.ReadToEnd();
@@ -54,16 +49,6 @@ namespace JsonFx.Json
 		public static T Deserialize<T>(string value)
 		{
 			return new JsonReader(value).Deserialize<T>();
-		}
-
-		public static object Deserialize(string value)
-		{
-			return new JsonReader(value).Deserialize();
-		}
-
-		public static object Deserialize(string value, Type type)
-		{
-			return new JsonReader(value).Deserialize(type);
 		}
 	}
 }

@@ -68,29 +68,6 @@ namespace StandInServer
 			return value;
 		}
 
-		// The declared type of a DTO's member, or null where it has none.
-		public static Type TypeOf(object dto, string name)
-		{
-			if (dto == null)
-			{
-				return null;
-			}
-			FieldInfo field = dto.GetType().GetField(name, Members);
-			if (field != null)
-			{
-				return field.FieldType;
-			}
-			PropertyInfo property = dto.GetType().GetProperty(name, Members);
-			return property != null ? property.PropertyType : null;
-		}
-
-		// A new DTO of the type of the named member, made as Make does.
-		public static object New(object dto, string name)
-		{
-			Type type = TypeOf(dto, name);
-			return type != null ? New(type, 0) : null;
-		}
-
 		public static object Get(object dto, string name)
 		{
 			if (dto == null)
