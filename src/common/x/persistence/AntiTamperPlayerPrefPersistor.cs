@@ -66,22 +66,12 @@ namespace common.x.persistence
 			return LoadText(key) != null;
 		}
 
-		public void Delete(string key)
-		{
-			PlayerPrefs.DeleteKey(PrefKey(key));
-		}
-
 		public void Save(string key, string value)
 		{
 			SaveText(key, value ?? string.Empty);
 		}
 
 		public void Save(string key, int value)
-		{
-			SaveText(key, value.ToString(CultureInfo.InvariantCulture));
-		}
-
-		public void Save(string key, long value)
 		{
 			SaveText(key, value.ToString(CultureInfo.InvariantCulture));
 		}

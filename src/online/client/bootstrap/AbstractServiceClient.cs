@@ -36,10 +36,5 @@ namespace online.client.bootstrap
 		{
 			return new ServiceRequestWithoutResponse<object>(CreatePostServiceRequest<TReq, object>());
 		}
-
-		protected IServiceRequest CreateGetServiceRequest<TReq>()
-		{
-			return new ServiceRequestWithoutResponse<object>(CreateGetServiceRequest<TReq, object>());
-		}
 	}
 }

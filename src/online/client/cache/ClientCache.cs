@@ -36,11 +36,6 @@ namespace online.client.cache
 			SetUser(userId);
 		}
 
-		public long UserId
-		{
-			get { return userId; }
-		}
-
 		public string Path
 		{
 			get { return persistor.Directory; }
@@ -172,11 +167,6 @@ namespace online.client.cache
 		public void SaveObjectArray<T>(string key, T[] items)
 		{
 			Save(key, items);
-		}
-
-		public void SaveObjectArray<T>(string key, List<T> items)
-		{
-			Save(key, items == null ? null : items.ToArray());
 		}
 
 		public T LoadSingleObject<T>(string key)

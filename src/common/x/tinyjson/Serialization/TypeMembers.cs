@@ -136,12 +136,5 @@ namespace common.x.tinyjson.Serialization
 			byName[member.Name] = member;
 			Members.Add(member);
 		}
-
-		public Member Find(string name)
-		{
-			Member member;
-			byName.TryGetValue(name, out member);
-			return member;
-		}
 	}
 }

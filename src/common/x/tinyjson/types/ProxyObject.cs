@@ -59,11 +59,6 @@ namespace common.x.tinyjson.types
 			get { return dict.Count; }
 		}
 
-		public Dictionary<string, Variant>.KeyCollection Keys
-		{
-			get { return dict.Keys; }
-		}
-
 		public override string ToString(IFormatProvider provider)
 		{
 			return JSON.Dump(this);

@@ -39,11 +39,6 @@ namespace common.x.tinyjson.types
 			JSON.MakeInto(this, out item);
 		}
 
-		public string ToJSON()
-		{
-			return JSON.Dump(this);
-		}
-
 		public virtual TypeCode GetTypeCode()
 		{
 			return TypeCode.Object;

@@ -23,29 +23,6 @@ namespace online.client.services.bulkgift
 			_itemTxClient = itemTxClient;
 		}
 
-		public void CacheGiftsCollected(CollectBulkGiftsResponse resp)
-		{
-			if (resp == null)
-			{
-				return;
-			}
-			if (resp.gifts != null)
-			{
-				cacheGiftsCollected.AddRange(resp.gifts);
-			}
-			if (resp.txOutput != null)
-			{
-				_pendingOutputs.Add(resp.txOutput);
-			}
-		}
-
-		public IServiceRequest<CollectBulkGiftsResponse> CollectGifts()
-		{
-			return CreatePostServiceRequest<CollectBulkGiftsRequest, CollectBulkGiftsResponse>()
-				.WithPostBody(new CollectBulkGiftsRequest())
-				.WithSuccessHandler(CacheGiftsCollected);
-		}
-
 		public void RemoveAllGiftsCollectedAndUpdateUserCache()
 		{
 			cacheGiftsCollected.Clear();

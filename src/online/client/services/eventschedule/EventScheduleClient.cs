@@ -36,11 +36,6 @@ namespace online.client.services.eventschedule
 			return _scheduleProvider.GetEventSchedules();
 		}
 
-		public List<EventScheduleDTO> GetEventSchedules(int type)
-		{
-			return _scheduleProvider.GetEventSchedules(type);
-		}
-
 		private DateTime Now
 		{
 			get
@@ -54,12 +49,6 @@ namespace online.client.services.eventschedule
 		{
 			DateTime now = Now;
 			return GetEventSchedules().FindAll(s => s.startTime <= now && now < s.endTime);
-		}
-
-		public List<EventScheduleDTO> GetActiveEventSchedules(int type)
-		{
-			DateTime now = Now;
-			return GetEventSchedules(type).FindAll(s => s.startTime <= now && now < s.endTime);
 		}
 	}
 }

@@ -50,11 +50,6 @@ namespace online.client.services.healthcheck
 				});
 		}
 
-		public IServiceRequest<HealthCheckResponse> CheckServerHealth(ClientType clientType, string clientVersion, long userId)
-		{
-			return CheckServerHealth(clientType, clientVersion, userId == 0 ? null : userId.ToString());
-		}
-
 		/// <summary>
 		/// The server's time now, from the offset of its clock at the last health check (the
 		/// device's clock until the first one).

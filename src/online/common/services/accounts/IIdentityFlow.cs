@@ -10,14 +10,6 @@ namespace online.common.services.accounts
 	{
 		void Login(IIdentity identity, Action<IdentityFlowResult> onComplete);
 
-		void Link(IIdentity identity, Action<IdentityFlowResult> onComplete, IdentityAuthData identityAuthData, bool allowMove);
-
-		void Resolve(IIdentity identity, Action<IdentityFlowResult> onComplete, IdentityAuthData identityAuthData, LinkExternalIdentityResponse response);
-
-		void Invite(IIdentity identity, Action<IdentityFlowResult> onComplete);
-
 		void Logout(IIdentity identity, Action<IdentityFlowResult> onComplete);
-
-		void Unlink(IIdentity identity, Action<IdentityFlowResult> onComplete);
 	}
 }
