@@ -13,11 +13,6 @@ public class SimEventHandler
         this.listener = listener;
     }
 
-    public SimEventListener Listener
-    {
-        get { return listener; }
-    }
-
     public void OnSimEvents(List<SimEvent> simEvents)
     {
         for (int i = 0; i < simEvents.Count; i++)

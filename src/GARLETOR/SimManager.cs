@@ -27,11 +27,6 @@ namespace GARLETOR
             activeManagers++;
         }
 
-        public SimState CurrentState
-        {
-            get { return activeState; }
-        }
-
         public Mono.Random Rng
         {
             get { return activeState.random; }
@@ -64,13 +59,6 @@ namespace GARLETOR
             {
                 OnPostTick();
             }
-        }
-
-        // Commands given here run on the next tick, after those fetched from the synchro.
-        public void AddCommand(SimCommand command)
-        {
-            activeState.AddCommand(command);
-            LogCommand(command);
         }
 
         public void AddInternalCommand(SimCommand command)

@@ -45,11 +45,6 @@ namespace GARLETOR
             get { return simObjects; }
         }
 
-        public List<SimCommand> PendingCommands
-        {
-            get { return pendingCommands; }
-        }
-
         public ulong Hash
         {
             get { return ComputeHash(ToJson()); }
@@ -129,11 +124,6 @@ namespace GARLETOR
         protected void ClearRemovedObjects()
         {
             simObjects.RemoveAll(o => o.IsRemoved);
-        }
-
-        public void AddCommand(SimCommand command)
-        {
-            pendingCommands.Add(command);
         }
 
         public void AddInternalCommand(SimCommand command)

@@ -3,8 +3,5 @@ namespace Lornetro
     // Effects run by group, then by their index within the group.
     public interface IOrderedEffect
     {
-        int GetGroupIndex();
-
-        int GetExecutionIndex();
     }
 }

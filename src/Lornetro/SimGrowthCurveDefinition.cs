@@ -15,14 +15,5 @@ namespace Lornetro
 		public SimGrowthCurveDefinition(SimDataTypes type) : base(type)
 		{
 		}
-
-		public int GetValue(int index)
-		{
-			if (Data == null || Data.Length == 0)
-			{
-				return 0;
-			}
-			return Data[Math.Max(0, Math.Min(index, Data.Length - 1))];
-		}
 	}
 }

@@ -56,14 +56,5 @@ namespace Lornetro
 			}
 			return DataManager.GetLootTable(useTable, version);
 		}
-
-		public SimLootGraphNodeDefinition SellTable(int version)
-		{
-			if (string.IsNullOrEmpty(sellTable) || DataManager == null)
-			{
-				return null;
-			}
-			return DataManager.GetLootTable(sellTable, version);
-		}
 	}
 }

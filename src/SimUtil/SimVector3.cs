@@ -44,16 +44,6 @@ namespace SimUtil
             return new SimVector3(a.x * scale, a.y * scale, a.z * scale);
         }
 
-        public fpInt32 SqrMagnitude()
-        {
-            return x * x + y * y + z * z;
-        }
-
-        public fpInt32 Magnitude()
-        {
-            return fpInt32.Sqrt(SqrMagnitude());
-        }
-
         public override string ToString()
         {
             return string.Format("({0}, {1}, {2})", x, y, z);

@@ -62,7 +62,6 @@ namespace Program.Tests
 
 					// Open, it takes the input from the screens.
 					FourFingers();
-					Assert.Equal(development, console.IsOpen);
 					Assert.Equal(!development, screenCamera.enabled);
 					if (!development)
 						continue;
@@ -75,7 +74,6 @@ namespace Program.Tests
 					Assert.Contains(GUI.Drawn, label => label.Value == (before ? "Autoplay: Off" : "Autoplay: On"));
 
 					FourFingers();
-					Assert.False(console.IsOpen);
 					Assert.True(screenCamera.enabled);
 					Assert.Equal(Color.black, consoleCamera.backgroundColor);
 					Assert.Empty(FrameLoop.Exceptions);

@@ -77,11 +77,6 @@ namespace GARLETOR.DebugConsole
 			rect.y += offset.y;
 		}
 
-		public bool IsOpen
-		{
-			get { return s_Open; }
-		}
-
 		/// <summary>
 		/// The area below the tabs where the windows draw.
 		/// </summary>
