@@ -9,11 +9,6 @@ public class BlackcombCharacterCombiner : MonoBehaviour
 {
 	private readonly List<CharacterPart> parts = new List<CharacterPart>();
 
-	public IList<CharacterPart> Parts
-	{
-		get { return parts; }
-	}
-
 	// Dresses the model in the parts named (scriptable objects of the database); a name without an asset is left out.
 	public void Combine(string[] partNames)
 	{

@@ -462,20 +462,5 @@ public class GameAccountManager : MonoBehaviour
 			.Execute();
 	}
 
-	// Tells the server who the player's friends are on a linked network; keeps those who play.
-	public void ReportFriends(ExternalIdentityLookup[] friends)
-	{
-		SocialClient.ReportFriends(friends)
-			.WithSuccessHandler(resp =>
-			{
-				FriendsList = resp != null && resp.externalIdentities != null ? new List<ExternalIdentityDTO>(resp.externalIdentities) : new List<ExternalIdentityDTO>();
-				if (onClientReportFriendsSuccess != null)
-				{
-					onClientReportFriendsSuccess();
-				}
-			})
-			.Execute();
-	}
-
 	#endregion
 }

@@ -14,14 +14,6 @@ public static class GameObjectExtensions
 		}
 	}
 
-	public static void SafeSetActive(this Component component, bool active)
-	{
-		if (component != null)
-		{
-			component.gameObject.SafeSetActive(active);
-		}
-	}
-
 	// The first T on the object or any of its parents.
 	public static T GetComponentInParents<T>(this GameObject gameObject) where T : Component
 	{

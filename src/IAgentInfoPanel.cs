@@ -5,9 +5,7 @@ using Lornetro;
 public interface IAgentInfoPanel
 {
     int AgentObjectId { get; }
-    string PanelType { get; }
     string PanelLocation { get; }
-    bool UpdatesEnabled { get; }
 
     void EnableUpdates(bool updatesEnabled);
     void Initialize(VisualPlayerAgent vAgent, string panelType = "Default", SimTimePeriods timePeriod = SimTimePeriods.Present);

@@ -10,15 +10,9 @@ public interface IChallengeViewModel
     string Description { get; }
     int GoalViewValue { get; }
     int ProgressViewValue { get; }
-    int ProgressValue { get; }
     float NormalizedProgress { get; }
-    int GoalValue { get; }
-    bool IsAvailable { get; }
     bool IsComplete { get; }
     bool IsRewarded { get; }
-    Dictionary<string, string> ChallengeType { get; }
     List<ChallengeItem> Rewards { get; }
-    long RewardItemDefId { get; }
-    long RewardQuantity { get; }
     bool HasRewards { get; }
 }

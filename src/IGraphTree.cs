@@ -1,7 +1,5 @@
 public interface IGraphTree
 {
-    object GetRootContext();
-
     void SetRoot(IGraphNode graphNode);
 
     object GetContext();
@@ -11,6 +9,4 @@ public interface IGraphTree
     void OnNodeAdded(IGraphNode graphNode);
 
     void OnNodeDeleted(IGraphNode graphNode);
-
-    void OnNodesConnected(IGraphNode parent, IGraphNode child);
 }

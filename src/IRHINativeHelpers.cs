@@ -8,13 +8,4 @@ using UnityEngine;
 /// </summary>
 public interface IRHINativeHelpers
 {
-	event LowMemoryWarningEventHandler LowMemoryWarningEvent;
-
-	bool Connected();
-
-	int GLTexSubImage2DAsync(IntPtr textureHandle, int miplevel, int x, int y, int width, int height, Color32[] data, GraphicsCallCompletedCallback callback = null);
-
-	int GetFreeDiskSpaceMB();
-
-	WebProxy GetProxy();
 }

@@ -1,5 +1,4 @@
 // A screen whose item list can open the sell screen.
 public interface ISellScreen
 {
-    void OnSellButton();
 }

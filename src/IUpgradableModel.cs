@@ -7,7 +7,6 @@ public interface IUpgradableModel
 {
     long ItemInstanceId { get; }
     bool IsMaxLevel { get; }
-    int EvolutionPrice { get; }
 
     UpgradeData GetUpgradeDataForXp(int awardedXp);
     UpgradeData GetUpgradeDataForDefinition(SimItemDefinition itemDef);

@@ -108,11 +108,6 @@ public class SelectableItemsScrollableList : ScrollableList
         UpdateListElements();
     }
 
-    public List<SelectableListElementModel> GetSelectedElements()
-    {
-        return new List<SelectableListElementModel>(currentElements);
-    }
-
     public override void DisposeList(bool clearData = true)
     {
         if (clearData)

@@ -5,16 +5,5 @@ namespace TalviNia.DailyRewards
 {
     public interface IDailyRewardsScreen
     {
-        void InitDailyRewards(DailyRewardsClient dailyRewardsClient, ItemTxClient itemTxClient, int dailyRewardsVersion, int drFriendBonusVersion);
-
-        void DisplayPrizeAmount();
-
-        void Collect();
-
-        void RepairStreakByItemTx();
-
-        void RepairStreakByWatchAd();
-
-        void WatchAdForBonus();
     }
 }

@@ -25,13 +25,5 @@ namespace TalviNia.Store
 			this.purchaseItem = purchaseItem;
 			this.metaData = Decorate(purchaseItem, decorators);
 		}
-
-		public void OnVideoCompleted(Ads.AdFlowResult result)
-		{
-			if (result != null && result.code == Ads.AdFlowResultCode.Completed)
-			{
-				videosWatched++;
-			}
-		}
 	}
 }
