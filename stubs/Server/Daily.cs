@@ -17,18 +17,18 @@ namespace StandInServer
 		private StartDailyRewardsResponse CollectDailyReward(DateTime loginLocalTime)
 		{
 			DateTime today = loginLocalTime.Date;
-			int missedDays = lastLoginLocalDay.HasValue ? Math.Max(0, (int)(today - lastLoginLocalDay.Value).TotalDays - 1) : 0;
-			bool collect = BlackcombPlayerHelper.AreMandatoryTutorialsCompleted(Player.Progress) && (!lastLoginLocalDay.HasValue || today > lastLoginLocalDay.Value);
+			int missedDays = Player.LastLoginLocalDay.HasValue ? Math.Max(0, (int)(today - Player.LastLoginLocalDay.Value).TotalDays - 1) : 0;
+			bool collect = BlackcombPlayerHelper.AreMandatoryTutorialsCompleted(Player.Progress) && (!Player.LastLoginLocalDay.HasValue || today > Player.LastLoginLocalDay.Value);
 			StartDailyRewardsResponse rewards = new StartDailyRewardsResponse { cacheUpdateData = Catalog.DailyRewardCalendar(), txOutputs = new ItemTxResponse.TxOutputDTO[0] };
 			if (collect)
 			{
-				loginSequence = missedDays > 0 || loginSequence >= Catalog.DailyRewards.Length ? 1 : loginSequence + 1;
-				lastLoginLocalDay = today;
-				long[] reward = Catalog.DailyRewards[loginSequence - 1];
+				Player.LoginSequence = missedDays > 0 || Player.LoginSequence >= Catalog.DailyRewards.Length ? 1 : Player.LoginSequence + 1;
+				Player.LastLoginLocalDay = today;
+				long[] reward = Catalog.DailyRewards[Player.LoginSequence - 1];
 				rewards.txOutputs = new[] { Player.Grant(reward[0], (int)reward[1]) };
 				AdvanceChallenges(ChallengeTypes.COLLECT_DAILY_REWARD);
 			}
-			rewards.userState = DailyRewardState(collect ? missedDays : 0, collect && missedDays > 0, lastLoginLocalDay);
+			rewards.userState = DailyRewardState(collect ? missedDays : 0, collect && missedDays > 0, Player.LastLoginLocalDay);
 			return rewards;
 		}
 	}

@@ -28,10 +28,6 @@ namespace StandInServer
 		public readonly BlackcombSacrificeDTO SacrificeData = new BlackcombSacrificeDTO { sacrificeDataVersion = 1, vortexDataVersion = 1, vortexTierId = -1 };
 		private readonly Dictionary<ulong, BlackcombSacrificeLootResponse> sacrificeLoot = new Dictionary<ulong, BlackcombSacrificeLootResponse>();
 
-		// The daily rewards' login streak: its length and the player's local day of the last collection.
-		private int loginSequence;
-		private DateTime? lastLoginLocalDay;
-
 		// The user data the client's scripts last applied (its receipts).
 		public List<string> Receipts = new List<string>();
 
@@ -289,7 +285,7 @@ namespace StandInServer
 
 		private DRUserStateDTO DailyRewardState(int missedDays, bool streakBroken, DateTime? lastLogin)
 		{
-			return new DRUserStateDTO { policy_id = Catalog.DailyRewardPolicy, loginSequence = loginSequence, missedDays = missedDays, streakBroken = streakBroken, meta = "{}", lastLoginLocalTime = lastLogin };
+			return new DRUserStateDTO { policy_id = Catalog.DailyRewardPolicy, loginSequence = Player.LoginSequence, missedDays = missedDays, streakBroken = streakBroken, meta = "{}", lastLoginLocalTime = lastLogin };
 		}
 
 		// The tutorials the client reports done, then the day's reward where the player may collect it (Daily.cs).

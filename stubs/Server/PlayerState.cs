@@ -83,6 +83,10 @@ namespace StandInServer
 		public DateTime NewPlayerFirstCollection;
 		public DateTime NewPlayerLastCollection;
 
+		// The daily rewards' login streak: its length and the player's local day of the last collection.
+		public int LoginSequence;
+		public DateTime? LastLoginLocalDay;
+
 		// Product keys a redeem code or a deeplink can redeem: key -> item definition id and quantity; used keys are kept.
 		public readonly Dictionary<string, long[]> ProductKeys = new Dictionary<string, long[]>();
 		public readonly HashSet<string> UsedProductKeys = new HashSet<string>();
