@@ -25,6 +25,7 @@ public partial class BlackcombLoginFlow
 		if (resp.eventScheduleGetResponse != null && resp.eventScheduleGetResponse.schedules != null)
 			client.ScheduleClient.CacheScheduleData(resp.eventScheduleGetResponse.schedules);
 
+		yield return StartCoroutine(StartAndWaitForFyber());
 		yield return StartCoroutine(StartAndWaitForIAPManager(resp));
 
 		StartSocial(resp);
