@@ -729,12 +729,14 @@ namespace Start
 						Wire(added, depth + 1);
 				if (depth < 5)
 					Wire(part, depth + 1);
-				// A progress bar (or slider) in a prefab lays its fill sprite on its background sprite.
+				// A progress bar (or slider) in a prefab lays its fill sprite on its background sprite; a slider's thumb, dragged, has a collider.
 				UIProgressBar bar = part as UIProgressBar;
 				if (bar != null)
 				{
 					bar.foregroundWidget = (UIWidget)Part(Child(bar, "Foreground", false), typeof(UISprite), depth);
 					bar.backgroundWidget = (UIWidget)Part(Child(bar, "Background", false), typeof(UISprite), depth);
+					if (bar is UISlider)
+						bar.thumb = Child(bar, "Thumb", false).AddComponent<BoxCollider>().transform;
 				}
 			}
 			return part;
