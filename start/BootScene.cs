@@ -108,6 +108,13 @@ namespace Start
 			{ "HomeScreenWidgetTable.legendaryStarterPackBtn", new object[] { "offerType", StarterPackOfferButton.OfferType.LARGE_STARTER_PACK } },
 		};
 
+		// Serialized references to a part that the prefab's screen holds under that tag (the same object): the power-up
+		// panel's list of materials is the screen's, and that list's feeder and sorting menu are the screen's too.
+		private static readonly Dictionary<string, string> Shared = new Dictionary<string, string>
+		{
+			{ "PowerUpPanelWidget.scrollableList", "ScrollView" }, { "MaterialsScrollableList.feederWidget", "FeederCounterWidget" }, { "MaterialsScrollableList.listMenuWidget", "ScrollableMenuWidget" },
+		};
+
 		// Objects a prefab holds inactive until the code shows them: a character's inventory tabs (none shows at first).
 		private static readonly HashSet<string> Inactive = new HashSet<string>
 		{
@@ -323,7 +330,13 @@ namespace Start
 					string name = ragTag != null ? ragTag.Tag : field.Name;
 					object value = null;
 					string[] parts;
-					if (type == typeof(GameObject) && PrefabParts.TryGetValue(t.Name + "." + field.Name, out parts))
+					string shared;
+					Transform screen = component.transform;
+					while (screen != null && screen.GetComponent<UIScreen>() == null)
+						screen = screen.parent;
+					if (Shared.TryGetValue(t.Name + "." + field.Name, out shared) && screen != null)
+						value = Part(Child(screen, shared, true), type, depth);
+					else if (type == typeof(GameObject) && PrefabParts.TryGetValue(t.Name + "." + field.Name, out parts))
 						value = MakePrefab(name, Array.ConvertAll(parts, GameType));
 					else if (type == typeof(GameObject))
 						value = prefab ? FieldPrefab(field, name) : Child(component, name, ragTag != null);
