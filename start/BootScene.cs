@@ -115,6 +115,23 @@ namespace Start
 			{ "PowerUpPanelWidget.scrollableList", "ScrollView" }, { "MaterialsScrollableList.feederWidget", "FeederCounterWidget" }, { "MaterialsScrollableList.listMenuWidget", "ScrollableMenuWidget" },
 		};
 
+		// Tweens that a prefab's object plays each time the code shows it (its animation): the power-up's lightning, on its trigger.
+		private static readonly Dictionary<string, string> PlayedOnShow = new Dictionary<string, string>
+		{
+			{ "PowerUpPanelWidget.lightningTweenPosition", RagTags.VFX_Trigger },
+		};
+
+		private class PlaysOnShow : MonoBehaviour
+		{
+			public UITweener Tween;
+
+			private void OnEnable()
+			{
+				Tween.ResetToBeginning();
+				Tween.PlayForward();
+			}
+		}
+
 		// Objects a prefab holds inactive until the code shows them: a character's inventory tabs (none shows at first).
 		private static readonly HashSet<string> Inactive = new HashSet<string>
 		{
@@ -330,12 +347,14 @@ namespace Start
 					string name = ragTag != null ? ragTag.Tag : field.Name;
 					object value = null;
 					string[] parts;
-					string shared;
+					string shared, trigger;
 					Transform screen = component.transform;
 					while (screen != null && screen.GetComponent<UIScreen>() == null)
 						screen = screen.parent;
 					if (Shared.TryGetValue(t.Name + "." + field.Name, out shared) && screen != null)
 						value = Part(Child(screen, shared, true), type, depth);
+					else if (PlayedOnShow.TryGetValue(t.Name + "." + field.Name, out trigger))
+						Child(component, trigger, true).AddComponent<PlaysOnShow>().Tween = (UITweener)(value = Part(Child(component, trigger, true), type, depth));
 					else if (type == typeof(GameObject) && PrefabParts.TryGetValue(t.Name + "." + field.Name, out parts))
 						value = MakePrefab(name, Array.ConvertAll(parts, GameType));
 					else if (type == typeof(GameObject))
