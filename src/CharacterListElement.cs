@@ -27,6 +27,10 @@ public class CharacterListElement : ExpandableListElement
     {
         base.Configure();
         CharModel = data as CharacterListElementModel;
+        if (characterView != null)
+        {
+            characterView.gameObject.SetActive(CharModel != null && CharModel.IsNormal && CharModel.pCharModel != null);
+        }
         if (CharModel == null || !CharModel.IsNormal || CharModel.pCharModel == null)
         {
             return;

@@ -80,11 +80,11 @@ public class SellItemsScreen : BlackcombScreen
         Sell(toSell);
 
         InventoryScreen inventoryScreen = ScreenManager.Instance.GetScreenBelow(this) as InventoryScreen;
-        ScreenManager.Instance.PopScreen<SellItemsScreen>();
         if (inventoryScreen != null)
         {
-            inventoryScreen.ReloadCurrentList();
+            inventoryScreen.ReloadData();
         }
+        ScreenManager.Instance.PopScreen<SellItemsScreen>();
         CurrencyOverlayScreen.UpdateSocialDisplay(false, true);
     }
 

@@ -24,6 +24,10 @@ public class TalismanListElement : ExpandableListElement
     {
         base.Configure();
         TalismanModel = data as TalismanListElementModel;
+        if (talismanView != null)
+        {
+            talismanView.gameObject.SetActive(TalismanModel != null && TalismanModel.IsNormal && TalismanModel.pTalismanModel != null);
+        }
         if (TalismanModel == null || !TalismanModel.IsNormal || TalismanModel.pTalismanModel == null)
         {
             return;
