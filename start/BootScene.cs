@@ -91,7 +91,7 @@ namespace Start
 		// set on them (by the field or the button's tag): a talisman's info panel is made of decorators, one for each part
 		// of it; the one of an equipped talisman offers to remove it, the other to equip or swap it; the slot expansion's
 		// two price buttons show their prices; the sacrifice's button is on only for a sacrifice worth its lowest tier; a
-		// fragment's element shows a fragment's view, and the fragments' claim and convert buttons show their states; the
+		// fragment's element shows a fragment's view, a claim's result an item's view (or a character's), and the fragments' claim and convert buttons show their states; the
 		// home screen's legendary starter pack button shows the large pack.
 		private static readonly Dictionary<string, string[]> Holds = new Dictionary<string, string[]>
 		{
@@ -99,7 +99,7 @@ namespace Start
 			{ "TalismanPanel.unEquippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "UnequippedTalismanButtonDecorator" } },
 			{ "ExpandSlotScreen.Price_1", new[] { "SlotExpansionPriceButton" } }, { "ExpandSlotScreen.Price_2", new[] { "SlotExpansionPriceButton" } },
 			{ "SacrificeScreen.Sacrifice_Btn", new[] { "SetButtonStateFromSacrificeValue" } },
-			{ "FragmentListElement.viewPrefab", new[] { "FragmentView" } },
+			{ "FragmentListElement.viewPrefab", new[] { "FragmentView" } }, { "FragmentClaimListElement.viewPrefab", new[] { "ItemView", "CharacterView" } },
 			{ "FragmentInventoryScreen.claimButton", new[] { "StateCollection" } }, { "FragmentInventoryScreen.convertButton", new[] { "StateCollection" } },
 		};
 		private static readonly Dictionary<string, object[]> HeldValues = new Dictionary<string, object[]>
