@@ -179,6 +179,14 @@ namespace Start
 			{ "DailyChallengesScreen.tabsItems", Enum.GetValues(typeof(TabTypeIndex)).Length },
 		};
 
+		// Tagged parts that a prefab holds under another tagged object, shown and hidden with it: the friends list's panels
+		// that find troopers.
+		private static readonly Dictionary<string, string> Under = new Dictionary<string, string>
+		{
+			{ "BlackcombFriendsListScreen.recommendedPanel", "FindTroopers_Panel" }, { "BlackcombFriendsListScreen.requestsPanel", "FindTroopers_Panel" },
+			{ "BlackcombFriendsListScreen.searchPanel", "FindTroopers_Panel" }, { "BlackcombFriendsListScreen.socialPanel", "FindTroopers_Panel" },
+		};
+
 		// Objects that a prefab holds and that no script of it names (placed there by the prefab's maker), each with the
 		// components its children hold: the home screen's widgets for the new player's event calendar (a button with its
 		// label and picture) and for the interval reward.
@@ -328,7 +336,8 @@ namespace Start
 					else if (type == typeof(GameObject))
 						value = prefab ? FieldPrefab(field, name) : Child(component, name, ragTag != null);
 					else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !IsSingleton(type))
-						value = prefab ? Part(FieldPrefab(field, name), type, -1) : Part(Child(component, name, ragTag != null), type, depth);
+						value = prefab ? Part(FieldPrefab(field, name), type, -1)
+							: Part(Child(Under.TryGetValue(t.Name + "." + field.Name, out string under) ? Child(component, under, true).transform : component, name, ragTag != null), type, depth);
 					else if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
 						value = Activator.CreateInstance(type);
 					if (value != null)

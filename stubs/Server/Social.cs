@@ -99,6 +99,7 @@ namespace StandInServer
 		{
 			InvitationDTO invitation = NewInvitation(OtherUser(fromUserId), Me(), invitationType);
 			Invitations.Add(invitation);
+			SaveState();
 			return invitation;
 		}
 
@@ -107,6 +108,7 @@ namespace StandInServer
 		{
 			GiftInstanceDTO gift = new GiftInstanceDTO { id = ++lastSocialId, giftDef_id = giftDefId, sender_user_id = fromUserId, receiver_user_id = long.Parse(Player.UserId), sentOn = DateTime.UtcNow };
 			Gifts.Add(gift);
+			SaveState();
 			return gift;
 		}
 
@@ -122,6 +124,7 @@ namespace StandInServer
 				{
 					NewRelation(invitation.invitationType, invitation.dest_user);
 				}
+				SaveState();
 			}
 			return invitation;
 		}
