@@ -33,6 +33,20 @@ namespace Program.Tests
 			Singleton<BlackcombLoginFlow>.Instance.StartSocial(start);
 		}
 
+		// Job from the start: a player back after the first tutorial finds a user and invites them, and another user invites
+		// the player, as from their devices; after a restart the player accepts, and the friends list shows both troopers.
+		[Fact]
+		public void FromTheStartTheFriendsListAnswersInvitationsAndShowsTheServersTroopersAfterARestart()
+		{
+			string data = StartRun.PlayerPastTheTutorial();
+			string log = StartRun.Play(data, "wait 4;tap claimBtn;wait 4;tap Ok_Btn;wait 3;tap Friends_Btn;wait 2;show;tap Search_Btn;type SearchInput Raven;wait 2;tap AddTrooper_Btn;wait 2;as 2001 accept;as 2003 invite");
+			StartRun.Shows(log, "[show] stack: BlackcombFriendsListScreen", "button Add_Btn", "toggle FindTroopers_Btn: off", "2001 accepts the player's invitation\n", "2003 invites the player");
+			string troopersTab = log.Substring(log.IndexOf("[show] stack: BlackcombFriendsListScreen"));
+			Assert.DoesNotContain("AddTrooper_Btn", troopersTab.Substring(0, troopersTab.IndexOf("> tap Search_Btn")));
+			log = StartRun.Play(data, "wait 4;tap Friends_Btn;wait 2;tap FindTroopers_Btn;wait 1;show;tap AcceptRequest_Btn;wait 2;tap MyTroopers_Btn;wait 1;show");
+			StartRun.Shows(log, "button AcceptRequest_Btn\n  button Inspect\n  label nameLabel: Ember", "> tap MyTroopers_Btn", "label nameLabel: Raven", "label nameLabel: Ember");
+		}
+
 		[Fact]
 		public void InvitationsAnsweredOnBothSidesMakeTroopersAndTheFriendsListRecommendsFindsInspectsAndLetsATrooperGo()
 		{
