@@ -43,6 +43,8 @@ namespace StandInServer
 
 		// The story quests' gameplay mode, under the name the client's TeamDecksManager gives it.
 		public static readonly string CampaignMode = online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("", 7952);
+		// The secret location's quests' gameplay mode, likewise.
+		public static readonly string SecretLocationMode = online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("", 8353);
 
 		public string UserId;
 		public string SessionToken;
@@ -352,7 +354,7 @@ namespace StandInServer
 			};
 			response.challengeResponse = Challenges;
 			// A mode's decks until the player saves them: the new player's team first, then empty decks.
-			foreach (string mode in new[] { CampaignMode, BlackcombGameplayMode.PVP_OFFENSE, BlackcombGameplayMode.PVP_DEFENSE })
+			foreach (string mode in new[] { CampaignMode, SecretLocationMode, BlackcombGameplayMode.PVP_OFFENSE, BlackcombGameplayMode.PVP_DEFENSE })
 			{
 				if (!response.teamDecksResponse.teamDecksByGameplayMode.ContainsKey(mode))
 				{
