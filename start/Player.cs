@@ -204,7 +204,7 @@ namespace Start
 			}
 			// Else the clickable object that shows a label of that text (a list's element), else an object of the scene outside
 			// the screens (a map's node), as the event camera hits it.
-			target = target ?? Labelled(name) ?? GameObject.Find(name)?.transform;
+			target = target ?? Labelled(name) ?? Unblocked(GameObject.Find(name));
 			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick") || Messages.Has(script, "OnPress", 1)))
 			{
 				Debug.Log("[start] no active button " + name + " on the screen");
@@ -222,6 +222,13 @@ namespace Start
 			go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			if (UICamera.onClick != null)
 				UICamera.onClick(go);
+		}
+
+		// An object of the scene, unless it is part of a screen that is not shown (a screen over it takes the tap).
+		private static Transform Unblocked(GameObject found)
+		{
+			UIScreen screen = found == null ? null : found.GetComponentInParent<UIScreen>();
+			return found == null || (screen != null && !Shown().Contains(screen)) ? null : found.transform;
 		}
 
 		// The nearest clickable object above the active label of that text on the screens shown, the topmost first.
