@@ -126,11 +126,14 @@ namespace Start
 			{ "GameLevelUpScreen.timeToAutoHide", 3f },
 		};
 
-		// Values a prefab sets on the part a field holds (Class.field.field): the PvP rewards list holds the division rewards.
+		// Values a prefab sets on the part a field holds (Class.field.field): the PvP rewards list holds the division rewards;
+		// the friends list's tabs and its find-trooper tabs are groups of toggles.
 		private static readonly Dictionary<string, object> PartValues = new Dictionary<string, object>
 		{
 			{ "RewardsPanel.scrollableList.poolName", "UI_Pool" },
 			{ "RewardsPanel.scrollableList.prefabName", "PvpRewardsListElement" },
+			{ "BlackcombFriendsListScreen.myTrooperToggle.group", 1 }, { "BlackcombFriendsListScreen.findTrooperToggle.group", 1 },
+			{ "BlackcombFriendsListScreen.requestsToggle.group", 2 }, { "BlackcombFriendsListScreen.recommendedToggle.group", 2 },
 		};
 
 		// The children a script's object holds in its prefab (name, the class of the component it holds or "", and

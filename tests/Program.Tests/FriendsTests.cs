@@ -44,7 +44,7 @@ namespace Program.Tests
 			string troopersTab = log.Substring(log.IndexOf("[show] stack: BlackcombFriendsListScreen"));
 			Assert.DoesNotContain("AddTrooper_Btn", troopersTab.Substring(0, troopersTab.IndexOf("> tap Search_Btn")));
 			log = StartRun.Play(data, "wait 4;tap Friends_Btn;wait 2;tap FindTroopers_Btn;wait 1;show;tap AcceptRequest_Btn;wait 2;tap MyTroopers_Btn;wait 1;show");
-			StartRun.Shows(log, "button AcceptRequest_Btn\n  button Inspect\n  label nameLabel: Ember", "> tap MyTroopers_Btn", "label nameLabel: Raven", "label nameLabel: Ember");
+			StartRun.Shows(log, "button AcceptRequest_Btn\n  button Inspect\n  label nameLabel: Ember", "> tap MyTroopers_Btn", "label nameLabel: Raven", "label nameLabel: Ember", "toggle MyTroopers_Btn: on", "toggle FindTroopers_Btn: off");
 		}
 
 		[Fact]
