@@ -19,6 +19,7 @@ namespace Program.Tests
 			Assert.Contains("POST /blackcomb-backend-service/accounts/create", boot);
 			Assert.Contains("POST /blackcomb-backend-service/blackcombStart", boot);
 			Assert.Contains("[start] landing screen ready", boot);
+			Assert.Contains("[Fyber] started app", boot);
 			Assert.Contains("LoadSimData", boot);
 			Assert.DoesNotContain("CANNNOT LOAD FILE", boot);
 			Assert.DoesNotContain("[Exception]", boot);
