@@ -35,6 +35,7 @@ namespace Program.Tests
 				ServiceLocator.Unregister<BlackcombInputManager>();
 				ServiceLocator.Register(new BlackcombInputManager());
 				DailyRewardsCache cache = game.Client.DailyRewardsClient.cache;
+				game.Server.StateFile = System.IO.Path.GetTempFileName();
 				Func<BlackcombStartResponse> start = () =>
 				{
 					BlackcombStartResponse resp = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
@@ -55,7 +56,8 @@ namespace Program.Tests
 
 					// The mandatory tutorials done, as their match reported them.
 					game.Server.Player.Progress = GlobalVars.MandatoryTutorialIndex.ToString();
-					Func<long, int> held = itemDefId => game.Server.Player.Items.Where(i => i.itemDef_id == itemDefId).Sum(i => i.quantity);
+					StandInServer.GameServer server = game.Server;
+					Func<long, int> held = itemDefId => server.Player.Items.Where(i => i.itemDef_id == itemDefId).Sum(i => i.quantity);
 					var before = game.Server.Player.Items.ToDictionary(i => i.itemDef_id, i => held(i.itemDef_id));
 					start();
 					Assert.True(game.Client.PlayerClient.Player.canCollectDailyRewards);
@@ -65,7 +67,12 @@ namespace Program.Tests
 					Assert.Equal(before[reward.in_ItemDef_id] + reward.outChangeQuantity, held(reward.in_ItemDef_id));
 					Assert.Equal(held(reward.in_ItemDef_id), game.Client.ItemTxClient.GetItemDefQuantity(reward.in_ItemDef_id));
 
+					// The same day again, on the server restarted from its saved state.
+					game.Server.Dispose();
+					server = new StandInServer.GameServer(game.Server.Port) { StateFile = game.Server.StateFile };
+					server.Start();
 					start();
+					server.Dispose();
 					rewards.TryStartDailyRewards();
 					Assert.False(rewards.IsWaitingForResponse);
 					Assert.False(cache.rewardWasCollected);
