@@ -136,7 +136,7 @@ namespace Start
 		// The children a script's object holds in its prefab (name, the class of the component it holds or "", and
 		// "field=value" set on that component or ""); where the object shows states (a StateCollection), they are its
 		// states, inactive until set: the PvP screen's tabs, the PvP lists' elements' states; a PvP team's and a team panel's
-		// slots, in the party's order (three eddies, three allies); a PvP reward's item (its second child).
+		// slots, in the party's order (three eddies, three allies); a PvP reward's item (its second child); the info popup's close button.
 		private static readonly Dictionary<string, string[]> PrefabChildren = new Dictionary<string, string[]>
 		{
 			{ "PvpScreen", new[] { "Matchup", "MatchupPanel", "", "Defense", "DefensePanel", "", "Ranking", "RankingPanel", "", "Rewards", "RewardsPanel", "" } },
@@ -148,6 +148,7 @@ namespace Start
 				"Ally1", "PvpTeamSlot", "", "Ally2", "PvpTeamSlot", "", "Ally3", "PvpTeamSlot", "" } },
 			{ "TeamPanel", new[] { "TeamSlot0", "TeamSlot", "slotType=Eddie", "TeamSlot1", "TeamSlot", "slotType=Eddie", "TeamSlot2", "TeamSlot", "slotType=Eddie",
 				"TeamSlot3", "TeamSlot", "", "TeamSlot4", "TeamSlot", "", "TeamSlot5", "TeamSlot", "" } },
+			{ "InfoPopup", new[] { "Close_Btn", "HandleInfoPopupClose", "" } },
 		};
 
 		// The audio manager's table of the screens' music (its prefab's list): the landing screen's first; the clips are blank
