@@ -91,7 +91,7 @@ namespace Start
 		// set on them (by the field or the button's tag): a talisman's info panel is made of decorators, one for each part
 		// of it; the one of an equipped talisman offers to remove it, the other to equip or swap it; the slot expansion's
 		// two price buttons show their prices; the sacrifice's button is on only for a sacrifice worth its lowest tier; a
-		// fragment's element shows a fragment's view, and the fragments' claim and convert buttons show their states; the
+		// fragment's element shows a fragment's view, a claim's result an item's view (or a character's), and the fragments' claim and convert buttons show their states; the
 		// home screen's legendary starter pack button shows the large pack.
 		private static readonly Dictionary<string, string[]> Holds = new Dictionary<string, string[]>
 		{
@@ -99,7 +99,7 @@ namespace Start
 			{ "TalismanPanel.unEquippedTalismanPanel", new[] { "TalismanViewDecorator", "TalismanNameDecorator", "TalismanLevelDecorator", "TalismanStatsDecorator", "TalismanEffectDecorator", "UnequippedTalismanButtonDecorator" } },
 			{ "ExpandSlotScreen.Price_1", new[] { "SlotExpansionPriceButton" } }, { "ExpandSlotScreen.Price_2", new[] { "SlotExpansionPriceButton" } },
 			{ "SacrificeScreen.Sacrifice_Btn", new[] { "SetButtonStateFromSacrificeValue" } },
-			{ "FragmentListElement.viewPrefab", new[] { "FragmentView" } },
+			{ "FragmentListElement.viewPrefab", new[] { "FragmentView" } }, { "FragmentClaimListElement.viewPrefab", new[] { "ItemView", "CharacterView" } },
 			{ "FragmentInventoryScreen.claimButton", new[] { "StateCollection" } }, { "FragmentInventoryScreen.convertButton", new[] { "StateCollection" } },
 		};
 		private static readonly Dictionary<string, object[]> HeldValues = new Dictionary<string, object[]>
@@ -107,6 +107,30 @@ namespace Start
 			{ "TalismanPanel.equippedTalismanPanel", new object[] { "PanelForEquipped", true } },
 			{ "HomeScreenWidgetTable.legendaryStarterPackBtn", new object[] { "offerType", StarterPackOfferButton.OfferType.LARGE_STARTER_PACK } },
 		};
+
+		// Serialized references to a part that the prefab's screen holds under that tag (the same object): the power-up
+		// panel's list of materials is the screen's, and that list's feeder and sorting menu are the screen's too.
+		private static readonly Dictionary<string, string> Shared = new Dictionary<string, string>
+		{
+			{ "PowerUpPanelWidget.scrollableList", "ScrollView" }, { "MaterialsScrollableList.feederWidget", "FeederCounterWidget" }, { "MaterialsScrollableList.listMenuWidget", "ScrollableMenuWidget" },
+		};
+
+		// Tweens that a prefab's object plays each time the code shows it (its animation): the power-up's lightning, on its trigger.
+		private static readonly Dictionary<string, string> PlayedOnShow = new Dictionary<string, string>
+		{
+			{ "PowerUpPanelWidget.lightningTweenPosition", RagTags.VFX_Trigger },
+		};
+
+		private class PlaysOnShow : MonoBehaviour
+		{
+			public UITweener Tween;
+
+			private void OnEnable()
+			{
+				Tween.ResetToBeginning();
+				Tween.PlayForward();
+			}
+		}
 
 		// Objects a prefab holds inactive until the code shows them: a character's inventory tabs (none shows at first).
 		private static readonly HashSet<string> Inactive = new HashSet<string>
@@ -178,6 +202,14 @@ namespace Start
 		private static readonly Dictionary<string, int> Tabs = new Dictionary<string, int>
 		{
 			{ "DailyChallengesScreen.tabsItems", Enum.GetValues(typeof(TabTypeIndex)).Length },
+		};
+
+		// Tagged parts that a prefab holds under another tagged object, shown and hidden with it: the friends list's panels
+		// that find troopers.
+		private static readonly Dictionary<string, string> Under = new Dictionary<string, string>
+		{
+			{ "BlackcombFriendsListScreen.recommendedPanel", "FindTroopers_Panel" }, { "BlackcombFriendsListScreen.requestsPanel", "FindTroopers_Panel" },
+			{ "BlackcombFriendsListScreen.searchPanel", "FindTroopers_Panel" }, { "BlackcombFriendsListScreen.socialPanel", "FindTroopers_Panel" },
 		};
 
 		// Objects that a prefab holds and that no script of it names (placed there by the prefab's maker), each with the
@@ -324,12 +356,21 @@ namespace Start
 					string name = ragTag != null ? ragTag.Tag : field.Name;
 					object value = null;
 					string[] parts;
-					if (type == typeof(GameObject) && PrefabParts.TryGetValue(t.Name + "." + field.Name, out parts))
+					string shared, trigger;
+					Transform screen = component.transform;
+					while (screen != null && screen.GetComponent<UIScreen>() == null)
+						screen = screen.parent;
+					if (Shared.TryGetValue(t.Name + "." + field.Name, out shared) && screen != null)
+						value = Part(Child(screen, shared, true), type, depth);
+					else if (PlayedOnShow.TryGetValue(t.Name + "." + field.Name, out trigger))
+						Child(component, trigger, true).AddComponent<PlaysOnShow>().Tween = (UITweener)(value = Part(Child(component, trigger, true), type, depth));
+					else if (type == typeof(GameObject) && PrefabParts.TryGetValue(t.Name + "." + field.Name, out parts))
 						value = MakePrefab(name, Array.ConvertAll(parts, GameType));
 					else if (type == typeof(GameObject))
 						value = prefab ? FieldPrefab(field, name) : Child(component, name, ragTag != null);
 					else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !IsSingleton(type))
-						value = prefab ? Part(FieldPrefab(field, name), type, -1) : Part(Child(component, name, ragTag != null), type, depth);
+						value = prefab ? Part(FieldPrefab(field, name), type, -1)
+							: Part(Child(Under.TryGetValue(t.Name + "." + field.Name, out string under) ? Child(component, under, true).transform : component, name, ragTag != null), type, depth);
 					else if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
 						value = Activator.CreateInstance(type);
 					if (value != null)
@@ -730,12 +771,14 @@ namespace Start
 						Wire(added, depth + 1);
 				if (depth < 5)
 					Wire(part, depth + 1);
-				// A progress bar (or slider) in a prefab lays its fill sprite on its background sprite.
+				// A progress bar (or slider) in a prefab lays its fill sprite on its background sprite; a slider's thumb, dragged, has a collider.
 				UIProgressBar bar = part as UIProgressBar;
 				if (bar != null)
 				{
 					bar.foregroundWidget = (UIWidget)Part(Child(bar, "Foreground", false), typeof(UISprite), depth);
 					bar.backgroundWidget = (UIWidget)Part(Child(bar, "Background", false), typeof(UISprite), depth);
+					if (bar is UISlider)
+						bar.thumb = Child(bar, "Thumb", false).AddComponent<BoxCollider>().transform;
 				}
 			}
 			return part;
