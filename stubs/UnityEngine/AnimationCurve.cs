@@ -30,16 +30,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int length
-		{
-			get { return keyList.Count; }
-		}
-
-		public Keyframe this[int index]
-		{
-			get { return keyList[index]; }
-		}
-
 		public float Evaluate(float time)
 		{
 			if (keyList.Count == 0)

@@ -68,11 +68,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Scene scene
-		{
-			get { return SceneManager.GetActiveScene(); }
-		}
-
 		public void SetActive(bool value)
 		{
 			if (active == value)

@@ -12,7 +12,5 @@ namespace UnityEngine
 		public LightType type { get; set; } = LightType.Point;
 
 		public LightShadows shadows { get; set; }
-
-		public int cullingMask { get; set; } = -1;
 	}
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
 		internal MinMaxCurve startSizeValue = new MinMaxCurve(1f);
 		internal MinMaxCurve startDelayValue = new MinMaxCurve(0f);
 		internal ParticleSystemSimulationSpace simulationSpaceValue;
-		internal bool playOnAwakeValue = true;
 		internal bool emissionEnabled = true;
 		internal MinMaxCurve rateOverTimeValue = new MinMaxCurve(10f);
 
@@ -30,11 +29,6 @@ namespace UnityEngine
 		public bool isPlaying
 		{
 			get { return playing && !paused && (loopValue || Time.time - playStarted < durationValue + startLifetimeValue.constantMax); }
-		}
-
-		public bool isPaused
-		{
-			get { return paused; }
 		}
 
 		public bool isEmitting
@@ -153,12 +147,6 @@ namespace UnityEngine
 				get { return system.simulationSpaceValue; }
 				set { system.simulationSpaceValue = value; }
 			}
-
-			public bool playOnAwake
-			{
-				get { return system.playOnAwakeValue; }
-				set { system.playOnAwakeValue = value; }
-			}
 		}
 
 		public struct EmissionModule
@@ -222,8 +210,6 @@ namespace UnityEngine
 			public float startLifetime { get; set; }
 
 			public float startSize { get; set; }
-
-			public float rotation { get; set; }
 		}
 
 		public void Simulate(float t, bool withChildren, bool restart)

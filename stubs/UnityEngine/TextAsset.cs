@@ -27,11 +27,6 @@ namespace UnityEngine
 			get { return Encoding.UTF8.GetString(data); }
 		}
 
-		public byte[] bytes
-		{
-			get { return data; }
-		}
-
 		public override string ToString()
 		{
 			return text;
