@@ -20,11 +20,6 @@ public class RealMoneyStoreScreen2 : BlackcombScreen
 			this.screen = screen;
 		}
 
-		public int ActiveTab
-		{
-			get { return screen.activeTab; }
-		}
-
 		public void SetActiveTab(int index)
 		{
 			screen.ShowTab(index);

@@ -21,11 +21,6 @@ public class StateCollection : MonoBehaviour
 
     private string currentState;
 
-    public string CurrentState
-    {
-        get { return currentState; }
-    }
-
     private void Awake()
     {
         if (currentState == null && !string.IsNullOrEmpty(defaultState))

@@ -46,11 +46,6 @@ public class UIScreen : MonoBehaviour
 
     public bool IsOverlay { get; private set; }
 
-    public bool IsInitialized
-    {
-        get { return initialized; }
-    }
-
     public bool IsOnTop
     {
         get { return Singleton<ScreenManager>.Exists && ScreenManager.Instance.GetTopScreen() == this; }

@@ -5,9 +5,6 @@ namespace Uniject
 {
     public interface IHTTPRequest
     {
-        Dictionary<String, String> responseHeaders { get; }
-        byte[] bytes { get; }
-        String contentString { get; }
         String error { get; }
     }
 }

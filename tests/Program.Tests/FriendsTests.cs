@@ -82,7 +82,7 @@ namespace Program.Tests
 				LogInAndStart(game);
 				GiftingController gifting = game.Manager.GiftingController;
 				IGiftItem gift = gifting.AllGiftInfo.GiftItems.Values.Single();
-				Assert.Equal(game.Server.Rivals[0].Name, gift.Sender.username);
+				Assert.Equal(game.Server.Rivals[0].Name, ((GiftItem)gift).Sender.username);
 
 				gifting.QueueCollectGift(gift);
 				gifting.QueueSendGift(5, 2001, false, "thanks", null);

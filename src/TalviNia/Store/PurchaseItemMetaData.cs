@@ -5,6 +5,5 @@ namespace TalviNia.Store
 	{
 		public const string KEY_AVAILABLITY = "availability";
 		public const string KEY_UTC_TRUE_STAMP = "utcTrueStamp";
-		public const string KEY_DURATION_MINUTES = "durationMinutes";
 	}
 }

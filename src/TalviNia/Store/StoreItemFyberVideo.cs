@@ -13,8 +13,6 @@ namespace TalviNia.Store
 
 		public List<UIDecorator> decorators;
 
-		public static int VideosWatched { get { return videosWatched; } }
-
 		public static void ResetStaticVariables()
 		{
 			videosWatched = 0;

@@ -8,6 +8,5 @@ namespace blackcomb.common.services.asyncpvp
 		public const string SUCCESS = AsyncPVPDefHistoryResponse.Result.Success;
 		public const string PARTIAL_SUCCESS = "Partial_Success";
 		public const string PLAYER_NEVER_PVPED = AsyncPVPDefHistoryResponse.Result.NoAPVPStateFound;
-		public const string PLAYER_BANNED = AsyncPVPDefHistoryResponse.Result.PlayerBanned;
 	}
 }

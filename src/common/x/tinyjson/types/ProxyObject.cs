@@ -43,17 +43,6 @@ namespace common.x.tinyjson.types
 			}
 		}
 
-		public override Variant this[string key]
-		{
-			get
-			{
-				Variant item;
-				dict.TryGetValue(key, out item);
-				return item;
-			}
-			set { dict[key] = value; }
-		}
-
 		public int Count
 		{
 			get { return dict.Count; }

@@ -10,12 +10,6 @@ namespace common.x.tinyjson.types
 	{
 		protected static readonly IFormatProvider FormatProvider = CultureInfo.InvariantCulture;
 
-		public virtual Variant this[string key]
-		{
-			get { throw new NotSupportedException("Variant is not an object."); }
-			set { throw new NotSupportedException("Variant is not an object."); }
-		}
-
 		public virtual Variant this[int index]
 		{
 			get { throw new NotSupportedException("Variant is not an array."); }

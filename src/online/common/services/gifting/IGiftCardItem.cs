@@ -4,8 +4,6 @@ namespace online.common.services.gifting
 {
 	public interface IGiftCardItem
 	{
-		GiftCardDTO GiftCard { get; }
-		GiftDefDTO GiftDef { get; }
 		IGiftingCommand Command { get; set; }
 	}
 }

@@ -5,7 +5,5 @@ namespace online.common.services.gifting
 {
 	public interface IGiftInputData
 	{
-		IDictionary<long, string> Messages { get; }
-		IDictionary<long, string> Meta { get; }
 	}
 }

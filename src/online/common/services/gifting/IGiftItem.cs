@@ -6,8 +6,6 @@ namespace online.common.services.gifting
 	public interface IGiftItem
 	{
 		GiftInstanceDTO Gift { get; }
-		GiftDefDTO GiftDef { get; }
-		UserInfo Sender { get; }
 		List<long> GiftBacks { get; }
 		int SelectedGiftBackIndex { get; set; }
 		IGiftingCommand Command { get; set; }

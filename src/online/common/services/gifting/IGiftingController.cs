@@ -6,8 +6,6 @@ namespace online.common.services.gifting
 {
 	public interface IGiftingController
 	{
-		IGiftingInfo AllGiftInfo { get; }
-		IDictionary<int, IGiftingCommand> PendingCommands { get; }
 		void Start(Action<IGiftingInfo> onUpdate, Func<IRequestInfo, int, string, bool> onFailure);
 		void Start(StartGiftingSystemResponse resp);
 	}
