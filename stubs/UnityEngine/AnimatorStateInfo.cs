@@ -48,10 +48,5 @@ namespace UnityEngine
 		{
 			get { return 0f; }
 		}
-
-		public float speed
-		{
-			get { return stateSpeed; }
-		}
 	}
 }

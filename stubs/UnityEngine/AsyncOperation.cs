@@ -29,17 +29,6 @@ namespace UnityEngine
 
 		public int priority { get; set; }
 
-		public event Action<AsyncOperation> completed
-		{
-			add
-			{
-				completedHandlers += value;
-				if (isDone)
-					Complete();
-			}
-			remove { completedHandlers -= value; }
-		}
-
 		internal void MarkLoaded()
 		{
 			loaded = true;

@@ -18,11 +18,6 @@ namespace UnityEngine
 			set { boxCenter = value; }
 		}
 
-		public void Expand(float amount)
-		{
-			boxExtents += new Vector3(amount, amount, amount) * 0.5f;
-		}
-
 		public override string ToString()
 		{
 			return "Center: " + boxCenter + ", Extents: " + boxExtents;

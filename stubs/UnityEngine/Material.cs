@@ -28,12 +28,6 @@ namespace UnityEngine
 
 		public int renderQueue { get; set; } = 2000;
 
-		public Color color
-		{
-			get { return GetColor("_Color"); }
-			set { SetColor("_Color", value); }
-		}
-
 		public Texture mainTexture
 		{
 			get { return GetTexture("_MainTex"); }
@@ -59,7 +53,6 @@ namespace UnityEngine
 		public void SetFloat(string propertyName, float value) { properties[propertyName] = value; }
 		public void SetInt(string propertyName, int value) { SetFloat(propertyName, value); }
 		public void SetColor(string propertyName, Color value) { properties[propertyName] = value; }
-		public Color GetColor(string propertyName) { return Get(propertyName, Color.white); }
 		public void SetVector(string propertyName, Vector4 value) { properties[propertyName] = value; }
 		public void SetVector(int nameID, Vector4 value) { SetVector(Key(nameID), value); }
 		public void SetTexture(string propertyName, Texture value) { properties[propertyName] = value; }

@@ -9,11 +9,6 @@ namespace UnityEngine
 
 		public static string deviceModel { get; set; } = "StandIn Device";
 
-		public static string deviceName
-		{
-			get { return Environment.MachineName; }
-		}
-
 		public static string operatingSystem
 		{
 			get { return Environment.OSVersion.ToString(); }

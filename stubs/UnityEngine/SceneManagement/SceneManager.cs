@@ -16,11 +16,6 @@ namespace UnityEngine.SceneManagement
 		/// <summary>The host's part of a scene load: makes the loaded scene's objects (before sceneLoaded, as Unity wakes them).</summary>
 		public static UnityAction<Scene> Content;
 
-		internal static bool Loading
-		{
-			get { return pendingLoads > 0; }
-		}
-
 		public static Scene GetActiveScene()
 		{
 			return loaded[0];
