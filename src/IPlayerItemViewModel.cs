@@ -7,6 +7,5 @@ public interface IPlayerItemViewModel
     long ItemInstanceId { get; }
     bool IsLocked { get; }
     bool IsStackable { get; }
-    string Name { get; }
     SimDataTypes Type { get; }
 }

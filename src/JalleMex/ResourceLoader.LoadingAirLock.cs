@@ -24,11 +24,6 @@ namespace JalleMex
 				_name = name;
 			}
 
-			public string Name
-			{
-				get { return _name; }
-			}
-
 			public UnityEngine.Object GetAsset(string path, LoadingCache cache = null)
 			{
 				if (_disposed || string.IsNullOrEmpty(path))

@@ -22,11 +22,6 @@ namespace JalleMex
 				_keepCount = keepCount < 0 ? 0 : keepCount;
 			}
 
-			public string Name
-			{
-				get { return _name; }
-			}
-
 			public UnityEngine.Object GetAsset(string path)
 			{
 				for (LinkedListNode<KeyValuePair<string, UnityEngine.Object>> node = _entries.First; node != null; node = node.Next)

@@ -8,6 +8,5 @@ namespace blackcomb.common.services.challenges
 		public const int OPEN = 0;
 		public const int COMPLETED = 1;
 		public const int REWARDED = 2;
-		public const int EXPIRED = 3;
 	}
 }

@@ -11,7 +11,6 @@ namespace blackcomb.common.services.inventory
 			public const string SUCCESS = "SUCCESS";
 			public const string FAILURE = "FAILURE";
 			public const string FAILURE_LOOT_MISMATCH = "FAILURE_LOOT_MISMATCH";
-			public const string FAILURE_NOT_ENOUGH_GOLD = "FAILURE_NOT_ENOUGH_GOLD";
 		}
 
 		public string gachaResult { get; set; }

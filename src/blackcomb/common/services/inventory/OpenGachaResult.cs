@@ -3,6 +3,5 @@ namespace blackcomb.common.services.inventory
 	public static class OpenGachaResult
 	{
 		public const string Success = BlackcombGachaResponse.EBlackcombGachaResult.SUCCESS;
-		public const string Failure = BlackcombGachaResponse.EBlackcombGachaResult.FAILURE;
 	}
 }

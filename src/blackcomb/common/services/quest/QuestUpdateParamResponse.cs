@@ -6,6 +6,5 @@ namespace blackcomb.common.services.quest
 	public static class QuestUpdateParamResponse
 	{
 		public const string SUCCESS = "SUCCESS";
-		public const string FAILURE = "FAILURE";
 	}
 }

@@ -8,8 +8,5 @@ namespace online.common.services.accounts
 	/// </summary>
 	public interface IIdentityFlow
 	{
-		void Login(IIdentity identity, Action<IdentityFlowResult> onComplete);
-
-		void Logout(IIdentity identity, Action<IdentityFlowResult> onComplete);
 	}
 }

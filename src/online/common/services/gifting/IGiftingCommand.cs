@@ -4,6 +4,5 @@ namespace online.common.services.gifting
 {
 	public interface IGiftingCommand
 	{
-		int Id { get; }
 	}
 }
