@@ -1,8 +1,0 @@
-namespace online.common.services.bulkgift
-{
-	[RhRoute("/bulkgift/collect", "POST")]
-	[RhAuthenticated]
-	public class CollectBulkGiftsRequest
-	{
-	}
-}

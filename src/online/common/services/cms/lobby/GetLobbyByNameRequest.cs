@@ -1,8 +1,0 @@
-namespace online.common.services.cms.lobby
-{
-	[RhRoute("/cms/lobbies/{name}", "GET")]
-	[RhAuthenticated]
-	public class GetLobbyByNameRequest
-	{
-	}
-}
