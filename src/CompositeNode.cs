@@ -11,11 +11,6 @@ public abstract class CompositeNode : BehaviourTreeNode
     {
     }
 
-    public CompositeNode(CompositeNode node)
-        : base(node)
-    {
-    }
-
     public override int GetChildLimit()
     {
         return int.MaxValue;

@@ -19,12 +19,6 @@ namespace GARLETOR
         {
         }
 
-        public SimObject(SimObject source)
-        {
-            objectId = source.objectId;
-            faction = source.faction;
-        }
-
         public int GetObjectId()
         {
             return objectId;

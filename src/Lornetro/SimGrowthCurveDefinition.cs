@@ -11,9 +11,5 @@ namespace Lornetro
 		public SimGrowthCurveDefinition() : base(SimDataTypes.CharacterCurve)
 		{
 		}
-
-		public SimGrowthCurveDefinition(SimDataTypes type) : base(type)
-		{
-		}
 	}
 }

@@ -14,11 +14,6 @@ namespace JsonFx.Json
 			this.input = new StringReader(input ?? string.Empty);
 		}
 
-		public JsonReader(TextReader input)
-		{
-			this.input = input;
-		}
-
 		public JsonReader(Stream input)
 		{
 			this.input = new StreamReader(input);

@@ -180,13 +180,6 @@ namespace UnityEngine
 				constantMax = constant;
 			}
 
-			public MinMaxCurve(float min, float max)
-			{
-				constant = max;
-				constantMin = min;
-				constantMax = max;
-			}
-
 			public float constant { get; set; }
 
 			public float constantMin { get; set; }

@@ -18,10 +18,6 @@ namespace UnityEngine
 			heightValue = height;
 		}
 
-		public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y)
-		{
-		}
-
 		public Rect(Rect source) : this(source.x, source.y, source.width, source.height)
 		{
 		}

@@ -11,11 +11,6 @@ namespace common.x
 		{
 		}
 
-		public XDictionary(IEqualityComparer<TKey> comparer)
-			: base(comparer)
-		{
-		}
-
 		public new TValue this[TKey key]
 		{
 			get

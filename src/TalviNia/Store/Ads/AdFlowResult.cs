@@ -4,10 +4,5 @@ namespace TalviNia.Store.Ads
 	public class AdFlowResult
 	{
 		public AdFlowResultCode code;
-
-		public AdFlowResult(AdFlowResultCode code)
-		{
-			this.code = code;
-		}
 	}
 }

@@ -7,9 +7,5 @@ namespace common.x.tinyjson.Serialization
 		public DecodeException(string message) : base(message)
 		{
 		}
-
-		public DecodeException(string message, Exception innerException) : base(message, innerException)
-		{
-		}
 	}
 }

@@ -15,11 +15,6 @@ namespace common.x.tinyjson.types
 			this.value = value;
 		}
 
-		public ProxyNumber(IConvertible value)
-		{
-			this.value = value is IFormattable ? ((IFormattable)value).ToString(null, CultureInfo.InvariantCulture) : value.ToString(CultureInfo.InvariantCulture);
-		}
-
 		private bool IsIntegral
 		{
 			get { return value.IndexOfAny(new[] { '.', 'e', 'E' }) < 0; }
