@@ -94,19 +94,9 @@ namespace UnityEngine
 			return (T)Instantiate((Object)original, parent, false);
 		}
 
-		public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
-		{
-			return (T)Instantiate((Object)original, parent, instantiateInWorldSpace);
-		}
-
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
 			return (T)Instantiate((Object)original, position, rotation);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			return (T)Instantiate((Object)original, position, rotation, parent);
 		}
 
 		public static Object Instantiate(Object original)
@@ -127,11 +117,6 @@ namespace UnityEngine
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			return Copy(original, null, true, position, rotation);
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			return Copy(original, parent, true, position, rotation);
 		}
 
 		static Object Copy(Object original, Transform parent, bool worldStays, Vector3? position, Quaternion? rotation)

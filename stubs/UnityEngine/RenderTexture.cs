@@ -32,10 +32,5 @@ namespace UnityEngine
 		}
 
 		public static RenderTexture active { get; set; }
-
-		public bool Create()
-		{
-			return true;
-		}
 	}
 }
