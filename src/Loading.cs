@@ -15,7 +15,6 @@ public static class Loading
 	public const string GetWorldMapScreen = "WorldScreen";
 	public const string GetEndlessDungeonScreen = "EndlessDungeonScreen";
 	public const string GoToTimeRift = "TimeRiftScreen";
-	public const string GameplayScreen = "GameplayScreen";
 
 	public const string Resources = "Resources";
 	public const string RewardListElement = "RewardListElement";

@@ -33,12 +33,6 @@ public class PlayerMaterialViewModel : MaterialViewModel, IPlayerItemViewModel
 		}
 	}
 
-	public long Quantity {
-		get {
-			return this.ItemDTO.quantity;
-		}
-	}
-
 	// Ability echoes first.
 	public static int AbilityEchoSorter(IPlayerItemViewModel x, IPlayerItemViewModel y)
 	{

@@ -5,6 +5,5 @@ namespace Uniject
 {
     public interface IHTTPRequest
     {
-        String error { get; }
     }
 }

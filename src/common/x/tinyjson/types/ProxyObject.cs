@@ -43,11 +43,6 @@ namespace common.x.tinyjson.types
 			}
 		}
 
-		public int Count
-		{
-			get { return dict.Count; }
-		}
-
 		public override string ToString(IFormatProvider provider)
 		{
 			return JSON.Dump(this);
