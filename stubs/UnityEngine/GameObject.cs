@@ -68,11 +68,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Scene scene
-		{
-			get { return SceneManager.GetActiveScene(); }
-		}
-
 		public void SetActive(bool value)
 		{
 			if (active == value)
@@ -143,11 +138,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(string type)
-		{
-			return components.FirstOrDefault(c => Alive(c) && c.GetType().Name == type);
-		}
-
 		public T[] GetComponents<T>()
 		{
 			return GetComponents(typeof(T)).Cast<T>().ToArray();
@@ -166,11 +156,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			return GetComponentInChildren(type, false);
 		}
 
 		public Component GetComponentInChildren(Type type, bool includeInactive)
