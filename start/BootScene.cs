@@ -115,6 +115,12 @@ namespace Start
 			{ "PowerUpPanelWidget.scrollableList", "ScrollView" }, { "MaterialsScrollableList.feederWidget", "FeederCounterWidget" }, { "MaterialsScrollableList.listMenuWidget", "ScrollableMenuWidget" },
 		};
 
+		// Parts that a prefab holds on the object of another of the script's fields: a scrollable list's panel is its scroll view's.
+		private static readonly Dictionary<string, string> OnObjectOf = new Dictionary<string, string>
+		{
+			{ "ScrollableList.scrollViewPanel", "scrollView" },
+		};
+
 		// Tweens that a prefab's object plays each time the code shows it (its animation): the power-up's lightning, on its trigger.
 		private static readonly Dictionary<string, string> PlayedOnShow = new Dictionary<string, string>
 		{
@@ -213,10 +219,11 @@ namespace Start
 
 		// Objects that a prefab holds and that no script of it names (placed there by the prefab's maker), each with the
 		// components its children hold: the home screen's widgets for the new player's event calendar (a button with its
-		// label and picture) and for the interval reward.
+		// label and picture) and for the interval reward; the slot expansion's grid of price buttons.
 		private static readonly Dictionary<string, string[][]> Placed = new Dictionary<string, string[][]>
 		{
 			{ "HomeScreenWidgetTable", new[] { new[] { "EventRewardButton", "UILabel", "UITexture" }, new[] { "IntervalRewardButton" } } },
+			{ "ExpandSlotScreen", new[] { new[] { "UIGrid" } } },
 		};
 
 		// The scene the game starts in, as BlackcombScreenManager names it.
@@ -361,6 +368,8 @@ namespace Start
 						screen = screen.parent;
 					if (Shared.TryGetValue(t.Name + "." + field.Name, out shared) && screen != null)
 						value = Part(Child(screen, shared, true), type, depth);
+					else if (OnObjectOf.TryGetValue(t.Name + "." + field.Name, out shared))
+						value = Part(Child(component, shared, false), type, depth);
 					else if (PlayedOnShow.TryGetValue(t.Name + "." + field.Name, out trigger))
 						Child(component, trigger, true).AddComponent<PlaysOnShow>().Tween = (UITweener)(value = Part(Child(component, trigger, true), type, depth));
 					else if (type == typeof(GameObject) && PrefabParts.TryGetValue(t.Name + "." + field.Name, out parts))

@@ -100,7 +100,12 @@ namespace Start
 						int angle = Array.IndexOf(new[] { "right", "up", "left", "down" }, rest);
 						if (angle < 0)
 							break;
-						Touch(null, new Vector2(Mathf.Cos(angle * Mathf.PI / 2), Mathf.Sin(angle * Mathf.PI / 2)) * Screen.height / 3f);
+						Vector2 swipe = new Vector2(Mathf.Cos(angle * Mathf.PI / 2), Mathf.Sin(angle * Mathf.PI / 2)) * Screen.height / 3f;
+						Touch(null, swipe);
+						// The finger drags the lists it swipes over (NGUI's scroll views on the screens shown) along with it.
+						foreach (UIScreen screen in Shown())
+							foreach (UIScrollView view in screen.GetComponentsInChildren<UIScrollView>())
+								view.MoveRelative(swipe);
 						return 0;
 					case "wait":
 						float seconds;
@@ -205,6 +210,9 @@ namespace Start
 			// Else the clickable object that shows a label of that text (a list's element), else an object of the scene outside
 			// the screens (a map's node), as the event camera hits it.
 			target = target ?? Labelled(name) ?? GameObject.Find(name)?.transform;
+			// A part with no handler of its own (a list element's group) passes the tap to the clickable object that holds it.
+			while (target != null && target.transform.parent != null && !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick") || Messages.Has(script, "OnPress", 1)))
+				target = target.transform.parent;
 			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick") || Messages.Has(script, "OnPress", 1)))
 			{
 				Debug.Log("[start] no active button " + name + " on the screen");

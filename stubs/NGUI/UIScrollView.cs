@@ -1,6 +1,8 @@
-// Stand-in for NGUI's UIScrollView: holds its drag amount and its drag notifications; nothing is drawn.
+// Stand-in for NGUI's UIScrollView: holds its drag amount and its drag notifications, and moves its content (its panel's
+// object) as a finger drags it; nothing is drawn.
 using UnityEngine;
 
+[RequireComponent(typeof(UIPanel))]
 public class UIScrollView : MonoBehaviour
 {
 	public delegate void OnDragNotification();
@@ -23,6 +25,11 @@ public class UIScrollView : MonoBehaviour
 	{
 		mCalculatedBounds = true;
 		mDragAmount = new Vector2(Mathf.Clamp01(x), Mathf.Clamp01(y));
+	}
+
+	public void MoveRelative(Vector3 relative)
+	{
+		transform.localPosition += relative;
 	}
 
 	public void ResetPosition()
