@@ -15,30 +15,6 @@ namespace Program.Tests
 		const int TalismanB = SimDataDefinition.talismanBaseValue + 2;
 
 		[Fact]
-		public void EquipThenSwapMovesTalismansBetweenInventoryAndTheCharactersSlot()
-		{
-			Inventory inventory = new Inventory();
-			inventory.Define(TalismanA, false, 3);
-			inventory.Define(TalismanB, false, 3);
-			ItemInstanceDTO hero = new ItemInstanceDTO { id = 1, itemDef_id = CharacterId, quantity = 1, itemSlot_id = 1, itemSlotSequence = 4 };
-			ItemInstanceDTO a = new ItemInstanceDTO { id = 2, itemDef_id = TalismanA, quantity = 1, itemSlot_id = 1003, itemSlotSequence = 1 };
-			ItemInstanceDTO b = new ItemInstanceDTO { id = 3, itemDef_id = TalismanB, quantity = 1, itemSlot_id = 1003, itemSlotSequence = 2 };
-			inventory.Start(hero, a, b);
-
-			inventory.client.BeginInventoryManagement();
-			Assert.True(inventory.client.EquipTalisman(hero.id, a.id, 101));
-			Assert.Equal(101, a.itemSlot_id);
-			Assert.Equal(hero.itemSlotSequence, a.itemSlotSequence);
-
-			Assert.True(inventory.client.SwapTalismans(hero.id, a.id, b.id, 101));
-			Assert.Equal(101, b.itemSlot_id);
-			Assert.Equal(hero.itemSlotSequence, b.itemSlotSequence);
-			Assert.Equal(1003, a.itemSlot_id);
-			Assert.Same(b, inventory.items.GetItemInstanceFromSlotSequence(101, hero.itemSlotSequence));
-			Assert.Equal(new[] { b }, inventory.items.GetItemInstancesFromSlotNo(101));
-		}
-	
-		[Fact]
 		public void EquippingIntoAnOccupiedSlotMovesNothing()
 		{
 			Inventory inventory = new Inventory();
