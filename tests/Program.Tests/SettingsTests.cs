@@ -148,7 +148,7 @@ namespace Program.Tests
 			}
 		}
 			[Fact]
-		public void RateAppPopupIsDueAWeekAfterTheFirstLaunchOrTheLastShowingAndNeverOnceDismissed()
+		public void RateAppPopupIsDueAWeekAfterTheFirstLaunchOrTheLastShowingOnceWorld6OpensAndNeverOnceDismissed()
 		{
 			StartGame();
 			Assert.False(ServiceLocator.Get<SettingsService>().IsTimeToShowRatePopup);
@@ -166,6 +166,13 @@ namespace Program.Tests
 			settings = new SettingsService(AudioManager.Instance, LocManager.Instance);
 			settings.DisableRatePopUp();
 			Assert.False(new SettingsService(AudioManager.Instance, LocManager.Instance).IsTimeToShowRatePopup);
+
+			// From the start: quest_3 cleared opens world 6, and the popup is due; rating opens the store and closes it.
+			string data = StartRun.PlayerPastTheTutorial();
+			System.IO.File.WriteAllText(System.IO.Path.Combine(data, "server.json"), "{\"Quests\":[{\"id\":1,\"questDefId\":90000003,\"questDefVersion\":1,\"changeNumber\":1,\"playsCounter\":1,\"successCounter\":1}]}");
+			System.IO.File.AppendAllText(System.IO.Path.Combine(data, "persistent", "PlayerPrefs.txt"), "RATE_APP\ts\t" + DateTime.UtcNow.AddDays(-8).ToString(culture) + "\nRATE_APP_SANITIZED\ti\t1\n");
+			string log = StartRun.Play(data, "wait 5;tap Close_Btn;wait 3;tap Close_Btn;wait 3;tap claimBtn;wait 3;tap Ok_Btn;wait 3;show;tap Button2;wait 2;show");
+			StartRun.Shows(log, "[show] stack: HomeScreen > blackcomb_screen_rate_game", "label Button2Label: Rate now", "Application.OpenURL: market://", "[show] stack: HomeScreen\n");
 		}
 	}
 }
