@@ -565,7 +565,8 @@ namespace Lornetro
         public void QuitGame(int playerId)
         {
             quitPlayerId = playerId >= 0 ? playerId : SimManager.GetLocalPlayerChallenger().id;
-            updateState = UpdateStates.GameOver;
+            // A player quits on a turn that waits for them too, when the sim does not run on: the game ends at once.
+            EndGame(SimManager);
         }
 
         public void RevivePlayer(int playerId)

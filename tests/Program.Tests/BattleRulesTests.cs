@@ -139,6 +139,18 @@ namespace Program.Tests
 			Assert.True(team.specialPoints < GlobalVars.SpecialMaxValue / 10);
 		}
 
+		// The pause popup's exit on the player's own turn, where the sim waits for the player's action.
+		[Fact]
+		public void QuittingOnThePlayersTurnEndsTheBattleAsALoss()
+		{
+			OneOnOne battle = new OneOnOne(OneOnOne.GruntId);
+			battle.PlayOut(until: () => battle.Referee.IsWaitingForActions);
+			battle.synchro.AddCommand(new SimCommandQuitGame(QuitGameType.Resurrect));
+			battle.sim.Tick();
+			Assert.True(battle.Referee.IsGameOver);
+			Assert.False(battle.sim.IsLocalPlayerWin());
+		}
+
 		[Fact]
 		public void ReviveAfterALossRestoresTheTeamAndGivesThePlayerTheTurn()
 		{
