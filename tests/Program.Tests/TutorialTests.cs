@@ -75,14 +75,23 @@ namespace Program.Tests
 		}
 
 		// Job: a new player's tap on Start_Btn plays the intro movie, then the first tutorial as its shipped tree has it: its
-		// dialog asks for a tap, and the tap starts its quest with the new player's team at the server.
+		// dialog asks for a tap, and the tap starts its quest with the new player's team at the server; the player's taps
+		// and touches win its battle, whose results (the server's drop) lead home; a restart does not repeat the tutorial.
 		[Fact]
-		public void NewPlayerGoesFromStartThroughTheIntroMovieAndTheTutorialsTapIntoItsQuest()
+		public void NewPlayerGoesFromStartThroughTheIntroMovieAndTheTutorialsBattleToHome()
 		{
-			string log = StartRun.Play(StartRun.NewData(), "tap Start_Btn;wait 4;show;tap blocker;wait 3");
+			string data = StartRun.NewData();
+			string log = StartRun.Play(data, "tap Start_Btn;wait 4;show;tap blocker;wait 15;show;tap BasicAttack_Btn;wait 0.5;touch;wait 4;" +
+				"tap BasicAttack_Btn;wait 0.5;touch;wait 20;show;tap Progress_Btn;wait 3;tap Proceed_Btn;wait 3;show;tap Ok_Btn;wait 3;tap Home_Btn;wait 15;show");
 			StartRun.Shows(log, "[start] landing screen ready", "Handheld.PlayFullScreenMovie: Tutorial01", "[show] stack: ScenePlayMovieScreen",
 				"[show] TutorialScreen (overlay)", "label label: Tap anywhere to begin your first quest.", "> tap blocker",
-				"POST /blackcomb-backend-service/blackcombMatchStart", "(3000): quantity 27", "TutorialPlayQuestNode - Have Result");
+				"POST /blackcomb-backend-service/blackcombMatchStart", "(3000): quantity 27", "TutorialPlayQuestNode - Have Result",
+				"[show] stack: GameplayScreen", "button BasicAttack_Btn", "POST /blackcomb-backend-service/blackcombMatchEnd", "(110000001): quantity 4",
+				"(3002): quantity 2120", "[show] stack: GameplayScreen > GameStarsScreen > GameRewardsScreen", "label coinsEarnedLabel: 120",
+				"[show] LootResultScreenPopup", "[show] stack: HomeScreen", "label goldLabel: 2,120");
+			log = StartRun.Play(data, "wait 5;show");
+			StartRun.Shows(log, "[show] stack: HomeScreen");
+			Assert.DoesNotContain("TutorialScreen", log);
 		}
 
 		[Fact]
