@@ -11,8 +11,9 @@ namespace Lornetro
         Fighter,
         Challenger,
         PlayerChallenger,
-        Eddie,
-        Assassin,
+        // The data's Eddie is the team's primary agent (its death is the team's).
+        Eddie = Primary,
+        Assassin = PlayerChallenger + 2,
         Conjuror,
         Player = Eddie,
         Player1 = Eddie,

@@ -58,6 +58,8 @@ namespace Program.Tests
 			scenario.challengerList.Add(Side(data, FactionType.Team2, enemyId, archetype));
 			sim.SetupScenario(scenario);
 			sim.Tick();
+			// The present is open to the Eddies, as BlackUnitySim opens it at the game's start.
+			sim.ActiveState.SetAvailablePeriods(new List<SimTimePeriods> { SimTimePeriods.Present });
 			sim.StartGame();
 		}
 
@@ -124,6 +126,8 @@ namespace Program.Tests
 			OneOnOne battle = new OneOnOne(OneOnOne.BossId);
 			SimPlayerChallenger team = battle.sim.GetLocalPlayerChallenger();
 			SimPlayerAgent hero = team.playerAgents[0];
+			// The data's Eddie is the team's primary agent.
+			Assert.Same(hero, team.GetEddieAgent());
 			Func<int, Func<bool>> heroActed = count => () => battle.events.FindAll(e => e.type == (int)BlackSimEvent.Type.InteractionResulted && e.source == hero).Count == count;
 			battle.PlayOut(until: () => battle.Referee.IsWaitingForActions);
 			team.SetEnergy(4);

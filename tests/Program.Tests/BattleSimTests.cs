@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using GARLETOR;
 using Lornetro;
@@ -29,6 +30,8 @@ namespace Program.Tests
 			sim.SimSynchro = synchro;
 			sim.SetupScenario(scenario);
 			sim.Tick();
+			// The present is open to the Eddies, as BlackUnitySim opens it at the game's start.
+			sim.ActiveState.SetAvailablePeriods(new List<SimTimePeriods> { SimTimePeriods.Present });
 			sim.StartGame();
 			Assert.Equal(new[] { 30000006, 30000007 }, sim.GetLivingCharactersOfFaction(FactionType.Team2).ConvertAll(a => a.primaryCharacterDefinition.id));
 
