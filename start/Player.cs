@@ -100,7 +100,12 @@ namespace Start
 						int angle = Array.IndexOf(new[] { "right", "up", "left", "down" }, rest);
 						if (angle < 0)
 							break;
-						Touch(null, new Vector2(Mathf.Cos(angle * Mathf.PI / 2), Mathf.Sin(angle * Mathf.PI / 2)) * Screen.height / 3f);
+						Vector2 swipe = new Vector2(Mathf.Cos(angle * Mathf.PI / 2), Mathf.Sin(angle * Mathf.PI / 2)) * Screen.height / 3f;
+						Touch(null, swipe);
+						// The finger drags the lists it swipes over (NGUI's scroll views on the screens shown) along with it.
+						foreach (UIScreen screen in Shown())
+							foreach (UIScrollView view in screen.GetComponentsInChildren<UIScrollView>())
+								view.MoveRelative(swipe);
 						return 0;
 					case "wait":
 						float seconds;
@@ -204,7 +209,10 @@ namespace Start
 			}
 			// Else the clickable object that shows a label of that text (a list's element), else an object of the scene outside
 			// the screens (a map's node), as the event camera hits it.
-			target = target ?? Labelled(name) ?? GameObject.Find(name)?.transform;
+			target = target ?? Labelled(name) ?? Unblocked(GameObject.Find(name));
+			// A part with no handler of its own (a list element's group) passes the tap to the clickable object that holds it.
+			while (target != null && target.transform.parent != null && !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick") || Messages.Has(script, "OnPress", 1)))
+				target = target.transform.parent;
 			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick") || Messages.Has(script, "OnPress", 1)))
 			{
 				Debug.Log("[start] no active button " + name + " on the screen");
@@ -222,6 +230,13 @@ namespace Start
 			go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			if (UICamera.onClick != null)
 				UICamera.onClick(go);
+		}
+
+		// An object of the scene, unless it is part of a screen that is not shown (a screen over it takes the tap).
+		private static Transform Unblocked(GameObject found)
+		{
+			UIScreen screen = found == null ? null : found.GetComponentInParent<UIScreen>();
+			return found == null || (screen != null && !Shown().Contains(screen)) ? null : found.transform;
 		}
 
 		// The nearest clickable object above the active label of that text on the screens shown, the topmost first.
