@@ -58,6 +58,8 @@ namespace Program.Tests
 			scenario.challengerList.Add(Side(data, FactionType.Team2, enemyId, archetype));
 			sim.SetupScenario(scenario);
 			sim.Tick();
+			// The present is open to the Eddies, as BlackUnitySim opens it at the game's start.
+			sim.ActiveState.SetAvailablePeriods(new List<SimTimePeriods> { SimTimePeriods.Present });
 			sim.StartGame();
 		}
 
@@ -124,6 +126,8 @@ namespace Program.Tests
 			OneOnOne battle = new OneOnOne(OneOnOne.BossId);
 			SimPlayerChallenger team = battle.sim.GetLocalPlayerChallenger();
 			SimPlayerAgent hero = team.playerAgents[0];
+			// The data's Eddie is the team's primary agent.
+			Assert.Same(hero, team.GetEddieAgent());
 			Func<int, Func<bool>> heroActed = count => () => battle.events.FindAll(e => e.type == (int)BlackSimEvent.Type.InteractionResulted && e.source == hero).Count == count;
 			battle.PlayOut(until: () => battle.Referee.IsWaitingForActions);
 			team.SetEnergy(4);
@@ -137,6 +141,18 @@ namespace Program.Tests
 			battle.PlayOut(until: heroActed(2), heroAction: OneOnOne.FinisherId);
 			Assert.False(team.IsSpecialFull());
 			Assert.True(team.specialPoints < GlobalVars.SpecialMaxValue / 10);
+		}
+
+		// The pause popup's exit on the player's own turn, where the sim waits for the player's action.
+		[Fact]
+		public void QuittingOnThePlayersTurnEndsTheBattleAsALoss()
+		{
+			OneOnOne battle = new OneOnOne(OneOnOne.GruntId);
+			battle.PlayOut(until: () => battle.Referee.IsWaitingForActions);
+			battle.synchro.AddCommand(new SimCommandQuitGame(QuitGameType.Resurrect));
+			battle.sim.Tick();
+			Assert.True(battle.Referee.IsGameOver);
+			Assert.False(battle.sim.IsLocalPlayerWin());
 		}
 
 		[Fact]
