@@ -106,6 +106,8 @@ namespace Program.Tests
 			typeof(GameLoader).GetProperty("DebugPopupHelper").SetValue(null, new DebugPopupHelper());
 			Lornetro.SimDataManager data = StandInServer.ServerData.Load();
 			GameLoader.DataManager = data;
+			BlackcombOnlineManager.Instance.Client.InventoryClient.SimDataManager = data;
+			BlackcombOnlineManager.Instance.Client.QuestClient.Start(new blackcomb.common.services.quest.StartBlackcombQuestClientResponse());
 			BlackcombOnlineManager.Instance.Client.PlayerClient.Update(new blackcomb.common.services.players.BlackcombPlayerDTO { progress = "" });
 			BlackcombTutorialManager tutorials = new GameObject("TutorialManager").AddComponent<BlackcombTutorialManager>();
 			ServiceLocator.Register<BlackcombTutorialManager>(tutorials);
