@@ -9,7 +9,7 @@ using LornetroTutorialManager = BlackcombTutorialManager;
 [RequireComponent(typeof(UILabel))]
 public partial class BlackCountingLabel : MonoBehaviour
 {
-        public string formatStr = "F0";
+        public string formatStr = "{0:F0}";
     public UILabel targetLabel;
     private string prefixStr = string.Empty;
     private string suffixStr = string.Empty;

@@ -115,10 +115,12 @@ namespace Start
 			{ "PowerUpPanelWidget.scrollableList", "ScrollView" }, { "MaterialsScrollableList.feederWidget", "FeederCounterWidget" }, { "MaterialsScrollableList.listMenuWidget", "ScrollableMenuWidget" },
 		};
 
-		// Parts that a prefab holds on the object of another of the script's fields: a scrollable list's panel is its scroll view's.
+		// Parts that a prefab holds on the object of another of the script's fields: a scrollable list's panel is its scroll view's;
+		// or on the script's own object (""): a starter pack's timed decorator, on its tile and its screens.
 		private static readonly Dictionary<string, string> OnObjectOf = new Dictionary<string, string>
 		{
-			{ "ScrollableList.scrollViewPanel", "scrollView" },
+			{ "ScrollableList.scrollViewPanel", "scrollView" }, { "StarterPackOfferButton.timedDecorator", "" },
+			{ "MoreInfoStarterPackScreen.timedDecorator", "" }, { "MoreInfoLStarterPackScreen.timedDecorator", "" },
 		};
 
 		// Tweens that a prefab's object plays each time the code shows it (its animation): the power-up's lightning, on its trigger.
@@ -144,9 +146,9 @@ namespace Start
 			"InventoryCharacterPanel.characterStatsPanelGO", "InventoryCharacterPanel.skillsPanelGO", "InventoryCharacterPanel.talismanPanelGO", "InventoryCharacterPanel.costumePanelGO",
 		};
 
-		// Serialized numbers that a prefab sets where the code counts on them: a scrollable list lays out its cells one
+		// Serialized values that a prefab sets where the code counts on them: a scrollable list lays out its cells one
 		// row (or column) deep, in cells of a size that shows a few of them at once, keeping one cell beyond its view; the
-		// level-up overlay hides itself.
+		// level-up overlay hides itself; a sound that the code plays (PlayAudioSource) does not play as it shows.
 		private static readonly Dictionary<string, object> Values = new Dictionary<string, object>
 		{
 			{ "ScrollableList.rowColumnCount", 1 },
@@ -154,6 +156,7 @@ namespace Start
 			{ "ScrollableList.cellHeight", 200f },
 			{ "ScrollableList.listCacheElements", 1 },
 			{ "GameLevelUpScreen.timeToAutoHide", 3f },
+			{ "PlayAudioSource.playOnEnable", false },
 		};
 
 		// Values a prefab sets on the part a field holds (Class.field.field): the PvP rewards list holds the division rewards;
@@ -373,7 +376,7 @@ namespace Start
 					if (Shared.TryGetValue(t.Name + "." + field.Name, out shared) && screen != null)
 						value = Part(Child(screen, shared, true), type, depth);
 					else if (OnObjectOf.TryGetValue(t.Name + "." + field.Name, out shared))
-						value = Part(Child(component, shared, false), type, depth);
+						value = Part(shared.Length == 0 ? component.gameObject : Child(component, shared, false), type, depth);
 					else if (PlayedOnShow.TryGetValue(t.Name + "." + field.Name, out trigger))
 						Child(component, trigger, true).AddComponent<PlaysOnShow>().Tween = (UITweener)(value = Part(Child(component, trigger, true), type, depth));
 					else if (type == typeof(GameObject) && PrefabParts.TryGetValue(t.Name + "." + field.Name, out parts))
@@ -903,6 +906,12 @@ namespace Start
 				FieldInfo decorators = script.GetType().GetField("decorators");
 				if (decorators != null && decorators.FieldType == typeof(List<UIDecorator>))
 					decorators.SetValue(script, new List<UIDecorator>(gameObject.GetComponents<UIDecorator>()));
+			}
+			// Its audio sources hold their sounds (blank clips, as the music's), played when the game plays them.
+			foreach (AudioSource source in gameObject.GetComponentsInChildren<AudioSource>(true))
+			{
+				source.clip = new AudioClip { name = source.name, length = 1f };
+				source.playOnAwake = false;
 			}
 			// A prefab's data context (UserDefContext...) shows its data in labels, one for each thing its label setter
 			// (SetLabelFromUserDef...) shows.

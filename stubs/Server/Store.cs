@@ -38,9 +38,9 @@ namespace StandInServer
 		public static readonly CatalogEntryDTO[] StoreCatalogs =
 		{
 			StoreCatalog("store", Paid("gems_100", 201, 0.99f, "STORE_GEMS_100"), Paid("gems_550", 202, 4.99f, "STORE_GEMS_550")),
-			StoreCatalog("store_vc", Vc(VcSku + "_gold_1000", 211, "STORE_GOLD_1000", "10")),
-			StoreCatalog("store_stamina", Vc(VcSku + "_stamina_30", 221, "STORE_STAMINA_30", "5")),
-			StoreCatalog("pvp_store", Vc(VcSku + "_pvp_key", 231, "STORE_PVP_KEY", "50", "\"PURCHASE_USING\":\"" + PvpToken + "\",\"PURCHASE_FOR\":\"item\",\"originalValue\":\"50\",")),
+			StoreCatalog("store_vc", Vc(VcSku + "_gold_1000", 211, "STORE_GOLD_1000", "1,000 Gold", "10")),
+			StoreCatalog("store_stamina", Vc(VcSku + "_stamina_30", 221, "STORE_STAMINA_30", "30 Stamina", "5")),
+			StoreCatalog("pvp_store", Vc(VcSku + "_pvp_key", 231, "STORE_PVP_KEY", "Bronze Key", "50", "\"PURCHASE_USING\":\"" + PvpToken + "\",\"PURCHASE_FOR\":\"item\",\"originalValue\":\"50\",")),
 			StoreCatalog("starter_pack", Pack("starter_pack", 241, 4.99f, "STARTER_PACK", 300, 5000)),
 			StoreCatalog("large_starter_pack", Pack("large_starter_pack", 242, 19.99f, "LARGE_STARTER_PACK", 1000, 20000)),
 		};
@@ -60,10 +60,10 @@ namespace StandInServer
 				PurchasePrice = new PurchasePriceDTO { Id = itemTx, Sku = sku, Price = price, Currency = "840_USD_United States Dollar" } };
 		}
 
-		private static PurchaseItemTxDTO Vc(string sku, long itemTx, string title, string cost, string pricing = "")
+		private static PurchaseItemTxDTO Vc(string sku, long itemTx, string title, string banner, string cost, string pricing = "")
 		{
 			return new PurchaseItemTxDTO { id = itemTx, productId = sku, itemTx_id = itemTx, qty = 1, isVisible = true,
-				meta = "{" + pricing + "\"Title\":\"" + title + "\",\"Description\":\"" + title + "_DESC\",\"BannerType\":\"" + title + "\",\"currencyAmount\":\"" + cost + "\"}" };
+				meta = "{" + pricing + "\"Title\":\"" + title + "\",\"Description\":\"" + title + "_DESC\",\"BannerType\":\"" + banner + "\",\"currencyAmount\":\"" + cost + "\"}" };
 		}
 
 		// A starter pack: its one item, with what it holds listed for the pack's screen.

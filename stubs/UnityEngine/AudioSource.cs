@@ -41,6 +41,13 @@ namespace UnityEngine
 			}
 		}
 
+		// A source set to play on awake plays its clip each time it is enabled (a pool's copy as it spawns).
+		internal override void OnEnabled()
+		{
+			if (playOnAwake && clip != null)
+				Play();
+		}
+
 		public void Play()
 		{
 			startedAt = Time.time;
