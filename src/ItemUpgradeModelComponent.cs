@@ -103,7 +103,7 @@ internal partial class ItemUpgradeModelComponent
 
 		int xp = 0;
 		string xpValue = string.Empty;
-		if (meta.TryGetValue("", out xpValue))
+		if (meta.TryGetValue(blackcomb.client.services.match.ExperienceMetaTags.LEVEL_META_CLAZZ, out xpValue))
 		{
 			xp = int.Parse(xpValue);
 		}

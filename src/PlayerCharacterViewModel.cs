@@ -213,7 +213,7 @@ public class PlayerCharacterViewModel : CharacterViewModel, IUpgradableModel, IU
 	public List<UpgradeStatDetails> GetPowerUpDetails(SimItemDefinition currentItemDef, SimItemDefinition upgradedItemDef)
 	{
 		SimCharacterDefinition current = currentItemDef as SimCharacterDefinition;
-		SimCharacterDefinition upgraded = upgradedItemDef as SimCharacterDefinition;
+		SimCharacterDefinition upgraded = (upgradedItemDef ?? this.BaseSimDefinition) as SimCharacterDefinition;
 		return new List<UpgradeStatDetails> {
 			new UpgradeStatDetails(online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("āăƅǇȉɍˑϕҙ؝ࡡढॕੁ଍ଃൟဍ༨ໄཏ၏ỿΙₒ≕Ⅺ↩∿⍣┧♟⒯┺⡥㑤㕬㙵❿㥝㭵㱶㵹㹷㽾六ฌङ඗㼀发啅ਚयॖड़اஷऒ", 7881), current.level, upgraded.level),
 			new UpgradeStatDetails(online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("āăƅǇȉɍˑϕҙ؝ࡡढॕੁ଍ଃൟð༣ᆥሉኍ᜕፟ᡫᨽᫌᯇᱵḯὧ₫⅝℣↕≣≢⋑⍵┷✂⣨⧭㓰㗤㛹㟺㣻㧼㫽㯾㳾㷽㻽河啇朕ह䑑िஜਮ୧ஓ", 8949), current.hp, upgraded.hp),

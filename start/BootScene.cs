@@ -144,6 +144,31 @@ namespace Start
 			"InventoryCharacterPanel.characterStatsPanelGO", "InventoryCharacterPanel.skillsPanelGO", "InventoryCharacterPanel.talismanPanelGO", "InventoryCharacterPanel.costumePanelGO",
 		};
 
+		// Buttons a prefab saves disabled until the code enables them: the evolve panel's, which its code enables only for an
+		// item that can evolve.
+		private static readonly HashSet<string> Disabled = new HashSet<string>
+		{
+			"EvolvePanelWidget.evolveButton",
+		};
+
+		// The method of a script that the slider on its object runs when its value changes (the slider's On Value Change
+		// list in the prefab, which saves the slider empty): the power-up feeder's count.
+		private static readonly Dictionary<string, string> OnSliderChange = new Dictionary<string, string>
+		{
+			{ "ScrollableFeederCounterWidget", "OnValueChange" },
+		};
+
+		private class CallsOnChange : MonoBehaviour
+		{
+			public MonoBehaviour Script;
+			public string Method;
+
+			private void Awake()
+			{
+				GetComponent<UIProgressBar>().onChange.Add(new EventDelegate(() => Messages.Call(Script, Method)));
+			}
+		}
+
 		// Serialized numbers that a prefab sets where the code counts on them: a scrollable list lays out its cells one
 		// row (or column) deep, in cells of a size that shows a few of them at once, keeping one cell beyond its view; the
 		// level-up overlay hides itself.
@@ -392,6 +417,8 @@ namespace Start
 							value.GetType().GetField(preset.Key.Substring(t.Name.Length + field.Name.Length + 2), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(value, preset.Value);
 					if (value is GameObject && Inactive.Contains(t.Name + "." + field.Name))
 						((GameObject)value).SetActive(false);
+					if (value is UIButton && Disabled.Contains(t.Name + "." + field.Name))
+						((UIButton)value).isEnabled = false;
 					if (value is TabsItems && Tabs.TryGetValue(t.Name + "." + field.Name, out count))
 					{
 						Component grid = (Component)typeof(TabsItems).GetField("tabGrid", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(value);
@@ -488,6 +515,14 @@ namespace Start
 					}
 				}
 			AddChildren(component, component.GetType().Name, depth);
+			string onChange;
+			if (OnSliderChange.TryGetValue(component.GetType().Name, out onChange) && component.GetComponent<UIProgressBar>() != null)
+			{
+				component.GetComponent<UIProgressBar>().value = 0f;
+				CallsOnChange calls = component.gameObject.AddComponent<CallsOnChange>();
+				calls.Script = (MonoBehaviour)component;
+				calls.Method = onChange;
+			}
 		}
 
 		private static void AddChildren(Component holder, string key, int depth)

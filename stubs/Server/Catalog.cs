@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using blackcomb.client.services.inventory;
+using blackcomb.client.services.match;
 using blackcomb.common.services;
 using blackcomb.common.services.achievementChallenge;
 using blackcomb.common.services.challenges;
@@ -30,12 +31,10 @@ namespace StandInServer
 		public const long TicketScheduleDef = 1000;
 		public const int TicketSeconds = 3600, TicketMax = 5;
 
-		// The meta keys of the item rules' roll sequences and of the experience the evolve checks against the item's rank
-		// data (kept by the server from the experience the power-up writes), as the client's rules read them.
+		// The meta keys of the item rules' roll sequences, as the client's rules read them.
 		public const string PowerUpRollKey = "01f48a8b-26a8-4ab5-8fe8-9f11deb408ed";
 		public const string SellRollKey = "57da9dac-e932-4c88-ac11-1dc0b2b37086";
 		public const string GachaRollKey = "d459bcea-128f-4b24-abfb-37ce29ec2629";
-		public const string EvolveExperienceKey = "ebd85248-d072c0-4c85-b276-435e81953cd6";
 
 		// The item tag of each data type the client tells apart by tag (BlackcombItemTxClient.GetDataTypeFromId).
 		static readonly Dictionary<SimDataTypes, long> tags = new Dictionary<SimDataTypes, long>
@@ -106,7 +105,7 @@ namespace StandInServer
 			Dictionary<string, string> meta = new Dictionary<string, string> { { PowerUpRollKey, "0" }, { SellRollKey, "0" }, { GachaRollKey, "0" } };
 			if (!IsStackable(itemDefId))
 			{
-				meta[EvolveExperienceKey] = "0";
+				meta[ExperienceMetaTags.LEVEL_META_CLAZZ] = ExperienceMetaTags.LEVEL_META_KEY;
 			}
 			for (SimAbilityIndex ability = 0; InRange(itemDefId, SimDataDefinition.characterBaseValue) && ability < SimAbilityIndex.ABILITY_MAX; ability++)
 			{

@@ -8,7 +8,6 @@ using System.Reflection;
 using blackcomb.client;
 using blackcomb.client.services.challenges;
 using blackcomb.client.services.inventory;
-using blackcomb.client.services.match;
 using blackcomb.common.services.inventory;
 using blackcomb.common.services.loot;
 using blackcomb.common.versioning;
@@ -172,15 +171,9 @@ namespace StandInServer
 				// A currency's stack stays, empty, as the client's rules credit a currency only to its stack; other items go.
 				bool currency = Catalog.CurrencySequence(item.itemDef_id) != 0;
 				item.isDestroyed = item.quantity <= 0 && !currency;
-				Dictionary<string, string> meta = MetaHelper.GetMetaMap(item);
 				if (old == null && item.meta == null)
 				{
 					item.meta = Catalog.NewMeta(item.itemDef_id);
-				}
-				else if (meta.ContainsKey(Catalog.EvolveExperienceKey) && meta[Catalog.EvolveExperienceKey] != MetaHelper.ReadMetaValue(meta, ExperienceMetaTags.LEVEL_META_CLAZZ, ExperienceMetaTags.LEVEL_META_KEY))
-				{
-					meta[Catalog.EvolveExperienceKey] = MetaHelper.ReadMetaValue(meta, ExperienceMetaTags.LEVEL_META_CLAZZ, ExperienceMetaTags.LEVEL_META_KEY);
-					item.meta = JSON.Dump(meta, EncodeOptions.NoTypeHints);
 				}
 				if (!item.isDestroyed)
 				{

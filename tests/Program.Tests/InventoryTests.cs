@@ -1,5 +1,6 @@
 using blackcomb.client.services;
 using blackcomb.client.services.inventory;
+using blackcomb.client.services.match;
 using blackcomb.common.services;
 using blackcomb.common.services.inventory;
 using blackcomb.common.versioning;
@@ -109,21 +110,23 @@ namespace Program.Tests
 				ItemInstanceDTO rabbit = items.GetFirstItemInstanceFromItemDefId(RabbitId);
 				ItemTxCommandPowerUp.ItemReference[] echoes = { new ItemTxCommandPowerUp.ItemReference { ReferenceID = EchoXpId, Quantity = 2, ItemInstanceId = items.GetFirstItemInstanceFromItemDefId(EchoXpId).id } };
 
-				// Two echoes of experience are worth 200 xp: the rabbit reaches its tier's top level (4, at 180 xp).
+				// Two echoes of experience are worth 200 xp: the rabbit reaches its tier's top level (4, at 180 xp) and evolves in
+				// the same visit.
 				inventory.BeginInventoryManagement();
 				Assert.True(inventory.PowerUpCharacter(rabbit.id, 1, echoes, new System.Collections.Generic.Dictionary<SimAbilityIndex, int>(), versions));
-				Assert.Equal(ItemTxResultCodes.OK, StandInGame.Run(inventory.EndInventoryManagement()).Result);
-				rabbit = items.GetItemInstanceByItemId(rabbit.id);
-				Assert.Equal(4, rabbit.level);
-				Assert.Equal(rabbit.level, game.Server.Player.Items.Find(i => i.id == rabbit.id).level);
-				Assert.Equal(1, game.Server.Player.Items.Find(i => i.itemDef_id == EchoXpId).quantity);
-
+				Assert.Equal(4, items.GetItemInstanceByItemId(rabbit.id).level);
 				ItemInstanceDTO evolved;
-				inventory.BeginInventoryManagement();
 				Assert.True(inventory.EvolveItem(rabbit.id, out evolved));
 				Assert.Equal(ItemTxResultCodes.OK, StandInGame.Run(inventory.EndInventoryManagement()).Result);
-				Assert.Equal(SimDataDefinition.characterBaseValue + 9, items.GetItemInstanceByItemId(rabbit.id).itemDef_id);
-				Assert.Equal(SimDataDefinition.characterBaseValue + 9, game.Server.Player.Items.Find(i => i.id == rabbit.id).itemDef_id);
+				Assert.Equal(1, game.Server.Player.Items.Find(i => i.itemDef_id == EchoXpId).quantity);
+
+				// The evolved rabbit starts its new tier at level 1, with no experience, on the server as on the client.
+				foreach (ItemInstanceDTO side in new[] { items.GetItemInstanceByItemId(rabbit.id), game.Server.Player.Items.Find(i => i.id == rabbit.id) })
+				{
+					Assert.Equal(SimDataDefinition.characterBaseValue + 9, side.itemDef_id);
+					Assert.Equal(1, side.level);
+					Assert.Equal("0", MetaHelper.ReadMetaValue(MetaHelper.GetMetaMap(side), ExperienceMetaTags.LEVEL_META_CLAZZ));
+				}
 				Assert.Equal(0, items.GetItemDefQuantity(EchoEvolveId));
 				Assert.DoesNotContain(game.Server.Player.Items, i => i.itemDef_id == EchoEvolveId);
 				Assert.Equal(items.GetItemDefQuantity(Gold), game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity);

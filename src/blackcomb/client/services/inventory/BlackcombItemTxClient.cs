@@ -703,7 +703,7 @@ namespace blackcomb.client.services.inventory
 
 			// Make sure the item requirement matches the power up level
 			int reqLevel = evolutionDefInstance.RankDefinition.Data[evoFromLevel];
-			int currentLevel = int.Parse(MetaHelper.ReadMetaValue(meta, "ebd85248-d072c0-4c85-b276-435e81953cd6"));
+			int currentLevel = int.Parse(MetaHelper.ReadMetaValue(meta, "8156c3bc-6dce-4e6b-9565-4baadfa7a4c4"));
 			if (currentLevel < reqLevel)
 			{
 				return false;
@@ -761,6 +761,7 @@ namespace blackcomb.client.services.inventory
 
 			// update equipped item
 			meta["f210024c-1235-49b0-9f97-c875cbe6cd8c"] = "6bc27d9f-ff9c-4edd-a685-4c0df0814ade";
+			meta["8156c3bc-6dce-4e6b-9565-4baadfa7a4c4"] = "0";
 			itemToEvolve.meta = JSON.Dump(meta, EncodeOptions.NoTypeHints);
 			itemToEvolve.itemDef_id = evolvedItemDef.id;
 			itemToEvolve.level = 1;
