@@ -121,7 +121,7 @@ public partial class BlackcombAnalytics : MonoBehaviour
     void OnPVPMatchEnd(object sender, OnPVPMatchEnd args)
     {
         var resp = args.resp;
-        if (resp == null || resp.result != AsyncPVPMatchEndResponse.Result.Success)
+        if (resp == null || resp.result != online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("", 8812))
         {
             return;
         }

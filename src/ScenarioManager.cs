@@ -57,7 +57,12 @@ public class ScenarioManager : MonoBehaviour
     private static string GetArenaName(BlackUnitySim unitySim, int wave)
     {
         int questId = unitySim.SimManager.GetQuestId();
-        if (questId <= 0 || GameLoader.DataManager == null)
+        if (questId <= 0)
+        {
+            // A PvP battle (async or real-time) has no quest: it plays in the arena the PvP data names.
+            return APVPVars.battleArena;
+        }
+        if (GameLoader.DataManager == null)
         {
             return null;
         }

@@ -21,9 +21,9 @@ namespace Start
 			// The reset's own object carries a name that the reset keeps (the game's hidden name, not decoded).
 			new[] { online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("", 9887), "DordaLia.DordaLiaReset" },
 			new[] { "AudioManager", "PathologicalGames.SpawnPool", "AudioManager" },
-			// The multiplayer with the real-time transport it takes (GetComponentInChildren).
-			new[] { "BlackMultiplayer", "BlackMultiplayer", "GARLETOR.SkyNet.SkyNetPhoton" },
-			new[] { "SkyNetManager", "GARLETOR.SkyNet.SkyNetManager" },
+			// The multiplayer with the real-time transport it takes (GetComponentInChildren) and the SkyNet manager, which live on
+			// with the multiplayer's object (the game keeps it across scenes).
+			new[] { "BlackMultiplayer", "BlackMultiplayer", "GARLETOR.SkyNet.SkyNetPhoton", "GARLETOR.SkyNet.SkyNetManager" },
 			new[] { "MatchClientManager", "MatchClientManager" },
 			new[] { "APVPMatchManager", "APVPMatchManager" },
 			// The challenges screen hooks onto the challenges manager as it opens, so the manager is there before it.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -152,8 +153,8 @@ namespace Start
 
 		private static void Make(Scene scene)
 		{
-			// The battle's scene, and the async PvP battle's (the game names it so).
-			if (scene.name != SceneIDs.GAMEPLAY_SCENE && scene.name != GARLETORDebug.Concatenate("re", "leaseec", "hos"))
+			// The battle's scene, the async PvP battle's and the real-time battle's (the game names them so).
+			if (scene.name != SceneIDs.GAMEPLAY_SCENE && scene.name != GARLETORDebug.Concatenate("re", "leaseec", "hos") && scene.name != "ₛ₡₥ₜ₭₻₼")
 				return;
 			var objects = new List<GameObject>();
 			var components = new List<Component>();
@@ -165,7 +166,7 @@ namespace Start
 				for (int i = 1; i < sceneObject.Length; i++)
 					components.Add(gameObject.AddComponent(BootScene.GameType(sceneObject[i])));
 			}
-			// The scene's arena parts: the cameras (a main camera) and the agents' slots; each arena the quests' battles name.
+			// The scene's arena parts: the cameras (a main camera) and the agents' slots; each arena the quests' battles and the PvP data name.
 			ScenarioManager scenario = (ScenarioManager)components.Find(c => c is ScenarioManager);
 			scenario.camerasPrefab = BootScene.MakePrefab("Cameras", typeof(Lornetro.CameraManager));
 			scenario.camerasPrefab.GetComponent<Lornetro.CameraManager>().currentCamera.gameObject.AddComponent<Lornetro.CameraDefinition>();
@@ -181,9 +182,8 @@ namespace Start
 				ScreenManager.Instance.gameObject.AddComponent<UIRoot>();
 			// A player's build: the interactions' debug timeline stays hidden.
 			((InteractionManager)components.Find(c => c is InteractionManager)).showDebug = false;
-			foreach (Lornetro.SimTunableObject battle in GameLoader.DataManager.GetAllTunableObjectsOfType(Lornetro.SimDataTypes.QuestBattle).Values)
+			foreach (string arena in GameLoader.DataManager.GetAllTunableObjectsOfType(Lornetro.SimDataTypes.QuestBattle).Values.Select(b => ((Lornetro.SimQuestBattleDefinition)b).battleArena).Append(Lornetro.APVPVars.battleArena))
 			{
-				string arena = ((Lornetro.SimQuestBattleDefinition)battle).battleArena;
 				if (!string.IsNullOrEmpty(arena))
 					UnityEngine.StandIn.Assets.Register(arena, () => BootScene.MakePrefab(arena, typeof(BattleArena), typeof(BlackShaderManager)));
 			}

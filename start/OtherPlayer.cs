@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using GARLETOR.SkyNet;
 using online.common.services.invitation;
+using online.common.services.matches;
 using StandInServer;
 using UnityEngine;
 
@@ -10,13 +11,14 @@ namespace Start
 	/// <summary>
 	/// Another player of the game on their own device: one of the server stand-in's other users (by user id), whose
 	/// actions reach the server as done from that device (an invitation to the player, the answer to the player's
-	/// invitation), who chats through a chat client made as the game makes its own, and who joins the player's
-	/// real-time match through a SkyNet manager and Photon transport of its own. The player's game learns of the server's
-	/// side at its next start call, and gets chat messages and the match's messages as they come.
+	/// invitation, an attack on the player's defense team), who chats through a chat client made as the game makes its
+	/// own, and who joins the player's real-time match through a SkyNet manager and Photon transport of its own. The
+	/// player's game learns of the server's side at its next start call, and gets chat messages and the match's messages
+	/// as they come.
 	/// </summary>
 	public static class OtherPlayer
 	{
-		public const string Commands = "as USERID invite | accept | reject | say TEXT | join [ROOM]";
+		public const string Commands = "as USERID invite | accept | reject | say TEXT | join [ROOM] | attack";
 
 		public static GameServer Server;
 
@@ -44,10 +46,14 @@ namespace Start
 					Say(words[0], text);
 					return true;
 				case "join":
+				case "attack":
 					GameServer.Rival rival = Server.Rivals.Find(r => r.UserId == userId);
 					if (rival == null)
 						return false;
-					Join(rival, text);
+					if (words[1] == "join")
+						Join(rival, text);
+					else
+						Report(words[0], "attacks the player's defense team and wins", Server.Attack(userId, MatchOutcome.Lose) != null);
 					return true;
 			}
 			return false;
@@ -82,7 +88,8 @@ namespace Start
 		}
 	
 		// The device joins the player's room (the one named, else any) and plays the guest's part of the game's matchmaking:
-		// it acknowledges the host's seed and answers the host's party with its own team (as the server holds it).
+		// it acknowledges the host's seed, answers the host's party with its own team (as the server holds it) and, told to
+		// prepare the game, tells the host its game is ready (as the game's own client does once its battle is loaded).
 		private static void Join(GameServer.Rival rival, string room)
 		{
 			string userId = rival.UserId.ToString();
@@ -102,7 +109,10 @@ namespace Start
 				else if (code == (byte)MatchmakeMessageHandler.MatchmakeCode.SetPlayerFormation)
 					sender.SendCharacter(rival.Team);
 				else if (code == (byte)MatchmakeMessageHandler.MatchmakeCode.StartRound)
+				{
 					Report(userId, "is told to prepare the game", true);
+					skyNet.SendGameReady();
+				}
 			};
 			skyNet.Connect();
 		}

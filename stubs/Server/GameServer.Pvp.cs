@@ -57,13 +57,14 @@ namespace StandInServer
 		// The PvP period (a week from the game's PvP epoch) of the player's standing; -1 before the player's first claim.
 		public int PvpPeriod = -1;
 
-		// The results the game's PvP manager reads under hidden names, as the game names them.
+		// The results the game's PvP manager and battle screen read under hidden names, as the game names them.
 		private static readonly string OpponentsOffered = AuthenticatePhotonClientResponse.StopAllConnections(GARLETORDebug.Concatenate("op", "n_he", "ad"), 22);
 		private static readonly string PlayerDataFound = AuthenticatePhotonClientResponse.StopAllConnections(GARLETORDebug.Concatenate("o", "K"), 23);
 		private static readonly string DefenseTeamFound = AuthenticatePhotonClientResponse.StopAllConnections(GARLETORDebug.Concatenate("okie_come", "back"), 13);
 		private static readonly string DefenseTeamSaved = AuthenticatePhotonClientResponse.StopAllConnections(GARLETORDebug.Concatenate("up", "df", "l", "t"), 17);
 		private static readonly string MatchStarted = AuthenticatePhotonClientResponse.StopAllConnections(GARLETORDebug.Concatenate("c", "ommunityfac", "ts"), 16);
 		private static readonly string PeriodKnown = AuthenticatePhotonClientResponse.StopAllConnections(GARLETORDebug.Concatenate("p", "vp", "mat", "chs", "tar", "ing"), 22);
+		private static readonly string MatchEnded = AuthenticatePhotonClientResponse.StopAllConnections("", 8812);
 		private static readonly string NotEnoughTickets = AuthenticatePhotonClientResponse.StopAllConnections(GARLETORDebug.Concatenate("plo_", "not_en", "oug", "h"), 16);
 
 		// The rivals, made on first need: names from the data's fake names, teams of the data's characters.
@@ -147,6 +148,7 @@ namespace StandInServer
 			}
 			Defense defense = new Defense { Attacker = rival, Outcome = defenseOutcome, On = DateTime.UtcNow, ReportId = ++lastMatchId };
 			Defenses.Add(defense);
+			SaveState();
 			return defense;
 		}
 
@@ -266,6 +268,8 @@ namespace StandInServer
 				Player.VictoryPoints = Math.Max(0, resp.oldVP - lost);
 				opponent.VictoryPoints += lost;
 				Player.Streak = 0;
+				// No rewards: the client reads rewards, where present, as a transaction.
+				resp.rewards = null;
 			}
 			resp.newVP = Player.VictoryPoints;
 			resp.newVPOpponent = opponent.VictoryPoints;
@@ -275,7 +279,7 @@ namespace StandInServer
 			AdvanceChallenges(blackcomb.common.services.challenges.ChallengeTypes.APVP_MATCH);
 			resp.player = Player.PlayerDto();
 			resp.challengeResponse = Player.Challenges;
-			resp.result = AsyncPVPMatchEndResponse.Result.Success;
+			resp.result = MatchEnded;
 			return resp;
 		}
 

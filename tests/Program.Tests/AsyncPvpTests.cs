@@ -8,11 +8,13 @@ using blackcomb.common.services.inventory;
 using blackcomb.common.services;
 using blackcomb.common.services.players;
 using blackcomb.common.services.teamdecks;
+using GARLETOR;
 using Lornetro;
 using StandInServer;
 using online.client.cache;
 using online.common.services.itemtx;
 using online.common.services.matches;
+using online.common.services.photon;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -134,6 +136,64 @@ namespace Program.Tests
 			}
 		}
 	
+		// Job: PvP fights through the arena's manager, begun behind the home's gate (a level 5 player, whose legitimacy the
+		// test sets as the gate asks): a rival's team fetched for the matchup, the fight started with the offense team
+		// against it, reported won, then another lost; each ends with the results the battle screen shows (a win's coins,
+		// a loss with no rewards), and the server's victory points and attacks agree with them.
+		[Fact]
+		public void ArenaFightsEndWithTheirResultsWonAndLost()
+		{
+			FrameLoop.Reset();
+			APVPMatchManager.ResetStaticVariables();
+			TeamDecksManager.ResetStaticVariables();
+			using (OnlineSession session = new OnlineSession())
+			{
+				session.Server.Player.Level = APVPVars.MinimumLevelForPVP;
+				session.Manager.Login(null, null);
+				Assert.True(OnlineSession.RunFramesUntil(() => session.Manager.AccountsClient.loginResponse != null));
+				BlackcombStartResponse start = OnlineSession.Run(session.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
+				session.Client.PlayerClient.Update(start.player);
+				session.Client.ItemTxClient.CacheItemTxData(start.startItemTxResponse);
+				Singleton<TeamDecksManager>.Instance.UpdateTeamDecks(start.teamDecksResponse);
+				Assert.False(APVPMatchManager.IsPVPUnlocked());
+				session.Client.APVPClient.SetPlayerLegitimacy(APVPPlayerLegitimacy.Legitimate);
+				Assert.True(APVPMatchManager.IsPVPUnlocked());
+				APVPMatchManager arena = Singleton<APVPMatchManager>.Instance;
+				arena.Initialize();
+				AsyncPVPOpponentsResponse offer = null;
+				arena.GetOpponents(0, false, true).WithSuccessHandler(resp => offer = resp).Execute();
+				Assert.True(OnlineSession.RunFramesUntil(() => offer != null));
+
+				int coins = ((AsyncPVPPeriodRewardData)session.Server.Data.GetAllTunableObjectsOfType(SimDataTypes.AsyncPVPPeriodRewardData)[0]).perBattlePVPCoin;
+				foreach (MatchOutcome outcome in new[] { MatchOutcome.Win, MatchOutcome.Lose })
+				{
+					AsyncPVPDefenderDTO opponent = offer.opponents[outcome == MatchOutcome.Win ? 0 : 1];
+					UserDefinition rival = new UserDefinition();
+					rival.Initialize(opponent.userId, opponent.playerLevel, opponent.division, opponent.vp, opponent.userInfo, opponent.rank);
+					arena.StartMatchup(rival);
+					Assert.True(OnlineSession.RunFramesUntil(() => rival.party != null));
+					AsyncPVPMatchStartResponse started = null;
+					arena.UpdateOffenseTeam(session.Client.PlayerClient.Player.partyDTO);
+					arena.StartMatch(arena.OffenseTeam).WithSuccessHandler(resp => started = resp).Execute();
+					Assert.True(OnlineSession.RunFramesUntil(() => started != null));
+
+					BlackSimManager sim = new BlackSimManager(session.Server.Data, 1234, false, true, null) { SimSynchro = new SimSynchroBase() };
+					sim.SetupScenario(new SimScenarioManager(session.Server.Data).GenerateAsyncMultiplayerScenarioData(InventoryTools.BuildSimPlayer(true), rival.party, true, null));
+					arena.MatchEndData = null;
+					arena.EndMatch(sim, outcome);
+					Assert.True(OnlineSession.RunFramesUntil(() => arena.MatchEndData != null));
+					// The match end the battle screen shows its results for; a lost fight brings no rewards.
+					Assert.Equal(AuthenticatePhotonClientResponse.StopAllConnections("", 8812), arena.MatchEndData.result);
+					Assert.Equal(outcome == MatchOutcome.Lose, session.Client.APVPClient.ItemTxResponse == null);
+					Assert.Equal(session.Server.Player.VictoryPoints, arena.MatchEndData.newVP);
+					Assert.Equal(outcome == MatchOutcome.Win, arena.MatchEndData.newVP > arena.MatchEndData.oldVP);
+					Assert.Equal(coins, session.Client.ItemTxClient.GetItemDefQuantity(ItemDefIds.ASYNCPVPCOIN));
+					arena.EndMatchup();
+				}
+				Assert.Equal(new[] { offer.opponents[0].userId, offer.opponents[1].userId }, session.Server.Player.Attacks.Select(a => a.Key));
+			}
+		}
+
 		// A PvP period's end, claimed as the home screen claims it: the reward of the division reached is held for its
 		// popup and lands once claimed, once a period; the answer names the period's end.
 		[Fact]

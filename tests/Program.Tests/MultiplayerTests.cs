@@ -96,6 +96,17 @@ namespace Program.Tests
 			Assert.Empty(FrameLoop.Exceptions);
 		}
 
+		// Job: a real-time match from the start, the game's own way (a development build's debug console: Start PVP, the
+		// team, a hosted room), which another player's device joins: the round starts once both games are ready, and the
+		// battle's agents take the field with their health bars.
+		[Fact]
+		public void RealTimeMatchFromTheStartStartsItsRoundOnceBothGamesAreReady()
+		{
+			string log = StartRun.Play(StartRun.PlayerPastTheTutorial(), "wait 4;tap claimBtn;wait 4;tap Ok_Btn;wait 3;fingers 4;wait 1;tap Start PVP;wait 5;fingers 4;" +
+				"tap Hero;tap Rabbit;wait 1;tap Battle_Btn;wait 3;tap Create_Room_Btn;wait 3;as 2001 join;wait 20;show", "--development");
+			StartRun.Shows(log, "2001 joins the room", "2001 is told to prepare the game", "[show] stack: GameplayScreen", "slider Bar_Health: 1");
+		}
+
 		[Fact]
 		public void HostSendsTheMatchSeedOnlyOnceTheSecondPlayerHasJoined()
 		{

@@ -23,9 +23,9 @@ namespace Program.Tests
 			return data;
 		}
 
-		public static string Play(string data, string commands)
+		public static string Play(string data, string commands, string arguments = "")
 		{
-			var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Start.dll"))
+			var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Start.dll") + "\" " + arguments)
 			{
 				RedirectStandardInput = true,
 				RedirectStandardOutput = true,
