@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using GARLETOR.SkyNet;
+using online.common.services.accounts;
 using online.common.services.invitation;
 using StandInServer;
 using UnityEngine;
@@ -16,7 +17,7 @@ namespace Start
 	/// </summary>
 	public static class OtherPlayer
 	{
-		public const string Commands = "as USERID invite | accept | reject | say TEXT | join [ROOM]";
+		public const string Commands = "as USERID invite | accept | reject | say TEXT | join [ROOM] | link EMAIL PASSWORD";
 
 		public static GameServer Server;
 
@@ -42,6 +43,13 @@ namespace Start
 					return true;
 				case "say":
 					Say(words[0], text);
+					return true;
+				case "link":
+					string[] login = text.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+					if (login.Length != 2)
+						return false;
+					LinkExternalIdentityResult.Result linked = Server.LinkIdentity(words[0], ExternalIdentityProvider.Roadhouse.ToString(), login[0], login[1]);
+					Report(words[0], "links " + login[0] + " (" + linked + ")", linked == LinkExternalIdentityResult.Result.SUCCESS);
 					return true;
 				case "join":
 					GameServer.Rival rival = Server.Rivals.Find(r => r.UserId == userId);

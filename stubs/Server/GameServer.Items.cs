@@ -58,6 +58,9 @@ namespace StandInServer
 				resp.dataSyncResult = new Dictionary<string, string> { { "receipts", JSON.Dump(Receipts, EncodeOptions.NoTypeHints) } };
 			}
 			resp.startIapSystemResponse = StartIap(req == null ? null : req.startIAPRequest);
+			ItemRules rules = new ItemRules(Player);
+			Regenerate(rules);
+			rules.Commit();
 			return Player.Start(resp, Quests, NewestQuestChange);
 		}
 
@@ -299,7 +302,8 @@ namespace StandInServer
 			return resp;
 		}
 
-		// Pays each completed challenge's rewards once; a challenge not completed (or already paid) fails the call.
+		// Pays each completed challenge's rewards once; one already paid (the client sends again what it holds rewarded) pays
+		// nothing again, one not completed fails the call.
 		private object CollectChallengeRewards(Route route, object request, object response)
 		{
 			CollectChallengeRewardsRequest req = (CollectChallengeRewardsRequest)request;
@@ -310,20 +314,20 @@ namespace StandInServer
 			foreach (long id in req.dailyChallengeIds ?? new List<long>())
 			{
 				blackcomb.common.services.dailyChallenges.DailyChallengeDto challenge = (challenges.DailyChallenges ?? new blackcomb.common.services.dailyChallenges.DailyChallengeDto[0]).FirstOrDefault(c => c.Id == id);
-				rewarded.Add(challenge == null || challenge.Status != ChallengeStatus.COMPLETED ? null : (Action)(() => challenge.Status = ChallengeStatus.REWARDED));
-				rewards.Add(challenge == null ? null : challenge.Rewards);
+				rewarded.Add(challenge == null || challenge.Status == ChallengeStatus.OPEN ? null : (Action)(() => challenge.Status = ChallengeStatus.REWARDED));
+				rewards.Add(challenge == null || challenge.Status == ChallengeStatus.REWARDED ? null : challenge.Rewards);
 			}
 			foreach (long id in req.missionChallengeIds ?? new List<long>())
 			{
 				blackcomb.common.services.missionChallenge.MissionChallengeDto challenge = (challenges.MissionChallenges ?? new blackcomb.common.services.missionChallenge.MissionChallengeDto[0]).FirstOrDefault(c => c.Id == id);
-				rewarded.Add(challenge == null || challenge.Status != ChallengeStatus.COMPLETED ? null : (Action)(() => challenge.Status = ChallengeStatus.REWARDED));
-				rewards.Add(challenge == null ? null : challenge.Rewards);
+				rewarded.Add(challenge == null || challenge.Status == ChallengeStatus.OPEN ? null : (Action)(() => challenge.Status = ChallengeStatus.REWARDED));
+				rewards.Add(challenge == null || challenge.Status == ChallengeStatus.REWARDED ? null : challenge.Rewards);
 			}
 			foreach (long id in req.achievementChallengeIds ?? new List<long>())
 			{
 				blackcomb.common.services.achievementChallenge.AchievementChallengeDto challenge = (challenges.AchievementChallenges ?? new blackcomb.common.services.achievementChallenge.AchievementChallengeDto[0]).FirstOrDefault(c => c.Id == id);
-				rewarded.Add(challenge == null || challenge.Status != ChallengeStatus.COMPLETED ? null : (Action)(() => challenge.Status = ChallengeStatus.REWARDED));
-				rewards.Add(challenge == null ? null : challenge.Rewards);
+				rewarded.Add(challenge == null || challenge.Status == ChallengeStatus.OPEN ? null : (Action)(() => challenge.Status = ChallengeStatus.REWARDED));
+				rewards.Add(challenge == null || challenge.Status == ChallengeStatus.REWARDED ? null : challenge.Rewards);
 			}
 			if (rewarded.Contains(null))
 			{

@@ -25,7 +25,7 @@ namespace StandInServer
 	public partial class GameServer
 	{
 		// The player's quest instances; each change of one raises its changeNumber above all before.
-		public readonly List<BlackcombQuestDTO> Quests = new List<BlackcombQuestDTO>();
+		public List<BlackcombQuestDTO> Quests = new List<BlackcombQuestDTO>();
 		public const string QuestCacheKey = "BlackcombQuestInstance";
 
 		private int NewestQuestChange
@@ -83,7 +83,9 @@ namespace StandInServer
 			};
 		}
 
-		// Stamina made by the player's generator since it last ran, by its schedule, as the client reckons it.
+		// Stamina made by the player's generator since its schedule's next run, as the client reckons it
+		// (ItemTxClient.GetResourcesGenerated: a unit at the next run and one each interval after, up to the storage):
+		// credited, and the schedule moved on by the runs made. Done at the start, from which alone the client takes the schedule.
 		private static void Regenerate(ItemRules rules)
 		{
 			ItemInstanceDTO generator = rules.Items.GetFirstItemInstanceFromItemDefId(ItemDefIds.STAMINA_GENERATOR);
@@ -98,12 +100,41 @@ namespace StandInServer
 				rules.Client.Credit(made.itemDef_id, made.quantity, out stack);
 				rules.Items.userItemInstanceCache[stack.id] = stack;
 			}
-			if (schedule.nextRunOn <= DateTime.UtcNow)
+			int runs = Runs(schedule);
+			if (runs > 0)
 			{
-				schedule.lastRunOn = DateTime.UtcNow;
-				schedule.nextRunOn = DateTime.UtcNow.AddSeconds(Catalog.StaminaSeconds);
+				schedule.lastRunOn = schedule.nextRunOn.Value.AddSeconds((runs - 1) * Catalog.StaminaSeconds);
+				schedule.nextRunOn = schedule.nextRunOn.Value.AddSeconds(runs * Catalog.StaminaSeconds);
 			}
 			rules.Items.BuildLookupTables();
+		}
+
+		// The runs of a schedule since its next run, as the client counts them.
+		private static int Runs(ItemTxScheduleInstanceDTO schedule)
+		{
+			double elapsed = schedule.nextRunOn.HasValue ? (DateTime.UtcNow - schedule.nextRunOn.Value).TotalSeconds : -1;
+			return elapsed < 0 ? 0 : 1 + (int)(elapsed / Catalog.StaminaSeconds);
+		}
+
+		// Spends stamina from what the client reckons the player holds (the stack and what the generator made), leaving the
+		// generator's schedule as the client has it: the stack is left so that the client's reckoning gives the rest.
+		private static bool SpendStamina(ItemRules rules, int cost)
+		{
+			ItemInstanceDTO stack = rules.Items.GetFirstItemInstanceFromItemDefId(ItemDefIds.STAMINA);
+			ItemInstanceDTO generator = rules.Items.GetFirstItemInstanceFromItemDefId(ItemDefIds.STAMINA_GENERATOR);
+			ItemTxScheduleInstanceDTO schedule = generator == null ? null : rules.Items.GetItemTxScheduleFromItemInstance(generator.id);
+			Func<int> held = () => stack.quantity + (generator == null ? 0 : rules.Items.GetResourcesGenerated(generator.id).Where(i => i.itemDef_id == ItemDefIds.STAMINA).Sum(i => i.quantity));
+			if (stack == null || held() < cost)
+			{
+				return false;
+			}
+			int left = held() - cost;
+			stack.quantity = left - (schedule == null ? 0 : Runs(schedule));
+			if (held() != left)
+			{
+				stack.quantity = left;
+			}
+			return true;
 		}
 
 		private object MatchStart(Route route, object request, object response)
@@ -133,10 +164,8 @@ namespace StandInServer
 				deck = req.updateTeamDeckReq.updatedTeamDecks[req.updateTeamDeckReq.defaultDeckId];
 			}
 			ItemRules rules = new ItemRules(Player);
-			Regenerate(rules);
 			SimQuestDefinition battle = quest as SimQuestDefinition;
-			List<ItemInstanceDTO> spent;
-			if (battle != null && battle.playBattleCost > 0 && (rules.Items.GetItemDefQuantity(ItemDefIds.STAMINA) < battle.playBattleCost || !rules.Client.Debit(ItemDefIds.STAMINA, battle.playBattleCost, out spent)))
+			if (battle != null && battle.playBattleCost > 0 && !SpendStamina(rules, battle.playBattleCost))
 			{
 				resp.result = BlackcombMatchStartResponse.Result.FAILURE_ITEM_TX_FAIL;
 				return resp;
@@ -354,6 +383,7 @@ namespace StandInServer
 			{
 				resp.result = BlackcombReviveResponse.Result.Failed_ItemTx;
 				resp.txOutput = PlayerState.TxOutput(new ItemDelta[0]);
+				resp.txOutput.txInstanceOutputs[0].result = ItemTxResponse.Result.Failure_RequirementsNotMet;
 				return resp;
 			}
 			resp.result = BlackcombReviveResponse.Result.Success;

@@ -35,7 +35,7 @@ namespace StandInServer
 		private readonly Dictionary<string, Func<Route, object, object, object>> handlers;
 		private Thread thread;
 
-		public readonly PlayerState Player = new PlayerState();
+		public PlayerState Player = new PlayerState();
 
 		public readonly List<string> Requests = new List<string>();
 
@@ -243,11 +243,11 @@ namespace StandInServer
 		}
 
 		// The identities linked with the player's account: provider, id and the token (for e-mail, the password).
-		private readonly List<ExternalAuthentication> identities = new List<ExternalAuthentication>();
+		private List<ExternalAuthentication> identities = new List<ExternalAuthentication>();
 
 		// The team decks saved by gameplay mode, with the default tab of each.
-		private readonly Dictionary<string, BlackcombTeamDeckDto[]> teamDecks = new Dictionary<string, BlackcombTeamDeckDto[]>();
-		private readonly Dictionary<string, int> defaultDecks = new Dictionary<string, int>();
+		private Dictionary<string, BlackcombTeamDeckDto[]> teamDecks = new Dictionary<string, BlackcombTeamDeckDto[]>();
+		private Dictionary<string, int> defaultDecks = new Dictionary<string, int>();
 
 		// The game's data, as the server holds it (item definitions, loot tables, quests and the like); none until it is given.
 		public Lornetro.SimDataManager Data
@@ -256,43 +256,62 @@ namespace StandInServer
 			set { Player.Data = value; }
 		}
 
-		// Links an identity with the player's account, as done from another device.
-		public void LinkIdentity(string provider, string uid, string token)
+		// Links an identity with a user's account, as the game's link call does from that user's device.
+		public LinkExternalIdentityResult.Result LinkIdentity(string userId, string provider, string uid, string token)
 		{
-			identities.Add(new ExternalAuthentication { provider = provider, uid = uid, token = token });
+			Saved account = Accounts.FirstOrDefault(a => a.Player.UserId == userId);
+			LinkExternalIdentityResult.Result result = account == null ? LinkExternalIdentityResult.Result.UNKNOWN_ERROR : Link(account, new ExternalAuthentication { provider = provider, uid = uid, token = token });
+			SaveState();
+			return result;
 		}
 
-		private ExternalAuthentication FindIdentity(string provider, string uid)
+		// The account that holds an identity.
+		private Saved Holder(string provider, string uid)
 		{
-			return identities.FirstOrDefault(i => i.provider == provider && i.uid == uid);
+			return Accounts.FirstOrDefault(a => a.Identities.Any(i => i.provider == provider && i.uid == uid));
 		}
 
-		private bool IsEmailAccount(string email, string password)
+		private Saved EmailAccount(string email, string password)
 		{
-			return identities.Any(i => (i.provider == ExternalIdentityProvider.Roadhouse.ToString() || i.provider == ExternalIdentityProvider.Email.ToString())
-				&& string.Equals(i.uid, email, StringComparison.OrdinalIgnoreCase) && i.token == password);
+			return Accounts.FirstOrDefault(a => a.Identities.Any(i => (i.provider == ExternalIdentityProvider.Roadhouse.ToString() || i.provider == ExternalIdentityProvider.Email.ToString())
+				&& string.Equals(i.uid, email, StringComparison.OrdinalIgnoreCase) && i.token == password));
 		}
 
-		private ExternalIdentityDTO[] IdentityDtos()
+		private static ExternalIdentityDTO[] IdentityDtos(Saved account)
 		{
-			return identities.Select(i => new ExternalIdentityDTO { provider = i.provider, id = i.uid, displayName = i.uid }).ToArray();
+			return account.Identities.Select(i => new ExternalIdentityDTO { provider = i.provider, id = i.uid, displayName = i.uid }).ToArray();
 		}
 
+		// A create makes a new account (with a user id no other account has), where one is in play; a login plays the
+		// account of its user, e-mail or identities.
 		private object Login(Route route, object request, object response)
 		{
 			LoginByEmailRequest byEmail = request as LoginByEmailRequest;
 			LoginRequest login = request as LoginRequest;
-			if (byEmail != null && !IsEmailAccount(byEmail.email, byEmail.password))
+			Saved account = State;
+			if (byEmail != null)
+			{
+				account = EmailAccount(byEmail.email, byEmail.password);
+			}
+			else if (login != null && login.userId == null && login.externalAuthentications != null)
+			{
+				account = Accounts.FirstOrDefault(a => login.externalAuthentications.All(auth => a.Identities.Any(i => i.provider == auth.provider && i.uid == auth.uid)));
+			}
+			else if (login != null)
+			{
+				account = Accounts.FirstOrDefault(a => a.Player.UserId == login.userId) ?? State;
+			}
+			else if (Player.UserId != null)
+			{
+				PlayerState.NextUserId = Math.Max(PlayerState.NextUserId, Accounts.Max(a => long.Parse(a.Player.UserId)) + 1);
+				account = new Saved();
+			}
+			if (account == null)
 			{
 				Dtos.Set(response, "result", "NOT_FOUND");
 				return response;
 			}
-			if (login != null && login.userId == null && login.externalAuthentications != null
-				&& !login.externalAuthentications.All(a => FindIdentity(a.provider, a.uid) != null))
-			{
-				Dtos.Set(response, "result", "NOT_FOUND");
-				return response;
-			}
+			Play(account);
 			bool created = Player.UserId == null;
 			Player.Login();
 			Dtos.Set(response, "result", "SUCCESS");
@@ -301,18 +320,18 @@ namespace StandInServer
 			Dtos.Set(response, "sessionExpiry", (long)(DateTime.UtcNow.AddDays(1) - new DateTime(1970, 1, 1)).TotalMilliseconds);
 			Dtos.Set(response, "accountSecret", Player.AccountSecret);
 			Dtos.Set(response, "created", created);
-			Dtos.Set(response, "externalIdentities", IdentityDtos());
-			SetUser(Dtos.Get(response, "user"));
+			Dtos.Set(response, "externalIdentities", IdentityDtos(State));
+			SetUser(Dtos.Get(response, "user"), State);
 			return response;
 		}
 
-		private void SetUser(object user)
+		private static void SetUser(object user, Saved account)
 		{
-			Dtos.Set(user, "userId", Player.UserId);
-			Dtos.Set(user, "id", Player.UserId);
-			Dtos.Set(user, "username", "player" + Player.UserId);
-			Dtos.Set(user, "displayName", "Player " + Player.UserId);
-			ExternalAuthentication email = identities.FirstOrDefault(i => i.provider == ExternalIdentityProvider.Roadhouse.ToString() || i.provider == ExternalIdentityProvider.Email.ToString());
+			Dtos.Set(user, "userId", account.Player.UserId);
+			Dtos.Set(user, "id", account.Player.UserId);
+			Dtos.Set(user, "username", "player" + account.Player.UserId);
+			Dtos.Set(user, "displayName", "Player " + account.Player.UserId);
+			ExternalAuthentication email = account.Identities.FirstOrDefault(i => i.provider == ExternalIdentityProvider.Roadhouse.ToString() || i.provider == ExternalIdentityProvider.Email.ToString());
 			Dtos.Set(user, "email", email != null ? email.uid : null);
 		}
 
@@ -321,18 +340,19 @@ namespace StandInServer
 		{
 			GetUserByEmailRequest req = (GetUserByEmailRequest)request;
 			GetUserResponse resp = (GetUserResponse)response;
-			resp.result = req != null && IsEmailAccount(req.email, req.password) ? string.Empty : "NOT_FOUND";
-			if (resp.result == string.Empty)
+			Saved account = req == null ? null : EmailAccount(req.email, req.password);
+			resp.result = account != null ? string.Empty : "NOT_FOUND";
+			if (account != null)
 			{
-				resp.userId = Player.UserId;
-				SetUser(resp.user);
-				resp.externalIdentities = IdentityDtos();
-				resp.saveGameDesc = new SaveGameDescription { userId = Player.UserId, saveGameData = Player.Progress };
+				resp.userId = account.Player.UserId;
+				SetUser(resp.user, account);
+				resp.externalIdentities = IdentityDtos(account);
+				resp.saveGameDesc = new SaveGameDescription { userId = account.Player.UserId, saveGameData = account.Player.Progress };
 			}
 			return resp;
 		}
 
-		// Links each identity with the account, unless another token already holds it there.
+		// Links each identity with the account in play.
 		private object LinkExternalIdentity(Route route, object request, object response)
 		{
 			LinkExternalIdentityRequest req = (LinkExternalIdentityRequest)request;
@@ -341,32 +361,35 @@ namespace StandInServer
 			foreach (ExternalAuthentication auth in req.externalAuthentications ?? new ExternalAuthentication[0])
 			{
 				LinkExternalIdentityResult result = new LinkExternalIdentityResult();
-				ExternalAuthentication linked = FindIdentity(auth.provider, auth.uid);
-				if (string.IsNullOrEmpty(auth.uid) || string.IsNullOrEmpty(auth.token))
-				{
-					result.result = LinkExternalIdentityResult.Result.AUTHENTICATION_FAILED;
-				}
-				else if (linked != null)
-				{
-					result.result = linked.token == auth.token ? LinkExternalIdentityResult.Result.ALREADY_LINKED : LinkExternalIdentityResult.Result.AUTHENTICATION_FAILED;
-				}
-				else if (identities.Any(i => i.provider == auth.provider))
-				{
-					result.result = LinkExternalIdentityResult.Result.ACCOUNT_ALREADY_IN_USE;
-				}
-				else
-				{
-					identities.Add(auth);
-					result.result = LinkExternalIdentityResult.Result.SUCCESS;
-				}
+				result.result = Link(State, auth);
 				result.externalIdentity = new ExternalIdentityDTO { provider = auth.provider, id = auth.uid, displayName = auth.uid };
 				results.Add(result);
 			}
 			resp.userId = Player.UserId;
-			SetUser(resp.user);
+			SetUser(resp.user, State);
 			resp.results = results.ToArray();
-			resp.externalIdentities = IdentityDtos();
+			resp.externalIdentities = IdentityDtos(State);
 			return resp;
+		}
+
+		// Links an identity with an account, unless another token already holds it there, or another account holds it.
+		private LinkExternalIdentityResult.Result Link(Saved account, ExternalAuthentication auth)
+		{
+			Saved holder = Holder(auth.provider, auth.uid);
+			if (string.IsNullOrEmpty(auth.uid) || string.IsNullOrEmpty(auth.token))
+			{
+				return LinkExternalIdentityResult.Result.AUTHENTICATION_FAILED;
+			}
+			if (holder != null && holder.Player == account.Player)
+			{
+				return holder.Identities.First(i => i.provider == auth.provider && i.uid == auth.uid).token == auth.token ? LinkExternalIdentityResult.Result.ALREADY_LINKED : LinkExternalIdentityResult.Result.AUTHENTICATION_FAILED;
+			}
+			if (holder != null || account.Identities.Any(i => i.provider == auth.provider))
+			{
+				return LinkExternalIdentityResult.Result.ACCOUNT_ALREADY_IN_USE;
+			}
+			account.Identities.Add(auth);
+			return LinkExternalIdentityResult.Result.SUCCESS;
 		}
 
 		private object UnlinkExternalIdentity(Route route, object request, object response)
@@ -376,7 +399,7 @@ namespace StandInServer
 			{
 				identities.RemoveAll(i => i.provider == lookup.provider.ToString() && i.uid == lookup.id);
 			}
-			((UnlinkExternalIdentityResponse)response).externalIdentities = IdentityDtos();
+			((UnlinkExternalIdentityResponse)response).externalIdentities = IdentityDtos(State);
 			return response;
 		}
 

@@ -39,7 +39,7 @@ namespace StandInServer
 			new long[] { ItemDefIds.SLOT_EXPANSION_CHARACTERS, 1 }, new long[] { ItemDefIds.SLOT_EXPANSION_TALISMAN, 1 },
 		};
 
-		private static long nextUserId = 1000;
+		public static long NextUserId = 1000;
 
 		// The story quests' gameplay mode, under the name the client's TeamDecksManager gives it.
 		public static readonly string CampaignMode = online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("", 7952);
@@ -100,7 +100,7 @@ namespace StandInServer
 		{
 			if (UserId == null)
 			{
-				UserId = (nextUserId++).ToString();
+				UserId = (NextUserId++).ToString();
 				AccountSecret = Guid.NewGuid().ToString("N");
 				foreach (long[] item in StarterItems)
 				{

@@ -1,7 +1,9 @@
 // Stand-in for the game's server: what it keeps between its runs - the player's state, quest instances and team decks,
-// linked identities, relations, invitations and gifts - in the file the host names (StateFile), read when it starts and written after each answer.
+// linked identities, relations, invitations and gifts, for the account in play and each other account - in the file the
+// host names (StateFile), read when it starts and written after each answer.
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using blackcomb.common.services.quest;
 using blackcomb.common.services.teamdecks;
 using online.common.services.accounts;
@@ -18,18 +20,23 @@ namespace StandInServer
 	{
 		public string StateFile;
 
+		// An account; new, it has no user yet.
 		private class Saved
 		{
-			public PlayerState Player;
-			public List<BlackcombQuestDTO> Quests;
-			public Dictionary<string, BlackcombTeamDeckDto[]> TeamDecks;
-			public Dictionary<string, int> DefaultDecks;
-			public List<ExternalAuthentication> Identities;
-			public List<RelationDTO> Relations;
-			public List<InvitationDTO> Invitations;
-			public List<GiftInstanceDTO> Gifts;
+			public PlayerState Player = new PlayerState();
+			public List<BlackcombQuestDTO> Quests = new List<BlackcombQuestDTO>();
+			public Dictionary<string, BlackcombTeamDeckDto[]> TeamDecks = new Dictionary<string, BlackcombTeamDeckDto[]>();
+			public Dictionary<string, int> DefaultDecks = new Dictionary<string, int>();
+			public List<ExternalAuthentication> Identities = new List<ExternalAuthentication>();
+			public List<RelationDTO> Relations = new List<RelationDTO>();
+			public List<InvitationDTO> Invitations = new List<InvitationDTO>();
+			public List<GiftInstanceDTO> Gifts = new List<GiftInstanceDTO>();
 			public long LastSocialId;
+			public List<Saved> Accounts;
 		}
+
+		// The accounts not in play; the game plays one at a time, the one it last made or logged in to.
+		private readonly List<Saved> accounts = new List<Saved>();
 
 		// The game data is the server's own, not the player's.
 		private class StateContract : DefaultContractResolver
@@ -50,11 +57,38 @@ namespace StandInServer
 				Identities = identities, Relations = Relations, Invitations = Invitations, Gifts = Gifts, LastSocialId = lastSocialId }; }
 		}
 
+		// The account in play first, then the others.
+		private IEnumerable<Saved> Accounts
+		{
+			get { return new[] { State }.Concat(accounts); }
+		}
+
+		// Puts the account in play with the others and plays the one given.
+		private void Play(Saved account)
+		{
+			if (account.Player == Player)
+			{
+				return;
+			}
+			accounts.Remove(account);
+			accounts.Add(State);
+			account.Player.Data = Data;
+			Player = account.Player;
+			Quests = account.Quests;
+			teamDecks = account.TeamDecks;
+			defaultDecks = account.DefaultDecks;
+			identities = account.Identities;
+			Relations = account.Relations;
+			Invitations = account.Invitations;
+			Gifts = account.Gifts;
+		}
+
 		private void LoadState()
 		{
 			if (StateFile != null && File.Exists(StateFile))
 			{
 				Saved saved = State;
+				saved.Accounts = accounts;
 				JsonConvert.PopulateObject(File.ReadAllText(StateFile), saved, StateSettings);
 				lastSocialId = saved.LastSocialId;
 			}
@@ -64,7 +98,9 @@ namespace StandInServer
 		{
 			if (StateFile != null)
 			{
-				File.WriteAllText(StateFile, JsonConvert.SerializeObject(State, StateSettings));
+				Saved saved = State;
+				saved.Accounts = accounts;
+				File.WriteAllText(StateFile, JsonConvert.SerializeObject(saved, StateSettings));
 			}
 		}
 	}

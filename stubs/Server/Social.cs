@@ -33,9 +33,9 @@ namespace StandInServer
 		// What the game reads in a removal's result when a trooper was let go.
 		public const string TrooperFree = "Trooper Free";
 
-		public readonly List<RelationDTO> Relations = new List<RelationDTO>();
-		public readonly List<InvitationDTO> Invitations = new List<InvitationDTO>();
-		public readonly List<GiftInstanceDTO> Gifts = new List<GiftInstanceDTO>();
+		public List<RelationDTO> Relations = new List<RelationDTO>();
+		public List<InvitationDTO> Invitations = new List<InvitationDTO>();
+		public List<GiftInstanceDTO> Gifts = new List<GiftInstanceDTO>();
 
 		// The gifts there are, and the item definition and quantity that each gift's item transaction grants.
 		public readonly List<GiftDefDTO> GiftDefs = new List<GiftDefDTO>();

@@ -1,7 +1,9 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using blackcomb.common.services.inventory;
 using online.client.bootstrap;
 using online.common.services.accounts;
 using StandInServer;
@@ -100,6 +102,39 @@ namespace Program.Tests
 			}
 		}
 
+		// After a reset the device holds no account and the game asks for a new one: the server makes it, with a new user id,
+		// and keeps the old account (in its saved state too), whose user still logs in to it.
+		[Fact]
+		public void CreateAfterAResetMakesANewAccountAndKeepsTheOld()
+		{
+			string state = System.IO.Path.GetTempFileName();
+			using (StandInGame game = new StandInGame())
+			{
+				game.Server.StateFile = state;
+				string oldUser = game.Server.Player.UserId, oldSecret = game.Server.Player.AccountSecret;
+				game.Server.Player.Credit(ItemDefIds.GOLD, 123);
+				string userId = null;
+				bool created = false;
+
+				GameAccountManager.Instance.Login((id, isNew) => { userId = id; created = isNew; }, code => Assert.Fail(code.ToString()));
+				StandInGame.RunUntil(() => userId != null);
+
+				Assert.True(created);
+				Assert.NotEqual(oldUser, userId);
+				Assert.Equal(2000, game.Server.Player.Items.Single(i => i.itemDef_id == ItemDefIds.GOLD).quantity);
+				game.Server.Dispose();
+				using (GameServer restarted = new GameServer(game.Server.Port) { StateFile = state })
+				{
+					restarted.Start();
+					LoginResponse back = StandInGame.Run(game.Client.AccountsClient.Login(oldUser, oldSecret));
+					Assert.Equal(oldUser, back.userId);
+					Assert.False(back.created);
+					Assert.Equal(2123, restarted.Player.Items.Single(i => i.itemDef_id == ItemDefIds.GOLD).quantity);
+				}
+			}
+			System.IO.File.Delete(state);
+		}
+
 		// The e-mail login screen as its prefab would be: the e-mail and password fields, tagged, under the screen object.
 		static BlackcombEmailLoginScreen PushEmailLoginScreen(out UIInput email, out UIInput password)
 		{
@@ -135,7 +170,7 @@ namespace Program.Tests
 				ScreenManager.ResetStaticVariables();
 				BentoSocialUI.ResetStaticVariables();
 				GameAccountManager accounts = GameAccountManager.Instance;
-				game.Server.LinkIdentity(ExternalIdentityProvider.Roadhouse.ToString(), "ana@example.com", "Secret123");
+				game.Server.LinkIdentity(game.Server.Player.UserId, ExternalIdentityProvider.Roadhouse.ToString(), "ana@example.com", "Secret123");
 				UIInput email, password;
 				BlackcombEmailLoginScreen screen = PushEmailLoginScreen(out email, out password);
 				int requests = game.Server.Requests.Count;

@@ -3,6 +3,8 @@ using blackcomb.client.services.achievementChallenge;
 using blackcomb.client.services.asyncpvp;
 using blackcomb.common.services.achievementChallenge;
 using blackcomb.common.services.challenges;
+using blackcomb.common.services.dailyChallenges;
+using blackcomb.client.services.dailyChallenges;
 using blackcomb.common.services.missionChallenge;
 using blackcomb.client.services;
 using blackcomb.client.services.match;
@@ -71,6 +73,39 @@ namespace Program.Tests
 
 				Assert.Contains("POST /blackcomb-backend-service/blackcombChallenge/collectRewards", session.Server.Requests);
 				Assert.Empty(achievements.RewardedAchievements);
+				Assert.False(ScreenManager.Instance.GetTopScreen() is GenericPopupOne);
+				Assert.Empty(FrameLoop.Exceptions);
+			}
+		}
+
+		// The client sends again the daily challenges it holds rewarded with each claim; those pay nothing again, the new one once.
+		[Fact]
+		public void AClaimAfterAnEarlierOnePaysOnlyTheNewlyClaimedChallenge()
+		{
+			FrameLoop.Reset();
+			ScreenManager.ResetStaticVariables();
+			using (OnlineSession session = new OnlineSession())
+			{
+				session.Server.Player.Challenges = new FetchChallengeResponse
+				{
+					DailyChallenges = new[]
+					{
+						new DailyChallengeDto { Id = 1, Status = ChallengeStatus.REWARDED, Progress = "3", Rewards = "[{\"itemDefId\":3002,\"quantity\":100}]" },
+						new DailyChallengeDto { Id = 2, Status = ChallengeStatus.COMPLETED, Progress = "1", Rewards = "[{\"itemDefId\":3002,\"quantity\":7}]" }
+					}
+				};
+				EndAMatch(session);
+				DailyChallengesClient daily = session.Client.ChallengesClient.DailyChallengesClient;
+				Assert.Equal(new long[] { 1 }, daily.RewardedChallenges.Keys);
+				int gold = session.Server.Player.Items.Where(i => i.itemDef_id == 3002).Sum(i => i.quantity);
+
+				daily.MarkQuestForRewardCollection(2);
+				bool done = false;
+				Singleton<ChallengesManager>.Instance.CollectRewards(() => done = true);
+				Assert.True(OnlineSession.RunFramesUntil(() => done));
+
+				Assert.Equal(gold + 7, session.Server.Player.Items.Where(i => i.itemDef_id == 3002).Sum(i => i.quantity));
+				Assert.Equal(ChallengeStatus.REWARDED, session.Server.Player.Challenges.DailyChallenges[1].Status);
 				Assert.False(ScreenManager.Instance.GetTopScreen() is GenericPopupOne);
 				Assert.Empty(FrameLoop.Exceptions);
 			}

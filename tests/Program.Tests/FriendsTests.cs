@@ -24,6 +24,9 @@ namespace Program.Tests
 			InvitationManager.ResetStaticVariables();
 			BlackcombSocialFriendsManager.ResetStaticVariables();
 			BlackcombLoginFlow.ResetStaticVariables();
+			// The device keeps the server's player's account, as after its first login.
+			PlayerPrefs.SetString("GameAccountManager.userId", game.Server.Player.UserId);
+			PlayerPrefs.SetString("GameAccountManager.accountSecret", game.Server.Player.AccountSecret);
 			bool loggedIn = false;
 			game.Manager.Login((userId, created) => loggedIn = true, code => { });
 			StandInGame.RunUntil(() => loggedIn);

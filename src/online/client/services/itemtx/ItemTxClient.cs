@@ -502,7 +502,8 @@ namespace online.client.services.itemtx
 				return;
 			}
 			DateTime serverNow = DateTime.UtcNow.AddSeconds(-serverTimeDiff);
-			secToNextResource = Math.Max(0, (int)(schedule.nextRunOn.Value.ToUniversalTime() - serverNow).TotalSeconds);
+			double untilRun = (schedule.nextRunOn.Value.ToUniversalTime() - serverNow).TotalSeconds;
+			secToNextResource = untilRun > 0 ? (int)untilRun : def.intervalSeconds - (int)(-untilRun % def.intervalSeconds);
 			resourceReloadInSec = def.intervalSeconds;
 		}
 	}
