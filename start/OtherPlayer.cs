@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using blackcomb.common.services.players;
+using common.x.tinyjson;
+using GARLETOR;
 using GARLETOR.SkyNet;
+using Lornetro;
 using online.common.services.invitation;
 using online.common.services.matches;
 using StandInServer;
@@ -89,32 +94,113 @@ namespace Start
 	
 		// The device joins the player's room (the one named, else any) and plays the guest's part of the game's matchmaking:
 		// it acknowledges the host's seed, answers the host's party with its own team (as the server holds it) and, told to
-		// prepare the game, tells the host its game is ready (as the game's own client does once its battle is loaded).
+		// prepare the game, builds its battle as the game's own client does (its sim on the seed, the two parties, the
+		// room's commands and ticks through the game's SkyNet synchro) and tells the host its game is ready. On its turns it
+		// plays as a player taps: a basic attack of its acting character on a living enemy, then the attack's interaction.
 		private static void Join(GameServer.Rival rival, string room)
 		{
 			string userId = rival.UserId.ToString();
 			GameObject device = new GameObject(userId + "'s SkyNetManager");
+			UnityEngine.Object.DontDestroyOnLoad(device);
 			SkyNetManager skyNet = device.AddComponent<SkyNetManager>();
 			SkyNetPhoton photon = device.AddComponent<SkyNetPhoton>();
 			photon.PeerName = rival.Name;
 			skyNet.Init(photon);
+			skyNet.SetSynchro(new SynchroTurnBased(skyNet));
 			MatchmakeMessageSender sender = new MatchmakeMessageSender(skyNet);
+			int seed = 0;
+			PlayerPartyRecord hostParty = null;
+			BlackSimManager sim = null;
 			skyNet.OnConnected += () => skyNet.Join(room.Length > 0 ? room : null);
 			skyNet.OnRoomJoined += () => Report(userId, "joins the room " + skyNet.GetRoom().Id, true);
 			skyNet.OnRoomJoinedFailure += () => Report(userId, "joins a room", false);
 			skyNet.OnDataReceived += (code, content, peerId) =>
 			{
 				if (code == (byte)MatchmakeMessageHandler.MatchmakeCode.SeedSet)
+				{
+					seed = ((Dictionary<object, object>)content).Values.OfType<int>().First();
 					sender.SendSeedAck();
+				}
 				else if (code == (byte)MatchmakeMessageHandler.MatchmakeCode.SetPlayerFormation)
+				{
+					JSON.MakeInto<PlayerPartyRecord>(JSON.Load(((Dictionary<object, object>)content).Values.OfType<string>().First()), out hostParty);
 					sender.SendCharacter(rival.Team);
+				}
 				else if (code == (byte)MatchmakeMessageHandler.MatchmakeCode.StartRound)
 				{
 					Report(userId, "is told to prepare the game", true);
+					sim = Battle(skyNet, seed, rival.Team, hostParty);
 					skyNet.SendGameReady();
 				}
 			};
+			skyNet.OnRoundStarted += () => Play(userId, skyNet, sim);
 			skyNet.Connect();
+		}
+
+		// The guest's battle as BlackUnitySim makes it (the host is Team1), with no scene: the sim ticks on the synchro's ticks.
+		private static BlackSimManager Battle(SkyNetManager skyNet, int seed, PlayerPartyRecord own, PlayerPartyRecord host)
+		{
+			BlackSimSkyNetSynchro synchro = new BlackSimSkyNetSynchro(skyNet);
+			BlackSimManager sim = new BlackSimManager(GameLoader.DataManager, seed, true, false, GameLoader.FirstTurnDecider);
+			sim.SimSynchro = synchro;
+			SimBehaviourTreeData trees = new SimBehaviourTreeData(new BehaviourTreeLoaderBundles(null), online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("", 7234));
+			trees.LoadAll(sim.dataManager);
+			sim.BTreeCollection = trees.BtreeCollection;
+			new UnitySimDriver(sim, synchro);
+			sim.SetupScenario(new SimScenarioManager(GameLoader.DataManager).GenerateMultiplayerScenarioData(own, host, false, null));
+			sim.Tick();
+			return sim;
+		}
+
+		// The round starts as BlackUnitySim.StartGame starts it; then the device answers its turns and its interactions a
+		// moment after its sim asks for them, and leaves the room when the game ends.
+		private static void Play(string userId, SkyNetManager skyNet, BlackSimManager sim)
+		{
+			SimPlayerChallenger own = sim.GetLocalPlayerChallenger();
+			bool answering = false;
+			Action<SimCommand> answer = command =>
+			{
+				answering = true;
+				skyNet.StartCoroutine(Answer(sim, command, () => answering = false));
+			};
+			sim.OnPostTick += () =>
+			{
+				BlackSimState state = sim.ActiveState;
+				if (answering || state.matchReferee.IsGameOver || !state.matchReferee.IsWaitingForActions || sim.GetCurrentTurnChallenger() != own)
+					return;
+				SimPlayerAgent agent = own.playerAgents.Find(a => a.HasTurn());
+				SimPlayerAgent target = sim.GetLivingCharactersOfOtherFaction(own.faction).FirstOrDefault();
+				if (agent != null && target != null)
+				{
+					Report(userId, "attacks", true);
+					answer(new SimCommandChooseAction(agent.GetObjectId(), target.GetObjectId(), agent.GetActionId(SimActionType.Basic), -1));
+				}
+			};
+			sim.OnSimEvents += events =>
+			{
+				foreach (SimEvent simEvent in events)
+				{
+					if (simEvent.type == (int)BlackSimEvent.Type.InteractionInvoke && simEvent.iData[1] == 0 && ((SimPlayerAgent)simEvent.source).faction == own.faction)
+						answer(new SimCommandResultInteraction((int)InteractionResultType.GOOD, true));
+					else if (simEvent.type == (int)BlackSimEvent.Type.GameEnded)
+					{
+						Report(userId, "plays the match to its end and " + (sim.IsLocalPlayerWin() ? "wins" : "does not win"), true);
+						skyNet.Disconnect();
+					}
+				}
+			};
+			sim.ActiveState.SetAvailablePeriods(new List<SimTimePeriods> { SimTimePeriods.Present });
+			sim.StartGame();
+			sim.SimSynchro.InduceTick();
+		}
+
+		// As the game's CommandPreprocessor does with a player's command: it goes to the room and the sim ticks on it.
+		private static System.Collections.IEnumerator Answer(BlackSimManager sim, SimCommand command, Action done)
+		{
+			yield return new WaitForSeconds(1.5f);
+			done();
+			sim.SimSynchro.AddCommand(command);
+			sim.SimSynchro.InduceTick();
 		}
 	}
 }

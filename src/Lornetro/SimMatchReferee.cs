@@ -130,8 +130,9 @@ namespace Lornetro
             }
             BlackSimManager simManager = SimManager;
             bool localFirst = firstTurnDecider == null || firstTurnDecider.LocalPlayerHasFirstTurn(simManager);
-            int localId = simManager.GetLocalPlayerChallenger().id;
-            firstTurnPlayer = localFirst ? localId : OpponentOf(localId);
+            // The roll is Team1's: the local player's in a quest or async PvP, the host's on both devices of a real-time match.
+            int team1Id = simManager.GetPlayerChallengerByFaction(FactionType.Team1).id;
+            firstTurnPlayer = localFirst ? team1Id : OpponentOf(team1Id);
             playerTurn = firstTurnPlayer;
             HasGameStarted = true;
             updateState = UpdateStates.StartGame;

@@ -97,14 +97,17 @@ namespace Program.Tests
 		}
 
 		// Job: a real-time match from the start, the game's own way (a development build's debug console: Start PVP, the
-		// team, a hosted room), which another player's device joins: the round starts once both games are ready, and the
-		// battle's agents take the field with their health bars.
+		// team, a hosted room), which another player's device joins: the round starts once both games are ready, the
+		// battle's agents take the field with their health bars, and the player's attacks and the device's, whoever moves
+		// first, play the match to its end.
 		[Fact]
-		public void RealTimeMatchFromTheStartStartsItsRoundOnceBothGamesAreReady()
+		public void RealTimeMatchFromTheStartStartsItsRoundOnceBothGamesAreReadyAndPlaysToItsEnd()
 		{
 			string log = StartRun.Play(StartRun.PlayerPastTheTutorial(), "wait 4;tap claimBtn;wait 4;tap Ok_Btn;wait 3;fingers 4;wait 1;tap Start PVP;wait 5;fingers 4;" +
-				"tap Hero;tap Rabbit;wait 1;tap Battle_Btn;wait 3;tap Create_Room_Btn;wait 3;as 2001 join;wait 20;show", "--development");
-			StartRun.Shows(log, "2001 joins the room", "2001 is told to prepare the game", "[show] stack: GameplayScreen", "slider Bar_Health: 1");
+				"tap Hero;tap Rabbit;wait 1;tap Battle_Btn;wait 3;tap Create_Room_Btn;wait 3;as 2001 join;wait 8;show" +
+				string.Concat(System.Linq.Enumerable.Repeat(";tap BasicAttack_Btn;wait 0.5;touch;wait 6", 6)), "--development");
+			StartRun.Shows(log, "2001 joins the room", "2001 is told to prepare the game", "[show] stack: GameplayScreen", "slider Bar_Health: 1",
+				"2001 plays the match to its end");
 		}
 
 		[Fact]

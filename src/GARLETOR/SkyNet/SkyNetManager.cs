@@ -104,6 +104,7 @@ namespace GARLETOR.SkyNet
             this.synchro = synchro;
             synchro.SetPeerGroup(peerGroup);
             synchro.OnTick = OnSynchroTick;
+            synchro.OnNetTick = OnSynchroNetTick;
         }
 
         public void SetMessageHandler(MessageHandler messageHandler)
@@ -304,6 +305,15 @@ namespace GARLETOR.SkyNet
             content[k_ContentHash] = GetLocalFrameSync(tick).hash;
             SendData((byte)MessageCode.Tick, content, null, false);
 
+            if (OnTick != null)
+            {
+                OnTick();
+            }
+        }
+
+        // A peer's tick steps this simulation too (the turn-based synchro counts it as a local tick), with the commands that came before it.
+        void OnSynchroNetTick(int tick)
+        {
             if (OnTick != null)
             {
                 OnTick();
