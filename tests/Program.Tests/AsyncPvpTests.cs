@@ -144,6 +144,7 @@ namespace Program.Tests
 		public void ArenaFightsEndWithTheirResultsWonAndLost()
 		{
 			FrameLoop.Reset();
+			ServiceLocator.Clear();
 			APVPMatchManager.ResetStaticVariables();
 			TeamDecksManager.ResetStaticVariables();
 			using (OnlineSession session = new OnlineSession())
