@@ -33,6 +33,7 @@ public partial class BlackUnitySim
         {
             SimQuestDefinition quest = BlackcombOnlineManager.Instance.Client.MatchClient.MatchStartInfo.quest;
             scenarioData = scenarioBuilder.GenerateScenarioData(InventoryTools.BuildSimPlayer(false), quest.id, dataVersions);
+            simObjectiveManager.AddQuestObjectives(GameLoader.DataManager, quest.id);
         }
 
         SimManager.SetupScenario(scenarioData);

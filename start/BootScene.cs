@@ -26,12 +26,11 @@ namespace Start
 			new[] { "SkyNetManager", "GARLETOR.SkyNet.SkyNetManager" },
 			new[] { "MatchClientManager", "MatchClientManager" },
 			new[] { "APVPMatchManager", "APVPMatchManager" },
-			// The challenges screen hooks onto the challenges manager as it opens, so the manager is there before it.
-			new[] { "ChallengesManager", "ChallengesManager" },
 			new[] { "BlackcombTutorialManager", "BlackcombTutorialManager" },
 			new[] { "BlackcombScreenManager", "BlackcombScreenManager" },
-			// The screens live under the UI's root.
-			new[] { "ScreenManager", "UIRoot", "ScreenManager" },
+			// The screens live under the UI's root, which holds the challenges manager: the challenges screen hooks onto it as it
+			// opens, in every scene.
+			new[] { "ScreenManager", "UIRoot", "ScreenManager", "ChallengesManager" },
 			// The landing screen waits, inactive, under the screen manager until the boot pushes it.
 			new[] { "ScreenManager/" + Loading.InitialLoadScreen, "LandingScreen" },
 			// The UI's event camera, which the debug console turns off while it is open.

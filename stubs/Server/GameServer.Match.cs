@@ -221,9 +221,9 @@ namespace StandInServer
 					q.objective1Counter = Objective(stats, quest.Objective1Type, q.objective1Counter);
 					q.objective2Counter = Objective(stats, quest.Objective2Type, q.objective2Counter);
 					q.objective3Counter = Objective(stats, quest.Objective3Type, q.objective3Counter);
-					q.objective1Met = q.objective1Met || BlackcombQuestValidator.IsObjectiveComplete(quest.Objective1Amount, q.objective1Counter, quest.Objective1ComparisonFunction);
-					q.objective2Met = q.objective2Met || BlackcombQuestValidator.IsObjectiveComplete(quest.Objective2Amount, q.objective2Counter, quest.Objective2ComparisonFunction);
-					q.objective3Met = q.objective3Met || BlackcombQuestValidator.IsObjectiveComplete(quest.Objective3Amount, q.objective3Counter, quest.Objective3ComparisonFunction);
+					q.objective1Met = q.objective1Met || BlackcombQuestValidator.IsObjectiveComplete(quest.Objective1Amount, q.objective1Counter, Comparison(quest.Objective1Type, quest.Objective1ComparisonFunction));
+					q.objective2Met = q.objective2Met || BlackcombQuestValidator.IsObjectiveComplete(quest.Objective2Amount, q.objective2Counter, Comparison(quest.Objective2Type, quest.Objective2ComparisonFunction));
+					q.objective3Met = q.objective3Met || BlackcombQuestValidator.IsObjectiveComplete(quest.Objective3Amount, q.objective3Counter, Comparison(quest.Objective3Type, quest.Objective3ComparisonFunction));
 				});
 				AdvanceChallenges(ChallengeTypes.WIN, ChallengeTypes.CLEAR_QUEST);
 				SetChallenges(done => (int)Player.Level, ChallengeTypes.PLAYER_RANK);
@@ -238,11 +238,20 @@ namespace StandInServer
 			return resp;
 		}
 
+		// Objectives met in no more turns or seconds than their amount, as the battle judges them (SimObjectiveManager); the
+		// others by reaching it.
+		private static readonly string[] FewerIsBetter = { SimObjectiveType.TurnsUsed.ToString(), SimObjectiveType.SecondsTaken.ToString() };
+
 		// An objective's counter: the stat the client reported under the objective's type, kept at its best.
 		private static int? Objective(Stat[] stats, string type, int? counter)
 		{
 			Stat stat = stats.FirstOrDefault(s => s.name == type);
-			return stat == null ? counter : Math.Max(counter ?? 0, (int)stat.value);
+			return stat == null ? counter : FewerIsBetter.Contains(type) ? Math.Min(counter ?? int.MaxValue, (int)stat.value) : Math.Max(counter ?? 0, (int)stat.value);
+		}
+
+		private static string Comparison(string type, string comparison)
+		{
+			return FewerIsBetter.Contains(type) ? BlackcombQuestValidator.ObjectiveComparisonFunction.LesserThanEqual : comparison;
 		}
 
 		// A team member's experience and level, by its rank data as the client's power-up reckons them.

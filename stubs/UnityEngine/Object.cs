@@ -246,6 +246,9 @@ namespace UnityEngine
 					dict[RemapValue(e.Key, map, null)] = RemapValue(e.Value, map, null);
 				return dict;
 			}
+			// Unity makes the copy's other collections (a linked list, set, queue) anew: it shares none with the original.
+			if (vt.IsGenericType && vt.Namespace == "System.Collections.Generic" && v is IEnumerable)
+				return Activator.CreateInstance(vt, v);
 			return v;
 		}
 

@@ -45,6 +45,33 @@ namespace Program.Tests
 				"[show] stack: QuestScreen", "label Name_Lbl: Mushroom Hollow", "label Stamina_Lbl: 4", "button Enter_Btn\n", "Win within 15 turns");
 		}
 
+		// The home screen after the start-up popups; the first quest from there, won on autoplay, up to the battle's actions screen.
+		const string Home = "wait 4;tap claimBtn;wait 4;tap Ok_Btn;wait 3;";
+		const string FirstQuestWon = "tap world_1;wait 8;tap location_1;wait 3;tap Enter_Btn;wait 3;tap Battle_Btn;wait 20;" +
+			"tap AutoPlay_Btn;wait 60;tap Progress_Btn;wait 3;tap Proceed_Btn;wait 3;tap Ok_Btn;wait 3;";
+
+		// Job: a session goes on after a battle: home, the inventory (seen before the battle too) with the server's characters,
+		// the challenges screen and back home, then the globe's next quest, its team selection and its match.
+		[Fact]
+		public void AfterABattleTheInventoryTheChallengesAndASecondQuestOpen()
+		{
+			string log = StartRun.Play(StartRun.PlayerPastTheTutorial(), Home + "tap My_Eddie_Btn;wait 5;tap Back_Btn;wait 5;" + FirstQuestWon +
+				"tap Home_Btn;wait 15;tap My_Eddie_Btn;wait 5;show;tap Back_Btn;wait 5;tap DailyChallenges_Btn;wait 5;tap Back_Btn;wait 5;show;" +
+				"tap world_1;wait 8;tap location_2;wait 3;tap Enter_Btn;wait 5;show;tap Battle_Btn;wait 20;show");
+			StartRun.Shows(log, "[show] stack: InventoryScreen", "label Name_Label: Hero", "label Name_Label: Rabbit", "label Name_Label: Fox",
+				"[show] stack: HomeScreen\n", "[show] stack: TeamSelectionScreen", "button Battle_Btn", "POST /blackcomb-backend-service/blackcombMatchStart",
+				"[show] stack: GameplayScreen");
+		}
+
+		// Job: a quest won within its objectives earns their stars: the first quest won in fewer turns than its limit earns its
+		// first star on the server, and the world counts it.
+		[Fact]
+		public void QuestWonWithinItsTurnsEarnsItsStarAndTheWorldCountsIt()
+		{
+			string log = StartRun.Play(StartRun.PlayerPastTheTutorial(), Home + FirstQuestWon + "tap Continue_Btn;wait 10;show");
+			StartRun.Shows(log, "POST /blackcomb-backend-service/blackcombMatchEnd", "[show] stack: WorldScreen", "label Progress_Label: 1 / 12");
+		}
+
 		[Fact]
 		public void QuestProgressComesFromTheServerAndLaterStartsAddOnlyWhatChanged()
 		{
