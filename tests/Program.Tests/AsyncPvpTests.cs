@@ -144,12 +144,14 @@ namespace Program.Tests
 		public void ArenaFightsEndWithTheirResultsWonAndLost()
 		{
 			FrameLoop.Reset();
-			ServiceLocator.Clear();
 			APVPMatchManager.ResetStaticVariables();
 			TeamDecksManager.ResetStaticVariables();
 			using (OnlineSession session = new OnlineSession())
 			{
 				session.Server.Player.Level = APVPVars.MinimumLevelForPVP;
+				// The device keeps the server's player's account, as after its first login.
+				UnityEngine.PlayerPrefs.SetString("GameAccountManager.userId", session.Server.Player.UserId);
+				UnityEngine.PlayerPrefs.SetString("GameAccountManager.accountSecret", session.Server.Player.AccountSecret);
 				session.Manager.Login(null, null);
 				Assert.True(OnlineSession.RunFramesUntil(() => session.Manager.AccountsClient.loginResponse != null));
 				BlackcombStartResponse start = OnlineSession.Run(session.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
