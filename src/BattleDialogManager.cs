@@ -156,7 +156,8 @@ public class BattleDialogManager : BaseDialogManager
 
     private int GetCurrentBattleId()
     {
-        if (unitySim == null || unitySim.SimManager == null)
+        // A battle without a quest (PvP) has no dialog.
+        if (unitySim == null || unitySim.SimManager == null || unitySim.SimManager.GetQuestId() < 0)
         {
             return -1;
         }

@@ -64,7 +64,7 @@ namespace Start
 		// its six talisman slots and one for each set effect they can make (three sets of two); the evolve panel shows the
 		// item and its evolution side by side, with up to three ingredients; a quest's three objectives; the battle's
 		// swapper has an avatar for each of the team's three heroes; the sacrifice's confirmation shows the characters of
-		// its five slots.
+		// its five slots; an attack in the PvP defense history shows the attacker's three allies.
 		private static readonly Dictionary<string, int> Filled = new Dictionary<string, int>
 		{
 			{ "AudioManager.musicAudioSourceList", 2 },
@@ -77,6 +77,7 @@ namespace Start
 			{ "EvolvePanelWidget.characterViewContainer", 2 }, { "EvolvePanelWidget.talismanViewContainer", 2 }, { "EvolvePanelWidget.plusIcons", 2 },
 			{ "EvolvePanelWidget.echoSlots", 3 }, { "EvolvePanelWidget.echoLabel", 3 }, { "EvolvePanelWidget.echoNameLabel", 3 },
 			{ "EvolvePanelWidget.runeSlots", 3 }, { "EvolvePanelWidget.runeLabel", 3 }, { "EvolvePanelWidget.runeNameLabel", 3 },
+			{ "PvpDefenseListElement.allyViews", 3 },
 		};
 
 		// Serialized arrays that a prefab sizes but leaves empty, for the script to fill: the evolve panel's views, which it
@@ -202,6 +203,7 @@ namespace Start
 			{ "PvpScreen", new[] { "Matchup", "MatchupPanel", "", "Defense", "DefensePanel", "", "Ranking", "RankingPanel", "", "Rewards", "RewardsPanel", "" } },
 			{ "PvpMatchupListElement", new[] { "active", "", "", "nobattles", "", "", "attacked", "", "" } },
 			{ "PvpRankingListElement", new[] { "rank_mode_special", "", "", "rank_mode_normal", "", "" } },
+			{ "PvpDefenseListElement", new[] { "default", "", "", "win", "", "", "draw", "", "", "loss", "", "", "expired", "", "" } },
 			{ "PvpRewardsListElement", new[] { "highlighted", "", "" } },
 			{ "PvpRewardViewElement", new[] { "Background", "", "", "ItemView", "ItemView", "" } },
 			{ "PvpTeamView", new[] { "Eddie1", "PvpTeamSlot", "slotType=Eddie", "Eddie2", "PvpTeamSlot", "slotType=Eddie", "Eddie3", "PvpTeamSlot", "slotType=Eddie",
@@ -554,16 +556,20 @@ namespace Start
 		private static void Fill(System.Collections.IList list, Component component, FieldInfo field, int count, int depth)
 		{
 			Type element = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.GetGenericArguments()[0];
-			int had = list.Count;
-			if (list.IsFixedSize && had < count)
+			int had = list == null ? 0 : list.Count;
+			if ((list == null || list.IsFixedSize) && had < count)
 			{
 				Array grown = Array.CreateInstance(element, count);
-				((Array)list).CopyTo(grown, 0);
+				if (list != null)
+					((Array)list).CopyTo(grown, 0);
 				field.SetValue(component, list = grown);
 			}
 			for (int i = had; i < count; i++)
 			{
 				GameObject child = Child(component, field.Name + i, false);
+				// Each of an attack's ally portraits in the defense history sits in its slot's widget, hidden when unused.
+				if (field.DeclaringType == GameType("PvpDefenseListElement") && child.GetComponent<UIWidget>() == null)
+					child.AddComponent<UIWidget>();
 				object part = element == typeof(GameObject) ? child : Part(child, element, depth);
 				if (list.IsFixedSize)
 					list[i] = part;

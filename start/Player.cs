@@ -210,11 +210,19 @@ namespace Start
 			// Else the clickable object that shows a label of that text (a list's element), else an object of the scene outside
 			// the screens (a map's node), as the event camera hits it.
 			target = target ?? Labelled(name) ?? Unblocked(GameObject.Find(name));
+			Component touched = target;
 			// A part with no handler of its own (a list element's group) passes the tap to the clickable object that holds it.
 			while (target != null && target.transform.parent != null && !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick") || Messages.Has(script, "OnPress", 1)))
 				target = target.transform.parent;
 			if (target == null || !Array.Exists(target.GetComponents<MonoBehaviour>(), script => Messages.Has(script, "OnClick") || Messages.Has(script, "OnPress", 1)))
 			{
+				// A tap on a shown screen's part that nothing handles still reaches the listeners of every click (a screen
+				// that goes on at a tap anywhere), as NGUI's event camera sends it.
+				if (touched != null && UICamera.onClick != null)
+				{
+					UICamera.onClick(touched.gameObject);
+					return;
+				}
 				Debug.Log("[start] no active button " + name + " on the screen");
 				return;
 			}

@@ -36,6 +36,7 @@ namespace StandInServer
 			new long[] { 50000001, 1 }, new long[] { 120000001, 1 }, new long[] { 150000001, 10 },
 			new long[] { ItemDefIds.GOLD, 2000 }, new long[] { ItemDefIds.PREMIUM, 50 }, new long[] { ItemDefIds.STAMINA, 30 },
 			new long[] { ItemDefIds.STAMINA_GENERATOR, 1 }, new long[] { ItemDefIds.ASYNCPVPTICKET, 5 }, new long[] { ItemDefIds.ASYNCPVPTICKET_GENERATOR, 1 },
+			new long[] { ItemDefIds.ASYNCPVPCOIN, 0 },
 			new long[] { ItemDefIds.SLOT_EXPANSION_CHARACTERS, 1 }, new long[] { ItemDefIds.SLOT_EXPANSION_TALISMAN, 1 },
 		};
 
