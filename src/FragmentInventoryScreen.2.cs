@@ -748,7 +748,7 @@ public class FragmentInventoryScreen : BlackcombScreen
         int claimQuantity = selectedElementModel.RequiredQuantity;
 
         string text =
-            string.Format("STR_MENU_FRAGMENTS_CLAIM_DESC_PURCHASE_INDICATOR",
+            string.Format(LocManager.Instance.GetLocString("STR_MENU_FRAGMENTS_CLAIM_DESC_PURCHASE_INDICATOR"),
                 fragQuantity, claimQuantity);
 
         claimItemValuesLabel.text = text;
