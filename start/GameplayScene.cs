@@ -101,7 +101,8 @@ namespace Start
 		/// <summary>
 		/// A battle's scriptable object, blank art as the data names it: an ability's or effect's object of the class the
 		/// data gives, holding its data and, for an interaction, its interaction's blank data (its timing's defaults); a
-		/// character's object with a blank model, whose animator plays nothing, and the default info panel (health bar).
+		/// character's object with a blank model, whose animator's own states are tagged idle as the game reads it (a
+		/// trigger's state ends in them), and the default info panel (health bar).
 		/// </summary>
 		private static UnityEngine.Object ScriptableObjectAsset(string path)
 		{
@@ -112,7 +113,7 @@ namespace Start
 				character.name = name;
 				character.agentInfoPanelType = AgentInfoPanelType.Default;
 				character.modelPrefab = UnityEngine.StandIn.Assets.NewPrefab(name);
-				character.modelPrefab.AddComponent<Animator>().runtimeAnimatorController = new AnimatorOverrideController();
+				character.modelPrefab.AddComponent<Animator>().runtimeAnimatorController = new AnimatorOverrideController { stateTag = online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("", 9835) };
 				character.modelPrefab.AddComponent<CharacterAnimator>();
 				return character;
 			}

@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.Animator: keeps the parameters and state set on it; nothing animates.
+// Stand-in for Unity's UnityEngine.Animator: keeps the parameters and state set on it; a trigger plays its state (named
+// as the trigger, its clip blank) until the frame after, then the layer is back in its own state, which its controller tags.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,6 +10,8 @@ namespace UnityEngine
 		readonly Dictionary<string, int> ints = new Dictionary<string, int>();
 		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 		string stateName = "";
+		string triggeredState;
+		int triggeredFrame;
 
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
@@ -25,7 +28,7 @@ namespace UnityEngine
 		public float GetFloat(string name) { float v; return floats.TryGetValue(name, out v) ? v : 0f; }
 		public void SetInteger(string name, int value) { ints[name] = value; }
 		public void SetBool(string name, bool value) { bools[name] = value; }
-		public void SetTrigger(string name) { bools[name] = true; }
+		public void SetTrigger(string name) { bools[name] = true; triggeredState = name; triggeredFrame = Time.frameCount; }
 		public void ResetTrigger(string name) { bools[name] = false; }
 
 		public void Play(string stateName, int layer)
@@ -46,7 +49,9 @@ namespace UnityEngine
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			return new AnimatorStateInfo(stateName, speed);
+			if (triggeredState != null && Time.frameCount <= triggeredFrame + 1)
+				return new AnimatorStateInfo(triggeredState, speed);
+			return new AnimatorStateInfo(stateName, speed, runtimeAnimatorController != null ? runtimeAnimatorController.stateTag : null);
 		}
 
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)

@@ -1,15 +1,17 @@
-// Stand-in for Unity's UnityEngine.AnimatorStateInfo: the state an Animator was last told to play.
+// Stand-in for Unity's UnityEngine.AnimatorStateInfo: the state an Animator was last told to play, with its tag.
 namespace UnityEngine
 {
 	public struct AnimatorStateInfo
 	{
 		readonly string stateName;
 		readonly float stateSpeed;
+		readonly string stateTag;
 
-		internal AnimatorStateInfo(string name, float speed)
+		internal AnimatorStateInfo(string name, float speed, string tag = null)
 		{
 			stateName = name ?? "";
 			stateSpeed = speed;
+			stateTag = tag;
 		}
 
 		internal static int Hash(string name)
@@ -31,7 +33,7 @@ namespace UnityEngine
 
 		public bool IsTag(string tag)
 		{
-			return false;
+			return tag == stateTag;
 		}
 
 		public int fullPathHash

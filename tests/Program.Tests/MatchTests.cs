@@ -1,3 +1,4 @@
+using System.Linq;
 using blackcomb.client.services;
 using blackcomb.client.services.match;
 using blackcomb.common.services;
@@ -65,6 +66,20 @@ namespace Program.Tests
 				Assert.Equal(new[] { StarRewardState.Locked, StarRewardState.NewlyUnlocked, StarRewardState.Locked }, match.MatchEndInfo.StarRewards.ConvertAll(s => s.State));
 				Assert.Equal(2, game.Client.QuestClient.GetQuestProgress(FirstQuest).NumberOfPlays);
 			}
+		}
+
+		// Job: the Hero alone, killed by missed attacks, revived for gems (spent once on the server), plays on: autoplayed, it
+		// wins the battle, which reaches its results.
+		[Fact]
+		public void RevivedHeroPlaysOnAndTheBattleReachesItsResults()
+		{
+			string log = StartRun.Play(StartRun.PlayerPastTheTutorial(), "wait 4;tap claimBtn;wait 4;tap Ok_Btn;wait 3;tap world_1;wait 8;tap location_1;wait 3;" +
+				"tap Enter_Btn;wait 3;tap Fox;tap Rabbit;wait 1;tap Battle_Btn;wait 20;" + string.Concat(Enumerable.Repeat("tap BasicAttack_Btn;wait 8;", 8)) +
+				"show;tap Revive_Btn;wait 5;tap AutoPlay_Btn;wait 45;show");
+			const string Revive = "[server] POST /blackcomb-backend-service/blackcombRevive";
+			StartRun.Shows(log, "[show] stack: GameplayScreen > GameKilledScreen", "label premiumCurrencyLabel: 50", Revive, "(3003): quantity 45",
+				"POST /blackcomb-backend-service/blackcombMatchEnd", "[show] stack: GameplayScreen > GameStarsScreen > GameRewardsScreen");
+			Assert.Equal(log.IndexOf(Revive), log.LastIndexOf(Revive));
 		}
 	}
 }
