@@ -77,6 +77,7 @@ public class NotificationService : Singleton<NotificationService>
     {
         NFDontDestroyOnLoadObjects.AddObject(gameObject);
         _settingsService = settingsService;
+        SetLocalNotifications(settingsService.PushNotifications);
         _inGameNotifClient = BlackcombOnlineManager.Instance.Client.InGameNotificationsClient;
         _questClient = BlackcombOnlineManager.Instance.Client.QuestClient;
         _challengesClient = BlackcombOnlineManager.Instance.Client.ChallengesClient;

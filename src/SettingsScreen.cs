@@ -97,6 +97,7 @@ public class SettingsScreen : UIScreen
 			SetQualitySettings();
 			SetLanguageSettings();
 			SetBattleNotification();
+			SetPushNotification();
 			SetVersionLabel();
 			SetAccountState();
 			SetSocialAccountsState();
@@ -132,6 +133,14 @@ public class SettingsScreen : UIScreen
 		if(battleNotificationSlider != null)
 		{
 			battleNotificationSlider.value = settingsService.BattleNotifications ? 1 : 0;
+		}
+	}
+
+	private void SetPushNotification()
+	{
+		if(pushNotificationSlider != null)
+		{
+			pushNotificationSlider.value = settingsService.PushNotifications ? 1 : 0;
 		}
 	}
 
@@ -309,6 +318,12 @@ public class SettingsScreen : UIScreen
 				if(battleNotificationSlider != null)
 				{
 					settingsService.BattleNotifications = battleNotificationSlider.value == 1;
+				}
+
+				if(pushNotificationSlider != null)
+				{
+					settingsService.PushNotifications = pushNotificationSlider.value == 1;
+					Singleton<NotificationService>.Instance.SetLocalNotifications(settingsService.PushNotifications);
 				}
 
 				if(qualityPopUpList.data != null)

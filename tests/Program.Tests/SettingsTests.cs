@@ -62,7 +62,7 @@ namespace Program.Tests
 
 		internal class Screen
 		{
-			public UISlider sfx, music;
+			public UISlider sfx, music, push;
 			public UIPopupList quality, language;
 			public UILabel qualityLabel, languageLabel, playerId;
 		}
@@ -75,6 +75,7 @@ namespace Program.Tests
 			Screen screen = new Screen();
 			screen.sfx = Tagged<UISlider>(go, "SFXSlider");
 			screen.music = Tagged<UISlider>(go, "MusicSlider");
+			screen.push = Tagged<UISlider>(go, "PushNotificationSlider");
 			screen.quality = Tagged<UIPopupList>(go, "QualityList");
 			screen.qualityLabel = Tagged<UILabel>(go, "QualityBtnLabel");
 			screen.language = Tagged<UIPopupList>(go, "LanguageList");
@@ -117,6 +118,29 @@ namespace Program.Tests
 			Assert.Equal(1f, reloaded.MusicVol);
 			Assert.Equal(SettingsService.QUALITY.Quality3, reloaded.Quality);
 			Assert.Equal(LanguageCode.EN, reloaded.Language);
+		}
+
+		// The push-notification switch set off on the screen leaves the app's pause without a reminder, and the next launch off.
+		[Fact]
+		public void PushNotificationsSwitchedOffScheduleNoReminderWhenTheAppPauses()
+		{
+			StartGame();
+			NotificationService.ResetStaticVariables();
+			new GameObject("NotificationService").AddComponent<NotificationService>().Initialize(ServiceLocator.Get<SettingsService>());
+			Screen screen = MakeSettingsScreen();
+			ScreenManager.Instance.PushScreen<BlockingScreen>();
+			ScreenManager.Instance.PushScreen<SettingsScreen>();
+			FrameLoop.RunFrames(2);
+			screen.push.value = 0f;
+			ScreenManager.Instance.PopScreen();
+
+			FrameLoop.Pause(true);
+			Assert.Empty(FrameLoop.Exceptions);
+			Assert.Empty(BlackcombOnlineManager.Instance.PlayerPrefs.LoadJSON<System.Collections.Generic.List<int>>("LatestPushedNotificationIds"));
+
+			NotificationService relaunched = new GameObject("NotificationService").AddComponent<NotificationService>();
+			relaunched.Initialize(new SettingsService(AudioManager.Instance, LocManager.Instance));
+			Assert.False(relaunched.LocalNotificationsEnabled);
 		}
 			[Fact]
 		public void ResetGameForgetsTheDeviceAccountAndStartsTheFirstSceneAgain()
