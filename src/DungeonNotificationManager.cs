@@ -103,8 +103,8 @@ public class DungeonNotificationManager
 		{
 			return false;
 		}
-		string text = BlackcombOnlineManager.Instance.PlayerPrefs.LoadStr("BNWUnlockScreenEventID");
-		if (string.IsNullOrEmpty(text) || text != "NOT_FOUND")
+		string text = BlackcombOnlineManager.Instance.PlayerPrefs.LoadStr("BNWUnlockScreen");
+		if (string.IsNullOrEmpty(text) || text != "Seen")
 		{
 			if (IsBNWDungeonUnlocked())
 			{
@@ -122,8 +122,8 @@ public class DungeonNotificationManager
 		{
 			return false;
 		}
-		string text = BlackcombOnlineManager.Instance.PlayerPrefs.LoadStr("LOLUnlockScreenEventID");
-		if (string.IsNullOrEmpty(text) || text != "NOT_FOUND")
+		string text = BlackcombOnlineManager.Instance.PlayerPrefs.LoadStr("LOLUnlockScreen");
+		if (string.IsNullOrEmpty(text) || text != "Seen")
 		{
 			if (AreDungeonsUnlocked())
 			{

@@ -55,8 +55,8 @@ public class SacrificeManager : Singleton<SacrificeManager>
     {
         get
         {
-            var val = BlackcombOnlineManager.Instance.PlayerPrefs.LoadStr(AuthenticatePhotonClientResponse.StopAllConnections("触", 7090));
-            if (string.IsNullOrEmpty(val) || val != AuthenticatePhotonClientResponse.StopAllConnections("触", 6068))
+            var val = BlackcombOnlineManager.Instance.PlayerPrefs.LoadStr(AuthenticatePhotonClientResponse.StopAllConnections("触", 5030));
+            if (string.IsNullOrEmpty(val) || val != AuthenticatePhotonClientResponse.StopAllConnections("触", 8319))
             {
                 if (BlackcombOnlineManager.Instance.Client.PlayerClient.Player.level >=
                     SacrificeVars.unlockReqRank)

@@ -29,6 +29,19 @@ namespace Program.Tests
 				"[show] stack: HomeScreen > GenericPopupOne", "The arena opens at level 5.", "[show] stack: HomeScreen\n");
 		}
 
+		// Job: the home screen's one-time popups (sacrifice open at the server's level 3; the dungeons' and Brave New World's
+		// unlock screens once quest 3 is won) show once: the next start goes straight to the new player calendar.
+		[Fact]
+		public void UnlockPopupsShowOnceAndNotAtTheNextReturnHome()
+		{
+			string data = StartRun.PlayerPastTheTutorial();
+			File.WriteAllText(Path.Combine(data, "server.json"), "{\"Player\":{\"Level\":3},\"Quests\":[{\"id\":1,\"questDefId\":90000003,\"questDefVersion\":1,\"changeNumber\":1,\"playsCounter\":1,\"successCounter\":1}]}");
+			string log = StartRun.Play(data, "wait 4;show;tap Button;wait 2;show;tap Close_Btn;wait 2;show;tap Close_Btn;wait 2;show");
+			StartRun.Shows(log, "Sacrifice is open!", "[show] stack: HomeScreen > LOLUnlockScreen", "[show] stack: HomeScreen > BNWUnlockScreen",
+				"[show] stack: HomeScreen > EventRewardCalendarScreen");
+			StartRun.Shows(StartRun.Play(data, "wait 4;show"), "[start] > show\n[show] stack: HomeScreen > EventRewardCalendarScreen");
+		}
+
 		[Fact]
 		public void SceneChangeShowsTheTargetScreenOnceTheLoadingScreenTimeIsOver()
 		{
