@@ -36,7 +36,8 @@ namespace StandInServer
 		public const string SellRollKey = "57da9dac-e932-4c88-ac11-1dc0b2b37086";
 		public const string GachaRollKey = "d459bcea-128f-4b24-abfb-37ce29ec2629";
 
-		// The item tag of each data type the client tells apart by tag (BlackcombItemTxClient.GetDataTypeFromId).
+		// The item tag of each data type the client tells apart by tag (BlackcombItemTxClient.GetDataTypeFromId); a character
+		// also holds the Eddie tag that it reads.
 		static readonly Dictionary<SimDataTypes, long> tags = new Dictionary<SimDataTypes, long>
 		{
 			{ SimDataTypes.Characters, TagId.CHARACTER }, { SimDataTypes.Talisman, TagId.TALISMAN }, { SimDataTypes.Runes, TagId.RUNE },
@@ -142,6 +143,10 @@ namespace StandInServer
 						{
 							defTags.Add(new ItemDef_itemDefTagDTO { id = defTags.Count + 1, itemDef_id = item.id, itemDefTag_id = tag.Value });
 						}
+						if (tag.Key == SimDataTypes.Characters)
+						{
+							defTags.Add(new ItemDef_itemDefTagDTO { id = defTags.Count + 1, itemDef_id = item.id, itemDefTag_id = ItemDefTags.EDDIE });
+						}
 					}
 				}
 				foreach (KeyValuePair<long, long> expansion in expansions)
@@ -178,7 +183,7 @@ namespace StandInServer
 			return new StartItemTxSystemResponse
 			{
 				itemDefs = defs.ToArray(),
-				itemDefTags = tags.Values.Concat(new[] { TagId.LOOT_CURRENCY }).Where(t => t != 0).Distinct().Select(t => new ItemDefTagDTO { id = t, name = t.ToString() }).ToArray(),
+				itemDefTags = tags.Values.Concat(new[] { TagId.LOOT_CURRENCY, ItemDefTags.EDDIE }).Where(t => t != 0).Distinct().Select(t => new ItemDefTagDTO { id = t, name = t.ToString() }).ToArray(),
 				itemDef_itemDefTags = defTags.ToArray(),
 				itemSlots = slots.ToArray(),
 				itemTxs = txs.ToArray(),

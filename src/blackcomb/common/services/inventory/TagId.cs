@@ -2,7 +2,7 @@ namespace blackcomb.common.services.inventory
 {
 	public static class TagId
 	{
-		public const long CHARACTER = 1;
+		public const long CHARACTER = ItemDefTags.CHARACTER;
 		public const long CHARACTER_SELECTABLE_REWARD = 2;
 		public const long TALISMAN = 3;
 		public const long RUNE = 4;
