@@ -122,7 +122,7 @@ namespace Program.Tests
 			{
 				GameLoader.DataManager = game.Client.MatchClient.SimDataManager = game.Client.InventoryClient.SimDataManager = game.Server.Data;
 				NotificationService.ResetStaticVariables();
-				Singleton<NotificationService>.Instance.Initialize(null);
+				Singleton<NotificationService>.Instance.Initialize((SettingsService)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(SettingsService)));
 				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
 				game.Client.ItemTxClient.CacheItemTxData(start.startItemTxResponse);
 				game.Client.PlayerClient.Update(start.player);
