@@ -127,8 +127,8 @@ public class BattlePlaybackHandler
         if (autoplayManager.waveInitializing)
         {
            
-            autoplayManager.ChangeState( unitySim.IsAutoplay );
-            gameplayScreen._settingsWidget.SetAutoPlayEffect(unitySim.IsAutoplay);
+            autoplayManager.ChangeState( AutoplayManager.IsAutoplayOnByDefault() );
+            gameplayScreen._settingsWidget.SetAutoPlayEffect(AutoplayManager.IsAutoplayOnByDefault());
             autoplayManager.waveInitializing = false;
         }
 
@@ -1386,7 +1386,6 @@ public class BattlePlaybackHandler
     private void SetupInitialWaveAutoplaySettings()
     {
         bool state = AutoplayManager.IsAutoplayOnByDefault();
-        unitySim.SimManager.ActiveState.ChangeAutoplayState(unitySim.SimManager, state);
 
         // Toggle setting widget's effect
         GameplayServiceLocatorHelper.Get<GameplayScreen>()._settingsWidget.SetAutoPlayEffect(state);

@@ -252,12 +252,12 @@ public class BlackSimState : SimState
     /// Turning autoplay on also hands a player-controlled opponent to AI. Turning it off restores
     /// only the local player, so that opponent stays on AI.
     /// </summary>
-    public void ChangeAutoplayState( BlackSimManager simManager, bool isOn )
+    public void ChangeAutoplayState( BlackSimManager simManager, bool isOn, int challengerId = -1 )
     {
         this.IsAutoplay = isOn;
 
-        var localPlayer = simManager.GetLocalPlayerChallenger();
-        var oppPlayer = simManager.GetOpponentPlayerChallenger();
+        var localPlayer = challengerId >= 0 ? simManager.GetPlayerChallengerById(challengerId) : simManager.GetLocalPlayerChallenger();
+        var oppPlayer = simManager.GetPlayerChallengerByFaction(localPlayer.faction, true);
 
         if( IsAutoplay )
         {
@@ -267,7 +267,7 @@ public class BlackSimState : SimState
             localPlayer.PrepareAutoPlayIndexes();
 
             // When local player has autoplay, a player-controlled opponent is switched to AI as well.
-            if (oppPlayer.controlType == ControlType.Player)
+            if (oppPlayer.IsAnyPlayerControl())
             {
                 oppPlayer.controlType = ControlType.AI;
 

@@ -798,6 +798,7 @@ public partial class BlackUnitySim : MonoBehaviour
         if (IsMultiplayer)
         {
             multiplayer.Disconnect();
+            BlackcombOnlineManager.Instance.Client.MatchClient.ServerResponse = blackcomb.client.services.ServerResponseState.Success;
         }
         else if (IsAPVPEnabled && Singleton<APVPMatchManager>.Instance.IsMatchUpOrRevenge)
         {

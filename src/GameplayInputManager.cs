@@ -162,6 +162,6 @@ public class GameplayInputManager : MonoBehaviour {
 
 	public void ChangeAutoplayState(bool isOn)
 	{
-		unitySim.InsertCommand(new SimCommandAutoplay(isOn));
+		unitySim.InsertCommand(new SimCommandAutoplay(isOn) { sourceId = unitySim.SimManager.GetLocalPlayerChallenger().id });
 	}
 }

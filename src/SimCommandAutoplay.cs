@@ -18,7 +18,7 @@ public class SimCommandAutoplay : SimCommand, ISimCommandExternal
     public override void Run(SimManager simManager)
     {
         BlackSimManager blackSimManager = simManager as BlackSimManager;
-        blackSimManager.ActiveState.ChangeAutoplayState(blackSimManager, isOn);
+        blackSimManager.ActiveState.ChangeAutoplayState(blackSimManager, isOn, sourceId);
     }
 
 	public override void Save(System.IO.BinaryWriter bw)

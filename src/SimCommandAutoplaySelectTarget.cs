@@ -29,7 +29,8 @@ public class SimCommandAutoplaySelectTarget : SimCommand, ISimCommandExternal
         {
             return;
         }
-        if (blackSimManager.GetLocalPlayerChallenger().faction == target.faction)
+        // Kept as Team1's picks (the player's side on one device, the host's in a real-time match): the same in both devices' sims.
+        if (target.faction == FactionType.Team1)
         {
             blackSimManager.ActiveState.AutoplayPickedTargetAlly = targetId;
             return;

@@ -202,11 +202,14 @@ namespace Start
 			sim.SimSynchro.InduceTick();
 		}
 
-		// As the game's CommandPreprocessor does with a player's command: it goes to the room and the sim ticks on it.
+		// As the game's CommandPreprocessor does with a player's command: it goes to the room and the sim ticks on it. An
+		// action is picked on the HUD, which the battle's autoplay turns off: none goes once the match plays on autoplay.
 		private static System.Collections.IEnumerator Answer(BlackSimManager sim, SimCommand command, Action done)
 		{
 			yield return new WaitForSeconds(1.5f);
 			done();
+			if (command is SimCommandChooseAction && sim.ActiveState.IsAutoplay)
+				yield break;
 			sim.SimSynchro.AddCommand(command);
 			sim.SimSynchro.InduceTick();
 		}

@@ -25,7 +25,8 @@ namespace Lornetro
             {
                 return STATUS.STATE_FAILED;
             }
-            if (agent.faction != simManager.GetLocalPlayerChallenger().faction)
+            // The picks are Team1's (SimCommandAutoplaySelectTarget), alike in both sims of a real-time match.
+            if (agent.faction != FactionType.Team1)
             {
                 return STATUS.STATE_FAILED;
             }

@@ -97,17 +97,22 @@ namespace Program.Tests
 		}
 
 		// Job: a real-time match from the start, the game's own way (a development build's debug console: Start PVP, the
-		// team, a hosted room), which another player's device joins: the round starts once both games are ready, the
-		// battle's agents take the field with their health bars, and the player's attacks and the device's, whoever moves
-		// first, play the match to its end.
+		// team, a hosted room), the first battle of a run of a player past the first tutorial, which another player's device
+		// joins: the round starts once both games are ready, the battle's agents take the field with their health bars, the
+		// player's attacks and the device's, whoever moves first, then the player's autoplay (a command of the battle, which
+		// reaches the device) play the match to its end on both devices, and the end goes on to the results and home.
 		[Fact]
-		public void RealTimeMatchFromTheStartStartsItsRoundOnceBothGamesAreReadyAndPlaysToItsEnd()
+		public void RealTimeMatchFromTheStartPlaysToItsEndOnBothDevicesAlsoOnAutoplayAndGoesOnToItsResults()
 		{
-			string log = StartRun.Play(StartRun.PlayerPastTheTutorial(), "wait 4;tap claimBtn;wait 4;tap Ok_Btn;wait 3;fingers 4;wait 1;tap Start PVP;wait 5;fingers 4;" +
-				"tap Hero;tap Rabbit;wait 1;tap Battle_Btn;wait 3;tap Create_Room_Btn;wait 3;as 2001 join;wait 8;show" +
-				string.Concat(System.Linq.Enumerable.Repeat(";tap BasicAttack_Btn;wait 0.5;touch;wait 6", 6)), "--development");
+			string data = StartRun.NewData();
+			StartRun.Play(data, "tap Start_Btn;wait 4;tap blocker;wait 15;tap AutoPlay_Btn;wait 30;tap Progress_Btn;wait 3;tap Proceed_Btn;wait 3;tap Ok_Btn;wait 3;tap Home_Btn;wait 10");
+			string log = StartRun.Play(data, "wait 4;tap claimBtn;wait 4;tap Ok_Btn;wait 3;fingers 4;wait 1;tap Start PVP;wait 5;fingers 4;" +
+				"tap Battle_Btn;wait 3;tap Create_Room_Btn;wait 3;as 2001 join;wait 8;show" +
+				string.Concat(System.Linq.Enumerable.Repeat(";tap BasicAttack_Btn;wait 0.5;touch;wait 6", 2)) +
+				";tap AutoPlay_Btn;wait 30;show;tap Progress_Btn;wait 3;tap Home_Btn;wait 10;show", "--development");
 			StartRun.Shows(log, "2001 joins the room", "2001 is told to prepare the game", "[show] stack: GameplayScreen", "slider Bar_Health: 1",
-				"2001 plays the match to its end");
+				"> tap AutoPlay_Btn", "2001 plays the match to its end and does not win", "[show] stack: GameplayScreen > GameStarsScreen > GameRewardsScreen",
+				"> tap Progress_Btn", "[show] stack: HomeScreen");
 		}
 
 		[Fact]
