@@ -235,7 +235,8 @@ namespace StandInServer
 			{
 				id = day + 1, name = "newplayer", version = 1, sequence = day + 1, selection = 0, txProgramFormatVersion = 1,
 				txProgram = JSON.Dump(new List<TxProgramParam> { new TxProgramParam { ItemDefId = reward[0], Quantity = reward[1] } }, EncodeOptions.NoTypeHints | EncodeOptions.IncludePublicProperties),
-				title = "EVENT_NEW_PLAYER_REWARD_TITLE", description = "EVENT_NEW_PLAYER_REWARD_DESC", highlightCountdown = "EVENT_NEW_PLAYER_COUNTDOWN",
+				title = day == NewPlayerRewards.Length - 1 ? "EVENT_NEW_PLAYER_REWARD_TITLE" : "EVENT_NEW_PLAYER_DAY_TITLE", description = "EVENT_NEW_PLAYER_REWARD_DESC", highlightCountdown = "EVENT_NEW_PLAYER_COUNTDOWN",
+				toEarnDescription = "EVENT_NEW_PLAYER_TO_EARN",
 				meta = "{}", imagePaths = "{}", popupIcons = "{}"
 			});
 		}
