@@ -29,9 +29,12 @@ public class ChallengeListElement : MonoBehaviour
 
 	private readonly List<ChallengeRewardElement> rewardElements = new List<ChallengeRewardElement>();
 
+	private bool claimed;
+
 	public void Configure(IChallengeViewModel viewModel, string collectionTag, Action<bool, ChallengeRewardElement> onPressHandler, Action<Vector2, ChallengeRewardElement> onDragHandler)
 	{
 		this.viewModel = viewModel;
+		claimed = false;
 
 		RagTagAssembler assembler = GetComponent<RagTagAssembler>();
 		if (assembler != null && !string.IsNullOrEmpty(collectionTag))
@@ -67,11 +70,11 @@ public class ChallengeListElement : MonoBehaviour
 
 		foreach (ChallengeItem reward in viewModel.Rewards)
 		{
-			SimItemDefinition itemDef = GameLoader.DataManager.GetDatabaseSimItemDefinition((int)reward.itemDefId);
+			SimItemDefinition itemDef = GameLoader.DataManager.GetDatabaseSimItemDefinition((int)reward.itemDefId) ?? new SimItemDefinition(SimDataTypes.ResourceType) { id = (int)reward.itemDefId };
 			if (itemDef == null)
 				continue;
 			ChallengeRewardElement element = NGUITools.AddChild(rewardsGrid.gameObject, rewardElementPrefab).GetComponent<ChallengeRewardElement>();
-			element.Configure(new ItemViewModel(itemDef, (int)reward.quantity), onPressHandler, onDragHandler);
+			element.Configure(new ItemViewModel(itemDef, InventoryTools.ItemDefIdToSimLootType(reward.itemDefId), (int)reward.quantity), onPressHandler, onDragHandler);
 			rewardElements.Add(element);
 		}
 		rewardsGrid.repositionNow = true;
@@ -79,11 +82,11 @@ public class ChallengeListElement : MonoBehaviour
 
 	private void UpdateClaimState()
 	{
-		bool claimable = viewModel.IsComplete && !viewModel.IsRewarded;
+		bool claimable = viewModel.IsComplete && !viewModel.IsRewarded && !claimed;
 		if (claimButton != null)
 			claimButton.SetActive(claimable);
 		if (completedMarker != null)
-			completedMarker.SetActive(viewModel.IsRewarded);
+			completedMarker.SetActive(viewModel.IsRewarded || claimed);
 	}
 
 	[RagTagButton("Claim_Btn")]
@@ -99,6 +102,7 @@ public class ChallengeListElement : MonoBehaviour
 			challenges.MissionChallengeClient.MarkQuestForRewardCollection(viewModel.ChallengeId);
 		else if (viewModel is AchievementChallengeViewModel)
 			challenges.AchievementsClient.MarkQuestForRewardCollection(viewModel.ChallengeId);
+		claimed = true;
 		UpdateClaimState();
 		if (onClaim != null)
 			onClaim();
