@@ -71,8 +71,6 @@ public class ChallengeListElement : MonoBehaviour
 		foreach (ChallengeItem reward in viewModel.Rewards)
 		{
 			SimItemDefinition itemDef = GameLoader.DataManager.GetDatabaseSimItemDefinition((int)reward.itemDefId) ?? new SimItemDefinition(SimDataTypes.ResourceType) { id = (int)reward.itemDefId };
-			if (itemDef == null)
-				continue;
 			ChallengeRewardElement element = NGUITools.AddChild(rewardsGrid.gameObject, rewardElementPrefab).GetComponent<ChallengeRewardElement>();
 			element.Configure(new ItemViewModel(itemDef, InventoryTools.ItemDefIdToSimLootType(reward.itemDefId), (int)reward.quantity), onPressHandler, onDragHandler);
 			rewardElements.Add(element);
