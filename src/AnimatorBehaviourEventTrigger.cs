@@ -13,17 +13,18 @@ public partial class AnimatorBehaviourEventTrigger : StateMachineBehaviour
             return;
         }
 
-        // Fires at once only for Enter with zero offset; any other case waits from the state's
-        // end, so an Enter offset also counts from there.
+        // Fires at once only for Enter with zero offset; an Enter offset counts from entering,
+        // any other case waits from the state's end.
         if (trigger == TriggerTime.Enter && offsetTime == 0)
         {
             target.OnAnimEvent(eventType);
         }
         else
         {
-            // Delay is state length plus offset, clamped at zero: length 1.2 with offset -0.3
-            // fires after 0.9 seconds.
-            target.StartCoroutine(OnEventTrigger(Mathf.Max(0, stateInfo.length + offsetTime), animator));
+            // Delay is the offset for Enter, else state length plus offset, clamped at zero:
+            // length 1.2 with offset -0.3 fires after 0.9 seconds.
+            float delay = trigger == TriggerTime.Enter ? offsetTime : stateInfo.length + offsetTime;
+            target.StartCoroutine(OnEventTrigger(Mathf.Max(0, delay), animator));
         }
     }
 
