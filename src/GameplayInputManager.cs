@@ -99,7 +99,7 @@ public class GameplayInputManager : MonoBehaviour {
 			ServiceLocator.Get<BlackcombTutorialManager>().SendTutorialEvent(TutorialEvents.ACTION_SELECT, 
 			                                                                 string.Empty);
 		}
-		else
+		else if (actionType != SimActionType.Basic)
 		{
 			// When the chosen action cannot target the current selection, the command is retried
 			// as a Basic action.
