@@ -103,13 +103,13 @@ public class SimDataDefinition {
 	}
 	public static bool IsCorrectType(int id, int baseValue) {
 		int diff = id - baseValue;
-		return id == baseValue || (id > baseValue && diff < baseValue);
+		return id == baseValue || (id > baseValue && diff < idSpan);
 	}
 
 	public static bool IsCorrectAbilityType(int id, SimEventTypes et) {
 		int baseValue = GetDataBaseAbilityValue(et);
 		int diff = id - baseValue;
-		return id == baseValue || (id > baseValue && diff < baseValue);
+		return id == baseValue || (id > baseValue && diff < idSpan);
 	}
 }
 }
