@@ -61,7 +61,7 @@ namespace Lornetro
         {
             get
             {
-                // Returns the quest of the entry right after the one whose own id equals this id,
+                // Returns the quest of the entry right after the one whose questId equals this id,
                 // in enumeration order. Returns null if that entry is last or absent.
                 var containsCurrentEvent = false;
                 var locationEvents = DataManager.GetAllTunableObjectsOfType(SimDataTypes.LocationEvent);
@@ -76,7 +76,7 @@ namespace Lornetro
                             return data.Quest as SimEventBaseDefinition;
                         }
 
-                        if (data.id == this.id)
+                        if (data.questId == this.id)
                         {
                             containsCurrentEvent = true;
                         }
