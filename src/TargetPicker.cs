@@ -186,7 +186,6 @@ public partial class TargetPicker: MonoBehaviour
         {
             currentChallengerId = 0;
         }
-        currentChallengerId = 0;
         _currentChallengerId = currentChallengerId;
     }
 
