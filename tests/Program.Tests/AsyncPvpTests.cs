@@ -136,7 +136,7 @@ namespace Program.Tests
 			}
 		}
 	
-		// Job: PvP fights through the arena's manager, begun behind the home's gate (a level 5 player, whose legitimacy the
+		// PvP fights through the arena's manager, begun behind the home's gate (a level 5 player, whose legitimacy the
 		// test sets as the gate asks): a rival's team fetched for the matchup, the fight started with the offense team
 		// against it, reported won, then another lost; each ends with the results the battle screen shows (a win's coins,
 		// a loss with no rewards), and the server's victory points and attacks agree with them.

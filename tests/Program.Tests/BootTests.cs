@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-	// Job 1: the start boots the game from GameLoader against the server stand-in, as the README runs it; then the
+	// The start boots the game from GameLoader against the server stand-in, as the README runs it; then the
 	// player's tap on Start_Btn takes the new player off the landing screen.
 	public class BootTests
 	{

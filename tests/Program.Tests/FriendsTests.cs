@@ -36,7 +36,7 @@ namespace Program.Tests
 			Singleton<BlackcombLoginFlow>.Instance.StartSocial(start);
 		}
 
-		// Job from the start: a player back after the first tutorial finds a user and invites them, and another user invites
+		// From the start, a player back after the first tutorial finds a user and invites them, and another user invites
 		// the player, as from their devices; after a restart the player accepts, and the friends list shows both troopers.
 		[Fact]
 		public void FromTheStartTheFriendsListAnswersInvitationsAndShowsTheServersTroopersAfterARestart()

@@ -14,7 +14,7 @@ namespace Program.Tests
 	[Collection("FrameLoop")]
 	public class HomeTests
 	{
-		// Job: a player back after the first tutorial lands on the home screen; its start-up popups (sacrifice open at the
+		// A player back after the first tutorial lands on the home screen; its start-up popups (sacrifice open at the
 		// server's level 3, the new player calendar) come first; then the home screen shows the player's level, xp (half way
 		// to level 4 by the player rank data) and currencies as the server keeps them, and a locked feature's button
 		// explains itself in a popup that closes.
@@ -29,7 +29,7 @@ namespace Program.Tests
 				"[show] stack: HomeScreen > GenericPopupOne", "The arena opens at level 5.", "[show] stack: HomeScreen\n");
 		}
 
-		// Job: the home screen's one-time popups (sacrifice open at the server's level 3; the dungeons' and Brave New World's
+		// The home screen's one-time popups (sacrifice open at the server's level 3; the dungeons' and Brave New World's
 		// unlock screens once quest 3 is won) show once: the next start goes straight to the new player calendar.
 		[Fact]
 		public void UnlockPopupsShowOnceAndNotAtTheNextReturnHome()

@@ -68,7 +68,7 @@ namespace Program.Tests
 			}
 		}
 
-		// Job: the Hero alone, killed by missed attacks, revived for gems (spent once on the server), plays on: autoplayed, it
+		// The Hero alone, killed by missed attacks, revived for gems (spent once on the server), plays on: autoplayed, it
 		// wins the battle, which reaches its results.
 		[Fact]
 		public void RevivedHeroPlaysOnAndTheBattleReachesItsResults()

@@ -96,7 +96,7 @@ namespace Program.Tests
 			Assert.Empty(FrameLoop.Exceptions);
 		}
 
-		// Job: a real-time match from the start, the game's own way (a development build's debug console: Start PVP, the
+		// A real-time match from the start, the game's own way (a development build's debug console: Start PVP, the
 		// team, a hosted room), the first battle of a run of a player past the first tutorial, which another player's device
 		// joins: the round starts once both games are ready, the battle's agents take the field with their health bars, the
 		// player's attacks and the device's, whoever moves first, then the player's autoplay (a command of the battle, which

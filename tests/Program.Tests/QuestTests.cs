@@ -30,7 +30,7 @@ namespace Program.Tests
 			return new BlackcombQuestDTO { id = id, questDefId = questDefId, questDefVersion = 1, changeNumber = changeNumber, playsCounter = 1, lastTimePlayed = now, firstTimePlayed = now };
 		}
 
-		// Job: the globe's world leads to its map; the server's saved progress (the first quest cleared, one objective met)
+		// The globe's world leads to its map; the server's saved progress (the first quest cleared, one objective met)
 		// opens the second location, with the quests the data gives it, their stamina and objectives; the third location
 		// and the difficulties past the world's last quest are still locked and say so.
 		[Fact]
@@ -50,7 +50,7 @@ namespace Program.Tests
 		const string FirstQuestWon = "tap world_1;wait 8;tap location_1;wait 3;tap Enter_Btn;wait 3;tap Battle_Btn;wait 20;" +
 			"tap AutoPlay_Btn;wait 60;tap Progress_Btn;wait 3;tap Proceed_Btn;wait 3;tap Ok_Btn;wait 3;";
 
-		// Job: a session goes on after a battle: home, the inventory (seen before the battle too) with the server's characters,
+		// A session goes on after a battle: home, the inventory (seen before the battle too) with the server's characters,
 		// the challenges screen and back home, then the globe's next quest, its team selection and its match.
 		[Fact]
 		public void AfterABattleTheInventoryTheChallengesAndASecondQuestOpen()
@@ -63,7 +63,7 @@ namespace Program.Tests
 				"[show] stack: GameplayScreen");
 		}
 
-		// Job: a quest won within its objectives earns their stars: the first quest won in fewer turns than its limit earns its
+		// A quest won within its objectives earns their stars: the first quest won in fewer turns than its limit earns its
 		// first star on the server, and the world counts it.
 		[Fact]
 		public void QuestWonWithinItsTurnsEarnsItsStarAndTheWorldCountsIt()

@@ -13,7 +13,7 @@ namespace Program.Tests
 {
 	public class TeamDeckTests
 	{
-		// Job: a quest's team selection shows the player's team deck, the party cost and the quest's stamina; the team the
+		// A quest's team selection shows the player's team deck, the party cost and the quest's stamina; the team the
 		// player chooses is saved on the server, comes back after a restart on the same data and starts the match.
 		[Fact]
 		public void TeamChosenForAQuestIsSavedComesBackAfterARestartAndStartsTheMatch()

@@ -74,7 +74,7 @@ namespace Program.Tests
 			screen.AddComponent<EmptyTrooperViewPopup>();
 		}
 
-		// Job: a new player's tap on Start_Btn plays the intro movie, then the first tutorial as its shipped tree has it: its
+		// A new player's tap on Start_Btn plays the intro movie, then the first tutorial as its shipped tree has it: its
 		// dialog asks for a tap, and the tap starts its quest with the new player's team at the server; the player's taps
 		// and touches win its battle, whose results (the server's drop) lead home; a restart does not repeat the tutorial.
 		[Fact]
