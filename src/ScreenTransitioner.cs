@@ -53,8 +53,7 @@ public class ScreenTransitioner : Singleton<ScreenTransitioner>
         }
 
         ScreenManager.Instance.PopAllScreens();
-        T screen = ScreenManager.Instance.PushScreen<T>();
-        return screen;
+        return ScreenManager.Instance.PushScreen<T>();
     }
 
     public InventoryScreen TransitionToMainScreen(InventoryScreenPayload payload, bool showTransition = false)
