@@ -76,7 +76,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 				{
 					return new Dictionary<string, RoomInfo>();
 				}
-				return Games.Values.Where(g => g.IsVisible).ToDictionary(g => g.Name, g => (RoomInfo)Describe(g, new RoomInfo()));
+				return Games.Values.Where(g => g.IsVisible).ToDictionary(g => g.Name, g => Describe(g, new RoomInfo()));
 			}
 		}
 
