@@ -61,7 +61,7 @@ namespace StandInServer
 
 		static bool InRange(long itemDefId, int baseValue)
 		{
-			return itemDefId >= baseValue && itemDefId < baseValue + 10000000;
+			return itemDefId >= baseValue && itemDefId < baseValue + SimDataDefinition.idSpan;
 		}
 
 		public static bool IsStackable(long itemDefId)
