@@ -21,7 +21,7 @@ public partial class SimDataValidator
 			elementsToValidate = (from x in simDataManager.GetAllTunableObjectsOfType(simDataType, true).Values
 				select x).Cast<object>().ToList<object>();
 		}
-		int num = 0;
+		int errorCount = 0;
 		string text = string.Empty;
 		for (int i = 0; i < columnsToCheck.Count; i++)
 		{
@@ -30,27 +30,27 @@ public partial class SimDataValidator
 			list = new List<object>();
 			foreach (object obj in elementsToValidate)
 			{
-				int num2;
-				string text2;
-				validation.ValidationMethod(obj, dataType, simDataManager, list, out num2, out text2);
-				num += num2;
-				text += text2;
+				int itemErrorCount;
+				string itemReport;
+				validation.ValidationMethod(obj, dataType, simDataManager, list, out itemErrorCount, out itemReport);
+				errorCount += itemErrorCount;
+				text += itemReport;
 			}
 			if (validation.RecursiveCheck)
 			{
 				this.ObjectValidation(list, true);
 			}
 		}
-		if (num > 0)
+		if (errorCount > 0)
 		{
-			GARLETORDebug.LogError("Validation of " + simDataType.ToString() + " returned " + num + " errors. " + text);
+			GARLETORDebug.LogError("Validation of " + simDataType.ToString() + " returned " + errorCount + " errors. " + text);
 			return false;
 		}
 		return true;
 	}
 	public bool ValidateObjectFields(object objectToValidate, Type objectType, List<ValidationForObjects> fieldValidationList)
 	{
-		int num = 0;
+		int failedFieldCount = 0;
 		string text = string.Empty;
 		for (int i = 0; i < fieldValidationList.Count; i++)
 		{
@@ -62,10 +62,10 @@ public partial class SimDataValidator
 				return false;
 			}
 			object value = field.GetValue(objectToValidate);
-			bool flag = validationForObjects.fieldCheck(value);
-			if (!flag)
+			bool fieldValid = validationForObjects.fieldCheck(value);
+			if (!fieldValid)
 			{
-				num++;
+				failedFieldCount++;
 				if (text != string.Empty)
 				{
 					text += ", ";
@@ -73,7 +73,7 @@ public partial class SimDataValidator
 				text += validationForObjects.fieldToValidate;
 			}
 		}
-		if (num > 0)
+		if (failedFieldCount > 0)
 		{
 			GARLETORDebug.LogError("Validation of fields: " + text + " failed. Isolate the element " + objectToValidate);
 			return false;
@@ -291,18 +291,18 @@ public partial class SimDataValidator
 	{
 		IList<SimLootGraphNodeDefinition> allLootTables = simDataManager.GetAllLootTables();
 		List<object> list = new List<object>();
-		List<object> list2 = new List<object>();
-		List<object> list3 = new List<object>();
-		List<object> list4 = new List<object>();
-		List<object> list5 = new List<object>();
+		List<object> talismansFound = new List<object>();
+		List<object> runesFound = new List<object>();
+		List<object> echoesFound = new List<object>();
+		List<object> soulsAndFragmentsFound = new List<object>();
 		List<object> list6 = new List<object>();
 		string text = string.Empty;
-		int num = 0;
+		int errorCount = 0;
 		foreach (SimLootGraphNodeDefinition simLootGraphNodeDefinition in allLootTables)
 		{
-			foreach (int num2 in simLootGraphNodeDefinition.AvailableVersions)
+			foreach (int version in simLootGraphNodeDefinition.AvailableVersions)
 			{
-				IList<SimLootGraphEdgeDefinition> edges = simLootGraphNodeDefinition.GetEdges(num2);
+				IList<SimLootGraphEdgeDefinition> edges = simLootGraphNodeDefinition.GetEdges(version);
 				for (int j = 0; j < edges.Count; j++)
 				{
 					SimLootGraphEdgeDefinition simLootGraphEdgeDefinition = edges[j];
@@ -315,10 +315,10 @@ public partial class SimDataValidator
 						}
 						else
 						{
-							string text2 = text;
+							string reportSoFar = text;
 							text = string.Concat(new object[]
 							{
-								text2,
+								reportSoFar,
 								"Character ",
 								simLootGraphEdgeDefinition.TypeReferenceID,
 								" from loottable ",
@@ -327,7 +327,7 @@ public partial class SimDataValidator
 								simLootGraphEdgeDefinition.LootType,
 								" not found;"
 							});
-							num++;
+							errorCount++;
 						}
 					}
 					if (simLootGraphEdgeDefinition.LootType == SimLootType.Talisman)
@@ -335,14 +335,14 @@ public partial class SimDataValidator
 						SimTalismanDefinition simTalismanDefinition = simDataManager.GetTunableObjectOfType(SimDataTypes.Talisman, simLootGraphEdgeDefinition.TypeReferenceID, true) as SimTalismanDefinition;
 						if (simTalismanDefinition != null)
 						{
-							list2.Add(simTalismanDefinition);
+							talismansFound.Add(simTalismanDefinition);
 						}
 						else
 						{
-							string text2 = text;
+							string reportSoFar = text;
 							text = string.Concat(new object[]
 							{
-								text2,
+								reportSoFar,
 								" Talisman ",
 								simLootGraphEdgeDefinition.TypeReferenceID,
 								" from loottable ",
@@ -351,7 +351,7 @@ public partial class SimDataValidator
 								simLootGraphEdgeDefinition.LootType,
 								" not found;"
 							});
-							num++;
+							errorCount++;
 						}
 					}
 					if (simLootGraphEdgeDefinition.LootType == SimLootType.Rune)
@@ -359,14 +359,14 @@ public partial class SimDataValidator
 						SimRuneDefinition simRuneDefinition = simDataManager.GetTunableObjectOfType(SimDataTypes.Runes, simLootGraphEdgeDefinition.TypeReferenceID, true) as SimRuneDefinition;
 						if (simRuneDefinition != null)
 						{
-							list3.Add(simRuneDefinition);
+							runesFound.Add(simRuneDefinition);
 						}
 						else
 						{
-							string text2 = text;
+							string reportSoFar = text;
 							text = string.Concat(new object[]
 							{
-								text2,
+								reportSoFar,
 								"Rune ",
 								simLootGraphEdgeDefinition.TypeReferenceID,
 								" from loottable ",
@@ -375,7 +375,7 @@ public partial class SimDataValidator
 								simLootGraphEdgeDefinition.LootType,
 								" not found;"
 							});
-							num++;
+							errorCount++;
 						}
 					}
 					if (simLootGraphEdgeDefinition.LootType == SimLootType.Echo)
@@ -383,14 +383,14 @@ public partial class SimDataValidator
 						SimEchoDefinition simEchoDefinition = simDataManager.GetTunableObjectOfType(SimDataTypes.Echoes, simLootGraphEdgeDefinition.TypeReferenceID, true) as SimEchoDefinition;
 						if (simEchoDefinition != null)
 						{
-							list4.Add(simEchoDefinition);
+							echoesFound.Add(simEchoDefinition);
 						}
 						else
 						{
-							string text2 = text;
+							string reportSoFar = text;
 							text = string.Concat(new object[]
 							{
-								text2,
+								reportSoFar,
 								"Echo ",
 								simLootGraphEdgeDefinition.TypeReferenceID,
 								" from loottable ",
@@ -399,7 +399,7 @@ public partial class SimDataValidator
 								simLootGraphEdgeDefinition.LootType,
 								" not found;"
 							});
-							num++;
+							errorCount++;
 						}
 					}
 					if (simLootGraphEdgeDefinition.LootType == SimLootType.Soul)
@@ -407,14 +407,14 @@ public partial class SimDataValidator
 						SimSoulDefinition simSoulDefinition = simDataManager.GetTunableObjectOfType(SimDataTypes.Souls, simLootGraphEdgeDefinition.TypeReferenceID, true) as SimSoulDefinition;
 						if (simSoulDefinition != null)
 						{
-							list5.Add(simSoulDefinition);
+							soulsAndFragmentsFound.Add(simSoulDefinition);
 						}
 						else
 						{
-							string text2 = text;
+							string reportSoFar = text;
 							text = string.Concat(new object[]
 							{
-								text2,
+								reportSoFar,
 								"Soul ",
 								simLootGraphEdgeDefinition.TypeReferenceID,
 								" from loottable ",
@@ -423,7 +423,7 @@ public partial class SimDataValidator
 								simLootGraphEdgeDefinition.LootType,
 								" not found;"
 							});
-							num++;
+							errorCount++;
 						}
 					}
 					if (simLootGraphEdgeDefinition.LootType == SimLootType.Fragment)
@@ -431,14 +431,14 @@ public partial class SimDataValidator
 						SimFragmentDefinition simFragmentDefinition = simDataManager.GetTunableObjectOfType(SimDataTypes.Fragments, simLootGraphEdgeDefinition.TypeReferenceID, true) as SimFragmentDefinition;
 						if (simFragmentDefinition != null)
 						{
-							list5.Add(simFragmentDefinition);
+							soulsAndFragmentsFound.Add(simFragmentDefinition);
 						}
 						else
 						{
-							string text2 = text;
+							string reportSoFar = text;
 							text = string.Concat(new object[]
 							{
-								text2,
+								reportSoFar,
 								"Fragment ",
 								simLootGraphEdgeDefinition.TypeReferenceID,
 								" from loottable ",
@@ -447,7 +447,7 @@ public partial class SimDataValidator
 								simLootGraphEdgeDefinition.LootType,
 								" not found;"
 							});
-							num++;
+							errorCount++;
 						}
 					}
 				}
@@ -455,29 +455,29 @@ public partial class SimDataValidator
 		}
 		if (!this.ValidateCharacters(inDepth, list))
 		{
-			num++;
+			errorCount++;
 		}
-		if (!this.ValidateTalismans(inDepth, list2))
+		if (!this.ValidateTalismans(inDepth, talismansFound))
 		{
-			num++;
+			errorCount++;
 		}
-		if (!this.ValidateRunes(inDepth, list3))
+		if (!this.ValidateRunes(inDepth, runesFound))
 		{
-			num++;
+			errorCount++;
 		}
-		if (!this.ValidateEchoes(inDepth, list4))
+		if (!this.ValidateEchoes(inDepth, echoesFound))
 		{
-			num++;
+			errorCount++;
 		}
-		if (!this.ValidateSouls(inDepth, list5))
+		if (!this.ValidateSouls(inDepth, soulsAndFragmentsFound))
 		{
-			num++;
+			errorCount++;
 		}
 		if (!this.ValidateSouls(inDepth, list6))
 		{
-			num++;
+			errorCount++;
 		}
-		if (!string.IsNullOrEmpty(text) || num > 0)
+		if (!string.IsNullOrEmpty(text) || errorCount > 0)
 		{
 			GARLETORDebug.LogError("Loot Validation failed " + text);
 			return false;
@@ -581,10 +581,10 @@ public partial class SimDataValidator
 				}
 				if (!this.inList)
 				{
-					int num = (int)field.GetValue(simTunableObject);
-					if (num > 0 || this.forceIDCheck(simTunableObject))
+					int referencedID = (int)field.GetValue(simTunableObject);
+					if (referencedID > 0 || this.forceIDCheck(simTunableObject))
 					{
-						SimTunableObject tunableObjectOfType = dataManager.GetTunableObjectOfType(this.simDataType, num, true);
+						SimTunableObject tunableObjectOfType = dataManager.GetTunableObjectOfType(this.simDataType, referencedID, true);
 						if (tunableObjectOfType == null)
 						{
 							failCount++;
@@ -608,10 +608,10 @@ public partial class SimDataValidator
 						object foundElement = this.inListElementIDSearch.GetFoundElement(list[i]);
 						if (foundElement != null)
 						{
-							int num2 = (int)foundElement;
-							if (num2 > 0 || this.forceIDCheck(simTunableObject))
+							int elementID = (int)foundElement;
+							if (elementID > 0 || this.forceIDCheck(simTunableObject))
 							{
-								SimTunableObject tunableObjectOfType2 = dataManager.GetTunableObjectOfType(this.simDataType, num2, true);
+								SimTunableObject tunableObjectOfType2 = dataManager.GetTunableObjectOfType(this.simDataType, elementID, true);
 								if (tunableObjectOfType2 == null)
 								{
 									failCount++;
@@ -619,7 +619,7 @@ public partial class SimDataValidator
 									{
 										text += ", ";
 									}
-									text = text + this.containerField + ":" + num2;
+									text = text + this.containerField + ":" + elementID;
 								}
 								else if (objectsFound != null && !objectsFound.Contains(tunableObjectOfType2))
 								{
