@@ -26,15 +26,15 @@ public class SimHitQualityTriggerModifier : SimEffectTriggerByBehaviour
 
     public override bool TriggerLogic(BlackSimManager simManager)
     {
-        bool flag = false;
+        bool hitQualityMatched = false;
         foreach (InteractionResultType interactionResultType in this.interactionMatchConditions)
         {
             if (interactionResultType == this.parameters.hitQualityResult)
             {
-                flag = true;
+                hitQualityMatched = true;
             }
         }
-        if (flag)
+        if (hitQualityMatched)
         {
             this.ShowKicker(simManager);
             SimBaseStatUtils.ProvokeAllEffects(simManager, this.resultEffects, this, 0);

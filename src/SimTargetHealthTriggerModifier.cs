@@ -49,20 +49,20 @@ public class SimTargetHealthTriggerModifier : SimEffectTriggerByBehaviour
 
 	public override bool TriggerLogic(BlackSimManager simManager)
 	{
-		int num = 0;
+		int triggeredCount = 0;
 		List<int> targetListByName = SimBaseStatUtils.GetTargetListByName(simManager, this.instance, this.targetingMethod);
 		foreach (int aid in targetListByName)
 		{
 			SimPlayerAgent agentByID = simManager.GetAgentByID(aid);
-			bool flag = false;
+			bool healthTriggerSatisfied = false;
             GARLETOR.fpInt32 healthAdjustment = 0;
             if (this.IsHealthTriggerSatisfied(agentByID, healthAdjustment))
 			{
-				flag = true;
+				healthTriggerSatisfied = true;
 			}
-			num += (flag ? 1 : 0);
+			triggeredCount += (healthTriggerSatisfied ? 1 : 0);
 		}
-		return this.ActiveTriggerEffects(simManager, num);
+		return this.ActiveTriggerEffects(simManager, triggeredCount);
 	}
 
 	public override bool TriggerLogic(BlackSimManager simManager, string triggerType, ref GARLETOR.fpInt32 adjustedValue)
@@ -71,15 +71,15 @@ public class SimTargetHealthTriggerModifier : SimEffectTriggerByBehaviour
 		{
 			return false;
 		}
-		int num = 0;
+		int triggeredCount = 0;
 		List<int> targetListByName = SimBaseStatUtils.GetTargetListByName(simManager, this.instance, this.targetingMethod);
 		foreach(int aid in targetListByName)
 		{
 			SimPlayerAgent agentByID = simManager.GetAgentByID(aid);
-			bool flag = this.IsHealthTriggerSatisfied(agentByID, adjustedValue);
-			num += (flag ? 1 : 0);
+			bool healthTriggerSatisfied = this.IsHealthTriggerSatisfied(agentByID, adjustedValue);
+			triggeredCount += (healthTriggerSatisfied ? 1 : 0);
 
-            if (flag)
+            if (healthTriggerSatisfied)
             {
                 agentByID.isFeigningDeath = this.feigningDeath && !agentByID.isPermDead && !agentByID.HasConditionDebuff("StaticShock", false);
 
@@ -96,10 +96,10 @@ public class SimTargetHealthTriggerModifier : SimEffectTriggerByBehaviour
                     adjustedValue = health - agentByID.CurrentHealthPoints;
                 }
 
-                num++;
+                triggeredCount++;
             }
         }
-		return this.ActiveTriggerEffects(simManager, num);
+		return this.ActiveTriggerEffects(simManager, triggeredCount);
     }
 
     void RemoveAssociateEffects(BlackSimManager simManager)
@@ -117,8 +117,8 @@ public class SimTargetHealthTriggerModifier : SimEffectTriggerByBehaviour
 
     private bool ActiveTriggerEffects(BlackSimManager simManager, int triggeredCount)
 	{
-		bool flag = this.requireAllToTrigger ? (triggeredCount >= this.targetRequirementCount) : (triggeredCount > 0);
-		if (flag)
+		bool triggerMet = this.requireAllToTrigger ? (triggeredCount >= this.targetRequirementCount) : (triggeredCount > 0);
+		if (triggerMet)
 		{
 			this.ShowKicker(simManager);
 			SimBaseStatUtils.ProvokeAllEffects(simManager, this.resultEffects, this, 0);
@@ -144,18 +144,18 @@ public class SimTargetHealthTriggerModifier : SimEffectTriggerByBehaviour
 
 	private bool IsHealthTriggerSatisfied(SimPlayerAgent simAgent, GARLETOR.fpInt32 healthAdustment)
 	{
-		GARLETOR.fpInt32 rhs = (simAgent.CurrentHealthPoints + healthAdustment) * 100 / simAgent.maxHP;
-		GARLETOR.fpInt32 rhs2 = this.triggerHealthPercent;
-		bool flag = SimBaseStatUtils.SimRuleFunctionIntEvaluator(this.requirementOperator, rhs, rhs2);
+		GARLETOR.fpInt32 healthPercent = (simAgent.CurrentHealthPoints + healthAdustment) * 100 / simAgent.maxHP;
+		GARLETOR.fpInt32 triggerPercent = this.triggerHealthPercent;
+		bool ruleSatisfied = SimBaseStatUtils.SimRuleFunctionIntEvaluator(this.requirementOperator, healthPercent, triggerPercent);
 		if (this.requireDeathStatus && simAgent.isDead)
 		{
 			return true;
 		}
-		if (rhs2 <= 0 && simAgent.HasCondition("AntiBuff", false))
+		if (triggerPercent <= 0 && simAgent.HasCondition("AntiBuff", false))
 		{
 			return false;
 		}
-		return flag;
+		return ruleSatisfied;
 	}
 } /* SimTargetHealthTriggerModifier */
 
