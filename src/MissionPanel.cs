@@ -73,10 +73,10 @@ public class MissionPanel : MonoBehaviour
 			}
 		}
 		viewModels.Clear();
-		Dictionary<string, OrderChallenge>.ValueCollection.Enumerator enumerator2 = dictionary.Values.GetEnumerator();
-		while (enumerator2.MoveNext())
+		Dictionary<string, OrderChallenge>.ValueCollection.Enumerator orderChallengeEnumerator = dictionary.Values.GetEnumerator();
+		while (orderChallengeEnumerator.MoveNext())
 		{
-			viewModels.Add(new MissionChallengeViewModel(enumerator2.Current.challenge));
+			viewModels.Add(new MissionChallengeViewModel(orderChallengeEnumerator.Current.challenge));
 		}
 		foreach (MissionChallengeViewModel item in viewModels)
 		{
@@ -119,17 +119,17 @@ public class MissionPanel : MonoBehaviour
 			{
 				return 0;
 			}
-			if (!transformViewModels.TryGetValue(t2, out MissionChallengeViewModel value2))
+			if (!transformViewModels.TryGetValue(t2, out MissionChallengeViewModel secondViewModel))
 			{
 				return 0;
 			}
-			int num = viewModels.IndexOf(value);
-			int num2 = viewModels.IndexOf(value2);
-			if (num > num2)
+			int firstIndex = viewModels.IndexOf(value);
+			int secondIndex = viewModels.IndexOf(secondViewModel);
+			if (firstIndex > secondIndex)
 			{
 				return 1;
 			}
-			if (num < num2)
+			if (firstIndex < secondIndex)
 			{
 				return -1;
 			}
@@ -175,10 +175,10 @@ public class MissionPanel : MonoBehaviour
 			{
 				throw new System.Exception("MissionSortFunc: " + i + "/" + challengeSortFuncs.Count + "is null");
 			}
-			int num = challengeSortFuncs[i](x, y);
-			if (num != 0)
+			int comparison = challengeSortFuncs[i](x, y);
+			if (comparison != 0)
 			{
-				return num;
+				return comparison;
 			}
 		}
 		return 0;
