@@ -14,8 +14,8 @@ public partial class LetterBoxEffect : MonoBehaviour
     {
         get
         {
-            int num = TotalReferences();
-            return num > 0;
+            int referenceCount = TotalReferences();
+            return referenceCount > 0;
         }
     }
 
@@ -37,8 +37,8 @@ public partial class LetterBoxEffect : MonoBehaviour
     public void Disable(Trigger triggerType)
     {
         RemoveReference(triggerType);
-        int num = TotalReferences();
-        if (letterBoxOn.activeSelf && num == 0)
+        int referenceCount = TotalReferences();
+        if (letterBoxOn.activeSelf && referenceCount == 0)
         {
             letterBoxOn.SetActive(value: false);
             letterBoxOff.SetActive(value: true);
@@ -67,11 +67,11 @@ public partial class LetterBoxEffect : MonoBehaviour
 
     public int TotalReferences()
     {
-        int num = 0;
+        int total = 0;
         foreach (KeyValuePair<Trigger, int> countReference in countReferences)
         {
-            num += countReference.Value;
+            total += countReference.Value;
         }
-        return num;
+        return total;
     }
 }
