@@ -23,7 +23,7 @@ public static class RemoteInventoryTools
 	public static BlackcombRemoteCharacter GetRemoteCharacter(List<InventoryItemSummaryDto> rentalInstances)
 	{
 		List<IItemDataProvider> list = new List<IItemDataProvider>();
-		List<IItemDataProvider> list2 = new List<IItemDataProvider>();
+		List<IItemDataProvider> costumes = new List<IItemDataProvider>();
 		BlackcombRemoteCharacter blackcombRemoteCharacter = new BlackcombRemoteCharacter();
 
 		foreach (InventoryItemSummaryDto inventoryItemSummaryDto in rentalInstances)
@@ -39,11 +39,11 @@ public static class RemoteInventoryTools
 			}
 			else if (SlotId.IsCostume(new long?(Convert.ToInt64(inventoryItemSummaryWrapper.ItemSlot_Id))))
 			{
-				list2.Add(inventoryItemSummaryWrapper);
+				costumes.Add(inventoryItemSummaryWrapper);
 			}
 		}
 		blackcombRemoteCharacter.talismanData = list.ToArray();
-		blackcombRemoteCharacter.costumeData = list2.ToArray();
+		blackcombRemoteCharacter.costumeData = costumes.ToArray();
 		return blackcombRemoteCharacter;
 	}
 
@@ -52,7 +52,7 @@ public static class RemoteInventoryTools
 		IItemDataProvider[] repCharacterSummaryInstances = RemoteInventoryTools.GetRepCharacterSummaryInstances(userInfo);
 		BlackcombRemoteCharacter blackcombRemoteCharacter = new BlackcombRemoteCharacter();
 		List<IItemDataProvider> list = new List<IItemDataProvider>();
-		List<IItemDataProvider> list2 = new List<IItemDataProvider>();
+		List<IItemDataProvider> costumes = new List<IItemDataProvider>();
 		foreach (IItemDataProvider itemDataProvider in repCharacterSummaryInstances)
 		{
 			if (itemDataProvider.ItemSlot_Id.Equals(1L))
@@ -65,11 +65,11 @@ public static class RemoteInventoryTools
 			}
 			else
 			{
-				list2.Add(itemDataProvider);
+				costumes.Add(itemDataProvider);
 			}
 		}
 		blackcombRemoteCharacter.talismanData = list.ToArray();
-		blackcombRemoteCharacter.costumeData = list2.ToArray();
+		blackcombRemoteCharacter.costumeData = costumes.ToArray();
 		return blackcombRemoteCharacter;
 	}
 
