@@ -778,12 +778,12 @@ public partial class CharacterAnimator : MonoBehaviour {
 
     public void SwitchCamera(AnimationEvent value) {
         int toCamera = value.intParameter;
-        int num = -1;
-        if (!int.TryParse(value.stringParameter, out num)) {
-            num = toCamera;
+        int xlCamera = -1;
+        if (!int.TryParse(value.stringParameter, out xlCamera)) {
+            xlCamera = toCamera;
         }
 
-        CameraManager.Instance.SwitchToCamera((CameraTypes)toCamera, (CameraTypes)num);
+        CameraManager.Instance.SwitchToCamera((CameraTypes)toCamera, (CameraTypes)xlCamera);
     }
 
     public void CamShake(int shake) {
