@@ -30,16 +30,16 @@ namespace GARLETOR.DebugConsole
 
 		private void Update()
 		{
-			int num = 0;
+			int activeTouches = 0;
 			Touch[] touches = Input.touches;
 			foreach (Touch touch in touches)
 			{
 				if (touch.phase != TouchPhase.Ended && touch.phase != TouchPhase.Canceled)
 				{
-					num++;
+					activeTouches++;
 				}
 			}
-			if (num >= 4 && blackDebugConsole != null && touchWait <= 0f)
+			if (activeTouches >= 4 && blackDebugConsole != null && touchWait <= 0f)
 			{
 				blackDebugConsole.enabled = !blackDebugConsole.enabled;
 				if (!blackDebugConsole.enabled)
