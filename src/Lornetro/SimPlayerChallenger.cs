@@ -79,8 +79,8 @@ namespace Lornetro
 			this.eddieAgents = new List<SimPlayerAgent>(source.eddieAgents.Count);
 			for (int j = 0; j < source.eddieAgents.Count; j++)
 			{
-				SimPlayerAgent simObject2 = (simState.GetObjectById(source.eddieAgents[j].GetObjectId()) as SimPlayerAgent);
-				this.eddieAgents.Add(simObject2);
+				SimPlayerAgent eddieAgent = (simState.GetObjectById(source.eddieAgents[j].GetObjectId()) as SimPlayerAgent);
+				this.eddieAgents.Add(eddieAgent);
 			}
 			this.playerInteractionSkillLevel = new Dictionary<string, fpInt32>((IDictionary<string, fpInt32>)source.playerInteractionSkillLevel);
 			this.faction = source.faction;
@@ -212,36 +212,36 @@ namespace Lornetro
 
 		public bool IsAlive()
 		{
-			int num = 0;
-			int num2 = 0;
-			int num3 = 0;
+			int liveNonPrimaryAgents = 0;
+			int visiblePrimaryAgents = 0;
+			int livePrimaryAgents = 0;
 			for (int i = 0; i < this.playerAgents.Count; i++)
 			{
 				if (this.playerAgents[i].isVisible)
 				{
 					if (this.playerAgents[i].isPrimaryAgent)
 					{
-						num2++;
+						visiblePrimaryAgents++;
 						if (this.playerAgents[i].isAlive)
 						{
-							num3++;
+							livePrimaryAgents++;
 						}
 					}
 					else if (this.playerAgents[i].isAlive)
 					{
-						num++;
+						liveNonPrimaryAgents++;
 					}
 				}
 			}
-			if (this.simManager.IsAPVPEnabled && (num > 0 || num3 > 0))
+			if (this.simManager.IsAPVPEnabled && (liveNonPrimaryAgents > 0 || livePrimaryAgents > 0))
 			{
 				return true;
 			}
-			if (num2 == 0 && num > 0)
+			if (visiblePrimaryAgents == 0 && liveNonPrimaryAgents > 0)
 			{
 				return true;
 			}
-			if (num2 > 0 && num3 > 0)
+			if (visiblePrimaryAgents > 0 && livePrimaryAgents > 0)
 			{
 				return true;
 			}
@@ -471,32 +471,32 @@ namespace Lornetro
 					{
 						KeyValuePair<int, int> key = enumerator.Current;
 						SimTalismanSetEffectDefinition simTalismanSetEffectDefinition = (SimTalismanSetEffectDefinition)this.simManager.dataManager.GetTunableObjectOfType(SimDataTypes.TalismanSetEffects, key.Key, 1);
-						int num = key.Value / simTalismanSetEffectDefinition.setNumber;
-						if (num != 0)
+						int fullSets = key.Value / simTalismanSetEffectDefinition.setNumber;
+						if (fullSets != 0)
 						{
 							SimTalismanPassive simTalismanPassive = simTalismanSetEffectDefinition.EffectTunableObject as SimTalismanPassive;
 							if (simTalismanPassive != null)
 							{
-								bool flag = false;
-								using (IEnumerator<SimEffectBehaviour> enumerator2 = simPlayerAgent.behaviourComponent.GetActiveEffectsEnumerable().GetEnumerator())
+								bool effectAlreadyActive = false;
+								using (IEnumerator<SimEffectBehaviour> activeEffectEnumerator = simPlayerAgent.behaviourComponent.GetActiveEffectsEnumerable().GetEnumerator())
 								{
-									while (enumerator2.MoveNext())
+									while (activeEffectEnumerator.MoveNext())
 									{
-										SimEffectBehaviour simEffectBehaviour = enumerator2.Current;
+										SimEffectBehaviour simEffectBehaviour = activeEffectEnumerator.Current;
 										if (simEffectBehaviour != null && simTalismanPassive.id == simEffectBehaviour.id && (simEffectBehaviour.effectCategory == AuthenticatePhotonClientResponse.StopAllConnections("", 9353) || simEffectBehaviour.effectCategory == AuthenticatePhotonClientResponse.StopAllConnections("", 6337) || simEffectBehaviour.effectCategory == AuthenticatePhotonClientResponse.StopAllConnections("", 6795)))
 										{
-											flag = true;
+											effectAlreadyActive = true;
 											break;
 										}
 									}
 								}
-								if (!flag)
+								if (!effectAlreadyActive)
 								{
-									SimTalismanPassive simTalismanPassive2 = this.simManager.CreateEffectBehaviour(simTalismanPassive.id) as SimTalismanPassive;
-									if (simTalismanPassive2 != null)
+									SimTalismanPassive newTalismanPassive = this.simManager.CreateEffectBehaviour(simTalismanPassive.id) as SimTalismanPassive;
+									if (newTalismanPassive != null)
 									{
-										this.AddPassiveEffect(simPlayerAgent, simTalismanPassive2, hashSet, passiveLevelAllowed);
-										simTalismanPassive2.ApplyEffects(this.simManager, simPlayerAgent, num);
+										this.AddPassiveEffect(simPlayerAgent, newTalismanPassive, hashSet, passiveLevelAllowed);
+										newTalismanPassive.ApplyEffects(this.simManager, simPlayerAgent, fullSets);
 									}
 								}
 							}
@@ -510,17 +510,17 @@ namespace Lornetro
 
 		public void RemovePassiveFromAgent(SimPlayerAgent affectedAgent, int removalSourcePriority, bool isBossImmune, bool removeSpawnedEffects)
 		{
-			int num = affectedAgent.primaryCharacterDefinition.passiveEffect;
-			if (num > 0)
+			int passiveEffectId = affectedAgent.primaryCharacterDefinition.passiveEffect;
+			if (passiveEffectId > 0)
 			{
 				if (!isBossImmune || !affectedAgent.hasBossImmunity)
 				{
-					int num2 = this.RemovePassiveBase(this.simManager, affectedAgent, num, removalSourcePriority);
-					if (num2 > 0 && removeSpawnedEffects)
+					int removedCount = this.RemovePassiveBase(this.simManager, affectedAgent, passiveEffectId, removalSourcePriority);
+					if (removedCount > 0 && removeSpawnedEffects)
 					{
 						for (int i = 0; i < this.playerAgents.Count; i++)
 						{
-							this.RemovePassiveSpawns(this.simManager, this.playerAgents[i], num, affectedAgent.GetObjectId());
+							this.RemovePassiveSpawns(this.simManager, this.playerAgents[i], passiveEffectId, affectedAgent.GetObjectId());
 						}
 					}
 				}
@@ -624,7 +624,7 @@ namespace Lornetro
 		public void StartTurn()
 		{
 			this._endOfTurnEffectsTriggered = false;
-			int num = 0;
+			int agentsGivenTurn = 0;
 			for (int i = 0; i < this.playerAgents.Count; i++)
 			{
 				SimPlayerAgent simPlayerAgent = this.playerAgents[i];
@@ -633,7 +633,7 @@ namespace Lornetro
 				if (!simPlayerAgent.isDead && simPlayerAgent.isVisible)
 				{
 					simPlayerAgent.hasTurn = true;
-					num++;
+					agentsGivenTurn++;
 				}
 				else
 				{
@@ -650,14 +650,14 @@ namespace Lornetro
 
 		public void AddEnergy(int value)
 		{
-			int value2 = this.energyPoints + value;
-			this.SetEnergy(-1, -1, value, value2);
+			int newEnergy = this.energyPoints + value;
+			this.SetEnergy(-1, -1, value, newEnergy);
 		}
 
 		public void AddEnergy(int sourceId, int targetId, int value)
 		{
-			int value2 = this.energyPoints + value;
-			this.SetEnergy(sourceId, targetId, value, value2);
+			int newEnergy = this.energyPoints + value;
+			this.SetEnergy(sourceId, targetId, value, newEnergy);
 		}
 
 		public void SetEnergy(int value)
@@ -701,8 +701,8 @@ namespace Lornetro
 			{
 				value = value * APVPVars.apvpSpecialRate / 100;
 			}
-			int value2 = this.specialPoints + value;
-			this.SetSpecialPoints(-1, -1, value, value2, false);
+			int newSpecialPoints = this.specialPoints + value;
+			this.SetSpecialPoints(-1, -1, value, newSpecialPoints, false);
 		}
 
 		public void AddSpecialPoints(int sourceId, int targetId, int value, bool drainBlocked)
@@ -711,8 +711,8 @@ namespace Lornetro
 			{
 				value = value * APVPVars.apvpSpecialRate / 100;
 			}
-			int value2 = this.specialPoints + value;
-			this.SetSpecialPoints(sourceId, targetId, value, value2, drainBlocked);
+			int newSpecialPoints = this.specialPoints + value;
+			this.SetSpecialPoints(sourceId, targetId, value, newSpecialPoints, drainBlocked);
 		}
 
 		public void SetSpecialPoints(int value)
@@ -745,12 +745,12 @@ namespace Lornetro
 
 		public bool UpdateTeamEffects(string[] updateType, FactionType updateFaction)
 		{
-			bool flag = false;
+			bool anyEffectsUpdated = false;
 			for (int i = 0; i < this.playerAgents.Count; i++)
 			{
-				flag = (flag || this.playerAgents[i].UpdateEffects(this.simManager, updateType, updateFaction));
+				anyEffectsUpdated = (anyEffectsUpdated || this.playerAgents[i].UpdateEffects(this.simManager, updateType, updateFaction));
 			}
-			return flag;
+			return anyEffectsUpdated;
 		}
 
 		public void UpdateEffectsOnTurnEnd()
@@ -775,20 +775,20 @@ namespace Lornetro
 
 		public bool UpdateIndividualEffects(string[] updateType, FactionType updateFaction)
 		{
-			bool flag = false;
+			bool anyEffectsUpdated = false;
 			SimPlayerAgent agentByID = this.simManager.GetAgentByID(this.currentAgentId);
 			if (agentByID.agentType == AgentType.Primary)
 			{
 				for (int i = 0; i < this.eddieAgents.Count; i++)
 				{
-					flag = (flag || this.eddieAgents[i].UpdateEffects(this.simManager, updateType, updateFaction));
+					anyEffectsUpdated = (anyEffectsUpdated || this.eddieAgents[i].UpdateEffects(this.simManager, updateType, updateFaction));
 				}
 			}
 			else
 			{
-				flag = (flag || agentByID.UpdateEffects(this.simManager, updateType, updateFaction));
+				anyEffectsUpdated = (anyEffectsUpdated || agentByID.UpdateEffects(this.simManager, updateType, updateFaction));
 			}
-			return flag;
+			return anyEffectsUpdated;
 		}
 
         public void TriggerDeadAgents()
