@@ -43,9 +43,9 @@ namespace blackcomb.common.services.inventory
 
 		public static float CalculatePercentageEarnedForCurrent (SimIntervalRewardDefinition intervalDef, DateTime now, double lastClaimedFromEpocInSec)
 		{
-			long num = IntervalRewardHelper.CalculateElapsedTimeSincePreviousClaim (now, (long)lastClaimedFromEpocInSec);
-			float num2 = num % intervalDef.intervalDuration;
-			float result = num2 / intervalDef.intervalDuration;
+			long elapsedSeconds = IntervalRewardHelper.CalculateElapsedTimeSincePreviousClaim (now, (long)lastClaimedFromEpocInSec);
+			float secondsIntoInterval = elapsedSeconds % intervalDef.intervalDuration;
+			float result = secondsIntoInterval / intervalDef.intervalDuration;
 
 			return result;
 		}
@@ -53,23 +53,23 @@ namespace blackcomb.common.services.inventory
 		public static long CalculateElapsedTimeSincePreviousClaim (DateTime now, long lastClaimedFromEpocInSec)
 		{
 			double totalSeconds = now.Subtract (DateTimeEx.Epoch).TotalSeconds;
-			double num = totalSeconds - (double)lastClaimedFromEpocInSec;
+			double elapsedSeconds = totalSeconds - (double)lastClaimedFromEpocInSec;
 
-			return (long)num;
+			return (long)elapsedSeconds;
 		}
 
 		public static int CalculateRewardsEarned (long lastClaimedFromEpocInSec, SimIntervalRewardDefinition intervalDef, DateTime now)
 		{
-			long num = IntervalRewardHelper.CalculateElapsedTimeSincePreviousClaim (now, lastClaimedFromEpocInSec);
-			int num2 = (int)Math.Floor ((double)num / (double)intervalDef.intervalDuration);
+			long elapsedSeconds = IntervalRewardHelper.CalculateElapsedTimeSincePreviousClaim (now, lastClaimedFromEpocInSec);
+			int rewardsEarned = (int)Math.Floor ((double)elapsedSeconds / (double)intervalDef.intervalDuration);
 
-			if (num2 < 0)
+			if (rewardsEarned < 0)
 			{
-				GARLETORDebug.LogError (string.Format (AuthenticatePhotonClientResponse.StopAllConnections ("楬橺汫檲橨汤橫汨檲桶檳橥汫檲桹橳汪橦檦櫠櫿檿轀汬橨檳", 9765), num2, num));
-				num2 = 0;
+				GARLETORDebug.LogError (string.Format (AuthenticatePhotonClientResponse.StopAllConnections ("楬橺汫檲橨汤橫汨檲桶檳橥汫檲桹橳汪橦檦櫠櫿檿轀汬橨檳", 9765), rewardsEarned, elapsedSeconds));
+				rewardsEarned = 0;
 			}
 
-			return (num2 <= intervalDef.accrualMax) ? num2 : intervalDef.accrualMax;
+			return (rewardsEarned <= intervalDef.accrualMax) ? rewardsEarned : intervalDef.accrualMax;
 		}
 
 		public static string GetLootTableForIntervalReward (SimDataManager simDataManager, IDataVersionProvider dataVersionProvider, long playerRank, int rewardType)
