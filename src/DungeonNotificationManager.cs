@@ -74,8 +74,8 @@ public class DungeonNotificationManager
 	public bool BNWNotificationSeen()
 	{
 		string value = BlackcombOnlineManager.Instance.PlayerPrefs.LoadStr("BNWUnlockSeen");
-		int num = 0;
-		return int.TryParse(value, out num) && num >= 1;
+		int seenCount = 0;
+		return int.TryParse(value, out seenCount) && seenCount >= 1;
 	}
 
 	public bool IsBNWUnlockPopUpSeen()
@@ -137,21 +137,21 @@ public class DungeonNotificationManager
 	private void SendBNWUnlockEvent()
 	{
 		string text = BlackcombOnlineManager.Instance.PlayerPrefs.LoadStr("BNWUnlockStatus");
-		string text2 = BlackcombOnlineManager.Instance.PlayerPrefs.LoadStr("BNWUnlockFromServer");
+		string unlockFromServerState = BlackcombOnlineManager.Instance.PlayerPrefs.LoadStr("BNWUnlockFromServer");
 		if (string.IsNullOrEmpty(text) || text != "Custom")
 		{
-			if (string.IsNullOrEmpty(text2) || text2 != "Seen")
+			if (string.IsNullOrEmpty(unlockFromServerState) || unlockFromServerState != "Seen")
 			{
 				bool flag = SpecialOffersHelper.HasPurchasedStarter();
 				bool flag2 = SpecialOffersHelper.HasPurchaseLStarter();
 				int clearedQuestCount = BlackcombOnlineManager.Instance.Client.QuestClient.GetClearedQuestCount();
-				int num = BlackcombOnlineManager.Instance.Client.QuestClient.SkullCount();
+				int skullCount = BlackcombOnlineManager.Instance.Client.QuestClient.SkullCount();
 				int characterCount = InventoryTools.GetCharacterCount(true);
 				int talismanCount = InventoryTools.GetTalismanCount();
-				int highestLevelOfItemType = InventoryTools.GetHighestLevelOfItemType(14L);
-				int highestLevelOfItemType2 = InventoryTools.GetHighestLevelOfItemType(3L);
+				int highestCharacterLevel = InventoryTools.GetHighestLevelOfItemType(14L);
+				int highestTalismanLevel = InventoryTools.GetHighestLevelOfItemType(3L);
 				BlackcombAnalytics component = LeanplumManager.Instance.gameObject.GetComponent<BlackcombAnalytics>();
-				EventBus.Instance.Send(new BNWUnlockEvent(component.LifetimeSpend, flag, flag2, clearedQuestCount, num, characterCount, talismanCount, highestLevelOfItemType, highestLevelOfItemType2));
+				EventBus.Instance.Send(new BNWUnlockEvent(component.LifetimeSpend, flag, flag2, clearedQuestCount, skullCount, characterCount, talismanCount, highestCharacterLevel, highestTalismanLevel));
 			}
 		}
 	}
