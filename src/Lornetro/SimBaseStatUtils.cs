@@ -372,9 +372,9 @@ namespace Lornetro
 						{ AuthenticatePhotonClientResponse.StopAllConnections ("", 7600), 8 }
 					};
 				}
-				int num;
-				if (dga.TryGetValue (statType, out num)) {
-					switch (num) {
+				int statIndex;
+				if (dga.TryGetValue (statType, out statIndex)) {
+					switch (statIndex) {
 					case 0:
 						return simAgent.CurrentHealthPoints;
 					case 1:
@@ -418,9 +418,9 @@ namespace Lornetro
 						{ AuthenticatePhotonClientResponse.StopAllConnections ("", 7895), 6 }
 					};
 				}
-				int num;
-				if (dgb.TryGetValue (statType, out num)) {
-					switch (num) {
+				int coreStatIndex;
+				if (dgb.TryGetValue (statType, out coreStatIndex)) {
+					switch (coreStatIndex) {
 					case 0:
 						return simAgent.primaryCharacterDefinition.hp;
 					case 1:
@@ -796,9 +796,9 @@ namespace Lornetro
 						{ AuthenticatePhotonClientResponse.StopAllConnections ("", 8088), 10 }
 					};
 				}
-				int num;
-				if (dgc.TryGetValue (levelParams.type, out num)) {
-					switch (num)
+				int paramTypeIndex;
+				if (dgc.TryGetValue (levelParams.type, out paramTypeIndex)) {
+					switch (paramTypeIndex)
 					{
 						case 0:
 							effectBundle.statusDuration = levelParams.levels[abilityLevelIndex];
