@@ -186,8 +186,8 @@ public class ClickPressAudioButton : UIButton
 
         if (isBeingPressed)
         {
-            float num = UnityEngine.Time.time - pressTime;
-            if (num > Lornetro.GlobalVars.TapHoldDisplayTime / 100f)
+            float heldSeconds = UnityEngine.Time.time - pressTime;
+            if (heldSeconds > Lornetro.GlobalVars.TapHoldDisplayTime / 100f)
             {
                 if (this.onPress != null && this.onPress.Count > 0 && !this.onPressedCalled)
                 {
@@ -358,8 +358,8 @@ public class PressAndHoldButton : MonoBehaviour
             this.clickDiff = this.clickChecker - this.clickTime;
             if (this.clickTime != 0f && this.isBeingPressed && this.clickDiff > this.triggerThreshold)
             {
-                float num = (this.clickDiff - this.triggerThreshold) / this.holdLoadingTime;
-                if (num >= 1f)
+                float holdProgress = (this.clickDiff - this.triggerThreshold) / this.holdLoadingTime;
+                if (holdProgress >= 1f)
                 {
                     this.clickTime = 0.0f;
                     if (this.bCollider != null)
@@ -417,10 +417,10 @@ public class PressAndHoldButton : MonoBehaviour
                 this.releasePosition = UICamera.lastTouchPosition;
                 this.releaseTime = this.CurrentTime;
                 this.totalClickTimeInSec = this.releaseTime - this.clickTime;
-                Vector2 vector2 = this.pressPosition - this.releasePosition;
+                Vector2 dragDelta = this.pressPosition - this.releasePosition;
                 if (!this.clickBlockedOverride)
                 {
-                    if (!this.onlyHoldAllowedOverride && this.totalClickTimeInSec < this.triggerThreshold && (Mathf.Abs(vector2.x) < this.draggingToleranceX && Mathf.Abs(vector2.y) < this.draggingToleranceY))
+                    if (!this.onlyHoldAllowedOverride && this.totalClickTimeInSec < this.triggerThreshold && (Mathf.Abs(dragDelta.x) < this.draggingToleranceX && Mathf.Abs(dragDelta.y) < this.draggingToleranceY))
                     {
                         this.clickTime = 0.0f;
                         if (this.isEnabled && this.OnClickAction != null)
@@ -560,10 +560,10 @@ public partial class TalismanTooltipButtonHandler : MonoBehaviour
     private void TriggerToolTip()
     {
         Transform transform = PoolManager.Pools[Lornetro.GlobalVars.UI_TOOLTIP_POOL_NAME].Spawn(Lornetro.GlobalVars.TALISMAN_TOOLTIP_PREFAB_NAME, this.transform);
-        Vector3 vector3 = new Vector3(0.0f, 0.0f, 0.0f);
+        Vector3 tooltipOffset = new Vector3(0.0f, 0.0f, 0.0f);
         TalismanEffectViewModel talismanEffectViewModel = new TalismanEffectViewModel(this.infoPanel.TalismanViewModel.EffectDefinition);
         this.toolTip = transform.GetComponent<Tooltip>();
-        this.toolTip.Configure(talismanEffectViewModel.Name, talismanEffectViewModel.Description, this.transform.position + vector3, this.pivot, 0, 0, PoolManager.Pools[Lornetro.GlobalVars.UI_ATLAS_POOL_NAME], this.infoPanel.gameObject.GetComponent<UIWidget>().depth);
+        this.toolTip.Configure(talismanEffectViewModel.Name, talismanEffectViewModel.Description, this.transform.position + tooltipOffset, this.pivot, 0, 0, PoolManager.Pools[Lornetro.GlobalVars.UI_ATLAS_POOL_NAME], this.infoPanel.gameObject.GetComponent<UIWidget>().depth);
         LornetroServiceLocator.Get<LornetroTutorialManager>().SendTutorialEvent("TapEvent", string.Empty);
     }
 
