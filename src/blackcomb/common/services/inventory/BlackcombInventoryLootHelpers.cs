@@ -14,13 +14,13 @@ namespace blackcomb.common.services.inventory
 	{
 		public static long CalculateItemEvolutionGoldCost(SimItemUpgradeableDefinition itemDef)
 		{
-			long num = 0;
+			long goldCost = 0;
 			foreach (var kv in itemDef.EvolutionRecipe.Ingredients)
 			{
 				var ingredientDef = kv.Key;
-				num += (long)(ingredientDef.goldRatio * (ingredientDef.lootValue * GlobalVars.GoldValue * kv.Value));
+				goldCost += (long)(ingredientDef.goldRatio * (ingredientDef.lootValue * GlobalVars.GoldValue * kv.Value));
 			}
-			return num;
+			return goldCost;
 		}
 
 		public static void CalculatePowerUpGoldCostAndXPGain(ItemTxCommandPowerUp.ItemReference[] items, SimDataManager simDataManager,
