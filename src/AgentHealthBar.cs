@@ -42,10 +42,10 @@ public class AgentHealthBar : MonoBehaviour
     {
         if (agent != null)
         {
-            float num = Mathf.Clamp01((float)agent.CurrentHealthPoints / (float)agent.maxHP);
-            if (currentHealthPercent != num)
+            float targetHealthPercent = Mathf.Clamp01((float)agent.CurrentHealthPoints / (float)agent.maxHP);
+            if (currentHealthPercent != targetHealthPercent)
             {
-                currentHealthPercent = Mathf.MoveTowards(currentHealthPercent, num, slideSpeed * TimeKeeper.UI.deltaTime);
+                currentHealthPercent = Mathf.MoveTowards(currentHealthPercent, targetHealthPercent, slideSpeed * TimeKeeper.UI.deltaTime);
                 UpdateBarColors();
                 UpdateFloatingHealthBar();
             }

@@ -171,8 +171,8 @@ public partial class SimObjectiveManager
   {
     CheckActiveObjectivesCompletion(true);
     
-    int num=(this.currentStates[0]?1:0)+(this.currentStates[1]?1:0)+(this.currentStates[2]?1:0);
-    return num;
+    int completedObjectives=(this.currentStates[0]?1:0)+(this.currentStates[1]?1:0)+(this.currentStates[2]?1:0);
+    return completedObjectives;
   }
 
   public online.common.services.Stat[] GetObjectiveStats()
