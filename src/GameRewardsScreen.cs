@@ -89,8 +89,8 @@ public class GameRewardsScreen : BlackcombScreen
 		if (GameAccountManager.Exists)
 		{
 			BlackcombClient client = BlackcombOnlineManager.Instance.Client;
-			bool flag = !isPvp && BlackcombOnlineManager.Instance.Client.MatchClient.MatchStartInfo.quest != null && !BlackcombQuestValidator.IsEventWorld(BlackcombOnlineManager.Instance.Client.MatchClient.MatchStartInfo.quest) && !BlackcombQuestValidator.IsRegularDungeon(BlackcombOnlineManager.Instance.Client.MatchClient.MatchStartInfo.quest);
-			starsContainer.SafeSetActive(flag);
+			bool showStars = !isPvp && BlackcombOnlineManager.Instance.Client.MatchClient.MatchStartInfo.quest != null && !BlackcombQuestValidator.IsEventWorld(BlackcombOnlineManager.Instance.Client.MatchClient.MatchStartInfo.quest) && !BlackcombQuestValidator.IsRegularDungeon(BlackcombOnlineManager.Instance.Client.MatchClient.MatchStartInfo.quest);
+			starsContainer.SafeSetActive(showStars);
 			coinsEarnedLabel.text = client.MatchClient.LootTableOutput.Gold.DefaultQuantity.ToString();
 			timeEarnedLabel.text = client.MatchClient.LootTableOutput.Stamina.Quantity.ToString();
 			crystalsEarnedLabel.text = client.MatchClient.LootTableOutput.Premium.DefaultQuantity.ToString();
@@ -102,44 +102,44 @@ public class GameRewardsScreen : BlackcombScreen
 			long? eddie1SlotSequence = blackcombPartyDTO.eddie1SlotSequence;
 			if (eddie1SlotSequence.HasValue && blackcombPartyDTO.eddie1SlotSequence < expandedSequenceLimit)
 			{
-				List<long> list2 = list;
+				List<long> slotSequences = list;
 				eddie1SlotSequence = blackcombPartyDTO.eddie1SlotSequence;
-				list2.Add(eddie1SlotSequence.Value);
+				slotSequences.Add(eddie1SlotSequence.Value);
 			}
 			long? eddie2SlotSequence = blackcombPartyDTO.eddie2SlotSequence;
 			if (eddie2SlotSequence.HasValue && blackcombPartyDTO.eddie2SlotSequence < expandedSequenceLimit)
 			{
-				List<long> list3 = list;
+				List<long> slotSequences = list;
 				eddie2SlotSequence = blackcombPartyDTO.eddie2SlotSequence;
-				list3.Add(eddie2SlotSequence.Value);
+				slotSequences.Add(eddie2SlotSequence.Value);
 			}
 			long? eddie3SlotSequence = blackcombPartyDTO.eddie3SlotSequence;
 			if (eddie3SlotSequence.HasValue && blackcombPartyDTO.eddie3SlotSequence < expandedSequenceLimit)
 			{
-				List<long> list4 = list;
+				List<long> slotSequences = list;
 				eddie3SlotSequence = blackcombPartyDTO.eddie3SlotSequence;
-				list4.Add(eddie3SlotSequence.Value);
+				slotSequences.Add(eddie3SlotSequence.Value);
 			}
 			long? ally1SlotSequence = blackcombPartyDTO.ally1SlotSequence;
 			if (ally1SlotSequence.HasValue && blackcombPartyDTO.ally1SlotSequence < expandedSequenceLimit)
 			{
-				List<long> list5 = list;
+				List<long> slotSequences = list;
 				ally1SlotSequence = blackcombPartyDTO.ally1SlotSequence;
-				list5.Add(ally1SlotSequence.Value);
+				slotSequences.Add(ally1SlotSequence.Value);
 			}
 			long? ally2SlotSequence = blackcombPartyDTO.ally2SlotSequence;
 			if (ally2SlotSequence.HasValue && blackcombPartyDTO.ally2SlotSequence < expandedSequenceLimit)
 			{
-				List<long> list6 = list;
+				List<long> slotSequences = list;
 				ally2SlotSequence = blackcombPartyDTO.ally2SlotSequence;
-				list6.Add(ally2SlotSequence.Value);
+				slotSequences.Add(ally2SlotSequence.Value);
 			}
 			long? ally3SlotSequence = blackcombPartyDTO.ally3SlotSequence;
 			if (ally3SlotSequence.HasValue && blackcombPartyDTO.ally3SlotSequence < expandedSequenceLimit)
 			{
-				List<long> list7 = list;
+				List<long> slotSequences = list;
 				ally3SlotSequence = blackcombPartyDTO.ally3SlotSequence;
-				list7.Add(ally3SlotSequence.Value);
+				slotSequences.Add(ally3SlotSequence.Value);
 			}
 			Dictionary<int, SimTunableObject> charDefs = GameLoader.DataManager.GetAllTunableObjectsOfType(SimDataTypes.Characters, 1);
 			rankUpShown = false;
@@ -200,23 +200,23 @@ public class GameRewardsScreen : BlackcombScreen
 		{
 			return;
 		}
-		bool flag = false;
+		bool anyAnimating = false;
 		{
 			foreach (AnimateProgressFromCharacterXp xpChild in xpChildren)
 			{
 				if (xpChild.isAnimating)
 				{
-					flag = true;
+					anyAnimating = true;
 					break;
 				}
 			}
 		}
-		if (flag)
+		if (anyAnimating)
 		{
 			{
-				foreach (AnimateProgressFromCharacterXp xpChild2 in xpChildren)
+				foreach (AnimateProgressFromCharacterXp xpChild in xpChildren)
 				{
-					xpChild2.StopAnimating();
+					xpChild.StopAnimating();
 				}
 				return;
 			}
@@ -279,9 +279,9 @@ public class GameRewardsScreen : BlackcombScreen
 	private bool CheckRankUp()
 	{
 		BlackcombPlayerDTO player = BlackcombOnlineManager.Instance.Client.PlayerClient.Player;
-		long num = ((player != null) ? player.level : 0);
-		bool num2 = PlayerLevelledUp();
-		if (num2 && !rankUpShown && num < GlobalVars.MaxLevel)
+		long playerLevel = ((player != null) ? player.level : 0);
+		bool levelledUp = PlayerLevelledUp();
+		if (levelledUp && !rankUpShown && playerLevel < GlobalVars.MaxLevel)
 		{
 			if (!rankUpCalled)
 			{
@@ -299,13 +299,13 @@ public class GameRewardsScreen : BlackcombScreen
 		if (GameAccountManager.Exists && BlackcombOnlineManager.Instance.Client.MatchClient.LootTableOutput != null)
 		{
 			BlackcombClient client = BlackcombOnlineManager.Instance.Client;
-			int num = (int)client.MatchClient.LootTableOutput.PlayerXP.Quantity;
+			int xpEarned = (int)client.MatchClient.LootTableOutput.PlayerXP.Quantity;
 			BlackcombPlayerDTO player = BlackcombOnlineManager.Instance.Client.PlayerClient.Player;
 			int experience = player.experience;
 			int versionForData = BlackcombOnlineManager.Instance.DataVersionProvider.GetVersionForData(StopAllConnections.REASON_ID);
 			SimGrowthCurveDefinition obj = client.InventoryClient.SimDataManager.GetAllTunableObjectsOfType(SimDataTypes.PlayerRankData, versionForData)[0] as SimGrowthCurveDefinition;
-			int num2 = experience - num;
-			return num2 < obj.Data[player.level - 1];
+			int experienceBefore = experience - xpEarned;
+			return experienceBefore < obj.Data[player.level - 1];
 		}
 		return true;
 	}
@@ -315,8 +315,8 @@ public class GameRewardsScreen : BlackcombScreen
 		ScreenManager.Instance.GetTopScreen().StartCoroutine(Coroutines.Delay(0.5f, delegate
 		{
 			BlackcombPlayerDTO player = BlackcombOnlineManager.Instance.Client.PlayerClient.Player;
-			long num = ((player != null) ? player.level : 2);
-			ScreenManager.Instance.ShowScreenOverlay<GameLevelUpScreen>().Setup(num, num - 1);
+			long playerLevel = ((player != null) ? player.level : 2);
+			ScreenManager.Instance.ShowScreenOverlay<GameLevelUpScreen>().Setup(playerLevel, playerLevel - 1);
 			rankUpShown = true;
 		}));
 	}
@@ -344,9 +344,9 @@ public class GameRewardsScreen : BlackcombScreen
 			{
 				BlackcombRemoteCharacter blackcombRemoteCharacter = RemoteInventoryTools.ExtractRemoteCharacter(item.Value);
 				int simDataDefId = Convert.ToInt32(blackcombRemoteCharacter.characterData.ItemDef_Id);
-				int num = blackcombRemoteCharacter.characterData.Level;
+				int characterLevel = blackcombRemoteCharacter.characterData.Level;
 				SimCharacterDefinition baseDefinition = GameLoader.DataManager.GetTunableObjectOfType(SimDataTypes.Characters, simDataDefId, 1) as SimCharacterDefinition;
-				SimCharacterDefinition simCharacterDefinition = new SimCharacterDefinition(baseDefinition, num, null);
+				SimCharacterDefinition simCharacterDefinition = new SimCharacterDefinition(baseDefinition, characterLevel, null);
 				CharacterViewModel characterViewModel = new CharacterViewModel(simCharacterDefinition);
 				CharacterView componentInChildren = NGUITools.AddChild(characterGrid.gameObject, socialCharacterPrefab).GetComponentInChildren<CharacterView>();
 				componentInChildren.Configure(characterViewModel);
@@ -360,8 +360,8 @@ public class GameRewardsScreen : BlackcombScreen
 
 	private Vector3 CalculatePosition()
 	{
-		int num = characterGrid.transform.childCount - 1;
-		float x = characterGrid.cellWidth * (float)(num / 2);
+		int lastChildIndex = characterGrid.transform.childCount - 1;
+		float x = characterGrid.cellWidth * (float)(lastChildIndex / 2);
 		return new Vector3(x, 0f);
 	}
 }
