@@ -96,10 +96,10 @@ public class LocationManager : MonoBehaviour
 			if (animStateForLocation.currentState != Location.State.HIDDEN)
 			{
 				previousLocation = this.locations[j];
-				Collider component2 = this.locations[j].GetComponent<Collider>();
-				if (component2)
+				Collider locationCollider = this.locations[j].GetComponent<Collider>();
+				if (locationCollider)
 				{
-					component2.enabled = true;
+					locationCollider.enabled = true;
 				}
 			}
 		}
@@ -170,43 +170,43 @@ public class LocationManager : MonoBehaviour
 		SimLocationDefinition locationDefinitionForLocator = this.GetLocationDefinitionForLocator(difficulty, location.LocatorNumber);
 		if (locationDefinitionForLocator != null)
 		{
-			bool flag = false;
-			bool flag2 = false;
+			bool hasNextLocation = false;
+			bool nextLocationOpen = false;
 			if (locationDefinitionForLocator.nextLocator != location.LocatorNumber && locationDefinitionForLocator.nextLocator > 0)
 			{
-				flag = true;
-				SimLocationDefinition locationDefinitionForLocator2 = this.GetLocationDefinitionForLocator(difficulty, locationDefinitionForLocator.nextLocator);
-				if (locationDefinitionForLocator2 != null && locationDefinitionForLocator2.IsUnlocked(questClient, null) && !locationDefinitionForLocator2.IsCleared(questClient) && !locationDefinitionForLocator2.IsComplete(questClient))
+				hasNextLocation = true;
+				SimLocationDefinition nextLocationDefinition = this.GetLocationDefinitionForLocator(difficulty, locationDefinitionForLocator.nextLocator);
+				if (nextLocationDefinition != null && nextLocationDefinition.IsUnlocked(questClient, null) && !nextLocationDefinition.IsCleared(questClient) && !nextLocationDefinition.IsComplete(questClient))
 				{
-					flag2 = true;
+					nextLocationOpen = true;
 				}
 			}
 			BlackcombTutorialManager blackcombTutorialManager = BlackcombServiceLocator.Get<BlackcombTutorialManager>();
 			if (locationDefinitionForLocator.defaultState == SimLockState.HiddenLocked && (blackcombTutorialManager == null || !blackcombTutorialManager.IsEnabled || blackcombTutorialManager.AreMandatoryTutorialsCompleted()))
 			{
-				bool flag3 = false;
+				bool eventQuestActive = false;
 				SimQuestDefinition simQuestDefinition = locationDefinitionForLocator.Events.FirstOrDefault<SimTunableObject>() as SimQuestDefinition;
 				if (simQuestDefinition != null && blackcomb.common.services.quest.BlackcombQuestValidator.IsRedirectQuest(simQuestDefinition))
 				{
 					simQuestDefinition = questClient.GetSecretLocationRedirectQuest(simQuestDefinition.id);
 					if (simQuestDefinition.IsUnlocked(questClient, null) && questClient.IsQuestActive(simQuestDefinition))
 					{
-						flag3 = true;
+						eventQuestActive = true;
 					}
 				}
 				else if (locationDefinitionForLocator.IsUnlocked(questClient, null))
 				{
 					foreach (SimTunableObject simTunableObject in locationDefinitionForLocator.Events)
 					{
-						SimQuestDefinition simQuestDefinition2 = simTunableObject as SimQuestDefinition;
-						if (simQuestDefinition2 != null && questClient.IsQuestActive(simQuestDefinition2))
+						SimQuestDefinition eventQuest = simTunableObject as SimQuestDefinition;
+						if (eventQuest != null && questClient.IsQuestActive(eventQuest))
 						{
-							flag3 = true;
+							eventQuestActive = true;
 							break;
 						}
 					}
 				}
-				if (!flag3)
+				if (!eventQuestActive)
 				{
 					previousState = (state = Location.State.FULL_COMPLETE);
 				}
@@ -220,9 +220,9 @@ public class LocationManager : MonoBehaviour
 				if (locationDefinitionForLocator.IsComplete(questClient))
 				{
 					previousState = (state = Location.State.FULL_COMPLETE);
-					if (flag)
+					if (hasNextLocation)
 					{
-						laser = ((!flag2) ? Location.LaserState.NEXT : Location.LaserState.UNLOCKED);
+						laser = ((!nextLocationOpen) ? Location.LaserState.NEXT : Location.LaserState.UNLOCKED);
 						if (animate && laser == Location.LaserState.NEXT)
 						{
 							playTransition = true;
@@ -234,9 +234,9 @@ public class LocationManager : MonoBehaviour
 				else if (locationDefinitionForLocator.IsCleared(questClient))
 				{
 					previousState = (state = Location.State.COMPLETE);
-					if (flag)
+					if (hasNextLocation)
 					{
-						laser = ((!flag2) ? Location.LaserState.NEXT : Location.LaserState.UNLOCKED);
+						laser = ((!nextLocationOpen) ? Location.LaserState.NEXT : Location.LaserState.UNLOCKED);
 						if (animate && laser == Location.LaserState.NEXT)
 						{
 							playTransition = true;
