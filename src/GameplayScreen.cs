@@ -277,13 +277,13 @@ public partial class GameplayScreen : UIScreen
   {
     this.battleHud.Initialize(this.UnitySim);
     FactionType playerFaction = this.UnitySim.SimManager.GetPlayerFaction();
-    int specialPoints1 = this.UnitySim.SimManager.GetPlayerChallengerByFaction(playerFaction, false).specialPoints;
+    int playerSpecialPoints = this.UnitySim.SimManager.GetPlayerChallengerByFaction(playerFaction, false).specialPoints;
     this.playerSpecialProgress.value = 0.0f;
-    this.UpdateSpecialBar(playerFaction, specialPoints1);
+    this.UpdateSpecialBar(playerFaction, playerSpecialPoints);
     FactionType opponentFaction = this.UnitySim.SimManager.GetOpponentFaction();
-    int specialPoints2 = this.UnitySim.SimManager.GetPlayerChallengerByFaction(opponentFaction, false).specialPoints;
+    int opponentSpecialPoints = this.UnitySim.SimManager.GetPlayerChallengerByFaction(opponentFaction, false).specialPoints;
     this.enemySpecialProgress.value = 0.0f;
-    this.UpdateSpecialBar(opponentFaction, specialPoints2);
+    this.UpdateSpecialBar(opponentFaction, opponentSpecialPoints);
     this.initializeComponents = false;
     this.playerSpecialParticlesEnabled = false;
     this.enemySpecialParticlesEnabled = false;
@@ -335,11 +335,11 @@ public partial class GameplayScreen : UIScreen
   public Vector3 WorldToUIPosition(Vector3 worldPos)
   {
     Vector3 vector3 = CameraManager.Instance.currentCamera.WorldToScreenPoint(worldPos);
-    float num = (float) ((UnityEngine.Component) this).GetComponentInParent<UIRoot>().manualHeight / (float) Screen.height;
+    float uiScale = (float) ((UnityEngine.Component) this).GetComponentInParent<UIRoot>().manualHeight / (float) Screen.height;
     vector3.x -= (float) Screen.width * 0.5f;
     vector3.y -= (float) Screen.height * 0.5f;
     vector3.z = 0.0f;
-    vector3 *= num;
+    vector3 *= uiScale;
     return vector3;
   }
 
@@ -1093,19 +1093,19 @@ public partial class GameplayScreen : UIScreen
   {
     if (!Mathf.Approximately(this.energyAndSpecialBarsWidget.alpha, this.finalEnergyAndSpecialAlpha))
     {
-      float num = Mathf.Lerp(this.energyAndSpecialBarsWidget.alpha, this.finalEnergyAndSpecialAlpha, 0.2f);
-      this.energyAndSpecialBarsWidget.alpha = num;
+      float alpha = Mathf.Lerp(this.energyAndSpecialBarsWidget.alpha, this.finalEnergyAndSpecialAlpha, 0.2f);
+      this.energyAndSpecialBarsWidget.alpha = alpha;
       if ((UnityEngine.Object) this.settingsUIWidget != (UnityEngine.Object) null)
-        this.settingsUIWidget.alpha = num;
+        this.settingsUIWidget.alpha = alpha;
     }
     this.playerSpecialProgress.value = Mathf.Lerp(this.playerSpecialProgress.value, this.finalPlayerSpecialProgress, 0.1f);
     this.enemySpecialProgress.value = Mathf.Lerp(this.enemySpecialProgress.value, this.finalEnemySpecialProgress, 0.1f);
     this.SpecialBarVFX(FactionType.Team1, this.playerSpecialParticlesEnabled);
     this.SpecialBarVFX(FactionType.Team2, this.enemySpecialParticlesEnabled);
-    bool flag = false;
+    bool isAutoplay = false;
     if ((UnityEngine.Object) this.unitySim != (UnityEngine.Object) null)
-      flag = this.unitySim.IsAutoplay;
-    if (!this.isHudUIActive && !flag || (this.csManager.IsProcessing || !this.objectiveNotificationManager.HasNotifications))
+      isAutoplay = this.unitySim.IsAutoplay;
+    if (!this.isHudUIActive && !isAutoplay || (this.csManager.IsProcessing || !this.objectiveNotificationManager.HasNotifications))
       return;
     this.objectiveNotificationManager.ProcessNotificationQueue();
   }
