@@ -29,7 +29,7 @@ public partial class SimPlayerStatsTriggerModifier : SimEffectTriggerByBehaviour
 	public override bool TriggerLogic(BlackSimManager simManager)
 	{
 		SimPlayerAgent agentByID = simManager.GetAgentByID(this.instance.selfId);
-		bool flag = this.requireAllTrigger;
+		bool triggered = this.requireAllTrigger;
 		foreach (StatTriggerBundle statTrig in this.statTriggers)
 		{
             bool stat = false;
@@ -52,9 +52,9 @@ public partial class SimPlayerStatsTriggerModifier : SimEffectTriggerByBehaviour
                     stat = statamount >= statTrig.statTriggerAmount;
 				    break;
 			}
-			flag = (this.requireAllTrigger ? (flag && stat) : (flag || stat));
+			triggered = (this.requireAllTrigger ? (triggered && stat) : (triggered || stat));
 		}
-		if (flag)
+		if (triggered)
 		{
 			this.ShowKicker(simManager);
 			SimBaseStatUtils.ProvokeAllEffects(simManager, this.resultEffects, this, 0);

@@ -41,23 +41,23 @@ public class SimTeamResourceTriggerModifier : SimEffectTriggerByBehaviour
 
 	public override bool TriggerLogic(BlackSimManager simManager)
 	{
-		bool flag = false;
+		bool triggered = false;
 
         SimPlayerChallenger challenger = simManager.GetPlayerChallengerByAgentId(this.instance.selfId);
 
         //Check Energy
         if (checkEnergy)
         {
-            flag = flag || SimBaseStatUtils.SimRuleFunctionIntEvaluator(energyCheckOperator, challenger.energyPoints, this.energyFlatAmount);
+            triggered = triggered || SimBaseStatUtils.SimRuleFunctionIntEvaluator(energyCheckOperator, challenger.energyPoints, this.energyFlatAmount);
         }
 
         //Check Special
         if (checkSpecial)
         {
-            flag = flag || SimBaseStatUtils.SimRuleFunctionIntEvaluator(specialCheckOperator, challenger.specialPercent, this.specialPercentAmount);
+            triggered = triggered || SimBaseStatUtils.SimRuleFunctionIntEvaluator(specialCheckOperator, challenger.specialPercent, this.specialPercentAmount);
         }
 
-        if (flag)
+        if (triggered)
         {
             ShowKicker(simManager);
             SimBaseStatUtils.ProvokeAllEffects(simManager, this.resultEffects, this, 0);
