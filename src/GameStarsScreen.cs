@@ -42,7 +42,7 @@ public class GameStarsScreen : BlackcombScreen
 			starsGroup.gameObject.SetActive(true);
 			titleGroup.localPosition = titlePos;
 		}
-		bool flag = true;
+		bool autoProceed = true;
 		if (BlackcombOnlineManager.Instance.Client.MatchClient.MatchStartInfo.quest != null && !blackcomb.common.services.quest.BlackcombQuestValidator.IsEventWorld(BlackcombOnlineManager.Instance.Client.MatchClient.MatchStartInfo.quest) && !blackcomb.common.services.quest.BlackcombQuestValidator.IsRegularDungeon(BlackcombOnlineManager.Instance.Client.MatchClient.MatchStartInfo.quest) && BlackcombOnlineManager.Instance.Client.MatchClient.MatchEndInfo.StarRewards.Count > 0)
 		{
 			System.Collections.Generic.List<blackcomb.client.services.match.StarRewardResult> starRewards = BlackcombOnlineManager.Instance.Client.MatchClient.MatchEndInfo.StarRewards;
@@ -50,12 +50,12 @@ public class GameStarsScreen : BlackcombScreen
 			{
 				if (starRewards[i].State == blackcomb.client.services.match.StarRewardState.NewlyUnlocked || starRewards[i].State == blackcomb.client.services.match.StarRewardState.Locked)
 				{
-					flag = false;
+					autoProceed = false;
 					break;
 				}
 			}
 		}
-		if (flag)
+		if (autoProceed)
 		{
 			StartCoroutine(Coroutines.WaitForCondition(() => IsOnTop && !IsTransitioning, Proceed, proceedDelay));
 		}
