@@ -25,8 +25,8 @@ namespace Lornetro
 			}
 			// A type with no case below creates no command, so a fresh entry returns false with
 			// that command's bytes unread.
-			ushort num = SimCommand.LoadCommandType(br);
-			switch ((SimCommandType) num)
+			ushort commandType = SimCommand.LoadCommandType(br);
+			switch ((SimCommandType) commandType)
 			{
 			case SimCommandType.ChooseAction:
 				this.command = new SimCommandChooseAction();
