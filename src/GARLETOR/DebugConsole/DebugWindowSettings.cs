@@ -140,11 +140,11 @@ namespace GARLETOR.DebugConsole
 			}
 			Vector2 position = bodyArea.position;
 			float x = position.x;
-			Vector2 position2 = bodyArea.position;
-			Rect position3 = new Rect(x, position2.y + 9f * bodyArea.height / 10f, bodyArea.width, bodyArea.height / 10f);
-			GUI.Label(position3, "Free Space: " + freeDiskSpace + " MB " + "  ##  " + " Asset bundles cache size: " + assetBundleSize / 1024 / 1024 + " MB");
-			position3.y -= bodyArea.height / 10f;
-			GUI.Label(position3, "device: " + Singleton<DeviceQualityManager>.Instance.currentDeviceStats.name + "   maximumLOD: " + Shader.globalMaximumLOD);
+			Vector2 bodyPosition = bodyArea.position;
+			Rect labelRect = new Rect(x, bodyPosition.y + 9f * bodyArea.height / 10f, bodyArea.width, bodyArea.height / 10f);
+			GUI.Label(labelRect, "Free Space: " + freeDiskSpace + " MB " + "  ##  " + " Asset bundles cache size: " + assetBundleSize / 1024 / 1024 + " MB");
+			labelRect.y -= bodyArea.height / 10f;
+			GUI.Label(labelRect, "device: " + Singleton<DeviceQualityManager>.Instance.currentDeviceStats.name + "   maximumLOD: " + Shader.globalMaximumLOD);
 			slowRefreshFrame++;
 		}
 
@@ -292,20 +292,20 @@ namespace GARLETOR.DebugConsole
 			{
 				array[j] = 0;
 			}
-			int num = 0;
+			int bytesInFile = 0;
 			System.IO.FileStream fileStream = System.IO.File.Create(Application.persistentDataPath + "/" + "debug.fillstorage" + goingFillFile, 1048576);
 			while (true)
 			{
 				fileStream.Write(array, 0, 1048576);
 				fileStream.Flush();
-				num += 1048576;
+				bytesInFile += 1048576;
 				if (GARLETORNativeHelpers.Instance().GetFreeDiskSpaceMB() < leaveMB)
 				{
 					break;
 				}
-				if (num >= 536870912)
+				if (bytesInFile >= 536870912)
 				{
-					num = 0;
+					bytesInFile = 0;
 					goingFillFile++;
 					fileStream.Close();
 					fileStream = System.IO.File.Create(Application.persistentDataPath + "/" + "debug.fillstorage" + goingFillFile, 1048576);
