@@ -70,8 +70,8 @@ public partial class StarterPackOfferButton : MonoBehaviour
 		dictionary["validPurchases"] = purchaseItem;
 		DateTime offerStart = DateTimeEx.FromUnixTime(DateTimeEx.ToUnixTime(DateTime.UtcNow.ToUniversalTime().AddMinutes(5.0)));
 		string valueString = LeanplumManager.variables[LeanplumMessages.StarterPackTiggerQuest].valueString;
-		int num = -1;
-		if (!string.IsNullOrEmpty(valueString) && !int.TryParse(valueString, out num))
+		int triggerQuestId = -1;
+		if (!string.IsNullOrEmpty(valueString) && !int.TryParse(valueString, out triggerQuestId))
 		{
 			GARLETORDebug.LogError(string.Format(LeanplumMessages.TriggerQuestNonInt, valueString));
 		}
@@ -82,7 +82,7 @@ public partial class StarterPackOfferButton : MonoBehaviour
 			offerStart = offerStart,
 			purchaseItem = purchaseItem,
 			purchaseMeta = dictionary,
-			requiredQuestId = num
+			requiredQuestId = triggerQuestId
 		};
 		ScreenManager.Instance.PushScreen<MoreInfoStarterPackScreen>().Setup(data);
 	}
