@@ -75,10 +75,10 @@ public class AchievementChallengeViewModel : IChallengeViewModel
                         { online.common.services.photon.AuthenticatePhotonClientResponse.StopAllConnections("", 8396), 3 },
                     };
                 }
-                int num;
-                if (descriptionKinds.TryGetValue(metaValue, out num))
+                int descriptionKind;
+                if (descriptionKinds.TryGetValue(metaValue, out descriptionKind))
                 {
-                    switch (num)
+                    switch (descriptionKind)
                     {
                         case 0:
                             // Sacrifice Tier and type
