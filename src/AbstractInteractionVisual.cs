@@ -11,7 +11,7 @@ public abstract class AbstractInteractionVisual : MonoBehaviour
 	public virtual void OnInteractionInput (InteractionVisualisation visualisation, InteractionResultType resultType, float[] param) {}
 	
 	protected InteractionVisualInputBlock InstantiateInputBlock(GameObject prefab, float offset, float width) {
-		GameObject instance = GameObject.Instantiate(prefab) as GameObject;
+		GameObject instance = GameObject.Instantiate(prefab);
 		// Setting parent keeps the world position, so the scale and local position are overwritten
 		// afterwards to place the block at offset along local x.
 		instance.transform.parent = transform;

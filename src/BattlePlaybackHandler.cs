@@ -948,7 +948,7 @@ public class BattlePlaybackHandler
         }
         if (chestPack != null && chestSlot != null)
         {
-            GameObject chestObj = GameObject.Instantiate(chestPack, chestSlot.transform.position, Quaternion.AngleAxis(210, Vector3.up)) as GameObject;
+            GameObject chestObj = GameObject.Instantiate(chestPack, chestSlot.transform.position, Quaternion.AngleAxis(210, Vector3.up));
 
             Animator chestObjAnim = chestObj.GetComponentInChildren<Animator>();
             chestObjAnim.SetTrigger(PackAnims.FALLING_ANIM);

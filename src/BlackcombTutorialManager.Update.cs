@@ -840,7 +840,7 @@ public partial class BlackcombTutorialManager : TutorialManager {
 	/// <param name="camToClone">Camera to clone.</param>
 	private void CreateTutorialBattleCamera(Camera camToClone)
 	{
-		GameObject go = (GameObject)GameObject.Instantiate(new GameObject(), camToClone.transform.position, camToClone.transform.rotation);
+		GameObject go = GameObject.Instantiate(new GameObject(), camToClone.transform.position, camToClone.transform.rotation);
 		tutorialBattleCamera = go.AddComponent<Camera>();
 
 		tutorialBattleCamera.enabled = false; // if not eventually we'll get these messages in the console, happens in editor on reload/recompile
@@ -876,7 +876,7 @@ public partial class BlackcombTutorialManager : TutorialManager {
 		if(tutorialCamera != null || camToClone == null)
 			return;
 
-		GameObject go = (GameObject)GameObject.Instantiate(camToClone.gameObject, camToClone.transform.position, camToClone.transform.rotation);
+		GameObject go = GameObject.Instantiate(camToClone.gameObject, camToClone.transform.position, camToClone.transform.rotation);
 		tutorialCamera = go.GetComponent<Camera>();
 		tutorialCamera.transform.parent = camToClone.transform.parent;
 		tutorialCamera.tag = BlackcombTutorial.CAMERA_UI_TAG;

@@ -194,7 +194,7 @@ public class CutSceneManager : MonoBehaviour
 				continue;
 			}
 
-			GameObject panelObject = (GameObject)Object.Instantiate(panelPrefab);
+			GameObject panelObject = Object.Instantiate(panelPrefab);
 			StoryCutScenePanel panel = panelObject.GetComponent<StoryCutScenePanel>();
 			if (panel != null)
 			{

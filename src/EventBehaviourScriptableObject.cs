@@ -62,7 +62,7 @@ public class EventBehaviourScriptableObject : TunableScriptableObject
 		GameObject temp = null;
 		if (prefab != null)
 		{
-			temp = GameObject.Instantiate(prefab) as GameObject;
+			temp = GameObject.Instantiate(prefab);
 			temp.transform.localScale = Vector3.one;
 			temp.transform.localPosition = Vector3.zero;
 		}

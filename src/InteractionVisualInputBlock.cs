@@ -91,7 +91,7 @@ public class InteractionVisualInputBlock : MonoBehaviour {
 	public void SetMark(float score, float angle=0f) {
 		if(markerGO == null) return;
 		
-		GameObject go = GameObject.Instantiate(markerGO) as GameObject;
+		GameObject go = GameObject.Instantiate(markerGO);
 		go.transform.parent = transform;
 		go.transform.localScale = Vector3.one;
 		go.transform.localPosition = new Vector3((score * Width) / 100f, 0f, 0f);

@@ -8,7 +8,7 @@ public class InteractionVisualRoulette : AbstractInteractionVisual {
 	public override void Create(InteractionVisualisation visualisation, AbstractInteraction interaction, float width) {
 		InteractionRoulette r = interaction as InteractionRoulette;
 		
-		GameObject go = GameObject.Instantiate(visualisation.inputBlockRoulette) as GameObject;
+		GameObject go = GameObject.Instantiate(visualisation.inputBlockRoulette);
 		go.transform.parent = this.transform;
 		go.transform.localScale = Vector3.one;
 		go.transform.localPosition = new Vector3(0f, 10f, 0);

@@ -40,7 +40,7 @@ public class Live2DModelLoadContext : IEnumerator
 				GameObject prefab = Resources.Load<GameObject>(character + "_2D");
 				if (prefab != null)
 				{
-					GameObject model = (GameObject)Object.Instantiate(prefab);
+					GameObject model = Object.Instantiate(prefab);
 					model.name = character + "_2D";
 					model.transform.parent = parent;
 				}

@@ -123,7 +123,7 @@ public partial class MapController : MonoBehaviour
 		}
 		
 	    // make a copy of the map camera
-	    GameObject mapCameraClone = (GameObject)GameObject.Instantiate(
+	    GameObject mapCameraClone = GameObject.Instantiate(
 			mapCamera.gameObject,
 			mapCamera.transform.position,
 			mapCamera.transform.rotation);

@@ -40,7 +40,7 @@ public class ScenarioManager : MonoBehaviour
             Destroy(CurrentBattleArena.gameObject);
         }
 
-        GameObject arenaObject = Instantiate(arenaPrefab) as GameObject;
+        GameObject arenaObject = Instantiate(arenaPrefab);
         BattleArena arena = arenaObject != null ? arenaObject.GetComponent<BattleArena>() : null;
         if (arena == null)
         {

@@ -27,7 +27,7 @@ public class SpaceMap : MonoBehaviour
 		for (int i = 0; i < worldDefs.Count; i++)
 		{
 			GameObject go = this.worldPrefab != null
-				? (GameObject)Instantiate(this.worldPrefab.gameObject)
+				? Instantiate(this.worldPrefab.gameObject)
 				: new GameObject(worldDefs[i].name);
 			go.name = worldDefs[i].name;
 			go.transform.parent = this.transform;

@@ -97,7 +97,7 @@ public class VisualManager : MonoBehaviour
         }
         if (characterObject != null && characterObject.modelPrefab != null)
         {
-            model = Instantiate(characterObject.modelPrefab) as GameObject;
+            model = Instantiate(characterObject.modelPrefab);
         }
         if (model == null)
         {
