@@ -305,7 +305,7 @@ public class AgentInfoPanelBossAnchored : MonoBehaviour, IAgentInfoPanel
             else
             {
                 // Create a new sprite
-                var newSprite = GameObject.Instantiate(this.progressBarArmorDividerSingle) as UISprite;
+                var newSprite = GameObject.Instantiate(this.progressBarArmorDividerSingle);
                 newSprite.transform.parent = this.progressBarArmorSingle.transform;
                 armorSegments.Add(newSprite);
             }

@@ -300,7 +300,7 @@ public class DailyChallengesScreen : BlackcombScreen
 
         if (tooltip == null)
         {
-            Transform go = (Transform)Instantiate(smallToolTipPrefab);
+            Transform go = Instantiate(smallToolTipPrefab);
             go.parent = transform;
             tooltip = go.GetComponent<Tooltip>();
         }

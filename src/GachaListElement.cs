@@ -147,7 +147,7 @@ public class GachaListElement : MonoBehaviour
 	void Awake()
 	{
 		// to reference spawned panel
-		GameObject soulViewGo	= (GameObject)Instantiate(soulViewPrefab);
+		GameObject soulViewGo	= Instantiate(soulViewPrefab);
 		soulView				= soulViewGo.GetComponent<SoulView>();
 		soulView.transform.parent 		= content.transform;
 		soulView.transform.localScale 	= Vector3.one;

@@ -482,7 +482,7 @@ public class GachaScreen : BlackcombScreen, IServerRequestable
 
         for (int i = 0; i < soulsItems.Count; i++)
         {
-            GameObject listItem = Instantiate( gachaElementPrefab ) as GameObject;
+            GameObject listItem = Instantiate( gachaElementPrefab );
             GachaListElement gachaListElement = listItem.GetComponent<GachaListElement>();
 
             uiGrid.AddChild(listItem.transform);

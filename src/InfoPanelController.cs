@@ -56,7 +56,7 @@ public class InfoPanelController : MonoBehaviour {
     }
 
     if(infoPanel == null) {
-      var panelInstance = Instantiate(panelDef.panelPrefab) as GameObject;
+      var panelInstance = Instantiate(panelDef.panelPrefab);
       panelInstance.transform.parent = panelDef.panelParent ?? this.transform;
       panelInstance.transform.localScale = Vector3.one;
       panelInstance.transform.localPosition = Vector3.zero;

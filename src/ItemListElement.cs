@@ -28,7 +28,7 @@ public class ItemListElement : SelectableItemsScrollableList.SelectableListEleme
 
     private void Awake()
     {
-        var viewGO = GameObject.Instantiate(this.itemViewPrefab) as GameObject;
+        var viewGO = GameObject.Instantiate(this.itemViewPrefab);
         this.itemView = viewGO.GetComponent<ItemView>();
         viewGO.transform.parent = this.content;
         viewGO.transform.localPosition = Vector3.zero;

@@ -662,7 +662,7 @@ public partial class LootResultScreenPopup : BlackcombScreen, IPopUpManager
         {
             if(tooltip == null)
             {
-                Transform go = Instantiate(smallToolTipPrefab) as Transform;
+                Transform go = Instantiate(smallToolTipPrefab);
                 go.parent = content;
                 tooltip = go.GetComponent<Tooltip>();
             }

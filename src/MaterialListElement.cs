@@ -74,7 +74,7 @@ public class MaterialListElement : SelectableItemsScrollableList.SelectableListE
             return;
         }
 
-		GameObject viewGO = GameObject.Instantiate(this.itemViewPrefab) as GameObject;
+		GameObject viewGO = GameObject.Instantiate(this.itemViewPrefab);
 		viewGO.transform.parent = this.container;
 		viewGO.transform.localScale = Vector3.one;
 		viewGO.transform.localPosition = Vector3.zero;

@@ -79,7 +79,7 @@ public class MultiplayerRoomScreen : UIScreen
 
         for (int i = 0; i < peers.Count; i++)
         {
-            GameObject newListItem = GameObject.Instantiate(item) as GameObject;
+            GameObject newListItem = GameObject.Instantiate(item);
             RoomPlayerItem itemItem = newListItem.GetComponent<RoomPlayerItem>();
             Peer peer = peers[i];
             itemItem.PlayerId = peer.Id;

@@ -116,7 +116,7 @@ public class MultiplayerScreen : UIScreen
 
             for (int i = 0; i < rooms.Length; i++)
             {
-                GameObject newListItem = GameObject.Instantiate(item) as GameObject;
+                GameObject newListItem = GameObject.Instantiate(item);
                 MultiplayerRoomItem itemItem = newListItem.GetComponent<MultiplayerRoomItem>();
                 SkyNetRoom room = rooms[i];
                 itemItem.RoomId = room.Id;

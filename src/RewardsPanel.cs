@@ -194,7 +194,7 @@ public class RewardsPanel : UILoadingPanel
         ItemViewModel model = itemView.GetModel();
         if (tooltip == null)
         {
-            Transform trans = (Transform)GameObject.Instantiate(smallToolTipPrefab);
+            Transform trans = GameObject.Instantiate(smallToolTipPrefab);
             trans.parent = transform;
             tooltip = trans.GetComponent<Tooltip>();
         }

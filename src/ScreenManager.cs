@@ -178,7 +178,7 @@ public class ScreenManager : Singleton<ScreenManager>
             // A screen wakes when it is first shown, not when it is made.
             bool active = prefab.activeSelf;
             prefab.SetActive(false);
-            GameObject go = (GameObject)Instantiate(prefab, transform);
+            GameObject go = Instantiate(prefab, transform);
             prefab.SetActive(active);
             go.name = screenName;
             screen = go.GetComponent<UIScreen>();

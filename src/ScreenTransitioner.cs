@@ -116,7 +116,7 @@ public class ScreenTransitioner : Singleton<ScreenTransitioner>
             GameObject prefab = Resources.Load<GameObject>(worldDef.mapAsset);
             if (prefab != null)
             {
-                GameObject map = (GameObject)Instantiate(prefab);
+                GameObject map = Instantiate(prefab);
                 mapController = map.GetComponent<MapController>();
                 if (mapController != null)
                 {

@@ -24,7 +24,7 @@ public class UIArray : MonoBehaviour
         List<GameObject> generated = new List<GameObject>();
         foreach (T item in items)
         {
-            GameObject element = (GameObject)Instantiate(template, transform);
+            GameObject element = Instantiate(template, transform);
             element.name = template.name + " " + generated.Count;
             element.SetActive(true);
             generated.Add(element);

@@ -22,7 +22,7 @@ namespace TalviNia.Store
 					continue;
 				}
 
-				GameObject tile = (GameObject)Object.Instantiate(prefab);
+				GameObject tile = Object.Instantiate(prefab);
 				tile.transform.parent = containerTarget.transform;
 				tile.transform.localScale = Vector3.one;
 				tile.SetActive(true);
