@@ -151,7 +151,7 @@ using online.client.cache;
                || Singleton<BlackcombSocialFriendsManager>.Instance.IsFbFriend(userId)
                || Singleton<BlackcombSocialFriendsManager>.Instance.IsTrooper(userId))
             {
-                Destroy((Object)child.gameObject);
+                Destroy(child.gameObject);
             }
         }
         grid.repositionNow = true;
@@ -250,7 +250,7 @@ using online.client.cache;
         {
             foreach(Transform child in grid.transform)
             {
-                Destroy((Object)child.gameObject);
+                Destroy(child.gameObject);
             }
         }
     }

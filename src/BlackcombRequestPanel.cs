@@ -67,7 +67,7 @@ using online.client.cache;
         {
             foreach(Transform child in grid.transform)
             {
-                Destroy((Object)child.gameObject);
+                Destroy(child.gameObject);
             }
         }
     }
@@ -126,7 +126,7 @@ using online.client.cache;
             }
             else
             {
-                Destroy((Object)child.gameObject);
+                Destroy(child.gameObject);
             }
             
         }

@@ -62,7 +62,7 @@ using TalviNia.Tags;
         {
             foreach(Transform child in grid.transform)
             {
-                Destroy((Object)child.gameObject);
+                Destroy(child.gameObject);
             }
         }
     }
