@@ -178,7 +178,7 @@ public class BattlePlaybackHandler
                 unitySim.CurrentBattleArena.OnEndGame(false);
             }
         }
-        int challengerId = (int)simEvent.iData[0];
+        int challengerId = simEvent.iData[0];
         var dialogManager = ServiceLocator.Get<BattleDialogManager>();
 
         var livingAgents = unitySim.SimManager.GetLivingCharacters();
@@ -476,7 +476,7 @@ public class BattlePlaybackHandler
     {
         visualManager.introIsProcessing = true;
         gameplayScreen.DisableHudUI(true, false, true);
-        int challengerId = (int)simEvent.payload.id;
+        int challengerId = simEvent.payload.id;
 
         eventPlaybackHandler.AgentPlaybackHandler.currentAnimationTriggerId = 0;
 
@@ -1190,7 +1190,7 @@ public class BattlePlaybackHandler
     public void OnAgentDied(BlackSimEvent simEvent)
     {
         VisualPlayerAgent source = (VisualPlayerAgent)visualManager.GetVisualObject(simEvent.source.GetObjectId());
-        int currentPlayerTurn = (int)simEvent.iData[0];
+        int currentPlayerTurn = simEvent.iData[0];
         eventPlaybackHandler.AddEventPlaybackSequence( AgentDie(source, currentPlayerTurn), true );
 
         ServiceLocator.Get<BlackcombTutorialManager>().SendTutorialEvent(TutorialEvents.AGENT_DIE, simEvent.source.GetObjectId().ToString());
@@ -1207,7 +1207,7 @@ public class BattlePlaybackHandler
 
     public void OnTurnPrepare(BlackSimEvent simEvent)
     {
-        eventPlaybackHandler.AddEventPlaybackSequence( TurnPrepare( (int) simEvent.payload.id ), true );
+        eventPlaybackHandler.AddEventPlaybackSequence( TurnPrepare( simEvent.payload.id ), true );
     }
 
 
@@ -1225,7 +1225,7 @@ public class BattlePlaybackHandler
 
     public void OnSummonCharacter(BlackSimEvent simEvent)
     {
-        GameObject target = visualManager.SummonCharacter(simEvent.source, (int)simEvent.payload.id);
+        GameObject target = visualManager.SummonCharacter(simEvent.source, simEvent.payload.id);
 
         if(target != null)
         {

@@ -41,7 +41,7 @@ public class SimChangeStatModifier : SimEffectBehaviour
 		{
 			if (parameters.effectValueType == SimEffectValueType.Percent)
 			{
-				int statValue = (int)SimBaseStatUtils.GetAgentStatByModType(effectPlayerAgent, modifiedStat[i], true);
+				int statValue = SimBaseStatUtils.GetAgentStatByModType(effectPlayerAgent, modifiedStat[i], true);
 				totalAmount = statValue > 0 ? totalAmount * 100 / statValue : 0;
 			}
 

@@ -68,7 +68,7 @@ public class SimShieldEffectModifier : SimEffectBehaviour, IEffectBundleOwner {
         base.Initialize(simManager, selfId, selfTargetId);
 
         if(parameters.effectValueType == SimParameters.PERCENT) {
-            absorbFlatAmount = (int)SimBaseStatUtils.CalculateEffectTotal(simManager, parameters, instance);
+            absorbFlatAmount = SimBaseStatUtils.CalculateEffectTotal(simManager, parameters, instance);
         } else {
             absorbPercentage = parameters.effectValue;
         }

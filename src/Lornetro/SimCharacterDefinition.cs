@@ -287,7 +287,7 @@ namespace Lornetro
 		{
 			get
 			{
-				return (int) GlobalVars.MaxLevelForCharacterTier (starLevel); 
+				return GlobalVars.MaxLevelForCharacterTier (starLevel); 
 			}
 		}
 		
