@@ -245,7 +245,7 @@ public partial class BlackcombAnalytics : MonoBehaviour
             var rollSequence = BlackcombInventoryLootHelpers.GetRollSequenceFromItemDTO(item);
 
             LootTableEvaluatorOutput loot = BlackcombInventoryLootHelpers.DoLootForSellItem(
-               GameLoader.DataManager, (int)item.itemDef_id, (int)item.level, new HashExRandomProvider(itemDef.itemInstanceId, rollSequence), 1, dataVersion);
+               GameLoader.DataManager, (int)item.itemDef_id, item.level, new HashExRandomProvider(itemDef.itemInstanceId, rollSequence), 1, dataVersion);
 
             var gold = loot.Gold.Quantity;
             var eventParams = new Dictionary<string, object>();

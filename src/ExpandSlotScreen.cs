@@ -44,7 +44,7 @@ public class ExpandSlotScreen : UIScreen
 
 	private void SetupTexts()
 	{
-		int expansionLimit = (int)BlackcombOnlineManager.Instance.Client.ItemTxClient.GetExpandedSequenceLimit(slotExpansionDef.slotType);
+		int expansionLimit = BlackcombOnlineManager.Instance.Client.ItemTxClient.GetExpandedSequenceLimit(slotExpansionDef.slotType);
 		int currentSlotCount = 0;
 		string activeSlotType = string.Empty;
 
@@ -176,7 +176,7 @@ public class ExpandSlotScreen : UIScreen
 			//get the expanded slot
 			ItemInstanceDTO item = BlackcombOnlineManager.Instance.Client.ItemTxClient.GetSlotExpansionItem(this.slotExpansionDef.slotType);
 			//get new limit
-			int count = (int)BlackcombOnlineManager.Instance.Client.ItemTxClient.GetExpandedSequenceLimit(this.slotExpansionDef.slotType);
+			int count = BlackcombOnlineManager.Instance.Client.ItemTxClient.GetExpandedSequenceLimit(this.slotExpansionDef.slotType);
 			string purchaseType = string.Empty;
 			//fire off event
 			if (slotExpansionDef.slotType == CharacterDesignSlotType)

@@ -123,7 +123,7 @@ public class PvpDefenseTeamSelectionScreen : UIScreen
 		Lornetro.SimGrowthCurveDefinition playerRank = playerRankObjs[(int)Lornetro.PlayerRankData.Player_Level] as Lornetro.SimGrowthCurveDefinition;
 
 		playerPartyCostCurrent = 0;
-		playerPartyCostAvailable = (int)playerRank.Data[(int)(player.level-1)];
+		playerPartyCostAvailable = playerRank.Data[(int)(player.level-1)];
 		yield return null;
 	}
 

@@ -427,7 +427,7 @@ namespace blackcomb.client.services.inventory
 
 				if (storageItem.quantity < lvlxpItemDef.storageMaxCapcity.Value)
 				{
-					storageItem.quantity = (int)lvlxpItemDef.storageMaxCapcity.Value;
+					storageItem.quantity = lvlxpItemDef.storageMaxCapcity.Value;
 				}
 			}
 

@@ -58,8 +58,8 @@ namespace blackcomb.client.services.match
         /// </summary>
         public int Compare(StarRewardResult x, StarRewardResult y)
         {
-            int xState = (int)x.Value;
-            int yState = (int)y.Value;
+            int xState = x.Value;
+            int yState = y.Value;
 
             // Negated so higher Values sort first: Values 1, 3, 2 come out as 3, 2, 1.
             return -xState.CompareTo(yState);
