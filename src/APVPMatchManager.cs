@@ -94,7 +94,7 @@ public partial class APVPMatchManager : Singleton<APVPMatchManager>
 
             if (_isCountDown)
             {
-                t = (TimeSpan)(TargetTime.Value - LocalUtcNow);
+                t = TargetTime.Value - LocalUtcNow;
                 if (t.TotalSeconds < 0)
                 {
                     _isTimeUp = true;

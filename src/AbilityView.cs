@@ -120,7 +120,7 @@ public class AbilityView : MonoBehaviour {
 		localTexturePath =  AbilityTexturePath + aModel.Icon;
 		if (localTexturePath == path) {
 			loadingSprite.SafeSetActive(false);
-			abilityTexture.mainTexture = (Texture)(obj as Texture);
+			abilityTexture.mainTexture = obj as Texture;
 			abilityTexture.gameObject.SetActive(true);
 		}
 	}

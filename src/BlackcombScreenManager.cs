@@ -179,7 +179,7 @@ public class BlackcombScreenManager : MonoBehaviour
     {
         if (fromMatchEnd && ((questDef.World.QuestType != BlackcombQuestType.EventWorld)))
         {
-             bool isWin =  ((BlackUnitySim)BlackcombServiceLocator.Get<BlackUnitySim>()).IsLocalPlayerWin();
+             bool isWin =  BlackcombServiceLocator.Get<BlackUnitySim>().IsLocalPlayerWin();
              bool questCleared = BlackcombOnlineManager.Instance.Client.MatchClient.MatchStartInfo.startQuestCleared;
              SimEventBaseDefinition lastEvent = questDef.Location.Events.Last() as SimEventBaseDefinition;
              bool qauestIsLastOne = lastEvent.id == questDef.id;

@@ -238,7 +238,7 @@ public class ItemView : MonoBehaviour {
 		if (path.CompareTo(model.TexturePath + model.Icon) != 0) { return; }
 		localTexturePath = path;
 		loadingSprite.SafeSetActive(false);
-		texture.mainTexture = (Texture)(obj as Texture);
+		texture.mainTexture = obj as Texture;
 		PostLoadingTexture ();
 	}
 

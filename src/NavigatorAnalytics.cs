@@ -119,7 +119,7 @@ public sealed class NavigatorAnalytics : Singleton<NavigatorAnalytics>
 		ILeanplumVariable disableUploadVariable;
 		if(TalviNia.Analytics.LeanplumManager.variables.TryGetValue("DisableNavAnUpload", out disableUploadVariable))
 		{
-			if(disableUploadVariable != null && (string)disableUploadVariable.valueString == "TRUE")
+			if(disableUploadVariable != null && disableUploadVariable.valueString == "TRUE")
 			{
 				sendData = false;
 			}

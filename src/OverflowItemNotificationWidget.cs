@@ -23,7 +23,7 @@ public partial class OverflowItemNotificationWidget : MonoBehaviour
     void UpdateLabel()
     {
 		int count = 0;
-        if ((RagTag) itemType == RagTag.EQUIPMENT)
+        if (itemType == RagTag.EQUIPMENT)
         {
             count = InventoryTools.GetOverflowItemCount();
         }

@@ -394,7 +394,7 @@ public class PowerUpScreen : BlackcombScreen, ISellScreen
             OnReset();
 
             UIBasicSprite icon;
-            PlayerMaterialViewModel materialModel = (PlayerMaterialViewModel)listModel.materialModel;
+            PlayerMaterialViewModel materialModel = listModel.materialModel;
             if (listModel.materialModel.Type == SimDataTypes.Runes)
             {
                 icon = Singleton<BlackLoadingAirLocks>.Instance.GetSpriteGameObject(materialModel.Icon, materialModel.TexturePath).GetComponent<UIBasicSprite>();

@@ -405,7 +405,7 @@ public class PvpDefenseTeamSelectionScreen : UIScreen
                 throw new System.Exception("Sorting function is null: " + i + "/" + characterSortFuncs.Count);
             }
 
-            int ret = characterSortFuncs[i]((PlayerCharacterViewModel)x.pCharModel, (PlayerCharacterViewModel)y.pCharModel);
+            int ret = characterSortFuncs[i](x.pCharModel, y.pCharModel);
             if (ret != 0)
             {
                 return ret;

@@ -2,7 +2,6 @@ using UnityEngine;
 using TalviNia.Tags;
 
 using Lornetro;
-using SimLootTypes = Lornetro.SimLootType;
 
 public class SlotExpansionPriceButton : MonoBehaviour 
 {
@@ -14,7 +13,7 @@ public class SlotExpansionPriceButton : MonoBehaviour
 	{
 
 		SimItemDefinition itemDef = new SimItemDefinition(SimDataTypes.ResourceType){id = (int)itemDefId, dataType = SimDataTypes.ResourceType};
-		ItemViewModel viewModel = new ItemViewModel(itemDef, (SimLootTypes)InventoryTools.ItemDefIdToSimLootType(itemDefId));
+		ItemViewModel viewModel = new ItemViewModel(itemDef, InventoryTools.ItemDefIdToSimLootType(itemDefId));
 
 		GetComponent<ItemView>().Configure(viewModel, null, null);
 		costLabel.text = cost.ToString();
