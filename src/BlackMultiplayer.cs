@@ -154,7 +154,7 @@ public class BlackMultiplayer : MonoBehaviour
             state.RemoveListeners();
             state.Disable();
         }
-        state = GetComponent<T>() as AbstractMutliplayerState;
+        state = GetComponent<T>();
         state.enabled = true;
         
         state.AddListeners();

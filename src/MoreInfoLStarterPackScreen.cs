@@ -106,7 +106,7 @@ public class MoreInfoLStarterPackScreen : RagTagScreen, IPopUpManager
 		{
 			ScreenManager.Instance.EnableInput();
 		}
-		((Component)button).gameObject.SetActive(false);
+		button.gameObject.SetActive(false);
 		OnCloseClick();
 	}
 

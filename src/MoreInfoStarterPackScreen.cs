@@ -106,7 +106,7 @@ public class MoreInfoStarterPackScreen : RagTagScreen, IPopUpManager
 		{
 			ScreenManager.Instance.EnableInput();
 		}
-		((Component)button).gameObject.SetActive(false);
+		button.gameObject.SetActive(false);
 		OnCloseClick();
 	}
 

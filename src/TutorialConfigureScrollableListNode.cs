@@ -78,7 +78,7 @@ public class TutorialConfigureScrollableListNode : BehaviourTreeNode
 				continue;
 			}
 			
-			object obj = listElem as object;
+			object obj = listElem;
 
 			if (EvaluateObject(obj))
 			{

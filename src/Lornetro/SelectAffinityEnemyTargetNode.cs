@@ -13,7 +13,7 @@ namespace Lornetro
 
         public override STATUS Tick(BTree.BehaviourTree behaviourTree)
         {
-            SimPlayerAgent agent = GetSimAgent(behaviourTree) as SimPlayerAgent;
+            SimPlayerAgent agent = GetSimAgent(behaviourTree);
             BlackSimManager simManager = GetSimManager(behaviourTree);
             List<SimPlayerAgent> possibleEnemies = simManager.GetLivingCharactersOfOtherFaction(agent.faction, true, true);
 

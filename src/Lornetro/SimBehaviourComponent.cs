@@ -145,12 +145,12 @@ namespace Lornetro
 
         public IEnumerable<SimEffectBehaviour> GetActiveEffectsEnumerable()
         {
-            return activeEffects as IEnumerable<SimEffectBehaviour>;
+            return activeEffects;
         }
 
         public IEnumerable<SimEffectBehaviour> GetPendingEffectsEnumerable()
         {
-            return pendingEffects as IEnumerable<SimEffectBehaviour>;
+            return pendingEffects;
         }
 
         public bool HasActiveEffectWithParams(Func<SimEffectBehaviour, bool> filter)
