@@ -44,7 +44,7 @@ public class IconConfirmPopup : BlackcombScreen
             GARLETORDebug.LogError(e.Message);
         }
 
-        button.onClick.Add(new EventDelegate((EventDelegate.Callback)OnClose));
+        button.onClick.Add(new EventDelegate(OnClose));
 
         return this;
     }
