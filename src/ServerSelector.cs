@@ -89,7 +89,7 @@ public partial class ServerSelector : MonoBehaviour {
     public void SelectServer()
     {
         SelectedServerType = this.GetServerTypeFromEnvironment();
-        if ((int)SelectedServerType == (int)ServerUrlsEnum.localhost)
+        if (SelectedServerType == ServerUrlsEnum.localhost)
             SelectedServerType = ServerSelector.server;
 
         string str;
