@@ -77,42 +77,42 @@ namespace blackcomb.common.services.inventory
 
 		public static bool TryGetDefaultSlot(long itemDefId, out long defaultSlotId)
 		{
-			if (IsType(itemDefId, 30000000))
+			if (IsType(itemDefId, SimDataDefinition.characterBaseValue))
 			{
 				return (defaultSlotId = CHARACTERS) == CHARACTERS;
 			}
 
-			if (IsType(itemDefId, 60000000))
+			if (IsType(itemDefId, SimDataDefinition.talismanBaseValue))
 			{
 				return (defaultSlotId = TALISMAN_INVENTORY) == TALISMAN_INVENTORY;
 			}
 
-			if (IsType(itemDefId, 110000000))
+			if (IsType(itemDefId, SimDataDefinition.echeosBaseValue))
 			{
 				return (defaultSlotId = ECHO_INVENTORY) == ECHO_INVENTORY;
 			}
 
-			if (IsType(itemDefId, 40000000))
+			if (IsType(itemDefId, SimDataDefinition.runesBaseValue))
 			{
 				return (defaultSlotId = RUNE_INVENTORY) == RUNE_INVENTORY;
 			}
 
-			if (IsType(itemDefId, 50000000))
+			if (IsType(itemDefId, SimDataDefinition.soulsBaseValue))
 			{
 				return (defaultSlotId = SOUL_INVENTORY) == SOUL_INVENTORY;
 			}
 
-			if (IsType(itemDefId, 120000000))
+			if (IsType(itemDefId, SimDataDefinition.keysBaseValue))
 			{
 				return (defaultSlotId = KEY_INVENTORY) == KEY_INVENTORY;
 			}
 
-			if (IsType(itemDefId, 140000000))
+			if (IsType(itemDefId, SimDataDefinition.modifierBaseValue))
 			{
 				return (defaultSlotId = MODIFIER_INVENTORY) == MODIFIER_INVENTORY;
 			}
 
-			if (IsType(itemDefId, 150000000))
+			if (IsType(itemDefId, SimDataDefinition.fragmentBaseValue))
 			{
 				return (defaultSlotId = FRAGMENT_INVENTORY) == FRAGMENT_INVENTORY;
 			}
@@ -122,7 +122,7 @@ namespace blackcomb.common.services.inventory
 
 		static bool IsType(long itemDefId, long lowerBound)
 		{
-			return itemDefId >= lowerBound && itemDefId < lowerBound + 10000000;
+			return itemDefId >= lowerBound && itemDefId < lowerBound + SimDataDefinition.idSpan;
 		}
 
 
