@@ -29,7 +29,7 @@ public partial class AbilityViewModel
             HasLevelInfo = false;
         }
 
-        if (abilityId >= 20000000)              //Assumes IDs 20M+ are passive abilities
+        if (abilityId >= SimDataDefinition.effectBaseValue)              //Assumes IDs 20M+ are passive abilities
         {
             ConfigurePassiveAbility(abilityId, talismanSetEffectDefinition);
         }

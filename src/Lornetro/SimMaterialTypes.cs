@@ -247,7 +247,7 @@ namespace Lornetro
     {
       get
       {
-        if (setEffect < 20000000)
+        if (setEffect < SimDataDefinition.effectBaseValue)
         {
           return DataManager.GetAllTunableObjectsOfType(SimDataTypes.Actions)[this.setEffect];
         }
@@ -355,7 +355,7 @@ namespace Lornetro
     {
       get
       {
-        if (this.instanceId < 20000000)
+        if (this.instanceId < SimDataDefinition.effectBaseValue)
         {
           return DataManager.GetAllTunableObjectsOfType(SimDataTypes.Actions)[this.instanceId];
         }
