@@ -45,7 +45,7 @@ public class LornetroAppsFlyer {
     private static void OnMatchEnd(object sender, OnMatchEnd args) {
         SimQuestDefinition currentQuest = GameLoader.DataManager.GetAllTunableObjectsOfType(SimDataTypes.Quest)[(int)LornetroOnlineManager.Instance.Client.PlayerClient.Player.activeQuestId.Value] as SimQuestDefinition;
         if (currentQuest != null && currentQuest.id <= 90000007) {  // Match Factory Quest Ids are 90,000,000 + number
-            int levelNumber = currentQuest.id - 90000000 + 1;
+            int levelNumber = currentQuest.id - SimDataDefinition.questBaseValue + 1;
             Dictionary<string, string> eventDictionary = new Dictionary<string, string>();
             eventDictionary.Add("level_number", levelNumber.ToString());
             AppsFlyer.trackRichEvent("level_reached", eventDictionary);

@@ -20,7 +20,7 @@ public class TutorialFindGameObjectByAgentIdNode : BehaviourTreeNode
         if (BlackcombTutorialManager.isVerbose)
         {
         }
-		bool findAgentByCharDef = (characterDef >= 30000000);
+		bool findAgentByCharDef = (characterDef >= SimDataDefinition.characterBaseValue);
 		
 		BlackUnitySim blackUnitySim = BlackcombServiceLocator.Get<BlackUnitySim>();
         BlackSimManager simManager = blackUnitySim.SimManager;
