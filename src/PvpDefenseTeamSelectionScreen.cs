@@ -123,7 +123,7 @@ public class PvpDefenseTeamSelectionScreen : UIScreen
 		Lornetro.SimGrowthCurveDefinition playerRank = playerRankObjs[(int)Lornetro.PlayerRankData.Player_Level] as Lornetro.SimGrowthCurveDefinition;
 
 		playerPartyCostCurrent = 0;
-		playerPartyCostAvailable = (int)playerRank.Data[(int)(player.level-1)];
+		playerPartyCostAvailable = playerRank.Data[(int)(player.level-1)];
 		yield return null;
 	}
 
@@ -405,7 +405,7 @@ public class PvpDefenseTeamSelectionScreen : UIScreen
                 throw new System.Exception("Sorting function is null: " + i + "/" + characterSortFuncs.Count);
             }
 
-            int ret = characterSortFuncs[i]((PlayerCharacterViewModel)x.pCharModel, (PlayerCharacterViewModel)y.pCharModel);
+            int ret = characterSortFuncs[i](x.pCharModel, y.pCharModel);
             if (ret != 0)
             {
                 return ret;
