@@ -102,44 +102,38 @@ public class GameRewardsScreen : BlackcombScreen
 			long? eddie1SlotSequence = blackcombPartyDTO.eddie1SlotSequence;
 			if (eddie1SlotSequence.HasValue && blackcombPartyDTO.eddie1SlotSequence < expandedSequenceLimit)
 			{
-				List<long> slotSequences = list;
 				eddie1SlotSequence = blackcombPartyDTO.eddie1SlotSequence;
-				slotSequences.Add(eddie1SlotSequence.Value);
+				list.Add(eddie1SlotSequence.Value);
 			}
 			long? eddie2SlotSequence = blackcombPartyDTO.eddie2SlotSequence;
 			if (eddie2SlotSequence.HasValue && blackcombPartyDTO.eddie2SlotSequence < expandedSequenceLimit)
 			{
-				List<long> slotSequences = list;
 				eddie2SlotSequence = blackcombPartyDTO.eddie2SlotSequence;
-				slotSequences.Add(eddie2SlotSequence.Value);
+				list.Add(eddie2SlotSequence.Value);
 			}
 			long? eddie3SlotSequence = blackcombPartyDTO.eddie3SlotSequence;
 			if (eddie3SlotSequence.HasValue && blackcombPartyDTO.eddie3SlotSequence < expandedSequenceLimit)
 			{
-				List<long> slotSequences = list;
 				eddie3SlotSequence = blackcombPartyDTO.eddie3SlotSequence;
-				slotSequences.Add(eddie3SlotSequence.Value);
+				list.Add(eddie3SlotSequence.Value);
 			}
 			long? ally1SlotSequence = blackcombPartyDTO.ally1SlotSequence;
 			if (ally1SlotSequence.HasValue && blackcombPartyDTO.ally1SlotSequence < expandedSequenceLimit)
 			{
-				List<long> slotSequences = list;
 				ally1SlotSequence = blackcombPartyDTO.ally1SlotSequence;
-				slotSequences.Add(ally1SlotSequence.Value);
+				list.Add(ally1SlotSequence.Value);
 			}
 			long? ally2SlotSequence = blackcombPartyDTO.ally2SlotSequence;
 			if (ally2SlotSequence.HasValue && blackcombPartyDTO.ally2SlotSequence < expandedSequenceLimit)
 			{
-				List<long> slotSequences = list;
 				ally2SlotSequence = blackcombPartyDTO.ally2SlotSequence;
-				slotSequences.Add(ally2SlotSequence.Value);
+				list.Add(ally2SlotSequence.Value);
 			}
 			long? ally3SlotSequence = blackcombPartyDTO.ally3SlotSequence;
 			if (ally3SlotSequence.HasValue && blackcombPartyDTO.ally3SlotSequence < expandedSequenceLimit)
 			{
-				List<long> slotSequences = list;
 				ally3SlotSequence = blackcombPartyDTO.ally3SlotSequence;
-				slotSequences.Add(ally3SlotSequence.Value);
+				list.Add(ally3SlotSequence.Value);
 			}
 			Dictionary<int, SimTunableObject> charDefs = GameLoader.DataManager.GetAllTunableObjectsOfType(SimDataTypes.Characters, 1);
 			rankUpShown = false;
