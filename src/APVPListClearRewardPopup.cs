@@ -3,7 +3,6 @@ using Lornetro;
 using PathologicalGames;
 using TalviNia.Tags;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 public class APVPListClearRewardPopup : BlackcombScreen, IPopUpManager
 {
@@ -44,7 +43,7 @@ public class APVPListClearRewardPopup : BlackcombScreen, IPopUpManager
         ScreenManager.Instance.GetScreenInstance<CurrencyOverlayScreen>(null, false).UpdateStaminaDisplay();
 
         listElement.gameObject.transform.parent = null;
-        Object.Destroy(listElement.gameObject);
+        PoolManager.Pools[Loading.Resources].Despawn(listElement.transform);
         grid.Reposition();
 
         if (onCloseAPvpRewards != null)
