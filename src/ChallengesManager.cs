@@ -43,6 +43,12 @@ public class ChallengesManager : Singleton<ChallengesManager>
                                 null,
                                 Utility.GameFlowHelpers.ResetApp);
                         });
+
+                    if (onCollectRewardFailure != null)
+                    {
+                        onCollectRewardFailure();
+                    }
+                    return;
                 }
 
                 if (onCollectRewardSuccess != null)

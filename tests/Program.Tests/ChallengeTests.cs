@@ -111,6 +111,35 @@ namespace Program.Tests
 			}
 		}
 
+		// A claim the server no longer holds completed (the day's challenges it keeps changed since the client fetched them)
+		// is answered with a failure: its error popup and the failure event, neither the success event nor the transition.
+		[Fact]
+		public void AClaimTheServerRefusesEndsInItsErrorPopupAndFailureNotSuccess()
+		{
+			FrameLoop.Reset();
+			ScreenManager.ResetStaticVariables();
+			using (OnlineSession session = new OnlineSession())
+			{
+				session.Server.Player.Challenges = new FetchChallengeResponse
+				{
+					DailyChallenges = new[] { new DailyChallengeDto { Id = 2, Status = ChallengeStatus.COMPLETED, Progress = "1", Rewards = "[{\"itemDefId\":3002,\"quantity\":7}]" } }
+				};
+				EndAMatch(session);
+				session.Client.ChallengesClient.DailyChallengesClient.MarkQuestForRewardCollection(2);
+				session.Server.Player.Challenges = new FetchChallengeResponse();
+				List<string> events = new List<string>();
+				ChallengesManager challenges = Singleton<ChallengesManager>.Instance;
+				challenges.onCollectRewardSuccess += () => events.Add("success");
+				challenges.onCollectRewardFailure += () => events.Add("failure");
+
+				challenges.CollectRewards(() => events.Add("transition"));
+				Assert.True(OnlineSession.RunFramesUntil(() => ScreenManager.Instance.GetTopScreen() is GenericPopupOne));
+
+				Assert.Equal(new[] { "failure" }, events);
+				Assert.Empty(FrameLoop.Exceptions);
+			}
+		}
+
 		// The server's missions as the start sends them; won battles advance them, and a completed one claimed from its list
 		// element is paid as the challenges screen is left (ChallengesManager.CollectRewards).
 		[Fact]
