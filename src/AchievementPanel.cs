@@ -152,9 +152,9 @@ public class AchievementPanel : MonoBehaviour
     {
         if (grid != null)
         {
-            foreach (Transform child in grid.transform)
+            foreach (Transform child in grid.GetChildList())
             {
-                UnityEngine.Object.Destroy(child.gameObject);
+                PoolManager.Pools[DailyChallengesScreen.POOL].Despawn(child);
             }
         }
     }

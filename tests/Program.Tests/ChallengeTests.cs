@@ -15,6 +15,8 @@ using blackcomb.common.services.match;
 using blackcomb.common.services.players;
 using blackcomb.common.services.teamdecks;
 using Lornetro;
+using PathologicalGames;
+using TalviNia.Tags;
 using online.client.cache;
 using System.Linq;
 using UnityEngine;
@@ -136,6 +138,38 @@ namespace Program.Tests
 				Assert.True(OnlineSession.RunFramesUntil(() => ScreenManager.Instance.GetTopScreen() is GenericPopupOne));
 
 				Assert.Equal(new[] { "failure" }, events);
+				Assert.Empty(FrameLoop.Exceptions);
+			}
+		}
+
+		// The achievements tab shown again (the challenges screen resets its panels each time it opens) puts its list
+		// elements back in their pool and takes them out again: the grid and the pool hold each achievement once.
+		[Fact]
+		public void AchievementsShownAgainReuseTheirPooledListElements()
+		{
+			FrameLoop.Reset();
+			ScreenManager.ResetStaticVariables();
+			using (StandInGame game = new StandInGame())
+			{
+				GameLoader.DataManager = game.Client.MatchClient.SimDataManager = game.Client.InventoryClient.SimDataManager = game.Server.Data;
+				NotificationService.ResetStaticVariables();
+				Singleton<NotificationService>.Instance.Initialize((SettingsService)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(SettingsService)));
+				game.Client.ChallengesClient.UpdateChallengeData(StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() })).challengeResponse);
+				SpawnPool pool = new GameObject(DailyChallengesScreen.POOL).AddComponent<SpawnPool>();
+				pool.CreatePrefabPool(new PrefabPool(new GameObject(DailyChallengesScreen.LIST_ELEMENT, typeof(ChallengeListElement)).transform));
+				AchievementPanel panel = new GameObject("Achievement_Panel").AddComponent<AchievementPanel>();
+				GameObject grid = new GameObject("Grid", typeof(UIGrid), typeof(UIScrollView));
+				grid.transform.SetParent(panel.transform, false);
+				RagTag.Add(grid, "Grid");
+				panel.gameObject.AddComponent<RagTagAssembler>();
+
+				panel.Setup(null, null);
+				int shown = grid.transform.childCount;
+				Assert.NotEqual(0, shown);
+				panel.Reset();
+				panel.Setup(null, null);
+
+				Assert.Equal((shown, shown), (grid.transform.childCount, pool.Count));
 				Assert.Empty(FrameLoop.Exceptions);
 			}
 		}
