@@ -369,7 +369,7 @@ public partial class BlackcombTutorialManager : TutorialManager {
 			int maxDepth = 0;
 			foreach(UIScreen screen in screens)
 			{
-				if(screen != tutorialScreen && screen.BasePanelDepth > maxDepth)
+				if(screen != tutorialScreen && screen.MaxPanelDepth > maxDepth)
 				{
 					maxDepth = screen.MaxPanelDepth;
 				}

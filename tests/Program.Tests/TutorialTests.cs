@@ -140,5 +140,32 @@ namespace Program.Tests
 			tutorials.OnAppStateChange(AppStateName.TUTORIAL);
 			Assert.Equal(1, tutorials.ActiveTutorial.Data.Id);
 		}
+
+		// A highlight puts the tutorial's overlay above the panels of every other screen, also where a screen's panels
+		// reach above those of a screen whose panels start higher.
+		[Fact]
+		public void HighlightPutsTheTutorialOverlayAboveEveryScreensPanels()
+		{
+			PlayerPrefs.DeleteAll();
+			BlackcombTutorialManager tutorials = Launch("");
+			foreach (int[] depths in new[] { new[] { 0, 50 }, new[] { 10, 20 }, new[] { 0 } })
+			{
+				GameObject screen = new GameObject("Screen");
+				screen.transform.SetParent(ScreenManager.Instance.transform, false);
+				foreach (int depth in depths)
+				{
+					GameObject panel = new GameObject("Panel");
+					panel.transform.SetParent(screen.transform, false);
+					panel.AddComponent<UIPanel>().depth = depth;
+				}
+				if (depths.Length == 1)
+					tutorials.tutorialScreen = screen.AddComponent<TutorialScreen>();
+				else
+					screen.AddComponent<UIScreen>();
+			}
+
+			tutorials.HighlighObject(new GameObject("Target"), true, 0, 0, 0, false, true, true);
+			Assert.Equal(60, tutorials.tutorialScreen.BasePanelDepth);
+		}
 	}
 }
