@@ -121,6 +121,7 @@ public class BaseDialogCutScene : CutScene
 				currentDialogDisplayTime -= UnityEngine.Time.deltaTime;
 				yield return null;
 			}
+			shouldSkipCurrent = true;
 		}
 	}
 
