@@ -73,6 +73,7 @@ public class BattleDialogBox : MonoBehaviour
     {
         if (viewModel != null)
         {
+            characterView.gameObject.SetActive(true);
             characterView.Configure(viewModel);
             characterName.text = viewModel.Name;
         }

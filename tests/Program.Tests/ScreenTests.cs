@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Reflection;
 using TalviNia.Tags;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -35,6 +37,25 @@ namespace Program.Tests
 			ScreenManager.ResetStaticVariables();
 		}
 
+		static void Set<T>(T target, string field, object value)
+		{
+			typeof(T).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+		}
+
+		// A dialog box as its prefab would be: its text and name labels, and the speaker's view that it copies.
+		static BattleDialogBox MakeDialogBox(GameObject parent, out UILabel text)
+		{
+			GameObject go = new GameObject("DialogBox");
+			go.transform.SetParent(parent.transform, false);
+			BattleDialogBox box = go.AddComponent<BattleDialogBox>();
+			text = new GameObject("DialogLabel").AddComponent<UILabel>();
+			Set(box, "dialogLabel", text);
+			Set(box, "characterName", new GameObject("CharacterNameLabel").AddComponent<UILabel>());
+			Set(box, "characterViewPrefab", new GameObject("CharacterView").AddComponent<CharacterView>().gameObject);
+			Set(box, "characterViewContainer", go);
+			return box;
+		}
+
 		[Fact]
 		public void PushedScreenHasItsTaggedFieldsBound()
 		{
@@ -70,5 +91,30 @@ namespace Program.Tests
 			Assert.Same(below, ScreenManager.Instance.GetTopScreen());
 			Assert.Single(ScreenManager.Instance.GetScreenStack());
 		}
+
+		// A dialog that plays on by itself (a battle on autoplay): each line shows for its time, then the next; a line
+		// with a speaker after one without shows the speaker's view again.
+		[Fact]
+		public void AutoplayDialogGoesOnToItsNextLineAndShowsItsSpeaker()
+		{
+			Reset();
+			GameLoader.DataManager = StandInServer.ServerData.Load();
+			GameObject scene = new GameObject("DialogCutScene");
+			scene.SetActive(false);
+			UILabel text;
+			BattleDialogBox left = MakeDialogBox(scene, out text);
+			BaseDialogCutScene cutScene = scene.AddComponent<BaseDialogCutScene>();
+			Set(cutScene, "leftDialogBox", left);
+			Set(cutScene, "rightDialogBox", MakeDialogBox(scene, out _));
+			scene.SetActive(true);
+			var lines = new List<Dialog> { new Dialog { text = "first" }, new Dialog { text = "second", characterModel = new CharacterViewModel(30000001) } };
+			cutScene.SetCutSceneData(new BaseDialogCutScene.DialogCutSceneModel(lines, true));
+
+			cutScene.Play();
+			Assert.True(FrameLoop.RunUntil(() => text.text == "second", 150));
+			Assert.True(left.GetComponentInChildren<CharacterView>(true).gameObject.activeSelf);
+			Assert.Empty(FrameLoop.Exceptions);
+		}
+
 	}
 }
