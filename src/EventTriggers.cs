@@ -54,6 +54,8 @@ public class EventTriggers : EventTrigger
 	/// </summary>
 	public override void End()
 	{
+		EndActiveTrigger();
+		IsPlaying = false;
 		base.End();
 	}
 	

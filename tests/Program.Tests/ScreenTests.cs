@@ -116,5 +116,24 @@ namespace Program.Tests
 			Assert.Empty(FrameLoop.Exceptions);
 		}
 
+		// A group of triggers ended while its first still runs: that one ends too, and the group does not complete.
+		[Fact]
+		public void EndedTriggerGroupEndsItsRunningTriggerAndDoesNotComplete()
+		{
+			Reset();
+			EventTimedTrigger first = new GameObject("First").AddComponent<EventTimedTrigger>();
+			Set(first, "time", 1f);
+			EventTriggers group = new GameObject("Triggers").AddComponent<EventTriggers>();
+			Set(group, "triggers", new EventTrigger[] { first });
+			int completed = 0;
+			group.OnComplete += trigger => completed++;
+
+			group.Begin();
+			Assert.True(group.IsPlaying);
+			group.End();
+			FrameLoop.RunFrames(60);
+			Assert.False(group.IsPlaying);
+			Assert.Equal(0, completed);
+		}
 	}
 }
