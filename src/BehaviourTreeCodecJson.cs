@@ -226,7 +226,7 @@ public class BehaviourTreeCodecJson : BehaviourTreeGraphEditorCodec
             {
                 string nodeTypeName = node.TypeName;
 
-                System.Type nodeType = this._constructor.GetType(nodeTypeName);
+                System.Type nodeType = this._constructor.GetType(nodeTypeName) ?? typeof(PlaceholderNode);
                 
                 BehaviourTreeNode behaviourTreeNode = Activator.CreateInstance(nodeType) as BehaviourTreeNode;
                 graphNodeFix[node.Id] = behaviourTreeNode;

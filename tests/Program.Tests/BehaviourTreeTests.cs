@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using BTree;
+using BTree.json;
+using JsonFx.Json;
 using Xunit;
 
 namespace Program.Tests
@@ -69,6 +71,17 @@ namespace Program.Tests
 			tree.SetBlackboardEntry(done, false);
 			Assert.Equal(BehaviourTree.STATUS.STATE_FAILED, tree.Tick());
 			Assert.False(tree.GetBlackboardValue<bool>(done));
+		}
+
+		// A node whose type the game does not know becomes a placeholder, which fails, in a tree made from JSON.
+		[Fact]
+		public void JsonTreeWithANodeOfAnUnknownTypeHasAPlaceholderInItsPlace()
+		{
+			GraphData resource = new JsonReader("{\"RootId\":0,\"Nodes\":[{\"Id\":0,\"TypeName\":\"NoSuchNode\"}]}").Deserialize<GraphData>();
+			BehaviourTree tree = new BehaviourTreeCodecJson().CreateBehaviourTree(resource, false);
+
+			Assert.IsType<PlaceholderNode>(tree.Root);
+			Assert.Equal(BehaviourTree.STATUS.STATE_FAILED, tree.Tick());
 		}
 		// An outer tree (JSON) whose only node runs the tree "inner" (XML) of the collection on the outer blackboard.
 		const string OuterJson =
