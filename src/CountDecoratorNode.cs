@@ -25,6 +25,7 @@ public class CountDecoratorNode: DecoratorNode
 			if (++_currentCount < m_Threshold)
 				return STATUS.STATE_RUNNING;
 												
+			_currentCount = 0;
 			// return decorated node status
 			return status;
 		}

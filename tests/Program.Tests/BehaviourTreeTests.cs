@@ -71,6 +71,10 @@ namespace Program.Tests
 			tree.SetBlackboardEntry(done, false);
 			Assert.Equal(BehaviourTree.STATUS.STATE_FAILED, tree.Tick());
 			Assert.False(tree.GetBlackboardValue<bool>(done));
+
+			// Set back, the count decorator counts its child's three completions from the start again.
+			tree.SetBlackboardEntryByType(lives, 3);
+			Assert.Equal(BehaviourTree.STATUS.STATE_RUNNING, tree.Tick());
 		}
 
 		// A node whose type the game does not know becomes a placeholder, which fails, in a tree made from JSON.
