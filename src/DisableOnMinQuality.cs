@@ -9,7 +9,7 @@ public class DisableOnMinQuality : MonoBehaviour
     private void OnEnable()
     {
         bool found = false;
-        for (int i = 0; i < QualitySettings.names.Length; i++)
+        for (int i = QualitySettings.names.Length - 1; i >= 0; i--)
         {
             if (QualitySettings.names[i] == minQualityLevel)
             {

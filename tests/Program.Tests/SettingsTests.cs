@@ -198,5 +198,20 @@ namespace Program.Tests
 			string log = StartRun.Play(data, "wait 5;tap Close_Btn;wait 3;tap Close_Btn;wait 3;tap claimBtn;wait 3;tap Ok_Btn;wait 3;show;tap Button2;wait 2;show");
 			StartRun.Shows(log, "[show] stack: HomeScreen > blackcomb_screen_rate_game", "label Button2Label: Rate now", "Application.OpenURL: market://", "[show] stack: HomeScreen\n");
 		}
+
+		// An object kept from low quality hides where the device's quality level is at or below its level, and shows above it.
+		[Fact]
+		public void ObjectOffAtMinQualityHidesAtOrBelowItsLevel()
+		{
+			string current = QualitySettings.names[QualitySettings.GetQualityLevel()];
+			foreach (string level in new[] { current, QualitySettings.names[0] })
+			{
+				GameObject effect = new GameObject("effect");
+				effect.SetActive(false);
+				effect.AddComponent<DisableOnMinQuality>().minQualityLevel = level;
+				effect.SetActive(true);
+				Assert.Equal(level != current, effect.activeSelf);
+			}
+		}
 	}
 }
