@@ -47,7 +47,7 @@ public class FindGenericRagTagInGameObjectNode : BehaviourTreeNode
 
     public static GameObject FindRagTagInObjectHeirarchy(GameObject sourceObj, string tag, int ragTagSequence = 0)
     {
-        if (String.IsNullOrEmpty(tag))
+        if (String.IsNullOrEmpty(tag) || sourceObj == null)
         {
             return null;
         }

@@ -87,6 +87,19 @@ namespace Program.Tests
 			Assert.IsType<PlaceholderNode>(tree.Root);
 			Assert.Equal(BehaviourTree.STATUS.STATE_FAILED, tree.Tick());
 		}
+
+		// A tag search whose source entry holds no object finds nothing: it waits, or fails where told to.
+		[Fact]
+		public void RagTagSearchWithoutASourceObjectReportsNotFound()
+		{
+			FindGenericRagTagInGameObjectNode find = new FindGenericRagTagInGameObjectNode { m_GameObjectTag = "Start_Btn" };
+			BehaviourTree tree = new BehaviourTree { Root = find };
+
+			Assert.Equal(BehaviourTree.STATUS.STATE_RUNNING, tree.Tick());
+			find.m_WaitUntilNotFound = false;
+			find.m_FailOnNotFound = true;
+			Assert.Equal(BehaviourTree.STATUS.STATE_FAILED, tree.Tick());
+		}
 		// An outer tree (JSON) whose only node runs the tree "inner" (XML) of the collection on the outer blackboard.
 		const string OuterJson =
 			"{\"RootId\":0," +
