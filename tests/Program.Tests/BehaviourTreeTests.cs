@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using BTree;
+using BTree.json;
+using JsonFx.Json;
 using Xunit;
 
 namespace Program.Tests
@@ -69,6 +71,34 @@ namespace Program.Tests
 			tree.SetBlackboardEntry(done, false);
 			Assert.Equal(BehaviourTree.STATUS.STATE_FAILED, tree.Tick());
 			Assert.False(tree.GetBlackboardValue<bool>(done));
+
+			// Set back, the count decorator counts its child's three completions from the start again.
+			tree.SetBlackboardEntryByType(lives, 3);
+			Assert.Equal(BehaviourTree.STATUS.STATE_RUNNING, tree.Tick());
+		}
+
+		// A node whose type the game does not know becomes a placeholder, which fails, in a tree made from JSON.
+		[Fact]
+		public void JsonTreeWithANodeOfAnUnknownTypeHasAPlaceholderInItsPlace()
+		{
+			GraphData resource = new JsonReader("{\"RootId\":0,\"Nodes\":[{\"Id\":0,\"TypeName\":\"NoSuchNode\"}]}").Deserialize<GraphData>();
+			BehaviourTree tree = new BehaviourTreeCodecJson().CreateBehaviourTree(resource, false);
+
+			Assert.IsType<PlaceholderNode>(tree.Root);
+			Assert.Equal(BehaviourTree.STATUS.STATE_FAILED, tree.Tick());
+		}
+
+		// A tag search whose source entry holds no object finds nothing: it waits, or fails where told to.
+		[Fact]
+		public void RagTagSearchWithoutASourceObjectReportsNotFound()
+		{
+			FindGenericRagTagInGameObjectNode find = new FindGenericRagTagInGameObjectNode { m_GameObjectTag = "Start_Btn" };
+			BehaviourTree tree = new BehaviourTree { Root = find };
+
+			Assert.Equal(BehaviourTree.STATUS.STATE_RUNNING, tree.Tick());
+			find.m_WaitUntilNotFound = false;
+			find.m_FailOnNotFound = true;
+			Assert.Equal(BehaviourTree.STATUS.STATE_FAILED, tree.Tick());
 		}
 		// An outer tree (JSON) whose only node runs the tree "inner" (XML) of the collection on the outer blackboard.
 		const string OuterJson =
