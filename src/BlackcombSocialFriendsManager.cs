@@ -663,7 +663,7 @@ public class BlackcombSocialFriendsManager : Singleton<BlackcombSocialFriendsMan
             if (!meta.TryGetValue(BlackcombCommonConstants.META_LEVEL_KEY, out level)) { continue; }
             int minLevel = (int)playerDTO.level - GlobalVars.RecommendedLevelLimit;
             int maxLevel = (int)playerDTO.level + GlobalVars.RecommendedLevelLimit;
-            if (!Enumerable.Range(minLevel, Math.Max(0, maxLevel - minLevel + 1)).Contains(Convert.ToInt32(level))) { continue; }
+            if (!Enumerable.Range(minLevel, Math.Max(0, maxLevel - minLevel + 1)).Contains(Convert.ToInt32(level))) { playerDidntShowCharacter.Remove(userInfo); continue; }
             int trooperCharItemDefId = (int)RemoteInventoryTools.GetRepCharItemDataProvider(userInfo).ItemDef_Id;
             SimCharacterDefinition trooperCharDefinition = GameLoader.DataManager.GetTunableObjectOfType(SimDataTypes.Characters, trooperCharItemDefId) as SimCharacterDefinition;
 

@@ -74,10 +74,11 @@ namespace Program.Tests
 				Assert.Equal(1, game.Client.PlayerClient.Player.trooperDeletes);
 				Assert.Equal("2002", game.Server.Relations.Single().dest_user.id);
 
-				// Recommended: the users who played lately and are no troopers.
+				// Recommended: the users who played lately, are no troopers and are within the level limit of the player's level.
 				friends.RecommendFriendsFromLeaderboard();
 				StandInGame.RunUntil(() => friends.GetRecommendedFriends().Length > 0);
-				Assert.Equal(game.Server.Rivals.Select(r => r.UserId.ToString()).Where(id => id != "2002"), friends.GetRecommendedFriends().Select(u => u.id).OrderBy(id => id));
+				Assert.Equal(game.Server.Rivals.Where(r => r.UserId != 2002 && System.Math.Abs(r.Level - game.Server.Player.Level) <= Lornetro.GlobalVars.RecommendedLevelLimit).Select(r => r.UserId.ToString()),
+					friends.GetRecommendedFriends().Select(u => u.id).OrderBy(id => id));
 				bool searched = false;
 				friends.onSearchComplete += () => searched = true;
 				friends.SearchFriendByText(game.Server.Rivals[3].Name);
