@@ -125,7 +125,7 @@ public class BlackcombFriendsListScreen : RagTagScreen
 			OnTrooperButtonClick();
 		
 		SetTrooperCounters();
-		myTrooperToggle.value = true;
+		(findTrooperPanel.activeSelf ? findTrooperToggle : myTrooperToggle).value = true;
 		
 		//Close LoadingScreen if its left open
 		if(ScreenManager.Instance.GetScreenOverlay<LoadingScreen>() != null)
