@@ -126,7 +126,7 @@ public class EventRewardCalendarScreen : BlackcombScreen, IPopUpManager
     {
         bool available = SpecialOffersManager.Instance.EventRewardManager.IsRewardAvailableForClaim(type);
 
-        claimBtn.onClick.Add(new EventDelegate(this.OnButtonClick));
+        EventDelegate.Add(claimBtn.onClick, this.OnButtonClick);
         btnLabel.text = LocManager.Instance.GetLocString(available ? AuthenticatePhotonClientResponse.StopAllConnections("ᶟᶈᶅᶙᶖᶛᶓᶗ", 7642) : StringConstants.LOC_OK);
         btnIdleFx.SetActive(available);
     }
