@@ -86,7 +86,7 @@ public class CharacterSlot: MonoBehaviour {
 
     public void ResetSlot(bool showKickers) {
         if (IsDisplayingChar) {
-            Destroy(charView.gameObject);
+            PathologicalGames.PoolManager.Pools["Ui"].Despawn(charView);
             eddieSprite.SetActive(true);
 
             if (!SacrificeManager.Instance.IsSacrificeInProgress && showKickers) {

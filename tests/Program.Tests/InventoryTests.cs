@@ -154,5 +154,43 @@ namespace Program.Tests
 				Assert.Equal(items.GetItemDefQuantity(Gold), game.Server.Player.Items.Find(i => i.itemDef_id == Gold).quantity);
 			}
 		}
+
+		// A sacrifice slot (the inventory's sacrifice) that is emptied gives its character's view back to the UI pool,
+		// which shows the next character chosen in the same view.
+		[Fact]
+		public void EmptiedSacrificeSlotGivesItsCharacterViewBackToThePoolForTheNext()
+		{
+			System.Func<string, System.Type, UnityEngine.Object> unlisted = UnityEngine.StandIn.Assets.Unlisted;
+			System.Reflection.MethodInfo startsPrefab = typeof(Start.BootScene).GetMethod("Unlisted", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+			using (StandInGame game = new StandInGame())
+			{
+				try
+				{
+					ItemTxClient items = Started(game);
+					GameLoader.DataManager = game.Server.Data;
+					// The asset loading as GameLoader starts it, and the prefabs as the start makes them.
+					Lornetro.BlackLoadingAirLocks.Instance.Initialize();
+					Lornetro.BlackLoadingAirLocks.Instance.SwitchToFrontEndInitial();
+					UnityEngine.StandIn.Assets.Unlisted = (path, type) => (UnityEngine.Object)startsPrefab.Invoke(null, new object[] { path, type });
+					CharacterSlot slot = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load<UnityEngine.GameObject>("CharacterSlot")).GetComponent<CharacterSlot>();
+					PathologicalGames.SpawnPool pool = PathologicalGames.PoolManager.Pools["Ui"];
+					int spawned = pool.Count;
+
+					slot.Model = new PlayerCharacterViewModel(new blackcomb.common.ItemInstanceWrapper(items.GetFirstItemInstanceFromItemDefId(RabbitId)));
+					UnityEngine.Transform rabbitView = pool[spawned];
+					slot.Reset();
+					UnityEngine.StandIn.FrameLoop.Step();
+					slot.Model = new PlayerCharacterViewModel(new blackcomb.common.ItemInstanceWrapper(items.GetFirstItemInstanceFromItemDefId(SimDataDefinition.characterBaseValue + 4)));
+
+					Assert.Equal(spawned + 1, pool.Count);
+					Assert.Same(rabbitView, pool[spawned]);
+					Assert.Same(slot.transform, rabbitView.parent);
+				}
+				finally
+				{
+					UnityEngine.StandIn.Assets.Unlisted = unlisted;
+				}
+			}
+		}
 	}
 }
