@@ -135,9 +135,9 @@ public class DailyPanel : MonoBehaviour
     {
         if (grid.transform.childCount > 0)
         {
-            foreach (Transform child in grid.transform)
+            foreach (Transform child in grid.GetChildList())
             {
-                UnityEngine.Object.Destroy(child.gameObject);
+                PoolManager.Pools[DailyChallengesScreen.POOL].Despawn(child);
             }
         }
     }

@@ -141,9 +141,9 @@ public class MissionPanel : MonoBehaviour
 	{
 		if (grid != null)
 		{
-			foreach (Transform child in grid.transform)
+			foreach (Transform child in grid.GetChildList())
 			{
-				UnityEngine.Object.Destroy(child.gameObject);
+				PoolManager.Pools[DailyChallengesScreen.POOL].Despawn(child);
 			}
 		}
 	}
