@@ -26,7 +26,7 @@ public class SimAllyPassiveAggressionBehaviour : SimPassiveBehaviour
 		SimPlayerChallenger sourceChallenger = simManager.GetPlayerChallengerByFaction(sourceAgent.faction);
 
 		sourceChallenger.RemoveTeamPassiveEffects(effectPriority);
-		sourceChallenger.SilenceAugments(false);
+		sourceChallenger.SilenceAugments(true);
 		base.OnInvoke(simManager);
 	}
 

@@ -143,6 +143,21 @@ namespace Program.Tests
 			Assert.True(team.specialPoints < GlobalVars.SpecialMaxValue / 10);
 		}
 
+		// An agent's passive aggression silences its team's talisman augments as it is invoked, until it expires.
+		[Fact]
+		public void PassiveAggressionSilencesTheTeamsAugmentsUntilItExpires()
+		{
+			OneOnOne battle = new OneOnOne(OneOnOne.GruntId);
+			SimPlayerAgent hero = battle.sim.GetLocalPlayerChallenger().playerAgents[0];
+			SimAllyPassiveAggressionBehaviour aggression = new SimAllyPassiveAggressionBehaviour();
+			aggression.instance.selfId = hero.GetObjectId();
+
+			aggression.OnInvoke(battle.sim);
+			Assert.True(hero.isSilencedAugments);
+			aggression.OnExpire(battle.sim);
+			Assert.False(hero.isSilencedAugments);
+		}
+
 		// The pause popup's exit on the player's own turn, where the sim waits for the player's action.
 		[Fact]
 		public void QuittingOnThePlayersTurnEndsTheBattleAsALoss()
