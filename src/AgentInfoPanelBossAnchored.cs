@@ -122,6 +122,9 @@ public class AgentInfoPanelBossAnchored : MonoBehaviour, IAgentInfoPanel
 
     private void UpdateBars()
     {
+        if (this.simAgent == null)
+            return;
+
         // health
         UpdateHealthBar(Mathf.Clamp01((float)Mathf.Clamp(this.simAgent.CurrentHealthPoints, 0, this.simAgent.maxHP) / (float)this.simAgent.maxHP));
     }

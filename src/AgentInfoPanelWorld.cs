@@ -114,6 +114,8 @@ public class AgentInfoPanelWorld : MonoBehaviour, IAgentInfoPanel {
   }
 
   private void UpdateBars() {
+    if(simAgent == null)
+      return;
     UpdateHealthBar(Mathf.Clamp01((float)Mathf.Clamp(simAgent.CurrentHealthPoints, 0, simAgent.maxHP) / (float)simAgent.maxHP));
   }
 
