@@ -28,6 +28,7 @@ public class AgentInfoPanelWorld : MonoBehaviour, IAgentInfoPanel {
 
   Dictionary<long, List<StatusIndicator>> statusIndicators = new Dictionary<long, List<StatusIndicator>>();
   UIWidget[] widgets;
+  Dictionary<UIWidget, int> baseDepths = new Dictionary<UIWidget, int>();
 
 
   public int AgentObjectId { get { return simAgent != null ? simAgent.GetObjectId() : 0; } }
@@ -192,7 +193,10 @@ public class AgentInfoPanelWorld : MonoBehaviour, IAgentInfoPanel {
 
   private void SetDepths(int zPosition) {
     for (int i = 0; i < widgets.Length; i++){
-        widgets[i].depth -= zPosition;
+        if(!baseDepths.ContainsKey(widgets[i])){
+          baseDepths.Add(widgets[i], widgets[i].depth);
+        }
+        widgets[i].depth = baseDepths[widgets[i]] - zPosition;
     }
   }
 

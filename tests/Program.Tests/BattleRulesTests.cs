@@ -15,6 +15,9 @@ using online.client.bootstrap;
 using online.common.services.itemtx;
 using online.common.services.matches;
 using StandInServer;
+using TalviNia.Tags;
+using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace Program.Tests
@@ -156,6 +159,42 @@ namespace Program.Tests
 			Assert.True(hero.isSilencedAugments);
 			aggression.OnExpire(battle.sim);
 			Assert.False(hero.isSilencedAugments);
+		}
+
+		static T Part<T>(GameObject panel, string tag) where T : Component
+		{
+			GameObject part = new GameObject(tag);
+			part.transform.SetParent(panel.transform, false);
+			RagTag.Add(part, tag);
+			return part.AddComponent<T>();
+		}
+
+		// An agent's info panels as their prefabs would be: they take updates before an agent is set, and a world panel
+		// shown again for its agent (as the HUD shows a hidden bar) keeps its parts' depths, less the agent's depth once.
+		[Fact]
+		public void InfoPanelsTakeUpdatesBeforeTheirAgentAndKeepTheirDepthsWhenShownAgain()
+		{
+			FrameLoop.Reset();
+			new GameObject("AgentInfoPanelBossAnchored").AddComponent<AgentInfoPanelBossAnchored>().EnableUpdates(true);
+			GameObject panelObject = new GameObject("AgentInfoPanelWorld");
+			foreach (string bar in new[] { "Bar_Health", "Bar_Shield_Full", "Bar_Shield_Segment" })
+				Part<UIProgressBar>(panelObject, bar).backgroundWidget = Part<UISprite>(panelObject, bar + "_Background");
+			Part<Transform>(panelObject, "HealthBar_Container");
+			UILabel level = Part<UILabel>(panelObject, "Character_Level_Lbl");
+			AgentInfoPanelWorld panel = panelObject.AddComponent<AgentInfoPanelWorld>();
+			RagTagCollection.BindAll(panelObject);
+			panel.UpdatePanel();
+
+			OneOnOne battle = new OneOnOne(OneOnOne.GruntId);
+			GameObject model = new GameObject("Hero");
+			model.transform.position = new Vector3(0f, 0f, 5f);
+			model.AddComponent<AnimBoneCache>();
+			VisualPlayerAgent agent = model.AddComponent<VisualPlayerAgent>();
+			agent.simObject = battle.sim.GetLocalPlayerChallenger().playerAgents[0];
+			agent.Initialize().MoveNext();
+			panel.Initialize(agent);
+			panel.SetActive(agent);
+			Assert.Equal(-5, level.depth);
 		}
 
 		// The pause popup's exit on the player's own turn, where the sim waits for the player's action.
