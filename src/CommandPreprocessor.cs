@@ -35,6 +35,7 @@ public class CommandPreprocessor : MonoBehaviour
         else if (command.CommandType == (int)SimCommand.Type.USE_ABILITY)
         {
             synchro.AddCommand(command);
+            bufferedCommandList.Remove(command);
         }
         else if (command.CommandType == (int)SimCommand.Type.BATTLE_INPUT)
         {

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Lornetro;
+using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace Program.Tests
@@ -106,6 +108,33 @@ namespace Program.Tests
 			Assert.Equal(0, off.iData[0]);
 		}
 	
+		// The HUD's switch goes through the game's command preprocessor: turned off while autoplay plays, the command goes
+		// to the sim at once, and the player's next action, which ticks the sim, goes alone: the switch is not sent (to the
+		// match's command log, to a real-time room) a second time.
+		[Fact]
+		public void AutoplayTurnedOffFromTheHudIsSentOnce()
+		{
+			FrameLoop.Reset();
+			OneOnOne battle = new OneOnOne(OneOnOne.BossId, Archetype(), Trees());
+			SimPlayerAgent boss = battle.sim.GetLivingCharactersOfFaction(FactionType.Team2)[0];
+			battle.synchro.AddCommand(new SimCommandAutoplaySelectTarget(boss.GetObjectId()));
+			battle.synchro.AddCommand(new SimCommandAutoplay(true));
+			battle.sim.Tick();
+			BlackUnitySim unitySim = new GameObject("BlackUnitySim").AddComponent<BlackUnitySim>();
+			typeof(BlackUnitySim).GetProperty("SimManager").SetValue(unitySim, battle.sim);
+			CommandPreprocessor commands = unitySim.gameObject.AddComponent<CommandPreprocessor>();
+			commands.Initialize(unitySim, battle.synchro);
+
+			commands.InsertCommand(new SimCommandAutoplay(false));
+			Run(battle, () => battle.Referee.IsWaitingForActions);
+			SimPlayerAgent hero = battle.sim.GetLocalPlayerChallenger().playerAgents[0];
+			commands.InsertCommand(new SimCommandChooseAction(hero.GetObjectId(), boss.GetObjectId(), OneOnOne.AttackId));
+			FrameLoop.RunFrames(2);
+
+			Assert.IsType<SimCommandChooseAction>(Assert.Single(battle.synchro.FetchCommands()));
+			Assert.Empty(FrameLoop.Exceptions);
+		}
+
 		[Fact]
 		public void AutoplaySpendsTheTeamsEnergyOnTheEnergyAttackOnceItCanPay()
 		{
