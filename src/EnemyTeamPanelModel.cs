@@ -83,7 +83,7 @@ partial class EnemyTeamPanelModel : TeamPanel.IModel
                 {
                     teamSelectionScreen.SetBossMarker(panel, slotIndex);
                 }
-                else
+                else if (slotIndex == 0) // the first slot clears the marker of the battle shown before; later ones keep a boss's
                 {
                     teamSelectionScreen.ResetBossMarker();
                 }

@@ -1,9 +1,13 @@
 using System;
 using System.IO;
+using System.Reflection;
 using blackcomb.client.services;
 using blackcomb.common.services.quest;
+using Lornetro;
 using online.common;
 using StandInServer;
+using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace Program.Tests
@@ -70,6 +74,30 @@ namespace Program.Tests
 		{
 			string log = StartRun.Play(StartRun.PlayerPastTheTutorial(), Home + FirstQuestWon + "tap Continue_Btn;wait 10;show");
 			StartRun.Shows(log, "POST /blackcomb-backend-service/blackcombMatchEnd", "[show] stack: WorldScreen", "label Progress_Label: 1 / 12");
+		}
+
+		// The team selection's enemy side of the third quest: the boss, sorted first, keeps its marker though an enemy follows.
+		[Fact]
+		public void TheBossKeepsItsMarkerOnTheEnemySideOfTheTeamSelection()
+		{
+			FrameLoop.Reset();
+			GameLoader.DataManager = ServerData.Load();
+			GameObject screenObject = new GameObject("TeamSelectionScreen");
+			screenObject.SetActive(false);
+			TeamSelectionScreen screen = screenObject.AddComponent<TeamSelectionScreen>();
+			GameObject marker = new GameObject("Boss_Marker");
+			marker.SetActive(false);
+			typeof(TeamSelectionScreen).GetField("bossMarker", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screen, marker);
+			TeamPanel panel = new GameObject("EnemyTeamPanel").AddComponent<TeamPanel>();
+			for (int i = 0; i < 3; i++)
+				new GameObject("TeamSlot" + i).AddComponent<TeamSlot>().transform.SetParent(panel.transform, false);
+
+			SimQuestDefinition quest = (SimQuestDefinition)GameLoader.DataManager.GetTunableObjectOfType(SimDataTypes.Quest, Untouched);
+			TeamPanel.IModel enemies = (TeamPanel.IModel)Activator.CreateInstance(typeof(TeamPanel).Assembly.GetType("EnemyTeamPanelModel"), quest, screen);
+			enemies.LoadCharactersData(panel);
+
+			Assert.True(marker.activeSelf);
+			Assert.Same(panel.TeamSlots[0].transform, marker.transform.parent);
 		}
 
 		[Fact]
