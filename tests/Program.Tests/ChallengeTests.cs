@@ -28,6 +28,15 @@ namespace Program.Tests
 {
 	public class ChallengeTests
 	{
+		// The game's data where the clients and the challenges screen read it, and the start call's answer.
+		static BlackcombStartResponse Started(StandInGame game)
+		{
+			GameLoader.DataManager = game.Client.MatchClient.SimDataManager = game.Client.InventoryClient.SimDataManager = game.Server.Data;
+			NotificationService.ResetStaticVariables();
+			Singleton<NotificationService>.Instance.Initialize((SettingsService)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(SettingsService)));
+			return StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
+		}
+
 		static void EndAMatch(OnlineSession session)
 		{
 			session.Client.APVPClient.SimDataManager = new Lornetro.SimDataManager();
@@ -151,10 +160,7 @@ namespace Program.Tests
 			ScreenManager.ResetStaticVariables();
 			using (StandInGame game = new StandInGame())
 			{
-				GameLoader.DataManager = game.Client.MatchClient.SimDataManager = game.Client.InventoryClient.SimDataManager = game.Server.Data;
-				NotificationService.ResetStaticVariables();
-				Singleton<NotificationService>.Instance.Initialize((SettingsService)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(SettingsService)));
-				game.Client.ChallengesClient.UpdateChallengeData(StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() })).challengeResponse);
+				game.Client.ChallengesClient.UpdateChallengeData(Started(game).challengeResponse);
 				SpawnPool pool = new GameObject(DailyChallengesScreen.POOL).AddComponent<SpawnPool>();
 				pool.CreatePrefabPool(new PrefabPool(new GameObject(DailyChallengesScreen.LIST_ELEMENT, typeof(ChallengeListElement)).transform));
 				AchievementPanel panel = new GameObject("Achievement_Panel").AddComponent<AchievementPanel>();
@@ -183,10 +189,7 @@ namespace Program.Tests
 			ScreenManager.ResetStaticVariables();
 			using (StandInGame game = new StandInGame())
 			{
-				GameLoader.DataManager = game.Client.MatchClient.SimDataManager = game.Client.InventoryClient.SimDataManager = game.Server.Data;
-				NotificationService.ResetStaticVariables();
-				Singleton<NotificationService>.Instance.Initialize((SettingsService)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(SettingsService)));
-				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
+				BlackcombStartResponse start = Started(game);
 				game.Client.ItemTxClient.CacheItemTxData(start.startItemTxResponse);
 				game.Client.PlayerClient.Update(start.player);
 				game.Client.ChallengesClient.UpdateChallengeData(start.challengeResponse);
