@@ -26,7 +26,7 @@ namespace GARLETOR
             if (particleSystemOwner != null)
             {
                 var emitter = particleSystemOwner.emission;
-                emitter.enabled = false;
+                emitter.enabled = true;
             }
         }
 

@@ -135,5 +135,27 @@ namespace Program.Tests
 			Assert.False(group.IsPlaying);
 			Assert.Equal(0, completed);
 		}
+
+		// A character's effect started by its animation emits its particles, and stops at its end.
+		[Fact]
+		public void CharacterEffectStartsAndStopsItsParticles()
+		{
+			Reset();
+			GameObject model = new GameObject("Model");
+			model.AddComponent<VisualObject>();
+			CharacterAnimEventReceiver receiver = model.AddComponent<CharacterAnimEventReceiver>();
+			GameObject effect = new GameObject("Effect");
+			effect.transform.SetParent(model.transform, false);
+			ParticleSystem particles = effect.AddComponent<ParticleSystem>();
+			effect.AddComponent<GARLETOR.VFXParticleEventListener>();
+			FrameLoop.RunFrames(1);
+			Assert.False(particles.emission.enabled);
+
+			receiver.StartEffect("");
+			Assert.True(particles.emission.enabled);
+			receiver.StopEffect("");
+			Assert.False(particles.emission.enabled);
+		}
+
 	}
 }
