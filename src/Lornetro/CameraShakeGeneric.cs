@@ -142,7 +142,7 @@ public class CameraShakeGeneric : MonoBehaviour
 			randomInsideSphere.y *= constraintPercent.y;
 			randomInsideSphere.z *= constraintPercent.z;
 
-			transform.localPosition += randomInsideSphere;
+			transform.localPosition = ( currentTime > 0 ? transform.localPosition : origPosition ) + randomInsideSphere;
 		}
 	}
 }

@@ -157,5 +157,25 @@ namespace Program.Tests
 			Assert.False(particles.emission.enabled);
 		}
 
+		// A continuous shake jitters the camera around its place, frame after frame, and ends back there.
+		[Fact]
+		public void ContinuousCameraShakeStaysAroundItsPlace()
+		{
+			Reset();
+			GameObject camera = new GameObject("Camera");
+			Vector3 place = new Vector3(0f, 2f, -10f);
+			camera.transform.localPosition = place;
+			Lornetro.CameraShakeGeneric shake = camera.AddComponent<Lornetro.CameraShakeGeneric>();
+
+			shake.ActivateContinuous(0.5f);
+			for (int i = 0; i < 60; i++)
+			{
+				FrameLoop.RunFrames(1);
+				Assert.True(Vector3.Distance(place, camera.transform.localPosition) <= 0.501f);
+			}
+			shake.Reset();
+			Assert.Equal(place, camera.transform.localPosition);
+		}
+
 	}
 }
