@@ -85,7 +85,7 @@ namespace Lornetro
                     for (int slot = 0; slot < renderer.materials.Length; ++slot)
                     {
                         renderer.materials[slot].shader = shader;
-                        shaderManager.UpdateExternalMaterial(renderer.material);
+                        shaderManager.UpdateExternalMaterial(renderer.materials[slot]);
                     }
                 }
             }

@@ -177,5 +177,39 @@ namespace Program.Tests
 			Assert.Equal(place, camera.transform.localPosition);
 		}
 
+		// A swap of a model's shader in battle hands each of its renderer's materials to the arena's shader manager.
+		[Fact]
+		public void ShaderSwapUpdatesEveryMaterialSlotOfTheModel()
+		{
+			Reset();
+			BattleArena arena = new GameObject("Arena").AddComponent<BattleArena>();
+			arena.activeShaderManager = arena.gameObject.AddComponent<BlackShaderManager>();
+			arena.activeShaderManager.wildCard = "Swapped";
+			arena.activeShaderManager.customParameters.Add(new RalneRio.MaterialParameter { name = "_Tint", type = RalneRio.MaterialParameter.ParameterType.Float, floatValue = 0.5f });
+			ScenarioManager scenario = arena.gameObject.AddComponent<ScenarioManager>();
+			typeof(ScenarioManager).GetProperty("CurrentBattleArena").SetValue(scenario, arena);
+			ServiceLocator.Unregister<ScenarioManager>();
+			ServiceLocator.Register(scenario);
+			try
+			{
+				GameObject model = new GameObject("Model");
+				Shader outline = Shader.Find("OutlineTintHB");
+				MeshRenderer renderer = model.AddComponent<MeshRenderer>();
+				renderer.sharedMaterials = new[] { new Material(outline), new Material(outline) };
+				Lornetro.ShaderSwap swap = model.AddComponent<Lornetro.ShaderSwap>();
+				swap.material = new Material(Shader.Find("SwappedTint"));
+				FrameLoop.RunFrames(1);
+
+				foreach (Material material in renderer.materials)
+				{
+					Assert.Equal("SwappedTint", material.shader.name);
+					Assert.True(material.HasProperty("_Tint"));
+				}
+			}
+			finally
+			{
+				ServiceLocator.Unregister<ScenarioManager>();
+			}
+		}
 	}
 }
