@@ -179,7 +179,7 @@ namespace Lornetro
 			var agent = simManager.GetAgentByID(targetId);
 			var player = simManager.GetPlayerChallengerByFaction(agent.faction, false);
 
-			var reference = currentAmount ? player.specialPoints : GlobalVars.EnergyMaxValue;
+			var reference = currentAmount ? player.energyPoints : GlobalVars.EnergyMaxValue;
 			var val = amountFlat + reference * amountPerc / 100;
 
 			var sign = val < 0 ? -1 : 1;

@@ -144,6 +144,12 @@ namespace Program.Tests
 			battle.PlayOut(until: heroActed(2), heroAction: OneOnOne.FinisherId);
 			Assert.False(team.IsSpecialFull());
 			Assert.True(team.specialPoints < GlobalVars.SpecialMaxValue / 10);
+
+			// A share of the current energy (as a convert effect takes it) is a share of the energy, not of the special bar.
+			team.SetEnergy(4);
+			team.SetSpecialPoints(GlobalVars.SpecialMaxValue);
+			Assert.Equal(-2, SimBaseStatUtils.ApplyEnergy(battle.sim, hero.GetObjectId(), hero.GetObjectId(), GlobalVars.InteractionOK, 0, -50));
+			Assert.Equal(2, team.energyPoints);
 		}
 
 		// An agent's passive aggression silences its team's talisman augments as it is invoked, until it expires.
