@@ -1133,9 +1133,11 @@ namespace Lornetro
 
         public void ForceExpireActions(BlackSimManager simManager)
         {
-            for (int i = 0; i < activeActions.Count; ++i)
+            List<SimActionBehaviour> setActions = new List<SimActionBehaviour>(activeActions);
+
+            for (int i = 0; i < setActions.Count; ++i)
             {
-                RemoveAction(simManager, activeActions[i]);
+                RemoveAction(simManager, setActions[i]);
             }
         }
 

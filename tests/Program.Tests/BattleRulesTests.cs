@@ -167,6 +167,25 @@ namespace Program.Tests
 			Assert.False(hero.isSilencedAugments);
 		}
 
+		// An agent reset (as each wave begins) expires every action it still has active, not every other one.
+		[Fact]
+		public void ResettingAnAgentExpiresAllItsActions()
+		{
+			OneOnOne battle = new OneOnOne(OneOnOne.GruntId);
+			SimPlayerAgent hero = battle.sim.GetLocalPlayerChallenger().playerAgents[0];
+			int enemyId = battle.sim.GetLivingCharactersOfFaction(FactionType.Team2)[0].GetObjectId();
+			foreach (int actionId in new[] { OneOnOne.AttackId, OneOnOne.BlastId })
+			{
+				SimActionBehaviour action = battle.sim.CreateActionBehaviour(actionId);
+				action.Initialize(battle.sim, hero.GetObjectId(), enemyId);
+				hero.behaviourComponent.AddAction(action);
+			}
+
+			hero.ResetAgent(battle.sim, false);
+			Assert.False(hero.behaviourComponent.HasAction(OneOnOne.AttackId));
+			Assert.False(hero.behaviourComponent.HasAction(OneOnOne.BlastId));
+		}
+
 		static T Part<T>(GameObject panel, string tag) where T : Component
 		{
 			GameObject part = new GameObject(tag);
