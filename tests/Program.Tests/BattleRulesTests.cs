@@ -144,6 +144,12 @@ namespace Program.Tests
 			battle.PlayOut(until: heroActed(2), heroAction: OneOnOne.FinisherId);
 			Assert.False(team.IsSpecialFull());
 			Assert.True(team.specialPoints < GlobalVars.SpecialMaxValue / 10);
+
+			// A share of the current energy (as a convert effect takes it) is a share of the energy, not of the special bar.
+			team.SetEnergy(4);
+			team.SetSpecialPoints(GlobalVars.SpecialMaxValue);
+			Assert.Equal(-2, SimBaseStatUtils.ApplyEnergy(battle.sim, hero.GetObjectId(), hero.GetObjectId(), GlobalVars.InteractionOK, 0, -50));
+			Assert.Equal(2, team.energyPoints);
 		}
 
 		// An agent's passive aggression silences its team's talisman augments as it is invoked, until it expires.
@@ -159,6 +165,25 @@ namespace Program.Tests
 			Assert.True(hero.isSilencedAugments);
 			aggression.OnExpire(battle.sim);
 			Assert.False(hero.isSilencedAugments);
+		}
+
+		// An agent reset (as each wave begins) expires every action it still has active, not every other one.
+		[Fact]
+		public void ResettingAnAgentExpiresAllItsActions()
+		{
+			OneOnOne battle = new OneOnOne(OneOnOne.GruntId);
+			SimPlayerAgent hero = battle.sim.GetLocalPlayerChallenger().playerAgents[0];
+			int enemyId = battle.sim.GetLivingCharactersOfFaction(FactionType.Team2)[0].GetObjectId();
+			foreach (int actionId in new[] { OneOnOne.AttackId, OneOnOne.BlastId })
+			{
+				SimActionBehaviour action = battle.sim.CreateActionBehaviour(actionId);
+				action.Initialize(battle.sim, hero.GetObjectId(), enemyId);
+				hero.behaviourComponent.AddAction(action);
+			}
+
+			hero.ResetAgent(battle.sim, false);
+			Assert.False(hero.behaviourComponent.HasAction(OneOnOne.AttackId));
+			Assert.False(hero.behaviourComponent.HasAction(OneOnOne.BlastId));
 		}
 
 		static T Part<T>(GameObject panel, string tag) where T : Component
