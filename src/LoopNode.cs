@@ -69,6 +69,10 @@ public class LoopNode: CompositeNode
                         _currentChild = (_currentChild + 1) % m_Children.Count;
                 }
             }		
+
+            // a whole pass without a result: go on next tick
+            if (_currentChild == 0)
+                return STATUS.STATE_RUNNING;
 		} 
 	}
 

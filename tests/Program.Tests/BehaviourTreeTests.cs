@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Threading.Tasks;
 using BTree;
 using BTree.json;
 using JsonFx.Json;
@@ -100,6 +101,34 @@ namespace Program.Tests
 			find.m_FailOnNotFound = true;
 			Assert.Equal(BehaviourTree.STATUS.STATE_FAILED, tree.Tick());
 		}
+
+		static BehaviourTree.STATUS TickWithinASecond(BehaviourTree tree)
+		{
+			Task<BehaviourTree.STATUS> tick = Task.Run(() => tree.Tick());
+			Assert.True(tick.Wait(1000), "the tick does not end");
+			return tick.Result;
+		}
+
+		// A loop goes once through its children a tick at most; until a child succeeds, if told so.
+		[Fact]
+		public void LoopTicksEachChildOnceATickAtMost()
+		{
+			ReturnStateNode first = new ReturnStateNode();
+			ReturnStateNode second = new ReturnStateNode();
+			LoopNode loop = new LoopNode { m_UntilSuccess = true };
+			loop.AddChild(first);
+			loop.AddChild(second);
+			BehaviourTree tree = new BehaviourTree { Root = loop };
+
+			Assert.Equal(BehaviourTree.STATUS.STATE_RUNNING, TickWithinASecond(tree));
+			first.m_IsSuccess = true;
+			Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, TickWithinASecond(tree));
+
+			loop.m_UntilSuccess = false;
+			second.m_IsSuccess = true;
+			Assert.Equal(BehaviourTree.STATUS.STATE_RUNNING, TickWithinASecond(tree));
+		}
+
 		// An outer tree (JSON) whose only node runs the tree "inner" (XML) of the collection on the outer blackboard.
 		const string OuterJson =
 			"{\"RootId\":0," +
