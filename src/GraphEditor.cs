@@ -160,6 +160,7 @@ public partial class GraphEditor : IGraphEditor
                 }
 
             }
+            PendingState = Pending.Nothing;
         }
 
         _selectedGraphNodeId = graphNodeId;

@@ -129,6 +129,30 @@ namespace Program.Tests
 			Assert.Equal(BehaviourTree.STATUS.STATE_RUNNING, TickWithinASecond(tree));
 		}
 
+		static void AddSequence(GraphEditor editor, int id)
+		{
+			editor.AddNode(new BehaviourTreeGraphNode { GraphEditor = editor, Id = id, Node = new SequenceNode() });
+		}
+
+		// In the editor a node is inserted into the chosen connection, once: a node added after it is only added.
+		[Fact]
+		public void EditorInsertsANodeIntoAConnectionOnce()
+		{
+			GraphEditor editor = new GraphEditor { Graph = new BehaviourTreeGraph { BehaviourTree = new BehaviourTree() } };
+			AddSequence(editor, 0);
+			AddSequence(editor, 1);
+			editor.SelectGraphNodeChildHandle(0, 0);
+			editor.SelectGraphNode(1);
+
+			editor.SelectGraphNodeChildHandle(0, 0);
+			editor.InsertConnection();
+			AddSequence(editor, 2);
+			AddSequence(editor, 3);
+
+			Assert.True(editor.HasConnection(0, 2) && editor.HasConnection(0, 1));
+			Assert.False(editor.HasConnectionChild(3));
+		}
+
 		// An outer tree (JSON) whose only node runs the tree "inner" (XML) of the collection on the outer blackboard.
 		const string OuterJson =
 			"{\"RootId\":0," +
