@@ -24,7 +24,7 @@ namespace Lornetro
 
             // Start with the first one as the best target
             SimPlayerAgent bestTargetAgent = possibleEnemies[0];
-            SimAffinityStrength bestAffinity = SimAffinityStrength.Weakness;
+            SimAffinityStrength bestAffinity = SimBaseStatUtils.GetAffinity(agent, bestTargetAgent);
             for (int i = 1; i < possibleEnemies.Count; i++)
             {
                 SimPlayerAgent enemy = possibleEnemies[i];

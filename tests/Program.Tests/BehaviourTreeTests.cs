@@ -5,7 +5,11 @@ using System.Text;
 using System.Threading.Tasks;
 using BTree;
 using BTree.json;
+using GARLETOR;
 using JsonFx.Json;
+using Lornetro;
+using blackcomb.common.services.players;
+using StandInServer;
 using Xunit;
 
 namespace Program.Tests
@@ -151,6 +155,34 @@ namespace Program.Tests
 
 			Assert.True(editor.HasConnection(0, 2) && editor.HasConnection(0, 1));
 			Assert.False(editor.HasConnectionChild(3));
+		}
+
+		// Nodes of the battle AI, run for the characters of the first quest's battle: the hero (a fighter) and the
+		// turtle (a tank) against the boar and the mushroom (a mage).
+		[Fact]
+		public void BattleNodesChooseAmongTheBattlesCharacters()
+		{
+			SimDataManager data = ServerData.Load();
+			PlayerPartyRecord party = new PlayerPartyRecord
+			{
+				playerLevel = 1,
+				assignedEddies = new[] { new EddieBattleCharacter { characterDefId = OneOnOne.HeroId, level = 1, timePeriod = SimTimePeriods.Present } },
+				assignedAllies = new[] { new BattleCharacter { characterDefId = 30000004, level = 1 } },
+			};
+			BlackSimManager sim = new BlackSimManager(data, 1234, false, false, null) { SimSynchro = new SimSynchroBase() };
+			sim.SetupScenario(new SimScenarioManager(data).GenerateScenarioData(party, 90000001, null));
+			sim.Tick();
+			SimPlayerAgent hero = sim.GetLivingCharactersOfFaction(FactionType.Team1)[0];
+			SimPlayerAgent mushroom = sim.GetLivingCharactersOfFaction(FactionType.Team2)[1];
+			BlackboardKey agentId = new BlackboardKey(BlackSimManager.STRING_KEY__BEHAVIOUR_AGENT_ID);
+			BlackBehaviourTree tree = new BlackBehaviourTree(sim);
+
+			// The mushroom targets the hero, over the tank that it is weak against.
+			tree.SetBlackboardEntryByType(agentId, mushroom.GetObjectId());
+			tree.Root = new SelectAffinityEnemyTargetNode();
+			Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, tree.Tick());
+			Assert.Equal(hero.GetObjectId(), mushroom.targetManager.currentEnemyTargetId);
+
 		}
 
 		// An outer tree (JSON) whose only node runs the tree "inner" (XML) of the collection on the outer blackboard.
