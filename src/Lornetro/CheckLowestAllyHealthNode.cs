@@ -23,7 +23,7 @@ namespace Lornetro
             : base(node)
         {
 			bbAllyId = new BlackboardKey(AuthenticatePhotonClientResponse.StopAllConnections("", 6625));
-			excludeSelf = true;
+			excludeSelf = node.excludeSelf;
 			threshold = node.threshold;
 			isMoreThanOrEqual = node.isMoreThanOrEqual;
 			isPercentage = node.isPercentage;

@@ -173,6 +173,7 @@ namespace Program.Tests
 			sim.SetupScenario(new SimScenarioManager(data).GenerateScenarioData(party, 90000001, null));
 			sim.Tick();
 			SimPlayerAgent hero = sim.GetLivingCharactersOfFaction(FactionType.Team1)[0];
+			SimPlayerAgent turtle = sim.GetLivingCharactersOfFaction(FactionType.Team1)[1];
 			SimPlayerAgent mushroom = sim.GetLivingCharactersOfFaction(FactionType.Team2)[1];
 			BlackboardKey agentId = new BlackboardKey(BlackSimManager.STRING_KEY__BEHAVIOUR_AGENT_ID);
 			BlackBehaviourTree tree = new BlackBehaviourTree(sim);
@@ -183,6 +184,10 @@ namespace Program.Tests
 			Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, tree.Tick());
 			Assert.Equal(hero.GetObjectId(), mushroom.targetManager.currentEnemyTargetId);
 
+			// A copy of a check for an ally under 300 health that counts the character itself finds the turtle itself.
+			tree.SetBlackboardEntryByType(agentId, turtle.GetObjectId());
+			tree.Root = new CheckLowestAllyHealthNode { excludeSelf = false, threshold = 300 }.Clone();
+			Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, tree.Tick());
 		}
 
 		// An outer tree (JSON) whose only node runs the tree "inner" (XML) of the collection on the outer blackboard.
