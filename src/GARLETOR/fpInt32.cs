@@ -514,7 +514,7 @@ namespace GARLETOR
 				}
 
 				//check if this is a negative number
-				if( tokens[0].Length == 2 && tokens[0][0] == '-' && tokens[0][1] == '0' )
+				if( tokens[0] == "-" || tokens[0].Length == 2 && tokens[0][0] == '-' && tokens[0][1] == '0' )
 				{
 					tokens[0] = "0";
 					tokens[1] = "-" + tokens[1];

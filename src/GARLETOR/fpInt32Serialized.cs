@@ -106,8 +106,9 @@ namespace GARLETOR
                 string[] tokens = str.Split( separators );
 
                 //some strings don't have ints because they are fractions...
-                if( tokens[0].Length == 0 )
+                if( tokens[0].Length == 0 || tokens[0] == "-" )
                 {
+                    isNeg = tokens[0] == "-";
                     tokens[0] = "0";
                 }
 

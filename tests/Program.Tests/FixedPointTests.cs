@@ -13,6 +13,16 @@ namespace Program.Tests
 			Assert.Equal(2, fpInt32.Round(half * three));
 			Assert.Equal(6, (int)(three / half));
 			Assert.True(fpInt32.Clamp(three * 4, fpInt32.kZero, 10) == 10);
+
+		}
+
+		// A value written in data, as a setting of a serialized vector reads it: a fraction needs no leading zero.
+		[Fact]
+		public void WrittenValuesReadWithOrWithoutALeadingZero()
+		{
+			Assert.True(new fpInt32Serialized { value = "-0.5" }.GetFP() == -fpInt32.kHalf);
+			Assert.True(new fpInt32Serialized { value = "-.5" }.GetFP() == -fpInt32.kHalf);
+			Assert.True(fpInt32.Parse("-.5") == -fpInt32.kHalf);
 		}
 	}
 }
