@@ -276,7 +276,7 @@ namespace GARLETOR
 
 		public static int Round( fpInt32 input )
 		{
-			int whole = input.value / kOneInternal;
+			int whole = input.value >> kPrecision;
 			int mantissa = input.value - whole * kOneInternal;
 
 			if( mantissa >= kOneInternal / 2 )
@@ -297,7 +297,7 @@ namespace GARLETOR
 			}
 			else
 			{
-				int whole = input.value / kOneInternal;
+				int whole = input.value >> kPrecision;
 				return whole + 1;
 			}
 		}

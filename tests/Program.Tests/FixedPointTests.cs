@@ -14,6 +14,10 @@ namespace Program.Tests
 			Assert.Equal(6, (int)(three / half));
 			Assert.True(fpInt32.Clamp(three * 4, fpInt32.kZero, 10) == 10);
 
+			// Negative values round to the nearest whole number and up to the next one, as positive ones do.
+			fpInt32 minusOnePointSeven = new fpInt32(-1, 700);
+			Assert.Equal(-2, fpInt32.Round(minusOnePointSeven));
+			Assert.Equal(-1, fpInt32.Ceiling(minusOnePointSeven));
 		}
 
 		// A value written in data, as a setting of a serialized vector reads it: a fraction needs no leading zero.
