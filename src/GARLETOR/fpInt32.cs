@@ -276,7 +276,7 @@ namespace GARLETOR
 
 		public static int Round( fpInt32 input )
 		{
-			int whole = input.value / kOneInternal;
+			int whole = input.value >> kPrecision;
 			int mantissa = input.value - whole * kOneInternal;
 
 			if( mantissa >= kOneInternal / 2 )
@@ -297,7 +297,7 @@ namespace GARLETOR
 			}
 			else
 			{
-				int whole = input.value / kOneInternal;
+				int whole = input.value >> kPrecision;
 				return whole + 1;
 			}
 		}
@@ -514,7 +514,7 @@ namespace GARLETOR
 				}
 
 				//check if this is a negative number
-				if( tokens[0].Length == 2 && tokens[0][0] == '-' && tokens[0][1] == '0' )
+				if( tokens[0] == "-" || tokens[0].Length == 2 && tokens[0][0] == '-' && tokens[0][1] == '0' )
 				{
 					tokens[0] = "0";
 					tokens[1] = "-" + tokens[1];

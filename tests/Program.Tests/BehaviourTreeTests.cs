@@ -2,9 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Threading.Tasks;
 using BTree;
 using BTree.json;
+using GARLETOR;
 using JsonFx.Json;
+using Lornetro;
+using blackcomb.common.services.players;
+using StandInServer;
 using Xunit;
 
 namespace Program.Tests
@@ -100,6 +105,91 @@ namespace Program.Tests
 			find.m_FailOnNotFound = true;
 			Assert.Equal(BehaviourTree.STATUS.STATE_FAILED, tree.Tick());
 		}
+
+		static BehaviourTree.STATUS TickWithinASecond(BehaviourTree tree)
+		{
+			Task<BehaviourTree.STATUS> tick = Task.Run(() => tree.Tick());
+			Assert.True(tick.Wait(1000), "the tick does not end");
+			return tick.Result;
+		}
+
+		// A loop goes once through its children a tick at most; until a child succeeds, if told so.
+		[Fact]
+		public void LoopTicksEachChildOnceATickAtMost()
+		{
+			ReturnStateNode first = new ReturnStateNode();
+			ReturnStateNode second = new ReturnStateNode();
+			LoopNode loop = new LoopNode { m_UntilSuccess = true };
+			loop.AddChild(first);
+			loop.AddChild(second);
+			BehaviourTree tree = new BehaviourTree { Root = loop };
+
+			Assert.Equal(BehaviourTree.STATUS.STATE_RUNNING, TickWithinASecond(tree));
+			first.m_IsSuccess = true;
+			Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, TickWithinASecond(tree));
+
+			loop.m_UntilSuccess = false;
+			second.m_IsSuccess = true;
+			Assert.Equal(BehaviourTree.STATUS.STATE_RUNNING, TickWithinASecond(tree));
+		}
+
+		static void AddSequence(GraphEditor editor, int id)
+		{
+			editor.AddNode(new BehaviourTreeGraphNode { GraphEditor = editor, Id = id, Node = new SequenceNode() });
+		}
+
+		// In the editor a node is inserted into the chosen connection, once: a node added after it is only added.
+		[Fact]
+		public void EditorInsertsANodeIntoAConnectionOnce()
+		{
+			GraphEditor editor = new GraphEditor { Graph = new BehaviourTreeGraph { BehaviourTree = new BehaviourTree() } };
+			AddSequence(editor, 0);
+			AddSequence(editor, 1);
+			editor.SelectGraphNodeChildHandle(0, 0);
+			editor.SelectGraphNode(1);
+
+			editor.SelectGraphNodeChildHandle(0, 0);
+			editor.InsertConnection();
+			AddSequence(editor, 2);
+			AddSequence(editor, 3);
+
+			Assert.True(editor.HasConnection(0, 2) && editor.HasConnection(0, 1));
+			Assert.False(editor.HasConnectionChild(3));
+		}
+
+		// Nodes of the battle AI, run for the characters of the first quest's battle: the hero (a fighter) and the
+		// turtle (a tank) against the boar and the mushroom (a mage).
+		[Fact]
+		public void BattleNodesChooseAmongTheBattlesCharacters()
+		{
+			SimDataManager data = ServerData.Load();
+			PlayerPartyRecord party = new PlayerPartyRecord
+			{
+				playerLevel = 1,
+				assignedEddies = new[] { new EddieBattleCharacter { characterDefId = OneOnOne.HeroId, level = 1, timePeriod = SimTimePeriods.Present } },
+				assignedAllies = new[] { new BattleCharacter { characterDefId = 30000004, level = 1 } },
+			};
+			BlackSimManager sim = new BlackSimManager(data, 1234, false, false, null) { SimSynchro = new SimSynchroBase() };
+			sim.SetupScenario(new SimScenarioManager(data).GenerateScenarioData(party, 90000001, null));
+			sim.Tick();
+			SimPlayerAgent hero = sim.GetLivingCharactersOfFaction(FactionType.Team1)[0];
+			SimPlayerAgent turtle = sim.GetLivingCharactersOfFaction(FactionType.Team1)[1];
+			SimPlayerAgent mushroom = sim.GetLivingCharactersOfFaction(FactionType.Team2)[1];
+			BlackboardKey agentId = new BlackboardKey(BlackSimManager.STRING_KEY__BEHAVIOUR_AGENT_ID);
+			BlackBehaviourTree tree = new BlackBehaviourTree(sim);
+
+			// The mushroom targets the hero, over the tank that it is weak against.
+			tree.SetBlackboardEntryByType(agentId, mushroom.GetObjectId());
+			tree.Root = new SelectAffinityEnemyTargetNode();
+			Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, tree.Tick());
+			Assert.Equal(hero.GetObjectId(), mushroom.targetManager.currentEnemyTargetId);
+
+			// A copy of a check for an ally under 300 health that counts the character itself finds the turtle itself.
+			tree.SetBlackboardEntryByType(agentId, turtle.GetObjectId());
+			tree.Root = new CheckLowestAllyHealthNode { excludeSelf = false, threshold = 300 }.Clone();
+			Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, tree.Tick());
+		}
+
 		// An outer tree (JSON) whose only node runs the tree "inner" (XML) of the collection on the outer blackboard.
 		const string OuterJson =
 			"{\"RootId\":0," +
