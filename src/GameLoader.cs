@@ -408,8 +408,8 @@ public partial class GameLoader : AsyncLoader
         {
             // Start LeanPlum!
             yield return BlackcombOnlineManager.Instance.InitializeLeanPlum(userId);
-            MaintenanceModeVariableChanged("");
             trackLeanplumChanges = true;
+            MaintenanceModeVariableChanged("");
         }
     }
 

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.IO;
 using JalleMex;
 using TalviNia;
@@ -107,6 +108,28 @@ namespace Program.Tests
 			Assert.IsType<GenericPopupThree>(ScreenManager.Instance.GetTopScreen());
 			Assert.Equal(LocManager.Instance.GetLocString(StringKeys.WANNA_START_ADVENTURE_WITH_FRICENDS_1), friendsTitle.text);
 			Assert.Equal(LocManager.Instance.GetLocString(StringKeys.WANNA_START_ADVENTURE_WITH_FRICENDS_2), friendsText.text);
+		}
+		// The operators' maintenance switch is on as the app starts: GameLoader's Leanplum step puts up the maintenance popup.
+		[Fact]
+		public void MaintenanceModeOnAtStartShowsTheMaintenancePopup()
+		{
+			SettingsTests.StartGame();
+			LeanplumManager.ResetStaticVariables();
+			Singleton<LeanplumManager>.Register(new GameObject("leanplum").AddComponent<LeanplumManager>());
+			Singleton<LeanplumManager>.Instance.AddVariable(AnalyticsConstants.MAINTENANCE_MODE_KEY, "true", null);
+			ServiceLocator.Register<BlackcombTutorialManager>(new GameObject("TutorialManager").AddComponent<BlackcombTutorialManager>());
+			UILabel text;
+			MakePopup<GenericPopupThree>(out text);
+			GameObject loader = new GameObject("GameLoader");
+			loader.SetActive(false);
+
+			IEnumerator step = loader.AddComponent<GameLoader>().StartAndWaitForLeanPlum("1234");
+			while (step.MoveNext())
+			{
+			}
+
+			Assert.NotNull(ScreenManager.Instance.GetScreenOverlay<GenericPopupThree>());
+			Assert.Equal(LocManager.Instance.GetLocString(DisplayedErrorCodes.DEC.GLOAD13), text.text);
 		}
 			// The home screen's start-up popups for a player with nothing waiting for them (no daily reward, gifts,
 		// rewards or rating due): the presentation is over at once and the home screen can be used.
