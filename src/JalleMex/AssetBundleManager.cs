@@ -637,7 +637,7 @@ public class AssetBundleManager: Singleton<AssetBundleManager> {
 
 	// clears the old download dir if it exists
 	void ClearOldDirectories() {
-		string dd = (Application.persistentDataPath + BACaseClient.ASSET_REL_PATH).Replace('\\', '/');
+		string dd = (Application.persistentDataPath + "/" + ASSETBUNDLE_DIRECTORY).Replace('\\', '/');
 		if (Directory.Exists(dd)) {
 			Directory.Delete(dd, true);
 		}

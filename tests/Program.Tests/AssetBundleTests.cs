@@ -108,12 +108,19 @@ namespace Program.Tests
 				string[] urls = { "http://127.0.0.1:" + port + "/bundles" };
 				AssetBundleManager manager = AssetBundleManager.Instance;
 				manager.Initialize(urls);
+				// The cache is kept from run to run: an earlier run's copy of the bundle goes first.
+				if (Directory.Exists(Path.GetDirectoryName(manager.GetBundlePath("aa11"))))
+				{
+					Directory.Delete(Path.GetDirectoryName(manager.GetBundlePath("aa11")), true);
+				}
 				List<BundleElement> bundles = new List<BundleElement> { new BundleElement { name = "ui", sha1 = "aa11", size = "1" } };
 
 				Assert.True(Download(urls, bundles));
 				Assert.False(manager.DidFail());
 				Assert.Equal(bundle, File.ReadAllBytes(manager.GetBundlePath("aa11")));
 
+				// The next start initializes the manager again and finds the bundle in its cache.
+				manager.Initialize(urls);
 				Assert.True(Download(urls, bundles));
 				Assert.Equal(new[] { "/bundles/aa11/v5", "/bundles/aa11/v5" }, asked);
 			}
