@@ -67,6 +67,7 @@ namespace Lornetro
             loadingScreenAirLock = null;
             uiPermanentAirLock = null;
             spritePrefabAirLock = null;
+            spritePrefab = null;
             frontEndAirLock = null;
         }
 

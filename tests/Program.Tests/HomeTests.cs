@@ -64,6 +64,19 @@ namespace Program.Tests
 			Assert.Empty(FrameLoop.Exceptions);
 			Assert.IsType<EmptyTrooperViewPopup>(ScreenManager.Instance.GetTopScreen());
 		}
+		// The game's reset lets the airlocks go; an icon asked for after that (the power-up's material) loads the sprite prefab again.
+		[Fact]
+		public void SpriteIconAskedForAfterTheAirlocksAreDisposedLoadsAgain()
+		{
+			FrameLoop.Reset();
+			BlackLoadingAirLocks.ResetStaticVariables();
+			UnityEngine.StandIn.Assets.Register(ConfigurationConstants.SPRITE_PREFAB_PATH, () => UnityEngine.StandIn.Assets.NewPrefab("SpritePrefab"));
+			Assert.NotNull(BlackLoadingAirLocks.Instance.GetSpriteGameObject("icon", "Textures/"));
+
+			BlackLoadingAirLocks.Instance.DisposeAirLocks();
+
+			Assert.NotNull(BlackLoadingAirLocks.Instance.GetSpriteGameObject("icon", "Textures/"));
+		}
 			static UILabel Tagged(GameObject screen, string tag)
 		{
 			GameObject go = new GameObject(tag);
