@@ -92,7 +92,7 @@ namespace Lornetro
                             }
                         }
 
-                        while (preloadAssetQueue.Count >= preloadCnt / 2)
+                        while (preloadAssetQueue.Count > preloadCnt / 2)
                         {
                             yield return new WaitForEndOfFrame();
                         }

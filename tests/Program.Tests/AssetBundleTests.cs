@@ -178,5 +178,34 @@ namespace Program.Tests
 				AssetsDictionary.ResetStaticVariables();
 			}
 		}
+
+		// The boot's preload of the scriptable objects ends where the bundles' folder holds none or one of them.
+		[Fact]
+		public void ScriptableObjectPreloadEndsWithNoneOrOneScriptableObject()
+		{
+			FrameLoop.Reset();
+			Lornetro.BlackLoadingAirLocks.ResetStaticVariables();
+			Lornetro.BlackLoadingAirLocks.Instance.SwitchToFrontEndInitial();
+			try
+			{
+				foreach (string assets in new[] { "", "<Asset path=\"Assets/ScriptableObjects/Heal.asset\"/>" })
+				{
+					AssetsDictionary.Create("<Manifest><Bundle name=\"data\" sha1=\"data\" size=\"1\">" + assets + "</Bundle></Manifest>");
+					Lornetro.ScriptableObjectDatabase.ResetStaticVariables();
+					Lornetro.ScriptableObjectDatabase.RegisterForPreloading(true);
+					IEnumerator build = Lornetro.ScriptableObjectDatabase.Instance.BuildDatabase();
+					int frames = 0;
+					while (build.MoveNext() && ++frames < 100)
+					{
+					}
+					Assert.True(frames < 100, assets);
+				}
+			}
+			finally
+			{
+				AssetsDictionary.ResetStaticVariables();
+				Lornetro.ScriptableObjectDatabase.ResetStaticVariables();
+			}
+		}
 	}
 }
