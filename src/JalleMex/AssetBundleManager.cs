@@ -920,8 +920,8 @@ public class AssetBundleManager: Singleton<AssetBundleManager> {
 		foreach (string shadir in dirs) {
 			string mydir = shadir.Replace ('\\', '/');
 
-			// touch /bundle and /timestamp
-			string bundleFile = mydir + "/bundle";
+			// touch /bundle.ts and /timestamp
+			string bundleFile = mydir + "/bundle.ts";
 			string timeStampFile = mydir + "/timestamp";
 
 			MarkPath (mydir);

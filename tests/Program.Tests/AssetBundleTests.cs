@@ -118,6 +118,9 @@ namespace Program.Tests
 				Assert.True(Download(urls, bundles));
 				Assert.False(manager.DidFail());
 				Assert.Equal(bundle, File.ReadAllBytes(manager.GetBundlePath("aa11")));
+				// A finished download touches the cached bundles; the bundle stays as it came.
+				manager.TouchBundles();
+				Assert.Equal(bundle, File.ReadAllBytes(manager.GetBundlePath("aa11")));
 
 				// The next start initializes the manager again and finds the bundle in its cache.
 				manager.Initialize(urls);
