@@ -637,7 +637,7 @@ public class AssetBundleManager: Singleton<AssetBundleManager> {
 
 	// clears the old download dir if it exists
 	void ClearOldDirectories() {
-		string dd = (Application.persistentDataPath + BACaseClient.ASSET_REL_PATH).Replace('\\', '/');
+		string dd = (Application.persistentDataPath + "/" + ASSETBUNDLE_DIRECTORY).Replace('\\', '/');
 		if (Directory.Exists(dd)) {
 			Directory.Delete(dd, true);
 		}
@@ -920,8 +920,8 @@ public class AssetBundleManager: Singleton<AssetBundleManager> {
 		foreach (string shadir in dirs) {
 			string mydir = shadir.Replace ('\\', '/');
 
-			// touch /bundle and /timestamp
-			string bundleFile = mydir + "/bundle";
+			// touch /bundle.ts and /timestamp
+			string bundleFile = mydir + "/bundle.ts";
 			string timeStampFile = mydir + "/timestamp";
 
 			MarkPath (mydir);

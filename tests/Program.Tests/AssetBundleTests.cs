@@ -108,12 +108,22 @@ namespace Program.Tests
 				string[] urls = { "http://127.0.0.1:" + port + "/bundles" };
 				AssetBundleManager manager = AssetBundleManager.Instance;
 				manager.Initialize(urls);
+				// The cache is kept from run to run: an earlier run's copy of the bundle goes first.
+				if (Directory.Exists(Path.GetDirectoryName(manager.GetBundlePath("aa11"))))
+				{
+					Directory.Delete(Path.GetDirectoryName(manager.GetBundlePath("aa11")), true);
+				}
 				List<BundleElement> bundles = new List<BundleElement> { new BundleElement { name = "ui", sha1 = "aa11", size = "1" } };
 
 				Assert.True(Download(urls, bundles));
 				Assert.False(manager.DidFail());
 				Assert.Equal(bundle, File.ReadAllBytes(manager.GetBundlePath("aa11")));
+				// A finished download touches the cached bundles; the bundle stays as it came.
+				manager.TouchBundles();
+				Assert.Equal(bundle, File.ReadAllBytes(manager.GetBundlePath("aa11")));
 
+				// The next start initializes the manager again and finds the bundle in its cache.
+				manager.Initialize(urls);
 				Assert.True(Download(urls, bundles));
 				Assert.Equal(new[] { "/bundles/aa11/v5", "/bundles/aa11/v5" }, asked);
 			}
@@ -169,6 +179,35 @@ namespace Program.Tests
 				AssetBundleManager.Destroy();
 				GARLETORNativeHelpers.ResetStaticVariables();
 				AssetsDictionary.ResetStaticVariables();
+			}
+		}
+
+		// The boot's preload of the scriptable objects ends where the bundles' folder holds none or one of them.
+		[Fact]
+		public void ScriptableObjectPreloadEndsWithNoneOrOneScriptableObject()
+		{
+			FrameLoop.Reset();
+			Lornetro.BlackLoadingAirLocks.ResetStaticVariables();
+			Lornetro.BlackLoadingAirLocks.Instance.SwitchToFrontEndInitial();
+			try
+			{
+				foreach (string assets in new[] { "", "<Asset path=\"Assets/ScriptableObjects/Heal.asset\"/>" })
+				{
+					AssetsDictionary.Create("<Manifest><Bundle name=\"data\" sha1=\"data\" size=\"1\">" + assets + "</Bundle></Manifest>");
+					Lornetro.ScriptableObjectDatabase.ResetStaticVariables();
+					Lornetro.ScriptableObjectDatabase.RegisterForPreloading(true);
+					IEnumerator build = Lornetro.ScriptableObjectDatabase.Instance.BuildDatabase();
+					int frames = 0;
+					while (build.MoveNext() && ++frames < 100)
+					{
+					}
+					Assert.True(frames < 100, assets);
+				}
+			}
+			finally
+			{
+				AssetsDictionary.ResetStaticVariables();
+				Lornetro.ScriptableObjectDatabase.ResetStaticVariables();
 			}
 		}
 	}
