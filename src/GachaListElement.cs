@@ -195,7 +195,7 @@ public class GachaListElement : MonoBehaviour
 	
 	private void ConfigureView()
 	{
-		qtyLabel.text				= string.Format("INVENTORY_TEXT_QTYLABEL", localQty);
+		qtyLabel.text				= string.Format(LocManager.Instance.GetLocString("INVENTORY_TEXT_QTYLABEL"), localQty);
 		soulView.displayName		= true;
 		soulView.displaySprite		= false;
 		soulView.displayDescription	= false;
@@ -230,7 +230,7 @@ public class GachaListElement : MonoBehaviour
 	private void OnClone(UIDragDropClonedItem cloneItem)
 	{
 		localQty			-= dragItem.showAmount;
-		qtyLabel.text		= string.Format("INVENTORY_TEXT_QTYLABEL", localQty.ToString());
+		qtyLabel.text		= string.Format(LocManager.Instance.GetLocString("INVENTORY_TEXT_QTYLABEL"), localQty.ToString());
 		
 		GachaListElement	clonedObjectParams				= cloneItem.GetComponent<GachaListElement>();
 		OnCloneEvent(clonedObjectParams);
@@ -275,7 +275,7 @@ public class GachaListElement : MonoBehaviour
 	public void ReturnToPreviousState()
 	{
 		localQty			+= dragItem.showAmount;
-		qtyLabel.text		 = string.Format("INVENTORY_TEXT_QTYLABEL", localQty.ToString());
+		qtyLabel.text		 = string.Format(LocManager.Instance.GetLocString("INVENTORY_TEXT_QTYLABEL"), localQty.ToString());
 		SetCloningBehavior();
 	}
 	

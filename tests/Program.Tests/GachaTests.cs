@@ -171,6 +171,44 @@ namespace Program.Tests
 			Assert.Equal(2, inventory.items.userItemInstanceCache.Count);
 		}
 
+		// A soul's element on the gacha screen shows its count in the localised format: as it is configured, as a drag takes
+		// a copy of one soul off it, and as the copy gives it back.
+		[Fact]
+		public void SoulElementShowsItsCountInTheLocalisedFormat()
+		{
+			System.Func<string, System.Type, UnityEngine.Object> unlisted = UnityEngine.StandIn.Assets.Unlisted;
+			System.Reflection.MethodInfo startsPrefab = typeof(Start.BootScene).GetMethod("Unlisted", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+			using (StandInGame game = new StandInGame())
+			{
+				try
+				{
+					GameLoader.DataManager = game.Server.Data;
+					NotificationService.ResetStaticVariables();
+					Singleton<NotificationService>.Instance.Initialize((SettingsService)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(SettingsService)));
+					ServiceLocator.Register<BlackcombTutorialManager>(new UnityEngine.GameObject("TutorialManager").AddComponent<BlackcombTutorialManager>());
+					TalviNia.LocManager.Instance.RegisterEnglish("INVENTORY_TEXT_QTYLABEL", "x{0}", true);
+					UnityEngine.StandIn.Assets.Unlisted = (path, type) => (UnityEngine.Object)startsPrefab.Invoke(null, new object[] { path, type });
+					GachaListElement element = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load<UnityEngine.GameObject>("GachaListElement")).GetComponent<GachaListElement>();
+					UILabel label = (UILabel)typeof(GachaListElement).GetField("qtyLabel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(element);
+					GachaListElement clone = null;
+					element.OnCloneEvent += copy => clone = copy;
+
+					element.Configure(new PlayerSoulViewModel(new ItemInstanceDTO { id = 9, itemDef_id = SimDataDefinition.soulsBaseValue + 1, quantity = 3 }),
+						new UnityEngine.GameObject("UseAllToggleButton").AddComponent<UIToggle>(), new UnityEngine.GameObject("UseTenToggleButton").AddComponent<UIToggle>());
+					Assert.Equal("x3", label.text);
+					typeof(UIDragDropClonedItem).GetMethod("OnDragStart", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(element.GetComponent<UIDragDropClonedItem>(), null);
+					Assert.Equal("x2", label.text);
+					clone.ResetClonedObject();
+					Assert.Equal("x3", label.text);
+				}
+				finally
+				{
+					UnityEngine.StandIn.Assets.Unlisted = unlisted;
+					ServiceLocator.Unregister<BlackcombTutorialManager>();
+				}
+			}
+		}
+
 		class FixedRoll : IRandomNumberProvider
 		{
 			public int roll;
