@@ -301,6 +301,8 @@ public class GachaScreen : BlackcombScreen, IServerRequestable
                                                       Utility.GameFlowHelpers.ResetApp);
                                           }
 
+                                          isWaitingForResponse = false;
+                                          wasUpdateInventorySuccess = false;
                                           return true;
                                       })
                                       .Execute();

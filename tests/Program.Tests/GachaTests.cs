@@ -209,6 +209,41 @@ namespace Program.Tests
 			}
 		}
 
+		// The gacha screen's leave saves the keys opened on it; where the server can't be reached, the save ends as failed
+		// (the error popup shows) and the screen's buttons take taps again.
+		[Fact]
+		public void LeaveWhoseSaveCannotReachTheServerEndsAndFreesTheButtons()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new online.client.cache.DateTimeProvider() }));
+				game.Client.ItemTxClient.CacheItemTxData(start.startItemTxResponse);
+				game.Client.PlayerClient.Update(start.player);
+				game.Client.InventoryClient.SimDataManager = game.Server.Data;
+				ScreenManager.ResetStaticVariables();
+				ServiceLocator.Register<BlackcombTutorialManager>(new UnityEngine.GameObject("TutorialManager").AddComponent<BlackcombTutorialManager>());
+				try
+				{
+					GachaScreen screen = new UnityEngine.GameObject("GachaScreen").AddComponent<GachaScreen>();
+					game.Client.InventoryClient.BeginGachaManagement();
+					Assert.True(game.Client.InventoryClient.OpenGacha(game.Client.ItemTxClient.GetFirstItemInstanceFromItemDefId(SimDataDefinition.keysBaseValue + 1), null, 1,
+						new List<LootTableEvaluatorOutput>(), new BlackDataVersionProvider("")));
+					game.Server.Dispose();
+
+					screen.OnBackButton();
+					StandInGame.RunUntil(() => ScreenManager.Instance.GetTopScreen() is GenericPopupOne);
+					Assert.False(screen.IsWaitingForResponse);
+					Assert.False(screen.WasUpdateSuccess);
+					UnityEngine.StandIn.FrameLoop.Step();
+					Assert.False(screen.IsHandlingButtonInput);
+				}
+				finally
+				{
+					ServiceLocator.Unregister<BlackcombTutorialManager>();
+				}
+			}
+		}
+
 		class FixedRoll : IRandomNumberProvider
 		{
 			public int roll;
