@@ -399,7 +399,9 @@ public partial class LootResultScreenPopup : BlackcombScreen, IPopUpManager
 
         resultLabel.text = totalRewardsCount == 1 ? LocManager.Instance.GetLocString(_hookStolokeThermim) : LocManager.Instance.GetSubstitutedLocString(_moxlepackDoentoebe, new string[]{_cetyl_Feor}, new object[]{totalRewardsCount});
         
-        rewardsArrayGen.Generate(output, CreateViewGameObjectForLootWithTag);
+        // One element per item, each under its output's tag
+        rewardsArrayGen.Generate(output.SelectMany(tagged => tagged.lootOutput.Items.Select(item => new TaggedLootOutput { lootOutput = new LootTableEvaluatorOutput { Items = { item } }, descLoc = tagged.descLoc })),
+                                 CreateViewGameObjectForLootWithTag);
     }
     
     public void CreateViewGameObjectForLoot(LootTableEvaluatorOutput.Item item, GameObject prefab)
