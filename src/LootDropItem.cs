@@ -54,7 +54,7 @@ public class LootDropItem : MonoBehaviour {
 	}
 
 	public void On_TouchDown(Gesture gesture){
-		if(gesture.pickObject != null || gesture.pickObject == gameObject){
+		if(gesture.pickObject != null && gesture.pickObject == gameObject){
 			EnableCollectState();
 		}
 	}

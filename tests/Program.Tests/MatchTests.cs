@@ -7,6 +7,8 @@ using blackcomb.common.services.match;
 using blackcomb.common.services.players;
 using blackcomb.common.services.teamdecks;
 using Lornetro;
+using UnityEngine;
+using UnityEngine.StandIn;
 using online.client.cache;
 using online.client.services.itemtx;
 using online.common.services;
@@ -80,6 +82,32 @@ namespace Program.Tests
 			StartRun.Shows(log, "[show] stack: GameplayScreen > GameKilledScreen", "label premiumCurrencyLabel: 50", Revive, "(3003): quantity 45",
 				"POST /blackcomb-backend-service/blackcombMatchEnd", "[show] stack: GameplayScreen > GameStarsScreen > GameRewardsScreen");
 			Assert.Equal(log.IndexOf(Revive), log.LastIndexOf(Revive));
+		}
+
+		// A touch on one of the loot drops on the battlefield collects that one alone.
+		[Fact]
+		public void TouchCollectsTheTouchedLootDropAlone()
+		{
+			FrameLoop.Reset();
+			ServiceLocator.Register<VFXManager>(new GameObject("VFXManager").AddComponent<VFXManager>());
+			try
+			{
+				LootDropItem[] drops = new LootDropItem[2];
+				for (int i = 0; i < drops.Length; i++)
+				{
+					drops[i] = new GameObject("LootDrop").AddComponent<LootDropItem>();
+					drops[i].dropObjSwitch = new GameObject("Drop").AddComponent<ObjectStateBinder>();
+					drops[i].dropObjSwitch.transform.SetParent(drops[i].transform, false);
+				}
+				EasyTouch.RaiseEvent(EasyTouch.EvtType.On_TouchDown, new Gesture { touchCount = 1, pickObject = drops[0].gameObject });
+				Assert.False(drops[0].dropObjSwitch.gameObject.activeSelf);
+				Assert.True(drops[1].dropObjSwitch.gameObject.activeSelf);
+			}
+			finally
+			{
+				ServiceLocator.Unregister<VFXManager>();
+				FrameLoop.Reset();
+			}
 		}
 	}
 }
