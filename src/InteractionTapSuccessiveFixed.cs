@@ -188,7 +188,7 @@ public class InteractionTapSuccessiveFixed : AbstractInteraction
             if (!IsPlaying || !IsInputTime)
                 return;
 
-            int newBlockIndex = Mathf.Max(0, Mathf.FloorToInt(ElapsedInputTime / (Data.inputBlockLength + Data.repetitionDelay)));
+            int newBlockIndex = Mathf.Clamp(Mathf.FloorToInt(ElapsedInputTime / (Data.inputBlockLength + Data.repetitionDelay)), 0, blocks.Count - 1);
 
 
             if (!blockAudioPlayed)

@@ -109,5 +109,45 @@ namespace Program.Tests
 				FrameLoop.Reset();
 			}
 		}
+
+		// A tap interaction with no pause between its blocks plays on the frame clock to its end (its input time ends on a
+		// frame) and says so.
+		[Fact]
+		public void TapInteractionWithoutPausesPlaysToItsEnd()
+		{
+			FrameLoop.Reset();
+			float frame = FrameLoop.FrameTime;
+			GameObject screen = new GameObject("GameplayScreen"), animator = new GameObject("Animator");
+			screen.SetActive(false);
+			animator.SetActive(false);
+			ServiceLocator.Register<GameplayScreen>(screen.AddComponent<GameplayScreen>());
+			try
+			{
+				VisualPlayerAgent hero = new GameObject("Hero").AddComponent<VisualPlayerAgent>();
+				typeof(VisualPlayerAgent).GetProperty("characterAnimator").SetValue(hero, animator.AddComponent<CharacterAnimator>());
+				InteractionTapSuccessiveFixed tap = new GameObject("Tap").AddComponent<InteractionTapSuccessiveFixed>();
+				tap.Agent = hero;
+				tap.IsAutoResult = true;
+				bool finished = false;
+				tap.OnFinish = () => finished = true;
+				InteractionDataTapSuccessiveFixed data = ScriptableObject.CreateInstance<InteractionDataTapSuccessiveFixed>();
+				data.anticipationTimeLength = 0f;
+				data.inputBlockLength = 0.25f;
+				data.repetitionCount = 2;
+				data.scoreTier = new InteractionScoreTierTap { good = 50f, perfect = 200f };
+				tap.Init(data);
+				tap.Begin();
+				FrameLoop.FrameTime = 0.125f;
+				FrameLoop.RunFrames(6);
+				Assert.True(finished);
+				Assert.Empty(FrameLoop.Exceptions);
+			}
+			finally
+			{
+				FrameLoop.FrameTime = frame;
+				ServiceLocator.Unregister<GameplayScreen>();
+				FrameLoop.Reset();
+			}
+		}
 	}
 }
