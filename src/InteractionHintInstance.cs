@@ -57,7 +57,7 @@ public class InteractionHintInstance : MonoBehaviour
             // do it every frame because label size changes in runtime when text loads
             Vector3 pos = label.transform.position;
             icon.transform.position = pos;
-            Vector3 newPosition = pos;
+            Vector3 newPosition = icon.transform.localPosition;
             newPosition.x = label.transform.localPosition.x + (label.printedSize.x + icon.width) / 2f + 10f;
             icon.transform.localPosition = newPosition;
         }

@@ -111,9 +111,9 @@ namespace Program.Tests
 		}
 
 		// A tap interaction with no pause between its blocks plays on the frame clock to its end (its input time ends on a
-		// frame) and says so.
+		// frame) and says so; its hint's icon, under a scaled and moved panel, sits at its text's height.
 		[Fact]
-		public void TapInteractionWithoutPausesPlaysToItsEnd()
+		public void TapInteractionWithoutPausesPlaysToItsEndAndItsHintsIconSitsBesideItsText()
 		{
 			FrameLoop.Reset();
 			float frame = FrameLoop.FrameTime;
@@ -141,6 +141,19 @@ namespace Program.Tests
 				FrameLoop.RunFrames(6);
 				Assert.True(finished);
 				Assert.Empty(FrameLoop.Exceptions);
+
+				GameObject panel = new GameObject("Interactions_Hint");
+				panel.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
+				panel.transform.position = new Vector3(1f, 2f, 3f);
+				InteractionHintInstance hint = panel.AddComponent<InteractionHintInstance>();
+				hint.label = new GameObject("Text").AddComponent<UILabel>();
+				hint.icon = new GameObject("Icon").AddComponent<UISprite>();
+				hint.label.transform.SetParent(panel.transform, false);
+				hint.icon.transform.SetParent(panel.transform, false);
+				hint.label.transform.localPosition = new Vector3(0f, 40f, 0f);
+				hint.Update();
+				Assert.Equal(40f, hint.icon.transform.localPosition.y);
+				Assert.Equal(0f, hint.icon.transform.localPosition.z);
 			}
 			finally
 			{
