@@ -565,6 +565,8 @@ public partial class GameplayScreen : UIScreen
   {
     if (!((UnityEngine.Behaviour) this).isActiveAndEnabled || !this.IsEnabledOverride_ShowHudUI || this.enableHudCoroutine != null && !forceUpdate)
       return;
+    if (this.enableHudCoroutine != null)
+      ((MonoBehaviour) this).StopCoroutine(this.enableHudCoroutine);
     this.enableHudCoroutine = ((MonoBehaviour) this).StartCoroutine(this.UpdateEnableHudUI(currentChallengerId, isSpecialActivate, forceUpdate));
   }
 
