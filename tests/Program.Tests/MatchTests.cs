@@ -7,6 +7,8 @@ using blackcomb.common.services.match;
 using blackcomb.common.services.players;
 using blackcomb.common.services.teamdecks;
 using Lornetro;
+using UnityEngine;
+using UnityEngine.StandIn;
 using online.client.cache;
 using online.client.services.itemtx;
 using online.common.services;
@@ -80,6 +82,85 @@ namespace Program.Tests
 			StartRun.Shows(log, "[show] stack: GameplayScreen > GameKilledScreen", "label premiumCurrencyLabel: 50", Revive, "(3003): quantity 45",
 				"POST /blackcomb-backend-service/blackcombMatchEnd", "[show] stack: GameplayScreen > GameStarsScreen > GameRewardsScreen");
 			Assert.Equal(log.IndexOf(Revive), log.LastIndexOf(Revive));
+		}
+
+		// A touch on one of the loot drops on the battlefield collects that one alone.
+		[Fact]
+		public void TouchCollectsTheTouchedLootDropAlone()
+		{
+			FrameLoop.Reset();
+			ServiceLocator.Register<VFXManager>(new GameObject("VFXManager").AddComponent<VFXManager>());
+			try
+			{
+				LootDropItem[] drops = new LootDropItem[2];
+				for (int i = 0; i < drops.Length; i++)
+				{
+					drops[i] = new GameObject("LootDrop").AddComponent<LootDropItem>();
+					drops[i].dropObjSwitch = new GameObject("Drop").AddComponent<ObjectStateBinder>();
+					drops[i].dropObjSwitch.transform.SetParent(drops[i].transform, false);
+				}
+				EasyTouch.RaiseEvent(EasyTouch.EvtType.On_TouchDown, new Gesture { touchCount = 1, pickObject = drops[0].gameObject });
+				Assert.False(drops[0].dropObjSwitch.gameObject.activeSelf);
+				Assert.True(drops[1].dropObjSwitch.gameObject.activeSelf);
+			}
+			finally
+			{
+				ServiceLocator.Unregister<VFXManager>();
+				FrameLoop.Reset();
+			}
+		}
+
+		// A tap interaction with no pause between its blocks plays on the frame clock to its end (its input time ends on a
+		// frame) and says so; its hint's icon, under a scaled and moved panel, sits at its text's height.
+		[Fact]
+		public void TapInteractionWithoutPausesPlaysToItsEndAndItsHintsIconSitsBesideItsText()
+		{
+			FrameLoop.Reset();
+			float frame = FrameLoop.FrameTime;
+			GameObject screen = new GameObject("GameplayScreen"), animator = new GameObject("Animator");
+			screen.SetActive(false);
+			animator.SetActive(false);
+			ServiceLocator.Register<GameplayScreen>(screen.AddComponent<GameplayScreen>());
+			try
+			{
+				VisualPlayerAgent hero = new GameObject("Hero").AddComponent<VisualPlayerAgent>();
+				typeof(VisualPlayerAgent).GetProperty("characterAnimator").SetValue(hero, animator.AddComponent<CharacterAnimator>());
+				InteractionTapSuccessiveFixed tap = new GameObject("Tap").AddComponent<InteractionTapSuccessiveFixed>();
+				tap.Agent = hero;
+				tap.IsAutoResult = true;
+				bool finished = false;
+				tap.OnFinish = () => finished = true;
+				InteractionDataTapSuccessiveFixed data = ScriptableObject.CreateInstance<InteractionDataTapSuccessiveFixed>();
+				data.anticipationTimeLength = 0f;
+				data.inputBlockLength = 0.25f;
+				data.repetitionCount = 2;
+				data.scoreTier = new InteractionScoreTierTap { good = 50f, perfect = 200f };
+				tap.Init(data);
+				tap.Begin();
+				FrameLoop.FrameTime = 0.125f;
+				FrameLoop.RunFrames(6);
+				Assert.True(finished);
+				Assert.Empty(FrameLoop.Exceptions);
+
+				GameObject panel = new GameObject("Interactions_Hint");
+				panel.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
+				panel.transform.position = new Vector3(1f, 2f, 3f);
+				InteractionHintInstance hint = panel.AddComponent<InteractionHintInstance>();
+				hint.label = new GameObject("Text").AddComponent<UILabel>();
+				hint.icon = new GameObject("Icon").AddComponent<UISprite>();
+				hint.label.transform.SetParent(panel.transform, false);
+				hint.icon.transform.SetParent(panel.transform, false);
+				hint.label.transform.localPosition = new Vector3(0f, 40f, 0f);
+				hint.Update();
+				Assert.Equal(40f, hint.icon.transform.localPosition.y);
+				Assert.Equal(0f, hint.icon.transform.localPosition.z);
+			}
+			finally
+			{
+				FrameLoop.FrameTime = frame;
+				ServiceLocator.Unregister<GameplayScreen>();
+				FrameLoop.Reset();
+			}
 		}
 	}
 }
