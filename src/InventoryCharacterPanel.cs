@@ -263,6 +263,8 @@ public partial class InventoryCharacterPanel : MonoBehaviour {
 
         costumesButton.normalSprite = activeTabSprite;
 
+        costumePanelGO.SetActive(true);
+
         playerBasicInfo.gameObject.SetActive(true);
         playerBasicInfo.Configure(pModel);
     }
@@ -276,5 +278,6 @@ public partial class InventoryCharacterPanel : MonoBehaviour {
         talismanPanel.DisablePanel();
         characterStatsPanel.DisablePanel();
         skillsPanel.DisablePanel();
+        costumePanel.DisablePanel();
     }
 }

@@ -192,5 +192,43 @@ namespace Program.Tests
 				}
 			}
 		}
+
+		// An ally's costume tab shows the costume panel, and the next tab or character chosen hides it again.
+		[Fact]
+		public void CostumePanelShowsOnItsTabAloneAndHidesWhenAnotherIsChosen()
+		{
+			System.Func<string, System.Type, UnityEngine.Object> unlisted = UnityEngine.StandIn.Assets.Unlisted;
+			System.Reflection.MethodInfo startsPrefab = typeof(Start.BootScene).GetMethod("Unlisted", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+			using (StandInGame game = new StandInGame())
+			{
+				try
+				{
+					ItemTxClient items = Started(game);
+					GameLoader.DataManager = game.Server.Data;
+					ServiceLocator.Unregister<BlackcombTutorialManager>();
+					ServiceLocator.Register(new UnityEngine.GameObject("tutorial").AddComponent<BlackcombTutorialManager>());
+					UnityEngine.StandIn.Assets.Unlisted = (path, type) => (UnityEngine.Object)startsPrefab.Invoke(null, new object[] { path, type });
+					InventoryCharacterPanel panel = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load<UnityEngine.GameObject>("InventoryCharacterPanel")).GetComponent<InventoryCharacterPanel>();
+					UnityEngine.GameObject costumes = panel.GetComponentInChildren<CostumePanel>(true).gameObject;
+
+					panel.Configure(new PlayerCharacterViewModel(new blackcomb.common.ItemInstanceWrapper(items.GetFirstItemInstanceFromItemDefId(RabbitId))));
+					panel.OnClickCostumes();
+					Assert.True(costumes.activeSelf);
+					panel.OnClickStats();
+					Assert.False(costumes.activeSelf);
+
+					// The hero, who wears no costume, chosen while the costume tab shows: the stats tab shows instead.
+					panel.OnClickCostumes();
+					panel.Configure(new PlayerCharacterViewModel(new blackcomb.common.ItemInstanceWrapper(items.GetFirstItemInstanceFromItemDefId(SimDataDefinition.characterBaseValue + 1))));
+					Assert.Equal(InventoryCharacterPanel.State.STATS, panel.CurrentState);
+					Assert.False(costumes.activeSelf);
+				}
+				finally
+				{
+					UnityEngine.StandIn.Assets.Unlisted = unlisted;
+					ServiceLocator.Unregister<BlackcombTutorialManager>();
+				}
+			}
+		}
 	}
 }
