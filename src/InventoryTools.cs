@@ -642,6 +642,9 @@ public static class InventoryTools
 
     public static IItemDataProvider GetCharacterDataProvider(ItemInstanceDTO itemInstance)
     {
+        if (itemInstance == null)
+            return null;
+
         return new ItemInstanceWrapper(itemInstance);
     }
 

@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using blackcomb.client.services;
 using blackcomb.common.services;
 using blackcomb.common.services.inventory;
+using blackcomb.common.services.players;
 using Lornetro;
 using online.client.bootstrap;
 using online.common;
@@ -94,6 +95,9 @@ namespace Program.Tests
 				items.CacheItemTxData(start.startItemTxResponse);
 				Singleton<SacrificeManager>.Instance.UpdateSacrificeData(start.sacrificeData);
 				List<ItemInstanceDTO> fodder = new List<ItemInstanceDTO> { items.GetFirstItemInstanceFromItemDefId(TurtleId), items.GetFirstItemInstanceFromItemDefId(FoxId) };
+				// The fox is in the player's team.
+				game.Client.PlayerClient.Update(start.player);
+				game.Client.PlayerClient.Update(new BlackcombPartyDTO { eddie1SlotSequence = items.GetFirstItemInstanceFromItemDefId(SimDataDefinition.characterBaseValue + 1).itemSlotSequence, ally1SlotSequence = fodder[1].itemSlotSequence });
 
 				// Two one-star characters are worth 10 points each: the lowest tier's 20, the vortex's first 3.
 				Assert.Equal(20, Singleton<SacrificeManager>.Instance.GetLowestTier().sacrificeValue);
@@ -110,6 +114,11 @@ namespace Program.Tests
 				Assert.Equal(2, items.GetItemDefQuantity(KeyId));
 				Assert.Equal(1, game.Server.Player.Items.Find(i => i.itemDef_id == EchoSkillId).quantity);
 				Assert.Equal(2, game.Server.Player.Items.Find(i => i.itemDef_id == KeyId).quantity);
+
+				// The team's next battle goes without the fox.
+				PlayerPartyRecord team = InventoryTools.BuildSimPlayer(false);
+				Assert.Equal(SimDataDefinition.characterBaseValue + 1, team.assignedEddies[0].characterDefId);
+				Assert.Null(team.assignedAllies[0]);
 			}
 		}
 
