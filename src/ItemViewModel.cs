@@ -166,6 +166,8 @@ public partial class ItemViewModel
                         return LocManager.Instance.GetLocString("UIText_TemporalShardPastStoryItemDescription");
                     case SimLootType.StoryItemTemporalShardFuture:
                         return LocManager.Instance.GetLocString("UIText_TemporalShardFutureStoryItemDescription");
+                    case SimLootType.ProgressionItemSecretLocation:
+                        return LocManager.Instance.GetLocString("UIText_SecretLocationItemDescription");
                     case SimLootType.Modifier:
                         return LocManager.Instance.GetLocString("UIText_ModifierItemDescription");
                     default:

@@ -230,5 +230,14 @@ namespace Program.Tests
 				}
 			}
 		}
+
+		// The secret location's map, a loot reward, reads its own description as it reads its own name.
+		[Fact]
+		public void SecretLocationItemReadsItsOwnDescription()
+		{
+			ItemViewModel map = new ItemViewModel(new SimItemDefinition(SimDataTypes.ResourceType) { id = -5, name = "ProgressionItemSecretLocation" }, SimLootType.ProgressionItemSecretLocation);
+
+			Assert.Equal(TalviNia.LocManager.Instance.GetLocString("UIText_SecretLocationItemDescription"), map.Description);
+		}
 	}
 }
