@@ -185,6 +185,7 @@ namespace Program.Tests
 					GameLoader.DataManager = game.Server.Data;
 					NotificationService.ResetStaticVariables();
 					Singleton<NotificationService>.Instance.Initialize((SettingsService)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(SettingsService)));
+					ServiceLocator.Unregister<BlackcombTutorialManager>();
 					ServiceLocator.Register<BlackcombTutorialManager>(new UnityEngine.GameObject("TutorialManager").AddComponent<BlackcombTutorialManager>());
 					TalviNia.LocManager.Instance.RegisterEnglish("INVENTORY_TEXT_QTYLABEL", "x{0}", true);
 					UnityEngine.StandIn.Assets.Unlisted = (path, type) => (UnityEngine.Object)startsPrefab.Invoke(null, new object[] { path, type });
@@ -221,6 +222,7 @@ namespace Program.Tests
 				game.Client.PlayerClient.Update(start.player);
 				game.Client.InventoryClient.SimDataManager = game.Server.Data;
 				ScreenManager.ResetStaticVariables();
+				ServiceLocator.Unregister<BlackcombTutorialManager>();
 				ServiceLocator.Register<BlackcombTutorialManager>(new UnityEngine.GameObject("TutorialManager").AddComponent<BlackcombTutorialManager>());
 				try
 				{
