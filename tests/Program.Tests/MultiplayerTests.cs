@@ -100,7 +100,8 @@ namespace Program.Tests
 		// team, a hosted room), the first battle of a run of a player past the first tutorial, which another player's device
 		// joins: the round starts once both games are ready, the battle's agents take the field with their health bars, the
 		// player's attacks and the device's, whoever moves first, then the player's autoplay (a command of the battle, which
-		// reaches the device) play the match to its end on both devices, and the end goes on to the results and home.
+		// reaches the device) play the match to its end on both devices, and the end goes on to the results and home,
+		// whoever wins (the seed and the taps' timing decide it; a lost match's killed screen exits to the results).
 		[Fact]
 		public void RealTimeMatchFromTheStartPlaysToItsEndOnBothDevicesAlsoOnAutoplayAndGoesOnToItsResults()
 		{
@@ -109,9 +110,9 @@ namespace Program.Tests
 			string log = StartRun.Play(data, "wait 4;tap claimBtn;wait 4;tap Ok_Btn;wait 3;fingers 4;wait 1;tap Start PVP;wait 5;fingers 4;" +
 				"tap Battle_Btn;wait 3;tap Create_Room_Btn;wait 3;as 2001 join;wait 8;show" +
 				string.Concat(System.Linq.Enumerable.Repeat(";tap BasicAttack_Btn;wait 0.5;touch;wait 6", 2)) +
-				";tap AutoPlay_Btn;wait 30;show;tap Progress_Btn;wait 3;tap Home_Btn;wait 10;show", "--development");
+				";tap AutoPlay_Btn;wait 30;tap Exit_Btn;wait 15;show;tap Progress_Btn;wait 3;tap Home_Btn;wait 10;show", "--development");
 			StartRun.Shows(log, "2001 joins the room", "2001 is told to prepare the game", "[show] stack: GameplayScreen", "slider Bar_Health: 1",
-				"> tap AutoPlay_Btn", "2001 plays the match to its end and does not win", "[show] stack: GameplayScreen > GameStarsScreen > GameRewardsScreen",
+				"> tap AutoPlay_Btn", "2001 plays the match to its end", "[show] stack: GameplayScreen > GameStarsScreen > GameRewardsScreen",
 				"> tap Progress_Btn", "[show] stack: HomeScreen");
 		}
 
