@@ -22,6 +22,7 @@ namespace Program.Tests
 		public readonly GameServer Server;
 		public readonly BlackcombOnlineManager Manager;
 		private readonly Lornetro.SimDataManager data = GameLoader.DataManager;
+		private readonly Func<string, Type, UnityEngine.Object> unlisted = UnityEngine.StandIn.Assets.Unlisted;
 
 		public StandInGame()
 		{
@@ -67,12 +68,20 @@ namespace Program.Tests
 			return handle.Response;
 		}
 
-		// Stops the server and gives back the tuning data and social sign-in the test may have replaced.
+		// The prefabs the game loads by name made as the start makes them (its asset hook), until the game is disposed.
+		public void UsePrefabsOfTheStart()
+		{
+			System.Reflection.MethodInfo startsPrefab = typeof(Start.BootScene).GetMethod("Unlisted", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+			UnityEngine.StandIn.Assets.Unlisted = (path, type) => (UnityEngine.Object)startsPrefab.Invoke(null, new object[] { path, type });
+		}
+
+		// Stops the server and gives back the tuning data, social sign-in and prefabs the test may have replaced.
 		public void Dispose()
 		{
 			Server.Dispose();
 			GameLoader.DataManager = data;
 			BentoSocial.ResetStaticVariables();
+			UnityEngine.StandIn.Assets.Unlisted = unlisted;
 		}
 	}
 

@@ -176,8 +176,6 @@ namespace Program.Tests
 		[Fact]
 		public void SoulElementShowsItsCountInTheLocalisedFormat()
 		{
-			System.Func<string, System.Type, UnityEngine.Object> unlisted = UnityEngine.StandIn.Assets.Unlisted;
-			System.Reflection.MethodInfo startsPrefab = typeof(Start.BootScene).GetMethod("Unlisted", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 			using (StandInGame game = new StandInGame())
 			{
 				try
@@ -188,7 +186,7 @@ namespace Program.Tests
 					ServiceLocator.Unregister<BlackcombTutorialManager>();
 					ServiceLocator.Register<BlackcombTutorialManager>(new UnityEngine.GameObject("TutorialManager").AddComponent<BlackcombTutorialManager>());
 					TalviNia.LocManager.Instance.RegisterEnglish("INVENTORY_TEXT_QTYLABEL", "x{0}", true);
-					UnityEngine.StandIn.Assets.Unlisted = (path, type) => (UnityEngine.Object)startsPrefab.Invoke(null, new object[] { path, type });
+					game.UsePrefabsOfTheStart();
 					GachaListElement element = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load<UnityEngine.GameObject>("GachaListElement")).GetComponent<GachaListElement>();
 					UILabel label = (UILabel)typeof(GachaListElement).GetField("qtyLabel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(element);
 					GachaListElement clone = null;
@@ -204,7 +202,6 @@ namespace Program.Tests
 				}
 				finally
 				{
-					UnityEngine.StandIn.Assets.Unlisted = unlisted;
 					ServiceLocator.Unregister<BlackcombTutorialManager>();
 				}
 			}

@@ -160,36 +160,27 @@ namespace Program.Tests
 		[Fact]
 		public void EmptiedSacrificeSlotGivesItsCharacterViewBackToThePoolForTheNext()
 		{
-			System.Func<string, System.Type, UnityEngine.Object> unlisted = UnityEngine.StandIn.Assets.Unlisted;
-			System.Reflection.MethodInfo startsPrefab = typeof(Start.BootScene).GetMethod("Unlisted", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 			using (StandInGame game = new StandInGame())
 			{
-				try
-				{
-					ItemTxClient items = Started(game);
-					GameLoader.DataManager = game.Server.Data;
-					// The asset loading as GameLoader starts it, and the prefabs as the start makes them.
-					Lornetro.BlackLoadingAirLocks.Instance.Initialize();
-					Lornetro.BlackLoadingAirLocks.Instance.SwitchToFrontEndInitial();
-					UnityEngine.StandIn.Assets.Unlisted = (path, type) => (UnityEngine.Object)startsPrefab.Invoke(null, new object[] { path, type });
-					CharacterSlot slot = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load<UnityEngine.GameObject>("CharacterSlot")).GetComponent<CharacterSlot>();
-					PathologicalGames.SpawnPool pool = PathologicalGames.PoolManager.Pools["Ui"];
-					int spawned = pool.Count;
+				ItemTxClient items = Started(game);
+				GameLoader.DataManager = game.Server.Data;
+				// The asset loading as GameLoader starts it, and the prefabs as the start makes them.
+				Lornetro.BlackLoadingAirLocks.Instance.Initialize();
+				Lornetro.BlackLoadingAirLocks.Instance.SwitchToFrontEndInitial();
+				game.UsePrefabsOfTheStart();
+				CharacterSlot slot = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load<UnityEngine.GameObject>("CharacterSlot")).GetComponent<CharacterSlot>();
+				PathologicalGames.SpawnPool pool = PathologicalGames.PoolManager.Pools["Ui"];
+				int spawned = pool.Count;
 
-					slot.Model = new PlayerCharacterViewModel(new blackcomb.common.ItemInstanceWrapper(items.GetFirstItemInstanceFromItemDefId(RabbitId)));
-					UnityEngine.Transform rabbitView = pool[spawned];
-					slot.Reset();
-					UnityEngine.StandIn.FrameLoop.Step();
-					slot.Model = new PlayerCharacterViewModel(new blackcomb.common.ItemInstanceWrapper(items.GetFirstItemInstanceFromItemDefId(SimDataDefinition.characterBaseValue + 4)));
+				slot.Model = new PlayerCharacterViewModel(new blackcomb.common.ItemInstanceWrapper(items.GetFirstItemInstanceFromItemDefId(RabbitId)));
+				UnityEngine.Transform rabbitView = pool[spawned];
+				slot.Reset();
+				UnityEngine.StandIn.FrameLoop.Step();
+				slot.Model = new PlayerCharacterViewModel(new blackcomb.common.ItemInstanceWrapper(items.GetFirstItemInstanceFromItemDefId(SimDataDefinition.characterBaseValue + 4)));
 
-					Assert.Equal(spawned + 1, pool.Count);
-					Assert.Same(rabbitView, pool[spawned]);
-					Assert.Same(slot.transform, rabbitView.parent);
-				}
-				finally
-				{
-					UnityEngine.StandIn.Assets.Unlisted = unlisted;
-				}
+				Assert.Equal(spawned + 1, pool.Count);
+				Assert.Same(rabbitView, pool[spawned]);
+				Assert.Same(slot.transform, rabbitView.parent);
 			}
 		}
 
@@ -197,8 +188,6 @@ namespace Program.Tests
 		[Fact]
 		public void CostumePanelShowsOnItsTabAloneAndHidesWhenAnotherIsChosen()
 		{
-			System.Func<string, System.Type, UnityEngine.Object> unlisted = UnityEngine.StandIn.Assets.Unlisted;
-			System.Reflection.MethodInfo startsPrefab = typeof(Start.BootScene).GetMethod("Unlisted", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 			using (StandInGame game = new StandInGame())
 			{
 				try
@@ -207,7 +196,7 @@ namespace Program.Tests
 					GameLoader.DataManager = game.Server.Data;
 					ServiceLocator.Unregister<BlackcombTutorialManager>();
 					ServiceLocator.Register(new UnityEngine.GameObject("tutorial").AddComponent<BlackcombTutorialManager>());
-					UnityEngine.StandIn.Assets.Unlisted = (path, type) => (UnityEngine.Object)startsPrefab.Invoke(null, new object[] { path, type });
+					game.UsePrefabsOfTheStart();
 					InventoryCharacterPanel panel = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load<UnityEngine.GameObject>("InventoryCharacterPanel")).GetComponent<InventoryCharacterPanel>();
 					UnityEngine.GameObject costumes = panel.GetComponentInChildren<CostumePanel>(true).gameObject;
 
@@ -225,7 +214,6 @@ namespace Program.Tests
 				}
 				finally
 				{
-					UnityEngine.StandIn.Assets.Unlisted = unlisted;
 					ServiceLocator.Unregister<BlackcombTutorialManager>();
 				}
 			}

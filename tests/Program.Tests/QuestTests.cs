@@ -105,31 +105,22 @@ namespace Program.Tests
 		[Fact]
 		public void TaggedLootResultsShowEachItemInItsOwnElement()
 		{
-			Func<string, Type, UnityEngine.Object> unlisted = UnityEngine.StandIn.Assets.Unlisted;
-			MethodInfo startsPrefab = typeof(Start.BootScene).GetMethod("Unlisted", BindingFlags.NonPublic | BindingFlags.Static);
 			using (StandInGame game = new StandInGame())
 			{
-				try
-				{
-					game.Client.ItemTxClient.CacheItemTxData(StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new online.client.cache.DateTimeProvider() })).startItemTxResponse);
-					GameLoader.DataManager = game.Server.Data;
-					BlackLoadingAirLocks.Instance.Initialize();
-					BlackLoadingAirLocks.Instance.SwitchToFrontEndInitial();
-					UnityEngine.StandIn.Assets.Unlisted = (path, type) => (UnityEngine.Object)startsPrefab.Invoke(null, new object[] { path, type });
-					LootResultScreenPopup popup = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("LootResultScreenPopup")).GetComponent<LootResultScreenPopup>();
-					blackcomb.common.services.loot.LootTableEvaluatorOutput loot = new blackcomb.common.services.loot.LootTableEvaluatorOutput();
-					loot.Items.Add(new blackcomb.common.services.loot.LootTableEvaluatorOutput.Item { Type = SimLootType.Talisman, ReferenceID = 60000001, DefaultQuantity = 1 });
-					loot.Items.Add(new blackcomb.common.services.loot.LootTableEvaluatorOutput.Item { Type = SimLootType.Talisman, ReferenceID = 60000002, DefaultQuantity = 1 });
+				game.Client.ItemTxClient.CacheItemTxData(StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new online.client.cache.DateTimeProvider() })).startItemTxResponse);
+				GameLoader.DataManager = game.Server.Data;
+				BlackLoadingAirLocks.Instance.Initialize();
+				BlackLoadingAirLocks.Instance.SwitchToFrontEndInitial();
+				game.UsePrefabsOfTheStart();
+				LootResultScreenPopup popup = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("LootResultScreenPopup")).GetComponent<LootResultScreenPopup>();
+				blackcomb.common.services.loot.LootTableEvaluatorOutput loot = new blackcomb.common.services.loot.LootTableEvaluatorOutput();
+				loot.Items.Add(new blackcomb.common.services.loot.LootTableEvaluatorOutput.Item { Type = SimLootType.Talisman, ReferenceID = 60000001, DefaultQuantity = 1 });
+				loot.Items.Add(new blackcomb.common.services.loot.LootTableEvaluatorOutput.Item { Type = SimLootType.Talisman, ReferenceID = 60000002, DefaultQuantity = 1 });
 
-					popup.InitializeScreen(new System.Collections.Generic.List<TaggedLootOutput> { new TaggedLootOutput { lootOutput = loot, descLoc = "NEW" } }, "screen_title_victory");
+				popup.InitializeScreen(new System.Collections.Generic.List<TaggedLootOutput> { new TaggedLootOutput { lootOutput = loot, descLoc = "NEW" } }, "screen_title_victory");
 
-					GameObject[] elements = popup.GetComponentInChildren<UIArray>().elements;
-					Assert.Equal(new long[] { 60000001, 60000002 }, Array.ConvertAll(elements, e => e.GetComponent<RewardListElement>().ItemView.GetModel().ItemDefId));
-				}
-				finally
-				{
-					UnityEngine.StandIn.Assets.Unlisted = unlisted;
-				}
+				GameObject[] elements = popup.GetComponentInChildren<UIArray>().elements;
+				Assert.Equal(new long[] { 60000001, 60000002 }, Array.ConvertAll(elements, e => e.GetComponent<RewardListElement>().ItemView.GetModel().ItemDefId));
 			}
 		}
 
