@@ -69,8 +69,8 @@ namespace Lornetro
       this.player1Mods = new SimModifierDefinition[ModifierDomainCount];
       this.player2Mods = new SimModifierDefinition[ModifierDomainCount];
 
-      this.activeModifierCount = reader.ReadInt32();
-      for(int i=0; i< this.activeModifierCount; i++)
+      int savedModifierCount = reader.ReadInt32();
+      for(int i=0; i< savedModifierCount; i++)
       {
         int modifierId = reader.ReadInt32();
         SimTunableObject simTunableObject = null;
@@ -82,11 +82,11 @@ namespace Lornetro
         if(modifier == null)  continue;
         if(modifier.target == SimModifierTarget.Player1)
         {
-          if(this.player1Mods[(int)modifier.domain] == null) this.player1Mods[(int)modifier.domain] = modifier;
+          if(this.player1Mods[(int)modifier.domain] == null) { this.player1Mods[(int)modifier.domain] = modifier; activeModifierCount++; }
         }
         else
         {
-          if(this.player2Mods[(int)modifier.domain] == null) this.player2Mods[(int)modifier.domain] = modifier;
+          if(this.player2Mods[(int)modifier.domain] == null) { this.player2Mods[(int)modifier.domain] = modifier; activeModifierCount++; }
         }
       }
     }

@@ -259,6 +259,35 @@ namespace Program.Tests
 			Assert.True(battle.Referee.IsGameOver);
 			Assert.Equal(2, battle.events.FindAll(e => e.type == (int)BlackSimEvent.Type.GameEnded).Count);
 		}
+
+		// A saved scenario (as a command log holds it) whose modifier ids name one the data lacks and two of one side's
+		// stat: the modifiers kept are saved and load back alike, and the stream goes on to the scenario's sides.
+		[Fact]
+		public void AScenariosModifiersLoadBackAsTheyWereSavedWhereSomeAreSkipped()
+		{
+			SimDataManager data = ServerData.Load();
+			Dictionary<int, SimTunableObject> modifiers = data.GetAllTunableObjectsOfType(SimDataTypes.Modifier);
+			modifiers[901] = new SimModifierDefinition { id = 901, target = SimModifierTarget.Player1, domain = SimModifierDomain.ATK, op = SimModifierOp.Sum };
+			modifiers[902] = new SimModifierDefinition { id = 902, target = SimModifierTarget.Player1, domain = SimModifierDomain.ATK, op = SimModifierOp.Sum };
+			MemoryStream saved = new MemoryStream();
+			BinaryWriter writer = new BinaryWriter(saved);
+			writer.Write(1);
+			writer.Write((byte)FactionType.Team1);
+			writer.Write((byte)FactionType.Team2);
+			foreach (int value in new[] { 3, 901, 999, 902, 0 })
+				writer.Write(value);
+			saved.Position = 0;
+			SimScenarioData loaded = new SimScenarioData(new BinaryReader(saved), data);
+
+			MemoryStream again = new MemoryStream();
+			loaded.Save(new BinaryWriter(again));
+			again.Position = 0;
+			SimScenarioData reloaded = new SimScenarioData(new BinaryReader(again), data);
+			Assert.Equal(again.Length, again.Position);
+			Assert.Empty(reloaded.challengerList);
+			Assert.True(reloaded.activeMods.Equals(loaded.activeMods));
+			Assert.Equal(901, reloaded.activeMods.GetActiveModifiersId(SimModifierTarget.Player1)[(int)SimModifierDomain.ATK]);
+		}
 	}
 
 	public class BattleResultsTests
