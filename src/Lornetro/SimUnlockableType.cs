@@ -31,9 +31,9 @@ namespace Lornetro
     [common.x.tinyjson.Exclude]
     public bool IsUnlocked(IBlackcombQuest ibq, List<ProgressionFunctionInfo> outputInfo = null)
     {
-      if (defaultState == SimUnlockableDefaultState.Locked)
+      if (defaultState == SimUnlockableDefaultState.Locked && string.IsNullOrEmpty(encodedUnlockScript))
       {
-        return true;
+        return false;
       }
       if (!string.IsNullOrEmpty(encodedUnlockScript))
       {
@@ -45,9 +45,9 @@ namespace Lornetro
     // Useful for skull quest icons where CommitedProgress is lost if quest is active
     public bool IsSkullUnlocked(IBlackcombQuest ibq, int cachedSkullValue, List<ProgressionFunctionInfo> outputInfo = null)
     {
-      if (defaultState == SimUnlockableDefaultState.Locked)
+      if (defaultState == SimUnlockableDefaultState.Locked && string.IsNullOrEmpty(encodedUnlockScript))
       {
-        return true;
+        return false;
       }
       if (string.IsNullOrEmpty(encodedUnlockScript) == false)
       {

@@ -162,5 +162,28 @@ namespace Program.Tests
 				Assert.Equal(2, quests.QuestIntances.Length);
 			}
 		}
+
+		// A quest that starts locked stays locked until its unlock script holds: the second quest, made to start locked,
+		// opens (its skull icon too) only once the server says the first is cleared.
+		[Fact]
+		public void AQuestThatStartsLockedOpensOnlyWhenItsUnlockScriptHolds()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				BlackcombQuestClient quests = Quests(game);
+				SimQuestDefinition second = (SimQuestDefinition)game.Client.InventoryClient.SimDataManager.GetTunableObjectOfType(SimDataTypes.Quest, Played);
+				second.defaultState = SimLockState.Locked;
+				Assert.NotNull(StandInGame.Run(quests.StartSystem()));
+				Assert.False(second.IsUnlocked(quests));
+				Assert.False(second.IsSkullUnlocked(quests, 0));
+
+				BlackcombQuestDTO cleared = Instance(1, Cleared, 1);
+				cleared.successCounter = 1;
+				game.Server.Quests.Add(cleared);
+				Assert.NotNull(StandInGame.Run(quests.StartSystem()));
+				Assert.True(second.IsUnlocked(quests));
+				Assert.True(second.IsSkullUnlocked(quests, 0));
+			}
+		}
 	}
 }
