@@ -66,10 +66,10 @@ public class SimCaseCounterAttackBehaviour : SimEffectBehaviour
 
 	private bool IsEffectOrActionDOT(BlackSimManager simManager, SimEffectVariables effectVariables)
 	{
-		var isDOT = simManager.IsEffectDOT(id);
+		var isDOT = simManager.IsEffectDOT(effectVariables.parentBehaviourId);
 		if (!isDOT)
 		{
-			var effectIds = simManager.GetEffectIdsAppliedByAbility(id);
+			var effectIds = simManager.GetEffectIdsAppliedByAbility(effectVariables.parentBehaviourId);
 			foreach (int effId in effectIds)
 			{
 				isDOT |= simManager.IsEffectDOT(effId);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using GARLETOR;
 using Lornetro;
 using blackcomb.common.services.players;
@@ -10,12 +11,10 @@ namespace Program.Tests
 {
 	public class BattleSimTests
 	{
-		// The first quest's battle as the game sets it up from the shipped data: the new player's team (hero, rabbit and
-		// fox) against the quest's battle lines, both sides played by their archetypes' trees with the player on autoplay.
-		[Fact]
-		public void TheNewPlayersTeamWinsTheFirstQuestsBattleOnAutoplay()
+		// The first quest's battle as the game sets it up from the shipped data and starts it: the new player's team (hero,
+		// rabbit and fox) against the quest's battle lines.
+		static BlackSimManager FirstQuestsBattle(SimDataManager data, SimSynchroBase synchro)
 		{
-			SimDataManager data = ServerData.Load();
 			PlayerPartyRecord party = new PlayerPartyRecord
 			{
 				playerLevel = 1,
@@ -26,13 +25,21 @@ namespace Program.Tests
 			SimBehaviourTreeData trees = new SimBehaviourTreeData(null, "");
 			trees.LoadAll(data);
 			BlackSimManager sim = new BlackSimManager(data, 1234, false, false, null) { BTreeCollection = trees.BtreeCollection };
-			SimSynchroBase synchro = new SimSynchroBase();
 			sim.SimSynchro = synchro;
 			sim.SetupScenario(scenario);
 			sim.Tick();
 			// The present is open to the Eddies, as BlackUnitySim opens it at the game's start.
 			sim.ActiveState.SetAvailablePeriods(new List<SimTimePeriods> { SimTimePeriods.Present });
 			sim.StartGame();
+			return sim;
+		}
+
+		// Both sides played by their archetypes' trees, the player on autoplay.
+		[Fact]
+		public void TheNewPlayersTeamWinsTheFirstQuestsBattleOnAutoplay()
+		{
+			SimSynchroBase synchro = new SimSynchroBase();
+			BlackSimManager sim = FirstQuestsBattle(ServerData.Load(), synchro);
 			Assert.Equal(new[] { 30000006, 30000007 }, sim.GetLivingCharactersOfFaction(FactionType.Team2).ConvertAll(a => a.primaryCharacterDefinition.id));
 
 			synchro.AddCommand(new SimCommandAutoplaySelectTarget(sim.GetLivingCharactersOfFaction(FactionType.Team2)[0].GetObjectId()));
@@ -48,6 +55,29 @@ namespace Program.Tests
 			Assert.True(sim.IsLocalPlayerWin());
 			// Each enemy killed is reported with the loot table the server rolls for it.
 			Assert.Equal(new[] { 3, 3 }, sim.battleReport.killedEnemyIdToReportMap.Values.Select(r => r.killLootTable).ToArray());
+		}
+
+		// A character that counter-attacks hits back at a blow but not at a damage-over-time tick: with the guard effect made
+		// a DOT, damage it spawns leaves the hero be; the strike's damage (its physical affinity) makes him strike back.
+		[Fact]
+		public void ACounterAttackAnswersABlowButNotADamageOverTimeTick()
+		{
+			SimDataManager data = ServerData.Load();
+			((SimEffectBehaviour)data.GetTunableObjectOfType(SimDataTypes.Effects, 20000002)).isDOT = true;
+			((EffectBundleSummaryIndex)typeof(SimDataManager).GetField("EffectBundleSummaryIndex", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(data)).Load(data);
+			BlackSimManager sim = FirstQuestsBattle(data, new SimSynchroBase());
+			SimPlayerAgent hero = sim.GetLivingCharactersOfFaction(FactionType.Team1)[0];
+			SimPlayerAgent enemy = sim.GetLivingCharactersOfFaction(FactionType.Team2)[0];
+			hero.RemoveActiveAction(sim);
+			SimCaseCounterAttackBehaviour counter = new SimCaseCounterAttackBehaviour { parameters = new SimEffectVariables() };
+			counter.Initialize(sim, hero.GetObjectId(), hero.GetObjectId());
+			fpInt32 amount = -10;
+			string magnitude = "";
+
+			counter.OnEventTrigger(sim, "attacked", enemy, hero, new SimEffectVariables { parentBehaviourId = 20000002, damageAffinityType = "#6642" }, amount, ref amount, ref magnitude);
+			Assert.Null(hero.currentAction);
+			counter.OnEventTrigger(sim, "attacked", enemy, hero, new SimEffectVariables { parentBehaviourId = 10000001, damageAffinityType = "#6642" }, amount, ref amount, ref magnitude);
+			Assert.NotNull(hero.currentAction);
 		}
 	}
 }
