@@ -135,6 +135,7 @@ namespace Lornetro
 			public BattleCharacterDef(SimCharacterDefinition cd, List<SimTalismanDefinition> tdlist, SimAIArchitypeDefinition aiArchetype = null,
 				SimBattleLineDefinition battleLineDefinition = null, long[] costumePartIds = null)
 			{
+				battleLineDefinition = battleLineDefinition ?? new SimBattleLineDefinition();
 				this.characterDefinition = cd;
 				this.talismanDefinitionList = tdlist;
 				this.aiArchetype = aiArchetype;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using GARLETOR;
@@ -78,6 +79,25 @@ namespace Program.Tests
 			Assert.Null(hero.currentAction);
 			counter.OnEventTrigger(sim, "attacked", enemy, hero, new SimEffectVariables { parentBehaviourId = 10000001, damageAffinityType = "#6642" }, amount, ref amount, ref magnitude);
 			Assert.NotNull(hero.currentAction);
+		}
+
+		// A character put in a formation without a battle line (the constructor's line is optional) stands with the line's
+		// defaults, and the scenario carries it through its save and load, as the battle's command log does.
+		[Fact]
+		public void ACharacterWithoutABattleLineGoesThroughTheScenariosSaveAndLoad()
+		{
+			SimDataManager data = ServerData.Load();
+			SimScenarioData.BattleFormationDef formation = new SimScenarioData.BattleFormationDef();
+			formation.characterDefList.Add(new SimScenarioData.BattleCharacterDef((SimCharacterDefinition)data.GetTunableObjectOfType(SimDataTypes.Characters, 30000003), null));
+			SimScenarioData scenario = new SimScenarioData();
+			scenario.challengerList.Add(new SimScenarioData.PlayerChallengerDef { battleFormationList = { formation } });
+			MemoryStream stream = new MemoryStream();
+			scenario.Save(new BinaryWriter(stream));
+			stream.Position = 0;
+
+			SimScenarioData.BattleCharacterDef fox = new SimScenarioData(new BinaryReader(stream), data).challengerList[0].battleFormationList[0].characterDefList[0];
+			Assert.Equal(30000003, fox.characterDefinition.id);
+			Assert.False(fox.isBoss);
 		}
 	}
 }
