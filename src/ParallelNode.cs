@@ -41,6 +41,6 @@ public class ParallelNode : CompositeNode
             }
         }
 
-        return childResult;
+        return failureNumber == m_Children.Count ? STATUS.STATE_FAILED : childResult;
     }
 }

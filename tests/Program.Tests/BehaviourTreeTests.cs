@@ -243,5 +243,23 @@ namespace Program.Tests
 				BehaviourTreeCollection.ResetStaticVariables();
 			}
 		}
+
+		// A parallel node fails once every child has failed, also within its failure threshold; else it runs on, or
+		// completes with a child that completed.
+		[Fact]
+		public void ParallelFailsOnceEveryChildHasFailed()
+		{
+			ParallelNode parallel = new ParallelNode();
+			parallel.AddChild(new ReturnStateNode());
+			BehaviourTree tree = new BehaviourTree { Root = parallel };
+
+			Assert.Equal(BehaviourTree.STATUS.STATE_FAILED, tree.Tick());
+			ReturnStateNode second = new ReturnStateNode { m_IsRunning = true };
+			parallel.AddChild(second);
+			Assert.Equal(BehaviourTree.STATUS.STATE_RUNNING, tree.Tick());
+			second.m_IsSuccess = true;
+			Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, tree.Tick());
+		}
+
 	}
 }
