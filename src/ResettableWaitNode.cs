@@ -26,7 +26,7 @@ public class ResettableWaitNode : BehaviourTreeNode
 		m_TestBoolValue = node.m_TestBoolValue.Clone ();
 
 
-		_timer = new Stopwatch ();
+		_timer = _isProcessing ? Stopwatch.StartNew () : new Stopwatch ();
 	}
 	
 	public override STATUS Tick (BehaviourTree behaviourTree)

@@ -18,7 +18,7 @@ public class WaitNode : BehaviourTreeNode
     {
         m_WaitMilliseconds = node.m_WaitMilliseconds;
         _isProcessing = node._isProcessing;
-        _timer = new Stopwatch();
+        _timer = _isProcessing ? Stopwatch.StartNew() : new Stopwatch();
     }
 
     public override STATUS Tick(BTree.BehaviourTree behaviourTree)

@@ -261,5 +261,20 @@ namespace Program.Tests
 			Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, tree.Tick());
 		}
 
+		// A copy of a wait node made while it waits ends once its wait is over.
+		[Fact]
+		public void WaitNodeCopiedWhileWaitingEndsAfterItsWait()
+		{
+			foreach (BehaviourTreeNode wait in new BehaviourTreeNode[] { new ResettableWaitNode { m_WaitMilliseconds = 20 }, new WaitNode { m_WaitMilliseconds = 20 } })
+			{
+				BehaviourTree tree = new BehaviourTree { Root = wait };
+				Assert.Equal(BehaviourTree.STATUS.STATE_RUNNING, tree.Tick());
+
+				tree.Root = wait.Clone();
+				Assert.Equal(BehaviourTree.STATUS.STATE_RUNNING, tree.Tick());
+				System.Threading.Thread.Sleep(50);
+				Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, tree.Tick());
+			}
+		}
 	}
 }
