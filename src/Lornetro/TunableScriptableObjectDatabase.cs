@@ -193,7 +193,7 @@ namespace Lornetro
 
 		public TunableScriptableObject GetTunableObjectByName(string name)
 		{
-			TunableScriptableObject tso = GetTunableObjectByNameHash(name.GetHashCode());
+			TunableScriptableObject tso = GetTunableObjectByNameHash(name.ToLower().GetHashCode());
 
 			return tso;	// returns null or a valid tso
 		}

@@ -210,5 +210,40 @@ namespace Program.Tests
 				Lornetro.ScriptableObjectDatabase.ResetStaticVariables();
 			}
 		}
+
+		// A tunable scriptable object of the bundles' folder, registered as the boot does it, is found by its id and by the
+		// name of its asset file, capitals and all.
+		[Fact]
+		public void TunableScriptableObjectIsFoundByTheNameOfItsAssetFile()
+		{
+			FrameLoop.Reset();
+			Lornetro.BlackLoadingAirLocks.ResetStaticVariables();
+			Lornetro.BlackLoadingAirLocks.Instance.SwitchToFrontEndInitial();
+			Lornetro.SimDataManager data = StandInServer.ServerData.Load();
+			EB_Template_DamageWithEffects damage = ScriptableObject.CreateInstance<EB_Template_DamageWithEffects>();
+			damage.SetTunableObject(data.GetTunableObjectOfType(Lornetro.SimDataTypes.Effects, 20000001));
+			try
+			{
+				AssetsDictionary.Create("<Manifest><Bundle name=\"data\" sha1=\"data\" size=\"1\"><Asset path=\"Assets/ScriptableObjects/Eff_Damage.asset\"/></Bundle></Manifest>");
+				Lornetro.ScriptableObjectDatabase.ResetStaticVariables();
+				Lornetro.ScriptableObjectDatabase.RegisterForPreloading(true);
+				IEnumerator build = Lornetro.ScriptableObjectDatabase.Instance.BuildDatabase();
+				while (build.MoveNext())
+				{
+				}
+				Lornetro.TunableScriptableObjectDatabase tunables = Lornetro.TunableScriptableObjectDatabase.Instance;
+				tunables.RegisterScriptableObjectManifest(Lornetro.ScriptableObjectDatabase.Instance, data);
+				tunables.RegisterScriptableObject(damage);
+
+				Assert.Same(damage, tunables.GetTunableObjectBySID(20000001));
+				Assert.Same(damage, tunables.GetTunableObjectByName("Eff_Damage"));
+			}
+			finally
+			{
+				AssetsDictionary.ResetStaticVariables();
+				Lornetro.ScriptableObjectDatabase.ResetStaticVariables();
+				Lornetro.TunableScriptableObjectDatabase.ResetStaticVariables();
+			}
+		}
 	}
 }
