@@ -30,7 +30,7 @@ public partial class MapController : MonoBehaviour
 		{
 			if(null != camAnimator)
 			{
-				return !camAnimator.GetCurrentAnimatorStateInfo(0).IsTag("Intro");
+				return camAnimator.GetCurrentAnimatorStateInfo(0).IsTag("Intro");
 			}
 			
 			return false;

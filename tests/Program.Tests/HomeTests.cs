@@ -171,5 +171,25 @@ namespace Program.Tests
 			Assert.Empty(popups.screens);
 			Assert.Empty(ScreenManager.Instance.GetScreenStack());
 		}
+
+		// A world map plays its intro while its camera's animator is in the intro's state, and not in its other states.
+		[Fact]
+		public void WorldMapPlaysItsIntroWhileItsCameraIsInTheIntroState()
+		{
+			FrameLoop.Reset();
+			GameObject map = new GameObject("world_1");
+			GameObject camera = new GameObject("MapCamera");
+			camera.transform.SetParent(map.transform, false);
+			camera.AddComponent<Camera>();
+			camera.AddComponent<MapCamera>();
+			RuntimeAnimatorController states = new AnimatorOverrideController { stateTag = "Intro" };
+			camera.AddComponent<Animator>().runtimeAnimatorController = states;
+			MapController controller = map.AddComponent<MapController>();
+
+			Assert.True(controller.IsPlayingIntro);
+			states.stateTag = "Idle";
+			Assert.False(controller.IsPlayingIntro);
+			Object.DestroyImmediate(map);
+		}
 	}
 }
