@@ -243,5 +243,38 @@ namespace Program.Tests
 				BehaviourTreeCollection.ResetStaticVariables();
 			}
 		}
+
+		// A parallel node fails once every child has failed, also within its failure threshold; else it runs on, or
+		// completes with a child that completed.
+		[Fact]
+		public void ParallelFailsOnceEveryChildHasFailed()
+		{
+			ParallelNode parallel = new ParallelNode();
+			parallel.AddChild(new ReturnStateNode());
+			BehaviourTree tree = new BehaviourTree { Root = parallel };
+
+			Assert.Equal(BehaviourTree.STATUS.STATE_FAILED, tree.Tick());
+			ReturnStateNode second = new ReturnStateNode { m_IsRunning = true };
+			parallel.AddChild(second);
+			Assert.Equal(BehaviourTree.STATUS.STATE_RUNNING, tree.Tick());
+			second.m_IsSuccess = true;
+			Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, tree.Tick());
+		}
+
+		// A copy of a wait node made while it waits ends once its wait is over.
+		[Fact]
+		public void WaitNodeCopiedWhileWaitingEndsAfterItsWait()
+		{
+			foreach (BehaviourTreeNode wait in new BehaviourTreeNode[] { new ResettableWaitNode { m_WaitMilliseconds = 20 }, new WaitNode { m_WaitMilliseconds = 20 } })
+			{
+				BehaviourTree tree = new BehaviourTree { Root = wait };
+				Assert.Equal(BehaviourTree.STATUS.STATE_RUNNING, tree.Tick());
+
+				tree.Root = wait.Clone();
+				Assert.Equal(BehaviourTree.STATUS.STATE_RUNNING, tree.Tick());
+				System.Threading.Thread.Sleep(50);
+				Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, tree.Tick());
+			}
+		}
 	}
 }
