@@ -338,6 +338,7 @@ public class MatchClientManager : Singleton<MatchClientManager>
 
 	public IServiceRequest<BlackcombMatchStartAndEndResponse> EndStoryQuest(int storyId)
 	{
+		currentFailureCount = failureRetryMax;
 		WaitingForMatchEnd = true;
 		this.storyId = storyId;
 		return RequestEndStoryQuest();

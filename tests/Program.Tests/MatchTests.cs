@@ -70,6 +70,44 @@ namespace Program.Tests
 			}
 		}
 
+		// A quest ended without a battle (as the story screen ends one) whose first call can't reach the server is sent
+		// again, and lands once the server answers.
+		[Fact]
+		public void QuestEndedWithoutABattleIsSentAgainWhenTheServerCantBeReached()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				GameLoader.DataManager = game.Client.InventoryClient.SimDataManager = game.Client.MatchClient.SimDataManager = game.Server.Data;
+				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
+				game.Client.ItemTxClient.CacheItemTxData(start.startItemTxResponse);
+				game.Client.PlayerClient.Update(start.player);
+				game.Client.QuestClient.DeleteCacheEntriesFromDisk();
+				game.Client.QuestClient.Start(start.startQuestSystemResponse);
+				ScreenManager.ResetStaticVariables();
+				Singleton<NotificationService>.Instance._inGameNotifClient = game.Client.InGameNotificationsClient;
+				ServiceLocator.Register<BlackcombTutorialManager>(new GameObject("TutorialManager").AddComponent<BlackcombTutorialManager>());
+				try
+				{
+					game.Server.Dispose();
+					MatchClientManager manager = Singleton<MatchClientManager>.Instance;
+					manager.EndStoryQuest(FirstQuest).Execute(120f);
+					System.Threading.Thread.Sleep(1000);
+					using (StandInServer.GameServer server = new StandInServer.GameServer(game.Server.Port) { Player = game.Server.Player })
+					{
+						server.Start();
+						StandInGame.RunUntil(() => !manager.WaitingForMatchEnd || ScreenManager.Instance.GetTopScreen() is GenericPopupOne);
+						Assert.False(manager.WaitingForMatchEnd);
+						Assert.Equal(1, game.Client.QuestClient.GetQuestProgress(FirstQuest).NumberOfPlays);
+						Assert.Empty(FrameLoop.Exceptions);
+					}
+				}
+				finally
+				{
+					ServiceLocator.Unregister<BlackcombTutorialManager>();
+				}
+			}
+		}
+
 		// The Hero alone, killed by missed attacks, revived for gems (spent once on the server), plays on: autoplayed, it
 		// wins the battle, which reaches its results.
 		[Fact]
