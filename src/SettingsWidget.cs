@@ -164,7 +164,7 @@ public class SettingsWidget : MonoBehaviour
 
 	private void CheckForDefeat(int timeSinceStart)
 	{		
-		if(timeSinceStart >= APVPVars.autoDefeatPopupThreshold && APVPVars.autoDefeatPopupThreshold > 0 )
+		if(!isAutoDefeatPopupShown && timeSinceStart >= APVPVars.autoDefeatPopupThreshold && APVPVars.autoDefeatPopupThreshold > 0 )
 		{
 			if (!isAutoDefeatPopupShown)
 			{

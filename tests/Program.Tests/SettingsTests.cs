@@ -199,6 +199,44 @@ namespace Program.Tests
 			StartRun.Shows(log, "[show] stack: HomeScreen > blackcomb_screen_rate_game", "label Button2Label: Rate now", "Application.OpenURL: market://", "[show] stack: HomeScreen\n");
 		}
 
+		// An arena fight paused when its out-of-time warning was due (so the warning is held back) is given up once it
+		// plays on to the time for the auto-defeat.
+		[Fact]
+		public void ArenaFightPausedAtItsOutOfTimeWarningIsGivenUpAtTheAutoDefeatTime()
+		{
+			StartGame();
+			OneOnOne battle = new OneOnOne(OneOnOne.GruntId);
+			BlackUnitySim unitySim = new GameObject("BlackUnitySim").AddComponent<BlackUnitySim>();
+			typeof(BlackUnitySim).GetProperty("SimManager").SetValue(unitySim, battle.sim);
+			CommandPreprocessor commands = unitySim.gameObject.AddComponent<CommandPreprocessor>();
+			commands.Initialize(unitySim, battle.synchro);
+			typeof(BlackUnitySim).GetField("commandPreprocessor", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(unitySim, commands);
+			BlackcombServiceLocator.Register<BlackUnitySim>(unitySim);
+			Game.UI.TimeManager time = Singleton<Game.UI.TimeManager>.Instance;
+			ServiceLocator.Register<Game.UI.TimeManager>(time);
+			GameObject hud = new GameObject("SettingsWidget");
+			hud.SetActive(false);
+			SettingsWidget widget = hud.AddComponent<SettingsWidget>();
+			// The check the battle's widget hands the sim, with the seconds the fight has lasted.
+			MethodInfo checkForDefeat = typeof(SettingsWidget).GetMethod("CheckForDefeat", BindingFlags.Instance | BindingFlags.NonPublic);
+			try
+			{
+				time.Pause();
+				checkForDefeat.Invoke(widget, new object[] { Lornetro.APVPVars.autoDefeatPopupThreshold });
+				time.ResumeStandardTimeScale();
+				checkForDefeat.Invoke(widget, new object[] { Lornetro.APVPVars.autoDefeatThreshold });
+				FrameLoop.RunFrames(2);
+
+				Assert.Empty(FrameLoop.Exceptions);
+				Assert.IsType<SimCommandQuitGame>(Assert.Single(battle.synchro.FetchCommands()));
+			}
+			finally
+			{
+				time.ResumeStandardTimeScale();
+				ServiceLocator.Clear();
+			}
+		}
+
 		// An object kept from low quality hides where the device's quality level is at or below its level, and shows above it.
 		[Fact]
 		public void ObjectOffAtMinQualityHidesAtOrBelowItsLevel()
