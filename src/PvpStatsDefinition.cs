@@ -156,7 +156,7 @@ public partial class PvpStatsDefinition
 			{
 				models[i].vpHighlight = false;
 			}
-			if (models[i].rank >= models[(int)PvpStatsViewModel.Type.BestCache].rank || !_thereIsLastWeek)
+			if ((models[i].rank > 0 && (models[i].rank <= models[(int)PvpStatsViewModel.Type.BestCache].rank || models[(int)PvpStatsViewModel.Type.BestCache].rank <= 0)) || !_thereIsLastWeek)
 			{
 				models[(int)PvpStatsViewModel.Type.BestCache].rank = models[i].rank;
 				models[i].rankHighlight = true;
