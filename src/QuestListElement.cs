@@ -222,8 +222,8 @@ public class QuestListElement : ScrollableListElement
 		questProgress = questClient.GetQuestProgress(questDef.id);
 		int id = questDef.id;
 		string questName = questDef.name;
-		int sinceUnlockSuccess = questProgress.SuccessSinceUnlock;
-		int unlockThreshold = questProgress.QuestDef.SuccessToLock;
+		int sinceUnlockSuccess = questProgress != null ? questProgress.SuccessSinceUnlock : 0;
+		int unlockThreshold = questProgress != null ? questProgress.QuestDef.SuccessToLock : 0;
 
 		if(questProgress != null)
 		{			
@@ -248,7 +248,7 @@ public class QuestListElement : ScrollableListElement
 			}
 		}
 
-		if (questProgress.QuestDef.IsEventWorld())
+		if (questProgress != null && questProgress.QuestDef.IsEventWorld())
 		{
 			Debug.LogWarning(
 				String.Format(

@@ -49,6 +49,26 @@ namespace Program.Tests
 				"[show] stack: QuestScreen", "label Name_Lbl: Mushroom Hollow", "label Stamina_Lbl: 4", "button Enter_Btn\n", "Win within 15 turns");
 		}
 
+		// A quest's list element configured while the quest client has no progress for it (its quest system not started
+		// yet) shows the quest, locked by its skulls.
+		[Fact]
+		public void QuestElementWithoutProgressShowsTheQuestLocked()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				GameLoader.DataManager = game.Server.Data;
+				if (!ServiceLocator.IsRegistered<ModifierService>())
+					ServiceLocator.Register<ModifierService>(new ModifierService());
+				game.UsePrefabsOfTheStart();
+				QuestListElement element = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("QuestListElement")).GetComponent<QuestListElement>();
+				element.ScrollableList = new GameObject("scrollableList").AddComponent<QuestItemsScrollableList>();
+
+				element.Data = GameLoader.DataManager.GetTunableObjectOfType(SimDataTypes.Quest, 90000004);
+
+				Assert.True(element.transform.Find("Level_Locked").gameObject.activeSelf);
+			}
+		}
+
 		// The home screen after the start-up popups; the first quest from there, won on autoplay, up to the battle's actions screen.
 		const string Home = "wait 4;tap claimBtn;wait 4;tap Ok_Btn;wait 3;";
 		const string FirstQuestWon = "tap world_1;wait 8;tap location_1;wait 3;tap Enter_Btn;wait 3;tap Battle_Btn;wait 20;" +
