@@ -99,7 +99,7 @@ public partial class SetLabelFromPvpStatsDef : MonoBehaviour
 				}
 				else
 				{
-					txt = new System.Text.StringBuilder().Append(Localization.WIN_CUP_PROGRESS).Append((context.Data.models[(int)categoryType].atkWLRatio * 100).ToString("#.##")).Append("%\n\n")
+					txt = new System.Text.StringBuilder().Append(Localization.WIN_CUP_PROGRESS).Append((context.Data.models[(int)categoryType].atkWLRatio * 100).ToString("0.##")).Append("%\n\n")
                                                         .Append(Localization.WIN_CUP_CURRENT).Append(context.Data.models[(int)categoryType].atkWins).Append("\n")
                                                         .Append(Localization.WIN_CUP_MATCHES).Append(context.Data.models[(int)categoryType].atkTotal).Append("\n").ToString();
 				}
@@ -119,7 +119,7 @@ public partial class SetLabelFromPvpStatsDef : MonoBehaviour
 				}
 				else
 				{
-					txt = new System.Text.StringBuilder().Append(Localization.DEFEND_CUP_PROGRESS).Append((context.Data.models[(int)categoryType].defWLRatio * 100).ToString("#.##")).Append("%\n\n")
+					txt = new System.Text.StringBuilder().Append(Localization.DEFEND_CUP_PROGRESS).Append((context.Data.models[(int)categoryType].defWLRatio * 100).ToString("0.##")).Append("%\n\n")
                                                          .Append(Localization.DEFEND_CUP_CURRENT).Append(context.Data.models[(int)categoryType].defWins).Append("\n")
                                                          .Append(Localization.DEFEND_CUP_MATCHES).Append(context.Data.models[(int)categoryType].defTotal).Append("\n").ToString();
 				}

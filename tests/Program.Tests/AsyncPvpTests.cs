@@ -224,5 +224,25 @@ namespace Program.Tests
 				Assert.False(pvp.ShowPeriodRewardPopup);
 			}
 		}
+
+		// The stats screen as the PvP screen's button opens it: a player with fights and no wins reads a ratio of 0%.
+		[Fact]
+		public void StatsScreenShowsNoWinsAsZeroPercent()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				GameLoader.DataManager = game.Server.Data;
+				game.UsePrefabsOfTheStart();
+				PvpStatsDefinition stats = new PvpStatsDefinition();
+				stats.ConfigurePvpStatsDefModel(PvpStatsDefinition.PvpStatsViewModel.Type.Current, new AsyncPVPPlayerStatValues { attackTotal = 3, defenceTotal = 2 });
+				PvpStatsScreen screen = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load<UnityEngine.GameObject>("PvpStatsScreen")).GetComponent<PvpStatsScreen>();
+
+				screen.Configure(stats);
+
+				Assert.StartsWith(Localization.WIN_CUP_PROGRESS + "0%", screen.transform.Find("PvpStatsDef_AtkWLRatio").GetComponent<UILabel>().text);
+				Assert.StartsWith(Localization.DEFEND_CUP_PROGRESS + "0%", screen.transform.Find("PvpStatsDef_DefWLRatio").GetComponent<UILabel>().text);
+			}
+		}
+
 	}
 }
