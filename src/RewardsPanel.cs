@@ -127,7 +127,10 @@ public class RewardsPanel : UILoadingPanel
 
         dataList.Reverse();
 
-        UpdateHighlight();
+        if (context.Data != null)
+        {
+            UpdateHighlight();
+        }
 
         scrollableList.DisposeList(true);
         scrollableList.LoadList(dataList);

@@ -244,5 +244,23 @@ namespace Program.Tests
 			}
 		}
 
+		// The PvP screen's rewards tab opened before the player's standing arrives lists the divisions' rewards all the same.
+		[Fact]
+		public void RewardsTabListsTheDivisionsBeforeThePlayersStandingArrives()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				GameLoader.DataManager = game.Server.Data;
+				game.UsePrefabsOfTheStart();
+				UnityEngine.GameObject screen = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load<UnityEngine.GameObject>("PvpScreen"));
+				RewardsPanel rewards = screen.GetComponentInChildren<RewardsPanel>(true);
+
+				screen.GetComponent<StateCollection>().SetState(PvpScreen.Tabs.Rewards.ToString(), false);
+				FrameLoop.RunFrames(2);
+
+				Assert.Empty(FrameLoop.Exceptions);
+				Assert.True(rewards.GetComponentInChildren<ScrollableList>(true).IsInitialized);
+			}
+		}
 	}
 }
