@@ -224,5 +224,43 @@ namespace Program.Tests
 				Assert.False(pvp.ShowPeriodRewardPopup);
 			}
 		}
+
+		// The stats screen as the PvP screen's button opens it: a player with fights and no wins reads a ratio of 0%.
+		[Fact]
+		public void StatsScreenShowsNoWinsAsZeroPercent()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				GameLoader.DataManager = game.Server.Data;
+				game.UsePrefabsOfTheStart();
+				PvpStatsDefinition stats = new PvpStatsDefinition();
+				stats.ConfigurePvpStatsDefModel(PvpStatsDefinition.PvpStatsViewModel.Type.Current, new AsyncPVPPlayerStatValues { attackTotal = 3, defenceTotal = 2 });
+				PvpStatsScreen screen = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load<UnityEngine.GameObject>("PvpStatsScreen")).GetComponent<PvpStatsScreen>();
+
+				screen.Configure(stats);
+
+				Assert.StartsWith(Localization.WIN_CUP_PROGRESS + "0%", screen.transform.Find("PvpStatsDef_AtkWLRatio").GetComponent<UILabel>().text);
+				Assert.StartsWith(Localization.DEFEND_CUP_PROGRESS + "0%", screen.transform.Find("PvpStatsDef_DefWLRatio").GetComponent<UILabel>().text);
+			}
+		}
+
+		// The PvP screen's rewards tab opened before the player's standing arrives lists the divisions' rewards all the same.
+		[Fact]
+		public void RewardsTabListsTheDivisionsBeforeThePlayersStandingArrives()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				GameLoader.DataManager = game.Server.Data;
+				game.UsePrefabsOfTheStart();
+				UnityEngine.GameObject screen = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load<UnityEngine.GameObject>("PvpScreen"));
+				RewardsPanel rewards = screen.GetComponentInChildren<RewardsPanel>(true);
+
+				screen.GetComponent<StateCollection>().SetState(PvpScreen.Tabs.Rewards.ToString(), false);
+				FrameLoop.RunFrames(2);
+
+				Assert.Empty(FrameLoop.Exceptions);
+				Assert.True(rewards.GetComponentInChildren<ScrollableList>(true).IsInitialized);
+			}
+		}
 	}
 }
