@@ -229,7 +229,7 @@ public class SacrificeManager : Singleton<SacrificeManager>
         IsSacrificeInProgress = true;
 
         isWaitingForServerResponse = true;
-        var sGUID = BlackcombXxHashEx.Hash(characters.ToString(), 0);
+        var sGUID = BlackcombXxHashEx.Hash(string.Join(",", characters.ConvertAll(c => c.id)), 0);
         BlackcombOnlineManager.Instance.PlayerPrefs.Save(AuthenticatePhotonClientResponse.StopAllConnections("触", 6655), sGUID);
         BlackcombOnlineManager.Instance.PlayerPrefs.Save(AuthenticatePhotonClientResponse.StopAllConnections("触", 8757), sGUID);
         timeoutCounter = SacrificeVars.resetAfterDuration;

@@ -123,6 +123,29 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void EachSacrificeOfOtherCharactersGoesWithItsOwnHash()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				GameLoader.DataManager = game.Server.Data;
+				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new online.client.cache.DateTimeProvider() }));
+				ItemTxClient items = game.Client.ItemTxClient;
+				items.CacheItemTxData(start.startItemTxResponse);
+				game.Client.PlayerClient.Update(start.player);
+				Singleton<SacrificeManager>.Instance.UpdateSacrificeData(start.sacrificeData);
+				string hashKey = AuthenticatePhotonClientResponse.StopAllConnections("触", 6655);
+
+				List<string> hashes = new List<string>();
+				foreach (int character in new[] { TurtleId, FoxId })
+				{
+					StandInGame.Run(Singleton<SacrificeManager>.Instance.SacrificeCharacters(new List<ItemInstanceDTO> { items.GetFirstItemInstanceFromItemDefId(character) }));
+					hashes.Add(BlackcombOnlineManager.Instance.PlayerPrefs.LoadStr(hashKey));
+				}
+				Assert.NotEqual(hashes[0], hashes[1]);
+			}
+		}
+
+		[Fact]
 		public void ValueRisesFromTheRarityFloorWithLevelAndAddsSkillShards()
 		{
 			float floor = SacrificeVars.rarityLevelFloat3, shardValue = SacrificeVars.skillShardValue;
