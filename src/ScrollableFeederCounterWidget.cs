@@ -52,10 +52,10 @@ public class ScrollableFeederCounterWidget : MonoBehaviour
         maxValue                                        = max;
         minValue                                        = min;
         sliderLocalMaxValue                             = float.MinValue;
-        slider.numberOfSteps                            = (int)max + 1;
+        slider.numberOfSteps                            = (int)(max - min) + 1;
         if (max != min)
         {
-            slider.value                                = definedCurrentValue / (float)(max - min);
+            slider.value                                = (definedCurrentValue - min) / (float)(max - min);
         }
         else
         {
@@ -90,7 +90,7 @@ public class ScrollableFeederCounterWidget : MonoBehaviour
             return;
         }
 
-        currentValue                                    = Mathf.RoundToInt(slider.value * (maxValue - minValue));
+        currentValue                                    = minValue + Mathf.RoundToInt(slider.value * (maxValue - minValue));
 
         if (countLabel != null)
         {
@@ -216,7 +216,7 @@ public class ScrollableFeederCounterWidget : MonoBehaviour
     [RagTagButton(RagTags.Right_Btn)]
     public void OnAdd()
     {
-        slider.value                                    = (currentValue + 1f) / (maxValue - minValue);
+        slider.value                                    = (currentValue + 1f - minValue) / (maxValue - minValue);
     }
 
     [RagTagButton(RagTags.Left_Btn)]
@@ -228,7 +228,7 @@ public class ScrollableFeederCounterWidget : MonoBehaviour
         }
         else
         {
-            slider.value                                = (currentValue - 1f) / (maxValue - minValue);
+            slider.value                                = (currentValue - 1f - minValue) / (maxValue - minValue);
         }
     }
 }

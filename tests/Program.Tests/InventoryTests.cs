@@ -219,6 +219,29 @@ namespace Program.Tests
 			}
 		}
 
+		// The power-up's feeder counts from the lowest value it is given: its slider's ends are that value and the highest,
+		// and each step of it, a tap on its buttons, is one.
+		[Fact]
+		public void FeederCountsFromItsLowestValueToItsHighest()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				game.UsePrefabsOfTheStart();
+				ScrollableFeederCounterWidget feeder = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load<UnityEngine.GameObject>("ScrollableFeederCounterWidget")).GetComponent<ScrollableFeederCounterWidget>();
+				long count = -1;
+				feeder.OnValueChanged += value => count = value;
+
+				feeder.Configure("Echo", 5, 2, 4);
+				Assert.Equal(4, count);
+				feeder.OnAdd();
+				Assert.Equal(5, count);
+				feeder.OnSubstract();
+				feeder.OnSubstract();
+				feeder.OnSubstract();
+				Assert.Equal(2, count);
+			}
+		}
+
 		// The secret location's map, a loot reward, reads its own description as it reads its own name.
 		[Fact]
 		public void SecretLocationItemReadsItsOwnDescription()
