@@ -465,7 +465,7 @@ public partial class ScrollableList : MonoBehaviour
 		
 		scl.ScrollableList = this;
 
-		if ( listData.Count > index )
+		if ( listData != null && listData.Count > index )
 		{
 			scl.Data = listData[ index ];
 		}
@@ -480,7 +480,7 @@ public partial class ScrollableList : MonoBehaviour
 
 	private bool RemoveElementFromList(int index, bool positive = false)
 	{
-		if( index < listData.Count )
+		if( null != listData && index < listData.Count )
 		{
 			if (positive) {
 				DespawnListElement (sclElements.Last);
@@ -667,7 +667,7 @@ public partial class ScrollableList : MonoBehaviour
 		   		gridPivotPoint == GridPivotPoints.MIDDLE_CENTER ||
 		   		gridPivotPoint == GridPivotPoints.TOP_CENTER )
 		{
-			xOffset += -( ( listData.Count - 1 ) / 2f ) * cellWidth;
+			xOffset += -( ( ( listData != null ? listData.Count : 0 ) - 1 ) / 2f ) * cellWidth;
 		}
 	}
 	

@@ -177,6 +177,40 @@ namespace Program.Tests
 			Assert.Equal(place, camera.transform.localPosition);
 		}
 
+		// A list that fills its empty space, loaded with no data: its space is filled with filler cells, which show no data.
+		[Fact]
+		public void ListWithNoDataFillsItsSpaceWithFillers()
+		{
+			Reset();
+			GameObject view = new GameObject("ScrollView");
+			ScrollableList list = view.AddComponent<ScrollableList>();
+			Set(list, "scrollViewPanel", view.AddComponent<UIPanel>());
+			Set(list, "scrollView", view.AddComponent<UIScrollView>());
+			GameObject items = new GameObject("Items");
+			items.transform.SetParent(view.transform, false);
+			Set(list, "itemContainer", items.transform);
+			Set(list, "cellWidth", 200f);
+			Set(list, "cellHeight", 200f);
+			Set(list, "rowColumnCount", 1);
+			Set(list, "fillEmptySpace", true);
+			GameObject filler = new GameObject("FillerListElement");
+			filler.AddComponent<DropInfoListElement>();
+			PathologicalGames.PoolManager.Pools["NoDataListPool"].CreatePrefabPool(new PathologicalGames.PrefabPool(filler.transform));
+
+			list.LoadList(null, "NoDataListPool", "FillerListElement");
+			Assert.Equal(Mathf.CeilToInt(Screen.width / 200f), list.GetComponentsInChildren<DropInfoListElement>().Length);
+			// Dragged along two cells, it has no cells of data to recycle.
+			view.transform.localPosition = new Vector3(-400f, 0f, 0f);
+			FrameLoop.RunFrames(1);
+			Assert.Empty(FrameLoop.Exceptions);
+
+			// The same on a grid centred on its cells.
+			list.DisposeList();
+			Set(list, "gridPivotPoint", ScrollableList.GridPivotPoints.MIDDLE_CENTER);
+			list.LoadList(null, "NoDataListPool", "FillerListElement");
+			Assert.Equal(Mathf.CeilToInt(Screen.width / 200f), list.GetComponentsInChildren<DropInfoListElement>().Length);
+		}
+
 		// A swap of a model's shader in battle hands each of its renderer's materials to the arena's shader manager.
 		[Fact]
 		public void ShaderSwapUpdatesEveryMaterialSlotOfTheModel()
