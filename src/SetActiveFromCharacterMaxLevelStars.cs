@@ -36,7 +36,7 @@ public class SetActiveFromCharacterMaxLevelStars : MonoBehaviour
 			maxed = inst != null && inst.level == context.Data.MaxLevel;
 
 
-            var charDef = GameLoader.DataManager.GetTunableObjectOfType(SimDataTypes.Characters, (int)inst.itemDef_id) as SimCharacterDefinition;
+            var charDef = inst == null ? null : GameLoader.DataManager.GetTunableObjectOfType(SimDataTypes.Characters, (int)inst.itemDef_id) as SimCharacterDefinition;
             maxed = maxed && charDef.starLevel >= 5;
         }
         if(maxed)

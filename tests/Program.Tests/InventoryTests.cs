@@ -242,6 +242,35 @@ namespace Program.Tests
 			}
 		}
 
+		// The views of a character the player does not own (an instance no longer in the inventory, a character never won)
+		// show it as not maxed and with no experience.
+		[Fact]
+		public void CharacterViewsShowACharacterNotOwnedAsNotMaxedAndWithNoXp()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				Started(game);
+				GameLoader.DataManager = game.Server.Data;
+				UnityEngine.GameObject cell = new UnityEngine.GameObject("Cell");
+				CharacterInstContext context = cell.AddComponent<CharacterInstContext>();
+				UnityEngine.GameObject maxedStars = new UnityEngine.GameObject("MaxedStars"), stars = new UnityEngine.GameObject("Stars");
+				UnityEngine.GameObject view = new UnityEngine.GameObject("View");
+				view.SetActive(false);
+				view.transform.SetParent(cell.transform, false);
+				SetActiveFromCharacterMaxLevelStars maxed = view.AddComponent<SetActiveFromCharacterMaxLevelStars>();
+				maxed.activeIfMaxed.Add(maxedStars);
+				maxed.inactiveIfMaxed.Add(stars);
+				view.SetActive(true);
+				maxedStars.SetActive(true);
+				stars.SetActive(false);
+
+				context.InstanceDTO = new ItemInstanceDTO { id = -1, itemDef_id = RabbitId, level = 1 };
+				context.Data = game.Server.Data.GetTunableObjectOfType(SimDataTypes.Characters, RabbitId) as SimCharacterDefinition;
+				Assert.False(maxedStars.activeSelf);
+				Assert.True(stars.activeSelf);
+			}
+		}
+
 		// The secret location's map, a loot reward, reads its own description as it reads its own name.
 		[Fact]
 		public void SecretLocationItemReadsItsOwnDescription()
