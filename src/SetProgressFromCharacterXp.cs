@@ -32,6 +32,11 @@ public class SetProgressFromCharacterXp : MonoBehaviour
         if (context.Data != null)
         {
             var serverCharInstance = InventoryTools.GetAllCharacters().Find(inst => inst.itemDef_id == context.Data.id);
+            if (serverCharInstance == null)
+            {
+                bar.value = 0.0f;
+                return;
+            }
             var allRankData = GameLoader.DataManager.GetAllTunableObjectsOfType(SimDataTypes.CharacterRankData, 1);
             var charRankData = allRankData[context.Data.starLevel] as SimGrowthCurveDefinition;
             var serverCharMeta = MetaHelper.GetMetaMap(serverCharInstance.meta);

@@ -268,6 +268,19 @@ namespace Program.Tests
 				context.Data = game.Server.Data.GetTunableObjectOfType(SimDataTypes.Characters, RabbitId) as SimCharacterDefinition;
 				Assert.False(maxedStars.activeSelf);
 				Assert.True(stars.activeSelf);
+
+				// The chicken, which a new player has not won yet.
+				UnityEngine.GameObject defCell = new UnityEngine.GameObject("DefCell");
+				CharacterDefContext defContext = defCell.AddComponent<CharacterDefContext>();
+				UnityEngine.GameObject barView = new UnityEngine.GameObject("Bar");
+				barView.SetActive(false);
+				barView.transform.SetParent(defCell.transform, false);
+				UIProgressBar bar = barView.AddComponent<UIProgressBar>();
+				barView.AddComponent<SetProgressFromCharacterXp>();
+				barView.SetActive(true);
+				bar.value = 1f;
+				defContext.Data = game.Server.Data.GetTunableObjectOfType(SimDataTypes.Characters, ChickenId) as SimCharacterDefinition;
+				Assert.Equal(0f, bar.value);
 			}
 		}
 
