@@ -40,7 +40,7 @@ public class SetProgressFromCharacterXp : MonoBehaviour
             var allRankData = GameLoader.DataManager.GetAllTunableObjectsOfType(SimDataTypes.CharacterRankData, 1);
             var charRankData = allRankData[context.Data.starLevel] as SimGrowthCurveDefinition;
             var serverCharMeta = MetaHelper.GetMetaMap(serverCharInstance.meta);
-            var xp = int.Parse(MetaHelper.ReadMetaValue(serverCharMeta, "xp", "0", true));
+            var xp = int.Parse(MetaHelper.ReadMetaValue(serverCharMeta, blackcomb.client.services.match.ExperienceMetaTags.LEVEL_META_CLAZZ, blackcomb.client.services.match.ExperienceMetaTags.LEVEL_META_KEY, true));
             if (serverCharInstance.level == charRankData.Data.Length)
             {
                 bar.value = 1.0f;

@@ -284,6 +284,35 @@ namespace Program.Tests
 			}
 		}
 
+		// The xp bar of a character the player owns shows how far its experience (as the power-up and the matches keep it)
+		// has come from its level's start to the next level's.
+		[Fact]
+		public void XpBarShowsTheCharactersXpWithinItsLevel()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				GameLoader.DataManager = game.Server.Data;
+				SimCharacterDefinition rabbit = game.Server.Data.GetTunableObjectOfType(SimDataTypes.Characters, RabbitId) as SimCharacterDefinition;
+				int[] curve = ((SimGrowthCurveDefinition)game.Server.Data.GetAllTunableObjectsOfType(SimDataTypes.CharacterRankData, 1)[rabbit.starLevel]).Data;
+				ItemInstanceDTO owned = game.Server.Player.Items.Find(i => i.itemDef_id == RabbitId);
+				System.Collections.Generic.Dictionary<string, string> meta = MetaHelper.GetMetaMap(owned);
+				meta[blackcomb.client.services.match.ExperienceMetaTags.LEVEL_META_CLAZZ] = (curve[owned.level - 1] + (curve[owned.level] - curve[owned.level - 1]) / 4).ToString();
+				owned.meta = common.x.tinyjson.JSON.Dump(meta, common.x.tinyjson.EncodeOptions.NoTypeHints);
+				Started(game);
+				UnityEngine.GameObject cell = new UnityEngine.GameObject("Cell");
+				CharacterDefContext context = cell.AddComponent<CharacterDefContext>();
+				UnityEngine.GameObject view = new UnityEngine.GameObject("Bar");
+				view.SetActive(false);
+				view.transform.SetParent(cell.transform, false);
+				UIProgressBar bar = view.AddComponent<UIProgressBar>();
+				view.AddComponent<SetProgressFromCharacterXp>();
+				view.SetActive(true);
+
+				context.Data = rabbit;
+				Assert.Equal(0.25f, bar.value, 2);
+			}
+		}
+
 		// The secret location's map, a loot reward, reads its own description as it reads its own name.
 		[Fact]
 		public void SecretLocationItemReadsItsOwnDescription()
