@@ -41,7 +41,7 @@ public class SetProgressFromCharacterXp : MonoBehaviour
             var charRankData = allRankData[context.Data.starLevel] as SimGrowthCurveDefinition;
             var serverCharMeta = MetaHelper.GetMetaMap(serverCharInstance.meta);
             var xp = int.Parse(MetaHelper.ReadMetaValue(serverCharMeta, blackcomb.client.services.match.ExperienceMetaTags.LEVEL_META_CLAZZ, blackcomb.client.services.match.ExperienceMetaTags.LEVEL_META_KEY, true));
-            if (serverCharInstance.level == charRankData.Data.Length)
+            if (serverCharInstance.level == charRankData.Data.Length || serverCharInstance.level == context.Data.MaxLevel)
             {
                 bar.value = 1.0f;
             }

@@ -298,6 +298,12 @@ namespace Program.Tests
 				System.Collections.Generic.Dictionary<string, string> meta = MetaHelper.GetMetaMap(owned);
 				meta[blackcomb.client.services.match.ExperienceMetaTags.LEVEL_META_CLAZZ] = (curve[owned.level - 1] + (curve[owned.level] - curve[owned.level - 1]) / 4).ToString();
 				owned.meta = common.x.tinyjson.JSON.Dump(meta, common.x.tinyjson.EncodeOptions.NoTypeHints);
+				SimCharacterDefinition turtle = game.Server.Data.GetTunableObjectOfType(SimDataTypes.Characters, SimDataDefinition.characterBaseValue + 4) as SimCharacterDefinition;
+				ItemInstanceDTO maxed = game.Server.Player.Items.Find(i => i.itemDef_id == turtle.id);
+				maxed.level = turtle.MaxLevel;
+				meta = MetaHelper.GetMetaMap(maxed);
+				meta[blackcomb.client.services.match.ExperienceMetaTags.LEVEL_META_CLAZZ] = ((SimGrowthCurveDefinition)game.Server.Data.GetAllTunableObjectsOfType(SimDataTypes.CharacterRankData, 1)[turtle.starLevel]).Data[turtle.MaxLevel - 1].ToString();
+				maxed.meta = common.x.tinyjson.JSON.Dump(meta, common.x.tinyjson.EncodeOptions.NoTypeHints);
 				Started(game);
 				UnityEngine.GameObject cell = new UnityEngine.GameObject("Cell");
 				CharacterDefContext context = cell.AddComponent<CharacterDefContext>();
@@ -310,6 +316,10 @@ namespace Program.Tests
 
 				context.Data = rabbit;
 				Assert.Equal(0.25f, bar.value, 2);
+
+				// The turtle, at its tier's top level, where its experience stops: the bar is full.
+				context.Data = turtle;
+				Assert.Equal(1f, bar.value);
 			}
 		}
 
