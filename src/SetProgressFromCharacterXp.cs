@@ -32,11 +32,16 @@ public class SetProgressFromCharacterXp : MonoBehaviour
         if (context.Data != null)
         {
             var serverCharInstance = InventoryTools.GetAllCharacters().Find(inst => inst.itemDef_id == context.Data.id);
+            if (serverCharInstance == null)
+            {
+                bar.value = 0.0f;
+                return;
+            }
             var allRankData = GameLoader.DataManager.GetAllTunableObjectsOfType(SimDataTypes.CharacterRankData, 1);
             var charRankData = allRankData[context.Data.starLevel] as SimGrowthCurveDefinition;
             var serverCharMeta = MetaHelper.GetMetaMap(serverCharInstance.meta);
-            var xp = int.Parse(MetaHelper.ReadMetaValue(serverCharMeta, "xp", "0", true));
-            if (serverCharInstance.level == charRankData.Data.Length)
+            var xp = int.Parse(MetaHelper.ReadMetaValue(serverCharMeta, blackcomb.client.services.match.ExperienceMetaTags.LEVEL_META_CLAZZ, blackcomb.client.services.match.ExperienceMetaTags.LEVEL_META_KEY, true));
+            if (serverCharInstance.level == charRankData.Data.Length || serverCharInstance.level == context.Data.MaxLevel)
             {
                 bar.value = 1.0f;
             }

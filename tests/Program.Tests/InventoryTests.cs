@@ -219,6 +219,110 @@ namespace Program.Tests
 			}
 		}
 
+		// The power-up's feeder counts from the lowest value it is given: its slider's ends are that value and the highest,
+		// and each step of it, a tap on its buttons, is one.
+		[Fact]
+		public void FeederCountsFromItsLowestValueToItsHighest()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				game.UsePrefabsOfTheStart();
+				ScrollableFeederCounterWidget feeder = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load<UnityEngine.GameObject>("ScrollableFeederCounterWidget")).GetComponent<ScrollableFeederCounterWidget>();
+				long count = -1;
+				feeder.OnValueChanged += value => count = value;
+
+				feeder.Configure("Echo", 5, 2, 4);
+				Assert.Equal(4, count);
+				feeder.OnAdd();
+				Assert.Equal(5, count);
+				feeder.OnSubstract();
+				feeder.OnSubstract();
+				feeder.OnSubstract();
+				Assert.Equal(2, count);
+			}
+		}
+
+		// The views of a character the player does not own (an instance no longer in the inventory, a character never won)
+		// show it as not maxed and with no experience.
+		[Fact]
+		public void CharacterViewsShowACharacterNotOwnedAsNotMaxedAndWithNoXp()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				Started(game);
+				GameLoader.DataManager = game.Server.Data;
+				UnityEngine.GameObject cell = new UnityEngine.GameObject("Cell");
+				CharacterInstContext context = cell.AddComponent<CharacterInstContext>();
+				UnityEngine.GameObject maxedStars = new UnityEngine.GameObject("MaxedStars"), stars = new UnityEngine.GameObject("Stars");
+				UnityEngine.GameObject view = new UnityEngine.GameObject("View");
+				view.SetActive(false);
+				view.transform.SetParent(cell.transform, false);
+				SetActiveFromCharacterMaxLevelStars maxed = view.AddComponent<SetActiveFromCharacterMaxLevelStars>();
+				maxed.activeIfMaxed.Add(maxedStars);
+				maxed.inactiveIfMaxed.Add(stars);
+				view.SetActive(true);
+				maxedStars.SetActive(true);
+				stars.SetActive(false);
+
+				context.InstanceDTO = new ItemInstanceDTO { id = -1, itemDef_id = RabbitId, level = 1 };
+				context.Data = game.Server.Data.GetTunableObjectOfType(SimDataTypes.Characters, RabbitId) as SimCharacterDefinition;
+				Assert.False(maxedStars.activeSelf);
+				Assert.True(stars.activeSelf);
+
+				// The chicken, which a new player has not won yet.
+				UnityEngine.GameObject defCell = new UnityEngine.GameObject("DefCell");
+				CharacterDefContext defContext = defCell.AddComponent<CharacterDefContext>();
+				UnityEngine.GameObject barView = new UnityEngine.GameObject("Bar");
+				barView.SetActive(false);
+				barView.transform.SetParent(defCell.transform, false);
+				UIProgressBar bar = barView.AddComponent<UIProgressBar>();
+				barView.AddComponent<SetProgressFromCharacterXp>();
+				barView.SetActive(true);
+				bar.value = 1f;
+				defContext.Data = game.Server.Data.GetTunableObjectOfType(SimDataTypes.Characters, ChickenId) as SimCharacterDefinition;
+				Assert.Equal(0f, bar.value);
+			}
+		}
+
+		// The xp bar of a character the player owns shows how far its experience (as the power-up and the matches keep it)
+		// has come from its level's start to the next level's.
+		[Fact]
+		public void XpBarShowsTheCharactersXpWithinItsLevel()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				GameLoader.DataManager = game.Server.Data;
+				SimCharacterDefinition rabbit = game.Server.Data.GetTunableObjectOfType(SimDataTypes.Characters, RabbitId) as SimCharacterDefinition;
+				int[] curve = ((SimGrowthCurveDefinition)game.Server.Data.GetAllTunableObjectsOfType(SimDataTypes.CharacterRankData, 1)[rabbit.starLevel]).Data;
+				ItemInstanceDTO owned = game.Server.Player.Items.Find(i => i.itemDef_id == RabbitId);
+				System.Collections.Generic.Dictionary<string, string> meta = MetaHelper.GetMetaMap(owned);
+				meta[blackcomb.client.services.match.ExperienceMetaTags.LEVEL_META_CLAZZ] = (curve[owned.level - 1] + (curve[owned.level] - curve[owned.level - 1]) / 4).ToString();
+				owned.meta = common.x.tinyjson.JSON.Dump(meta, common.x.tinyjson.EncodeOptions.NoTypeHints);
+				SimCharacterDefinition turtle = game.Server.Data.GetTunableObjectOfType(SimDataTypes.Characters, SimDataDefinition.characterBaseValue + 4) as SimCharacterDefinition;
+				ItemInstanceDTO maxed = game.Server.Player.Items.Find(i => i.itemDef_id == turtle.id);
+				maxed.level = turtle.MaxLevel;
+				meta = MetaHelper.GetMetaMap(maxed);
+				meta[blackcomb.client.services.match.ExperienceMetaTags.LEVEL_META_CLAZZ] = ((SimGrowthCurveDefinition)game.Server.Data.GetAllTunableObjectsOfType(SimDataTypes.CharacterRankData, 1)[turtle.starLevel]).Data[turtle.MaxLevel - 1].ToString();
+				maxed.meta = common.x.tinyjson.JSON.Dump(meta, common.x.tinyjson.EncodeOptions.NoTypeHints);
+				Started(game);
+				UnityEngine.GameObject cell = new UnityEngine.GameObject("Cell");
+				CharacterDefContext context = cell.AddComponent<CharacterDefContext>();
+				UnityEngine.GameObject view = new UnityEngine.GameObject("Bar");
+				view.SetActive(false);
+				view.transform.SetParent(cell.transform, false);
+				UIProgressBar bar = view.AddComponent<UIProgressBar>();
+				view.AddComponent<SetProgressFromCharacterXp>();
+				view.SetActive(true);
+
+				context.Data = rabbit;
+				Assert.Equal(0.25f, bar.value, 2);
+
+				// The turtle, at its tier's top level, where its experience stops: the bar is full.
+				context.Data = turtle;
+				Assert.Equal(1f, bar.value);
+			}
+		}
+
 		// The secret location's map, a loot reward, reads its own description as it reads its own name.
 		[Fact]
 		public void SecretLocationItemReadsItsOwnDescription()
