@@ -25,6 +25,7 @@ namespace Program.Tests
 			Assert.NotNull(StandInGame.Run(game.Client.HealthcheckClient.CheckServerHealth(ClientType.Android, "1", game.Server.Player.UserId)));
 			BlackcombQuestClient quests = game.Client.QuestClient;
 			quests.DeleteCacheEntriesFromDisk();
+			new online.client.cache.ClientCache(0L, game.Client.QuestCachePath, null).Clear();
 			return quests;
 		}
 
