@@ -258,6 +258,7 @@ public class SacrificeManager : Singleton<SacrificeManager>
                 }
                 else
                 {
+                    IsSacrificeInProgress = false;
                     ScreenManager.Instance.EnableInput();
                     var err = string.Empty;
                     var result = resp.sacrificeResult;

@@ -145,6 +145,51 @@ namespace Program.Tests
 			}
 		}
 
+		// A sacrifice from the screen of a character the server no longer holds (sold on another device) is refused: the
+		// error shows, and the player can go back from the screen (to sacrifice again from the inventory).
+		[Fact]
+		public void SacrificeTheServerRefusesLetsThePlayerGoBack()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				try
+				{
+					GameLoader.DataManager = game.Server.Data;
+					// A player of the rank that unlocks the sacrifice.
+					game.Server.Player.Level = SacrificeVars.unlockReqRank;
+					BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new online.client.cache.DateTimeProvider() }));
+					ItemTxClient items = game.Client.ItemTxClient;
+					items.CacheItemTxData(start.startItemTxResponse);
+					game.Client.PlayerClient.Update(start.player);
+					Singleton<SacrificeManager>.Instance.UpdateSacrificeData(start.sacrificeData);
+					ScreenManager.ResetStaticVariables();
+					Lornetro.BlackLoadingAirLocks.Instance.Initialize();
+					Lornetro.BlackLoadingAirLocks.Instance.SwitchToFrontEndInitial();
+					ServiceLocator.Unregister<BlackcombTutorialManager>();
+					ServiceLocator.Register(new GameObject("tutorial").AddComponent<BlackcombTutorialManager>());
+					game.UsePrefabsOfTheStart();
+					SacrificeScreen screen = ScreenManager.Instance.PushScreen<SacrificeScreen>();
+					ItemInstanceDTO turtle = items.GetFirstItemInstanceFromItemDefId(TurtleId);
+					screen.GetComponentInChildren<SacrificeGridManager>(true).AddSacrificeCharacter(new PlayerCharacterViewModel(new blackcomb.common.ItemInstanceWrapper(turtle)));
+					game.Server.Player.Items.RemoveAll(i => i.id == turtle.id);
+
+					screen.OnSacrificeClick();
+					StandInGame.RunUntil(() => ScreenManager.Instance.GetTopScreen() is ConfirmSacrificePopup);
+					((ConfirmSacrificePopup)ScreenManager.Instance.GetTopScreen()).OnSacrifice();
+					StandInGame.RunUntil(() => ScreenManager.Instance.GetTopScreen() is GenericPopupOne);
+					ScreenManager.Instance.PopScreen();
+					Assert.Same(screen, ScreenManager.Instance.GetTopScreen());
+
+					screen.OnBackButton();
+					StandInGame.RunUntil(() => ScreenManager.Instance.GetTopScreen() is InventoryScreen);
+				}
+				finally
+				{
+					ServiceLocator.Unregister<BlackcombTutorialManager>();
+				}
+			}
+		}
+
 		[Fact]
 		public void ValueRisesFromTheRarityFloorWithLevelAndAddsSkillShards()
 		{
