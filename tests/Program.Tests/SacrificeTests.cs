@@ -84,19 +84,25 @@ namespace Program.Tests
 		const int TurtleId = SimDataDefinition.characterBaseValue + 4, FoxId = SimDataDefinition.characterBaseValue + 3;
 		const int EchoSkillId = 110000003, KeyId = 120000001;
 
+		// The game's start call: the player's items, the player and the sacrifice data as the client keeps them.
+		static ItemTxClient Start(StandInGame game)
+		{
+			GameLoader.DataManager = game.Server.Data;
+			BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new online.client.cache.DateTimeProvider() }));
+			game.Client.ItemTxClient.CacheItemTxData(start.startItemTxResponse);
+			game.Client.PlayerClient.Update(start.player);
+			Singleton<SacrificeManager>.Instance.UpdateSacrificeData(start.sacrificeData);
+			return game.Client.ItemTxClient;
+		}
+
 		[Fact]
 		public void CharactersWorthTheLowestTierLeaveAndItsLootAndTheVortexsLandOnTheServerAsOnTheClient()
 		{
 			using (StandInGame game = new StandInGame())
 			{
-				GameLoader.DataManager = game.Server.Data;
-				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new online.client.cache.DateTimeProvider() }));
-				ItemTxClient items = game.Client.ItemTxClient;
-				items.CacheItemTxData(start.startItemTxResponse);
-				Singleton<SacrificeManager>.Instance.UpdateSacrificeData(start.sacrificeData);
+				ItemTxClient items = Start(game);
 				List<ItemInstanceDTO> fodder = new List<ItemInstanceDTO> { items.GetFirstItemInstanceFromItemDefId(TurtleId), items.GetFirstItemInstanceFromItemDefId(FoxId) };
 				// The fox is in the player's team.
-				game.Client.PlayerClient.Update(start.player);
 				game.Client.PlayerClient.Update(new BlackcombPartyDTO { eddie1SlotSequence = items.GetFirstItemInstanceFromItemDefId(SimDataDefinition.characterBaseValue + 1).itemSlotSequence, ally1SlotSequence = fodder[1].itemSlotSequence });
 
 				// Two one-star characters are worth 10 points each: the lowest tier's 20, the vortex's first 3.
@@ -127,12 +133,7 @@ namespace Program.Tests
 		{
 			using (StandInGame game = new StandInGame())
 			{
-				GameLoader.DataManager = game.Server.Data;
-				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new online.client.cache.DateTimeProvider() }));
-				ItemTxClient items = game.Client.ItemTxClient;
-				items.CacheItemTxData(start.startItemTxResponse);
-				game.Client.PlayerClient.Update(start.player);
-				Singleton<SacrificeManager>.Instance.UpdateSacrificeData(start.sacrificeData);
+				ItemTxClient items = Start(game);
 				string hashKey = AuthenticatePhotonClientResponse.StopAllConnections("触", 6655);
 
 				List<string> hashes = new List<string>();
@@ -154,14 +155,9 @@ namespace Program.Tests
 			{
 				try
 				{
-					GameLoader.DataManager = game.Server.Data;
 					// A player of the rank that unlocks the sacrifice.
 					game.Server.Player.Level = SacrificeVars.unlockReqRank;
-					BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new online.client.cache.DateTimeProvider() }));
-					ItemTxClient items = game.Client.ItemTxClient;
-					items.CacheItemTxData(start.startItemTxResponse);
-					game.Client.PlayerClient.Update(start.player);
-					Singleton<SacrificeManager>.Instance.UpdateSacrificeData(start.sacrificeData);
+					ItemTxClient items = Start(game);
 					ScreenManager.ResetStaticVariables();
 					Lornetro.BlackLoadingAirLocks.Instance.Initialize();
 					Lornetro.BlackLoadingAirLocks.Instance.SwitchToFrontEndInitial();
