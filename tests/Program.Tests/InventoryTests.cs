@@ -270,18 +270,24 @@ namespace Program.Tests
 				Assert.True(stars.activeSelf);
 
 				// The chicken, which a new player has not won yet.
-				UnityEngine.GameObject defCell = new UnityEngine.GameObject("DefCell");
-				CharacterDefContext defContext = defCell.AddComponent<CharacterDefContext>();
-				UnityEngine.GameObject barView = new UnityEngine.GameObject("Bar");
-				barView.SetActive(false);
-				barView.transform.SetParent(defCell.transform, false);
-				UIProgressBar bar = barView.AddComponent<UIProgressBar>();
-				barView.AddComponent<SetProgressFromCharacterXp>();
-				barView.SetActive(true);
+				CharacterDefContext defContext = new UnityEngine.GameObject("DefCell").AddComponent<CharacterDefContext>();
+				UIProgressBar bar = XpBar(defContext);
 				bar.value = 1f;
 				defContext.Data = game.Server.Data.GetTunableObjectOfType(SimDataTypes.Characters, ChickenId) as SimCharacterDefinition;
 				Assert.Equal(0f, bar.value);
 			}
+		}
+
+		// A character's xp bar in a cell that holds the character's data.
+		static UIProgressBar XpBar(CharacterDefContext context)
+		{
+			UnityEngine.GameObject view = new UnityEngine.GameObject("Bar");
+			view.SetActive(false);
+			view.transform.SetParent(context.transform, false);
+			UIProgressBar bar = view.AddComponent<UIProgressBar>();
+			view.AddComponent<SetProgressFromCharacterXp>();
+			view.SetActive(true);
+			return bar;
 		}
 
 		// The xp bar of a character the player owns shows how far its experience (as the power-up and the matches keep it)
@@ -292,27 +298,24 @@ namespace Program.Tests
 			using (StandInGame game = new StandInGame())
 			{
 				GameLoader.DataManager = game.Server.Data;
+				System.Func<SimCharacterDefinition, int[]> curveOf = character => ((SimGrowthCurveDefinition)game.Server.Data.GetAllTunableObjectsOfType(SimDataTypes.CharacterRankData, 1)[character.starLevel]).Data;
+				System.Action<ItemInstanceDTO, int> setXp = (item, xp) =>
+				{
+					System.Collections.Generic.Dictionary<string, string> meta = MetaHelper.GetMetaMap(item);
+					meta[blackcomb.client.services.match.ExperienceMetaTags.LEVEL_META_CLAZZ] = xp.ToString();
+					item.meta = common.x.tinyjson.JSON.Dump(meta, common.x.tinyjson.EncodeOptions.NoTypeHints);
+				};
 				SimCharacterDefinition rabbit = game.Server.Data.GetTunableObjectOfType(SimDataTypes.Characters, RabbitId) as SimCharacterDefinition;
-				int[] curve = ((SimGrowthCurveDefinition)game.Server.Data.GetAllTunableObjectsOfType(SimDataTypes.CharacterRankData, 1)[rabbit.starLevel]).Data;
+				int[] curve = curveOf(rabbit);
 				ItemInstanceDTO owned = game.Server.Player.Items.Find(i => i.itemDef_id == RabbitId);
-				System.Collections.Generic.Dictionary<string, string> meta = MetaHelper.GetMetaMap(owned);
-				meta[blackcomb.client.services.match.ExperienceMetaTags.LEVEL_META_CLAZZ] = (curve[owned.level - 1] + (curve[owned.level] - curve[owned.level - 1]) / 4).ToString();
-				owned.meta = common.x.tinyjson.JSON.Dump(meta, common.x.tinyjson.EncodeOptions.NoTypeHints);
+				setXp(owned, curve[owned.level - 1] + (curve[owned.level] - curve[owned.level - 1]) / 4);
 				SimCharacterDefinition turtle = game.Server.Data.GetTunableObjectOfType(SimDataTypes.Characters, SimDataDefinition.characterBaseValue + 4) as SimCharacterDefinition;
 				ItemInstanceDTO maxed = game.Server.Player.Items.Find(i => i.itemDef_id == turtle.id);
 				maxed.level = turtle.MaxLevel;
-				meta = MetaHelper.GetMetaMap(maxed);
-				meta[blackcomb.client.services.match.ExperienceMetaTags.LEVEL_META_CLAZZ] = ((SimGrowthCurveDefinition)game.Server.Data.GetAllTunableObjectsOfType(SimDataTypes.CharacterRankData, 1)[turtle.starLevel]).Data[turtle.MaxLevel - 1].ToString();
-				maxed.meta = common.x.tinyjson.JSON.Dump(meta, common.x.tinyjson.EncodeOptions.NoTypeHints);
+				setXp(maxed, curveOf(turtle)[turtle.MaxLevel - 1]);
 				Started(game);
-				UnityEngine.GameObject cell = new UnityEngine.GameObject("Cell");
-				CharacterDefContext context = cell.AddComponent<CharacterDefContext>();
-				UnityEngine.GameObject view = new UnityEngine.GameObject("Bar");
-				view.SetActive(false);
-				view.transform.SetParent(cell.transform, false);
-				UIProgressBar bar = view.AddComponent<UIProgressBar>();
-				view.AddComponent<SetProgressFromCharacterXp>();
-				view.SetActive(true);
+				CharacterDefContext context = new UnityEngine.GameObject("Cell").AddComponent<CharacterDefContext>();
+				UIProgressBar bar = XpBar(context);
 
 				context.Data = rabbit;
 				Assert.Equal(0.25f, bar.value, 2);

@@ -24,7 +24,6 @@ namespace Program.Tests
 			game.Client.InventoryClient.SimDataManager = ServerData.Load();
 			Assert.NotNull(StandInGame.Run(game.Client.HealthcheckClient.CheckServerHealth(ClientType.Android, "1", game.Server.Player.UserId)));
 			BlackcombQuestClient quests = game.Client.QuestClient;
-			quests.DeleteCacheEntriesFromDisk();
 			new online.client.cache.ClientCache(0L, game.Client.QuestCachePath, null).Clear();
 			return quests;
 		}
