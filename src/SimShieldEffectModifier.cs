@@ -67,7 +67,7 @@ public class SimShieldEffectModifier : SimEffectBehaviour, IEffectBundleOwner {
     public override void Initialize(BlackSimManager simManager, int selfId, int selfTargetId) {
         base.Initialize(simManager, selfId, selfTargetId);
 
-        if(parameters.effectValueType == SimParameters.PERCENT) {
+        if(parameters.effectValueType != SimParameters.PERCENT) {
             absorbFlatAmount = SimBaseStatUtils.CalculateEffectTotal(simManager, parameters, instance);
         } else {
             absorbPercentage = parameters.effectValue;
