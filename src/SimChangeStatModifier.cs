@@ -39,15 +39,16 @@ public class SimChangeStatModifier : SimEffectBehaviour
 
 		for (int i = 0; i < modifiedStat.Count; i++)
 		{
+			int statAmount	=	totalAmount;
 			if (parameters.effectValueType == SimEffectValueType.Percent)
 			{
 				int statValue = SimBaseStatUtils.GetAgentStatByModType(effectPlayerAgent, modifiedStat[i], true);
-				totalAmount = statValue > 0 ? totalAmount * 100 / statValue : 0;
+				statAmount = statValue > 0 ? totalAmount * 100 / statValue : 0;
 			}
 
-			if (Math.Abs(totalAmount) > Math.Abs(modifierValues[i]))
+			if (Math.Abs(statAmount) > Math.Abs(modifierValues[i]))
 			{
-				modifierValues[i]				=	totalAmount;
+				modifierValues[i]				=	statAmount;
 			}
 
 			fpInt32 extraValue	=	 fpInt32.kZero;
