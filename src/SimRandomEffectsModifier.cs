@@ -22,7 +22,7 @@ public class SimRandomEffectsModifier : SimEffectBehaviour
     public SimRandomEffectsModifier(SimRandomEffectsModifier copyFrom) : base(copyFrom)
     {
         influencedByInteraction = copyFrom.influencedByInteraction;
-        randomWeights = copyFrom.randomWeights;
+        randomWeights = copyFrom.randomWeights != null ? new List<int>(copyFrom.randomWeights) : null;
         randomEffects = copyFrom.randomEffects.Clone();
     }
 
