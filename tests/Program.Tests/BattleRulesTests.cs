@@ -186,6 +186,32 @@ namespace Program.Tests
 			Assert.False(hero.behaviourComponent.HasAction(OneOnOne.BlastId));
 		}
 
+		// A shield (as its effect bundle gives it, on the hero) struck for 20: one of an amount absorbs that amount, a
+		// percent one that share of the damage.
+		[Fact]
+		public void AShieldAbsorbsItsAmountOrItsShareOfTheDamage()
+		{
+			OneOnOne battle = new OneOnOne(OneOnOne.GruntId);
+			SimPlayerAgent hero = battle.sim.GetLocalPlayerChallenger().playerAgents[0];
+			SimPlayerAgent enemy = battle.sim.GetLivingCharactersOfFaction(FactionType.Team2)[0];
+			Func<string, string, int, int> struck = (armor, valueType, value) =>
+			{
+				SimShieldEffectModifier shield = new SimShieldEffectModifier
+				{
+					armorType = armor, recieveDamageTypes = new List<string> { SimEventDamageTypes.Physical }, triggerEffects = new List<SimEffectBundle>(),
+					parameters = new SimEffectVariables { effectValue = value, effectValueType = valueType },
+				};
+				shield.Initialize(battle.sim, hero.GetObjectId(), hero.GetObjectId());
+				fpInt32 damage = -20;
+				string magnitude = "";
+				shield.OnEventTrigger(battle.sim, SimBehaviourComponent.TRIGGER_AGENT_TAKE_DIRECT_DAMAGE, enemy, hero, new SimEffectVariables { damageAffinityType = SimEventDamageTypes.Physical }, damage, ref damage, ref magnitude);
+				return damage.ToInt();
+			};
+
+			Assert.Equal(-5, struck("Star Shell", SimEffectValueType.Amount, 15));
+			Assert.Equal(-10, struck("Pool of Blood", SimEffectValueType.Percent, 50));
+		}
+
 		static T Part<T>(GameObject panel, string tag) where T : Component
 		{
 			GameObject part = new GameObject(tag);
