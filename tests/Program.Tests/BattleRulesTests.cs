@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using blackcomb.client;
 using blackcomb.client.services;
 using blackcomb.client.services.asyncpvp;
@@ -14,6 +15,7 @@ using Lornetro;
 using online.client.bootstrap;
 using online.common.services.itemtx;
 using online.common.services.matches;
+using online.common.services.photon;
 using StandInServer;
 using TalviNia.Tags;
 using UnityEngine;
@@ -210,6 +212,24 @@ namespace Program.Tests
 
 			Assert.Equal(-5, struck("Star Shell", SimEffectValueType.Amount, 15));
 			Assert.Equal(-10, struck("Pool of Blood", SimEffectValueType.Percent, 50));
+		}
+
+		// A percent stat modifier of two stats of 200 each gives each stat the same share of its total of 50.
+		[Fact]
+		public void APercentStatModifierGivesEachOfItsStatsItsShareOfTheTotal()
+		{
+			OneOnOne battle = new OneOnOne(OneOnOne.GruntId);
+			SimPlayerAgent hero = battle.sim.GetLocalPlayerChallenger().playerAgents[0];
+			hero.damageModifierAll = 200;
+			hero.damageModifierMagic = 200;
+			SimChangeStatModifier modifier = new SimChangeStatModifier
+			{
+				modifiedStat = new List<string> { AuthenticatePhotonClientResponse.StopAllConnections("", 9322), AuthenticatePhotonClientResponse.StopAllConnections("", 6386) },
+				parameters = new SimEffectVariables { effectValue = 50, effectValueType = SimEffectValueType.Percent },
+			};
+
+			modifier.Initialize(battle.sim, hero.GetObjectId(), hero.GetObjectId());
+			Assert.Equal(new[] { 25, 25 }, (int[])typeof(SimChangeStatModifier).GetField("modifierValues", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(modifier));
 		}
 
 		static T Part<T>(GameObject panel, string tag) where T : Component
