@@ -232,6 +232,29 @@ namespace Program.Tests
 			Assert.Equal(new[] { 25, 25 }, (int[])typeof(SimChangeStatModifier).GetField("modifierValues", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(modifier));
 		}
 
+		// A random effect whose chance of nothing a good interaction halves, invoked twice: each copy halves its own
+		// weights, the data's stay as they are.
+		[Fact]
+		public void AGoodInteractionLowersARandomEffectsChanceOfNothingForThatEffectOnly()
+		{
+			OneOnOne battle = new OneOnOne(OneOnOne.GruntId);
+			SimPlayerAgent hero = battle.sim.GetLocalPlayerChallenger().playerAgents[0];
+			SimRandomEffectsModifier definition = new SimRandomEffectsModifier
+			{
+				id = 901, influencedByInteraction = true, randomEffects = new List<SimEffectBundle> { new SimEffectBundle() }, randomWeights = new List<int> { 0, 10 },
+			};
+			battle.sim.dataManager.GetAllTunableObjectsOfType(SimDataTypes.Effects)[901] = definition;
+
+			for (int i = 0; i < 2; i++)
+			{
+				SimEffectBehaviour effect = battle.sim.CreateEffectBehaviour(901);
+				effect.parameters = new SimEffectVariables { hitQualityResult = InteractionResultType.GOOD };
+				effect.Initialize(battle.sim, hero.GetObjectId(), hero.GetObjectId());
+				effect.OnInvoke(battle.sim);
+			}
+			Assert.Equal(new List<int> { 0, 10 }, definition.randomWeights);
+		}
+
 		static T Part<T>(GameObject panel, string tag) where T : Component
 		{
 			GameObject part = new GameObject(tag);
