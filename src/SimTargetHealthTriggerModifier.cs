@@ -95,8 +95,6 @@ public class SimTargetHealthTriggerModifier : SimEffectTriggerByBehaviour
                     health = health > 0 && health < 1 ? 1 : health;
                     adjustedValue = health - agentByID.CurrentHealthPoints;
                 }
-
-                triggeredCount++;
             }
         }
 		return this.ActiveTriggerEffects(simManager, triggeredCount);

@@ -81,6 +81,25 @@ namespace Program.Tests
 			Assert.NotNull(hero.currentAction);
 		}
 
+		// A health trigger that asks all its targets to be low counts each low target once: with one of the quest's two enemies
+		// below half health, a trigger on both holds back; with both, it fires.
+		[Fact]
+		public void AHealthTriggerOnAllEnemiesFiresOnceEachIsLow()
+		{
+			BlackSimManager sim = FirstQuestsBattle(ServerData.Load(), new SimSynchroBase());
+			SimPlayerAgent hero = sim.GetLivingCharactersOfFaction(FactionType.Team1)[0];
+			List<SimPlayerAgent> enemies = sim.GetLivingCharactersOfFaction(FactionType.Team2);
+			SimTargetHealthTriggerModifier trigger = new SimTargetHealthTriggerModifier { parameters = new SimEffectVariables(), targetingMethod = SimSystemAgentTargeting.EffectTargetingMethods.TargetAllEnemies,
+				requirementOperator = SimRuleFunction.LessThan, triggerHealthPercent = 50, requireAllToTrigger = true, targetRequirementCount = 2 };
+			trigger.Initialize(sim, hero.GetObjectId(), hero.GetObjectId());
+			fpInt32 damage = 0;
+
+			enemies[0].AdjustRawHealthPoint(enemies[0].maxHP / 4);
+			Assert.False(trigger.TriggerLogic(sim, "CmdOnPreTakeDamage", ref damage));
+			enemies[1].AdjustRawHealthPoint(enemies[1].maxHP / 4);
+			Assert.True(trigger.TriggerLogic(sim, "CmdOnPreTakeDamage", ref damage));
+		}
+
 		// A character put in a formation without a battle line (the constructor's line is optional) stands with the line's
 		// defaults, and the scenario carries it through its save and load, as the battle's command log does.
 		[Fact]
