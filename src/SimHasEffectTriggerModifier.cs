@@ -54,6 +54,7 @@ public class SimHasEffectTriggerModifier : SimEffectTriggerByBehaviour
 	{
         var self = bSimManager.GetAgentByID(instance.selfId);
         var numTriggersFound = 0;
+        var consumedEffects = new List<SimEffectBehaviour>();
 
         //Antipasssive firewall should disable this trigger
         if (DisabledByAntiPassive(self))
@@ -85,7 +86,7 @@ public class SimHasEffectTriggerModifier : SimEffectTriggerByBehaviour
                         numTriggersFound++;
                         if (this.removeTriggerEffect)
                         {
-                            effect.isConsumed = true;
+                            consumedEffects.Add(effect);
                             this.removeEffectIds.Add(effect.id);
                         }
                     }
@@ -110,16 +111,18 @@ public class SimHasEffectTriggerModifier : SimEffectTriggerByBehaviour
             return (false);
         });
 
-        if (removeTriggerEffect)
+        bool triggerMet = !this.checkEffect || numTriggersFound >= this.requiredCount;
+        if (removeTriggerEffect && triggerMet)
         {
+            consumedEffects.ForEach(effect => effect.isConsumed = true);
             for (int i=0; i<this.removeEffectIds.Count; i++)
             {
                 self.RemoveEffect(bSimManager, this.removeEffectIds[i]);
             }
-            this.removeEffectIds.Clear();
         }
+        this.removeEffectIds.Clear();
 
-        if (!this.checkEffect || numTriggersFound >= this.requiredCount)
+        if (triggerMet)
         {
             this.TriggerSubEffects(bSimManager, this.triggerForEachEffect ? numTriggersFound : 1); 
             this.ShowKicker(bSimManager);

@@ -81,6 +81,28 @@ namespace Program.Tests
 			Assert.NotNull(hero.currentAction);
 		}
 
+		// A trigger on the hero's positive effects that consumes those it finds leaves his one guard be while it needs two and
+		// holds back; needing one, it fires and consumes the guard.
+		[Fact]
+		public void AnEffectTriggerConsumesTheEffectsItFindsOnlyWhenItFires()
+		{
+			SimDataManager data = ServerData.Load();
+			((SimEffectBehaviour)data.GetTunableObjectOfType(SimDataTypes.Effects, 20000002)).effectCategory = "Positive";
+			BlackSimManager sim = FirstQuestsBattle(data, new SimSynchroBase());
+			SimPlayerAgent hero = sim.GetLivingCharactersOfFaction(FactionType.Team1)[0];
+			hero.AddEffect(sim, 20000002, hero.GetObjectId(), hero.GetObjectId(), new SimEffectVariables { effectDuration = 2 }, hero.GetObjectId());
+			hero.ProcessPendingEffects(sim, sim.GetLivingCharactersOfFaction(FactionType.Team2)[0]);
+			SimEffectBehaviour guard = hero.GetActiveEffects().Single(e => e.id == 20000002);
+			SimHasEffectTriggerModifier trigger = new SimHasEffectTriggerModifier { parameters = new SimEffectVariables(), requiredCount = 2, removeTriggerEffect = true };
+			trigger.Initialize(sim, hero.GetObjectId(), hero.GetObjectId());
+
+			Assert.False(trigger.TriggerLogic(sim));
+			Assert.False(guard.isConsumed);
+			trigger.requiredCount = 1;
+			Assert.True(trigger.TriggerLogic(sim));
+			Assert.True(guard.isConsumed);
+		}
+
 		// A health trigger that asks all its targets to be low counts each low target once: with one of the quest's two enemies
 		// below half health, a trigger on both holds back; with both, it fires.
 		[Fact]
