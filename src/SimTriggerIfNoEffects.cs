@@ -47,13 +47,13 @@ public class SimTriggerIfNoEffects : SimEffectTriggerByBehaviour
     public override void OnInvoke(BlackSimManager simManager)
     {
         base.OnInvoke(simManager);
-        if (this.triggerTime == "0") TriggerLogicHelper(simManager);
+        if (this.triggerTime == EffectTriggerTime.OnInvoke) TriggerLogicHelper(simManager);
     }
 
     public override SimEventState OnUpdate(BlackSimManager simManager)
     {
         base.OnUpdate(simManager);
-        if (this.triggerTime == "1") TriggerLogicHelper(simManager);
+        if (this.triggerTime == EffectTriggerTime.TurnEnd) TriggerLogicHelper(simManager);
         return SimEventState.Complete;
     }
     
@@ -74,13 +74,13 @@ public class SimTriggerIfNoEffects : SimEffectTriggerByBehaviour
     public override void OnExpire(BlackSimManager simManager)
     {
         base.OnExpire(simManager);
-        if (this.triggerTime == "2") TriggerLogicHelper(simManager);
+        if (this.triggerTime == EffectTriggerTime.OnExpire) TriggerLogicHelper(simManager);
     }
 
     public override SimEventTriggerResults OnEventTrigger(BlackSimManager simManager, string triggerType, SimPlayerAgent sourceAgent, SimPlayerAgent targetAgent, SimEffectVariables effectVar, GARLETOR.fpInt32 originalValue, ref GARLETOR.fpInt32 adjustedValue, ref string dmgMagnitude, string extraParam = "")
     {
         base.OnEventTrigger(simManager, triggerType, sourceAgent, targetAgent, effectVar, originalValue, ref adjustedValue, ref dmgMagnitude, extraParam);
-        if (this.triggerTime == "3") TriggerLogicHelper(simManager);
+        if (this.triggerTime == EffectTriggerTime.OnTrigger) TriggerLogicHelper(simManager);
         return SimEventTriggerResults.Continue;
     }
     private int EffectTriggerCount(SimPlayerAgent agent)
