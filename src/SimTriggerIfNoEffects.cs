@@ -63,7 +63,7 @@ public class SimTriggerIfNoEffects : SimEffectTriggerByBehaviour
         int numTriggersFound = EffectTriggerCount(player);
         if (numTriggersFound < requiredCount)
         {
-            var triggerTimes = triggerForEachEffect ? numTriggersFound : 1;
+            var triggerTimes = triggerForEachEffect ? Math.Max(numTriggersFound, 1) : 1;
             for (int i = 0; i < triggerTimes; i++)
             { 
                 SimBaseStatUtils.ProvokeAllEffects(simManager, this.resultEffects, this, 0);

@@ -103,6 +103,21 @@ namespace Program.Tests
 			Assert.True(guard.isConsumed);
 		}
 
+		// An if-no-effects trigger on the hero, looking at his turn's end for a guard he doesn't hold, gives him its result: one.
+		[Fact]
+		public void AnIfNoEffectsTriggerGivesItsResultWhenTheEffectIsMissing()
+		{
+			BlackSimManager sim = FirstQuestsBattle(ServerData.Load(), new SimSynchroBase());
+			SimPlayerAgent hero = sim.GetLivingCharactersOfFaction(FactionType.Team1)[0];
+			SimEffectBundle guard = new SimEffectBundle { statusEffectId = 20000002, statusDuration = 2, statusTarget = SimSystemAgentTargeting.EffectTargetingMethods.TargetAffected };
+			SimTriggerIfNoEffects trigger = new SimTriggerIfNoEffects { effectsToFind = { guard }, requiredCount = 1, resultEffects = new List<SimEffectBundle> { guard } };
+			hero.behaviourComponent.AddEffect(sim, trigger, hero.GetObjectId(), hero.GetObjectId(), new SimEffectVariables { effectDuration = 2, TriggerTimeOverride = EffectTriggerTime.TurnEnd });
+			hero.ProcessPendingEffects(sim, sim.GetLivingCharactersOfFaction(FactionType.Team2)[0]);
+
+			trigger.OnUpdate(sim);
+			Assert.True(hero.HasEffect(20000002, true));
+		}
+
 		// A health trigger that asks all its targets to be low counts each low target once: with one of the quest's two enemies
 		// below half health, a trigger on both holds back; with both, it fires.
 		[Fact]
