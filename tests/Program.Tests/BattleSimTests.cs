@@ -81,6 +81,62 @@ namespace Program.Tests
 			Assert.NotNull(hero.currentAction);
 		}
 
+		// A trigger on the hero's positive effects that consumes those it finds leaves his one guard be while it needs two and
+		// holds back; needing one, it fires and consumes the guard.
+		[Fact]
+		public void AnEffectTriggerConsumesTheEffectsItFindsOnlyWhenItFires()
+		{
+			SimDataManager data = ServerData.Load();
+			((SimEffectBehaviour)data.GetTunableObjectOfType(SimDataTypes.Effects, 20000002)).effectCategory = "Positive";
+			BlackSimManager sim = FirstQuestsBattle(data, new SimSynchroBase());
+			SimPlayerAgent hero = sim.GetLivingCharactersOfFaction(FactionType.Team1)[0];
+			hero.AddEffect(sim, 20000002, hero.GetObjectId(), hero.GetObjectId(), new SimEffectVariables { effectDuration = 2 }, hero.GetObjectId());
+			hero.ProcessPendingEffects(sim, sim.GetLivingCharactersOfFaction(FactionType.Team2)[0]);
+			SimEffectBehaviour guard = hero.GetActiveEffects().Single(e => e.id == 20000002);
+			SimHasEffectTriggerModifier trigger = new SimHasEffectTriggerModifier { parameters = new SimEffectVariables(), requiredCount = 2, removeTriggerEffect = true };
+			trigger.Initialize(sim, hero.GetObjectId(), hero.GetObjectId());
+
+			Assert.False(trigger.TriggerLogic(sim));
+			Assert.False(guard.isConsumed);
+			trigger.requiredCount = 1;
+			Assert.True(trigger.TriggerLogic(sim));
+			Assert.True(guard.isConsumed);
+		}
+
+		// An if-no-effects trigger on the hero, looking at his turn's end for a guard he doesn't hold, gives him its result: one.
+		[Fact]
+		public void AnIfNoEffectsTriggerGivesItsResultWhenTheEffectIsMissing()
+		{
+			BlackSimManager sim = FirstQuestsBattle(ServerData.Load(), new SimSynchroBase());
+			SimPlayerAgent hero = sim.GetLivingCharactersOfFaction(FactionType.Team1)[0];
+			SimEffectBundle guard = new SimEffectBundle { statusEffectId = 20000002, statusDuration = 2, statusTarget = SimSystemAgentTargeting.EffectTargetingMethods.TargetAffected };
+			SimTriggerIfNoEffects trigger = new SimTriggerIfNoEffects { effectsToFind = { guard }, requiredCount = 1, resultEffects = new List<SimEffectBundle> { guard } };
+			hero.behaviourComponent.AddEffect(sim, trigger, hero.GetObjectId(), hero.GetObjectId(), new SimEffectVariables { effectDuration = 2, TriggerTimeOverride = EffectTriggerTime.TurnEnd });
+			hero.ProcessPendingEffects(sim, sim.GetLivingCharactersOfFaction(FactionType.Team2)[0]);
+
+			trigger.OnUpdate(sim);
+			Assert.True(hero.HasEffect(20000002, true));
+		}
+
+		// A health trigger that asks all its targets to be low counts each low target once: with one of the quest's two enemies
+		// below half health, a trigger on both holds back; with both, it fires.
+		[Fact]
+		public void AHealthTriggerOnAllEnemiesFiresOnceEachIsLow()
+		{
+			BlackSimManager sim = FirstQuestsBattle(ServerData.Load(), new SimSynchroBase());
+			SimPlayerAgent hero = sim.GetLivingCharactersOfFaction(FactionType.Team1)[0];
+			List<SimPlayerAgent> enemies = sim.GetLivingCharactersOfFaction(FactionType.Team2);
+			SimTargetHealthTriggerModifier trigger = new SimTargetHealthTriggerModifier { parameters = new SimEffectVariables(), targetingMethod = SimSystemAgentTargeting.EffectTargetingMethods.TargetAllEnemies,
+				requirementOperator = SimRuleFunction.LessThan, triggerHealthPercent = 50, requireAllToTrigger = true, targetRequirementCount = 2 };
+			trigger.Initialize(sim, hero.GetObjectId(), hero.GetObjectId());
+			fpInt32 damage = 0;
+
+			enemies[0].AdjustRawHealthPoint(enemies[0].maxHP / 4);
+			Assert.False(trigger.TriggerLogic(sim, "CmdOnPreTakeDamage", ref damage));
+			enemies[1].AdjustRawHealthPoint(enemies[1].maxHP / 4);
+			Assert.True(trigger.TriggerLogic(sim, "CmdOnPreTakeDamage", ref damage));
+		}
+
 		// A character put in a formation without a battle line (the constructor's line is optional) stands with the line's
 		// defaults, and the scenario carries it through its save and load, as the battle's command log does.
 		[Fact]
