@@ -12,7 +12,7 @@ public class SimCommandAutoplay : SimCommand, ISimCommandExternal
 
     protected override SimCommand Clone()
     {
-        return new SimCommandAutoplay(true);
+        return new SimCommandAutoplay(isOn);
     }
 
     public override void Run(SimManager simManager)
@@ -24,10 +24,12 @@ public class SimCommandAutoplay : SimCommand, ISimCommandExternal
 	public override void Save(System.IO.BinaryWriter bw)
 	{
 		base.Save(bw);
+		bw.Write(isOn);
 	}
 
 	public override void Load(System.IO.BinaryReader br)
 	{
 		base.Load(br);
+		isOn = br.ReadBoolean();
 	}
 }

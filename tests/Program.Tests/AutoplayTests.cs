@@ -108,6 +108,22 @@ namespace Program.Tests
 			Assert.Equal(0, off.iData[0]);
 		}
 	
+		// In a real-time match the switch reaches the other device as the room carries it (the command's bytes, read back as
+		// the room's synchro reads them): turned off, autoplay is off there too.
+		[Fact]
+		public void AutoplayTurnedOffIsOffOnTheOtherDeviceOfARealTimeMatch()
+		{
+			OneOnOne battle = new OneOnOne(OneOnOne.BossId, Archetype(), Trees());
+			battle.synchro.AddCommand(new SimCommandAutoplay(true));
+			battle.sim.Tick();
+			BlackSimCommandLogEntry received = new BlackSimCommandLogEntry();
+			Assert.True(received.Load(new BinaryReader(new MemoryStream(new SimCommandAutoplay(false).ToBytes())), false));
+			battle.synchro.AddCommand(received.command);
+			battle.sim.Tick();
+
+			Assert.False(battle.sim.ActiveState.IsAutoplay);
+		}
+	
 		// The HUD's switch goes through the game's command preprocessor: turned off while autoplay plays, the command goes
 		// to the sim at once, and the player's next action, which ticks the sim, goes alone: the switch is not sent (to the
 		// match's command log, to a real-time room) a second time.
