@@ -255,7 +255,7 @@ public partial class SimObjectiveManager
   private void HandleStateChange(TrackedObjective objective, bool success, string stateSuccess, string stateFailure)
   {
     string state = success ? stateSuccess : stateFailure;
-    if ( (objective.state == ObjectiveState.Failure) || (objective.state == state))
+    if (objective.state == state)
       return;
     
     this.currentStates[objective.index] = success;

@@ -5,6 +5,7 @@ using blackcomb.common.services;
 using blackcomb.common.services.inventory;
 using blackcomb.common.services.match;
 using blackcomb.common.services.players;
+using blackcomb.common.services.quest;
 using blackcomb.common.services.teamdecks;
 using Lornetro;
 using UnityEngine;
@@ -68,6 +69,27 @@ namespace Program.Tests
 				Assert.Equal(new[] { StarRewardState.Locked, StarRewardState.NewlyUnlocked, StarRewardState.Locked }, match.MatchEndInfo.StarRewards.ConvertAll(s => s.State));
 				Assert.Equal(2, game.Client.QuestClient.GetQuestProgress(FirstQuest).NumberOfPlays);
 			}
+		}
+
+		// The first quest's objectives follow its battle as the game counts it: "win within 15 turns" and "3 perfect hits",
+		// the latter not met as the battle begins, are both met by the hero's third perfect strike.
+		[Fact]
+		public void QuestObjectivesNotMetAsTheBattleBeginsAreMetAsItIsPlayed()
+		{
+			SettingsTests.StartGame();
+			SimDataManager data = StandInServer.ServerData.Load();
+			BlackcombOnlineManager.Instance.Client.InventoryClient.SimDataManager = data;
+			BlackcombOnlineManager.Instance.Client.QuestClient.DeleteCacheEntriesFromDisk();
+			BlackcombOnlineManager.Instance.Client.QuestClient.Start(new StartBlackcombQuestClientResponse());
+			OneOnOne battle = new OneOnOne(OneOnOne.BossId);
+			StatsManager stats = new StatsManager();
+			battle.sim.OnSimEvents += new SimEventHandler(new EventStatsHandler(stats)).OnSimEvents;
+			SimObjectiveManager objectives = new SimObjectiveManager(stats);
+			objectives.AddQuestObjectives(data, FirstQuest);
+
+			Assert.False(objectives.GetObjectiveStates()[1]);
+			battle.PlayOut(until: () => stats.GetStat(StatsManager.SimStatType.PerfectHits) == 3);
+			Assert.Equal(new[] { true, true, false }, objectives.GetObjectiveStates());
 		}
 
 		// A quest ended without a battle (as the story screen ends one) whose first call can't reach the server is sent
