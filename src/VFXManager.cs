@@ -241,10 +241,11 @@ public class VFXManager : MonoBehaviour
 
 		
 			instance = pool.Spawn(prefab, position);
-			if ( instance != null )
+			if ( instance == null )
 			{
-				instance.gameObject.SetActive(false);
+				return null;
 			}
+			instance.gameObject.SetActive(false);
 			if ( position != null )
 			{
 				instance.transform.position = position.position;
