@@ -136,6 +136,7 @@ public class TalismanViewModel: ItemViewModel
 		array[0] = new SortingParameter<TalismanViewModel>(0, Lornetro.Chains.SortingDefinitions.TalismanSortingTypes.TYPE_SORT.ToString(), new Func<TalismanViewModel, TalismanViewModel, int>(TalismanViewModel.TypeSorterAsc), new Func<TalismanViewModel, TalismanViewModel, int>(TalismanViewModel.TypeSorterDesc));
 		array[1] = new SortingParameter<TalismanViewModel>(2, Lornetro.Chains.SortingDefinitions.TalismanSortingTypes.COST_SORT.ToString(), new Func<TalismanViewModel, TalismanViewModel, int>(TalismanViewModel.CostSorterAsc), new Func<TalismanViewModel, TalismanViewModel, int>(TalismanViewModel.CostSorterDesc));
 		array[2] = new SortingParameter<TalismanViewModel>(3, Lornetro.Chains.SortingDefinitions.TalismanSortingTypes.STAR_SORT.ToString(), new Func<TalismanViewModel, TalismanViewModel, int>(TalismanViewModel.StarsSorterAsc), new Func<TalismanViewModel, TalismanViewModel, int>(TalismanViewModel.StarsSorterDesc));
+		array[3] = new SortingParameter<TalismanViewModel>(1, Lornetro.Chains.SortingDefinitions.TalismanSortingTypes.LEVEL_SORT.ToString(), new Func<TalismanViewModel, TalismanViewModel, int>(TalismanViewModel.LevelSorterAsc), new Func<TalismanViewModel, TalismanViewModel, int>(TalismanViewModel.LevelSorterDesc));
 		return array;
 	}
 	public TalismanViewModel()
