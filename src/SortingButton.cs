@@ -95,7 +95,7 @@ public partial class BlackCountingLabel : MonoBehaviour
             else
             {
                 float subtractAmount = currentCountEnd * countBeginFromFractionOfValue;
-                currentCountStart = (currentCountEnd - subtractAmount < forceMinStartValue) ? Mathf.Clamp(currentCountEnd - forceMinStartValue, 1f, float.MaxValue) : subtractAmount;
+                currentCountStart = (currentCountEnd - subtractAmount < forceMinStartValue) ? Mathf.Clamp(currentCountEnd - forceMinStartValue, 1f, float.MaxValue) : currentCountEnd - subtractAmount;
             }
             elapsedCountTime = 0f;
             currentCountDuration = Mathf.Clamp(constantCountDuration + countDurationPerValue * (currentCountEnd - currentCountStart), 0f, countDurationCap);
