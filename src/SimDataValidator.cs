@@ -577,6 +577,7 @@ public partial class SimDataValidator
 				if (field == null)
 				{
 					GARLETORDebug.LogError("Requested ValidationID containerField " + this.containerField + " does not exist on class " + itemType.Name);
+					failCount++;
 					return false;
 				}
 				if (!this.inList)
@@ -686,6 +687,7 @@ public partial class SimDataValidator
 			if (field == null)
 			{
 				GARLETORDebug.LogError("Requested ValidateInt containerField " + this.containerField + " does not exist on class " + itemType.Name);
+				failCount++;
 				return false;
 			}
 			int intValue = (int)field.GetValue(simTunableObject);
@@ -724,6 +726,7 @@ public partial class SimDataValidator
 			if (field == null)
 			{
 				GARLETORDebug.LogError("Requested ValidateLootTable containerField " + this.containerField + " does not exist on class " + itemType.Name);
+				failCount++;
 				return false;
 			}
 			string Name = (string)field.GetValue(simTunableObject);
@@ -760,6 +763,7 @@ public partial class SimDataValidator
 			if (field == null)
 			{
 				GARLETORDebug.LogError("Requested ValidateSO containerField " + this.containerField + " does not exist on class " + itemType.Name);
+				failCount++;
 				return false;
 			}
 			string scriptableObjectName = (string)field.GetValue(simTunableObject);
