@@ -242,6 +242,23 @@ namespace Program.Tests
 			}
 		}
 
+		// The battle's damage kicker as the start makes it, its counting label set to begin from a tenth of its value: the
+		// kickers give it 1000 and it counts up from 900.
+		[Fact]
+		public void DamageKickerCountingFromAFractionOfItsValueBeginsAtTheValueLessThatFraction()
+		{
+			UnityEngine.StandIn.FrameLoop.Reset();
+			UnityEngine.Transform prefab = (UnityEngine.Transform)typeof(Start.GameplayScene).GetMethod("Kicker", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { "damageLabelPrefab", true });
+			prefab.GetComponentInChildren<BlackCountingLabel>(true).countBeginFromFractionOfValue = 0.1f;
+			BlackCountingLabel counter = UnityEngine.Object.Instantiate(prefab).GetComponentInChildren<BlackCountingLabel>();
+
+			counter.SetCountLabelPrefixSuffix("", "");
+			counter.targetLabel.text = "1000";
+			UnityEngine.StandIn.FrameLoop.Step();
+
+			Assert.Equal("900", counter.GetComponent<UILabel>().text);
+		}
+
 		// The views of a character the player does not own (an instance no longer in the inventory, a character never won)
 		// show it as not maxed and with no experience.
 		[Fact]
