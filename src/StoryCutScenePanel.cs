@@ -63,8 +63,9 @@ public class StoryCutScenePanel : CutScene
     public override IEnumerator CutSceneSequence( )
     {
         shouldSkipCurrent = false;
-        StartCoroutine(this.storyCutSceneModel.storyScreen.ShowCharacterModels(this.storyCutSceneModel.dialogDef.Characters, System.Convert.ToInt32(this.storyCutSceneModel.dialogDef.speakerPosition)));
-        if (this.storyCutSceneModel.dialogDef.speakerPosition == "left" || this.storyCutSceneModel.dialogDef.speakerPosition == "Left")
+        bool speakerLeft = this.storyCutSceneModel.dialogDef.speakerPosition == "left" || this.storyCutSceneModel.dialogDef.speakerPosition == "Left";
+        StartCoroutine(this.storyCutSceneModel.storyScreen.ShowCharacterModels(this.storyCutSceneModel.dialogDef.Characters, speakerLeft ? 0 : 1));
+        if (speakerLeft)
         {
             leftDialogBox.Show( );
             leftDialogBox.ShowWithTween( );
