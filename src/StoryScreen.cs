@@ -358,6 +358,7 @@ public partial class StoryScreen : BlackcombScreen
             else
             {
                 DebugUtils.Log(DebugUtils.Type.CLIFF, "NO LOOT WHEN FIRST");
+                StoryEnded();
             }
         }
         else
