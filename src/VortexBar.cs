@@ -128,14 +128,14 @@ public class VortexBar : EventTimedTrigger {
             if(normalizedValue != prevNormalizedValue)
             {            
                 UpdateBar(normalizedValue);
-                if(maximumValueAnimation != null)
-                {
-                    maximumValueAnimation.SetActive(normalizedValue+normalizedProjectedValue >= 1);
-                }
             }
 
             if (normalizedValue != prevNormalizedValue || normalizedProjectedValue != prevNomralizedProjectedValue)
             {
+                if(maximumValueAnimation != null)
+                {
+                    maximumValueAnimation.SetActive(normalizedValue+normalizedProjectedValue >= 1);
+                }
                 UpdateProjectedBar(normalizedProjectedValue, normalizedValue);
                 prevNormalizedValue = normalizedValue;
                 prevNomralizedProjectedValue = normalizedProjectedValue;
