@@ -69,6 +69,27 @@ namespace Program.Tests
 			}
 		}
 
+		// A story's dialogue line, played by the story's cut scenes as their panel prefab is made, whose speaker stands on
+		// the left (the data's word for it) shows the speaker in the left dialog box.
+		[Fact]
+		public void StoryLineSpokenFromTheLeftShowsTheLeftDialogBox()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				game.UsePrefabsOfTheStart();
+				StoryScreen story = new GameObject("StoryScreen").AddComponent<StoryScreen>();
+				SimDialogueDefinition line = new SimDialogueDefinition { speakerName = "Hero", locText = "Hello", speakerPosition = "left" };
+
+				story.StartCoroutine(new CutSceneManager(new[] { line }).ProcessCutscene());
+				FrameLoop.RunFrames(3);
+
+				Assert.Empty(FrameLoop.Exceptions);
+				StoryCutScenePanel panel = UnityEngine.Object.FindObjectOfType<StoryCutScenePanel>();
+				Assert.True(panel.transform.Find("LeftDialogBox").gameObject.activeSelf);
+				Assert.False(panel.transform.Find("RightDialogBox").gameObject.activeSelf);
+			}
+		}
+
 		// The home screen after the start-up popups; the first quest from there, won on autoplay, up to the battle's actions screen.
 		const string Home = "wait 4;tap claimBtn;wait 4;tap Ok_Btn;wait 3;";
 		const string FirstQuestWon = "tap world_1;wait 8;tap location_1;wait 3;tap Enter_Btn;wait 3;tap Battle_Btn;wait 20;" +
