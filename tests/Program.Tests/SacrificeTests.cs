@@ -186,6 +186,40 @@ namespace Program.Tests
 			}
 		}
 
+		// The vortex bar, made as its prefab is, shows its maximum animation once a character picked on the sacrifice
+		// screen would fill the vortex (5 points short of its first tier), though the vortex's own points stay as they were.
+		[Fact]
+		public void VortexBarShowsItsMaximumOnceAPickedCharacterWouldFillTheVortex()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				try
+				{
+					game.Server.Player.Level = SacrificeVars.unlockReqRank;
+					game.Server.SacrificeData.vortexPoints = ((SimVortexTierDefinition)game.Server.Data.GetTunableObjectOfType(SimDataTypes.VortexTiers, 0, 1)).vortexValue - 5;
+					ItemTxClient items = Start(game);
+					ScreenManager.ResetStaticVariables();
+					Lornetro.BlackLoadingAirLocks.Instance.Initialize();
+					Lornetro.BlackLoadingAirLocks.Instance.SwitchToFrontEndInitial();
+					ServiceLocator.Unregister<BlackcombTutorialManager>();
+					ServiceLocator.Register(new GameObject("tutorial").AddComponent<BlackcombTutorialManager>());
+					game.UsePrefabsOfTheStart();
+					SacrificeScreen screen = ScreenManager.Instance.PushScreen<SacrificeScreen>();
+					GameObject bar = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("VortexBar"));
+					GameObject maximum = bar.transform.Find("maximumValueAnimation").gameObject;
+					Assert.False(maximum.activeSelf);
+
+					screen.GetComponentInChildren<SacrificeGridManager>(true).AddSacrificeCharacter(new PlayerCharacterViewModel(new blackcomb.common.ItemInstanceWrapper(items.GetFirstItemInstanceFromItemDefId(TurtleId))));
+
+					Assert.True(maximum.activeSelf);
+				}
+				finally
+				{
+					ServiceLocator.Unregister<BlackcombTutorialManager>();
+				}
+			}
+		}
+
 		[Fact]
 		public void ValueRisesFromTheRarityFloorWithLevelAndAddsSkillShards()
 		{
