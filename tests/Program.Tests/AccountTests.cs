@@ -242,6 +242,25 @@ namespace Program.Tests
 			}
 		}
 
+		[Fact]
+		public void IdentityFlowEndsAnInviteWhoseLoginFailsAfterItsPopups()
+		{
+			using (StandInGame game = new StandInGame())
+			{
+				ScreenManager.ResetStaticVariables();
+				BentoSocial.ResetStaticVariables();
+				new GameObject("social").AddComponent<BentoSocial>().Initialize();
+				IdentityFlowResult result = null;
+
+				new ExternalIdentityFlow().Invite(new ExternalIdentity(BentoSocial.WrapperType.Facebook), r => result = r);
+				Assert.IsType<GenericPopupOne>(ScreenManager.Instance.GetTopScreen()).OnButtonClick();
+				Assert.Null(result);
+				Assert.IsType<GenericPopupOne>(ScreenManager.Instance.GetTopScreen()).OnButtonClick();
+				Assert.NotEqual(IdentityFlowResult.Code.Success, result.code);
+				Assert.Null(ScreenManager.Instance.GetTopScreen());
+			}
+		}
+
 		sealed class SignInPlatform : ISocialPlatform, ILocalUser
 		{
 			public bool answer;

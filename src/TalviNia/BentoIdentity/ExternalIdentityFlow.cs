@@ -226,7 +226,7 @@ namespace TalviNia.BentoIdentity
                         break;
                     default:
                         GenericPopupOne popupOne = BentoSocialUI.PopupOneButton();
-                        popupOne.Fill(AuthenticatePhotonClientResponse.StopAllConnections("", 5666), AuthenticatePhotonClientResponse.StopAllConnections("", 7740), null, true, false);
+                        popupOne.Fill(AuthenticatePhotonClientResponse.StopAllConnections("", 5666), AuthenticatePhotonClientResponse.StopAllConnections("", 7740), delegate { onComplete(loginResult); }, true, false);
                         break;
                 }
             });
