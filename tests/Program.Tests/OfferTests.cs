@@ -103,8 +103,8 @@ namespace Program.Tests
 				meta = "{\"PURCHASE_USING\":\"" + currency + "\",\"PURCHASE_FOR\":\"item\",\"originalValue\":\"" + price + "\"}" };
 		}
 
-		[Fact]
-		public void PvpStoreKnowsItsCheapestItemInTheTokensItSells()
+		// The store as the IAP system's start fills it, with the editor's billing service.
+		static IAPManager StartStore(StartIapSystemResponse start)
 		{
 			FrameLoop.Reset();
 			StoreHelper.ResetStaticVariables();
@@ -112,6 +112,23 @@ namespace Program.Tests
 			var config = new UnibillConfiguration(new PurchasableItem[0]);
 			UnityHttpProvider http = new GameObject("http").AddComponent<UnityHttpProvider>();
 			var factory = new RequestFactory("device-1", ClientType.Android, "1.2.3", "http://127.0.0.1:9/blackcomb-backend-service", http, null, UseHttps.Url, null, null);
+			Singleton<IAPManager>.Instance.Initialize(new IapClient(factory), t => { }, (item, result) => { }, (item, why) => { }, state => { }, start, null,
+				IAPManager.OnPurchaseCallbackState.Process, null, new UnityEditorBillingService(config, new ProductIdRemapper(config)));
+			return Singleton<IAPManager>.Instance;
+		}
+
+		[Fact]
+		public void StoreShowsARealMoneyPriceWithTheSymbolOfItsIsoCurrency()
+		{
+			PurchaseItemTxDTO gems = new PurchaseItemTxDTO { productId = "gems_100", itemTx_id = -1, qty = 1, isVisible = true, meta = "{}",
+				PurchasePrice = new PurchasePriceDTO { Sku = "gems_100", Price = 0.99f, Currency = "USD" } };
+			IAPManager manager = StartStore(new StartIapSystemResponse { storeCatalogName = "store", purchaseItems = new[] { gems } });
+			Assert.Equal("US$0.99", manager.GetPurchaseCatalog("store").purchaseItems[0].localizedPriceString);
+		}
+
+		[Fact]
+		public void PvpStoreKnowsItsCheapestItemInTheTokensItSells()
+		{
 			var start = new StartIapSystemResponse
 			{
 				storeCatalogName = "store",
@@ -125,8 +142,7 @@ namespace Program.Tests
 					}
 				}
 			};
-			Singleton<IAPManager>.Instance.Initialize(new IapClient(factory), t => { }, (item, result) => { }, (item, why) => { }, state => { }, start, null,
-				IAPManager.OnPurchaseCallbackState.Process, null, new UnityEditorBillingService(config, new ProductIdRemapper(config)));
+			StartStore(start);
 
 			StoreHelper.SetPVPStoreCatalogs(new[] { "pvp_heroes", "pvp_retired", "pvp_gear" });
 			Assert.Equal(new[] { "pvp_heroes", "pvp_gear" }, StoreHelper.GetPVPStoreCatalogs());

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace TalviNia.Store
 {
@@ -13,11 +14,12 @@ namespace TalviNia.Store
 		/// <param name="symbol"></param>
 		/// <returns>true if could be found, false otherwise</returns>
 		public static bool TryGetCurrencySymbol(string ISOCurrencySymbol, out string symbol) {
-			return hardCodedMapping.TryGetValue(ISOCurrencySymbol, out symbol);
+			symbol = hardCodedMapping.Where(pair => pair.Key.Split('_')[1] == ISOCurrencySymbol).Select(pair => pair.Value).FirstOrDefault();
+			return symbol != null;
 		}
 
 		/// <summary>
-		/// Maps currency identifiers to their currency symbols.
+		/// Maps currency identifiers, each holding its ISO code between its first two underscores, to their currency symbols.
 		/// </summary>
 		private static Dictionary<string, string> hardCodedMapping = new Dictionary<string, string>() {
                 { "040_AED_UAE Dirham", "AED" },
