@@ -57,7 +57,8 @@ public class PriceListProvider : IPriceListProvider {
 	}
 
 	public string GetISOCurrencySymbol(string productId) {
-		return GetPrice (productId).Currency;
+		PurchasePriceDTO purchase = GetPrice (productId);
+		return purchase == null ? null : purchase.Currency;
 	}
 
 	public bool ProductIdExists(string productId) {
