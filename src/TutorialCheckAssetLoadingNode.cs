@@ -18,8 +18,8 @@ using JalleMex;
                 conditionMet = true;
             }
 
-            if (checkIfError && abManager.DidFail() ||
-                AssetBundlePreloader.WhichBundlesAreMissingFromCache().Count > 0)
+            if (checkIfError && (abManager.DidFail() ||
+                AssetBundlePreloader.WhichBundlesAreMissingFromCache().Count > 0))
             {
                 conditionMet = true;
             }
