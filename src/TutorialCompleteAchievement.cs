@@ -32,7 +32,7 @@ public class TutorialCompleteAchievement : BehaviourTreeNode
 		{
 		}
 
-		if(BlackcombOnlineManager.Instance.Client.QuestClient.IsCleared(achievementId))
+		if(!startCoroutine && BlackcombOnlineManager.Instance.Client.QuestClient.IsCleared(achievementId))
 		{
 			return STATUS.STATE_COMPLETE;
 		}
