@@ -21,7 +21,7 @@ public partial class TutorialConfigureInventoryScreenNode : BehaviourTreeNode
             panel = screen.GetInventoryCharacterPanel();
         }
 
-		if (panel == null && this.setState != InventoryCharacterPanel.State.STATS)
+		if (panel == null)
 		{
 			return STATUS.STATE_FAILED;
 		}
