@@ -16,7 +16,7 @@ public class TutorialEnableAutomatedSavingNode : BehaviourTreeNode
         {
         }
 
-        AutomatedSavingHandler.Instance.IsEnabled = false;
+        AutomatedSavingHandler.Instance.IsEnabled = isEnabled;
 
         return STATUS.STATE_COMPLETE;
     }
