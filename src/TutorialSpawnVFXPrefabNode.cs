@@ -92,8 +92,6 @@ public partial class TutorialSpawnVFXPrefabNode : BehaviourTreeNode
 			fxPackage = Singleton<BlackLoadingAirLocks>.Instance.GetAssetIntoMainActiveAirlock(resourcePath) as FXTutorialPackage;
 			vfx =  fxPackage.effects[fxIndex].prefab;
 			sfx =  fxPackage.effects[fxIndex].audioSourceObject;
-
-			behaviourTree.SetBlackboardEntryByType<object>(m_InstanceGameObject, vfx.gameObject);
 		}
 
 		if (vfx != null)
@@ -139,6 +137,7 @@ public partial class TutorialSpawnVFXPrefabNode : BehaviourTreeNode
 					spawnedVFX = GameplayServiceLocatorHelper.Get<VFXManager>().SpawnVFX(vfx, worldPos, true);
 				}
 			}
+			behaviourTree.SetBlackboardEntryByType<object>(m_InstanceGameObject, spawnedVFX == null ? null : spawnedVFX.gameObject);
 			
 			if(sfx != null)
 			{

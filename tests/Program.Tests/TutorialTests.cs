@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using blackcomb.common.services.players;
 using BTree;
 using Lornetro;
@@ -166,6 +167,65 @@ namespace Program.Tests
 
 			tutorials.HighlighObject(new GameObject("Target"), true, 0, 0, 0, false, true, true);
 			Assert.Equal(60, tutorials.tutorialScreen.BasePanelDepth);
+		}
+
+		// A tree whose only node is of the type, with the fields (xml) the tree's file gives it.
+		static BehaviourTree NodeTree(string type, string fields = "")
+		{
+			return BehaviourTreeLoader.Decode("<Graph><Data RootId=\"0\"><Node Id=\"0\" Type=\"" + type + "\">" + fields + "</Node></Data></Graph>");
+		}
+
+		static string Field(string name, object value)
+		{
+			return "<Field Name=\"" + name + "\" Value=\"" + value + "\" />";
+		}
+
+		// In a battle, the VFX node spawns its package's effect at the battle's slot and puts the spawned effect on the
+		// tree's blackboard for the nodes after it.
+		[Fact]
+		public void VfxNodePutsTheEffectItSpawnedOnTheBlackboard()
+		{
+			FrameLoop.Reset();
+			ServiceLocator.Clear();
+			Transform prefab = UnityEngine.StandIn.Assets.NewPrefab("Sparkle").transform;
+			UnityEngine.StandIn.Assets.Register("FX/Tutorial/Sparkles", () =>
+			{
+				FXTutorialPackage package = ScriptableObject.CreateInstance<FXTutorialPackage>();
+				package.effects = new List<VFXTutInfo> { new VFXTutInfo { prefab = prefab } };
+				return package;
+			});
+			BlackLoadingAirLocks.ResetStaticVariables();
+			BlackLoadingAirLocks.Instance.Initialize();
+			BlackLoadingAirLocks.Instance.SwitchToFrontEndInitial();
+
+			// The battle's sim, its slots as the slots container maps them, and the effects' pool.
+			BlackUnitySim unitySim = new GameObject("BlackUnitySim").AddComponent<BlackUnitySim>();
+			typeof(BlackUnitySim).GetProperty("SimManager").SetValue(unitySim, new OneOnOne(OneOnOne.GruntId).sim);
+			ServiceLocator.Register<BlackUnitySim>(unitySim);
+			VisualManager visuals = new GameObject("VisualManager").AddComponent<VisualManager>();
+			SlotsContainer slots = visuals.slotsContainer = new GameObject("Slots").AddComponent<SlotsContainer>();
+			slots.pveSlots = new GameObject("PveSlots");
+			slots.dungeonSlots = new GameObject("DungeonSlots");
+			slots.pvpSlots = new GameObject("PvpSlots");
+			SlotDefinition forward = new GameObject("Forward").AddComponent<SlotDefinition>();
+			forward.transform.SetParent(slots.pvpSlots.transform, false);
+			slots.Initialize();
+			ServiceLocator.Register<VisualManager>(visuals);
+			ServiceLocator.Register<VFXManager>(new GameObject("VFXManager").AddComponent<VFXManager>());
+			try
+			{
+				BehaviourTree tree = NodeTree("TutorialSpawnVFXPrefabNode", Field("TFXPackage", "Sparkles") + Field("slotPosition", "ForwardSlot"));
+				Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, tree.Tick());
+				GameObject spawned = tree.GetBlackboardValue<object>(new BlackboardKey("SpawnedVFXObject")) as GameObject;
+				Assert.NotNull(spawned);
+				Assert.NotSame(prefab.gameObject, spawned);
+				Assert.Same(forward.transform, spawned.transform.parent);
+			}
+			finally
+			{
+				BlackLoadingAirLocks.ResetStaticVariables();
+				ServiceLocator.Clear();
+			}
 		}
 	}
 }
