@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using blackcomb.client.services;
+using blackcomb.common.services;
 using blackcomb.common.services.players;
 using BTree;
 using Lornetro;
 using online.client.bootstrap;
+using online.client.cache;
 using StandInServer;
 using TalviNia.Tags;
 using UnityEngine;
@@ -178,6 +181,39 @@ namespace Program.Tests
 		static string Field(string name, object value)
 		{
 			return "<Field Name=\"" + name + "\" Value=\"" + value + "\" />";
+		}
+
+		// The achievement node ends its quest at the server with the player's input off; once the server has cleared the
+		// quest, the node completes with the input given back.
+		[Fact]
+		public void AchievementNodeGivesThePlayersInputBackOnceTheServerClearsItsQuest()
+		{
+			const int quest = SimDataDefinition.questBaseValue + 1;
+			using (StandInGame game = new StandInGame())
+			{
+				GameLoader.DataManager = game.Client.InventoryClient.SimDataManager = game.Client.MatchClient.SimDataManager = game.Server.Data;
+				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
+				game.Client.ItemTxClient.CacheItemTxData(start.startItemTxResponse);
+				game.Client.PlayerClient.Update(start.player);
+				game.Client.QuestClient.DeleteCacheEntriesFromDisk();
+				game.Client.QuestClient.Start(start.startQuestSystemResponse);
+				ScreenManager.ResetStaticVariables();
+				Singleton<NotificationService>.Instance._inGameNotifClient = game.Client.InGameNotificationsClient;
+				ServiceLocator.Clear();
+				ServiceLocator.Register<BlackcombTutorialManager>(new GameObject("TutorialManager").AddComponent<BlackcombTutorialManager>());
+				BlackcombInputManager input = new BlackcombInputManager();
+				ServiceLocator.Register<BlackcombInputManager>(input);
+				BehaviourTree tree = NodeTree("TutorialCompleteAchievement", Field("achievementId", quest));
+
+				Assert.Equal(BehaviourTree.STATUS.STATE_RUNNING, tree.Tick());
+				Assert.False(input.IsEnabled);
+				BehaviourTree.STATUS status = BehaviourTree.STATUS.STATE_RUNNING;
+				StandInGame.RunUntil(() => (status = tree.Tick()) != BehaviourTree.STATUS.STATE_RUNNING);
+				Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, status);
+				Assert.True(game.Client.QuestClient.IsCleared(quest));
+				Assert.True(input.IsEnabled);
+				Assert.Empty(FrameLoop.Exceptions);
+			}
 		}
 
 		// In a battle, the VFX node spawns its package's effect at the battle's slot and puts the spawned effect on the
