@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using blackcomb.client.services;
 using blackcomb.common.services;
 using blackcomb.common.services.players;
 using BTree;
+using JalleMex;
 using Lornetro;
 using online.client.bootstrap;
 using online.client.cache;
@@ -181,6 +184,39 @@ namespace Program.Tests
 		static string Field(string name, object value)
 		{
 			return "<Field Name=\"" + name + "\" Value=\"" + value + "\" />";
+		}
+
+		// For a player whose bundles are not all in the cache yet, none downloading: the check whether bundles are
+		// loading fails, and the check for errors completes. The automated saving node turns saving on as its isEnabled
+		// says. The inventory screen node fails while no inventory screen is there.
+		[Fact]
+		public void TutorialNodesCheckBundlesTurnSavingOnAndFailWithoutTheInventoryScreen()
+		{
+			FrameLoop.Reset();
+			ServiceLocator.Clear();
+			AssetBundleManager.Destroy();
+			List<string> names = (List<string>)typeof(AssetBundlePreloader).GetField("onboardingBundles", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			AssetsDictionary.Create("<Manifest>" + string.Concat(names.Select(n => "<Bundle name=\"" + n + "\" sha1=\"" + n + "\" size=\"1000\"/>")) + "</Manifest>");
+			try
+			{
+				AssetBundleManager.Instance.Initialize(new[] { "http://127.0.0.1:1/b" });
+				Assert.Equal(BehaviourTree.STATUS.STATE_FAILED, NodeTree("TutorialCheckAssetLoadingNode", Field("checkIfLoading", "true")).Tick());
+				Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, NodeTree("TutorialCheckAssetLoadingNode", Field("checkIfError", "true")).Tick());
+			}
+			finally
+			{
+				AssetBundleManager.Destroy();
+				AssetsDictionary.ResetStaticVariables();
+			}
+
+			Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, NodeTree("TutorialEnableAutomatedSavingNode").Tick());
+			Type saving = typeof(TutorialEnableAutomatedSavingNode).Assembly.GetType("AutomatedSavingHandler");
+			Type singleton = typeof(Singleton<>).MakeGenericType(saving);
+			bool enabled = (bool)saving.GetProperty("IsEnabled").GetValue(singleton.GetProperty("Instance").GetValue(null));
+			singleton.GetMethod("Destroy", Type.EmptyTypes).Invoke(null, null);
+			Assert.True(enabled);
+
+			Assert.Equal(BehaviourTree.STATUS.STATE_FAILED, NodeTree("TutorialConfigureInventoryScreenNode").Tick());
 		}
 
 		// The achievement node ends its quest at the server with the player's input off; once the server has cleared the
