@@ -1,8 +1,15 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using blackcomb.client.services;
+using blackcomb.common.services;
 using blackcomb.common.services.players;
 using BTree;
+using JalleMex;
 using Lornetro;
 using online.client.bootstrap;
+using online.client.cache;
 using StandInServer;
 using TalviNia.Tags;
 using UnityEngine;
@@ -166,6 +173,131 @@ namespace Program.Tests
 
 			tutorials.HighlighObject(new GameObject("Target"), true, 0, 0, 0, false, true, true);
 			Assert.Equal(60, tutorials.tutorialScreen.BasePanelDepth);
+		}
+
+		// A tree whose only node is of the type, with the fields (xml) the tree's file gives it.
+		static BehaviourTree NodeTree(string type, string fields = "")
+		{
+			return BehaviourTreeLoader.Decode("<Graph><Data RootId=\"0\"><Node Id=\"0\" Type=\"" + type + "\">" + fields + "</Node></Data></Graph>");
+		}
+
+		static string Field(string name, object value)
+		{
+			return "<Field Name=\"" + name + "\" Value=\"" + value + "\" />";
+		}
+
+		// For a player whose bundles are not all in the cache yet, none downloading: the check whether bundles are
+		// loading fails, and the check for errors completes. The automated saving node turns saving on as its isEnabled
+		// says. The inventory screen node fails while no inventory screen is there.
+		[Fact]
+		public void TutorialNodesCheckBundlesTurnSavingOnAndFailWithoutTheInventoryScreen()
+		{
+			FrameLoop.Reset();
+			ServiceLocator.Clear();
+			AssetBundleManager.Destroy();
+			List<string> names = (List<string>)typeof(AssetBundlePreloader).GetField("onboardingBundles", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			AssetsDictionary.Create("<Manifest>" + string.Concat(names.Select(n => "<Bundle name=\"" + n + "\" sha1=\"" + n + "\" size=\"1000\"/>")) + "</Manifest>");
+			try
+			{
+				AssetBundleManager.Instance.Initialize(new[] { "http://127.0.0.1:1/b" });
+				Assert.Equal(BehaviourTree.STATUS.STATE_FAILED, NodeTree("TutorialCheckAssetLoadingNode", Field("checkIfLoading", "true")).Tick());
+				Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, NodeTree("TutorialCheckAssetLoadingNode", Field("checkIfError", "true")).Tick());
+			}
+			finally
+			{
+				AssetBundleManager.Destroy();
+				AssetsDictionary.ResetStaticVariables();
+			}
+
+			Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, NodeTree("TutorialEnableAutomatedSavingNode").Tick());
+			Type saving = typeof(TutorialEnableAutomatedSavingNode).Assembly.GetType("AutomatedSavingHandler");
+			Type singleton = typeof(Singleton<>).MakeGenericType(saving);
+			bool enabled = (bool)saving.GetProperty("IsEnabled").GetValue(singleton.GetProperty("Instance").GetValue(null));
+			singleton.GetMethod("Destroy", Type.EmptyTypes).Invoke(null, null);
+			Assert.True(enabled);
+
+			Assert.Equal(BehaviourTree.STATUS.STATE_FAILED, NodeTree("TutorialConfigureInventoryScreenNode").Tick());
+		}
+
+		// The achievement node ends its quest at the server with the player's input off; once the server has cleared the
+		// quest, the node completes with the input given back.
+		[Fact]
+		public void AchievementNodeGivesThePlayersInputBackOnceTheServerClearsItsQuest()
+		{
+			const int quest = SimDataDefinition.questBaseValue + 1;
+			using (StandInGame game = new StandInGame())
+			{
+				GameLoader.DataManager = game.Client.InventoryClient.SimDataManager = game.Client.MatchClient.SimDataManager = game.Server.Data;
+				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
+				game.Client.ItemTxClient.CacheItemTxData(start.startItemTxResponse);
+				game.Client.PlayerClient.Update(start.player);
+				game.Client.QuestClient.DeleteCacheEntriesFromDisk();
+				game.Client.QuestClient.Start(start.startQuestSystemResponse);
+				ScreenManager.ResetStaticVariables();
+				Singleton<NotificationService>.Instance._inGameNotifClient = game.Client.InGameNotificationsClient;
+				ServiceLocator.Clear();
+				ServiceLocator.Register<BlackcombTutorialManager>(new GameObject("TutorialManager").AddComponent<BlackcombTutorialManager>());
+				BlackcombInputManager input = new BlackcombInputManager();
+				ServiceLocator.Register<BlackcombInputManager>(input);
+				BehaviourTree tree = NodeTree("TutorialCompleteAchievement", Field("achievementId", quest));
+
+				Assert.Equal(BehaviourTree.STATUS.STATE_RUNNING, tree.Tick());
+				Assert.False(input.IsEnabled);
+				BehaviourTree.STATUS status = BehaviourTree.STATUS.STATE_RUNNING;
+				StandInGame.RunUntil(() => (status = tree.Tick()) != BehaviourTree.STATUS.STATE_RUNNING);
+				Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, status);
+				Assert.True(game.Client.QuestClient.IsCleared(quest));
+				Assert.True(input.IsEnabled);
+				Assert.Empty(FrameLoop.Exceptions);
+			}
+		}
+
+		// In a battle, the VFX node spawns its package's effect at the battle's slot and puts the spawned effect on the
+		// tree's blackboard for the nodes after it.
+		[Fact]
+		public void VfxNodePutsTheEffectItSpawnedOnTheBlackboard()
+		{
+			FrameLoop.Reset();
+			ServiceLocator.Clear();
+			Transform prefab = UnityEngine.StandIn.Assets.NewPrefab("Sparkle").transform;
+			UnityEngine.StandIn.Assets.Register("FX/Tutorial/Sparkles", () =>
+			{
+				FXTutorialPackage package = ScriptableObject.CreateInstance<FXTutorialPackage>();
+				package.effects = new List<VFXTutInfo> { new VFXTutInfo { prefab = prefab } };
+				return package;
+			});
+			BlackLoadingAirLocks.ResetStaticVariables();
+			BlackLoadingAirLocks.Instance.Initialize();
+			BlackLoadingAirLocks.Instance.SwitchToFrontEndInitial();
+
+			// The battle's sim, its slots as the slots container maps them, and the effects' pool.
+			BlackUnitySim unitySim = new GameObject("BlackUnitySim").AddComponent<BlackUnitySim>();
+			typeof(BlackUnitySim).GetProperty("SimManager").SetValue(unitySim, new OneOnOne(OneOnOne.GruntId).sim);
+			ServiceLocator.Register<BlackUnitySim>(unitySim);
+			VisualManager visuals = new GameObject("VisualManager").AddComponent<VisualManager>();
+			SlotsContainer slots = visuals.slotsContainer = new GameObject("Slots").AddComponent<SlotsContainer>();
+			slots.pveSlots = new GameObject("PveSlots");
+			slots.dungeonSlots = new GameObject("DungeonSlots");
+			slots.pvpSlots = new GameObject("PvpSlots");
+			SlotDefinition forward = new GameObject("Forward").AddComponent<SlotDefinition>();
+			forward.transform.SetParent(slots.pvpSlots.transform, false);
+			slots.Initialize();
+			ServiceLocator.Register<VisualManager>(visuals);
+			ServiceLocator.Register<VFXManager>(new GameObject("VFXManager").AddComponent<VFXManager>());
+			try
+			{
+				BehaviourTree tree = NodeTree("TutorialSpawnVFXPrefabNode", Field("TFXPackage", "Sparkles") + Field("slotPosition", "ForwardSlot"));
+				Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, tree.Tick());
+				GameObject spawned = tree.GetBlackboardValue<object>(new BlackboardKey("SpawnedVFXObject")) as GameObject;
+				Assert.NotNull(spawned);
+				Assert.NotSame(prefab.gameObject, spawned);
+				Assert.Same(forward.transform, spawned.transform.parent);
+			}
+			finally
+			{
+				BlackLoadingAirLocks.ResetStaticVariables();
+				ServiceLocator.Clear();
+			}
 		}
 	}
 }
