@@ -57,7 +57,7 @@ namespace StandInServer
 		private static PurchaseItemTxDTO Paid(string sku, long itemTx, float price, string title)
 		{
 			return new PurchaseItemTxDTO { id = itemTx, productId = sku, itemTx_id = itemTx, qty = 1, isVisible = true, meta = "{\"Title\":\"" + title + "\"}",
-				PurchasePrice = new PurchasePriceDTO { Id = itemTx, Sku = sku, Price = price, Currency = "840_USD_United States Dollar" } };
+				PurchasePrice = new PurchasePriceDTO { Id = itemTx, Sku = sku, Price = price, Currency = "USD" } };
 		}
 
 		private static PurchaseItemTxDTO Vc(string sku, long itemTx, string title, string banner, string cost, string pricing = "")
@@ -88,7 +88,7 @@ namespace StandInServer
 		// real-money items go on sale (IapProducts).
 		private StartIapSystemResponse StartIap(StartIapSystemRequest request)
 		{
-			StartIapSystemResponse resp = new StartIapSystemResponse { Currency = "840_USD_United States Dollar", catalogsResponse = new GetCatalogsResponse { catalogs = new CatalogEntryDTO[0] } };
+			StartIapSystemResponse resp = new StartIapSystemResponse { Currency = "USD", catalogsResponse = new GetCatalogsResponse { catalogs = new CatalogEntryDTO[0] } };
 			if (request == null)
 			{
 				return resp;
