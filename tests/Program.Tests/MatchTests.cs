@@ -92,6 +92,19 @@ namespace Program.Tests
 			Assert.Equal(new[] { true, true, false }, objectives.GetObjectiveStates());
 		}
 
+		// The game started at the server with its quests, as the start call leaves it, and its screens reset.
+		internal static void StartWithQuests(StandInGame game)
+		{
+			GameLoader.DataManager = game.Client.InventoryClient.SimDataManager = game.Client.MatchClient.SimDataManager = game.Server.Data;
+			BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
+			game.Client.ItemTxClient.CacheItemTxData(start.startItemTxResponse);
+			game.Client.PlayerClient.Update(start.player);
+			game.Client.QuestClient.DeleteCacheEntriesFromDisk();
+			game.Client.QuestClient.Start(start.startQuestSystemResponse);
+			ScreenManager.ResetStaticVariables();
+			Singleton<NotificationService>.Instance._inGameNotifClient = game.Client.InGameNotificationsClient;
+		}
+
 		// A quest ended without a battle (as the story screen ends one) whose first call can't reach the server is sent
 		// again, and lands once the server answers.
 		[Fact]
@@ -99,14 +112,7 @@ namespace Program.Tests
 		{
 			using (StandInGame game = new StandInGame())
 			{
-				GameLoader.DataManager = game.Client.InventoryClient.SimDataManager = game.Client.MatchClient.SimDataManager = game.Server.Data;
-				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
-				game.Client.ItemTxClient.CacheItemTxData(start.startItemTxResponse);
-				game.Client.PlayerClient.Update(start.player);
-				game.Client.QuestClient.DeleteCacheEntriesFromDisk();
-				game.Client.QuestClient.Start(start.startQuestSystemResponse);
-				ScreenManager.ResetStaticVariables();
-				Singleton<NotificationService>.Instance._inGameNotifClient = game.Client.InGameNotificationsClient;
+				StartWithQuests(game);
 				ServiceLocator.Register<BlackcombTutorialManager>(new GameObject("TutorialManager").AddComponent<BlackcombTutorialManager>());
 				try
 				{

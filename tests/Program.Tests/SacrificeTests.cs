@@ -95,6 +95,18 @@ namespace Program.Tests
 			return game.Client.ItemTxClient;
 		}
 
+		// The sacrifice screen pushed over the front end, its prefabs those of the start.
+		static SacrificeScreen PushSacrificeScreen(StandInGame game)
+		{
+			ScreenManager.ResetStaticVariables();
+			Lornetro.BlackLoadingAirLocks.Instance.Initialize();
+			Lornetro.BlackLoadingAirLocks.Instance.SwitchToFrontEndInitial();
+			ServiceLocator.Unregister<BlackcombTutorialManager>();
+			ServiceLocator.Register(new GameObject("tutorial").AddComponent<BlackcombTutorialManager>());
+			game.UsePrefabsOfTheStart();
+			return ScreenManager.Instance.PushScreen<SacrificeScreen>();
+		}
+
 		[Fact]
 		public void CharactersWorthTheLowestTierLeaveAndItsLootAndTheVortexsLandOnTheServerAsOnTheClient()
 		{
@@ -158,13 +170,7 @@ namespace Program.Tests
 					// A player of the rank that unlocks the sacrifice.
 					game.Server.Player.Level = SacrificeVars.unlockReqRank;
 					ItemTxClient items = Start(game);
-					ScreenManager.ResetStaticVariables();
-					Lornetro.BlackLoadingAirLocks.Instance.Initialize();
-					Lornetro.BlackLoadingAirLocks.Instance.SwitchToFrontEndInitial();
-					ServiceLocator.Unregister<BlackcombTutorialManager>();
-					ServiceLocator.Register(new GameObject("tutorial").AddComponent<BlackcombTutorialManager>());
-					game.UsePrefabsOfTheStart();
-					SacrificeScreen screen = ScreenManager.Instance.PushScreen<SacrificeScreen>();
+					SacrificeScreen screen = PushSacrificeScreen(game);
 					ItemInstanceDTO turtle = items.GetFirstItemInstanceFromItemDefId(TurtleId);
 					screen.GetComponentInChildren<SacrificeGridManager>(true).AddSacrificeCharacter(new PlayerCharacterViewModel(new blackcomb.common.ItemInstanceWrapper(turtle)));
 					game.Server.Player.Items.RemoveAll(i => i.id == turtle.id);
@@ -198,13 +204,7 @@ namespace Program.Tests
 					game.Server.Player.Level = SacrificeVars.unlockReqRank;
 					game.Server.SacrificeData.vortexPoints = ((SimVortexTierDefinition)game.Server.Data.GetTunableObjectOfType(SimDataTypes.VortexTiers, 0, 1)).vortexValue - 5;
 					ItemTxClient items = Start(game);
-					ScreenManager.ResetStaticVariables();
-					Lornetro.BlackLoadingAirLocks.Instance.Initialize();
-					Lornetro.BlackLoadingAirLocks.Instance.SwitchToFrontEndInitial();
-					ServiceLocator.Unregister<BlackcombTutorialManager>();
-					ServiceLocator.Register(new GameObject("tutorial").AddComponent<BlackcombTutorialManager>());
-					game.UsePrefabsOfTheStart();
-					SacrificeScreen screen = ScreenManager.Instance.PushScreen<SacrificeScreen>();
+					SacrificeScreen screen = PushSacrificeScreen(game);
 					GameObject bar = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("VortexBar"));
 					GameObject maximum = bar.transform.Find("maximumValueAnimation").gameObject;
 					Assert.False(maximum.activeSelf);

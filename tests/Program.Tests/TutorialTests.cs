@@ -227,28 +227,27 @@ namespace Program.Tests
 			const int quest = SimDataDefinition.questBaseValue + 1;
 			using (StandInGame game = new StandInGame())
 			{
-				GameLoader.DataManager = game.Client.InventoryClient.SimDataManager = game.Client.MatchClient.SimDataManager = game.Server.Data;
-				BlackcombStartResponse start = StandInGame.Run(game.Client.ServicesClient.Start(new BlackcombStartRequestInput { dateTimeProvider = new DateTimeProvider() }));
-				game.Client.ItemTxClient.CacheItemTxData(start.startItemTxResponse);
-				game.Client.PlayerClient.Update(start.player);
-				game.Client.QuestClient.DeleteCacheEntriesFromDisk();
-				game.Client.QuestClient.Start(start.startQuestSystemResponse);
-				ScreenManager.ResetStaticVariables();
-				Singleton<NotificationService>.Instance._inGameNotifClient = game.Client.InGameNotificationsClient;
+				MatchTests.StartWithQuests(game);
 				ServiceLocator.Clear();
 				ServiceLocator.Register<BlackcombTutorialManager>(new GameObject("TutorialManager").AddComponent<BlackcombTutorialManager>());
 				BlackcombInputManager input = new BlackcombInputManager();
 				ServiceLocator.Register<BlackcombInputManager>(input);
 				BehaviourTree tree = NodeTree("TutorialCompleteAchievement", Field("achievementId", quest));
-
-				Assert.Equal(BehaviourTree.STATUS.STATE_RUNNING, tree.Tick());
-				Assert.False(input.IsEnabled);
-				BehaviourTree.STATUS status = BehaviourTree.STATUS.STATE_RUNNING;
-				StandInGame.RunUntil(() => (status = tree.Tick()) != BehaviourTree.STATUS.STATE_RUNNING);
-				Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, status);
-				Assert.True(game.Client.QuestClient.IsCleared(quest));
-				Assert.True(input.IsEnabled);
-				Assert.Empty(FrameLoop.Exceptions);
+				try
+				{
+					Assert.Equal(BehaviourTree.STATUS.STATE_RUNNING, tree.Tick());
+					Assert.False(input.IsEnabled);
+					BehaviourTree.STATUS status = BehaviourTree.STATUS.STATE_RUNNING;
+					StandInGame.RunUntil(() => (status = tree.Tick()) != BehaviourTree.STATUS.STATE_RUNNING);
+					Assert.Equal(BehaviourTree.STATUS.STATE_COMPLETE, status);
+					Assert.True(game.Client.QuestClient.IsCleared(quest));
+					Assert.True(input.IsEnabled);
+					Assert.Empty(FrameLoop.Exceptions);
+				}
+				finally
+				{
+					ServiceLocator.Clear();
+				}
 			}
 		}
 
